@@ -1,0 +1,24 @@
+using System;
+using System.Net.Http;
+using System.Runtime.Serialization;
+
+namespace Autodesk.Storage.Client.Entities
+{
+    /// <summary>
+    /// The protected constructor lets this exception round-trip through serialization.
+    /// </summary>
+    [Serializable]
+    public class MismatchedChecksumsException : StorageException
+    {
+        /// <summary>
+        /// The base constructor takes the response first, then the message and reason.
+        /// </summary>
+        public MismatchedChecksumsException(string message, string reason, HttpResponseMessage input) : base(input, message, reason)
+        {
+        }
+
+        protected MismatchedChecksumsException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Net.Http.Headers;
+
+namespace Autodesk.Storage.Client.Entities
+{
+    /// <summary>
+    /// Pairs the stored object's details with the content disposition used for the file.
+    /// </summary>
+    public class SeekableUploadResponse
+    {
+        public BaseObjectDetails ObjectUploaded { get; set; }
+        public ContentDispositionHeaderValue ContentDispositionUploaded { get; set; }
+    }
+}

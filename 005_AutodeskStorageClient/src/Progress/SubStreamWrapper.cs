@@ -1,0 +1,17 @@
+using Autodesk.Storage.Client.Internals;
+using System.IO;
+
+namespace Autodesk.Storage.Client.Progress
+{
+    /// <summary>This is the default implementation of <see cref="ISubStreamWrapper"/>, primarily used by singled part partial uploads.</summary>
+    public class SubStreamWrapper : ISubStreamWrapper
+    {
+        /// <inheritdoc />
+        public Stream WrapToSubset(Stream stream, long offset, long length, bool disposeOriginal)
+        {
+            // Arguments are forwarded unchanged, and disposeOriginal alone decides the disposal
+            // choice.
+            return new SubStream(stream, offset, length, disposeOriginal);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+namespace XDbReferenceUI
+{
+	/// <summary>
+	/// Summary description for ClassSelectedEventArgs.
+	/// </summary>
+	public class ClassSelectedEventArgs
+	{
+        /// <summary>
+        /// Table name of the selected node, or null when nothing is selected.
+        /// </summary>
+        private string          m_classname;
+        public ClassSelectedEventArgs( string classname )
+        {
+            m_classname = classname;
+        }
+        public string ClassName
+        {
+            get { return m_classname; }
+        }
+	}
+}

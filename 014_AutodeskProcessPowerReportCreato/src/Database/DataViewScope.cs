@@ -1,0 +1,11 @@
+namespace Autodesk.ProcessPower.ReportCreatorUtils.Database
+{
+    /// <summary>
+    /// Tells whether a view covers a single drawing or the whole project.
+    /// </summary>
+    public enum DataViewScope
+    {
+        Drawing,
+        Project
+    }
+}

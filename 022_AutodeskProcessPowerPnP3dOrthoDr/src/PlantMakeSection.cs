@@ -1,0 +1,9 @@
+namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
+{
+  internal class PlantMakeSection
+  {
+    public PlantMakeSection()
+    {
+    }
+  }
+}

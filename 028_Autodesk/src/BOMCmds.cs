@@ -1,0 +1,11 @@
+    using Autodesk.AutoCAD.Runtime;
+    using Autodesk.AutoCAD.ApplicationServices;
+    using Autodesk.AutoCAD.DatabaseServices;
+    using Autodesk.ZenlaTro.PnP3dObjects;
+    using Autodesk.ZenlaTro.AcPp3dSystemInterface;
+    using Autodesk.ZenlaTro.PartsRepositoryManager;
+    using Autodesk.ZenlaTro.PnP3dUIWrapper;
+    using Autodesk.ZenlaTro.PnPLine;
+    using Autodesk.ZenlaTro.ProjectManager;
+    using System.Data.SqlClient;
+    using Autodesk.AutoCAD.EditorInput;

@@ -1,0 +1,15 @@
+namespace Autodesk.ProcessPower.PnP3dIsoUI
+{
+    public static class ConstantStrings
+    {
+        public const string PRJPART_PIPING = "Piping";
+        public const string ISOMETRIC = "Isometric";
+        public const string IMPERIAL = "Imperial";
+        public const string METRIC = "Metric";
+        /// <summary>
+        /// Both backslashes are part of the value, so append a file name directly and prepend a
+        /// root without its own trailing separator.
+        /// </summary>
+        public const string ISOPROJECTTEMPLATESDIR = "\\ISOProjectTemplates\\";
+    }
+}

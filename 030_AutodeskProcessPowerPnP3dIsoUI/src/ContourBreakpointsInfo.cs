@@ -1,0 +1,3 @@
+namespace Autodesk.ProcessPower.PnP3dIsoUI
+{
+}

@@ -1,0 +1,14 @@
+namespace Autodesk.ProcessPower.PnP3dIsoUI
+{
+    /// <summary>
+    /// Explicit values fix corner positions, so stored or serialised numbers keep their meaning if
+    /// members are reordered.
+    /// </summary>
+    public enum NorthArrowDirection
+    {
+        UpperLeft = 0,
+        UpperRight = 1,
+        LowerLeft = 2,
+        LowerRight = 3
+    }
+}

@@ -1,0 +1,8 @@
+namespace Autodesk.ProcessPower.PnP3dCOGUI
+{
+    public enum ErrorStatus
+    {
+        ES_OK = 0,
+        ES_FAILED = 1,
+    }
+}

@@ -1,0 +1,13 @@
+using DevExpress.XtraReports.UI;
+using DevExpress.XtraReports.UserDesigner;
+using CustomWizardExample.Wizard;
+using DevExpress.DataAccess.UI.Wizard.Services;
+using DevExpress.XtraReports.Parameters;
+
+namespace FenroNor.PlantReporter
+{
+    /// <summary>
+    /// Adds no members to Parameter, so it behaves exactly like its base type.
+    /// </summary>
+    public class ProjectParameter : Parameter { }
+}

@@ -1,0 +1,21 @@
+using Autodesk.AutoCAD.Runtime;
+
+namespace Autodesk.ProcessPower.PnIDObjects;
+
+/// <summary>
+/// Numbering must stay aligned with the native asset type, including UnAssigned at -1.
+/// </summary>
+[Wrapper("AcPpAsset::AssetType")]
+public enum AssetType
+{
+    UnAssigned = -1,
+    Nozzle = 0,
+    InlineAsset = 1,
+    EndAsset = 2,
+    OffPageConnector = 3,
+    FlowArrow = 4,
+    SpecBreak = 5,
+    ControlValve = 6,
+    Actuator = 7,
+    Flag = 8
+}

@@ -1,0 +1,110 @@
+using Autodesk.AutoCAD.Runtime;
+using System;
+using System.Runtime.InteropServices;
+
+namespace Autodesk.ProcessPower.Styles {
+  /// <summary>
+  /// Asset style wrapper; every setting exposed here is read-only.
+  /// </summary>
+  [global::Autodesk.AutoCAD.Runtime.WrapperAttribute("AcPpAssetStyle")]
+  public class AssetStyle : Style {
+    internal unsafe global::AcPpAssetStyle* GetImpObj() {
+      System.IntPtr ptr = UnmanagedObject;
+      void* obj = ptr.ToPointer();
+      System.GC.KeepAlive(this);
+      return (global::AcPpAssetStyle*)obj;
+    }
+
+    internal
+    AssetStyle(System.IntPtr unmanagedPointer, bool autoDelete) : base (unmanagedPointer, autoDelete) {
+    }
+
+    private void DisposeManagedObjects() {
+    }
+
+        protected  override void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0) {
+          if (A_0) {
+            try {
+              DisposeManagedObjects();
+            }
+            finally {
+              base.Dispose(true);
+            }
+          }
+          else {
+            base.Dispose(false);
+          }
+        }
+    public unsafe void Assign(AssetStyle assetstyle)
+{
+var impObj = GetImpObj();
+global::AcPpAssetStyle* assetstyle2 = assetstyle.GetImpObj();
+// No status is checked, so a failed copy is not reported.
+global::Module1.aym(impObj, assetstyle2);
+System.GC.KeepAlive(assetstyle);
+System.GC.KeepAlive(this);
+}
+    public unsafe JoinType JoinType
+{
+get {
+// Cast value for value; the managed JoinType must mirror the native enum.
+global::AcPpAssetStyle.JoinType result = global::Module1.arq(GetImpObj());
+System.GC.KeepAlive(this);
+return (JoinType)result;
+}
+}
+    public unsafe ScaleMode ScaleMode
+{
+get {
+// ScaleMode is read from the native AcPpStyle enum and cast to the managed one.
+global::AcPpStyle.ScaleMode result = global::Module1.ayl(GetImpObj());
+System.GC.KeepAlive(this);
+return (ScaleMode)result;
+}
+}
+    public unsafe bool RotateOnInsert
+{
+[return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
+get {
+bool result = global::Module1.ayk(GetImpObj());
+System.GC.KeepAlive(this);
+return result;
+}
+}
+    public unsafe bool ScaleOnInsert
+{
+[return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
+get {
+bool result = global::Module1.ayj(GetImpObj());
+System.GC.KeepAlive(this);
+return result;
+}
+}
+    public unsafe bool MirrorOnInsert
+{
+[return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
+get {
+bool result = global::Module1.ayi(GetImpObj());
+System.GC.KeepAlive(this);
+return result;
+}
+}
+    public unsafe double ScaleFactor
+{
+get {
+double result = global::Module1.ayh(GetImpObj());
+System.GC.KeepAlive(this);
+return result;
+}
+}
+    public unsafe bool AutoNozzle
+{
+[return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
+get {
+bool result = global::Module1.ayg(GetImpObj());
+System.GC.KeepAlive(this);
+return result;
+}
+}
+  }
+}

@@ -1,0 +1,21 @@
+using Autodesk.ProcessPower.PnPDataManager;
+
+namespace Autodesk.ProcessPower.DataGrid;
+
+/// <summary>
+/// Enumerated view for which dialog asks for the export editd.
+/// </summary>
+public enum ExportDlgType
+{
+    DataManager,
+    SelectionList
+}
+
+/// <summary>
+/// Whether an export covers the selected list only or every row.
+/// </summary>
+public enum SelectionSetExportType
+{
+    SelectedList,
+    All
+}

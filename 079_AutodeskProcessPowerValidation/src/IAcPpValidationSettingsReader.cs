@@ -1,0 +1,12 @@
+namespace Autodesk.ProcessPower.Validation
+{
+	/// <summary>
+	/// Fills given settings from a source.
+	/// </summary>
+	public interface IAcPpValidationSettingsReader
+	{
+		void ToSettings(AcPpValidationSettings settings);
+
+	}
+
+}

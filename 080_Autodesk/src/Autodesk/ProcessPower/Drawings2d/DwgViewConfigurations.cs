@@ -1,0 +1,139 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Autodesk.ProcessPower.DataObjects;
+
+namespace Autodesk.ProcessPower.Drawings2d
+{
+	internal class DwgViewConfigurations : IDwgViewConfigurations
+	{
+		protected DwgSheetDefs m_sheetDefs;
+
+		internal DwgViewConfigurations(DwgSheetDefs sheetDef)
+		{
+			m_sheetDefs = sheetDef;
+		}
+
+		/// <summary>
+		/// Enumerates a snapshot taken by AsArray, so rows added or deleted during iteration are
+		/// not seen.
+		/// </summary>
+		public virtual IEnumerator<IDwgViewConfiguration> GetEnumerator()
+		{
+			return new DwgViewConfigurationEnumerator(this.AsArray());
+		}
+
+		internal virtual IEnumerator GetEnumerator1()
+		{
+			return GetEnumerator();
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return this.GetEnumerator1();
+		}
+
+		public virtual IDwgViewConfiguration[] AsArray()
+		{
+			int num;
+			// Every row of the view configuration table becomes one wrapper; an empty table gives
+			// an empty array, not null.
+			PnPRow[] array = ProjectDatabase.Tables[DwgViewConfiguration.s_DwgViewConfTBLNAME].Select();
+			int num2 = array.Length;
+			IDwgViewConfiguration[] array2 = new IDwgViewConfiguration[num2];
+			num = 0;
+
+			if (0 < num2)
+			{
+				do
+				{
+					DwgViewConfiguration dwgViewConfiguration = new DwgViewConfiguration(m_sheetDefs, array[num]);
+					array2[num] = dwgViewConfiguration;
+					num++;
+				}
+				while (num < array.Length);
+			}
+			return array2;
+		}
+
+		public virtual bool Remove(string name)
+		{
+			if (Contains(name))
+			{
+				(this[name] as BusinessObject).Delete();
+			}
+			// Keeps this object reachable until the database calls above have finished, so
+			// m_sheetDefs stays usable throughout.
+			GC.KeepAlive((object)this);
+			return false;
+		}
+
+		public virtual bool Remove(IDwgViewConfiguration viewConf)
+		{
+			if (Contains(viewConf))
+			{
+				(viewConf as BusinessObject).Delete();
+			}
+			GC.KeepAlive((object)this);
+			return false;
+		}
+
+		public virtual bool Contains(string name)
+		{
+			bool result = false;
+			// A null name never matches and gives false without querying.
+			if (null != name)
+			{
+				// The name is turned into a SQL literal before it goes into the filter, so quotes
+				// in the name do not break the query.
+				PnPRow[] array = ProjectDatabase.Tables[DwgViewConfiguration.s_DwgViewConfTBLNAME].Select(string.Format("{0}={1}", (object)DwgViewConfiguration.s_ViewConfNameCOLNAME
+													, (object)PnPDatabase.ToSQLLiteral((object)name)));
+				if (array != null)
+				{
+					result = ((array.Length > 0) ? true : false);
+				}
+			}
+			GC.KeepAlive((object)this);
+			return result;
+		}
+
+		public virtual bool Contains(IDwgViewConfiguration viewConf)
+		{
+			if (viewConf != null)
+			{
+				bool result = Contains(viewConf.ViewConfigurationName);
+				GC.KeepAlive((object)this);
+				return result;
+			}
+			GC.KeepAlive((object)this);
+			return false;
+		}
+
+		/// <summary>
+		/// Several rows with the same name are possible here; only the first is wrapped, and no
+		/// match gives null.
+		/// </summary>
+		public virtual IDwgViewConfiguration this[string name]
+		{
+			get
+			{
+				PnPRow[] array = ProjectDatabase.Tables[DwgViewConfiguration.s_DwgViewConfTBLNAME].Select(string.Format("{0}={1}", (object)DwgViewConfiguration.s_ViewConfNameCOLNAME
+													, (object)PnPDatabase.ToSQLLiteral((object)name)));
+				if (array != null && array.Length != 0)
+					return new DwgViewConfiguration(m_sheetDefs, array[0]);
+				GC.KeepAlive((object)this);
+				return null;
+			}
+		}
+
+		public PnPDatabase ProjectDatabase
+		{
+			get
+			{
+				PnPDatabase result = m_sheetDefs.ProjectDatabase;
+				GC.KeepAlive((object)this);
+				return result;
+			}
+		}
+	}
+}
