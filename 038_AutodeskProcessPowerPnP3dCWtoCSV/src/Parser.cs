@@ -84,9 +84,8 @@ namespace Autodesk.ProcessPower.PnP3dCWtoCSVConverter
 
                     if (curLine.StartsWith("[", StringComparison.Ordinal))
                     {
-                        // A section is stored only when the next header is reached. The last
-                        // section in the file is never added to m_sections, and a section with no
-                        // entries is dropped.
+                        // A section is stored when the next header (or the end of the file) is
+                        // reached, and a section with no entries is dropped.
                         if (sectionEntries != null && sectionEntries.Count > 0 && !string.IsNullOrEmpty(sectionName))
                         {
                             // store the last section
@@ -123,6 +122,11 @@ namespace Autodesk.ProcessPower.PnP3dCWtoCSVConverter
                             }
                         }
                     }
+                }
+
+                if (sectionEntries != null && sectionEntries.Count > 0 && !string.IsNullOrEmpty(sectionName))
+                {
+                    m_sections.Add(sectionName, sectionEntries);
                 }
             }
             finally
