@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace AcBlockIndexPipeline
 {
-    internal class IndexPipeline
+    public class IndexPipeline
     {
         private Options opts;
         private IndexPipelineConfiguration config;
