@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 
-namespace Autodesk.Plant.Common.Util; 
+namespace Autodesk.Plant.Common.Utils; 
 /// <summary>
 /// MaskInfo utility
 /// </summary>
