@@ -12,6 +12,7 @@ using Autodesk.AutoCAD.Windows;
 using Autodesk.Windows.Forms;
 using AcApp = Autodesk.AutoCAD.ApplicationServices.Application;
 using AcColor = Autodesk.AutoCAD.Colors.Color;
+using SaveFileDialog = Autodesk.AutoCAD.Windows.SaveFileDialog;
 using System.IO;
 namespace Autodesk.AutoCAD.DataExtractionWizard
 {

@@ -1,0 +1,90 @@
+// Stand-in for the CAD host's application object (Autodesk.AutoCAD.ApplicationServices.Application and
+// ...ApplicationServices.Core.Application): the document manager, system variables and dialogs.
+using System.Windows.Forms;
+
+namespace Autodesk.AutoCAD.ApplicationServices.Core
+{
+    public static class Application
+    {
+        private static readonly Dictionary<string, object> s_systemVariables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["BLOCKEDITOR"] = (short)0,
+            ["CMDECHO"] = (short)1,
+            ["FILEDIA"] = (short)0,
+            ["DBMOD"] = (short)0,
+            ["TILEMODE"] = (short)1,
+            ["CTAB"] = "Model",
+            ["DWGNAME"] = "Drawing1.dwg",
+            ["DWGPREFIX"] = string.Empty,
+            ["LOCALE"] = "enu",
+            ["PROJECTNAME"] = string.Empty,
+        };
+
+        public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
+
+        public static object GetSystemVariable(string name)
+        {
+            Document document = DocumentManager.MdiActiveDocument;
+            if (document != null)
+            {
+                if (string.Equals(name, "DWGNAME", StringComparison.OrdinalIgnoreCase))
+                    return Path.GetFileName(document.Name);
+                if (string.Equals(name, "DWGPREFIX", StringComparison.OrdinalIgnoreCase))
+                    return Path.GetDirectoryName(Path.GetFullPath(document.Name)) + Path.DirectorySeparatorChar;
+                if (string.Equals(name, "DBMOD", StringComparison.OrdinalIgnoreCase))
+                    return (short)(document.Database.IsModified ? 1 : 0);
+            }
+            if (!s_systemVariables.TryGetValue(name, out object value))
+                throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "Unknown system variable " + name);
+            return value;
+        }
+
+        public static void SetSystemVariable(string name, object value) => s_systemVariables[name] = value;
+
+        public static void ShowAlertDialog(string message) => HostConsole.Out.WriteLine(message);
+
+        public static DialogResult ShowModalDialog(Form formToShow) => formToShow.ShowDialog();
+
+        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => formToShow.ShowDialog(owner);
+
+        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => formToShow.ShowDialog(owner);
+
+        public static void ShowModelessDialog(Form formToShow) => formToShow.Show();
+
+        public static Windows.Window MainWindow { get; } = new Windows.Window();
+
+        public static string Version => "24.3";
+    }
+}
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    using System.Windows.Forms;
+    using CoreApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+
+    public static class Application
+    {
+        public static DocumentCollection DocumentManager => CoreApplication.DocumentManager;
+        public static object GetSystemVariable(string name) => CoreApplication.GetSystemVariable(name);
+        public static void SetSystemVariable(string name, object value) => CoreApplication.SetSystemVariable(name, value);
+        public static void ShowAlertDialog(string message) => CoreApplication.ShowAlertDialog(message);
+        public static DialogResult ShowModalDialog(Form formToShow) => CoreApplication.ShowModalDialog(formToShow);
+        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => CoreApplication.ShowModalDialog(owner, formToShow);
+        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => CoreApplication.ShowModalDialog(owner, formToShow, persistSizeAndPosition);
+        public static void ShowModelessDialog(Form formToShow) => CoreApplication.ShowModelessDialog(formToShow);
+        public static Windows.Window MainWindow => CoreApplication.MainWindow;
+        public static string Version => CoreApplication.Version;
+    }
+}
+
+namespace Autodesk.AutoCAD.Windows
+{
+    using System.Windows.Forms;
+
+    /// <summary>The host's main window; here no window, so dialogs have no owner.</summary>
+    public class Window : IWin32Window
+    {
+        public IntPtr Handle => IntPtr.Zero;
+        public string Text { get; set; } = "Host";
+    }
+}

@@ -1,0 +1,179 @@
+// Stand-in for the CAD host's documents (Autodesk.AutoCAD.ApplicationServices.Document / DocumentCollection /
+// DocumentLock): one drawing database and its editor each; commands queued with SendStringToExecute run after the
+// current one (the host runner drains the queue).
+using System.Collections;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public enum DocumentLockMode
+    {
+        NotLocked = 0,
+        AutoWrite = 1,
+        ProtectedAutoWrite = 2,
+        Read = 4,
+        ProtectedRead = 8,
+        Write = 16,
+        ExclusiveWrite = 32,
+    }
+
+    public sealed class DocumentLock : IDisposable
+    {
+        private readonly Document m_document;
+
+        internal DocumentLock(Document document) { m_document = document; m_document.LockCount++; }
+
+        public void Dispose()
+        {
+            if (m_document.LockCount > 0)
+                m_document.LockCount--;
+        }
+    }
+
+    public sealed class Document : IDisposable
+    {
+        internal Document(Database database, string name)
+        {
+            Database = database;
+            Name = name;
+            Editor = new Editor(this);
+        }
+
+        public Database Database { get; }
+        public Editor Editor { get; }
+        public string Name { get; internal set; }
+        public bool IsReadOnly => false;
+        public bool IsActive => Application.DocumentManager.MdiActiveDocument == this;
+        public Hashtable UserData { get; } = new Hashtable();
+        public DatabaseServices.TransactionManager TransactionManager => Database.TransactionManager;
+        public string CommandInProgress { get; internal set; } = string.Empty;
+        internal int LockCount { get; set; }
+        public DocumentLockMode LockMode() => LockCount > 0 ? DocumentLockMode.Write : DocumentLockMode.NotLocked;
+
+        /// <summary>Commands typed after the current command, in order (words of the string, a trailing newline or space ends each).</summary>
+        internal Queue<string> PendingInput { get; } = new Queue<string>();
+
+        public DocumentLock LockDocument() => new DocumentLock(this);
+
+        public DocumentLock LockDocument(DocumentLockMode lockMode, string globalCommandName, string localCommandName, bool promptIfFails) => new DocumentLock(this);
+
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
+        {
+            foreach (string word in command.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries))
+                PendingInput.Enqueue(word);
+        }
+
+        public event EventHandler BeginDocumentClose;
+        public event CommandEventHandler CommandWillStart;
+        public event CommandEventHandler CommandEnded;
+        public event CommandEventHandler CommandCancelled;
+
+        internal void OnCommandWillStart(string name) => CommandWillStart?.Invoke(this, new CommandEventArgs(name));
+        internal void OnCommandEnded(string name) => CommandEnded?.Invoke(this, new CommandEventArgs(name));
+        internal void OnCommandCancelled(string name) => CommandCancelled?.Invoke(this, new CommandEventArgs(name));
+
+        public void CloseAndDiscard()
+        {
+            BeginDocumentClose?.Invoke(this, EventArgs.Empty);
+            Application.DocumentManager.Remove(this);
+        }
+
+        public void CloseAndSave(string fileName)
+        {
+            Database.SaveAs(fileName, DwgVersion.Current);
+            CloseAndDiscard();
+        }
+
+        public void Dispose() { }
+    }
+
+    public delegate void CommandEventHandler(object sender, CommandEventArgs e);
+
+    public class CommandEventArgs : EventArgs
+    {
+        public CommandEventArgs(string globalCommandName) { GlobalCommandName = globalCommandName; }
+        public string GlobalCommandName { get; }
+    }
+
+    public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
+
+    public class DocumentCollectionEventArgs : EventArgs
+    {
+        public DocumentCollectionEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public sealed class DocumentCollection : IEnumerable<Document>
+    {
+        private readonly List<Document> m_documents = new List<Document>();
+        private Document m_active;
+
+        public int Count => m_documents.Count;
+        public bool IsApplicationContext => false;
+
+        public Document MdiActiveDocument
+        {
+            get => m_active;
+            set
+            {
+                if (m_active == value)
+                    return;
+                if (m_active != null)
+                    DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(m_active));
+                m_active = value;
+                if (value != null)
+                {
+                    HostApplicationServices.WorkingDatabase = value.Database;
+                    DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(value));
+                    DocumentBecameCurrent?.Invoke(this, new DocumentCollectionEventArgs(value));
+                }
+            }
+        }
+
+        public Document CurrentDocument => m_active;
+
+        public event DocumentCollectionEventHandler DocumentCreated;
+        public event DocumentCollectionEventHandler DocumentActivated;
+        public event DocumentCollectionEventHandler DocumentBecameCurrent;
+        public event DocumentCollectionEventHandler DocumentToBeDeactivated;
+        public event DocumentCollectionEventHandler DocumentToBeDestroyed;
+        public event EventHandler DocumentDestroyed;
+
+        /// <summary>Opens a drawing in the stand-in's text format (a missing file starts an empty drawing of that name) and makes it current.</summary>
+        public Document Open(string fileName, bool forReadOnly = false)
+        {
+            var database = new Database(false, false);
+            if (File.Exists(fileName))
+                database.ReadDwgFile(fileName, FileOpenMode.OpenForReadAndAllShare, true, null);
+            var document = new Document(database, Path.GetFullPath(fileName));
+            m_documents.Add(document);
+            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(document));
+            MdiActiveDocument = document;
+            return document;
+        }
+
+        public Document Add(string templateFileName)
+        {
+            var document = new Document(new Database(true, false), "Drawing" + (m_documents.Count + 1) + ".dwg");
+            m_documents.Add(document);
+            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(document));
+            MdiActiveDocument = document;
+            return document;
+        }
+
+        public Document GetDocument(Database database) => m_documents.FirstOrDefault(d => d.Database == database);
+
+        internal void Remove(Document document)
+        {
+            DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(document));
+            m_documents.Remove(document);
+            if (m_active == document)
+                m_active = m_documents.LastOrDefault();
+            DocumentDestroyed?.Invoke(this, EventArgs.Empty);
+        }
+
+        public IEnumerator<Document> GetEnumerator() => m_documents.ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}

@@ -1,0 +1,220 @@
+// Stand-in for the CAD host's drawing database (Autodesk.AutoCAD.DatabaseServices.Database): objects by handle,
+// the symbol tables, the named objects dictionary, transactions, and reading/saving the stand-in's own text drawing
+// format (see DrawingFile.cs) in place of DWG.
+using Autodesk.AutoCAD.Runtime;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public enum DwgVersion
+    {
+        Current = 0,
+        Newest = 0,
+        AC1027 = 1,
+        AC1032 = 2,
+    }
+
+    public enum FileOpenMode
+    {
+        OpenForReadAndReadShare = 1,
+        OpenForReadAndWriteNoShare = 2,
+        OpenForReadAndAllShare = 3,
+        OpenTryForReadShare = 4,
+    }
+
+    public sealed class Database : DisposableWrapper
+    {
+        private readonly SortedDictionary<long, DBObject> m_objects = new SortedDictionary<long, DBObject>();
+        private long m_nextHandle = 0x100;
+
+        public Database() : this(true, true) { }
+
+        public Database(bool buildDefaultDrawing, bool noDocument)
+        {
+            TransactionManager = new TransactionManager(this);
+            BuildDefaultDrawing();
+        }
+
+        public TransactionManager TransactionManager { get; }
+
+        public ObjectId BlockTableId { get; private set; }
+        public ObjectId LayerTableId { get; private set; }
+        public ObjectId RegAppTableId { get; private set; }
+        public ObjectId TextStyleTableId { get; private set; }
+        public ObjectId LinetypeTableId { get; private set; }
+        public ObjectId NamedObjectsDictionaryId { get; private set; }
+        public ObjectId TableStyleDictionaryId { get; private set; }
+        public ObjectId CurrentSpaceId { get; set; }
+        public ObjectId Clayer { get; set; }
+        public ObjectId Textstyle { get; set; }
+        public ObjectId Tablestyle { get; set; }
+
+        /// <summary>File the drawing was read from or last saved to; empty for a new drawing.</summary>
+        public string Filename { get; private set; } = string.Empty;
+        public string OriginalFileName => Filename;
+        public bool IsModified { get; internal set; }
+
+        public event ObjectEventHandler ObjectAppended;
+        public event ObjectEventHandler ObjectModified;
+        public event ObjectErasedEventHandler ObjectErased;
+
+        /// <summary>Adds an object owned by ownerId (or by nothing) and gives it the next handle.</summary>
+        internal ObjectId AddDBObject(DBObject obj, ObjectId ownerId) => AddDBObject(obj, ownerId, new Handle(m_nextHandle));
+
+        internal ObjectId AddDBObject(DBObject obj, ObjectId ownerId, Handle handle)
+        {
+            if (obj == null)
+                throw new Runtime.Exception(ErrorStatus.NullObjectPointer);
+            if (obj.Database != null)
+                throw new Runtime.Exception(ErrorStatus.WrongDatabase);
+            if (m_objects.ContainsKey(handle.Value))
+                throw new Runtime.Exception(ErrorStatus.DuplicateKey);
+            obj.Attach(this, handle, ownerId);
+            m_objects[handle.Value] = obj;
+            m_nextHandle = Math.Max(m_nextHandle, handle.Value + 1);
+            IsModified = true;
+            ObjectAppended?.Invoke(this, new ObjectEventArgs(obj));
+            return obj.ObjectId;
+        }
+
+        /// <summary>Adds an object that has no owner yet; the caller sets the owner.</summary>
+        public ObjectId AddDBObject(DBObject obj) => AddDBObject(obj, ObjectId.Null);
+
+        internal void ReserveHandle(Handle handle) => m_nextHandle = Math.Max(m_nextHandle, handle.Value + 1);
+
+        internal void RemoveDBObject(DBObject obj)
+        {
+            m_objects.Remove(obj.Handle.Value);
+            obj.Detach();
+        }
+
+        internal void OnObjectModified(DBObject obj)
+        {
+            IsModified = true;
+            ObjectModified?.Invoke(this, new ObjectEventArgs(obj));
+        }
+
+        internal void OnObjectErased(DBObject obj, bool erased)
+        {
+            IsModified = true;
+            ObjectErased?.Invoke(this, new ObjectErasedEventArgs(obj, erased));
+        }
+
+        internal IEnumerable<DBObject> Objects => m_objects.Values;
+
+        public ObjectId GetObjectId(bool createIfNotFound, Handle objHandle, int identifier)
+        {
+            if (TryGetObjectId(objHandle, out ObjectId id))
+                return id;
+            throw new Runtime.Exception(ErrorStatus.KeyNotFound);
+        }
+
+        public bool TryGetObjectId(Handle handle, out ObjectId id)
+        {
+            id = m_objects.TryGetValue(handle.Value, out DBObject obj) ? obj.ObjectId : ObjectId.Null;
+            return !id.IsNull;
+        }
+
+        private T AddRoot<T>(T obj, long handle) where T : DBObject
+        {
+            AddDBObject(obj, ObjectId.Null, new Handle(handle));
+            return obj;
+        }
+
+        /// <summary>The objects every drawing has, at fixed low handles.</summary>
+        private void BuildDefaultDrawing()
+        {
+            var blockTable = AddRoot(new BlockTable(), 1);
+            var layerTable = AddRoot(new LayerTable(), 2);
+            var namedObjects = AddRoot(new DBDictionary(), 0xC);
+            var regAppTable = AddRoot(new RegAppTable(), 3);
+            var textStyleTable = AddRoot(new TextStyleTable(), 4);
+            var linetypeTable = AddRoot(new LinetypeTable(), 5);
+            BlockTableId = blockTable.ObjectId;
+            LayerTableId = layerTable.ObjectId;
+            NamedObjectsDictionaryId = namedObjects.ObjectId;
+            RegAppTableId = regAppTable.ObjectId;
+            TextStyleTableId = textStyleTable.ObjectId;
+            LinetypeTableId = linetypeTable.ObjectId;
+
+            var tableStyles = new DBDictionary();
+            AddDBObject(tableStyles, NamedObjectsDictionaryId, new Handle(0xD));
+            namedObjects.AddEntry("ACAD_TABLESTYLE", tableStyles.ObjectId);
+            TableStyleDictionaryId = tableStyles.ObjectId;
+
+            var modelSpace = new BlockTableRecord { Name = BlockTableRecord.ModelSpace };
+            AddDBObject(modelSpace, BlockTableId, new Handle(0x10));
+            blockTable.AddRecord(modelSpace);
+            var paperSpace = new BlockTableRecord { Name = BlockTableRecord.PaperSpace };
+            AddDBObject(paperSpace, BlockTableId, new Handle(0x11));
+            blockTable.AddRecord(paperSpace);
+            var layer0 = new LayerTableRecord { Name = "0" };
+            AddDBObject(layer0, LayerTableId, new Handle(0x12));
+            layerTable.AddRecord(layer0);
+            var acad = new RegAppTableRecord { Name = "ACAD" };
+            AddDBObject(acad, RegAppTableId, new Handle(0x13));
+            regAppTable.AddRecord(acad);
+            var standard = new TextStyleTableRecord { Name = "Standard" };
+            AddDBObject(standard, TextStyleTableId, new Handle(0x14));
+            textStyleTable.AddRecord(standard);
+            long handle = 0x15;
+            foreach (string name in new[] { "ByBlock", "ByLayer", "Continuous" })
+            {
+                var linetype = new LinetypeTableRecord { Name = name };
+                AddDBObject(linetype, LinetypeTableId, new Handle(handle++));
+                linetypeTable.AddRecord(linetype);
+            }
+
+            CurrentSpaceId = modelSpace.ObjectId;
+            Clayer = layer0.ObjectId;
+            Textstyle = standard.ObjectId;
+            IsModified = false;
+        }
+
+        /// <summary>Reads a drawing in the stand-in's text format (the DWG reader of the host).</summary>
+        public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password) =>
+            ReadDwgFile(fileName, System.IO.FileShare.Read, allowCPConversion, password);
+
+        public void ReadDwgFile(string fileName, System.IO.FileShare fileSharing, bool allowCPConversion, string password)
+        {
+            if (!System.IO.File.Exists(fileName))
+                throw new Runtime.Exception(ErrorStatus.FileNotFound, fileName);
+            DrawingFile.Read(this, fileName);
+            Filename = System.IO.Path.GetFullPath(fileName);
+            IsModified = false;
+        }
+
+        public void CloseInput(bool closeFile) { }
+
+        public void SaveAs(string fileName, DwgVersion version)
+        {
+            DrawingFile.Write(this, fileName);
+            Filename = System.IO.Path.GetFullPath(fileName);
+            IsModified = false;
+        }
+
+        public void SaveAs(string fileName, bool bBakAndRename, DwgVersion version, object security) => SaveAs(fileName, version);
+
+        public void Save()
+        {
+            if (string.IsNullOrEmpty(Filename))
+                throw new Runtime.Exception(ErrorStatus.FileNotFound, "The drawing has no file name.");
+            SaveAs(Filename, DwgVersion.Current);
+        }
+    }
+
+    /// <summary>Stand-in for the host's application services: the working database.</summary>
+    public class HostApplicationServices
+    {
+        public static HostApplicationServices Current { get; set; } = new HostApplicationServices();
+
+        public string Product => "CAD host stand-in";
+
+        private static Database s_workingDatabase;
+
+        public static Database WorkingDatabase
+        {
+            get => s_workingDatabase ??= new Database(true, true);
+            set => s_workingDatabase = value;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the CAD host's infinite plane (Autodesk.AutoCAD.Geometry.Plane): a point and a unit normal.
+namespace Autodesk.AutoCAD.Geometry
+{
+    public class Plane
+    {
+        public Plane() : this(Point3d.Origin, Vector3d.ZAxis) { }
+
+        public Plane(Point3d origin, Vector3d normal)
+        {
+            PointOnPlane = origin;
+            Normal = normal.GetNormal();
+        }
+
+        public Point3d PointOnPlane { get; }
+        public Vector3d Normal { get; }
+
+        public double DistanceTo(Point3d point) => Math.Abs(SignedDistanceTo(point));
+        public double SignedDistanceTo(Point3d point) => (point - PointOnPlane).DotProduct(Normal);
+        public Point3d ClosestPointTo(Point3d point) => point - Normal * SignedDistanceTo(point);
+    }
+}

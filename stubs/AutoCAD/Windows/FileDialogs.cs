@@ -1,0 +1,60 @@
+// Stand-in for the CAD host's file dialogs (Autodesk.AutoCAD.Windows.OpenFileDialog / SaveFileDialog): the WinForms
+// dialogs with the host's constructor (title, default name, extensions, dialog name, flags).
+using System.Windows.Forms;
+
+namespace Autodesk.AutoCAD.Windows
+{
+    public class OpenFileDialog
+    {
+        [Flags]
+        public enum OpenFileDialogFlags
+        {
+            None = 0,
+            DefaultIsFolder = 8,
+            ForceDefaultFolder = 16,
+            NoOpenDir = 64,
+            NoPluginsInitDlg = 256,
+            AllowMultiple = 4096,
+        }
+
+        private readonly System.Windows.Forms.OpenFileDialog m_dialog = new System.Windows.Forms.OpenFileDialog();
+
+        public OpenFileDialog(string title, string defaultName, string extension, string dialogName, OpenFileDialogFlags flags)
+        {
+            m_dialog.Title = title;
+            m_dialog.FileName = defaultName;
+            m_dialog.Filter = string.Join("|", extension.Split(';').Select(e => "*." + e + "|*." + e));
+            m_dialog.Multiselect = (flags & OpenFileDialogFlags.AllowMultiple) != 0;
+        }
+
+        public string Filename => m_dialog.FileName;
+        public string[] GetFilenames() => m_dialog.FileNames;
+        public DialogResult ShowDialog() => m_dialog.ShowDialog();
+    }
+
+    public class SaveFileDialog
+    {
+        [Flags]
+        public enum SaveFileDialogFlags
+        {
+            None = 0,
+            DefaultIsFolder = 8,
+            ForceDefaultFolder = 16,
+            NoOpenDir = 64,
+            NoPluginsInitDlg = 256,
+        }
+
+        private readonly System.Windows.Forms.SaveFileDialog m_dialog = new System.Windows.Forms.SaveFileDialog();
+
+        public SaveFileDialog(string title, string defaultName, string extension, string dialogName, SaveFileDialogFlags flags)
+        {
+            m_dialog.Title = title;
+            m_dialog.InitialDirectory = defaultName;
+            m_dialog.DefaultExt = extension;
+            m_dialog.Filter = "*." + extension + "|*." + extension;
+        }
+
+        public string Filename => m_dialog.FileName;
+        public DialogResult ShowDialog() => m_dialog.ShowDialog();
+    }
+}

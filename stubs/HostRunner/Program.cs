@@ -1,0 +1,203 @@
+// The host runner: plays the CAD host's part for plug-ins, and no more.
+//   mono HostRunner.exe <drawing.txt> <plugin.dll>... <COMMAND>... < answers.txt
+// Opens the drawing (the stand-in's text format; a missing file starts an empty drawing of that name), loads each
+// plug-in assembly, calls every IExtensionApplication.Initialize, runs the commands by their [CommandMethod] global
+// names (prompt answers on standard input, messages on standard output), then calls Terminate. Host commands:
+// QSAVE/SAVE write the drawing back to its file, REGEN prints what the screen would show (one line per primitive,
+// after the drawable overrules).
+using System.Reflection;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Runtime;
+using CoreApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+
+namespace HostRunner
+{
+    public static class Program
+    {
+        public static int Main(string[] args) => Run(args, Console.In, Console.Out);
+
+        /// <summary>Runs a session; returns 0 when every command was found and finished without an exception.</summary>
+        public static int Run(string[] args, TextReader input, TextWriter output)
+        {
+            if (args.Length < 1)
+            {
+                output.WriteLine("usage: HostRunner <drawing.txt> <plugin.dll>... <COMMAND>... < answers.txt");
+                return 2;
+            }
+            HostConsole.In = input;
+            HostConsole.Out = output;
+            var session = new Session(output);
+            return session.Run(args[0], args.Skip(1).Where(IsAssemblyPath).ToList(), args.Skip(1).Where(a => !IsAssemblyPath(a)).ToList());
+        }
+
+        private static bool IsAssemblyPath(string arg) =>
+            arg.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || arg.EndsWith(".exe", StringComparison.OrdinalIgnoreCase);
+    }
+
+    internal sealed class Session
+    {
+        private readonly TextWriter m_output;
+        private readonly Dictionary<string, MethodInfo> m_commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<Type, object> m_commandObjects = new Dictionary<Type, object>();
+        private readonly List<IExtensionApplication> m_applications = new List<IExtensionApplication>();
+        private readonly List<string> m_searchFolders = new List<string>();
+        private bool m_failed;
+
+        public Session(TextWriter output) { m_output = output; }
+
+        public int Run(string drawingPath, List<string> plugins, List<string> commands)
+        {
+            AppDomain.CurrentDomain.AssemblyResolve += ResolveFromPluginFolders;
+            try
+            {
+                Document document;
+                try
+                {
+                    document = CoreApplication.DocumentManager.Open(drawingPath);
+                }
+                catch (Autodesk.AutoCAD.Runtime.Exception e)
+                {
+                    m_output.WriteLine("Cannot open drawing: " + e.Message);
+                    return 1;
+                }
+                m_output.WriteLine("Drawing: " + document.Name);
+                foreach (string plugin in plugins)
+                    Load(plugin);
+                foreach (string command in commands)
+                {
+                    RunCommand(document, command);
+                    while (document.PendingInput.Count > 0)
+                        RunCommand(document, document.PendingInput.Dequeue());
+                }
+                foreach (IExtensionApplication application in m_applications)
+                    Call("Terminate " + application.GetType().FullName, application.Terminate);
+            }
+            finally
+            {
+                AppDomain.CurrentDomain.AssemblyResolve -= ResolveFromPluginFolders;
+            }
+            m_output.Flush();
+            return m_failed ? 1 : 0;
+        }
+
+        private Assembly ResolveFromPluginFolders(object sender, ResolveEventArgs e)
+        {
+            string name = new AssemblyName(e.Name).Name;
+            Assembly loaded = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name);
+            if (loaded != null)
+                return loaded;
+            foreach (string folder in m_searchFolders)
+                foreach (string extension in new[] { ".dll", ".exe" })
+                    if (File.Exists(Path.Combine(folder, name + extension)))
+                        return Assembly.LoadFrom(Path.Combine(folder, name + extension));
+            return null;
+        }
+
+        private void Load(string path)
+        {
+            string fullPath = Path.GetFullPath(path);
+            m_searchFolders.Add(Path.GetDirectoryName(fullPath));
+            Assembly assembly;
+            try
+            {
+                assembly = Assembly.LoadFrom(fullPath);
+            }
+            catch (System.Exception e)
+            {
+                m_output.WriteLine($"Cannot load {path}: {e.Message}");
+                m_failed = true;
+                return;
+            }
+            m_output.WriteLine("Loaded: " + assembly.GetName().Name);
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+
+            var applicationTypes = assembly.GetCustomAttributes<ExtensionApplicationAttribute>().Select(a => a.Type).ToList();
+            if (applicationTypes.Count == 0)
+                applicationTypes = types.Where(t => t.IsClass && !t.IsAbstract && typeof(IExtensionApplication).IsAssignableFrom(t)).ToList();
+            foreach (Type type in applicationTypes)
+            {
+                var application = (IExtensionApplication)Activator.CreateInstance(type, true);
+                if (Call("Initialize " + type.FullName, application.Initialize))
+                    m_applications.Add(application);
+            }
+
+            foreach (Type type in types.Where(t => t.IsClass))
+                foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                    foreach (CommandMethodAttribute attribute in method.GetCustomAttributes<CommandMethodAttribute>())
+                    {
+                        m_commands[attribute.GlobalName] = method;
+                        if (!string.IsNullOrEmpty(attribute.GroupName))
+                            m_commands[attribute.GroupName + "." + attribute.GlobalName] = method;
+                    }
+        }
+
+        private bool Call(string what, Action action)
+        {
+            try
+            {
+                action();
+                return true;
+            }
+            catch (System.Exception e)
+            {
+                System.Exception inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+                m_output.WriteLine($"\n; error in {what}: {inner.GetType().FullName}: {inner.Message}");
+                m_output.WriteLine(inner.StackTrace);
+                m_failed = true;
+                return false;
+            }
+        }
+
+        private void RunCommand(Document document, string name)
+        {
+            m_output.WriteLine("\nCommand: " + name);
+            Action body;
+            if (m_commands.TryGetValue(name, out MethodInfo method))
+                body = () => method.Invoke(method.IsStatic ? null : CommandObject(method.DeclaringType), null);
+            else if (name.Equals("QSAVE", StringComparison.OrdinalIgnoreCase) || name.Equals("SAVE", StringComparison.OrdinalIgnoreCase))
+                body = () =>
+                {
+                    document.Database.SaveAs(document.Name, DwgVersion.Current);
+                    m_output.WriteLine("Drawing saved: " + document.Name);
+                };
+            else if (name.Equals("REGEN", StringComparison.OrdinalIgnoreCase))
+                body = () =>
+                {
+                    foreach (string line in Autodesk.AutoCAD.GraphicsSystem.DisplayList.Draw(document.Database, document.Database.CurrentSpaceId))
+                        m_output.WriteLine(line);
+                };
+            else
+            {
+                m_output.WriteLine($"Unknown command \"{name.ToUpperInvariant()}\".");
+                m_failed = true;
+                return;
+            }
+
+            document.CommandInProgress = name.ToUpperInvariant();
+            document.OnCommandWillStart(document.CommandInProgress);
+            bool ok = Call("command " + name, body);
+            if (ok)
+                document.OnCommandEnded(document.CommandInProgress);
+            else
+                document.OnCommandCancelled(document.CommandInProgress);
+            document.CommandInProgress = string.Empty;
+        }
+
+        /// <summary>One instance of a command class per document, as the host keeps it.</summary>
+        private object CommandObject(Type type)
+        {
+            if (!m_commandObjects.TryGetValue(type, out object instance))
+                m_commandObjects[type] = instance = Activator.CreateInstance(type, true);
+            return instance;
+        }
+    }
+}
