@@ -627,7 +627,7 @@ namespace PerfMonAgent.Command
                     {
                         Logging.TraceMessage("File size too big");
                         waitDlg.Close();
-                        System.Windows.MessageBox.Show(LocalResources.DataTooLarge);
+                        System.Windows.Forms.MessageBox.Show(LocalResources.DataTooLarge);
                         sendData = false;
                     }
                 }
@@ -641,14 +641,14 @@ namespace PerfMonAgent.Command
                 waitDlg.Close();
 
                 if (sendData)
-                    System.Windows.MessageBox.Show(LocalResources.ReportSubmitted, LocalResources.ThankYou);
+                    System.Windows.Forms.MessageBox.Show(LocalResources.ReportSubmitted, LocalResources.ThankYou);
                 else
                 {
                     // A report created on the server but not filled is deleted so no partial
                     // report is left behind.
                     if(cpr.data.cpr_id != "")
                         DeleteCprReport(cpr.data.cpr_id, config.Authentication);
-                    System.Windows.MessageBox.Show(LocalResources.InternalError);
+                    System.Windows.Forms.MessageBox.Show(LocalResources.InternalError);
                 }
             }
 
