@@ -128,7 +128,7 @@ namespace Autodesk.ProcessPower.SchemaConverter
             CSharpCodeProvider compiler = new CSharpCodeProvider();//try to create
             CompilerParameters oParams = new CompilerParameters(new[] { "mscorlib.dll" });
             oParams.ReferencedAssemblies.Add("System.dll");
-            oParams.ReferencedAssemblies.Add("System.xml.dll");
+            oParams.ReferencedAssemblies.Add("System.Xml.dll");
             oParams.GenerateExecutable = false;
             // The assembly is loaded into this process and no DLL is kept. Its types are read
             // through reflection below.

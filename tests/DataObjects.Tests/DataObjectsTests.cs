@@ -1,0 +1,144 @@
+using System;
+using System.IO;
+using System.Linq;
+using Autodesk.ProcessPower.DataObjects;
+using Xunit;
+
+public class DataObjectsTests : IDisposable
+{
+    private readonly string m_folder = Path.Combine(Path.GetTempPath(), "dataobjects-" + Guid.NewGuid().ToString("N"));
+
+    public DataObjectsTests()
+    {
+        Directory.CreateDirectory(m_folder);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(m_folder, true);
+    }
+
+    private PnPDatabaseLink Link(string fileName)
+    {
+        PnPDatabaseLink link = new PnPDatabaseLink();
+        link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
+        link.Add("Data Source", Path.Combine(m_folder, fileName));
+        return link;
+    }
+
+    // Equipment <- Pump, each with a row; returns the pump row.
+    private static PnPRow AddPlant(PnPDatabase db)
+    {
+        PnPTable equipment = new PnPTable("Equipment", db.Tables[PnPDatabase.PnPBase], false);
+        equipment.Columns.Add(new PnPColumn("Tag", typeof(string), PnPDatabase.DefaultStringValueLength));
+        db.Tables.Add(equipment);
+        PnPTable pump = new PnPTable("Pump", equipment, false);
+        pump.Columns.Add(new PnPColumn("FlowRate", typeof(double), 0));
+        db.Tables.Add(pump);
+        PnPRow tank = equipment.NewRow();
+        tank["Tag"] = "T-1";
+        equipment.Rows.Add(tank);
+        PnPRow row = pump.NewRow();
+        row["Tag"] = "P-101 'A'";
+        row["FlowRate"] = 12.5;
+        pump.Rows.Add(row);
+        return row;
+    }
+
+    [Fact]
+    public void SelectByFilterReadsDerivedTablesAndLiterals()
+    {
+        using (PnPDatabase db = PnPDatabase.Create(Link("select.dcf")))
+        {
+            PnPRow pump = AddPlant(db);
+            PnPTable equipment = db.Tables["equipment"];
+
+            PnPRow[] found = equipment.Select(PnPDatabase.ToSQLIdentifier("Tag") + "=" + PnPDatabase.ToSQLLiteral("P-101 'A'"));
+            Assert.Same(pump, found.Single());
+            Assert.Equal(2, equipment.Select().Length);
+            Assert.Single(equipment.Select(null, null, false));
+            Assert.Same(pump, db.Tables["Pump"].Select("FlowRate > 10 AND PnPGuid = " + PnPDatabase.ToSQLLiteral(pump.RowGuid)).Single());
+            Assert.Throws<PnPException>(() => equipment.Select("NoSuchColumn = 1"));
+        }
+    }
+
+    [Fact]
+    public void RejectChangesRollsBackEditsAddsAndDeletes()
+    {
+        using (PnPDatabase db = PnPDatabase.Create(Link("edit.dcf")))
+        {
+            PnPRow pump = AddPlant(db);
+            db.AcceptChanges();
+            PnPTable table = pump.Table;
+
+            pump["Tag"] = "P-102";
+            PnPRow added = table.NewRow();
+            table.Rows.Add(added);
+            db.GetRow(db.Tables["Equipment"].Select("Tag='T-1'").Single().RowId).Delete();
+            Assert.True(db.HasChanges());
+
+            db.RejectChanges();
+            Assert.False(db.HasChanges());
+            Assert.Equal("P-101 'A'", pump["Tag"]);
+            Assert.Null(db.GetRow(added.RowId));
+            Assert.Equal(2, db.Tables["Equipment"].Select().Length);
+        }
+    }
+
+    [Fact]
+    public void AcceptedChangesAreSavedAndReopened()
+    {
+        int pumpId, tankId, pendingId;
+        using (PnPDatabase db = PnPDatabase.Create(Link("plant.dcf")))
+        {
+            PnPRow pump = AddPlant(db);
+            db.Tables["Pump"].SetColumnAttribute("FlowRate", "displayName", "Flow Rate");
+            pumpId = pump.RowId;
+            tankId = db.Tables["Equipment"].Select("Tag='T-1'").Single().RowId;
+            PnPRelationshipType ownership = new PnPRelationshipType("AssetOwnership");
+            ownership.RoleTypes.Add(new PnPRoleType("Owner", "Equipment", RoleCardinality.Many));
+            ownership.RoleTypes.Add(new PnPRoleType("Owned", "Equipment", RoleCardinality.Many));
+            db.RelationshipTypes.Add(ownership);
+            PnPRelationship relationship = new PnPRelationship(ownership);
+            relationship["Owner"] = pumpId;
+            relationship["Owned"] = tankId;
+            ownership.Relationships.Add(relationship);
+            db.AcceptChanges();
+
+            // Only the pump's edit is accepted; the new row stays pending and is not written.
+            pump["FlowRate"] = 20.0;
+            PnPRow pending = db.Tables["Equipment"].NewRow();
+            db.Tables["Equipment"].Rows.Add(pending);
+            pendingId = pending.RowId;
+            db.AcceptChanges(new PnPRowIdArray(new[] { pumpId }));
+        }
+
+        using (PnPDatabase db = PnPDatabase.Open(Path.Combine(m_folder, "plant.dcf")))
+        {
+            PnPRow pump = db.GetRow(pumpId);
+            Assert.Equal(20.0, pump["FlowRate"]);
+            Assert.True(pump.Table.IsKindOf("Equipment"));
+            Assert.Equal("Flow Rate", db.Tables["Pump"].GetColumnAttribute("FlowRate", "displayName"));
+            Assert.Null(db.GetRow(pendingId));
+            Assert.Equal(new[] { tankId }, db.RelationshipTypes["AssetOwnership"].FindRelatedRows(new System.Collections.Generic.KeyValuePair<string, int>("Owner", pumpId), "Owned"));
+        }
+    }
+
+    [Fact]
+    public void CreateCopyKeepsIdsAndRefusesAnExistingTarget()
+    {
+        using (PnPDatabase db = PnPDatabase.Create(Link("source.dcf")))
+        {
+            PnPRow pump = AddPlant(db);
+            db.AcceptChanges();
+            using (PnPDatabase copy = PnPDatabase.CreateCopy(Link("copy.dcf"), db))
+            {
+                PnPRow copied = copy.GetRow(pump.RowId);
+                Assert.Equal(pump.RowGuid, copied.RowGuid);
+                Assert.Equal("Pump", copied.Table.Name);
+            }
+            PnPException ex = Assert.Throws<PnPException>(() => PnPDatabase.CreateCopy(Link("copy.dcf"), db));
+            Assert.Equal(PnPCompletionStatus.PNPC_E_DB_ALREADY_EXISTS, ex.ErrorCode);
+        }
+    }
+}
