@@ -49,7 +49,7 @@ namespace Autodesk.Plant.Isometric.Client
             }
             catch { restClientOptions.UserAgent.App = restClientOptions.UserAgent.App + "-N/A"; restClientOptions.UserAgent.Version = "0.0.0.0"; }
 
-            serviceCollection.TryAddTransient<IStorageServiceClientFactory, StorageServiceClientFactory>();
+            serviceCollection.TryAddTransient<IStorageClientFactory, StorageClientFactory>();
             serviceCollection.TryAddTransient<IPlantIsometricClientFactory, PlantIsometricClientFactory>();
 
             // A temporary provider is built only to resolve the factory, so the client exists at

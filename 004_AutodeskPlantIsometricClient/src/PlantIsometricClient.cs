@@ -32,8 +32,8 @@ namespace Autodesk.Plant.Isometric.Client
 {
     public class PlantIsometricClient : IPlantIsometricClient, IDisposable
     {
-        private readonly IFluentRestServiceClient _restClient;
-        private readonly IStorageServiceClient _storageServiceClient;
+        private readonly IFluentRestClient _restClient;
+        private readonly IStorageClient _storageServiceClient;
         private INotificationClient _notificationClient;
         private readonly RestClientOptions _notificationConfig;
         private readonly IServiceCollection _serviceCollection;
@@ -42,7 +42,7 @@ namespace Autodesk.Plant.Isometric.Client
         private Action<IsoProgressMessage> _notificationHandlerAction;
         private bool _isSubScribedToNotifications;
         private readonly ILogger _logger;
-        private readonly Policy _upLoadFilePolicy,
+        private readonly IAsyncPolicy _upLoadFilePolicy,
             _genericGetPolicy;
 
         private readonly object _acmNsLocker,
@@ -106,7 +106,7 @@ namespace Autodesk.Plant.Isometric.Client
         /// Retries only UploadFileException, which UploadFile throws for I/O, storage and
         /// non-success responses. Other exceptions pass straight through.
         /// </summary>
-        private Policy BuildUploadRetryPolicy()
+        private IAsyncPolicy BuildUploadRetryPolicy()
         {
             // The logged ts.Seconds is only the seconds component of the delay, so it is shown
             // correctly only while delays stay under a minute.
@@ -119,7 +119,7 @@ namespace Autodesk.Plant.Isometric.Client
                             context) =>
                     {
                         LogMessage(LogLevel.Debug,
-                            $"failed to {context.ExecutionKey}, re-trying in {ts.Seconds} seconds({retryAttempt} attempt)");
+                            $"failed to {context.OperationKey}, re-trying in {ts.Seconds} seconds({retryAttempt} attempt)");
                     });
         }
 
@@ -127,7 +127,7 @@ namespace Autodesk.Plant.Isometric.Client
         /// Retries on any exception, up to GenericRetryTimes. It is used for storage allocation and
         /// notification subscription.
         /// </summary>
-        private Policy BuildGenericGetPolicy()
+        private IAsyncPolicy BuildGenericGetPolicy()
         {
             return Policy.Handle<Exception>()
                 .WaitAndRetryAsync(_isometricConfiguration.GenericRetryTimes,
@@ -138,14 +138,14 @@ namespace Autodesk.Plant.Isometric.Client
                             context) =>
                     {
                         LogMessage(LogLevel.Debug,
-                            $"failed to {context.ExecutionKey}, re-trying in {ts.Seconds} seconds({retryAttempt} attempt)");
+                            $"failed to {context.OperationKey}, re-trying in {ts.Seconds} seconds({retryAttempt} attempt)");
                     });
         }
 
         public PlantIsometricClient(IsometricConfiguration isometricConfiguration,
-            IFluentRestServiceClient restClient,
+            IFluentRestClient restClient,
             ISerializationSettingsProvider serializationSettingsProvider,
-            IStorageServiceClient storageServiceClient,
+            IStorageClient storageServiceClient,
             IServiceCollection serviceCollection,
             RestClientOptions notificationConfig,
             ILogger logger)
@@ -273,7 +273,7 @@ namespace Autodesk.Plant.Isometric.Client
             {
                 // Any download failure, such as a manifest that does not exist yet, is reported as
                 // status "None" rather than thrown.
-                webResp = await _storageServiceClient.RawDownload(req);
+                webResp = await _storageServiceClient.DownloadAsync(req);
             }
             catch
             {
@@ -768,10 +768,8 @@ namespace Autodesk.Plant.Isometric.Client
                 using (FileStream dataStream = File.OpenRead(localFile))
                 {
                     long streamLen = dataStream.Length;
-                    var request = new UploadRequest
+                    var request = new CommonUploadRequest
                     {
-                        BucketKey = bucket,
-                        CacheControl = "no-cache",
                         ContentDisposition = new ContentDispositionHeaderValue("attachment")
                         {
                             CreationDate = DateTimeOffset.UtcNow,
@@ -780,23 +778,22 @@ namespace Autodesk.Plant.Isometric.Client
                             ReadDate = DateTimeOffset.UtcNow,
                             Size = streamLen
                         },
-                        ContentStreamMarshaller = () =>
+                        ObjectCreationData = new CommonUploadComponents
                         {
-                            // The stream is rewound each time it is requested, so a re-sent
-                            // request starts from the beginning of the file.
-                            dataStream.Position = 0;
-                            return dataStream;
-                        },
-                        ContentType = new MediaTypeHeaderValue("text/plain"),
-                        ObjectKey = fileName,
-                        ContentLength = streamLen,
-                        AcmSession = new AcmSession
-                        {
-                            Namespace = acmNamespace,
-                            CheckGroups = false
+                            BucketKey = bucket,
+                            CacheControl = new CacheControlHeaderValue { NoCache = true },
+                            ContentType = new MediaTypeHeaderValue("text/plain"),
+                            ObjectKey = fileName,
+                            AcmSession = new AcmSession
+                            {
+                                Namespace = acmNamespace,
+                                CheckGroups = false
+                            }
                         }
                     };
-                    response = await _storageServiceClient.RawUpload(request, ctx).ConfigureAwait(false);
+                    // The file stream is seekable, so a re-sent request starts from the beginning
+                    // of the file.
+                    response = await _storageServiceClient.OneShotUploadAsync(request, new SingleUploadRequest { ContentStream = dataStream }, ctx).ConfigureAwait(false);
                 }
             }
             catch (Exception ex)

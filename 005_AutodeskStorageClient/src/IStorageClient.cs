@@ -36,6 +36,7 @@ namespace Autodesk.Storage.Client
         /// Returns no body; the outcome is carried by the response itself.
         /// </summary>
         Task<EmptyResponse> QueryDownloadAsync(DownloadRequest request, CancellationToken cancellationToken = default);
+        Task<JsonResponse<GetDownloadUrlResponse>> GetDownloadUrl(GetDownloadUrlRequest request, CancellationToken cancellationToken = default);
         Task<EmptyResponse> DeleteObjectAsync(DeleteObjectRequest request, IDictionary<string, object> properties = null, CancellationToken cancellationToken = default);
         Task<JsonResponse<CreatedObjectDetails>> CopyObjectAsync(CopyObjectRequest request, IDictionary<string, object> properties = null, CancellationToken cancellationToken = default);
         Task<JsonResponse<CreateSignedResourcesDetails>> CreateSignedResourcesAsync(CreateSignedResourcesRequest request, IDictionary<string, object> properties = null, CancellationToken cancellationToken = default);

@@ -161,6 +161,20 @@ namespace Autodesk.Storage.Client
         public Task<EmptyResponse> QueryDownloadAsync(DownloadRequest request, CancellationToken cancellationToken = default) =>
             Download(LogId.Download, request, "Querying the download of {BucketKey}/{ObjectKey}", x => x.HEAD).SendAsync(cancellationToken);
 
+        // A URL the object is read from with a plain GET (signeds3download), good for a few minutes.
+        public Task<JsonResponse<GetDownloadUrlResponse>> GetDownloadUrl(GetDownloadUrlRequest request, CancellationToken cancellationToken = default)
+        {
+            Check.IsNotNull(request, nameof(request));
+            Check.IsNotNull(request.ObjectInformation, nameof(request.ObjectInformation));
+            return Object(LogId.Download, request.BucketKey, request.ObjectInformation.ObjectKey, "Getting a download URL of {BucketKey}/{ObjectKey}").GET
+                .AddPathFragment("signeds3download")
+                .QueryItem("useCdn", request.UseCdn)
+                .QueryItem("useFallback", request.UseFallback)
+                .WithAcmSession(request.AcmSession)
+                .SendingNoBody
+                .GetResponseAsync<GetDownloadUrlResponse>(cancellationToken);
+        }
+
         public Task<EmptyResponse> DeleteObjectAsync(DeleteObjectRequest request, IDictionary<string, object> properties = null, CancellationToken cancellationToken = default)
         {
             Check.IsNotNull(request, nameof(request));

@@ -31,6 +31,11 @@ namespace Autodesk.Extensions
             if (!Equals(value, expected)) throw new ArgumentException($"Value {value} must equal {expected}", name);
         }
 
+        public static void IsTrue(bool condition, string name)
+        {
+            if (!condition) throw new ArgumentException($"{name} must hold", name);
+        }
+
         public static void Assert(bool condition, string message)
         {
             if (!condition) throw new InvalidOperationException(message);

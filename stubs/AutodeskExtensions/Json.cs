@@ -58,3 +58,17 @@ namespace Autodesk.Extensions.Json.Converters
         }
     }
 }
+
+namespace Autodesk.Extensions.Json.Serialization
+{
+    // The JSON settings the clients' factories are handed (the factories keep it; the stand-in's requests use their own defaults).
+    public interface IJsonSerializationSettingsProvider
+    {
+        JsonSerializerSettings Settings { get; }
+    }
+
+    public class JsonSerializationSettingsProvider : IJsonSerializationSettingsProvider
+    {
+        public JsonSerializerSettings Settings { get; } = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
+    }
+}

@@ -60,6 +60,12 @@ namespace Autodesk.Http.DevPortal
         // Null: no circuit breaker.
         public CircuitBreakerConfig CircuitBreaker { get; set; }
 
+        // Null: no breaker policy of the client's own (see ICircuitBreakerPolicyFactory).
+        public Func<IServiceProvider, Polly.IAsyncPolicy> GetCircuitBreakerPolicy { get; set; }
+
+        public static ClientDefaultsOptions GetDefaultOptions(string clientName, CircuitBreakerConfig circuitBreaker, bool withRetries, bool withRetryAfter) =>
+            GetDefaultOptions(clientName, circuitBreaker, withRetries ? new HttpRetryDetectionStrategy() : null, withRetryAfter);
+
         public static ClientDefaultsOptions GetDefaultOptions(string clientName, CircuitBreakerConfig circuitBreaker, HttpRetryDetectionStrategy strategy, bool withRetryAfter)
         {
             return new ClientDefaultsOptions
@@ -93,13 +99,17 @@ namespace Autodesk.Http.DevPortal
 
     public abstract class OAuth2ClientFactoryBase<TClient> : IOAuth2ClientFactory<TClient>
     {
-        protected OAuth2ClientFactoryBase(IServiceProvider serviceProvider, bool returnImmediately)
+        // Callers name the flag returnImmediately (008) or skipAuth (068); this stand-in signs every request either way.
+        protected OAuth2ClientFactoryBase(IServiceProvider serviceProvider, bool returnImmediately = false, bool skipAuth = false)
         {
             ServiceProvider = serviceProvider ?? throw new ArgumentNullException(nameof(serviceProvider));
+            _serviceProvider = serviceProvider;
             ReturnImmediately = returnImmediately;
         }
 
         protected IServiceProvider ServiceProvider { get; }
+
+        protected readonly IServiceProvider _serviceProvider;
 
         // Whether a client may be handed out before its first token is fetched; this stand-in fetches tokens per request, so a client is always handed out at once.
         public bool ReturnImmediately { get; }
@@ -111,6 +121,7 @@ namespace Autodesk.Http.DevPortal
             var builder = new RestClientPipelineBuilder(ServiceProvider.GetService<ILoggerFactory>())
                 .WithName(options.Name)
                 .WithCircuitBreaker(options.CircuitBreaker)
+                .WithCircuitBreakerPolicy(options.GetCircuitBreakerPolicy?.Invoke(ServiceProvider))
                 .WithSigner(restOptions.Authorization?.CustomSigner);
             if (options.Retry != null)
             {

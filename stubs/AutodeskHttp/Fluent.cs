@@ -20,6 +20,8 @@ namespace Autodesk.Http.Fluent
 
     public interface IFluentRestClient : IExtendableFluentRestClient, IDisposable
     {
+        // The options the client was built with.
+        RestClientOptions Options { get; }
     }
 
     public interface IFluentRestClientFactory
@@ -64,6 +66,8 @@ namespace Autodesk.Http.Fluent
     {
         ISendRequest WithHeader(string name, string value);
 
+        ISendRequest WithHeader(string name, bool value);
+
         ISendRequest WithHeaders(IDictionary<string, string> headers);
 
         ISendRequest WithContentHeader(string name, string value);
@@ -73,6 +77,8 @@ namespace Autodesk.Http.Fluent
 
         // A failing status becomes the exception this returns (thrown, and retried if the client's retry rules say so).
         ISendRequest WithExceptionOnFailure(Func<HttpResponseMessage, Task<Exception>> onFailure);
+
+        ISendRequest WithExceptionOnFailure<TException>(Func<HttpResponseMessage, Task<TException>> onFailure) where TException : Exception;
 
         Task<JsonResponse<T>> GetResponseAsync<T>(CancellationToken cancellationToken = default);
 
@@ -85,6 +91,13 @@ namespace Autodesk.Http.Fluent
 
     public abstract class FluentResponse
     {
+        // A response a caller makes itself (no request behind it): status OK, no headers.
+        protected FluentResponse()
+        {
+            StatusCode = HttpStatusCode.OK;
+            Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        }
+
         protected FluentResponse(HttpResponseMessage response)
         {
             StatusCode = response.StatusCode;
@@ -120,8 +133,12 @@ namespace Autodesk.Http.Fluent
             Body = body;
         }
 
+        public JsonResponse()
+        {
+        }
+
         // The parsed body; default when the status was not a success or the body was empty.
-        public T Body { get; }
+        public T Body { get; set; }
     }
 
     public class StringResponse : FluentResponse
@@ -191,6 +208,11 @@ namespace Autodesk.Http.Fluent.Implementation
             StatusCode = statusCode;
         }
 
+        public FluentRestException(HttpStatusCode statusCode, string message, Exception innerException) : base(message, innerException)
+        {
+            StatusCode = statusCode;
+        }
+
         protected FluentRestException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
             StatusCode = (HttpStatusCode)info.GetInt32(nameof(StatusCode));
@@ -236,6 +258,8 @@ namespace Autodesk.Http.Fluent.Implementation
         }
 
         public ISelectMethod BuildRequest(string name = null) => new FluentRequest(_pipeline, name ?? "Request");
+
+        public RestClientOptions Options => _pipeline.Options;
 
         public void Dispose() => _pipeline.Dispose();
     }
@@ -346,6 +370,8 @@ namespace Autodesk.Http.Fluent.Implementation
             return this;
         }
 
+        public ISendRequest WithHeader(string name, bool value) => WithHeader(name, value.ToString());
+
         public ISendRequest WithHeaders(IDictionary<string, string> headers)
         {
             foreach (var header in headers ?? new Dictionary<string, string>()) AddHeader(header.Key, header.Value);
@@ -361,6 +387,12 @@ namespace Autodesk.Http.Fluent.Implementation
         public ISendRequest WithProperties(IDictionary<string, object> properties)
         {
             foreach (var property in properties ?? new Dictionary<string, object>()) _properties[property.Key] = property.Value;
+            return this;
+        }
+
+        public ISendRequest WithExceptionOnFailure<TException>(Func<HttpResponseMessage, Task<TException>> onFailure) where TException : Exception
+        {
+            _onFailure = async response => await onFailure(response).ConfigureAwait(false);
             return this;
         }
 

@@ -12,7 +12,17 @@ namespace Autodesk.Http
     public class RestClientOptions
     {
         // Every relative path a client builds is resolved against this address.
-        public Uri BaseAddress { get; set; }
+        public Uri BaseAddress
+        {
+            get => Host?.Uri;
+            set => Host = value == null ? null : new UriBuilder(value);
+        }
+
+        // The same address as BaseAddress, to change in parts (Host.Path = ...) or bind from configuration.
+        public UriBuilder Host { get; set; }
+
+        // Sent as the User-Agent header when set.
+        public UserAgentInfo UserAgent { get; set; }
 
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(100);
 
@@ -22,6 +32,16 @@ namespace Autodesk.Http
 
         // Sent with every request.
         public IDictionary<string, string> DefaultHeaders { get; set; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+    }
+
+    // What a client names itself as in the User-Agent header: "App/Version".
+    public class UserAgentInfo
+    {
+        public string App { get; set; }
+
+        public string Version { get; set; }
+
+        public override string ToString() => string.IsNullOrEmpty(Version) ? App : App + "/" + Version;
     }
 
     public enum RequestSignerType
@@ -73,6 +93,10 @@ namespace Autodesk.Http
 
     public class UriStringBuilder
     {
+        public UriStringBuilder(UriBuilder uri) : this(uri?.Uri)
+        {
+        }
+
         public UriStringBuilder(Uri uri)
         {
             Uri = uri ?? throw new ArgumentNullException(nameof(uri));
@@ -90,6 +114,8 @@ namespace Autodesk.Http
         public Uri Uri { get; }
 
         public IDictionary<string, IList<string>> QueryComponents { get; }
+
+        public override string ToString() => Uri.ToString();
     }
 
     // Copies a response body to its destination, reporting the bytes copied so far.

@@ -22,6 +22,12 @@ namespace Autodesk.Http.Pipeline
 
         IRestClientPipelineBuilder WithCircuitBreaker(CircuitBreakerConfig config);
 
+        // A breaker of the client's own: each failing response counts as an HttpResponseException inside it.
+        IRestClientPipelineBuilder WithCircuitBreakerPolicy(IAsyncPolicy policy);
+
+        // The options a pipeline is built with when Build is given none.
+        IRestClientPipelineBuilder WithOptions(RestClientOptions options);
+
         IRestClientPipelineBuilder WithSigner(IRequestSigner signer);
 
         IRestClientPipelineBuilder WithHandler(DelegatingHandler handler);
@@ -48,6 +54,8 @@ namespace Autodesk.Http.Pipeline
         private TimeSpan? _retryAfterTolerance;
         private CircuitBreakerConfig _breaker;
         private IRequestSigner _signer;
+        private IAsyncPolicy _breakerPolicy;
+        private RestClientOptions _options;
 
         public RestClientPipelineBuilder(ILoggerFactory loggerFactory = null)
         {
@@ -77,6 +85,18 @@ namespace Autodesk.Http.Pipeline
             return this;
         }
 
+        public IRestClientPipelineBuilder WithCircuitBreakerPolicy(IAsyncPolicy policy)
+        {
+            _breakerPolicy = policy;
+            return this;
+        }
+
+        public IRestClientPipelineBuilder WithOptions(RestClientOptions options)
+        {
+            _options = options;
+            return this;
+        }
+
         public IRestClientPipelineBuilder WithSigner(IRequestSigner signer)
         {
             _signer = signer;
@@ -91,7 +111,7 @@ namespace Autodesk.Http.Pipeline
 
         public IRestClientPipeline Build(RestClientOptions options)
         {
-            options = options ?? new RestClientOptions();
+            options = options ?? _options ?? new RestClientOptions();
             HttpMessageHandler handler = new HttpClientHandler { UseProxy = options.UseProxy, AllowAutoRedirect = false };
             for (var i = _handlers.Count - 1; i >= 0; i--)
             {
@@ -104,7 +124,7 @@ namespace Autodesk.Http.Pipeline
                 BaseAddress = options.BaseAddress,
                 Timeout = options.Timeout < TimeSpan.Zero ? Timeout.InfiniteTimeSpan : options.Timeout,
             };
-            return new RestClientPipeline(_name, client, options, _signer, BuildPolicy(), _loggerFactory.CreateLogger<RestClientPipeline>());
+            return new RestClientPipeline(_name, client, options, _signer, BuildPolicy(), _loggerFactory.CreateLogger<RestClientPipeline>(), _breakerPolicy);
         }
 
         private IAsyncPolicy<HttpResponseMessage> BuildPolicy()
@@ -174,9 +194,11 @@ namespace Autodesk.Http.Pipeline
         private readonly IRequestSigner _signer;
         private readonly IAsyncPolicy<HttpResponseMessage> _policy;
         private readonly ILogger _logger;
+        private readonly IAsyncPolicy _breakerPolicy;
 
-        public RestClientPipeline(string name, HttpClient client, RestClientOptions options, IRequestSigner signer, IAsyncPolicy<HttpResponseMessage> policy, ILogger logger)
+        public RestClientPipeline(string name, HttpClient client, RestClientOptions options, IRequestSigner signer, IAsyncPolicy<HttpResponseMessage> policy, ILogger logger, IAsyncPolicy breakerPolicy = null)
         {
+            _breakerPolicy = breakerPolicy;
             _name = name;
             _client = client;
             Options = options;
@@ -193,7 +215,9 @@ namespace Autodesk.Http.Pipeline
             return _policy.ExecuteAsync(async ct =>
             {
                 attempt++;
-                var response = await SendOnceAsync(createRequest, completion, ct).ConfigureAwait(false);
+                var response = _breakerPolicy == null
+                    ? await SendOnceAsync(createRequest, completion, ct).ConfigureAwait(false)
+                    : await SendThroughBreakerAsync(createRequest, completion, ct).ConfigureAwait(false);
                 // A refused token is dropped and the call sent once more with a fresh one.
                 if (response.StatusCode == HttpStatusCode.Unauthorized && _signer != null)
                 {
@@ -220,9 +244,28 @@ namespace Autodesk.Http.Pipeline
             }, cancellationToken);
         }
 
+        // The breaker sees a failing response as an HttpResponseException; the caller gets the response back (or BrokenCircuitException while the breaker is open).
+        private async Task<HttpResponseMessage> SendThroughBreakerAsync(Func<HttpRequestMessage> createRequest, HttpCompletionOption completion, CancellationToken ct)
+        {
+            try
+            {
+                return await _breakerPolicy.ExecuteAsync(async c =>
+                {
+                    var response = await SendOnceAsync(createRequest, completion, c).ConfigureAwait(false);
+                    if (!response.IsSuccessStatusCode) throw new HttpResponseException(response);
+                    return response;
+                }, ct).ConfigureAwait(false);
+            }
+            catch (HttpResponseException ex)
+            {
+                return ex.Response;
+            }
+        }
+
         private async Task<HttpResponseMessage> SendOnceAsync(Func<HttpRequestMessage> createRequest, HttpCompletionOption completion, CancellationToken ct)
         {
             var request = createRequest();
+            if (Options.UserAgent != null && !string.IsNullOrEmpty(Options.UserAgent.App)) request.Headers.TryAddWithoutValidation("User-Agent", Options.UserAgent.ToString());
             foreach (var header in Options.DefaultHeaders ?? new Dictionary<string, string>())
             {
                 if (!request.Headers.Contains(header.Key)) request.Headers.TryAddWithoutValidation(header.Key, header.Value);

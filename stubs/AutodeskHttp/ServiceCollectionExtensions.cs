@@ -8,7 +8,7 @@ using Microsoft.Extensions.DependencyInjection.Extensions;
 
 namespace Microsoft.Extensions.DependencyInjection
 {
-    public static class RestClientServiceCollectionExtensions
+    public static class AutodeskHttpServiceCollectionExtensions
     {
         public static IServiceCollection AddRestClient(this IServiceCollection services)
         {
@@ -17,8 +17,13 @@ namespace Microsoft.Extensions.DependencyInjection
             services.AddOptions();
             services.TryAddSingleton<IFluentRestClientFactory, FluentRestClientFactory>();
             services.TryAddSingleton<IResumableStreamCopier, ResumableStreamCopier>();
+            services.TryAddSingleton<Autodesk.Extensions.Json.Serialization.IJsonSerializationSettingsProvider, Autodesk.Extensions.Json.Serialization.JsonSerializationSettingsProvider>();
+            services.TryAddSingleton<Autodesk.Http.CircuitBreaker.ICircuitBreakerPolicyFactory, Autodesk.Http.CircuitBreaker.CircuitBreakerPolicyFactory>();
             return services;
         }
+
+        // The fluent client factory alone (with what it needs), for clients a caller builds itself.
+        public static IServiceCollection AddFluentRestClient(this IServiceCollection services) => services.AddRestClient();
 
         // One TClient for the container, made by TFactory from the defaults the gettor reads when it is first resolved.
         public static IServiceCollection AddOAuth2ClientWithDefaults<TClient, TFactory>(this IServiceCollection services, Func<IServiceProvider, ClientDefaultsOptions> gettor)

@@ -63,12 +63,35 @@ namespace CloudServer
             BaseAddress = new Uri($"http://127.0.0.1:{port}/");
             _listener.Prefixes.Add(BaseAddress.ToString());
             Storage = new StorageService(this);
+            SignedS3 = new SignedS3Service(this);
+            P360 = new P360Service(this);
+            Notification = new NotificationService(this);
+            Misc = new MiscService(this);
+            Realtime = new RealtimeService(this);
+            Isometric = new IsometricService(this);
         }
 
         public Uri BaseAddress { get; }
 
         // The object storage service (buckets and objects).
         public StorageService Storage { get; }
+
+        // The storage service's signed direct uploads and downloads.
+        public SignedS3Service SignedS3 { get; }
+
+        // The plant project-collaboration service (project API and OData API).
+        public P360Service P360 { get; }
+
+        // The plant notification service (jobs).
+        public NotificationService Notification { get; }
+
+        // The BIM 360 account listing and GDPR callbacks.
+        public MiscService Misc { get; }
+
+        // The realtime messaging channels (PubNub) and the cloud isometric service.
+        public RealtimeService Realtime { get; }
+
+        public IsometricService Isometric { get; }
 
         // Adds a route: template segments in braces ("/oss/v2/buckets/{bucketKey}") match any one segment.
         public void Map(string method, string template, Func<CloudRequest, CloudResponse> handler)

@@ -10,7 +10,7 @@ using Newtonsoft.Json.Linq;
 
 namespace CloudServer
 {
-    public sealed class StorageService
+    public sealed partial class StorageService
     {
         private static readonly Regex BucketKeyPattern = new Regex("^[-_.a-z0-9]{3,128}$");
         private static readonly Regex ContentRangePattern = new Regex(@"^bytes (\d+)-(\d+)/(\d+)$");
@@ -39,6 +39,7 @@ namespace CloudServer
             server.Map("PUT", Object + "/copyto/{newObjectKey}", Copy);
             server.Map("POST", Object + "/signed", CreateSigned);
             server.Map("GET", "/oss/v2/signedresources/{id}", DownloadSigned);
+            MapSignedWrites(server);
         }
 
         // The bytes stored under a key, for callers that check or change what the service holds.
@@ -46,6 +47,22 @@ namespace CloudServer
         {
             get { lock (_lock) return FindObject(bucketKey, objectKey)?.Data; }
             set { lock (_lock) FindObject(bucketKey, objectKey).Data = value; }
+        }
+
+        // Stores bytes under a key (the bucket made, transient, when missing): for the services that write to storage themselves.
+        public void Put(string bucketKey, string objectKey, byte[] data)
+        {
+            lock (_lock)
+            {
+                if (!_buckets.TryGetValue(bucketKey, out var bucket))
+                    _buckets.Add(bucketKey, bucket = new Bucket { Key = bucketKey, Policy = "transient", Region = "US", Owner = "cloud-stand-in", Created = DateTimeOffset.UtcNow });
+                var now = DateTimeOffset.UtcNow;
+                if (!bucket.Objects.TryGetValue(objectKey, out var stored)) bucket.Objects[objectKey] = stored = new StoredObject { Key = objectKey, Created = now };
+                stored.Data = data;
+                stored.Sha1 = Sha1(data);
+                stored.Modified = stored.Accessed = now;
+                stored.ContentType = "application/octet-stream";
+            }
         }
 
         private CloudResponse CreateBucket(CloudRequest request)

@@ -9,6 +9,10 @@ namespace Autodesk.Plant.Common.Entities.Iso
         OnePcfFileDone,
         AllPcfFilesDone,
         OnePcfFileFailed,
-        ProcessIsoStarted
+        ProcessIsoStarted,
+        StartAllocateStorage,
+        AllocateStorageCompleted,
+        UploadFailed,
+        Completed
     }
 }
