@@ -17,7 +17,7 @@ namespace Autodesk.Plant.Projects.Client
     /// <summary>
     /// Provides DI extensions for registering a <see cref="IPlantProjectsClient"/>.
     /// </summary>
-    public static class IServiceCollectionExtensions
+    public static partial class IServiceCollectionExtensions
     {
         /// <summary>
         /// Provides method to register services that can be injected.

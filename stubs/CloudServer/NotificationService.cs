@@ -28,6 +28,12 @@ namespace CloudServer
             get { lock (_jobs) return _jobs.Keys.ToList(); }
         }
 
+        // A job another service finished (the plant projects service's file jobs): held like a posted one.
+        public void Publish(JObject job)
+        {
+            lock (_jobs) _jobs[Id(job)] = job;
+        }
+
         // A new job is refused (409) when one with its id exists; all are added or none.
         private CloudResponse AddJobs(CloudRequest request)
         {

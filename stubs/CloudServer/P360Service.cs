@@ -150,7 +150,7 @@ namespace CloudServer
                 }
 
                 var filter = request.Query["$filter"];
-                var matching = found.OfType<JObject>().Where(item => filter == null || Matches(item, filter)).ToList();
+                var matching = found.OfType<JObject>().Where(item => string.IsNullOrWhiteSpace(filter) || Matches(item, filter)).ToList();
                 int.TryParse(request.Query["$skiptoken"], out var skip);
                 var page = matching.Skip(skip).Take(PageSize).Select(Plain).ToList();
                 var answer = new JObject { ["value"] = new JArray(page) };

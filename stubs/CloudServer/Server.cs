@@ -65,6 +65,8 @@ namespace CloudServer
             Storage = new StorageService(this);
             SignedS3 = new SignedS3Service(this);
             P360 = new P360Service(this);
+            PlantProjects = new PlantProjectsService(this);
+            DataManagement = new DataManagementService(this);
             Notification = new NotificationService(this);
             Misc = new MiscService(this);
             Realtime = new RealtimeService(this);
@@ -81,6 +83,12 @@ namespace CloudServer
 
         // The plant project-collaboration service (project API and OData API).
         public P360Service P360 { get; }
+
+        // The plant projects service (plant projects, host project folders and files).
+        public PlantProjectsService PlantProjects { get; }
+
+        // The document management API's hubs, projects and top folders.
+        public DataManagementService DataManagement { get; }
 
         // The plant notification service (jobs).
         public NotificationService Notification { get; }

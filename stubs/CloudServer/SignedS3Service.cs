@@ -23,7 +23,7 @@ namespace CloudServer
             server.Map("GET", Object + "/signeds3upload", CreateUpload);
             server.Map("POST", Object + "/signeds3upload", CompleteUpload);
             server.Map("GET", Object + "/signeds3download", CreateDownload);
-            // The plant misc client sends these to "buckets/..." under the storage client's address.
+            // The plant misc and projects clients send these to "buckets/..." under the storage client's address.
             const string MiscObject = "/buckets/{bucketKey}/objects/{objectKey}";
             server.Map("GET", MiscObject + "/signeds3upload", CreateUpload);
             server.Map("POST", MiscObject + "/signeds3upload", CompleteUpload);

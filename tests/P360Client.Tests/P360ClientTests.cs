@@ -93,7 +93,7 @@ namespace P360Client.Tests
             _server.P360.PageSize = 1;
 
             Assert.Equal(new[] { "Refinery", "Other" }, (await _client.GetProjects(true)).Select(p => p.Name));
-            Assert.Single(await _client.GetProjects(false));
+            Assert.Single(await _client.GetProjects(false, "?$filter="));
             Assert.Equal("Refinery", (await _client.GetProjects(true, $"?$filter=A360_Link/Link eq '{link}' or A360_Link/Link eq 'x'")).Single().Name);
             Assert.Equal(link, (await _client.GetProject(projectId)).A360_Link.Link);
             Assert.Equal(new[] { "PnId", "Piping" }, (await _client.GetDataSets(projectId)).Select(d => d.Id).Concat((await _client.GetProjectData(projectId)).DataSets.Skip(1).Select(d => d.Id)));
@@ -187,6 +187,31 @@ namespace P360Client.Tests
             Assert.Equal(101, (await _client.GetAutogenNextValue(projectId, "PnId", "LineNumber", drawing, 100)).Value);
             Assert.Equal(102, (await _client.GetAutogenNextValue(projectId, "PnId", "LineNumber", drawing, 5)).Value);
             Assert.Equal(102, (await _client.GetAutogenValue(projectId, "PnId", "LineNumber", drawing)).Value);
+        }
+
+        [Fact]
+        public async Task DataSetTablesRowsAndPnIdLinesAreReadByTheirKeys()
+        {
+            var projectId = await UploadProjectAsync("Refinery", null, new ProjectItemDbEntry { PartName = "PnId" });
+            var dataSet = $"Projects('{projectId}')/DataSets('PnId')";
+            _server.P360.Add(dataSet + "/Tables", new { Id = "Pumps", Name = "Pumps" });
+            _server.P360.Add(dataSet + "/Tables('Pumps')/Rows", new Row { Id = "1", Values = { ["Tag"] = "P-101" } });
+            _server.P360.Add(dataSet + "/Tables('Pumps')/Rows", new Row { Id = "2", Values = { ["Tag"] = "P-102" } });
+            var pnId = $"Projects('{projectId}')/PnIdDataSets";
+            _server.P360.Add(pnId, new PnIdDataSetInfo { Id = "PnId", LineGroupCount = 1 });
+            _server.P360.Add(pnId + "('PnId')/LineGroups", new PnIdLineGroup { Id = "LG-1", Tag = "100-P-01" });
+            _server.P360.Add(pnId + "('PnId')/LineGroups('LG-1')/Lines", new PnIdLine { Id = "L-1", LineGroupId = "LG-1" });
+            _server.P360.Add(pnId + "('PnId')/LineGroups('LG-1')/Lines('L-1')/InlineParts", new PnIdPart { Id = "V-7", ClassName = "GateValve" });
+
+            Assert.Equal("Pumps", (await _client.GetTables(projectId, "PnId")).Single().Name);
+            Assert.Equal("P-102", (await _client.GetRows(projectId, "PnId", "Pumps", "?$filter=Values/Tag eq 'P-102'")).Single().Values["Tag"]);
+            Assert.Equal("P-101", (await _client.GetRow(projectId, "PnId", "Pumps", "1")).Values["Tag"]);
+            Assert.Equal(1, (await _client.GetPnIdDataSetInfo(projectId, "PnId")).LineGroupCount);
+            Assert.Equal("100-P-01", (await _client.GetLineGroup(projectId, "PnId", "LG-1")).Tag);
+            Assert.Equal("LG-1", (await _client.GetLines(projectId, "PnId", "LG-1")).Single().LineGroupId);
+            Assert.Equal("GateValve", (await _client.GetInlineParts(projectId, "PnId", "LG-1", "L-1")).Single().ClassName);
+            Assert.Empty(await _client.GetStartParts(projectId, "PnId", "LG-1", "L-1"));
+            await Assert.ThrowsAsync<FluentRestException>(() => _client.GetTable(projectId, "PnId", "Valves"));
         }
 
         [Fact]

@@ -1,0 +1,88 @@
+// Stands in for the document management API's hub and project routes (/project/v1/hubs/...): a hub's projects (paged)
+// and a project's top folders, answered as JSON:API documents from what was added to it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace CloudServer
+{
+    public sealed class DataManagementService
+    {
+        private const string Hubs = "/project/v1/hubs/{hubId}/projects";
+        private readonly object _lock = new object();
+        private readonly List<(string HubId, JObject Project)> _projects = new List<(string, JObject)>();
+        private readonly Dictionary<string, List<JObject>> _topFolders = new Dictionary<string, List<JObject>>(StringComparer.OrdinalIgnoreCase);
+
+        public DataManagementService(CloudServer server)
+        {
+            server.Map("GET", Hubs, ListProjects);
+            server.Map("GET", Hubs + "/{projectId}", GetProject);
+            server.Map("GET", Hubs + "/{projectId}/topFolders", TopFolders);
+        }
+
+        // projectType "BIM360" or "ACC" makes a BIM 360 project; null a plain one.
+        public void AddProject(string hubId, string projectId, string name, string projectType, params string[] scopes)
+        {
+            var attributes = new JObject { ["name"] = name, ["scopes"] = new JArray(scopes) };
+            if (projectType != null) attributes["extension"] = new JObject { ["type"] = "projects:autodesk.bim360:Project", ["data"] = new JObject { ["projectType"] = projectType } };
+            lock (_lock) _projects.Add((hubId, new JObject { ["type"] = "projects", ["id"] = projectId, ["attributes"] = attributes }));
+        }
+
+        public void AddTopFolder(string projectId, string folderUrn, string name, bool hidden, bool deleted, params string[] allowedTypes)
+        {
+            var folder = new JObject
+            {
+                ["type"] = "folders", ["id"] = folderUrn,
+                ["attributes"] = new JObject
+                {
+                    ["name"] = name, ["displayName"] = name, ["hidden"] = hidden, ["deleted"] = deleted,
+                    ["extension"] = new JObject { ["type"] = "folders:autodesk.bim360:Folder", ["data"] = new JObject { ["allowedTypes"] = new JArray(allowedTypes) } },
+                },
+                ["relationships"] = new JObject { ["parent"] = new JObject { ["data"] = new JObject { ["type"] = "folders", ["id"] = "urn:adsk.wipprod:fs.folder:co.root-" + projectId } } },
+            };
+            lock (_lock)
+            {
+                if (!_topFolders.TryGetValue(projectId, out var folders)) _topFolders[projectId] = folders = new List<JObject>();
+                folders.Add(folder);
+            }
+        }
+
+        private static CloudResponse NotFound(string what) => CloudResponse.Json(404, new { jsonapi = new { version = "1.0" }, errors = new[] { new { status = "404", detail = what } } });
+
+        // page[number] counts from 0, page[limit] defaults to 200; "next" links to the following page while there is one.
+        private CloudResponse ListProjects(CloudRequest request)
+        {
+            int.TryParse(request.Query["page[number]"], out var number);
+            if (!int.TryParse(request.Query["page[limit]"], out var limit) || limit < 1) limit = 200;
+            lock (_lock)
+            {
+                var projects = _projects.Where(p => p.HubId == request.Route["hubId"]).Select(p => p.Project).ToList();
+                var self = new Uri(request.BaseAddress, $"project/v1/hubs/{request.Route["hubId"]}/projects");
+                var links = new JObject { ["self"] = new JObject { ["href"] = $"{self}?page[number]={number}&page[limit]={limit}" } };
+                if ((number + 1) * limit < projects.Count) links["next"] = new JObject { ["href"] = $"{self}?page[number]={number + 1}&page[limit]={limit}" };
+                return CloudResponse.Json(200, new JObject { ["links"] = links, ["data"] = new JArray(projects.Skip(number * limit).Take(limit)) });
+            }
+        }
+
+        private CloudResponse GetProject(CloudRequest request)
+        {
+            lock (_lock)
+            {
+                var project = _projects.FirstOrDefault(p => p.HubId == request.Route["hubId"] && (string)p.Project["id"] == request.Route["projectId"]).Project;
+                return project == null ? NotFound("No project " + request.Route["projectId"]) : CloudResponse.Json(200, new JObject { ["data"] = project });
+            }
+        }
+
+        private CloudResponse TopFolders(CloudRequest request)
+        {
+            lock (_lock)
+            {
+                if (!_projects.Any(p => p.HubId == request.Route["hubId"] && (string)p.Project["id"] == request.Route["projectId"])) return NotFound("No project " + request.Route["projectId"]);
+                _topFolders.TryGetValue(request.Route["projectId"], out var folders);
+                var excludeDeleted = request.Query["excludeDeleted"] == "true";
+                return CloudResponse.Json(200, new JObject { ["data"] = new JArray((folders ?? new List<JObject>()).Where(f => !excludeDeleted || !(bool)f.SelectToken("attributes.deleted"))) });
+            }
+        }
+    }
+}
