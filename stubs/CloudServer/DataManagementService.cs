@@ -21,7 +21,7 @@ namespace CloudServer
             server.Map("GET", Hubs + "/{projectId}/topFolders", TopFolders);
         }
 
-        // projectType "BIM360" or "ACC" makes a BIM 360 project; null a plain one.
+        // projectType "BIM360" or "ACC" makes a project of the typed kind; null a plain one.
         public void AddProject(string hubId, string projectId, string name, string projectType, params string[] scopes)
         {
             var attributes = new JObject { ["name"] = name, ["scopes"] = new JArray(scopes) };

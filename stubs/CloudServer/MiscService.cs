@@ -1,4 +1,4 @@
-// Stands in for the smaller services the plant misc client calls: the BIM 360 account listing (/bim360/admin/v1/accounts,
+// Stands in for the smaller services the plant misc client calls: the account listing (/bim360/admin/v1/accounts,
 // paged) and GDPR callbacks (/gdpr/v1/callback/{id}), kept in memory.
 using System;
 using System.Collections.Generic;

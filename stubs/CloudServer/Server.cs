@@ -93,7 +93,7 @@ namespace CloudServer
         // The plant notification service (jobs).
         public NotificationService Notification { get; }
 
-        // The BIM 360 account listing and GDPR callbacks.
+        // The account listing and GDPR callbacks.
         public MiscService Misc { get; }
 
         // The realtime messaging channels (PubNub) and the cloud isometric service.

@@ -1,5 +1,5 @@
 // Stands in for the maker's document management SDK entities (Autodesk.Forge.Dm.Client.Entities.*): the requests 068 sends
-// and the projects and folders it reads; a BIM 360 project or folder is its own subtype.
+// and the projects and folders it reads; a typed project or folder is its own subtype.
 using System.Collections.Generic;
 
 namespace Autodesk.Forge.Dm.Client.Entities.Requests

@@ -78,7 +78,7 @@ namespace Autodesk.Forge.Dm.Client
             return JObject.Parse(response.Body);
         }
 
-        // A BIM 360 project ("projects:autodesk.bim360:Project") carries its project type; others are generic.
+        // A typed project ("projects:autodesk.bim360:Project") carries its project type; others are generic.
         private static Project ToProject(JObject resource)
         {
             var attributes = (JObject)resource["attributes"] ?? new JObject();

@@ -92,7 +92,7 @@ namespace PlantClientsExample
 
             for (var i = 1; i <= 12; i++) server.Misc.AddAccount("user-1", "US", $"account-{i:00}");
             var accounts = await client.GetBim360AccountsHQ("user-1");
-            Console.WriteLine($"misc: BIM 360 accounts of user-1 (two pages) -> {accounts.Body.Count()}: {string.Join(", ", accounts.Body)}");
+            Console.WriteLine($"misc: accounts of user-1 (two pages) -> {accounts.Body.Count()}: {string.Join(", ", accounts.Body)}");
             await client.CallGDPRCallbackAsync(new Uri(server.BaseAddress, "gdpr/v1/callback/req-1").ToString(), new { userId = "user-1", status = "deleted" });
             Console.WriteLine($"misc: GDPR callback received by the service -> {server.Misc.Callbacks.Single().Key}: {server.Misc.Callbacks.Single().Value}");
         }
