@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Text;
 using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
 
 namespace Autodesk.ProcessPower.PnP3dPipeRoutingUI
 {

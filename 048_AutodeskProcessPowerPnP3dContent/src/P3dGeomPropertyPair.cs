@@ -1,7 +1,6 @@
 using System;
 using Autodesk.ProcessPower.ObjectManager;
 using Autodesk.ProcessPower.Common;
-using Autodesk.ProcessPower.Runtime;
 
 namespace Autodesk.ProcessPower.PnP3dContentMigration
 {

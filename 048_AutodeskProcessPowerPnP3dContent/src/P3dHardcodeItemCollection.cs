@@ -3,6 +3,7 @@ using System.Collections;
 using System.Xml.Serialization;
 using System.IO;
 using Autodesk.ProcessPower.ObjectManager;
+using Autodesk.ProcessPower.Common;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 

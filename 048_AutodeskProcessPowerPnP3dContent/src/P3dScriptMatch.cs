@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 
 using Autodesk.ProcessPower.ObjectManager;
 using Autodesk.ProcessPower.Common;
-using Autodesk.ProcessPower.Runtime;
 
 namespace Autodesk.ProcessPower.PnP3dContentMigration
 {

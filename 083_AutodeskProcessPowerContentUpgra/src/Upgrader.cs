@@ -5,11 +5,6 @@ namespace Autodesk.ProcessPower.ContentUpgrade
     using Autodesk.ProcessPower.PartsRepository;
     using Autodesk.ProcessPower.PartsRepository.Specification;
 
-    /// <summary>
-    /// Handler signature for copy-and-upgrade notifications.
-    /// </summary>
-    public delegate void CopyAndUpgradeEvent(
-            CopyAndUpgradeEventArgs args);
     public enum CompletionCode : int
     {
 		Success = 0,

@@ -37,7 +37,7 @@ namespace Autodesk.ProcessPower.ContentUpgrade
         /// Performs a version upgrade on the supplied repository (specification or catalog).
         /// </summary>
         /// <param name="rep">The repository object opened read-write. The object should be nontransactional</param>
-        public override void Upgrade(PartsRepository.PartsRepository rep)
+        public void Upgrade(PartsRepository.PartsRepository rep)
         {
             //First retrieve the version from the opened repository
             string version = ContentVersion.RepositoryVersion(rep);
@@ -108,7 +108,7 @@ namespace Autodesk.ProcessPower.ContentUpgrade
         /// Performs a version upgrade on the supplied repository file (specification or catalog).
         /// </summary>
         /// <param name="fname">the name of the repository file to upgrade</param>
-        public override void Upgrade(string fname)
+        public void Upgrade(string fname)
         {
             using (PartsRepository.PartsRepository rep = UpgradeHelper.OpenRepository(fname))
             {
@@ -121,18 +121,18 @@ namespace Autodesk.ProcessPower.ContentUpgrade
         /// <summary>
         /// Gets the target version to which this upgrade proceeds.
         /// </summary>
-        public override string TargetVersion { get { return ContentVersion.PLANT2012; } }
+        public string TargetVersion { get { return ContentVersion.PLANT2012; } }
         private string m_originalcontentlocation;
         /// <summary>
         /// The original content root folder location, as specified in the registry as the P3dContentRootPath value.
         /// </summary>
-        public override string OriginalContentRootFolder { get { return m_originalcontentlocation; } set { m_originalcontentlocation = value; } }
+        public string OriginalContentRootFolder { get { return m_originalcontentlocation; } set { m_originalcontentlocation = value; } }
         private string m_destcontentlocation;
         /// <summary>
         /// The destination content root folder location. The file should be copied to this location. All assets that are
         /// copied as a result of upgrading this content (usually just the catalogs) will go here.
         /// </summary>
-        public override string DestinationContentRootFolder { get { return m_destcontentlocation; } set { m_destcontentlocation = value; } }
+        public string DestinationContentRootFolder { get { return m_destcontentlocation; } set { m_destcontentlocation = value; } }
         private Dictionary<string, bool> m_catalogs;
         /// <summary>
         /// Property used internall, but made public for potential use. This property can be used to query the list of catalogs

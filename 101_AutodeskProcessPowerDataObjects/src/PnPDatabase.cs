@@ -250,6 +250,15 @@ namespace Autodesk.ProcessPower.DataObjects
             Save();
         }
 
+        /// <summary>
+        /// Brings the database's file to the current format: writes its accepted content anew.
+        /// </summary>
+        public void Upgrade()
+        {
+            CheckOpenForAccept();
+            Save();
+        }
+
         public void RejectChanges()
         {
             foreach (DataTable table in AllDataTables())

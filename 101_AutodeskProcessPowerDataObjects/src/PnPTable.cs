@@ -371,6 +371,12 @@ namespace Autodesk.ProcessPower.DataObjects
                 m_baseTable.m_derivedTables.Add(this);
         }
 
+        internal void Detach()
+        {
+            if (m_baseTable != null)
+                m_baseTable.m_derivedTables.Remove(this);
+        }
+
         internal void OnColumnAdded(PnPColumn column)
         {
             if (m_dataTable != null)

@@ -44,6 +44,19 @@ namespace Autodesk.ProcessPower.DataObjects
             m_tables.Add(table);
         }
 
+        /// <summary>
+        /// Takes a table out of the database, deleting its rows; a table others derive from stays.
+        /// </summary>
+        public void Remove(PnPTable table)
+        {
+            if (table.HasDerivedTables)
+                throw new PnPException(PnPCompletionStatus.PnPES_FAIL, "Table " + table.Name + " has derived tables.");
+            foreach (PnPRow row in table.Rows.ToList())
+                row.Delete();
+            table.Detach();
+            m_tables.Remove(table);
+        }
+
         public IEnumerator<PnPTable> GetEnumerator()
         {
             return m_tables.GetEnumerator();
