@@ -6,7 +6,11 @@ namespace Autodesk.ProcessPower.DataObjects
     /// </summary>
     public class PnPException : Exception
     {
+        public const string PARAM_TABLENAME = "TableName";
+        public const string PARAM_COLUMNNAME = "ColumnName";
+
         private PnPCompletionStatus m_errorCode;
+        private Dictionary<string, string> m_parameters = new Dictionary<string, string>();
 
         public PnPException(PnPCompletionStatus errorCode)
             : this(errorCode, errorCode.ToString(), null)
@@ -22,6 +26,20 @@ namespace Autodesk.ProcessPower.DataObjects
             : base(message, innerException)
         {
             m_errorCode = errorCode;
+        }
+
+        /// <summary>
+        /// The failure names what it is about (a table, a column) under a parameter name.
+        /// </summary>
+        public PnPException(PnPCompletionStatus errorCode, string message, string parameterName, string parameterValue)
+            : this(errorCode, message, null)
+        {
+            m_parameters[parameterName] = parameterValue;
+        }
+
+        public Dictionary<string, string> Parameters
+        {
+            get { return m_parameters; }
         }
 
         public PnPCompletionStatus ErrorCode

@@ -1,0 +1,61 @@
+namespace Autodesk.ProcessPower.DataObjects.Synchronization
+{
+    /// <summary>
+    /// A difference found between the two sides (the changes on each side and where their items are
+    /// read and written), or an error of the synchronization. Status is SYNC_NOERROR while pending,
+    /// STATUS_COMPLETED once resolved, else an error code.
+    /// </summary>
+    public class PnPSyncConflict
+    {
+        public const int SYNC_NOERROR = 0;
+        public const int STATUS_COMPLETED = 1;
+        public const int SYNC_ERROR = 2;
+        public const int SYNC_ERROR_NOCOLUMN = 3;
+        public const int SYNC_ERROR_NOTABLE = 4;
+        public const int SYNC_ERROR_NOROWFORRELATIONSHIP = 5;
+        public const int SYNC_CUSTOME_ERROR_BASE = 1000;
+
+        public PnPSyncConflict(PnPSyncConflictType conflictType, PnPSyncId clientSyncId, PnPSyncId serverSyncId, IPnPSyncItemProvider clientItemProvider, IPnPSyncItemProvider serverItemProvider)
+        {
+            ConflictType = conflictType;
+            ClientSyncId = clientSyncId;
+            ServerSyncId = serverSyncId;
+            ClientItemProvider = clientItemProvider;
+            ServerItemProvider = serverItemProvider;
+        }
+
+        public PnPSyncConflict(int status, string message)
+        {
+            ConflictType = PnPSyncConflictType.PNP_SYNC_CONFLICT_NOT_CONFLICT;
+            Status = status;
+            Data = message;
+        }
+
+        public PnPSyncConflictType ConflictType { get; private set; }
+
+        public PnPSyncId ClientSyncId { get; private set; }
+
+        public PnPSyncId ServerSyncId { get; private set; }
+
+        public IPnPSyncItemProvider ClientItemProvider { get; private set; }
+
+        public IPnPSyncItemProvider ServerItemProvider { get; private set; }
+
+        public PnPSyncObjectType ConflictObjectType
+        {
+            get { return (ServerSyncId ?? ClientSyncId) == null ? PnPSyncObjectType.Item : (ServerSyncId ?? ClientSyncId).ObjectType; }
+        }
+
+        public int Status { get; set; }
+
+        public bool Resolved
+        {
+            get { return Status == STATUS_COMPLETED; }
+            set { Status = value ? STATUS_COMPLETED : SYNC_NOERROR; }
+        }
+
+        public object Data { get; set; }
+
+        public Exception Error { get; set; }
+    }
+}

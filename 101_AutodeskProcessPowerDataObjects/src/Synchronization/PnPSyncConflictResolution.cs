@@ -1,0 +1,13 @@
+namespace Autodesk.ProcessPower.DataObjects.Synchronization
+{
+    /// <summary>
+    /// Which side's values are kept when the same row changed on both sides.
+    /// </summary>
+    public enum PnPSyncConflictResolution
+    {
+        ServerWins = 0,
+        ClientWins = 1,
+        /// <summary>Each row is relayed from the side it changed on; a row changed on both sides keeps the server's values.</summary>
+        eRelayChangesForEachRow = 2
+    }
+}

@@ -1,0 +1,44 @@
+namespace Autodesk.ProcessPower.DataObjects.Synchronization
+{
+    /// <summary>
+    /// The pair of changes behind a conflict (client change / server change). The t-names are the
+    /// change pairs; the ConflictClientPk...ServerPk... names are the same values as the resolvers
+    /// read them.
+    /// </summary>
+    public enum PnPSyncConflictType
+    {
+        PNP_SYNC_CONFLICT_NOT_CONFLICT = 0,
+        /// <summary>modified on both sides</summary>
+        t1 = 1,
+        ConflictClientPkUpdateServerPkUpdate = t1,
+        /// <summary>added on both sides</summary>
+        t2 = 2,
+        ConflictClientPkInsertServerPkInsert = t2,
+        /// <summary>deleted on both sides: nothing to do</summary>
+        t3 = 3,
+        /// <summary>deleted on the client, added or changed on the server</summary>
+        t4 = 4,
+        ConflictClientPkDeleteServerPkUpdate = t4,
+        /// <summary>added or changed on the client, deleted on the server</summary>
+        t5 = 5,
+        ConflictClientPkUpdateServerPkDelete = t5,
+        /// <summary>deleted on the client only</summary>
+        t8 = 8,
+        ConflictClientPkDelServerPkNone = t8,
+        /// <summary>deleted on the server only</summary>
+        t9 = 9,
+        ConflictClientPkNoneServerPkDel = t9,
+        /// <summary>added on the client only</summary>
+        t10 = 10,
+        ConflictClientPkNoneServerPkInsert = t10,
+        /// <summary>added on the server only</summary>
+        t11 = 11,
+        ConflictClientPkInsertServerPkNone = t11,
+        /// <summary>changed on the client only</summary>
+        t12 = 12,
+        ConflictClientPkNoneServerPkUpdate = t12,
+        /// <summary>changed on the server only</summary>
+        t13 = 13,
+        ConflictClientPkUpdateServerPkNone = t13
+    }
+}
