@@ -16,6 +16,11 @@ namespace Autodesk.Storage.Client
         public static readonly int RecommendedResumableMinimumPartSize = 10 * 1024 * 1024;
 
         /// <summary>
+        /// The smallest part size (5 mib) a resumable upload takes; a smaller part size asked for is raised to it.
+        /// </summary>
+        public static readonly int MinimumResumablePartSize = 5 * 1024 * 1024;
+
+        /// <summary>
         /// The name of the retry link for the storage client.
         /// </summary>
         public static readonly string RetryLinkName = "IStorageClient-RetryLink";

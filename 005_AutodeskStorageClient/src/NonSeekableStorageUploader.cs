@@ -1,6 +1,7 @@
 using Autodesk.Extensions;
 using Autodesk.Extensions.Mocking;
 using Autodesk.Extensions.OpenTracing;
+using Autodesk.Extensions.Stream;
 using Autodesk.Storage.Client.Entities;
 using Autodesk.Storage.Client.Internals;
 using Autodesk.Storage.Client.Progress;
@@ -110,26 +111,101 @@ namespace Autodesk.Storage.Client
 
         private async Task<BaseObjectDetails> BufferAndUploadStream(UploadNonSeekableRequest request, IProgress<UploadProgress> progress, IOpenTracingScope tracingScope, CancellationToken ct)
         {
-            // The enumerator yields parts of at most _partSize read from the stream, each buffered in
-            // memory so it can be hashed and resent on a retry.
-            using var parts = _enumeratorFactory.Create(request.ContentStream, progress, _partSize, request.TotalBytes);
-            if (request.TotalBytes < _minimumSingleSize)
+            // [VRS-3158] - Note the user of the concurrent memory stream here. This is
+            // used because we don't know if the stream can be read from multiple threads
+            // for retries and since this is private we know it will NOT have concurrent
+            // reads from multiple threads. Getting this wrong can have a detrimental effect
+            // on network file storage retries.
+            using MemoryStream fill = new ConcurrentMemoryStream();
+            // The enumerator yields chunks of at most _partSize read from the stream; each chunk's
+            // Position must be resettable because it can be copied twice below.
+            IStorageAsyncEnumerator<Stream> parts = _enumeratorFactory.Create(request.ContentStream, null, _partSize, request.TotalBytes);
+            var uploadState = new StorageUploadState { ObjectDetails = request.ObjectCreationData };
+            var nextPartNumber = 1;
+            while (await parts.MoveNextAsync(ct).ConfigureAwait(false))
             {
-                // Small enough for one request: the whole stream is buffered and sent at once.
-                using var fill = new MemoryStream();
-                while (await parts.MoveNextAsync(ct).ConfigureAwait(false))
+                // Accumulate until we reach the part size and then upload it.
+                Stream part = parts.Current;
+                // Chunks are appended to fill until the buffer grows past one part.
+                await part.CopyCancellableAsync(fill, ct: ct).ConfigureAwait(false);
+
+                // If we read part size we know we want to purge up to this point.
+                if (fill.Length > _partSize)
                 {
-                    await parts.Current.CopyToAsync(fill, 81920, ct).ConfigureAwait(false);
+                    // The chunk that overflowed is cut off again, so exactly the earlier bytes go
+                    // up as one part. Example with 5 MiB parts: 4 MiB buffered plus a 2 MiB chunk
+                    // gives 6 MiB; 4 MiB is uploaded and the 2 MiB chunk starts the next buffer.
+                    fill.SetLength(fill.Length - part.Length);
+                    await UploadRemainingAndSetChecksumAsync(request, fill, nextPartNumber, uploadState, ct)
+                        .ConfigureAwait(false);
+                    nextPartNumber++;
+                    // Buffer is emptied and the overflowing chunk re-read from its start, so no
+                    // bytes are lost between parts.
+                    fill.SetLength(0);
+                    part.Position = 0;
+                    await part.CopyCancellableAsync(fill, ct: ct).ConfigureAwait(false);
                 }
 
-                fill.Position = 0;
-                return await _uploader.UploadSingleSeekableStreamAsync(request.ObjectCreationData, fill, ct).ConfigureAwait(false);
+                // Notify progress - we don't have accurate progress information though so we just say what we've uploaded.
+                // +1 is because we don't want to report 100% progress until the end.
+                uploadState.PositionAndSize = new PositionAndSize(uploadState.StartOfNextPart + 1, request.TotalBytes);
+                // Reports StartOfNextPart + 1 rather than bytes read, so progress moves only when
+                // a part has gone up and never reaches TotalBytes before finalization.
+                progress?.Report(_progressWrapper.WrapProgress(uploadState));
             }
 
-            var sessionId = request.SessionId ?? _guid.Create().ToString();
-            return request.Parallel
-                ? await _uploader.UploadSeekablePartsInParallelAsync(request.ObjectCreationData, sessionId, request.TotalBytes, parts, ct).ConfigureAwait(false)
-                : await _uploader.UploadSeekablePartsInSeriesAsync(request.ObjectCreationData, sessionId, request.TotalBytes, parts, ct).ConfigureAwait(false);
+            // We're out of parts, it's time to upload the rest. If we haven't uploaded anything yet, use a single-part upload.
+            if (0 == uploadState.StartOfNextPart)
+            {
+                // No part was uploaded, meaning the whole stream fit in the buffer, so it goes up
+                // in one request from position 0.
+                BaseObjectDetails single = Propagate(await _uploader.UploadAsync(_guid.Create(), uploadState.ObjectDetails.ObjectCreationData,
+                    PartialFile.CreateAt(0, fill, true), request.TotalBytes, progress, ct).ConfigureAwait(false));
+                return Propagate(single);
+            }
+            else
+            {
+                // The last buffered bytes form the final part; finalization then needs that part's
+                // checksum.
+                await UploadRemainingAndSetChecksumAsync(request, fill, nextPartNumber, uploadState, ct).ConfigureAwait(false);
+                return Propagate(await _uploader.FinalizeResumableAsync(uploadState.ObjectDetails, uploadState.FinalPartChecksum,
+                    request.TotalBytes, ct).ConfigureAwait(false));
+            }
+
+            BaseObjectDetails Propagate(BaseObjectDetails o)
+            {
+                // Every returned object must carry the id derived from the creation data; a
+                // mismatch throws rather than returning another object's details.
+                Debug.Assert(o != null, $"{nameof(o)} != null");
+                Check.IsNotNull(o.ObjectId, nameof(o.ObjectId));
+                Check.Assert(o.ObjectId == uploadState.ObjectDetails.ObjectCreationData.GetObjectId(), $"\"{o.ObjectId.MakeFilenameSafe()}\" != \"{uploadState.ObjectDetails.ObjectId.MakeFilenameSafe()}\"");
+                return o;
+            }
+
+            // Record in the state where we are in the file, compute a checksum if needed, queue and upload.
+            Task UploadRemainingAndSetChecksumAsync(UploadNonSeekableRequest request, MemoryStream fill, int nextPartNumber, StorageUploadState uploadState, CancellationToken ct1)
+            {
+                Debug.Assert(null != request, $"{nameof(request)} != null");
+                Debug.Assert(null != fill, $"{nameof(fill)} != null");
+                Debug.Assert(nextPartNumber > 0, $"{nameof(nextPartNumber)} > 0");
+                Debug.Assert(null != uploadState, $"{nameof(uploadState)} != null");
+
+                // Part ranges are computed once, on the first part, from the declared total, and
+                // reused for every later part.
+                if (null == uploadState.PartRanges)
+                {
+                    uploadState.PartRanges = new SortedList<int, PartRange>();
+                    // _minimumSingleSize and _partSize both feed the range computation.
+                    PartialFile.ComputePartRanges(_minimumSingleSize, _partSize, request.TotalBytes, uploadState.PartRanges);
+                }
+
+                Check.IsNotNull(_uploader, nameof(_uploader));
+                Check.IsNotNull(uploadState.PersistedState, nameof(uploadState.PersistedState));
+                Check.IsNotNull(uploadState.ObjectDetails, nameof(uploadState.ObjectDetails));
+
+                return _uploader.PutPartWithChecksumAsync(fill, uploadState.PersistedState, uploadState.ObjectDetails,
+                    uploadState.PartRanges, progress, ct1);
+            }
         }
     }
 }

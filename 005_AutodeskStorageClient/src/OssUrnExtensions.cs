@@ -24,6 +24,15 @@ namespace Autodesk.Storage.Client
         public static bool IsOssUrn(this Urn ossUrn) => ossUrn.NamespaceId.Equals(OssNamespaceId);
 
         /// <summary>
+        /// Gets the OSS object urn ("urn:adsk.objects:os.object:bucket/key") of the object to be created.
+        /// </summary>
+        public static string GetObjectId(this Entities.CommonUploadComponents objectCreationData)
+        {
+            Check.IsNotNull(objectCreationData, nameof(objectCreationData));
+            return $"urn:{OssNamespaceId}:{OssObjectType}:{objectCreationData.BucketKey}/{objectCreationData.ObjectKey}";
+        }
+
+        /// <summary>
         /// Gets the bucket name from an OSS bucket urn.
         /// </summary>
         /// <returns>A string containing the bucket name.</returns>

@@ -182,41 +182,52 @@ namespace Autodesk.Storage.Client
             {
                 // A length equal to the minimum already goes down the resumable path; only files
                 // strictly smaller than it are sent in one request.
-                var singleResponse = await _uploader.UploadSingleSeekableStreamAsync(commonRequest, firstStream, ct).ConfigureAwait(continueOnCapturedContext: false);
+                var singleResponse = await _uploader.UploadSingleAsync(firstStream, commonRequest, uploadInfo.CanStreamWrite, ct).ConfigureAwait(continueOnCapturedContext: false);
                 // Any exception thrown by the caller's progress handler is swallowed, so a faulty
                 // handler cannot turn an upload that has already completed into a failure.
-                try { progress?.Report(new UploadProgress(length, new UploadProgressContext(1, length, length))); } catch { }
+                try { progress?.Report(new UploadProgress(0, new UploadProgressContext(1, length, length))); } catch { }
                 return new SeekableUploadResponse
                 {
-                    ObjectUploaded = singleResponse,
-                    ContentDispositionUploaded = commonRequest.ContentDisposition,
+                    Details = singleResponse.Details,
+                    TotalSize = length,
+                    Duration = watch.Elapsed,
                 };
             }
 
-            var currentPartSize = (int?)_partSize;
+            // Show a message if the minimal size has not been met (override).
+            var currentPartSize = uploadInfo.PartSize;
+            // Three cases: no override uses the configured size; an override below the resumable
+            // minimum is raised to that minimum; any other override is used as given, with only a
+            // message logged.
+            if (currentPartSize == null)
+            {
+                currentPartSize = _partSize;
+            }
+            else if (currentPartSize < Constants.MinimumResumablePartSize)
+            {
+                _logger.LogInformation(Messages.UploadMessage.FileLargerThanPartMessage, length);
+                currentPartSize = Constants.MinimumResumablePartSize;
+            }
+            else
+            {
+                _logger.LogInformation(Messages.UploadMessage.OnlyMinPartSupportedMessage);
+            }
 
             //To simplify reporting we use return a stream with substreams
             var reportTimes = (int)Math.Ceiling(1.0 * length / currentPartSize.Value);
-            // Each part is its own view of the file, opened anew after the first so parts can be
-            // read at once, numbered from 1 and given the full file length as the progress total.
-            var progresses = Enumerable.Range(0, reportTimes).Select(x => WrapProgressStream(progress,
-                _subStreamFactory.WrapToSubset(x == 0 ? firstStream : _file.OpenOverlapped(uploadInfo.Path, FileMode.Open, FileAccess.Read, uploadInfo.SharingAccess),
-                    (long)x * currentPartSize.Value, Math.Min(currentPartSize.Value, length - (long)x * currentPartSize.Value), x != 0),
-                (int)x + 1, length)).ToList();
+            // Each part gets its own wrapper around the same opened file stream, numbered from 1
+            // and given the full file length as the progress total.
+            var progresses = Enumerable.Range(0, reportTimes).Select(x => WrapProgressStream(progress, firstStream, (int)x + 1, length)).ToList();
 
-            try
-            {
-                var sessionId = uploadInfo.SessionId ?? _guid.Create().ToString();
-                using var parts = new DirectAsyncEnumerator<Stream>(progresses);
-                var uploaded = uploadInfo.Parallel
-                    ? await _uploader.UploadSeekablePartsInParallelAsync(commonRequest, sessionId, length, parts, ct).ConfigureAwait(false)
-                    : await _uploader.UploadSeekablePartsInSeriesAsync(commonRequest, sessionId, length, parts, ct).ConfigureAwait(false);
-                return new SeekableUploadResponse { ObjectUploaded = uploaded, ContentDispositionUploaded = commonRequest.ContentDisposition };
-            }
-            finally
-            {
-                progresses.ForEach(x => x.Dispose());
-            }
+            return await _uploader.UploadResumableAsync(
+                _subStreamFactory.GetSubStreams(commonRequest.ObjectCreationData.ObjectKey,
+                    progresses,
+                    currentPartSize.Value,
+                    uploadInfo.BatchSize,
+                    uploadInfo.MaxConcurrency),
+                commonRequest,
+                ct)
+                .ConfigureAwait(false);
         }
 
         /// <summary>

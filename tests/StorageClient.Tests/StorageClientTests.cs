@@ -130,7 +130,7 @@ namespace StorageClient.Tests
                 var uploaded = await _provider.GetRequiredService<ISeekableStorageUploader>().UploadDiskFileAsync(new UploadFileRequest
                 {
                     Path = path,
-                    Parallel = true,
+                    MaxConcurrency = 2,
                     ObjectCreationData = new CommonUploadComponents { BucketKey = _bucket, ObjectKey = "large.bin" },
                 });
 
@@ -148,15 +148,44 @@ namespace StorageClient.Tests
         public async Task NonSeekableStreamGoesUpInPartsAndComesBackWhole()
         {
             var bytes = RandomBytes(Constants.RecommendedResumableMinimumPartSize + 1024);
+            var progress = new Reports();
             var uploaded = await _provider.GetRequiredService<INonSeekableStorageUploader>().UploadAsync(new UploadNonSeekableRequest
             {
                 ContentStream = new ForwardOnlyStream(bytes),
                 TotalBytes = bytes.Length,
                 ObjectCreationData = new CommonUploadRequest { ObjectCreationData = new CommonUploadComponents { BucketKey = _bucket, ObjectKey = "piped.bin" } },
-            });
+            }, progress);
 
+            // 5 MiB, 5 MiB and 1 KiB went up as parts 1 to 3.
+            Assert.Equal(new[] { 1, 2, 3 }, progress.Select(x => x.Context.StreamOrder).Distinct().OrderBy(x => x));
             Assert.Equal(bytes.Length, uploaded.Size);
             Assert.Equal(bytes, await DownloadAsync("piped.bin"));
+        }
+
+        [Fact]
+        public async Task PartSizeBelowTheMinimumIsRaisedToIt()
+        {
+            var bytes = RandomBytes(Constants.RecommendedResumableMinimumPartSize + 2 * 1024 * 1024);
+            var path = Path.GetTempFileName();
+            File.WriteAllBytes(path, bytes);
+            try
+            {
+                var progress = new Reports();
+                await _provider.GetRequiredService<ISeekableStorageUploader>().UploadDiskFileAsync(new UploadFileRequest
+                {
+                    Path = path,
+                    PartSize = 1024 * 1024,
+                    ObjectCreationData = new CommonUploadComponents { BucketKey = _bucket, ObjectKey = "raised.bin" },
+                }, progress);
+
+                // 12 MiB in parts of 5 MiB (not 1 MiB): three parts.
+                Assert.Equal(3, progress.Max(x => x.Context.StreamOrder));
+                Assert.Equal(bytes, await DownloadAsync("raised.bin"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         [Fact]
@@ -237,6 +266,14 @@ namespace StorageClient.Tests
         }
 
         // Reads forward only, like a network or pipe stream.
+        private sealed class Reports : System.Collections.Generic.List<UploadProgress>, IProgress<UploadProgress>
+        {
+            public void Report(UploadProgress value)
+            {
+                lock (this) Add(value);
+            }
+        }
+
         private sealed class ForwardOnlyStream : MemoryStream
         {
             public ForwardOnlyStream(byte[] bytes) : base(bytes) { }

@@ -16,4 +16,9 @@ public class CommonUploadRequest
     /// Gets or sets the content disposition of the object.
     /// </summary>
     public ContentDispositionHeaderValue ContentDisposition { get; set; }
+
+    /// <summary>
+    /// Gets the URN the object gets once stored.
+    /// </summary>
+    public string ObjectId => ObjectCreationData?.GetObjectId();
 }

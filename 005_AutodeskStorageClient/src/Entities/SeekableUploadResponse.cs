@@ -9,5 +9,9 @@ namespace Autodesk.Storage.Client.Entities
     {
         public BaseObjectDetails ObjectUploaded { get; set; }
         public ContentDispositionHeaderValue ContentDispositionUploaded { get; set; }
+        /// <summary>The stored object's details (the same as <see cref="ObjectUploaded"/>).</summary>
+        public BaseObjectDetails Details { get => ObjectUploaded; set => ObjectUploaded = value; }
+        public long TotalSize { get; set; }
+        public System.TimeSpan Duration { get; set; }
     }
 }

@@ -13,5 +13,14 @@ namespace Autodesk.Storage.Client.Entities
         /// open.
         /// </summary>
         public FileShare SharingAccess { get; set; } = FileShare.Read;
+        /// <summary>Part size for a resumable upload; null takes the configured size, a size below
+        /// <see cref="Constants.MinimumResumablePartSize"/> is raised to it.</summary>
+        public int? PartSize { get; set; }
+        /// <summary>Whether the opened file may be sent as it is; if not, a single upload sends a copy made in memory.</summary>
+        public bool CanStreamWrite { get; set; } = true;
+        /// <summary>How many parts are read from the file at a time when parts go up at once (default: MaxConcurrency).</summary>
+        public int? BatchSize { get; set; }
+        /// <summary>Above 1 the parts go up at once; otherwise one after another.</summary>
+        public int? MaxConcurrency { get; set; }
     }
 }

@@ -9,5 +9,10 @@ namespace Autodesk.Storage.Client.Progress
         /// streamOrder tells parts apart so their progress can add up against totalLength.
         /// </summary>
         Stream WrapStreamWithReporting(Stream input, IProgress<UploadProgress> reporter, int streamOrder, long totalLength);
+
+        /// <summary>
+        /// The progress of an upload whose stream length is not known: its PositionAndSize against the whole size.
+        /// </summary>
+        UploadProgress WrapProgress(Internals.StorageUploadState uploadState);
     }
 }

@@ -13,5 +13,9 @@ namespace Autodesk.Storage.Client.Progress
             // choice.
             return new SubStream(stream, offset, length, disposeOriginal);
         }
+
+        /// <inheritdoc />
+        public SubStreamParts GetSubStreams(string objectKey, System.Collections.Generic.IReadOnlyList<Stream> streams, int partSize, int? batchSize, int? maxConcurrency) =>
+            new SubStreamParts(this, objectKey, streams, partSize, batchSize, maxConcurrency);
     }
 }

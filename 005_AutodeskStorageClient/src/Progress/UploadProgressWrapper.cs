@@ -36,6 +36,14 @@ namespace Autodesk.Storage.Client.Progress
         }
 
         /// <inheritdoc />
+        public UploadProgress WrapProgress(Internals.StorageUploadState uploadState)
+        {
+            Check.IsNotNull(uploadState, nameof(uploadState));
+            var size = uploadState.PositionAndSize.Size;
+            return new UploadProgress(uploadState.PositionAndSize.Position, new UploadProgressContext(1, size, size));
+        }
+
+        /// <inheritdoc />
         public Stream WrapStreamWithReporting(Stream input, IProgress<UploadProgress> reporter, int streamOrder, long totalLength)
         {
             // Without a reporter the input is returned unwrapped, and no progress work is done.
