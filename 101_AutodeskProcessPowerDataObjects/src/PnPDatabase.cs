@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// rows are kept in memory; edits stay pending until AcceptChanges, which writes the accepted
     /// content through the link's engine, or RejectChanges, which rolls them back.
     /// </summary>
-    public class PnPDatabase : IDisposable
+    public partial class PnPDatabase : IDisposable
     {
         public const string PnPID = "PnPID";
         public const string PnPBase = "PnPBase";

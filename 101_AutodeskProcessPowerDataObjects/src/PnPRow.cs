@@ -56,7 +56,7 @@ namespace Autodesk.ProcessPower.DataObjects
         {
             get
             {
-                object value = m_dataRow[ColumnIndex(columnName)];
+                object value = IsGone ? m_deletedValues[ColumnIndex(columnName)] : m_dataRow[ColumnIndex(columnName)];
                 return value == DBNull.Value ? null : value;
             }
             set
@@ -72,7 +72,15 @@ namespace Autodesk.ProcessPower.DataObjects
 
         public bool IsNull(string columnName)
         {
-            return m_dataRow.IsNull(ColumnIndex(columnName));
+            return IsGone ? m_deletedValues[ColumnIndex(columnName)] == DBNull.Value : m_dataRow.IsNull(ColumnIndex(columnName));
+        }
+
+        // A deleted row still tells what it held when it was deleted.
+        private object[] m_deletedValues;
+
+        private bool IsGone
+        {
+            get { return m_deletedValues != null && (m_dataRow.RowState == DataRowState.Deleted || m_dataRow.RowState == DataRowState.Detached); }
         }
 
         private bool m_editing;
@@ -105,6 +113,7 @@ namespace Autodesk.ProcessPower.DataObjects
             if (m_dataRow.RowState == DataRowState.Deleted || m_dataRow.RowState == DataRowState.Detached)
                 return;
             m_table.Database.OnRowDeleting(this);
+            m_deletedValues = m_dataRow.ItemArray;
             m_dataRow.Delete();
         }
 

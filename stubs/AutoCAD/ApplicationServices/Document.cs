@@ -44,6 +44,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Editor Editor { get; }
         public string Name { get; internal set; }
         public bool IsReadOnly => false;
+        /// <summary>The host's native document: a block of native memory of its own per document.</summary>
+        public IntPtr UnmanagedObject { get; } = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+        /// <summary>Opens a read-only document for writing; the stand-in's documents are always writable.</summary>
+        public void UpgradeDocOpen() { }
         public bool IsActive => Application.DocumentManager.MdiActiveDocument == this;
         public Hashtable UserData { get; } = new Hashtable();
         public DatabaseServices.TransactionManager TransactionManager => Database.TransactionManager;

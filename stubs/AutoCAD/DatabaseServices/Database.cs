@@ -44,6 +44,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId NamedObjectsDictionaryId { get; private set; }
         public ObjectId TableStyleDictionaryId { get; private set; }
         public ObjectId CurrentSpaceId { get; set; }
+        /// <summary>True while model space is shown in tiled viewports; false in a layout (paper space).</summary>
+        public bool TileMode { get; set; } = true;
+        /// <summary>The paper space user coordinate system: origin and axes.</summary>
+        public Geometry.Point3d Pucsorg { get; set; } = Geometry.Point3d.Origin;
+        public Geometry.Vector3d Pucsxdir { get; set; } = Geometry.Vector3d.XAxis;
+        public Geometry.Vector3d Pucsydir { get; set; } = Geometry.Vector3d.YAxis;
         public ObjectId Clayer { get; set; }
         public ObjectId Textstyle { get; set; }
         public ObjectId Tablestyle { get; set; }

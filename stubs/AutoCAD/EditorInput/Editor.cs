@@ -17,6 +17,8 @@ namespace Autodesk.AutoCAD.EditorInput
         public Document Document { get; }
         public bool IsQuiescent => string.IsNullOrEmpty(Document.CommandInProgress);
         public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
+        /// <summary>The viewport entity of the current layout viewport; null while model space is tiled.</summary>
+        public DatabaseServices.ObjectId CurrentViewportObjectId { get; set; }
 
         public void WriteMessage(string message, params object[] parameter)
         {

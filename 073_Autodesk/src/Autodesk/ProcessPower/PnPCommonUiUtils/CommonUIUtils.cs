@@ -13,7 +13,7 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
     /// <summary>
     /// Implements the CommonUIUtils class.
     /// </summary>
-    public class CommonUIUtils
+    public partial class CommonUIUtils
     {
         /// <summary>
         /// Returned by TransWCS2UCS when a point transform or the viewport lookup fails, so callers

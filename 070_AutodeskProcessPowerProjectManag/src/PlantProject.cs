@@ -1,0 +1,173 @@
+using System.Xml;
+
+namespace Autodesk.ProcessPower.ProjectManager
+{
+  /// <summary>
+  /// A plant project: a folder whose Project.xml names the project and lists its parts, each
+  /// with the factory type that makes it, its settings file and its cache database (paths
+  /// relative to the project folder):
+  /// &lt;PlantProject Name="" Description=""&gt;&lt;ProjectPart Name="PnId" Factory="type, assembly" File="PnId\ProcessPower.xml" DataCache="PnId\ProcessPower.dcf" DrawingFolder="PnId\Drawings" /&gt;&lt;/PlantProject&gt;
+  /// </summary>
+  public class PlantProject
+  {
+    public const string ProjectFileName = "Project.xml";
+
+    private static readonly List<PlantProject> s_openProjects = new List<PlantProject>();
+    private readonly Dictionary<string, Project> m_parts = new Dictionary<string, Project>(StringComparer.OrdinalIgnoreCase);
+    private readonly XmlDocument m_document = new XmlDocument();
+
+    public event DownloadProgressEventHandler ShowDownloadProgress;
+    public event DownloadProgressEventHandler HideDownloadProgress;
+
+    private PlantProject(string projectFolderPath)
+    {
+      ProjectFolderPath = projectFolderPath;
+    }
+
+    public string ProjectFolderPath { get; private set; }
+
+    /// <summary>The plant projects loaded and not closed.</summary>
+    public static IList<PlantProject> OpenProjects
+    {
+      get { return s_openProjects.AsReadOnly(); }
+    }
+
+    public string Name
+    {
+      get { return m_document.DocumentElement.GetAttribute("Name"); }
+    }
+
+    public string Description
+    {
+      get { return m_document.DocumentElement.GetAttribute("Description"); }
+    }
+
+    /// <summary>The document service the project's files are kept under; null for a project kept only in its folder.</summary>
+    public DocumentServer DocumentService { get; set; }
+
+    public IDictionary<string, Project> ProjectParts
+    {
+      get { return m_parts; }
+    }
+
+    /// <summary>The part of that name, or null.</summary>
+    public Project ProjectPart(string partName)
+    {
+      Project part;
+      return m_parts.TryGetValue(partName, out part) ? part : null;
+    }
+
+    /// <summary>Makes an empty plant project in the folder (its Project.xml, no parts yet).</summary>
+    public static PlantProject CreateProject(string projectFolderPath, string name, string description)
+    {
+      Directory.CreateDirectory(projectFolderPath);
+      PlantProject project = new PlantProject(projectFolderPath);
+      XmlElement root = project.m_document.CreateElement("PlantProject");
+      root.SetAttribute("Name", name);
+      root.SetAttribute("Description", description ?? string.Empty);
+      project.m_document.AppendChild(root);
+      project.Save();
+      return project;
+    }
+
+    /// <summary>
+    /// Makes a new part through its factory, in the part's own folder under the project folder,
+    /// and lists it in Project.xml. Null when the factory cannot make it.
+    /// </summary>
+    public Project CreateProjectPart(string partName, PnPProjectPartFactory factory, CreateProjectSettings settings)
+    {
+      settings.Owner = this;
+      Project part = factory.CreateProject(settings);
+      if (null == part)
+      {
+        return null;
+      }
+      part.PartName = partName;
+      part.Save();
+      XmlElement element = m_document.CreateElement("ProjectPart");
+      element.SetAttribute("Name", partName);
+      element.SetAttribute("Factory", factory.GetType().AssemblyQualifiedName);
+      element.SetAttribute("File", RelativePath(part.ProjectXmlFile));
+      element.SetAttribute("DataCache", RelativePath(part.DataCacheFile));
+      element.SetAttribute("DrawingFolder", RelativePath(part.ProjectDwgDirectory));
+      m_document.DocumentElement.AppendChild(element);
+      m_parts[partName] = part;
+      Save();
+      return part;
+    }
+
+    /// <summary>
+    /// Opens the plant project whose Project.xml is given, each part through its factory. With
+    /// bLoadParts false only the project's own settings are read.
+    /// </summary>
+    public static PlantProject LoadProject(string projectXmlPath, bool bLoadParts)
+    {
+      string folder = Path.GetDirectoryName(Path.GetFullPath(projectXmlPath));
+      PlantProject project = new PlantProject(folder);
+      project.m_document.Load(projectXmlPath);
+      if (!bLoadParts)
+      {
+        return project;
+      }
+      foreach (XmlElement element in project.m_document.DocumentElement.GetElementsByTagName("ProjectPart"))
+      {
+        Type factoryType = Type.GetType(element.GetAttribute("Factory"), true);
+        PnPProjectPartFactory factory = (PnPProjectPartFactory)Activator.CreateInstance(factoryType);
+        Project part = factory.CreateInstance();
+        part.OwnerPlantProject = project;
+        part.PartName = element.GetAttribute("Name");
+        part.ProjectDwgDirectory = Path.Combine(folder, element.GetAttribute("DrawingFolder"));
+        if (!part.Open(Path.Combine(folder, element.GetAttribute("File")), Path.Combine(folder, element.GetAttribute("DataCache"))))
+        {
+          throw new InvalidOperationException("The project part " + part.PartName + " could not be opened.");
+        }
+        project.m_parts[part.PartName] = part;
+      }
+      s_openProjects.Add(project);
+      return project;
+    }
+
+    public void Save()
+    {
+      m_document.Save(Path.Combine(ProjectFolderPath, ProjectFileName));
+    }
+
+    public void Close()
+    {
+      foreach (Project part in m_parts.Values)
+      {
+        part.Close();
+      }
+      s_openProjects.Remove(this);
+    }
+
+    public void FireShowDownloadProgress(DownloadProgressEventArgs e)
+    {
+      DownloadProgressEventHandler handler = ShowDownloadProgress;
+      if (null != handler)
+      {
+        handler(this, e);
+      }
+    }
+
+    public void FireHideDownloadProgress(DownloadProgressEventArgs e)
+    {
+      DownloadProgressEventHandler handler = HideDownloadProgress;
+      if (null != handler)
+      {
+        handler(this, e);
+      }
+    }
+
+    private string RelativePath(string path)
+    {
+      if (string.IsNullOrEmpty(path))
+      {
+        return string.Empty;
+      }
+      string full = Path.GetFullPath(path);
+      string folder = Path.GetFullPath(ProjectFolderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+      return full.StartsWith(folder, StringComparison.OrdinalIgnoreCase) ? full.Substring(folder.Length) : full;
+    }
+  }
+}

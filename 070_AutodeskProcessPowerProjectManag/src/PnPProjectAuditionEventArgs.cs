@@ -1,0 +1,93 @@
+using DataLinkManager = Autodesk.ProcessPower.DataLinks;
+
+namespace Autodesk.ProcessPower.ProjectManager
+{
+  public enum PnPAuditObjectType
+  {
+    eCustom,
+    eProjectDrawing,
+    eDrawing,
+    eTagRegistry,
+    eTag,
+    eAcquisition
+  }
+
+  public enum PnPAuditState
+  {
+    None,
+    Processing,
+    Processed,
+    FixedErrors,
+    NotFixed,
+    Failed
+  }
+
+  public enum DrawingAuditStatus
+  {
+    eDrawingNotFound,
+    eDrawingNotConsistent,
+    eDrawingNotFoundInProjectXml,
+    eDrawingInvalidParent,
+    eDrawingCheckedOutByOther,
+    eDrawingCheckingOut,
+    eDrawingCheckOutFailed,
+    eDrawingCheckingIn,
+    eDrawingCheckInFailed
+  }
+
+  /// <summary>One step of a project audit, as reported to the audit's listeners; a listener sets Cancel to stop the audit.</summary>
+  public class PnPProjectAuditionEventArgs : EventArgs
+  {
+    public PnPAuditObjectType ObjectType { get; set; }
+
+    public string Name { get; set; }
+
+    public object CustomObjectValue { get; set; }
+
+    public PnPAuditState State { get; set; }
+
+    public DrawingAuditStatus DrawingStatus { get; set; }
+
+    public DataLinkManager.AuditionEventArgs DataLinkManagerArgs { get; set; }
+
+    public int RowsCount { get; set; }
+
+    public bool Cancel { get; set; }
+  }
+
+  public delegate void PnPProjectAuditionEventHandler(object sender, PnPProjectAuditionEventArgs e);
+
+  /// <summary>An error a project met while working, with the exception behind it.</summary>
+  public class ProjectErrorOccurredEventArgs : EventArgs
+  {
+    public ProjectErrorOccurredEventArgs(Project project, string message, Exception exception)
+    {
+      Project = project;
+      Message = message;
+      Exception = exception;
+    }
+
+    public Project Project { get; private set; }
+
+    public string Message { get; private set; }
+
+    public Exception Exception { get; private set; }
+  }
+
+  public delegate void ProjectErrorOccurredEventHandler(object sender, ProjectErrorOccurredEventArgs e);
+
+  /// <summary>A file transfer with the document service that a progress display follows.</summary>
+  public class DownloadProgressEventArgs : EventArgs
+  {
+  }
+
+  public class CheckoutProgressEventArgs : DownloadProgressEventArgs
+  {
+  }
+
+  public class CheckinProgressEventArgs : DownloadProgressEventArgs
+  {
+  }
+
+  public delegate void DownloadProgressEventHandler(object sender, DownloadProgressEventArgs e);
+}

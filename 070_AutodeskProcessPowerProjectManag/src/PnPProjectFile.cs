@@ -1,0 +1,35 @@
+namespace Autodesk.ProcessPower.ProjectManager
+{
+  /// <summary>An item of a project (a file or folder), known by its guid.</summary>
+  public class PnPProjectItem
+  {
+    public string Name { get; set; }
+
+    public string Guid { get; set; }
+  }
+
+  /// <summary>A file of the project, kept relative to the project's drawing folder.</summary>
+  public class PnPProjectFile : PnPProjectItem
+  {
+    public string RelativeFileName { get; set; }
+  }
+
+  /// <summary>A drawing of a project part, a row of the part's drawings table.</summary>
+  public class PnPProjectDrawing : PnPProjectFile
+  {
+  }
+
+  /// <summary>A project file that a drawing refers to (an external reference), handed on with a checkin.</summary>
+  public class ProjectFileAssociation
+  {
+    public ProjectFileAssociation(PnPProjectFile file, string referenceName)
+    {
+      File = file;
+      ReferenceName = referenceName;
+    }
+
+    public PnPProjectFile File { get; private set; }
+
+    public string ReferenceName { get; private set; }
+  }
+}

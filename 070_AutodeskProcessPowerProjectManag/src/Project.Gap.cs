@@ -1,0 +1,302 @@
+#region Namespaces
+
+using System.Collections.Specialized;
+using System.Xml;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.ProcessPower.DataLinks;
+using PnPDataObj = Autodesk.ProcessPower.DataObjects;
+
+#endregion
+
+namespace Autodesk.ProcessPower.ProjectManager
+{
+  /// <summary>
+  /// The rest of a project part: its settings XML (the document itself, kept in ProjectXmlFile),
+  /// its folders, its cache database reached through the data links manager, its drawings (the
+  /// rows of the drawings table) and its events.
+  /// </summary>
+  public abstract partial class Project
+  {
+    public enum CompressAuditError
+    {
+      eOk,
+      eOutstandingChanges,
+      eCannotOpenInExclusiveMode,
+      eAuditFailed,
+      eCancelled
+    }
+
+    public const string DRAWINGSTABLE = DataLinksManager.DrawingsTable;
+    public const string DWGGUIDPROP = DataLinksManager.DrawingGuidColumn;
+    public const string DWGPARENTGUIDPROP = "PnPParentGuid";
+    public const string DWGNAMECOLUMN = DataLinksManager.DrawingNameColumn;
+    public const string DWGENTRYTYPE = "PnPType";
+    public const string DWGRELATIVEPATHCOLUMN = "PnPRelativePath";
+    public const string DWGAUTOGENTABLENAME = "PnPAutoGenProperties";
+    public const string DWGAUTOGENPROPIDXNAME = "PnPAutoGenPropertiesDrawingIndex";
+    public const string DWGAUTOGENPROPDISPCOLUMN = "DisplayFormat";
+    public const string DWGAUTOGENPROPLASTUSEDCOLUMN = "LastUsed";
+    public const string DWGAUTOGENPROPINCCOLUMN = "Increment";
+    public const string ACQUISITIONCOLUMN = "PnPAcquisition";
+
+    private static PnPProjectAuditionEventHandler s_auditEventHandler;
+    private string m_auditTagRegistry = string.Empty;
+    private string m_auditDrawingName = string.Empty;
+    private int m_auditRowCount;
+    private DataLinksManager m_dataLinksManager;
+    private PnPDataObj.PnPDatabaseMode m_mode = PnPDataObj.PnPDatabaseMode.ReadWrite;
+
+    public event ProjectErrorOccurredEventHandler ErrorOccurred;
+
+    /// <summary>The plant project that holds this part.</summary>
+    public PlantProject OwnerPlantProject { get; set; }
+
+    /// <summary>The part's name in its plant project ("PnId", "Piping", ...).</summary>
+    public string PartName { get; set; }
+
+    /// <summary>The part's settings file.</summary>
+    public string ProjectXmlFile { get; set; }
+
+    public string ProjectDirectory { get; set; }
+
+    public string ProjectDwgDirectory { get; set; }
+
+    /// <summary>The part's cache database file.</summary>
+    public string DataCacheFile { get; set; }
+
+    public string ProjectName
+    {
+      get { return GetRootAttribute("Name"); }
+      set { SetRootAttribute("Name", value); }
+    }
+
+    public string ProjectDescription
+    {
+      get { return GetRootAttribute("Description"); }
+      set { SetRootAttribute("Description", value); }
+    }
+
+    public DataLinksManager DataLinksManager
+    {
+      get { return m_dataLinksManager; }
+    }
+
+    public PnPDataObj.PnPDatabase CacheDatabase
+    {
+      get { return null == m_dataLinksManager ? null : m_dataLinksManager.GetPnPDatabase(); }
+    }
+
+    /// <summary>How the part holds its cache database.</summary>
+    public PnPDataObj.PnPDatabaseMode Mode
+    {
+      get { return m_mode; }
+      set
+      {
+        if (value == PnPDataObj.PnPDatabaseMode.ReadWriteExclusive && null != this.CacheDatabase && !this.CacheDatabase.IsOpen)
+        {
+          throw new InvalidOperationException("The project database is closed.");
+        }
+        m_mode = value;
+      }
+    }
+
+    public virtual void InitializeWithDataLinksManager(DataLinksManager dlm)
+    {
+      m_dataLinksManager = dlm;
+    }
+
+    /// <summary>Reads the part's settings file as this document.</summary>
+    public virtual bool InitializeNewContent(string projectXmlFile)
+    {
+      this.Load(projectXmlFile);
+      this.ProjectXmlFile = projectXmlFile;
+      return true;
+    }
+
+    /// <summary>
+    /// Opens an existing part: its settings file and its cache database in the part's folder.
+    /// </summary>
+    public virtual bool Open(string projectXmlFile, string dataCacheFile)
+    {
+      if (!InitializeNewContent(projectXmlFile))
+      {
+        return false;
+      }
+      this.ProjectDirectory = Path.GetDirectoryName(Path.GetFullPath(projectXmlFile));
+      if (string.IsNullOrEmpty(this.ProjectDwgDirectory))
+      {
+        this.ProjectDwgDirectory = this.ProjectDirectory;
+      }
+      this.DataCacheFile = dataCacheFile;
+      InitializeWithDataLinksManager(new DataLinksManager(PnPDataObj.PnPDatabase.Open(dataCacheFile)));
+      return LoadContent(true);
+    }
+
+    /// <summary>Parts read their own sections of the settings here.</summary>
+    protected virtual bool LoadContent(bool bFullload)
+    {
+      return true;
+    }
+
+    /// <summary>Writes the settings back to the part's settings file.</summary>
+    public virtual bool Save()
+    {
+      if (string.IsNullOrEmpty(this.ProjectXmlFile))
+      {
+        return false;
+      }
+      base.Save(this.ProjectXmlFile);
+      return true;
+    }
+
+    public virtual void Close()
+    {
+      PnPDataObj.PnPDatabase db = this.CacheDatabase;
+      if (null != db)
+      {
+        db.Close();
+      }
+    }
+
+    /// <summary>
+    /// What every new part shares: the cache database made where the link points (a copy of the
+    /// template's, else one holding the drawings and links tables) and the data links manager on it.
+    /// </summary>
+    public static void CreateCommonProject(string projectFolder, Project project, PnPDataObj.PnPDatabaseLink link, Project template)
+    {
+      if (null == project.ProjectDirectory)
+      {
+        project.ProjectDirectory = projectFolder;
+      }
+      PnPDataObj.PnPDatabase db;
+      if (null != template && null != template.CacheDatabase)
+      {
+        db = PnPDataObj.PnPDatabase.CreateCopy(link, template.CacheDatabase);
+      }
+      else
+      {
+        db = PnPDataObj.PnPDatabase.Create(link);
+      }
+      PnPDataObj.PnPTable baseTable = db.Tables[PnPDataObj.PnPDatabase.PnPBase];
+      if (!db.Tables.Contains(DRAWINGSTABLE))
+      {
+        PnPDataObj.PnPTable drawings = new PnPDataObj.PnPTable(DRAWINGSTABLE, baseTable, false);
+        drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGNAMECOLUMN, typeof(string), 255));
+        drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGGUIDPROP, typeof(string), 255));
+        drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGPARENTGUIDPROP, typeof(string), 255));
+        drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGENTRYTYPE, typeof(string), 255));
+        drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGRELATIVEPATHCOLUMN, typeof(string), 255));
+        db.Tables.Add(drawings);
+      }
+      if (!db.Tables.Contains(DataLinksManager.LinksTable))
+      {
+        PnPDataObj.PnPTable links = new PnPDataObj.PnPTable(DataLinksManager.LinksTable, baseTable, false);
+        links.Columns.Add(new PnPDataObj.PnPColumn(DataLinksManager.DrawingIdColumn, typeof(int), -1));
+        links.Columns.Add(new PnPDataObj.PnPColumn(DataLinksManager.RowIdColumn, typeof(int), -1));
+        links.Columns.Add(new PnPDataObj.PnPColumn(DataLinksManager.HandleColumn, typeof(string), 64));
+        db.Tables.Add(links);
+      }
+      db.AcceptSchemaChanges();
+      project.InitializeWithDataLinksManager(new DataLinksManager(db));
+    }
+
+    /// <summary>The part's drawings, as its drawings table lists them.</summary>
+    public List<PnPProjectDrawing> GetPnPDrawingFiles()
+    {
+      List<PnPProjectDrawing> drawings = new List<PnPProjectDrawing>();
+      PnPDataObj.PnPDatabase db = this.CacheDatabase;
+      if (null == db || !db.Tables.Contains(DRAWINGSTABLE))
+      {
+        return drawings;
+      }
+      foreach (PnPDataObj.PnPRow row in db.Tables[DRAWINGSTABLE].Select())
+      {
+        PnPProjectDrawing dwg = new PnPProjectDrawing();
+        dwg.Name = row.IsNull(DWGNAMECOLUMN) ? string.Empty : Convert.ToString(row[DWGNAMECOLUMN]);
+        dwg.Guid = row.IsNull(DWGGUIDPROP) ? string.Empty : Convert.ToString(row[DWGGUIDPROP]);
+        dwg.RelativeFileName = row.IsNull(DWGRELATIVEPATHCOLUMN) ? dwg.Name : Convert.ToString(row[DWGRELATIVEPATHCOLUMN]);
+        drawings.Add(dwg);
+      }
+      return drawings;
+    }
+
+    /// <summary>Where the project file lies on this machine: under the part's drawing folder.</summary>
+    public string GetLocalResolvedFilePath(PnPProjectFile file)
+    {
+      string folder = string.IsNullOrEmpty(this.ProjectDwgDirectory) ? this.ProjectDirectory : this.ProjectDwgDirectory;
+      return Path.Combine(folder ?? string.Empty, file.RelativeFileName ?? file.Name);
+    }
+
+    /// <summary>
+    /// The project files the drawing refers to (its external references), handed on with a
+    /// checkin. Parts that keep references override this; a plain part's drawings refer to none.
+    /// </summary>
+    public virtual List<ProjectFileAssociation> GetAssociations(PnPProjectDrawing dwg, Database db)
+    {
+      return new List<ProjectFileAssociation>();
+    }
+
+    protected void FireErrorOccurred(ProjectErrorOccurredEventArgs e)
+    {
+      ProjectErrorOccurredEventHandler handler = this.ErrorOccurred;
+      if (null != handler)
+      {
+        handler(this, e);
+      }
+    }
+
+    /// <summary>
+    /// Puts the settings' autogenerated properties (AutoGenProperty elements: Name, Description,
+    /// DisplayFormat, Increment) into the autogen table, as the project's own rows (no drawing).
+    /// </summary>
+    protected virtual void ConveyAutogenPropertiesToDb()
+    {
+      PnPDataObj.PnPDatabase cacheDb = this.CacheDatabase;
+      PnPDataObj.PnPTable table = cacheDb.Tables[Project.DWGAUTOGENTABLENAME];
+      PnPDataObj.PnPRowIdArray rows = new PnPDataObj.PnPRowIdArray();
+      foreach (XmlElement element in this.GetElementsByTagName("AutoGenProperty"))
+      {
+        PnPDataObj.PnPRow row = table.NewRow();
+        row["PnPDrawingGuid"] = string.Empty;
+        row["Name"] = element.GetAttribute("Name");
+        row["Description"] = element.GetAttribute("Description");
+        row[DWGAUTOGENPROPDISPCOLUMN] = element.GetAttribute(DWGAUTOGENPROPDISPCOLUMN);
+        row[DWGAUTOGENPROPLASTUSEDCOLUMN] = 0;
+        int increment;
+        row[DWGAUTOGENPROPINCCOLUMN] = int.TryParse(element.GetAttribute(DWGAUTOGENPROPINCCOLUMN), out increment) ? increment : 1;
+        table.Rows.Add(row);
+        rows.AddLast(row.RowId);
+      }
+      if (rows.Count > 0)
+      {
+        cacheDb.AcceptChanges(rows);
+      }
+    }
+
+    /// <summary>The autogen rows of one drawing.</summary>
+    public PnPDataObj.PnPRow[] SelectAutogenRows(string sGuid)
+    {
+      PnPDataObj.PnPDatabase cacheDb = this.CacheDatabase;
+      if (!cacheDb.Tables.Contains(Project.DWGAUTOGENTABLENAME))
+      {
+        return new PnPDataObj.PnPRow[0];
+      }
+      return cacheDb.Tables[Project.DWGAUTOGENTABLENAME].Select(
+        string.Format("PnPDrawingGuid = {0}", PnPDataObj.PnPDatabase.ToSQLLiteral(sGuid)));
+    }
+
+    private string GetRootAttribute(string name)
+    {
+      return null == this.DocumentElement ? string.Empty : this.DocumentElement.GetAttribute(name);
+    }
+
+    private void SetRootAttribute(string name, string value)
+    {
+      if (null == this.DocumentElement)
+      {
+        this.AppendChild(this.CreateElement("ProjectPart"));
+      }
+      this.DocumentElement.SetAttribute(name, value ?? string.Empty);
+    }
+  }
+}

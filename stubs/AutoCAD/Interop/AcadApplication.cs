@@ -1,0 +1,8 @@
+// Stands in for the host's COM automation interface of the application (Autodesk.AutoCAD.Interop.AcadApplication).
+// No member is called yet; callers add the ones they use.
+namespace Autodesk.AutoCAD.Interop
+{
+  public interface AcadApplication
+  {
+  }
+}
