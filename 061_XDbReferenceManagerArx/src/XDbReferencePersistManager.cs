@@ -14,7 +14,6 @@ using Autodesk.ProcessPower;
 using Autodesk.ProcessPower.Common;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.DataObjects;
-using Autodesk.ProcessPower.PnPDataLinks;
 using Autodesk.ProcessPower.PlantInstance;
 
 namespace XDbReferenceManagerArx

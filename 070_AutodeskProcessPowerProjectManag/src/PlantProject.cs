@@ -13,7 +13,7 @@ namespace Autodesk.ProcessPower.ProjectManager
     public const string ProjectFileName = "Project.xml";
 
     private static readonly List<PlantProject> s_openProjects = new List<PlantProject>();
-    private readonly Dictionary<string, Project> m_parts = new Dictionary<string, Project>(StringComparer.OrdinalIgnoreCase);
+    private readonly ProjectPartCollection m_parts = new ProjectPartCollection();
     private readonly XmlDocument m_document = new XmlDocument();
 
     public event DownloadProgressEventHandler ShowDownloadProgress;
@@ -45,7 +45,7 @@ namespace Autodesk.ProcessPower.ProjectManager
     /// <summary>The document service the project's files are kept under; null for a project kept only in its folder.</summary>
     public DocumentServer DocumentService { get; set; }
 
-    public IDictionary<string, Project> ProjectParts
+    public ProjectPartCollection ProjectParts
     {
       get { return m_parts; }
     }
@@ -53,8 +53,7 @@ namespace Autodesk.ProcessPower.ProjectManager
     /// <summary>The part of that name, or null.</summary>
     public Project ProjectPart(string partName)
     {
-      Project part;
-      return m_parts.TryGetValue(partName, out part) ? part : null;
+      return m_parts[partName];
     }
 
     /// <summary>Makes an empty plant project in the folder (its Project.xml, no parts yet).</summary>
@@ -134,7 +133,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     public void Close()
     {
-      foreach (Project part in m_parts.Values)
+      foreach (Project part in m_parts)
       {
         part.Close();
       }

@@ -39,11 +39,11 @@ namespace Autodesk.ProcessPower.ProjectManager
     {
       foreach (PlantProject plant in PlantProject.OpenProjects)
       {
-        foreach (KeyValuePair<string, Project> part in plant.ProjectParts)
+        foreach (Project part in plant.ProjectParts)
         {
-          if (null != part.Value.DataLinksManager && part.Value.DataLinksManager.GetDrawingId(doc.Database) > 0)
+          if (null != part.DataLinksManager && part.DataLinksManager.GetDrawingId(doc.Database) > 0)
           {
-            return part.Key;
+            return plant.ProjectParts.ProjectPartName(part);
           }
         }
       }

@@ -27,6 +27,7 @@ namespace Autodesk.ProcessPower.DataObjects
         private Dictionary<string, KeyValuePair<string, string>> m_tableAttributes = new Dictionary<string, KeyValuePair<string, string>>(StringComparer.OrdinalIgnoreCase);
         // column name -> attribute name -> value
         private Dictionary<string, Dictionary<string, string>> m_columnAttributes = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
+        private StringCollection m_runtimeExtensions = new StringCollection();
 
         /// <summary>
         /// A root table: it has no base table and starts with the system columns.
@@ -55,6 +56,18 @@ namespace Autodesk.ProcessPower.DataObjects
             m_isAbstract = isAbstract;
             m_columns = new PnPColumns(this);
             m_rows = new PnPRows(this);
+        }
+
+        /// <summary>The names of the XDb extension references attached to the table in this session.</summary>
+        public StringCollection RuntimeExtensions
+        {
+            get { return m_runtimeExtensions; }
+        }
+
+        public void AddRuntimeExtension(string referenceName)
+        {
+            if (!m_runtimeExtensions.Contains(referenceName))
+                m_runtimeExtensions.Add(referenceName);
         }
 
         public string Name

@@ -8,6 +8,7 @@ using System.Linq;
 
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.AutoCAD.Runtime;
+using Exception = System.Exception;
 
 namespace Autodesk.ProcessPower.Ortho
 {

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Autodesk.AutoCAD.Windows;
 using Application = System.Windows.Application;
+using Window = System.Windows.Window;
 
 namespace Autodesk.ProcessPower.PnP3dOrthoUtilMgd
 {

@@ -86,5 +86,8 @@ namespace Autodesk.AutoCAD.Windows
     {
         public IntPtr Handle => IntPtr.Zero;
         public string Text { get; set; } = "Host";
+
+        /// <summary>The host's application icon.</summary>
+        public System.Drawing.Icon GetIcon() => Visuals.ApplicationIcon;
     }
 }

@@ -42,6 +42,24 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId TextStyleTableId { get; private set; }
         public ObjectId LinetypeTableId { get; private set; }
         public ObjectId NamedObjectsDictionaryId { get; private set; }
+
+        /// <summary>The dimension style table, made with its "Standard" style when first asked for.</summary>
+        public ObjectId DimStyleTableId
+        {
+            get
+            {
+                DimStyleTable table = Objects.OfType<DimStyleTable>().FirstOrDefault();
+                if (table == null)
+                {
+                    table = new DimStyleTable();
+                    AddDBObject(table, ObjectId.Null);
+                    var standard = new DimStyleTableRecord { Name = "Standard" };
+                    AddDBObject(standard, table.ObjectId);
+                    table.AddRecord(standard);
+                }
+                return table.ObjectId;
+            }
+        }
         public ObjectId TableStyleDictionaryId { get; private set; }
         public ObjectId CurrentSpaceId { get; set; }
         /// <summary>True while model space is shown in tiled viewports; false in a layout (paper space).</summary>
@@ -191,6 +209,33 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void CloseInput(bool closeFile) { }
 
+        /// <summary>
+        /// Adds the linetypes named (or all, for "*") from a linetype file ("*NAME,description" lines), looked for
+        /// as given, then in the host's folder.
+        /// </summary>
+        public void LoadLineTypeFile(string lineTypeName, string fileName)
+        {
+            string path = System.IO.File.Exists(fileName) ? fileName : System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
+            if (!System.IO.File.Exists(path))
+                throw new Runtime.Exception(ErrorStatus.FileNotFound, fileName);
+            var table = (LinetypeTable)LinetypeTableId.Object;
+            bool found = false;
+            foreach (string line in System.IO.File.ReadAllLines(path).Where(l => l.StartsWith("*")))
+            {
+                string[] fields = line.Substring(1).Split(new[] { ',' }, 2);
+                if (lineTypeName != "*" && !string.Equals(fields[0].Trim(), lineTypeName, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                found = true;
+                if (table.Has(fields[0].Trim()))
+                    continue;
+                var record = new LinetypeTableRecord { Name = fields[0].Trim(), AsciiDescription = fields.Length > 1 ? fields[1].Trim() : string.Empty };
+                AddDBObject(record, LinetypeTableId);
+                table.AddRecord(record);
+            }
+            if (!found)
+                throw new Runtime.Exception(ErrorStatus.KeyNotFound, lineTypeName);
+        }
+
         public void SaveAs(string fileName, DwgVersion version)
         {
             DrawingFile.Write(this, fileName);
@@ -214,6 +259,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public static HostApplicationServices Current { get; set; } = new HostApplicationServices();
 
         public string Product => "CAD host stand-in";
+
+        /// <summary>The user's roaming settings folder of the host.</summary>
+        public string RoamableRootFolder { get; set; } = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "CADHost");
 
         private static Database s_workingDatabase;
 

@@ -106,6 +106,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     RegAppTableRecord _ => database.RegAppTableId,
                     TextStyleTableRecord _ => database.TextStyleTableId,
                     LinetypeTableRecord _ => database.LinetypeTableId,
+                    DimStyleTableRecord _ => database.DimStyleTableId,
                     _ => database.NamedObjectsDictionaryId,
                 };
             }

@@ -89,6 +89,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public sealed class LinetypeTable : SymbolTable { }
 
+    public sealed class DimStyleTable : SymbolTable { }
+
+    public sealed class DimStyleTableRecord : SymbolTableRecord { }
+
     public sealed class RegAppTableRecord : SymbolTableRecord { }
 
     public sealed class LinetypeTableRecord : SymbolTableRecord
@@ -111,12 +115,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private bool m_isOff;
         private bool m_isFrozen;
         private bool m_isLocked;
+        private bool m_isHidden;
+        private ObjectId m_linetypeObjectId;
 
         public Colors.Color Color { get => m_color; set { AssertWriteEnabled(); m_color = value; } }
         public bool IsOff { get => m_isOff; set { AssertWriteEnabled(); m_isOff = value; } }
         public bool IsFrozen { get => m_isFrozen; set { AssertWriteEnabled(); m_isFrozen = value; } }
         public bool IsLocked { get => m_isLocked; set { AssertWriteEnabled(); m_isLocked = value; } }
-        public bool IsHidden => false;
+        public bool IsHidden { get => m_isHidden; set { AssertWriteEnabled(); m_isHidden = value; } }
+        public ObjectId LinetypeObjectId { get => m_linetypeObjectId; set { AssertWriteEnabled(); m_linetypeObjectId = value; } }
 
         internal override void WriteFields(DrawingFileWriter writer)
         {

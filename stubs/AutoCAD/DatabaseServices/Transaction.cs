@@ -134,6 +134,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class OpenCloseTransaction : Transaction
     {
         internal OpenCloseTransaction(TransactionManager manager) : base(manager) { }
+
+        /// <summary>Started on its own, outside any database's transaction manager.</summary>
+        public OpenCloseTransaction() : base(new TransactionManager(null)) { TransactionManager.Push(this); }
     }
 
     public class TransactionManager : RXObject
@@ -183,6 +186,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public virtual void QueueForGraphicsFlush() { }
 
         public virtual void FlushGraphics() { }
+
+        internal void Push(Transaction transaction) => m_stack.Add(transaction);
 
         /// <summary>Ends a transaction, which must be the top one, and returns the one under it.</summary>
         internal Transaction End(Transaction transaction)

@@ -1,0 +1,33 @@
+// Stand-in for the host UI layer's task dialog (Autodesk.Windows.TaskDialog): a dialog defined under a key in a XAML
+// resource dictionary, its texts filled from named values (%Name% in the text), shown as a message box.
+using System.Windows.Forms;
+
+namespace Autodesk.Windows
+{
+    public class TaskDialog
+    {
+        public string WindowTitle { get; set; } = string.Empty;
+        public string MainInstruction { get; set; } = string.Empty;
+        public string ContentText { get; set; } = string.Empty;
+        public bool EnableVerificationHandler { get; set; }
+        public System.Drawing.Icon WindowIcon { get; set; }
+
+        /// <summary>The dialog stored under key in the resource dictionary at uri, its texts filled from attributes.</summary>
+        public static TaskDialog CreateFromFile(Uri uri, string key, IDictionary<string, string> attributes)
+        {
+            var dictionary = (System.Windows.ResourceDictionary)System.Windows.Application.LoadComponent(uri);
+            if (!(dictionary[key] is TaskDialog source))
+                throw new KeyNotFoundException(key);
+            string Fill(string text)
+            {
+                foreach (var pair in attributes ?? new Dictionary<string, string>())
+                    text = text.Replace("%" + pair.Key + "%", pair.Value);
+                return text;
+            }
+            return new TaskDialog { WindowTitle = Fill(source.WindowTitle), MainInstruction = Fill(source.MainInstruction), ContentText = Fill(source.ContentText) };
+        }
+
+        public DialogResult Show(IWin32Window owner) =>
+            MessageBox.Show(owner, MainInstruction + (string.IsNullOrEmpty(ContentText) ? string.Empty : "\n" + ContentText), WindowTitle);
+    }
+}

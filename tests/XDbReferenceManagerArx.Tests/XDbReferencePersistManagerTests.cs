@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.ProjectManager;
+using XDbReferenceManagerArx;
+using Xunit;
+
+namespace XDbReferenceManagerArx.Tests
+{
+    // The piping part factory of the first commit builds with more than this needs: this part keeps the base
+    // Project's behaviour and is made and loaded the same way.
+    public class PlainPart : Project
+    {
+    }
+
+    public class PlainPartFactory : PnPProjectPartFactory
+    {
+        public override Project CreateProject(CreateProjectSettings settings)
+        {
+            string partFolder = Path.Combine(settings.ProjectFolder, "Part");
+            Directory.CreateDirectory(partFolder);
+            Directory.CreateDirectory(settings.DrawingFolder);
+            string xml = Path.Combine(partFolder, "ProcessPower.xml");
+            File.WriteAllText(xml, "<ProjectPart />");
+            PlainPart part = new PlainPart();
+            part.OwnerPlantProject = settings.Owner;
+            part.InitializeNewContent(xml);
+            part.ProjectDwgDirectory = settings.DrawingFolder;
+            part.DataCacheFile = (string)settings.DatabaseLink.GetParameter("Data Source");
+            Project.CreateCommonProject(partFolder, part, settings.DatabaseLink, settings.Template);
+            part.ProjectName = settings.Name;
+            return part;
+        }
+
+        public override Project CreateInstance()
+        {
+            return new PlainPart();
+        }
+    }
+
+    public class XDbReferencePersistManagerTests : IDisposable
+    {
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "xdb-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_projectXml;
+
+        public XDbReferencePersistManagerTests()
+        {
+            PlantProject created = PlantProject.CreateProject(m_folder, "Plant1", "test plant");
+            PnPDatabaseLink link = new PnPDatabaseLink();
+            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
+            link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
+            created.CreateProjectPart("Piping", new PlainPartFactory(), new CreateProjectSettings
+            {
+                Name = "Part1", ProjectFolder = m_folder, DrawingFolder = Path.Combine(m_folder, "Drawings"), DatabaseLink = link
+            });
+            created.Close();
+            m_projectXml = Path.Combine(m_folder, PlantProject.ProjectFileName);
+            File.WriteAllText(Path.Combine(m_folder, "Part", "Piping.edf"),
+                "<XDbReferences><XDbReference Name=\"Vendor\" IsExtension=\"true\"><Referencing TableName=\"PnPDrawings\" /></XDbReference>" +
+                "<XDbReference Name=\"Catalog\" IsExtension=\"false\"><Referencing TableName=\"PnPDrawings\" /></XDbReference></XDbReferences>");
+            HostApplicationServices.Current.RoamableRootFolder = Path.Combine(m_folder, "Roaming");
+        }
+
+        public void Dispose()
+        {
+            PlantApplication.CloseCurrentProject();
+            if (Directory.Exists(m_folder))
+                Directory.Delete(m_folder, true);
+        }
+
+        private static PnPDatabase OpenPiping(string projectXml)
+        {
+            PlantApplication.OpenProject(projectXml);
+            Assert.True(XDbReferencePersistManager.PersistManager.LoadXDbRefConfigFiles());
+            return PlantApplication.ProjectPart("Piping").DataLinksManager.GetPnPDatabase();
+        }
+
+        [Fact]
+        public void DefinitionFileIsLoadedIntoThePartDatabaseAndWrittenBack()
+        {
+            PnPDatabase db = OpenPiping(m_projectXml);
+            Assert.True(db.XDbReferenceManager.References["Vendor"].IsExtension);
+
+            db.XDbReferenceManager.References.Add(new PnPXDbReference { Name = "Pumps", Referencing = { TableName = "PnPDataLinks" } });
+            Assert.True(XDbReferencePersistManager.PersistManager.UpdateXDbRefConfigFiles());
+
+            db = OpenPiping(m_projectXml);
+            Assert.Equal(new[] { "Vendor", "Catalog", "Pumps" }, System.Linq.Enumerable.Select(db.XDbReferenceManager.References, r => r.Name));
+        }
+
+        [Fact]
+        public void UsedExtensionsAreRememberedPerUserAndAttachedAgainNextSession()
+        {
+            string useStatusFile = Path.Combine(m_folder, "Roaming", @"Support\PnPProjects", "Plant1", "XDbMappingUseStatusPiping.xml");
+            PnPDatabase db = OpenPiping(m_projectXml);
+            db.Tables["PnPDrawings"].AddRuntimeExtension("Vendor");
+            db.Tables["PnPDrawings"].AddRuntimeExtension("Catalog");   // not an extension reference: not remembered
+            Assert.True(XDbReferencePersistManager.PersistManager.UpdateXDbUseStatusFiles());
+            Assert.Contains("<UsedReferenceName>Vendor</UsedReferenceName>", File.ReadAllText(useStatusFile));
+            Assert.DoesNotContain("Catalog", File.ReadAllText(useStatusFile));
+
+            db = OpenPiping(m_projectXml);
+            Assert.True(XDbReferencePersistManager.PersistManager.LoadXDbUseStatusFiles());
+            XDbReferencePersistManager.PersistManager.InitPnPTablesExtension();
+            Assert.Equal(new[] { "Vendor" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<string>(db.Tables["PnPDrawings"].RuntimeExtensions)));
+
+            // a session that attaches nothing drops the file; with no project open nothing is written
+            OpenPiping(m_projectXml);
+            Assert.True(XDbReferencePersistManager.PersistManager.UpdateXDbUseStatusFiles());
+            Assert.False(File.Exists(useStatusFile));
+            PlantApplication.CloseCurrentProject();
+            Assert.False(XDbReferencePersistManager.PersistManager.UpdateXDbUseStatusFiles());
+        }
+    }
+}
