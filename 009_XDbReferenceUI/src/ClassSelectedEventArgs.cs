@@ -3,7 +3,7 @@ namespace XDbReferenceUI
 	/// <summary>
 	/// Summary description for ClassSelectedEventArgs.
 	/// </summary>
-	public class ClassSelectedEventArgs
+	public partial class ClassSelectedEventArgs
 	{
         /// <summary>
         /// Table name of the selected node, or null when nothing is selected.

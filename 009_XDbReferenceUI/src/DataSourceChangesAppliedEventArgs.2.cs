@@ -3,7 +3,7 @@ namespace XDbReferenceUI
     /// <summary>
     /// property changes applied event args
     /// </summary>
-    public class DataSourceChangesAppliedEventArgs
+    public partial class DataSourceChangesAppliedEventArgs
     {
         /// <summary>
         /// set datasource name, virtual property changes
@@ -67,9 +67,4 @@ namespace XDbReferenceUI
 
         private string m_sDsName;
 	}
-
-    /// <summary>
-    /// event handler for property changes applied
-    /// </summary>
-    public delegate void DataSourceChangesAppliedHandler(object sender, DataSourceChangesAppliedEventArgs e);
 }

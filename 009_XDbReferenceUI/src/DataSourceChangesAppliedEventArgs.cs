@@ -3,7 +3,7 @@ namespace XDbReferenceUI
 	/// <summary>
 	/// Summary description for DataSourceChangesAppliedEventArgs.
 	/// </summary>
-	public class DataSourceChangesAppliedEventArgs
+	public partial class DataSourceChangesAppliedEventArgs
 	{
         private string      m_dsname;
         private bool        m_bNew;

@@ -3,7 +3,7 @@ namespace XDbReferenceUI
 	/// <summary>
 	/// Summary description for DataSourceDeletedEventArgs.
 	/// </summary>
-	public class DataSourceDeletedEventArgs
+	public partial class DataSourceDeletedEventArgs
 	{
         private string          m_dsname;
         /// <summary>

@@ -3,7 +3,7 @@ namespace XDbReferenceUI
 	/// <summary>
 	/// Summary description for DataSourceSelectedEventArgs.
 	/// </summary>
-	public class DataSourceSelectedEventArgs
+	public partial class DataSourceSelectedEventArgs
 	{
         private string          m_dsname;
         /// <summary>

@@ -585,8 +585,8 @@ namespace XDbReferenceUI
         {
             switch (e.Type)
             {
-                case ValueType.RemoteDatasource:
-                case ValueType.RemoteTable:
+                case ValueType.Datasource:
+                case ValueType.SourceTable:
                     {
                         // Clear column mapping values when change to virtual to make sure,
                         // everything necessary are reselected before creating a new extension.

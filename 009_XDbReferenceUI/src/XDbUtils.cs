@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
+using PlantInstance = Autodesk.ProcessPower.PlantInstance;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using System.IO;

@@ -4,7 +4,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// A column of a table: its name, value type and size (characters for strings; 0 or -1 when the
     /// type has no size). Its attributes are kept by the table (PnPTable.SetColumnAttribute).
     /// </summary>
-    public class PnPColumn
+    public partial class PnPColumn
     {
         private string m_name;
         private Type m_columnType;

@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// Columns by name (names compare without case). A table's own Columns hand each added column
     /// to the table; AllColumns is a read-only snapshot of the inherited and own columns.
     /// </summary>
-    public class PnPColumns : IEnumerable<PnPColumn>
+    public partial class PnPColumns : IEnumerable<PnPColumn>
     {
         private List<PnPColumn> m_columns = new List<PnPColumn>();
         private PnPTable m_owner;

@@ -8,6 +8,7 @@ namespace Autodesk.ProcessPower.DataObjects
         public PnPXDbReferenceManager XDbReferenceManager
         {
             get { return m_xdbReferenceManager ?? (m_xdbReferenceManager = new PnPXDbReferenceManager(this)); }
+            set { m_xdbReferenceManager = value; }
         }
     }
 }

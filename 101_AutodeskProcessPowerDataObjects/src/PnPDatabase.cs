@@ -28,6 +28,7 @@ namespace Autodesk.ProcessPower.DataObjects
         private PnPDatabase(PnPDbEngine engine)
         {
             m_engine = engine;
+            engine.Database = this;
             m_tables = new PnPTables(this);
             m_relationshipTypes = new PnPRelationshipTypes(this);
             m_isOpen = true;

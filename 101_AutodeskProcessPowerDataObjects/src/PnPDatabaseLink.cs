@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// and read from a small XML file, which is what a project's data cache file holds once its
     /// database has moved to a server.
     /// </summary>
-    public class PnPDatabaseLink : ICloneable
+    public partial class PnPDatabaseLink : ICloneable
     {
         public const string DatabaseEngineParam = "DatabaseEngine";
         public const string UserIDParam = "User ID";

@@ -70,6 +70,11 @@ namespace Autodesk.ProcessPower.DataObjects
                 m_runtimeExtensions.Add(referenceName);
         }
 
+        public void RemoveRuntimeExtension(string referenceName)
+        {
+            m_runtimeExtensions.Remove(referenceName);
+        }
+
         public string Name
         {
             get { return m_name; }

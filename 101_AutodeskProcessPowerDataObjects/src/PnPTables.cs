@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// The tables of a database by name (names compare without case); a missing name reads as
     /// null. A derived table is added after its base table.
     /// </summary>
-    public class PnPTables : IEnumerable<PnPTable>
+    public partial class PnPTables : IEnumerable<PnPTable>
     {
         private List<PnPTable> m_tables = new List<PnPTable>();
         private PnPDatabase m_database;

@@ -16,5 +16,11 @@ namespace Autodesk.ProcessPower.DataObjects
         {
             return this[name] != null;
         }
+
+        public bool Remove(string name)
+        {
+            PnPXDbReference reference = this[name];
+            return reference != null && Remove(reference);
+        }
     }
 }

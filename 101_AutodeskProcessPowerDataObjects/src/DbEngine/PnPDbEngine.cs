@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.DataObjects.DbEngine
     /// hands its content (the accepted tables, rows and relationships as one XML document) to the
     /// engine to read on open and to write when changes are accepted.
     /// </summary>
-    public abstract class PnPDbEngine
+    public abstract partial class PnPDbEngine
     {
         private PnPDatabaseLink m_link;
 

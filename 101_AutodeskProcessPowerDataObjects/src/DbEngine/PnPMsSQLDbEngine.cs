@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.DataObjects.DbEngine
     /// in the catalog's PnPDatabaseDocument table. A server that cannot be reached fails with
     /// PNPC_E_CANT_CONNECT_SERVER.
     /// </summary>
-    public class PnPMsSQLDbEngine : PnPDbEngine
+    public partial class PnPMsSQLDbEngine : PnPDbEngine
     {
         private const string ContentTable = "PnPDatabaseDocument";
 

@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.DataObjects.Expression;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.ProjectManager;
+using XDbReferenceUI;
+using Xunit;
+
+namespace XDbReferenceUI.Tests
+{
+    // A part that keeps the base Project's behaviour (the piping part factory of the first commit is not built).
+    public class PlainPart : Project
+    {
+    }
+
+    public class PlainPartFactory : PnPProjectPartFactory
+    {
+        public override Project CreateProject(CreateProjectSettings settings)
+        {
+            string partFolder = Path.Combine(settings.ProjectFolder, "Part");
+            Directory.CreateDirectory(partFolder);
+            Directory.CreateDirectory(settings.DrawingFolder);
+            string xml = Path.Combine(partFolder, "ProcessPower.xml");
+            File.WriteAllText(xml, "<ProjectPart />");
+            PlainPart part = new PlainPart();
+            part.OwnerPlantProject = settings.Owner;
+            part.InitializeNewContent(xml);
+            part.ProjectDwgDirectory = settings.DrawingFolder;
+            part.DataCacheFile = (string)settings.DatabaseLink.GetParameter("Data Source");
+            Project.CreateCommonProject(partFolder, part, settings.DatabaseLink, settings.Template);
+            part.ProjectName = settings.Name;
+            return part;
+        }
+
+        public override Project CreateInstance()
+        {
+            return new PlainPart();
+        }
+    }
+
+    public class XDbReferenceUITests : IDisposable
+    {
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "xdbui-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> m_messages = new List<string>();
+        private readonly Timer m_messageCloser = new Timer { Interval = 50 };
+        private readonly Project m_part;
+        private readonly PnPDatabase m_db;
+
+        public XDbReferenceUITests()
+        {
+            PlantProject created = PlantProject.CreateProject(m_folder, "Plant1", "test plant");
+            PnPDatabaseLink link = new PnPDatabaseLink();
+            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
+            link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
+            created.CreateProjectPart("Piping", new PlainPartFactory(), new CreateProjectSettings
+            {
+                Name = "Part1", ProjectFolder = m_folder, DrawingFolder = Path.Combine(m_folder, "Drawings"), DatabaseLink = link
+            });
+            created.Close();
+            HostApplicationServices.Current.RoamableRootFolder = Path.Combine(m_folder, "Roaming");
+            PlantApplication.OpenProject(Path.Combine(m_folder, PlantProject.ProjectFileName));
+            m_part = PlantApplication.CurrentProject.ProjectParts["Piping"];
+            m_db = m_part.DataLinksManager.GetPnPDatabase();
+
+            // Message boxes the controls show are read and closed (they would wait for a user).
+            m_messageCloser.Tick += (sender, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    if (form.GetType().Name == "MessageBoxForm")   // Mono's message box window
+                    {
+                        m_messages.Add(Field<string>(form, "msgbox_text"));
+                        form.Close();
+                    }
+            };
+            m_messageCloser.Start();
+        }
+
+        public void Dispose()
+        {
+            m_messageCloser.Stop();
+            PlantApplication.CloseCurrentProject();
+            if (Directory.Exists(m_folder))
+                Directory.Delete(m_folder, true);
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+            return field == null ? default(T) : (T)field.GetValue(owner);
+        }
+
+        [Fact]
+        public void ClassMappingEditor_AddsVirtualExtensionToClass()
+        {
+            m_db.XDbReferenceManager.Datasources.Add(new PnPXDbDatasource("Vendors")
+            {
+                ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1;Initial Catalog=Vendors;Connect Timeout=1"
+            });
+            using (Form form = new Form())
+            {
+                XDbReferenceManagerControl manager = new XDbReferenceManagerControl();
+                form.Controls.Add(manager);
+                manager.Initialize(m_part, false);
+                form.Show();
+                Application.DoEvents();
+
+                XDbClassView classView = Field<XDbClassView>(manager, "m_xDbClassView");
+                Field<ToolStripButton>(classView, "m_tsBtnToggleShowWithExtension").PerformClick();   // show all classes
+                classView.SelectedItem = "PnPDrawings";
+                XDbExtension extension = Field<XDbExtension>(manager, "m_exteditor");
+                Field<Button>(extension, "m_btnCreateVirtual").PerformClick();
+                Assert.Equal("PnPDrawings_Virtual_1", Field<TextBox>(extension, "m_txtExtName").Text);
+
+                XDbReferencing referencing = Field<XDbReferencing>(extension, "m_xDbReferencing");
+                Field<ComboBox>(referencing, "m_comboBoxDataSource").SelectedItem = "Vendors";
+                Field<ComboBox>(referencing, "m_comboBoxReferencedTable").Text = "Pumps";
+                DataTable keys = Field<DataTable>(referencing, "m_dtab");
+                keys.Rows.Add("Dwg Name", "Drawing");
+                Button apply = Field<Button>(extension, "m_btnApply");
+                Assert.False(apply.Enabled);   // no column mapped yet
+
+                DataTable columns = Field<DataTable>(extension, "m_colmap");
+                columns.Rows.Add("Vendor", "VendorName");
+                Field<CheckBox>(extension, "m_chkUse").Checked = true;
+                Assert.True(apply.Enabled);
+                apply.PerformClick();
+                Application.DoEvents();
+            }
+
+            PnPXDbReference added = m_db.XDbReferenceManager.References["PnPDrawings_Virtual_1"];
+            Assert.True(added.IsExtension);
+            Assert.Equal(new[] { "Dwg Name" }, Enumerable.Cast<string>(added.Referencing.ForeignKey));
+            Assert.Equal("Vendors", added.Referenced.DatasourceName);
+            Assert.Equal("Pumps", added.Referenced.TableName);
+            Assert.Equal(new[] { "Drawing" }, Enumerable.Cast<string>(added.Referenced.PrimaryKey));
+            Assert.Equal("VendorName", added.ColumnMap[0].ExternalColumn);
+            Assert.True(XDbReferencePersistManager.PersistManager.HasUsedRef(m_part, added.Name));
+
+            // the definition file keeps it
+            string edf = Path.Combine(m_folder, "Piping.edf");
+            m_db.XDbReferenceManager.ToXmlFile(edf);
+            PnPXDbReference read = PnPXDbReferenceManager.FromXmlFile(edf).References[added.Name];
+            Assert.Equal("Vendor", read.ColumnMap[0].LocalColumn);
+            Assert.Equal("Drawing", read.Referenced.PrimaryKey[0]);
+        }
+
+        [Fact]
+        public void DataSourceList_DeletesSelectedDatasource()
+        {
+            m_db.XDbReferenceManager.Datasources.Add(new PnPXDbDatasource("Vendors") { ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1" });
+            m_db.XDbReferenceManager.Datasources.Add(new PnPXDbDatasource("Catalog") { ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1" });
+            using (Form form = new Form())
+            {
+                XDbReferenceManagerControl manager = new XDbReferenceManagerControl();
+                form.Controls.Add(manager);
+                manager.Initialize(m_part, false);
+                form.Show();
+                TabControl tabs = Field<TabControl>(manager, "m_tabCtrlSelection");
+                tabs.SelectedTab = Field<TabPage>(manager, "m_tabDataSources");
+                Application.DoEvents();
+
+                XDbDataSources list = Field<XDbDataSources>(manager, "m_xDbDataSources");
+                list.SelectedItem = "Vendors";
+                Field<Button>(list, "m_btmDelete").PerformClick();
+                Application.DoEvents();
+                Assert.Equal("Catalog", list.SelectedItem);
+            }
+            Assert.Equal(new[] { "Catalog" }, Enumerable.Select(m_db.XDbReferenceManager.Datasources, d => d.Name));
+        }
+
+        [Fact]
+        public void ExpressionBuilder_AddsComputedPropertyAndRejectsBadFormula()
+        {
+            using (Form form = new Form())
+            {
+                ExpressionBuilderControl builder = new ExpressionBuilderControl();
+                form.Controls.Add(builder);
+                builder.Initalize(m_db, "PnPDrawings", "Title");
+                form.Show();
+                Application.DoEvents();
+
+                // the name typed into the property box is taken when the box is left
+                TextBox expression = Field<TextBox>(builder, "m_expressionText");
+                Field<ComboBox>(builder, "m_cmbPropName").Focus();
+                expression.Focus();
+                Application.DoEvents();
+                expression.Text = "ToUpper(\"Dwg Name\") || ' rev ' || ToString(2 * (1 + 3))";
+                Field<Button>(builder, "m_btnAppy").PerformClick();
+                Application.DoEvents();
+                PnPColumn title = m_db.Tables["PnPDrawings"].Columns["Title"];
+                Assert.True(title.IsExpression);
+                Assert.Equal(typeof(string), title.ColumnType);
+
+                expression.Text = "ToUpper(\"Dwg Name\" ||";
+                Field<Button>(builder, "m_btnAppy").PerformClick();
+                Application.DoEvents();
+                Assert.Equal("ToUpper(\"Dwg Name\") || ' rev ' || ToString(2 * (1 + 3))", title.Expression);
+            }
+            Assert.Contains(m_messages, m => m.Contains("Expression is unvalid. Error detected close to position 21"));
+        }
+
+        [Fact]
+        public void QueryParser_ReportsWhereAnExpressionBreaks()
+        {
+            PnPQryParser parser = new PnPQryParser();
+            parser.ParseExpression("Substring(\"Line Number\", 1, 3) || '-' || 'it''s'");
+            parser.ParseExpression("-(Weight * 2.5) / ToNumber(Size)");
+            foreach (var bad in new[] { Tuple.Create("", 0), Tuple.Create("A +", 3), Tuple.Create("'abc", 0), Tuple.Create("F(1,)", 4),
+                                        Tuple.Create("(A", 2), Tuple.Create("A B", 2), Tuple.Create("1.2.3", 0) })
+                Assert.Equal(bad.Item2, Assert.Throws<PnPExpressionException>(() => parser.ParseExpression(bad.Item1)).SyntaxErrorPosition);
+        }
+
+        [Fact]
+        public void ReloadMapping_AttachesTheProjectsExtensionsToTheirTables()
+        {
+            File.WriteAllText(Path.Combine(m_folder, "XDB.edf"),
+                "<XDbReferences><XDbProjectReference ProjectPart=\"Piping\">" +
+                "<XDbReference Name=\"Vendor\" IsExtension=\"true\"><Referencing TableName=\"PnPDrawings\" /></XDbReference>" +
+                "<XDbReference Name=\"Catalog\" IsExtension=\"false\"><Referencing TableName=\"PnPDrawings\" /></XDbReference>" +
+                "<XDbReference Name=\"Stale\" IsExtension=\"true\"><Referencing TableName=\"NoSuchTable\" /></XDbReference>" +
+                "</XDbProjectReference></XDbReferences>");
+
+            XDbUtils.ReloadMapping();
+
+            Assert.Equal(new[] { "Vendor" }, Enumerable.Cast<string>(m_db.Tables["PnPDrawings"].RuntimeExtensions));
+            Assert.True(m_db.XDbReferenceManager.IsNewXDb);
+        }
+    }
+}
