@@ -695,9 +695,7 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
 		{
             try
             {
-                // DeleteItem is called with true, the same flag passed to GetItem when reading the
-                // target.
-                tgt.DeleteItem(id, true);
+                tgt.DeleteItem(id);
                 c.Resolved = true;
             }
             catch (Exception ex)
@@ -729,7 +727,7 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
                 // null leaves the conflict unresolved, without an error.
                 if (item != null)
                 {
-                    Synchronization.PnPSyncId retid = tgt.InsertItem(item);
+                    Synchronization.PnPSyncId retid = tgt.InsertItem(item, null, false);
                     if (retid != null)
                     {
                         c.Resolved = true;

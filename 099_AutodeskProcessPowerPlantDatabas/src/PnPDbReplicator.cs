@@ -2,15 +2,8 @@ using System.Diagnostics;
 
 using Autodesk.ProcessPower.Common;
 using Autodesk.ProcessPower.DataObjects;
-using Autodesk.ProcessPower.PartsDataObjects;
-using Autodesk.ProcessPower.Project;
-using Autodesk.ProcessPower.ConfigUtility;
-using Autodesk.ProcessPower.DataObjects.AutoRelationshipObjects;
 using Autodesk.ProcessPower.DataObjects.DbEngine;
-using Autodesk.ProcessPower.DataObjects.Exceptions;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
-using Autodesk.ProcessPower.DataObjects.UDL;
-using Autodesk.ProcessPower.Project.PlantSchemaMapping;
 
 namespace Autodesk.ProcessPower.PlantDatabaseReplication
 {
@@ -23,6 +16,10 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
         ///  log all events, mostly for debug
         /// </summary>
         Debug = 0,
+        /// <summary>
+        /// log progress details, such as what a run on demand reports when verbose
+        /// </summary>
+        Detail,
         /// <summary>
         /// log informational events
         /// </summary>

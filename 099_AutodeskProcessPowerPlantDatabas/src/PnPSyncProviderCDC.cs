@@ -601,7 +601,7 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
                         DeleteTableAndDerived(derivedtabname);
                     }
                 }
-                Database.Tables.Remove(tabname);
+                Database.Tables.Remove(t);
             }
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using Autodesk.ProcessPower.DataObjects;
-using Autodesk.ProcessPower.Project;
 
 namespace Autodesk.ProcessPower.PlantDatabaseReplication
 {

@@ -6,13 +6,9 @@ using System.Data.SqlClient;
 using System.Threading;
 
 using Autodesk.ProcessPower.DataObjects;
-using Autodesk.ProcessPower.DataObjects.AutoRelationshipObjects;
 using Autodesk.ProcessPower.DataObjects.DbEngine;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
-using Autodesk.ProcessPower.DataObjects.UDL;
 using Autodesk.ProcessPower.Common;
-using Autodesk.ProcessPower.PartsDataObjects;
-using Autodesk.ProcessPower.PnPSchemaObjects;
 
 namespace Autodesk.ProcessPower.PlantDatabaseReplication
 {
