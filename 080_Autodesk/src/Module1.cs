@@ -5,7 +5,7 @@ using Autodesk.ProcessPower.ProjectManager;
 using System.Runtime.InteropServices;
 using Autodesk.AutoCAD.DatabaseServices;
 
-internal class Module1
+internal partial class Module1
 {
 	// Methods ----------------------------------------
 

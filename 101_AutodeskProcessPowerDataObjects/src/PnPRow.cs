@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// A row of a table, with its id (PnPID), GUID, timestamp and values by column name. A value
     /// that is not set reads as null. Edits stay pending until the database accepts or rejects them.
     /// </summary>
-    public abstract class PnPRow
+    public abstract partial class PnPRow
     {
         private PnPTable m_table;
         private DataRow m_dataRow;

@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// Rows are kept in a System.Data DataTable holding every column, inherited or own, so that
     /// filters are read by DataTable.Select. A table gets its DataTable when added to a database.
     /// </summary>
-    public class PnPTable
+    public partial class PnPTable
     {
         internal const string ClassNameColumn = "PnPClassName";
         internal const string GuidColumn = "PnPGuid";

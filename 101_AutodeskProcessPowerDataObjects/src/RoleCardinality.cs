@@ -6,6 +6,10 @@ namespace Autodesk.ProcessPower.DataObjects
     public enum RoleCardinality
     {
         One,
-        Many
+        Many,
+        // The same cardinalities under the names 080 uses.
+        rcONE = One,
+        rcMANY = Many,
+        ZeroOrMany = Many
     }
 }

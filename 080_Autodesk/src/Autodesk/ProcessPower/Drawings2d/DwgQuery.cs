@@ -286,7 +286,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 /// Builds a solid box in the query's coordinate system and keeps its extents for matching against
 /// the model files. The solid is owned here and disposed with the query.
 /// </summary>
-internal class ModelQueryByBox : ModelQuery
+internal partial class ModelQueryByBox : ModelQuery
 {
   #region Implementation
 

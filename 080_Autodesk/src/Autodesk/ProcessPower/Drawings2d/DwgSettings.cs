@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.Drawings2d
   /// <summary>
   /// The settings table is created with no columns of its own beyond what NewTable supplies.
   /// </summary>
-  internal class DwgSettings : BusinessObject, IDwgSettings
+  internal partial class DwgSettings : BusinessObject, IDwgSettings
   {
     #region Implementation
 

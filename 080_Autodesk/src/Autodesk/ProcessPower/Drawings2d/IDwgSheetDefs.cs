@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace Autodesk.ProcessPower.Drawings2d
+{
+	/// <summary>
+	/// The sheet definitions of a project part (its drawing sheets with their views), and the view
+	/// configurations shared by them. Changes are kept in the part's database until AcceptChanges.
+	/// </summary>
+	public interface IDwgSheetDefs : IEnumerable<IDwgSheetDef>
+	{
+		IDwgViewConfigurations ViewConfigurations { get; }
+
+		void AcceptChanges();
+	}
+}

@@ -1,0 +1,20 @@
+namespace Autodesk.ProcessPower.DataObjects
+{
+    /// <summary>The rows of a table (and of the tables derived from it) that pass the filter.</summary>
+    public class PnPTableQuerySpecification : PnPQuerySpecification
+    {
+        public PnPTableQuerySpecification(string tableName)
+        {
+            TableName = tableName;
+        }
+
+        public string TableName { get; private set; }
+
+        internal override PnPQueryRelation Evaluate(PnPDatabase database)
+        {
+            if (!database.Tables.Contains(TableName))
+                throw new PnPException(PnPCompletionStatus.ErrorNoTable, "Table " + TableName + " not found.");
+            return PnPQueryRelation.FromTable(database.Tables[TableName], TableName, string.IsNullOrEmpty(Filter) ? null : Filter);
+        }
+    }
+}
