@@ -3,6 +3,7 @@ using System;
 
 namespace Autodesk.ProcessPower.ReportCreatorUtils
 {
+#if false // An older copy of ErrorCode; the one built is in ReportCreatorOperations.cs (the members the code uses).
     /// <summary>
     /// Class describing error codes
     /// </summary>
@@ -33,6 +34,7 @@ namespace Autodesk.ProcessPower.ReportCreatorUtils
         /// <summary>Invalid file type.</summary>
         InvalidFileType
     }
+#endif
 
     /// <summary>
     /// Report Creator Utils Exception class
@@ -41,8 +43,8 @@ namespace Autodesk.ProcessPower.ReportCreatorUtils
     public class ReportCreatorUtilsException : Exception
     {
         /// <summary>
-        /// This defaults to ErrorCode.ReportCreatorUtilsException, the first enum value, when a
-        /// constructor without a code is used.
+        /// This defaults to ErrorCode.AcadException, the first enum value, when a constructor
+        /// without a code is used.
         /// </summary>
         private ErrorCode m_errorCode;
 

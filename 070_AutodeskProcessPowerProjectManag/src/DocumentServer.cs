@@ -32,5 +32,11 @@ namespace Autodesk.ProcessPower.ProjectManager
     public abstract void CheckOut(PnPProjectFile file, string comment, bool download, object progress, out PnPSyncConflicts unresolvedConflicts);
 
     public abstract void CheckIn(PnPProjectFile file, string comment, bool keepCheckedOut, object progress, List<ProjectFileAssociation> associations, out PnPSyncConflicts conflicts);
+
+    /// <summary>Whether the item has been added to the service (not only made locally).</summary>
+    public abstract bool WasAddedToServer(PnPProjectItem item);
+
+    /// <summary>What the service holds for the part that the local copy does not (or holds otherwise).</summary>
+    public abstract ProjectDifferences GetToLocalDiffs(Project project);
   }
 }

@@ -12,6 +12,15 @@ namespace Autodesk.ProcessPower.ProjectManager
   public class PnPProjectFile : PnPProjectItem
   {
     public string RelativeFileName { get; set; }
+
+    /// <summary>The project part the file belongs to.</summary>
+    public Project OwnerProject { get; set; }
+
+    /// <summary>Where the file lies on this machine (under its part's drawing folder).</summary>
+    public string AbsoluteFileName
+    {
+      get { return null == OwnerProject ? RelativeFileName : OwnerProject.GetLocalResolvedFilePath(this); }
+    }
   }
 
   /// <summary>A drawing of a project part, a row of the part's drawings table.</summary>

@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.ProcessPower.ProjectManager
 {
-  public static class PnPProjectUtils
+  public static partial class PnPProjectUtils
   {
     /// <summary>
     /// The drawing database of a file: the open document's when the host has the file open

@@ -215,6 +215,7 @@ namespace Autodesk.ProcessPower.ProjectManager
         dwg.Name = row.IsNull(DWGNAMECOLUMN) ? string.Empty : Convert.ToString(row[DWGNAMECOLUMN]);
         dwg.Guid = row.IsNull(DWGGUIDPROP) ? string.Empty : Convert.ToString(row[DWGGUIDPROP]);
         dwg.RelativeFileName = row.IsNull(DWGRELATIVEPATHCOLUMN) ? dwg.Name : Convert.ToString(row[DWGRELATIVEPATHCOLUMN]);
+        dwg.OwnerProject = this;
         drawings.Add(dwg);
       }
       return drawings;

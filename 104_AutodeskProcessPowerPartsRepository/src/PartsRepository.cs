@@ -15,6 +15,8 @@ namespace Autodesk.ProcessPower.PartsRepository
 
         private PnPDatabase m_database;
         private bool m_autoAccept = true;
+        // A repository over a database that another holds (AttachedRepository) leaves it open when closed.
+        private bool m_attached;
 
         protected PartsRepository(PnPDatabase database)
         {
@@ -27,6 +29,18 @@ namespace Autodesk.ProcessPower.PartsRepository
         public static PartsRepository Open(string fileName)
         {
             return new PartsRepository(PnPDatabase.Open(fileName));
+        }
+
+        /// <summary>
+        /// The parts repository held in a database another (the project's) has attached: the
+        /// repository over that database. Changes are accepted one by one unless readOnly.
+        /// </summary>
+        public static PartsRepository AttachedRepository(PnPDatabase database, bool readOnly)
+        {
+            PartsRepository repository = new PartsRepository(database);
+            repository.AutoAccept = !readOnly;
+            repository.m_attached = true;
+            return repository;
         }
 
         public PnPDatabase Database
@@ -167,7 +181,8 @@ namespace Autodesk.ProcessPower.PartsRepository
         /// </summary>
         public void Close()
         {
-            m_database.Close();
+            if (!m_attached)
+                m_database.Close();
         }
 
         public void Dispose()

@@ -11,6 +11,9 @@ using Autodesk.ProcessPower.ReportCreatorUtils.Resources;
 
 namespace Autodesk.ProcessPower.ReportCreatorUtils.Database
 {
+    // Inside this namespace the plain name would find the utility class or the Resources namespace first.
+    using ReportCreatorUtils = Autodesk.ProcessPower.ReportCreatorUtils.Resources.ReportCreatorUtils;
+
     /// <summary>
     /// Collects several classes, each with its own column filters and sort orders, and merges their
     /// items into one table. Each class is queried on its own and merged in the order it was

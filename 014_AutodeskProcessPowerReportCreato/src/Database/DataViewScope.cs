@@ -6,6 +6,8 @@ namespace Autodesk.ProcessPower.ReportCreatorUtils.Database
     public enum DataViewScope
     {
         Drawing,
-        Project
+        Project,
+        /// <summary>The drawings chosen for the view (the rows linked to them).</summary>
+        Intelligent
     }
 }

@@ -4,6 +4,9 @@ using System.Collections.ObjectModel;
 
 namespace Autodesk.ProcessPower.ReportCreatorUtils.Database
 {
+    // Inside this namespace the plain name would find the utility class or the Resources namespace first.
+    using ReportCreatorUtils = Autodesk.ProcessPower.ReportCreatorUtils.Resources.ReportCreatorUtils;
+
     /// <summary>
     /// AcceptNewValues defaults to false. It marks whether values outside the list are allowed.
     /// </summary>

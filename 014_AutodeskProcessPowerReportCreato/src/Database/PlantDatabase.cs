@@ -6,13 +6,15 @@ using System.Data;
 using System.IO;
 
 using Resources = Autodesk.ProcessPower.ReportCreatorUtils.Resources.ReportCreatorUtils;
-using Autodesk.ProcessPower.ReportCreatorUtils.Database.QueryBuilder;
 using Autodesk.ProcessPower.ReportCreatorUtils.Project;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.ProjectManager.Internal;
 
 namespace Autodesk.ProcessPower.ReportCreatorUtils.Database
 {
+    // Inside this namespace the plain name would find the utility class or the Resources namespace first.
+    using Resources = Autodesk.ProcessPower.ReportCreatorUtils.Resources.ReportCreatorUtils;
+
     public class PlantDatabase
     {
         #region Constants

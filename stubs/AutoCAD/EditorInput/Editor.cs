@@ -55,6 +55,18 @@ namespace Autodesk.AutoCAD.EditorInput
             return new PromptResult(PromptStatus.OK, answer);
         }
 
+        public PromptFileNameResult GetFileNameForSave(PromptSaveFileOptions options)
+        {
+            string answer = Ask(options.Text);
+            if (answer == null)
+                return new PromptFileNameResult(PromptStatus.Cancel, null);
+            if (answer.Length == 0)
+                answer = Path.GetFileName(options.InitialFileName ?? string.Empty);
+            if (answer.Length == 0)
+                return new PromptFileNameResult(PromptStatus.None, null);
+            return new PromptFileNameResult(PromptStatus.OK, Path.IsPathRooted(answer) ? answer : Path.Combine(options.InitialDirectory ?? string.Empty, answer));
+        }
+
         public PromptResult GetKeywords(string message, params string[] globalKeywords)
         {
             var options = new PromptKeywordOptions(message);

@@ -42,6 +42,9 @@ namespace Autodesk.AutoCAD.Windows
             ForceDefaultFolder = 16,
             NoOpenDir = 64,
             NoPluginsInitDlg = 256,
+            NoUrls = 512,
+            AllowAnyExtension = 1024,
+            NoFtpSites = 2048,
         }
 
         private readonly System.Windows.Forms.SaveFileDialog m_dialog = new System.Windows.Forms.SaveFileDialog();

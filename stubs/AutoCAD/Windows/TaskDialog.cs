@@ -11,6 +11,7 @@ namespace Autodesk.Windows
         public string ContentText { get; set; } = string.Empty;
         public bool EnableVerificationHandler { get; set; }
         public System.Drawing.Icon WindowIcon { get; set; }
+        public TaskDialogCommonButtons CommonButtons { get; set; }
 
         /// <summary>The dialog stored under key in the resource dictionary at uri, its texts filled from attributes.</summary>
         public static TaskDialog CreateFromFile(Uri uri, string key, IDictionary<string, string> attributes)
@@ -29,5 +30,29 @@ namespace Autodesk.Windows
 
         public DialogResult Show(IWin32Window owner) =>
             MessageBox.Show(owner, MainInstruction + (string.IsNullOrEmpty(ContentText) ? string.Empty : "\n" + ContentText), WindowTitle);
+
+        /// <summary>Shows the dialog with its common buttons; returns the id of the button pressed (as DialogResult numbers it).</summary>
+        public int Show(IntPtr owner, ref bool verificationChecked, ref int radioButton)
+        {
+            MessageBoxButtons buttons = (CommonButtons & TaskDialogCommonButtons.Yes) != 0
+                ? ((CommonButtons & TaskDialogCommonButtons.Cancel) != 0 ? MessageBoxButtons.YesNoCancel : MessageBoxButtons.YesNo)
+                : ((CommonButtons & TaskDialogCommonButtons.Cancel) != 0 ? MessageBoxButtons.OKCancel : MessageBoxButtons.OK);
+            return (int)MessageBox.Show(MainInstruction + (string.IsNullOrEmpty(ContentText) ? string.Empty : "\n" + ContentText), WindowTitle, buttons);
+        }
+    }
+}
+
+namespace Autodesk.Windows
+{
+    [Flags]
+    public enum TaskDialogCommonButtons
+    {
+        None = 0,
+        Ok = 1,
+        Yes = 2,
+        No = 4,
+        Cancel = 8,
+        Retry = 16,
+        Close = 32,
     }
 }

@@ -3,7 +3,6 @@ using System;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.ProcessPower.Common;
 using Autodesk.ProcessPower.DataObjects;
-using Autodesk.ProcessPower.PnPProjectDatabase;
 using Autodesk.ProcessPower.DataLinks;
 
 namespace Autodesk.ProcessPower.ProjectManager.Internal

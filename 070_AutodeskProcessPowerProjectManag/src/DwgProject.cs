@@ -1,0 +1,22 @@
+namespace Autodesk.ProcessPower.ProjectManager
+{
+  /// <summary>
+  /// Where the active drawing stands against the current plant project
+  /// (PnPProjectUtils.DoesCurrentDwgBelongtoCurrentProject).
+  /// </summary>
+  public enum DwgProject
+  {
+    /// <summary>A part of the current project holds the drawing.</summary>
+    Belongs,
+    /// <summary>The drawing has never been saved to a file.</summary>
+    FileNotSaved,
+    /// <summary>No part of the current project holds the drawing.</summary>
+    FileNotInProject,
+    /// <summary>A drawing template (.dwt) that no part holds.</summary>
+    TemplateDrawingNotinProject,
+    /// <summary>Another plant project (not the current one) holds the drawing.</summary>
+    DrawingBelongsToOtherProject,
+    /// <summary>The drawing lies in the current project's folder but the part that would hold it is not loaded.</summary>
+    DwgBelongToCurrentProjectNotLoaded,
+  }
+}

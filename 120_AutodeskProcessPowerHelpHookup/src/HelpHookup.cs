@@ -1,0 +1,23 @@
+using System;
+using System.Diagnostics;
+using Autodesk.ProcessPower.Common;
+
+namespace Autodesk.ProcessPower
+{
+  /// <summary>
+  /// Opens the product's help on a topic: the web help address the product's registry gives for the
+  /// topic id (RegUtils.GetWBHUrl), shown by the system's browser. No address, no help.
+  /// </summary>
+  public static class HelpHookup
+  {
+    public static void InvokeHelpTopic(string topicId)
+    {
+      string url = RegUtils.GetWBHUrl(topicId);
+      if (String.IsNullOrEmpty(url))
+      {
+        return;
+      }
+      Process.Start(url);
+    }
+  }
+}

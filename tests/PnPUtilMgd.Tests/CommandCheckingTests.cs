@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.DataObjects.Synchronization;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnPUtilMgd;
+using Autodesk.ProcessPower.ProjectManager;
+using Xunit;
+
+namespace PnPUtilMgd.Tests
+{
+    // 054's P&ID part is not built: a part with the base Project's behaviour, made the same way.
+    public class PlainPart : Project
+    {
+    }
+
+    public class PlainPartFactory : PnPProjectPartFactory
+    {
+        public override Project CreateProject(CreateProjectSettings settings)
+        {
+            string partFolder = Path.Combine(settings.ProjectFolder, "Part");
+            Directory.CreateDirectory(partFolder);
+            Directory.CreateDirectory(settings.DrawingFolder);
+            string xml = Path.Combine(partFolder, "ProcessPower.xml");
+            File.WriteAllText(xml, "<ProjectPart />");
+            PlainPart part = new PlainPart();
+            part.OwnerPlantProject = settings.Owner;
+            part.InitializeNewContent(xml);
+            part.ProjectDwgDirectory = settings.DrawingFolder;
+            part.DataCacheFile = (string)settings.DatabaseLink.GetParameter("Data Source");
+            Project.CreateCommonProject(partFolder, part, settings.DatabaseLink, settings.Template);
+            return part;
+        }
+
+        public override Project CreateInstance()
+        {
+            return new PlainPart();
+        }
+    }
+
+    // A document service whose server side holds the files listed in Added (guid, name).
+    public class FakeServer : DocumentServer
+    {
+        public List<Tuple<string, string>> Added = new List<Tuple<string, string>>();
+        public override string Name => "Test";
+        public override bool SignedIn => true;
+        public override bool IsUnderDocumentControl(PnPProjectFile file) => true;
+        public override DocFile GetDocFile(PnPProjectFile file) => null;
+        public override bool CheckedOutByMe(PnPProjectFile file) => true;
+        public override void CheckOut(PnPProjectFile file, string comment, bool download, object progress, out PnPSyncConflicts unresolvedConflicts) { unresolvedConflicts = null; }
+        public override void CheckIn(PnPProjectFile file, string comment, bool keepCheckedOut, object progress, List<ProjectFileAssociation> associations, out PnPSyncConflicts conflicts) { conflicts = null; }
+        public override bool WasAddedToServer(PnPProjectItem item) => false;
+        public override ProjectDifferences GetToLocalDiffs(Project project)
+        {
+            var diffs = new ProjectDifferences();
+            foreach (var added in Added)
+                diffs.AddedFiles.Add(new PnPSyncConflict(0, "added") { Data = added });
+            return diffs;
+        }
+    }
+
+    public class CommandCheckingTests : IDisposable
+    {
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "pnputil-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> m_tempFiles = new List<string>();
+
+        public void Dispose()
+        {
+            foreach (Document doc in Application.DocumentManager.Cast<Document>().ToList())
+                doc.CloseAndDiscard();
+            PlantApplication.CloseCurrentProject();
+            foreach (string file in m_tempFiles)
+                File.Delete(file);
+            if (Directory.Exists(m_folder))
+                Directory.Delete(m_folder, true);
+        }
+
+        // A plant project with a PnId part holding D1.dwg, opened as the current project, D1.dwg open.
+        private Project OpenProjectWithDrawing(string folder)
+        {
+            PlantProject created = PlantProject.CreateProject(folder, "Plant1", "test plant");
+            PnPDatabaseLink link = new PnPDatabaseLink();
+            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
+            link.Add("Data Source", Path.Combine(folder, "Part", "ProcessPower.dcf"));
+            created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
+            {
+                Name = "Part1",
+                ProjectFolder = folder,
+                DrawingFolder = Path.Combine(folder, "Drawings"),
+                DatabaseLink = link
+            });
+            File.WriteAllText(Path.Combine(folder, "Drawings", "D1.dwg"), "Line handle=2A start=0,0,0 end=10,0,0\n");
+            created.Close();
+
+            PlantApplication.OpenProject(Path.Combine(folder, PlantProject.ProjectFileName));
+            Project part = PlantApplication.ProjectPart("PnId");
+            Document doc = Application.DocumentManager.Open(Path.Combine(folder, "Drawings", "D1.dwg"));
+            part.DataLinksManager.EnlistDrawing(doc.Database);
+            return part;
+        }
+
+        private Document OpenLooseDrawing(string fileName)
+        {
+            File.WriteAllText(fileName, "Line handle=2A start=0,0,0 end=10,0,0\n");
+            return Application.DocumentManager.Open(fileName);
+        }
+
+        [Fact]
+        public void CommandCheckAllowsCommandsInProjectDrawingAndBlocksPipingCommandsInOrthoDrawing()
+        {
+            OpenProjectWithDrawing(m_folder);
+            string part, other;
+            Assert.Equal(0, CheckDwgInProject.DoesCurrentDwgBelongtoCurrentProject(out part, out other));
+            Assert.Equal("PnId", part);
+            Assert.True(CommandChecking.CommandCheckWarning("SLINE"));
+
+            // A temporary ortho drawing is outside the project on purpose: part "Ortho", piping and
+            // P&ID-blocked commands are refused, others allowed.
+            string ortho = Path.Combine(Path.GetTempPath(), "ortho-" + Guid.NewGuid().ToString("N") + ".dwg");
+            m_tempFiles.Add(ortho);
+            OpenLooseDrawing(ortho);
+            Assert.Equal(0, CheckDwgInProject.DoesCurrentDwgBelongtoCurrentProject(out part, out other));
+            Assert.Equal("Ortho", part);
+            Assert.False(CommandChecking.CommandCheckWarning("plantpipeadd"));
+            Assert.True(CommandChecking.CommandCheckWarning("LINE"));
+        }
+
+        [Fact]
+        public void DrawingStandingsAgainstCurrentProject()
+        {
+            OpenProjectWithDrawing(Path.Combine(m_folder, "Current"));
+            string part, other;
+
+            // A template outside the project stops the command without asking.
+            Directory.CreateDirectory(Path.Combine(m_folder, "Loose"));
+            OpenLooseDrawing(Path.Combine(m_folder, "Loose", "T.dwt"));
+            Assert.Equal(DwgProject.TemplateDrawingNotinProject, PnPProjectUtils.DoesCurrentDwgBelongtoCurrentProject(out part, out other));
+            Assert.Equal(-1, CheckDwgInProject.DoesCurrentDwgBelongtoCurrentProject(out part, out other));
+
+            // A drawing under another plant project's folder names that project's Project.xml.
+            string otherFolder = Path.Combine(m_folder, "Other");
+            Directory.CreateDirectory(Path.Combine(otherFolder, "Drawings"));
+            File.WriteAllText(Path.Combine(otherFolder, PlantProject.ProjectFileName), "<Project />");
+            OpenLooseDrawing(Path.Combine(otherFolder, "Drawings", "X.dwg"));
+            Assert.Equal(DwgProject.DrawingBelongsToOtherProject, PnPProjectUtils.DoesCurrentDwgBelongtoCurrentProject(out part, out other));
+            Assert.Equal(Path.Combine(otherFolder, PlantProject.ProjectFileName), other);
+
+            // A plain drawing elsewhere is not in the project; an unsaved one is not saved.
+            OpenLooseDrawing(Path.Combine(m_folder, "Loose", "A.dwg"));
+            Assert.Equal(DwgProject.FileNotInProject, PnPProjectUtils.DoesCurrentDwgBelongtoCurrentProject(out part, out other));
+            Application.DocumentManager.Add("acad.dwt");
+            Assert.Equal(DwgProject.FileNotSaved, PnPProjectUtils.DoesCurrentDwgBelongtoCurrentProject(out part, out other));
+        }
+
+        [Fact]
+        public void DuplicateGuidFilesForCloudProjectGetNewGuidsAndNameClashesThrow()
+        {
+            Project part = OpenProjectWithDrawing(m_folder);
+            FakeServer server = new FakeServer();
+            part.OwnerPlantProject.DocumentService = server;
+            PnPProjectFile d1 = part.GetPnPDrawingFiles().Single();
+            string oldGuid = d1.Guid;
+
+            // The server already holds a drawing with D1's guid: D1 is closed and gets a new guid.
+            server.Added.Add(Tuple.Create(oldGuid, "Else.dwg"));
+            var files = new List<PnPProjectFile> { d1 };
+            CheckDwgInProject.UpdateDuplicateGuidFilesForCloudProject(files);
+            Assert.NotEqual(oldGuid, files[0].Guid);
+            Assert.Equal("D1.dwg", files[0].Name);
+            Assert.Equal(files[0].Guid, part.GetPnPDrawingFiles().Single().Guid);
+            Assert.Null(Application.DocumentManager.MdiActiveDocument);
+
+            // The server holds another file named D1.dwg: a naming conflict.
+            server.Added.Add(Tuple.Create("other-guid", "D1.dwg"));
+            var error = Assert.Throws<DocumentServiceException>(() => CheckDwgInProject.UpdateDuplicateGuidFilesForCloudProject(new List<PnPProjectFile> { files[0] }));
+            Assert.Equal(ErrorCode.ConflictInProject, error.Error);
+            Assert.Equal(Tuple.Create("DRAWING_NAME", "D1.dwg"), error.Arguments.Single());
+        }
+    }
+}
