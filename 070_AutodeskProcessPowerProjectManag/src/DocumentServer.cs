@@ -4,9 +4,8 @@ using Autodesk.ProcessPower.DataObjects.Synchronization;
 namespace Autodesk.ProcessPower.ProjectManager
 {
   /// <summary>A file as the document service keeps it.</summary>
-  public class DocFile
+  public class DocFile : DocItem
   {
-    public string Name { get; set; }
 
     public bool CheckedOut { get; set; }
 
@@ -17,7 +16,7 @@ namespace Autodesk.ProcessPower.ProjectManager
   /// A document service a plant project's files are kept under (the cloud service, a vault):
   /// files are checked out to change them and checked in again.
   /// </summary>
-  public abstract class DocumentServer
+  public abstract partial class DocumentServer
   {
     public abstract string Name { get; }
 

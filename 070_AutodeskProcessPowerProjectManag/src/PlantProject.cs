@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.ProjectManager
   /// relative to the project folder):
   /// &lt;PlantProject Name="" Description=""&gt;&lt;ProjectPart Name="PnId" Factory="type, assembly" File="PnId\ProcessPower.xml" DataCache="PnId\ProcessPower.dcf" DrawingFolder="PnId\Drawings" /&gt;&lt;/PlantProject&gt;
   /// </summary>
-  public class PlantProject
+  public partial class PlantProject
   {
     public const string ProjectFileName = "Project.xml";
 

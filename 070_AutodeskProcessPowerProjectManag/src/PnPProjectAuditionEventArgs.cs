@@ -9,7 +9,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     eDrawing,
     eTagRegistry,
     eTag,
-    eAcquisition
+    eAcquisition,
+    Customized
   }
 
   public enum PnPAuditState
@@ -19,7 +20,9 @@ namespace Autodesk.ProcessPower.ProjectManager
     Processed,
     FixedErrors,
     NotFixed,
-    Failed
+    Failed,
+    Fix,
+    Erase
   }
 
   public enum DrawingAuditStatus

@@ -23,7 +23,12 @@ namespace Autodesk.ProcessPower.ProjectManager
       eOutstandingChanges,
       eCannotOpenInExclusiveMode,
       eAuditFailed,
-      eCancelled
+      eCancelled,
+      NULL,
+      DatabaseChanges,
+      Failed,
+      DuplicateRelationships,
+      Cancelled
     }
 
     public const string DRAWINGSTABLE = DataLinksManager.DrawingsTable;
@@ -43,7 +48,7 @@ namespace Autodesk.ProcessPower.ProjectManager
     private string m_auditTagRegistry = string.Empty;
     private string m_auditDrawingName = string.Empty;
     private int m_auditRowCount;
-    private DataLinksManager m_dataLinksManager;
+    protected DataLinksManager m_dataLinkManager;
     private PnPDataObj.PnPDatabaseMode m_mode = PnPDataObj.PnPDatabaseMode.ReadWrite;
 
     public event ProjectErrorOccurredEventHandler ErrorOccurred;
@@ -78,12 +83,12 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     public DataLinksManager DataLinksManager
     {
-      get { return m_dataLinksManager; }
+      get { return m_dataLinkManager; }
     }
 
     public PnPDataObj.PnPDatabase CacheDatabase
     {
-      get { return null == m_dataLinksManager ? null : m_dataLinksManager.GetPnPDatabase(); }
+      get { return null == m_dataLinkManager ? null : m_dataLinkManager.GetPnPDatabase(); }
     }
 
     /// <summary>How the part holds its cache database.</summary>
@@ -102,7 +107,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     public virtual void InitializeWithDataLinksManager(DataLinksManager dlm)
     {
-      m_dataLinksManager = dlm;
+      m_dataLinkManager = dlm;
     }
 
     /// <summary>Reads the part's settings file as this document.</summary>

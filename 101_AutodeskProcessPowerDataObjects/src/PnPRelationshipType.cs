@@ -28,6 +28,9 @@ namespace Autodesk.ProcessPower.DataObjects
             get { return m_name; }
         }
 
+        /// <summary>Whether changes of the type's relationships are announced (set off while many are changed at once).</summary>
+        public bool NoticationsEnabled { get; set; } = true;
+
         public PnPRoleTypes RoleTypes
         {
             get { return m_roleTypes; }

@@ -168,6 +168,11 @@ namespace Autodesk.ProcessPower.DataObjects
             return new PnPTableRow(this, m_dataTable.NewRow());
         }
 
+        /// <summary>Makes sure the table's rows are held in memory (a table here always holds them all).</summary>
+        public void EnsureCached()
+        {
+        }
+
         public PnPRow[] Select()
         {
             return Select(null, null, true);

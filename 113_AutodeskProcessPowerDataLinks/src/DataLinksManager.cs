@@ -11,7 +11,7 @@ namespace Autodesk.ProcessPower.DataLinks
   /// object's handle in the drawing (DwgHandle). Tag registries are named by the table attribute
   /// TAGREGISTRY; the tag column of such a table by its attribute TAGCOLUMN.
   /// </summary>
-  public class DataLinksManager
+  public partial class DataLinksManager
   {
     public const string DrawingsTable = "PnPDrawings";
     public const string LinksTable = "PnPDataLinks";

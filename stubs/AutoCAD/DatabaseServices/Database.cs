@@ -21,7 +21,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         OpenTryForReadShare = 4,
     }
 
-    public sealed class Database : DisposableWrapper
+    public sealed partial class Database : DisposableWrapper
     {
         private readonly SortedDictionary<long, DBObject> m_objects = new SortedDictionary<long, DBObject>();
         private long m_nextHandle = 0x100;

@@ -83,6 +83,13 @@ namespace Autodesk.ProcessPower.Drawings2d
 			m_sheetCaches.Remove(sheetRowId);
 		}
 
+		/// <summary>After a drawing is synchronized the cached sheet ids may be stale: they are made again on next use.</summary>
+		public void DrawingEventOccurred(object sender, Autodesk.ProcessPower.DataLinks.DrawingEventArgs e)
+		{
+			if (e.Type == Autodesk.ProcessPower.DataLinks.DrawingEventType.AfterSynchronized)
+				m_sheetCaches.Clear();
+		}
+
 		public IEnumerator<IDwgSheetDef> GetEnumerator()
 		{
 			List<IDwgSheetDef> sheets = new List<IDwgSheetDef>();

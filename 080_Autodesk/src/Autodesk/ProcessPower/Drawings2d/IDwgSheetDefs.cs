@@ -11,5 +11,8 @@ namespace Autodesk.ProcessPower.Drawings2d
 		IDwgViewConfigurations ViewConfigurations { get; }
 
 		void AcceptChanges();
+
+		/// <summary>Handles an event of a drawing of the part (the part forwards its data links manager's events).</summary>
+		void DrawingEventOccurred(object sender, Autodesk.ProcessPower.DataLinks.DrawingEventArgs e);
 	}
 }

@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.Collections.Specialized;
+
+namespace Autodesk.ProcessPower.ProjectManager
+{
+  /// <summary>
+  /// A part's files on the plant project's document service: the part keeps its settings file in a folder named
+  /// like its folder below the plant project folder; parts with more files add them in their overrides.
+  /// </summary>
+  public abstract partial class Project
+  {
+    /// <summary>The part's folder relative to the plant project folder ("PnId").</summary>
+    protected string PartRelativeFolder
+    {
+      get
+      {
+        string root = Path.GetFullPath(this.OwnerPlantProject.ProjectFolderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+        string dir = Path.GetFullPath(this.ProjectDirectory);
+        return dir.StartsWith(root, StringComparison.OrdinalIgnoreCase) ? dir.Substring(root.Length) : this.PartName;
+      }
+    }
+
+    /// <summary>The folder of that name in a folder of the server, made when it is not there.</summary>
+    protected static DocFolder CreateFolderCheck(DocumentServer srv, DocFolder parent, string name)
+    {
+      string path = null == parent ? name : Path.Combine(parent.RelativePath, name);
+      return srv.GetDocFolder(path) ?? srv.CreateFolder(parent, name);
+    }
+
+    /// <summary>
+    /// Puts the part under the document service: its folder is made in the project folder and its settings file stored;
+    /// parts store their other files in their overrides.
+    /// </summary>
+    public virtual void EnableDocumentManagement(DocumentServer srv, DocFolder prjfolder)
+    {
+      DocFolder partFolder = CreateFolderCheck(srv, prjfolder, PartRelativeFolder);
+      if (!string.IsNullOrEmpty(this.ProjectXmlFile) && File.Exists(this.ProjectXmlFile))
+        srv.AddFile(partFolder, Path.GetFileName(this.ProjectXmlFile), this.ProjectXmlFile, string.Empty);
+    }
+
+    /// <summary>The part's local files to store on the document service (full paths).</summary>
+    public virtual List<string> CollectProjectFilesForDocUpload()
+    {
+      List<string> files = new List<string>();
+      if (!string.IsNullOrEmpty(this.ProjectXmlFile) && File.Exists(this.ProjectXmlFile))
+        files.Add(this.ProjectXmlFile);
+      return files;
+    }
+
+    /// <summary>Fetches the part's files from the document service into its folder (when bDownloadFiles).</summary>
+    public virtual void DownloadFromDocumentServer(DocumentServer srv, bool bDownloadFiles)
+    {
+      if (!bDownloadFiles)
+        return;
+      DocFolder partFolder = srv.GetDocFolder(PartRelativeFolder);
+      if (null == partFolder)
+        return;
+      Directory.CreateDirectory(this.ProjectDirectory);
+      foreach (DocItem item in srv.GetDocItems(partFolder))
+      {
+        DocFile docFile = item as DocFile;
+        if (null != docFile)
+          srv.DownloadDocVersion(docFile, srv.GetLatestDocumentVersion(docFile), Path.Combine(this.ProjectDirectory, docFile.Name));
+      }
+    }
+
+    /// <summary>Fetches the files a part keeps beside its own (none for a plain part).</summary>
+    public virtual void DownloadAssociatedFilesFromDocumentServer(DocumentServer srv)
+    {
+    }
+
+    /// <summary>Lists the part's settings files that differ between its folder and the document service.</summary>
+    public virtual void CollectChangedSettingFiles(ChangedFiles changes, CollectChangedSettingFilesSetting setting)
+    {
+      DocumentServer server = this.OwnerPlantProject.DocumentService;
+      if (null == server || string.IsNullOrEmpty(this.ProjectXmlFile))
+        return;
+      DocFolder partFolder = server.GetDocFolder(PartRelativeFolder);
+      List<DocFile> docFiles = new List<DocFile>();
+      if (null != partFolder)
+      {
+        foreach (DocItem item in server.GetDocItems(partFolder))
+        {
+          if (item is DocFile)
+            docFiles.Add((DocFile)item);
+        }
+      }
+      StringCollection localFiles = new StringCollection();
+      if (File.Exists(this.ProjectXmlFile))
+        localFiles.Add(Path.GetFileName(this.ProjectXmlFile));
+      this.OwnerPlantProject.CollectChangedFiles(partFolder, docFiles.ToArray(), PartRelativeFolder, localFiles, changes);
+    }
+  }
+
+  public partial class PlantProject
+  {
+    /// <summary>
+    /// Compares the files of a server folder with local files of the same folder (names relative to
+    /// relativeFolder below the project folder): local ones the server lacks are added, server ones
+    /// not local are removed, the others are common.
+    /// </summary>
+    public void CollectChangedFiles(DocFolder serverFolder, DocFile[] docFiles, string relativeFolder, StringCollection localFiles, ChangedFiles changes)
+    {
+      HashSet<string> onServer = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+      foreach (DocFile docFile in docFiles)
+      {
+        onServer.Add(docFile.Name);
+        if (localFiles.Contains(docFile.Name))
+          changes.Common.Add(docFile);
+        else
+          changes.Removed.Add(docFile);
+      }
+      foreach (string file in localFiles)
+      {
+        if (!onServer.Contains(file))
+          changes.Added.Add(Path.Combine(relativeFolder, file));
+      }
+    }
+  }
+}

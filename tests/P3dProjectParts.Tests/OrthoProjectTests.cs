@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.DataObjects.Synchronization;
+using Autodesk.ProcessPower.P3dProjectParts;
+using Autodesk.ProcessPower.ProjectManager;
+using Xunit;
+
+namespace P3dProjectParts.Tests
+{
+    public class OrthoProjectTests : IDisposable
+    {
+        private readonly string m_root = Path.Combine(Path.GetTempPath(), "p3dparts-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(m_root))
+                Directory.Delete(m_root, true);
+        }
+
+        private static string Write(string file, string text)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, text);
+            return file;
+        }
+
+        private static string StyleFile(string projectDirectory, string name) =>
+            Path.Combine(projectDirectory, OrthoProject.OrthosFolderName, OrthoProject.OrthoSytlesFolderName, OrthoProject.DefaultStyleName, name);
+
+        private static string OrthoTemplate(string projectDirectory) =>
+            Path.Combine(projectDirectory, OrthoProject.OrthosFolderName, OrthoProject.OrthoSytlesFolderName, "orthoTemp.dwt");
+
+        [Fact]
+        public void CreateProject_MakesTheOrthoPartFromItsTemplateWithTheViewTables()
+        {
+            string templateXml = Write(Path.Combine(m_root, "Template", "Ortho.xml"), "<ProjectPart />");
+            OrthoProject template = new OrthoProject();
+            template.InitializeNewContent(templateXml);
+            string partFolder = Path.Combine(m_root, "Ortho");
+            // The part builds its file paths with '\\' (Windows); here the copy lands at "Ortho\\Ortho.xml" beside the
+            // folder while the settings are read at "Ortho/Ortho.xml", so the template's content is put there too.
+            Write(Path.Combine(partFolder, "Ortho.xml"), "<ProjectPart />");
+            PnPDatabaseLink link = new PnPDatabaseLink();
+            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
+            link.Add("Data Source", Path.Combine(partFolder, "Ortho.dcf"));
+
+            OrthoProject ortho = OrthoProject.CreateProject(new CreateProjectSettings
+            {
+                Name = "Orthos",
+                Description = "ortho part",
+                ProjectFolder = partFolder,
+                DrawingFolder = Path.Combine(partFolder, "Orthos"),
+                Template = template,
+                DatabaseLink = link,
+            });
+
+            Assert.NotNull(ortho);
+            Assert.Equal("Orthos", ortho.ProjectName);
+            Assert.True(ortho.CacheDatabase.Tables.Contains("PnPDwg2d_ViewConf"));
+            Assert.True(ortho.CacheDatabase.Tables.Contains(Project.DRAWINGSTABLE));
+        }
+
+        [Fact]
+        public void CompareThenMerge_TakesTheSourcesChangedStyleAndTemplate()
+        {
+            OrthoProject source = new OrthoProject { ProjectDirectory = Path.Combine(m_root, "source") };
+            OrthoProject target = new OrthoProject { ProjectDirectory = Path.Combine(m_root, "target") };
+            Write(StyleFile(source.ProjectDirectory, OrthoProject.ORTHOCONFIGXML), "<Ortho scale='2'/>");
+            Write(StyleFile(target.ProjectDirectory, OrthoProject.ORTHOCONFIGXML), "<Ortho scale='1'/>");
+            Write(OrthoTemplate(source.ProjectDirectory), "template");
+
+            ProjectDiffs diffs = new ProjectDiffs();
+            target.Compare(source, diffs);
+
+            Conflict style = Assert.Single(diffs.StyleConflicts.Values);
+            Assert.Equal(ConflictType.Modified, Assert.Single(style.ChildConflicts.Values).Type);
+            Assert.Equal(ConflictType.Added, Assert.Single(diffs.SupportFileConflicts.Values).Type);
+
+            target.Merge(source, diffs, false);
+
+            Assert.Equal("<Ortho scale='2'/>", File.ReadAllText(StyleFile(target.ProjectDirectory, OrthoProject.ORTHOCONFIGXML)));
+            Assert.Equal("template", File.ReadAllText(OrthoTemplate(target.ProjectDirectory)));
+            Assert.True(style.Fixed);
+            Assert.Contains(diffs.Log, line => line.Contains("Ortho styles"));
+        }
+
+        [Fact]
+        public void SyncFile_HoldsTheViewConfigurationsBesideTheBaseTables()
+        {
+            OrthoProject ortho = new OrthoProject();
+            Assert.Contains(Project.DRAWINGSTABLE, ortho.TablesForSyncFile);
+            Assert.Contains("PnPDwg2d_ViewConf", ortho.TablesForSyncFile);
+            Assert.Contains("PnPDwg2d_ViewConf", ortho.MetadataTables);
+
+            string file = Write(Path.Combine(m_root, "a.dwg"), "drawing");
+            bool same = false;
+            PnPSyncConflicts conflicts = null;
+            string orthoGuid = ortho.GetFingerprintGuid(file, "a", ref same, ref conflicts);
+            Assert.Equal(ortho.GetFingerprintGuid(file, "a", "Ortho", ref same, ref conflicts), orthoGuid);
+            Assert.NotEqual(ortho.GetFingerprintGuid(file, "a", "PnId", ref same, ref conflicts), orthoGuid);
+        }
+
+        [Fact]
+        public void EnableDocumentManagement_StoresTheOrthoSymbolDrawings()
+        {
+            PlantProject plant = PlantProject.CreateProject(Path.Combine(m_root, "plant"), "Plant", "");
+            string stylesFolder = Path.Combine(plant.ProjectFolderPath, OrthoProject.OrthosFolderName, OrthoProject.OrthoSytlesFolderName);
+            Write(Path.Combine(stylesFolder, "OrthoSymbolStyles.dwg"), "symbols");
+            Write(Path.Combine(stylesFolder, "orthoTemp.dwt"), "template");
+            OrthoProject ortho = new OrthoProject
+            {
+                OwnerPlantProject = plant,
+                PartName = "Ortho",
+                ProjectDirectory = Path.Combine(plant.ProjectFolderPath, "Ortho"),
+            };
+            FolderServer server = new FolderServer();
+
+            ortho.EnableDocumentManagement(server, server.GetProjectFolder());
+
+            Assert.Equal(
+                new[] { Path.Combine("Orthos", "Styles", "OrthoSymbolStyles.dwg"), Path.Combine("Orthos", "Styles", "orthoTemp.dwt") },
+                server.Files.Keys.OrderBy(x => x, StringComparer.Ordinal).ToArray());
+        }
+
+        /// <summary>A document service that keeps its folders and files in memory.</summary>
+        private class FolderServer : DocumentServer
+        {
+            private readonly Dictionary<string, DocFolder> m_folders = new Dictionary<string, DocFolder>();
+
+            public Dictionary<string, string> Files { get; } = new Dictionary<string, string>();
+
+            public override string Name => "Folder";
+            public override bool SignedIn => true;
+            public override bool IsUnderDocumentControl(PnPProjectFile file) => false;
+            public override DocFile GetDocFile(PnPProjectFile file) => null;
+            public override bool CheckedOutByMe(PnPProjectFile file) => false;
+            public override void CheckOut(PnPProjectFile file, string comment, bool download, object progress, out PnPSyncConflicts unresolvedConflicts) => throw new NotSupportedException();
+            public override void CheckIn(PnPProjectFile file, string comment, bool keepCheckedOut, object progress, List<ProjectFileAssociation> associations, out PnPSyncConflicts conflicts) => throw new NotSupportedException();
+            public override bool WasAddedToServer(PnPProjectItem item) => false;
+            public override ProjectDifferences GetToLocalDiffs(Project project) => new ProjectDifferences();
+
+            public override DocFolder GetDocFolder(string relativePath) => m_folders.TryGetValue(relativePath, out DocFolder folder) ? folder : null;
+
+            public override DocFolder CreateFolder(DocFolder parent, string name)
+            {
+                DocFolder folder = new DocFolder { Name = name, Parent = parent };
+                m_folders[folder.RelativePath] = folder;
+                return folder;
+            }
+
+            public override DocFile AddFile(DocFolder folder, string name, string localPath, string comment)
+            {
+                DocFile file = new DocFile { Name = name, Parent = folder };
+                Files[file.RelativePath] = File.ReadAllText(localPath);
+                return file;
+            }
+        }
+    }
+}
