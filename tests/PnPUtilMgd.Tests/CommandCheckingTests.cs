@@ -8,39 +8,11 @@ using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnPUtilMgd;
 using Autodesk.ProcessPower.ProjectManager;
+using PlantProjectTestParts;
 using Xunit;
 
 namespace PnPUtilMgd.Tests
 {
-    // 054's P&ID part is not built: a part with the base Project's behaviour, made the same way.
-    public class PlainPart : Project
-    {
-    }
-
-    public class PlainPartFactory : PnPProjectPartFactory
-    {
-        public override Project CreateProject(CreateProjectSettings settings)
-        {
-            string partFolder = Path.Combine(settings.ProjectFolder, "Part");
-            Directory.CreateDirectory(partFolder);
-            Directory.CreateDirectory(settings.DrawingFolder);
-            string xml = Path.Combine(partFolder, "ProcessPower.xml");
-            File.WriteAllText(xml, "<ProjectPart />");
-            PlainPart part = new PlainPart();
-            part.OwnerPlantProject = settings.Owner;
-            part.InitializeNewContent(xml);
-            part.ProjectDwgDirectory = settings.DrawingFolder;
-            part.DataCacheFile = (string)settings.DatabaseLink.GetParameter("Data Source");
-            Project.CreateCommonProject(partFolder, part, settings.DatabaseLink, settings.Template);
-            return part;
-        }
-
-        public override Project CreateInstance()
-        {
-            return new PlainPart();
-        }
-    }
-
     // A document service whose server side holds the files listed in Added (guid, name).
     public class FakeServer : DocumentServer
     {

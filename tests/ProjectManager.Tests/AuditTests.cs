@@ -6,41 +6,11 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PnPCommonUiUtils;
 using Autodesk.ProcessPower.ProjectManager;
+using PlantProjectTestParts;
 using Xunit;
 
 namespace ProjectManager.Tests
 {
-    // The project parts of the first commit (054's P&ID part, 031's piping part) are not built
-    // yet: this part keeps the base Project's behaviour and is made and loaded the same way.
-    public class PlainPart : Project
-    {
-    }
-
-    public class PlainPartFactory : PnPProjectPartFactory
-    {
-        public override Project CreateProject(CreateProjectSettings settings)
-        {
-            string partFolder = Path.Combine(settings.ProjectFolder, "Part");
-            Directory.CreateDirectory(partFolder);
-            Directory.CreateDirectory(settings.DrawingFolder);
-            string xml = Path.Combine(partFolder, "ProcessPower.xml");
-            File.WriteAllText(xml, "<ProjectPart />");
-            PlainPart part = new PlainPart();
-            part.OwnerPlantProject = settings.Owner;
-            part.InitializeNewContent(xml);
-            part.ProjectDwgDirectory = settings.DrawingFolder;
-            part.DataCacheFile = (string)settings.DatabaseLink.GetParameter("Data Source");
-            Project.CreateCommonProject(partFolder, part, settings.DatabaseLink, settings.Template);
-            part.ProjectName = settings.Name;
-            return part;
-        }
-
-        public override Project CreateInstance()
-        {
-            return new PlainPart();
-        }
-    }
-
     public class AuditTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "pm-" + Guid.NewGuid().ToString("N"));

@@ -5,41 +5,11 @@ using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
 using XDbReferenceManagerArx;
+using PlantProjectTestParts;
 using Xunit;
 
 namespace XDbReferenceManagerArx.Tests
 {
-    // The piping part factory of the first commit builds with more than this needs: this part keeps the base
-    // Project's behaviour and is made and loaded the same way.
-    public class PlainPart : Project
-    {
-    }
-
-    public class PlainPartFactory : PnPProjectPartFactory
-    {
-        public override Project CreateProject(CreateProjectSettings settings)
-        {
-            string partFolder = Path.Combine(settings.ProjectFolder, "Part");
-            Directory.CreateDirectory(partFolder);
-            Directory.CreateDirectory(settings.DrawingFolder);
-            string xml = Path.Combine(partFolder, "ProcessPower.xml");
-            File.WriteAllText(xml, "<ProjectPart />");
-            PlainPart part = new PlainPart();
-            part.OwnerPlantProject = settings.Owner;
-            part.InitializeNewContent(xml);
-            part.ProjectDwgDirectory = settings.DrawingFolder;
-            part.DataCacheFile = (string)settings.DatabaseLink.GetParameter("Data Source");
-            Project.CreateCommonProject(partFolder, part, settings.DatabaseLink, settings.Template);
-            part.ProjectName = settings.Name;
-            return part;
-        }
-
-        public override Project CreateInstance()
-        {
-            return new PlainPart();
-        }
-    }
-
     public class XDbReferencePersistManagerTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "xdb-" + Guid.NewGuid().ToString("N"));

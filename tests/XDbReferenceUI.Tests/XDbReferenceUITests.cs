@@ -11,40 +11,11 @@ using Autodesk.ProcessPower.DataObjects.Expression;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
 using XDbReferenceUI;
+using PlantProjectTestParts;
 using Xunit;
 
 namespace XDbReferenceUI.Tests
 {
-    // A part that keeps the base Project's behaviour (the piping part factory of the first commit is not built).
-    public class PlainPart : Project
-    {
-    }
-
-    public class PlainPartFactory : PnPProjectPartFactory
-    {
-        public override Project CreateProject(CreateProjectSettings settings)
-        {
-            string partFolder = Path.Combine(settings.ProjectFolder, "Part");
-            Directory.CreateDirectory(partFolder);
-            Directory.CreateDirectory(settings.DrawingFolder);
-            string xml = Path.Combine(partFolder, "ProcessPower.xml");
-            File.WriteAllText(xml, "<ProjectPart />");
-            PlainPart part = new PlainPart();
-            part.OwnerPlantProject = settings.Owner;
-            part.InitializeNewContent(xml);
-            part.ProjectDwgDirectory = settings.DrawingFolder;
-            part.DataCacheFile = (string)settings.DatabaseLink.GetParameter("Data Source");
-            Project.CreateCommonProject(partFolder, part, settings.DatabaseLink, settings.Template);
-            part.ProjectName = settings.Name;
-            return part;
-        }
-
-        public override Project CreateInstance()
-        {
-            return new PlainPart();
-        }
-    }
-
     public class XDbReferenceUITests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "xdbui-" + Guid.NewGuid().ToString("N"));
