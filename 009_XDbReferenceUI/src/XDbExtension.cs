@@ -51,22 +51,23 @@ namespace XDbReferenceUI
             m_bCreatingNew = false;
         }
 
-        public XDbExtension(Project prj, string classname)
+        public XDbExtension(Project prj, string classname, PnPDatabase db = null)
         {
             InitializeComponent();
             m_bCreatingNew = false;
-            this.Initialize(prj, classname);
+            this.Initialize(prj, classname, db);
         }
 
         /// <summary>
         /// Order matters: the list is rebuilt, stale edit state is cleared, and then selecting the
         /// first named item loads it through SelectedIndexChanged. This is also called after Apply
-        /// and Delete to refresh from the database.
+        /// and Delete to refresh from the database. The database is the one handed in, else the
+        /// project's, else the one already shown.
         /// </summary>
-        public void Initialize(Project prj, string classname)
+        public void Initialize(Project prj, string classname, PnPDatabase db = null)
         {
             m_prj = prj;
-            m_db = prj?.DataLinksManager?.GetPnPDatabase();
+            m_db = db ?? prj?.DataLinksManager?.GetPnPDatabase() ?? m_db;
             m_classname = classname;
 
 

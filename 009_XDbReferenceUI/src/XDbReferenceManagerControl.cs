@@ -36,7 +36,7 @@ namespace XDbReferenceUI
 
         /// <summary>
         /// A null project or data links manager passes a null database on. The project is kept
-        /// because the class mapping editor is built from it.
+        /// for the class mapping editor's use status; the editor shows m_db.
         /// </summary>
         public void Initialize(Project prj, bool bKeepCurrentTab)
         {
@@ -132,14 +132,14 @@ namespace XDbReferenceUI
 
             if (null == m_exteditor)
             {
-                m_exteditor = new XDbExtension(m_prj, e.ClassName);
+                m_exteditor = new XDbExtension(m_prj, e.ClassName, m_db);
                 splitContainer.Panel2.Controls.Clear();
                 splitContainer.Panel2.Controls.Add(m_exteditor);
                 m_exteditor.Dock = DockStyle.Fill;
             }
             else
             {
-                m_exteditor.Initialize(m_prj, e.ClassName);
+                m_exteditor.Initialize(m_prj, e.ClassName, m_db);
             }
         }
 

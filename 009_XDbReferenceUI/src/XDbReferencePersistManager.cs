@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Autodesk.ProcessPower.DataObjects;
-using XDbReferenceManagerArx;
 using Autodesk.ProcessPower.Common;
 using System.Linq;
 using Autodesk.ProcessPower.ProjectManager;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
-using Autodesk.ProcessPower.PnP3dCustomControlLibrary.UserControl;
 using Autodesk.ProcessPower.PartsRepository.Specification;
 
 namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary

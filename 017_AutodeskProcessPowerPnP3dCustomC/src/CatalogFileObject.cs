@@ -7,6 +7,7 @@ using Autodesk.ProcessPower.PnP3dPartsMap;
 
 namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
 {
+    using PartsRepository = Autodesk.ProcessPower.PartsRepository.PartsRepository;
     /// <summary>
     /// Loaded catalog which can be part catalog or customer catalog
     /// Has a part catalog and its file name and any modified flag.

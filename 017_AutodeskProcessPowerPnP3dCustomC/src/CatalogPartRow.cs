@@ -12,6 +12,7 @@ using System.Linq;
 
 namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
 {
+    using PartsRepository = Autodesk.ProcessPower.PartsRepository.PartsRepository;
 	/// <summary>
 	/// Common shape of a catalog grid row. DefaultOperator and wall thickness are combo-backed
 	/// values.

@@ -10,6 +10,7 @@ using Autodesk.ProcessPower.PartsRepository.Catalog;
 
 namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
 {
+    using PartsRepository = Autodesk.ProcessPower.PartsRepository.PartsRepository;
     /// <summary>
     /// Wraps an open pipe specification with its file name, undo history, catalog references and
     /// changed state.

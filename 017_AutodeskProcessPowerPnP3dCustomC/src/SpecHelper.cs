@@ -19,6 +19,7 @@ using Autodesk.ProcessPower.PartsRepository.Operations.Xml;
 
 namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
 {
+    using PartsRepository = Autodesk.ProcessPower.PartsRepository.PartsRepository;
 	public class SpecHelper
 	{
 		private const String MaxLongDescription = "MaxLongDescription";

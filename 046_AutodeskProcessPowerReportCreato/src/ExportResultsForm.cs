@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using DevExpress.LookAndFeel;
 using Autodesk.ProcessPower.ReportCreator.Resources;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraPrinting.Native;

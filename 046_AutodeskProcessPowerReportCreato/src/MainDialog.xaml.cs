@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using Autodesk.ProcessPower.PnP3dUtils;
 using Autodesk.ProcessPower.ReportCreatorUtils;
 
 namespace Autodesk.ProcessPower.ReportCreator

@@ -18,6 +18,7 @@ using Autodesk.ProcessPower.ReportCreatorUtils.Database;
 using Autodesk.ProcessPower.ReportCreatorUtils.Project;
 using Autodesk.ProcessPower.ReportCreatorMgd;
 using Autodesk.ProcessPower.P3dSpecAndCatalogEditorMgd;
+using PartsRepositoryAttacher = Autodesk.ProcessPower.ReportCreatorUtils.Database.PlantDatabase.PartsRepositoryAttacher;
 
 namespace Autodesk.ProcessPower.ReportCreator
 {

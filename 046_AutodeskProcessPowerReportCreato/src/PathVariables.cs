@@ -693,11 +693,11 @@ namespace Autodesk.ProcessPower.ReportCreator
         /// <returns>The given list of components as single path.</returns>
         private static string AssemblePathFromComponents(List<string> components)
         {
-            // The list must not be empty. The backslash after the first component makes a drive
+            // The list must not be empty. The separator after the first component makes a drive
             // such as "C:" into "C:\"; Path.Combine("C:", "x") would otherwise give the
             // drive-relative "C:x".
             string path = components[0];
-            path += @"\";
+            path += Path.DirectorySeparatorChar;
             for (int i = 1; i < components.Count; i++)
             {
                 // Path.Combine drops everything before a component that is itself rooted.

@@ -382,7 +382,7 @@ namespace Autodesk.ProcessPower.ReportCreator
             if (selectionFormDlg.ShowDialog() == DialogResult.OK)
             {
                 createdNewConfig = true;
-                if (selectionFormDlg.GetChoosenReportType() == CaseType.Blank)
+                if (selectionFormDlg.GetChoosenReportType() == NewReportType.Blank)
                 {
                     m_currentReportConfig = ReportConfiguration.CreateBlankReport(Manager.Instance.GetCurrentReportFilesDirectory());
                 }

@@ -1,5 +1,4 @@
 using System.Data;
-using Autodesk.ProcessPower.PnPReportCreatorTemplateTools;
 
 namespace Autodesk.ProcessPower.ReportCreator {
     /// <summary>

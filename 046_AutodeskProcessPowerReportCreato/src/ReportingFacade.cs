@@ -18,6 +18,9 @@ using Autodesk.ProcessPower.ReportCreatorUtils.Database;
 
 namespace Autodesk.ProcessPower.ReportCreator
 {
+    // Inside this namespace "ReportCreator" names the namespace; the code means the resources.
+    using ReportCreator = Autodesk.ProcessPower.ReportCreator.Resources.ReportCreator;
+
     #region ReportingFacade
 
     /// <summary>
@@ -293,7 +296,7 @@ namespace Autodesk.ProcessPower.ReportCreator
         internal string Print()
         {
             // Show options dialog for defining export options
-            if (m_repConfig.ShowPrintOptions && m_repConfig.TargetType != TargetType.None)
+            if (m_repConfig.ShowPrintOptions && m_repConfig.TargetType != TargetType.Printer)
             {
                 // Cancelling the export options dialog aborts Print, and Print returns null.
                 var showResult = ShowExportOptionsDialog();
@@ -343,7 +346,7 @@ namespace Autodesk.ProcessPower.ReportCreator
                         m_report.PrintingSystem.ContinuousPageNumbering = true;
                     }
 
-                    if (m_repConfig.TargetType == TargetType.None) 
+                    if (m_repConfig.TargetType == TargetType.Printer) 
                     {
                         PrintData(m_repConfig.ShowPrintOptions);
                         return string.Empty;
@@ -400,7 +403,7 @@ namespace Autodesk.ProcessPower.ReportCreator
                         m_report.DataSource = m_repDataCol[index].DataTable;
                         m_report.CreateDocument();
 
-                        if (m_repConfig.TargetType == TargetType.None) 
+                        if (m_repConfig.TargetType == TargetType.Printer) 
                         {
                             // When printing per item, the print dialog is shown only for the first
                             // item. The rest print silently with the same settings.
@@ -507,7 +510,7 @@ namespace Autodesk.ProcessPower.ReportCreator
 
         private void ExportData(ref string exportFilePath)
         {
-            if (m_repConfig.TargetType == TargetType.None)
+            if (m_repConfig.TargetType == TargetType.Printer)
                 return;
 
             if (string.IsNullOrEmpty(exportFilePath))
@@ -574,7 +577,7 @@ namespace Autodesk.ProcessPower.ReportCreator
         private void PrintData(bool showPrintOptions)
         {
             // This method only prints when there is no export target.
-            if (m_repConfig.TargetType != TargetType.None)
+            if (m_repConfig.TargetType != TargetType.Printer)
                 return;
 
             try
@@ -593,7 +596,7 @@ namespace Autodesk.ProcessPower.ReportCreator
 
         private string PrepareExportFilePath(PathVariables vars)
         {
-            if (m_repConfig.TargetType == TargetType.None)
+            if (m_repConfig.TargetType == TargetType.Printer)
                 return string.Empty;
 
             // An empty configured path yields an empty result. ExportData then asks the user for a
@@ -657,7 +660,7 @@ namespace Autodesk.ProcessPower.ReportCreator
                 // sees the finished pages.
                 m_report.CreateDocument(false);
 
-                if (m_repConfig.TargetType == TargetType.None)
+                if (m_repConfig.TargetType == TargetType.Printer)
                 {
                     PrintData(m_repConfig.ShowPrintOptions && index == 0);
                 }

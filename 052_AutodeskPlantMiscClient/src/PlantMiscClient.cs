@@ -446,24 +446,26 @@ namespace Autodesk.Plant.MiscClient
                     }
                     using (var ulLogger = new UnifiedLoggingLogger(_spanContext, GetOSSServiceLog("OSSDirectS3Upload")))
                     {
-                        var response = await request.GetResponseAsync() as HttpWebResponse;
-                        if (IsSuccessStatusCode(response.StatusCode))
+                        using (var response = await request.GetResponseAsync() as HttpWebResponse)
                         {
-                            rr.size = (int)length;
-                            var reponse_etag = response.Headers.Get("ETag");
-                            if (!string.IsNullOrEmpty(reponse_etag))
+                            if (IsSuccessStatusCode(response.StatusCode))
                             {
-                                // S3 returns the ETag wrapped in double quotes; deserializing it
-                                // as a JSON string removes them.
-                                rr.eTags = new List<string> { JsonConvert.DeserializeObject<string>(reponse_etag) };
+                                rr.size = (int)length;
+                                var reponse_etag = response.Headers.Get("ETag");
+                                if (!string.IsNullOrEmpty(reponse_etag))
+                                {
+                                    // S3 returns the ETag wrapped in double quotes; deserializing it
+                                    // as a JSON string removes them.
+                                    rr.eTags = new List<string> { JsonConvert.DeserializeObject<string>(reponse_etag) };
+                                }
+                                exc = null;
+                                // Leaving via break skips the rewind below; a success must clear exc
+                                // so nothing is thrown.
+                                break;
                             }
-                            exc = null;
-                            // Leaving via break skips the rewind below; a success must clear exc
-                            // so nothing is thrown.
-                            break;
+                            exc = new Exception($"OSSDirectS3UploadAsync {response.StatusCode}");
+                            ulLogger.Error = exc;
                         }
-                        exc = new Exception($"OSSDirectS3UploadAsync {response.StatusCode}");
-                        ulLogger.Error = exc;
                     }
                 }
                 catch (Exception ex)

@@ -5,7 +5,6 @@ using Autodesk.Connectivity.WebServices;
 using Autodesk.Connectivity.WebServicesTools;
 using Autodesk.DataManagement.Client.Framework.Vault;
 using Autodesk.DataManagement.Client.Framework.Vault.Forms.Connection;
-using Autodesk.DataManagement.Client.Framework.Vault.Forms.Library;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.ConfigurationManagement;

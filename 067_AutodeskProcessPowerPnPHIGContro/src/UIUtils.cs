@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 
@@ -20,6 +21,23 @@ namespace Autodesk.ProcessPower.PnPHIGControls
                 parentObject = VisualTreeHelper.GetParent(parentObject);
             }
             return parentObject as T;
+        }
+
+        /// <summary>
+        /// Every descendant of type T, parents before their children (the object itself is not included).
+        /// </summary>
+        public static IEnumerable<T> FindVisualChilds<T>(this DependencyObject parent) where T : DependencyObject
+        {
+            if (parent == null)
+                yield break;
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T found)
+                    yield return found;
+                foreach (T descendant in FindVisualChilds<T>(child))
+                    yield return descendant;
+            }
         }
     }
 }

@@ -10,6 +10,9 @@ namespace Autodesk.ProcessPower.ProjectManager
     public bool CheckedOut { get; set; }
 
     public string CheckedOutBy { get; set; }
+
+    /// <summary>When the file was last checked in.</summary>
+    public DateTime CheckedInTime { get; set; }
   }
 
   /// <summary>

@@ -1,12 +1,13 @@
 using System.Xml;
+using Autodesk.ProcessPower.PlantInstance;
 
 namespace Autodesk.ProcessPower.ProjectManager
 {
   /// <summary>
-  /// A plant project: a folder whose Project.xml names the project and lists its parts, each
-  /// with the factory type that makes it, its settings file and its cache database (paths
-  /// relative to the project folder):
-  /// &lt;PlantProject Name="" Description=""&gt;&lt;ProjectPart Name="PnId" Factory="type, assembly" File="PnId\ProcessPower.xml" DataCache="PnId\ProcessPower.dcf" DrawingFolder="PnId\Drawings" /&gt;&lt;/PlantProject&gt;
+  /// A plant project: a folder whose Project.xml names the project and lists its parts, each by
+  /// its name and its settings file (path relative to the project folder, else the full path in
+  /// fileName); a part's factory is the one registered for its name:
+  /// &lt;Project&gt;&lt;ProjectName/&gt;&lt;ProjectDescription/&gt;&lt;ProjectParts&gt;&lt;ProjectPart name="PnId" fileName="ProcessPower.xml" relativeFileName="PnId\ProcessPower.xml" uncFileName="" /&gt;&lt;/ProjectParts&gt;&lt;/Project&gt;
   /// </summary>
   public partial class PlantProject
   {
@@ -34,12 +35,12 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     public string Name
     {
-      get { return m_document.DocumentElement.GetAttribute("Name"); }
+      get { return ElementText("ProjectName"); }
     }
 
     public string Description
     {
-      get { return m_document.DocumentElement.GetAttribute("Description"); }
+      get { return ElementText("ProjectDescription"); }
     }
 
     /// <summary>The document service the project's files are kept under; null for a project kept only in its folder.</summary>
@@ -61,9 +62,10 @@ namespace Autodesk.ProcessPower.ProjectManager
     {
       Directory.CreateDirectory(projectFolderPath);
       PlantProject project = new PlantProject(projectFolderPath);
-      XmlElement root = project.m_document.CreateElement("PlantProject");
-      root.SetAttribute("Name", name);
-      root.SetAttribute("Description", description ?? string.Empty);
+      XmlElement root = project.m_document.CreateElement("Project");
+      root.AppendChild(project.m_document.CreateElement("ProjectName")).InnerText = name;
+      root.AppendChild(project.m_document.CreateElement("ProjectDescription")).InnerText = description ?? string.Empty;
+      root.AppendChild(project.m_document.CreateElement("ProjectParts"));
       project.m_document.AppendChild(root);
       project.Save();
       return project;
@@ -84,20 +86,18 @@ namespace Autodesk.ProcessPower.ProjectManager
       part.PartName = partName;
       part.Save();
       XmlElement element = m_document.CreateElement("ProjectPart");
-      element.SetAttribute("Name", partName);
-      element.SetAttribute("Factory", factory.GetType().AssemblyQualifiedName);
-      element.SetAttribute("File", RelativePath(part.ProjectXmlFile));
-      element.SetAttribute("DataCache", RelativePath(part.DataCacheFile));
-      element.SetAttribute("DrawingFolder", RelativePath(part.ProjectDwgDirectory));
-      m_document.DocumentElement.AppendChild(element);
+      element.SetAttribute("name", partName);
+      Project.SetFileAttributes(element, ProjectFolderPath, part.ProjectXmlFile);
+      m_document.DocumentElement["ProjectParts"].AppendChild(element);
       m_parts[partName] = part;
       Save();
       return part;
     }
 
     /// <summary>
-    /// Opens the plant project whose Project.xml is given, each part through its factory. With
-    /// bLoadParts false only the project's own settings are read.
+    /// Opens the plant project whose Project.xml is given, each part through the factory registered
+    /// for its name (a part whose name has none is left out). With bLoadParts false only the
+    /// project's own settings are read.
     /// </summary>
     public static PlantProject LoadProject(string projectXmlPath, bool bLoadParts)
     {
@@ -108,15 +108,18 @@ namespace Autodesk.ProcessPower.ProjectManager
       {
         return project;
       }
-      foreach (XmlElement element in project.m_document.DocumentElement.GetElementsByTagName("ProjectPart"))
+      foreach (XmlElement element in project.m_document.SelectNodes("/Project/ProjectParts/ProjectPart"))
       {
-        Type factoryType = Type.GetType(element.GetAttribute("Factory"), true);
-        PnPProjectPartFactory factory = (PnPProjectPartFactory)Activator.CreateInstance(factoryType);
+        string partName = element.GetAttribute("name");
+        PnPProjectPartFactory factory = PnPProjectPartFactoryRegistry.GetFactory(partName);
+        if (null == factory)
+        {
+          continue;
+        }
         Project part = factory.CreateInstance();
         part.OwnerPlantProject = project;
-        part.PartName = element.GetAttribute("Name");
-        part.ProjectDwgDirectory = Path.Combine(folder, element.GetAttribute("DrawingFolder"));
-        if (!part.Open(Path.Combine(folder, element.GetAttribute("File")), Path.Combine(folder, element.GetAttribute("DataCache"))))
+        part.PartName = partName;
+        if (!part.Open(Project.ResolveFileAttributes(element, folder), null))
         {
           throw new InvalidOperationException("The project part " + part.PartName + " could not be opened.");
         }
@@ -158,15 +161,10 @@ namespace Autodesk.ProcessPower.ProjectManager
       }
     }
 
-    private string RelativePath(string path)
+    private string ElementText(string name)
     {
-      if (string.IsNullOrEmpty(path))
-      {
-        return string.Empty;
-      }
-      string full = Path.GetFullPath(path);
-      string folder = Path.GetFullPath(ProjectFolderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-      return full.StartsWith(folder, StringComparison.OrdinalIgnoreCase) ? full.Substring(folder.Length) : full;
+      XmlElement element = m_document.DocumentElement[name];
+      return null == element ? string.Empty : element.InnerText;
     }
   }
 }

@@ -10,7 +10,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     eTagRegistry,
     eTag,
     eAcquisition,
-    Customized
+    Customized,
+    Unknown
   }
 
   public enum PnPAuditState
@@ -22,7 +23,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     NotFixed,
     Failed,
     Fix,
-    Erase
+    Erase,
+    Error
   }
 
   public enum DrawingAuditStatus

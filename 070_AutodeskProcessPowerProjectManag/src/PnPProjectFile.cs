@@ -26,6 +26,16 @@ namespace Autodesk.ProcessPower.ProjectManager
   /// <summary>A drawing of a project part, a row of the part's drawings table.</summary>
   public class PnPProjectDrawing : PnPProjectFile
   {
+    /// <summary>The drawing's row id in its part's drawings table (-1 when the part does not hold it).</summary>
+    public int Id
+    {
+      get { return null == OwnerProject || null == OwnerProject.DataLinksManager || string.IsNullOrEmpty(Guid) ? -1 : OwnerProject.DataLinksManager.GetDrawingId(Guid); }
+    }
+
+    public string ResolvedFilePath
+    {
+      get { return AbsoluteFileName; }
+    }
   }
 
   /// <summary>A project file that a drawing refers to (an external reference), handed on with a checkin.</summary>

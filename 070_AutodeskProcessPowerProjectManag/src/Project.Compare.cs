@@ -10,13 +10,20 @@ namespace Autodesk.ProcessPower.ProjectManager
   /// </summary>
   public abstract partial class Project
   {
+    /// <summary>Lists the drawing templates that differ in diffs.SupportFileConflicts and the block drawings in diffs.BlockConflicts.</summary>
     public virtual void Compare(Project tempPrj, ProjectDiffs diffs)
     {
+      Conflict templates = CompareDwt(tempPrj);
+      if (null != templates && !diffs.SupportFileConflicts.ContainsKey(templates.Name))
+        diffs.SupportFileConflicts.Add(templates.Name, templates);
+      CompareBlocks(tempPrj, diffs);
     }
 
     /// <summary>Merges the selected differences; bCommit false leaves CommitMerge to the caller.</summary>
     public virtual void Merge(Project tempPrj, ProjectDiffs diffs, bool bCommit)
     {
+      MergeDwt(tempPrj, diffs, diffs.SupportFileConflicts.Values);
+      MergeBlocks(tempPrj, diffs);
       if (bCommit)
         CommitMerge(diffs);
     }

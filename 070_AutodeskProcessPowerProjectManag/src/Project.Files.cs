@@ -45,6 +45,12 @@ namespace Autodesk.ProcessPower.ProjectManager
       return GetPnPDrawingFiles().FirstOrDefault(x => string.Equals(x.Guid, dwgGuid, StringComparison.OrdinalIgnoreCase));
     }
 
+    /// <summary>The part's drawing of that row id, or null.</summary>
+    public PnPProjectDrawing GetDwgFile(int drawingId)
+    {
+      return null == this.DataLinksManager ? null : GetDwgFile(this.DataLinksManager.GetDrawingGuid(drawingId));
+    }
+
     /// <summary>Sets the data manager's column order from the part's defaults (a plain part keeps none).</summary>
     protected virtual void LoadDefaultColumnOrder()
     {

@@ -11,9 +11,11 @@ using PnPDataObj = Autodesk.ProcessPower.DataObjects;
 namespace Autodesk.ProcessPower.ProjectManager
 {
   /// <summary>
-  /// The rest of a project part: its settings XML (the document itself, kept in ProjectXmlFile),
-  /// its folders, its cache database reached through the data links manager, its drawings (the
-  /// rows of the drawings table) and its events.
+  /// The rest of a project part: its settings XML (the document itself, kept in ProjectXmlFile;
+  /// its ProjectFiles/DataCacheFile and ProjectDirectories/DwgDirectory name the cache database
+  /// and the drawing folder, relative to the settings file's folder), its folders, its cache
+  /// database reached through the data links manager, its drawings (the rows of the drawings
+  /// table) and its events.
   /// </summary>
   public abstract partial class Project
   {
@@ -28,7 +30,11 @@ namespace Autodesk.ProcessPower.ProjectManager
       DatabaseChanges,
       Failed,
       DuplicateRelationships,
-      Cancelled
+      Cancelled,
+      Okay = eOk,
+      NoError = eOk,
+      SystemError = Failed,
+      DataCorruptionHasBeenFixedInDB = DatabaseChanges
     }
 
     public const string DRAWINGSTABLE = DataLinksManager.DrawingsTable;
@@ -43,6 +49,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     public const string DWGAUTOGENPROPLASTUSEDCOLUMN = "LastUsed";
     public const string DWGAUTOGENPROPINCCOLUMN = "Increment";
     public const string ACQUISITIONCOLUMN = "PnPAcquisition";
+    private const string DataCacheFileSection = "ProjectFiles/DataCacheFile";
+    private const string DwgDirectorySection = "ProjectDirectories/DwgDirectory";
 
     private static PnPProjectAuditionEventHandler s_auditEventHandler;
     private string m_auditTagRegistry = string.Empty;
@@ -114,12 +122,16 @@ namespace Autodesk.ProcessPower.ProjectManager
     public virtual bool InitializeNewContent(string projectXmlFile)
     {
       this.Load(projectXmlFile);
-      this.ProjectXmlFile = projectXmlFile;
+      // The parts build their paths with '\': Load reads such a path with the platform's separator,
+      // so Save writes there too.
+      this.ProjectXmlFile = projectXmlFile.Replace('\\', Path.DirectorySeparatorChar);
       return true;
     }
 
     /// <summary>
-    /// Opens an existing part: its settings file and its cache database in the part's folder.
+    /// Opens an existing part: its settings file and its cache database (dataCacheFile, or when
+    /// null the one the settings name). The drawing folder is the one the settings name, else the
+    /// part's folder.
     /// </summary>
     public virtual bool Open(string projectXmlFile, string dataCacheFile)
     {
@@ -128,12 +140,14 @@ namespace Autodesk.ProcessPower.ProjectManager
         return false;
       }
       this.ProjectDirectory = Path.GetDirectoryName(Path.GetFullPath(projectXmlFile));
+      XmlElement dwgDirectory = this.DocumentElement.SelectSingleNode(DwgDirectorySection) as XmlElement;
       if (string.IsNullOrEmpty(this.ProjectDwgDirectory))
       {
-        this.ProjectDwgDirectory = this.ProjectDirectory;
+        this.ProjectDwgDirectory = null == dwgDirectory ? this.ProjectDirectory : ResolveFileAttributes(dwgDirectory, this.ProjectDirectory);
       }
-      this.DataCacheFile = dataCacheFile;
-      InitializeWithDataLinksManager(new DataLinksManager(PnPDataObj.PnPDatabase.Open(dataCacheFile)));
+      XmlElement dataCache = this.DocumentElement.SelectSingleNode(DataCacheFileSection) as XmlElement;
+      this.DataCacheFile = dataCacheFile ?? (null == dataCache ? null : ResolveFileAttributes(dataCache, this.ProjectDirectory));
+      InitializeWithDataLinksManager(new DataLinksManager(PnPDataObj.PnPDatabase.Open(this.DataCacheFile)));
       return LoadContent(true);
     }
 
@@ -143,13 +157,16 @@ namespace Autodesk.ProcessPower.ProjectManager
       return true;
     }
 
-    /// <summary>Writes the settings back to the part's settings file.</summary>
+    /// <summary>Writes the settings, with the cache database and drawing folder, back to the part's settings file.</summary>
     public virtual bool Save()
     {
       if (string.IsNullOrEmpty(this.ProjectXmlFile))
       {
         return false;
       }
+      string folder = Path.GetDirectoryName(Path.GetFullPath(this.ProjectXmlFile));
+      SetSectionFile(DataCacheFileSection, folder, this.DataCacheFile);
+      SetSectionFile(DwgDirectorySection, folder, this.ProjectDwgDirectory);
       base.Save(this.ProjectXmlFile);
       return true;
     }
@@ -172,6 +189,14 @@ namespace Autodesk.ProcessPower.ProjectManager
       if (null == project.ProjectDirectory)
       {
         project.ProjectDirectory = projectFolder;
+      }
+      if (null == link)
+      {
+        // No link given: the local database at the part's cache file (a '\' in its path read as
+        // the platform's separator, as the settings file's path is).
+        link = new PnPDataObj.PnPDatabaseLink();
+        link.DatabaseEngine = PnPDataObj.PnPDatabase.SQLiteEngineClass;
+        link.Add("Data Source", project.DataCacheFile.Replace('\\', Path.DirectorySeparatorChar));
       }
       PnPDataObj.PnPDatabase db;
       if (null != template && null != template.CacheDatabase)
@@ -300,9 +325,48 @@ namespace Autodesk.ProcessPower.ProjectManager
     {
       if (null == this.DocumentElement)
       {
-        this.AppendChild(this.CreateElement("ProjectPart"));
+        this.AppendChild(this.CreateElement("Project"));
       }
       this.DocumentElement.SetAttribute(name, value ?? string.Empty);
+    }
+
+    /// <summary>Names a file or folder in a settings section ("ProjectFiles/DataCacheFile"), made when missing.</summary>
+    private void SetSectionFile(string section, string folder, string path)
+    {
+      if (string.IsNullOrEmpty(path))
+      {
+        return;
+      }
+      XmlElement element = this.DocumentElement;
+      foreach (string name in section.Split('/'))
+      {
+        element = element[name] ?? (XmlElement)element.AppendChild(this.CreateElement(name));
+      }
+      SetFileAttributes(element, folder, path);
+    }
+
+    /// <summary>
+    /// Names a file in an element as the project files do: relativeFileName below the folder (and
+    /// fileName the file's name), else fileName the full path; uncFileName empty.
+    /// </summary>
+    internal static void SetFileAttributes(XmlElement element, string folder, string path)
+    {
+      string full = Path.GetFullPath(path.Replace('\\', Path.DirectorySeparatorChar));
+      string root = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+      bool below = full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
+      element.SetAttribute("fileName", below ? Path.GetFileName(full) : full);
+      element.SetAttribute("relativeFileName", below ? full.Substring(root.Length) : string.Empty);
+      element.SetAttribute("uncFileName", string.Empty);
+    }
+
+    /// <summary>
+    /// The file an element names: its relativeFileName under the folder, else its fileName (under
+    /// the folder when not rooted); '\' (a file written on Windows) read as the platform's separator.
+    /// </summary>
+    internal static string ResolveFileAttributes(XmlElement element, string folder)
+    {
+      string relative = element.GetAttribute("relativeFileName");
+      return Path.Combine(folder, string.IsNullOrEmpty(relative) ? element.GetAttribute("fileName") : relative).Replace('\\', Path.DirectorySeparatorChar);
     }
   }
 }

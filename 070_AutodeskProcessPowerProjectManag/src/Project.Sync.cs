@@ -23,6 +23,15 @@ namespace Autodesk.ProcessPower.ProjectManager
     public int RowId { get; set; }
 
     public string TagValue { get; set; }
+
+    /// <summary>The tag registry the tag is enlisted in.</summary>
+    public string TagRegistryName { get; set; }
+
+    /// <summary>The tag the part proposes in answer to a RequestCandidateTagValue.</summary>
+    public string CandidateTagValue { get; set; }
+
+    /// <summary>Set by the handler that answered the event.</summary>
+    public bool Handled { get; set; }
   }
 
   /// <summary>What a part hands to the synchronization of its cache: the tables it syncs, its tag registries, file fingerprints.</summary>

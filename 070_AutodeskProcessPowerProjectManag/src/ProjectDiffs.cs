@@ -6,7 +6,15 @@ namespace Autodesk.ProcessPower.ProjectManager
   {
     Added,
     Modified,
-    Deleted
+    Deleted,
+    Updated = Modified,
+    Unchanged,
+    SourceMismatch,
+    Unique,
+    cfMissingInTarget = Added,
+    cfMissingInSource = Deleted,
+    cfGeneralConflict = Modified,
+    cfIdentical = Unchanged
   }
 
   public enum ConflictCategory
@@ -14,7 +22,18 @@ namespace Autodesk.ProcessPower.ProjectManager
     Block,
     Template,
     OrthoStyle,
-    SupportFile
+    SupportFile,
+    All,
+    AttributeAssociationScheme,
+    ColorSetting,
+    ColorSettingsTable,
+    GeneralSetting,
+    Misc,
+    PainterStyle,
+    PainterStyleProperty,
+    cgAnnotation,
+    cgSymbols,
+    cgTable
   }
 
   public enum ProjectDiffsLogLevel
@@ -28,7 +47,7 @@ namespace Autodesk.ProcessPower.ProjectManager
   /// One difference found when a project is compared with another (the source): what is added, changed or
   /// deleted, whether the user chose to merge it (Selected) and whether the merge is done (Fixed).
   /// </summary>
-  public class Conflict
+  public partial class Conflict
   {
     public string Name { get; set; }
 
@@ -52,7 +71,7 @@ namespace Autodesk.ProcessPower.ProjectManager
   }
 
   /// <summary>The differences of a project compare, by kind, and the log of the merge that follows.</summary>
-  public class ProjectDiffs
+  public partial class ProjectDiffs
   {
     private readonly List<string> m_log = new List<string>();
     private int m_depth;
@@ -109,7 +128,7 @@ namespace Autodesk.ProcessPower.ProjectManager
   }
 
   /// <summary>The files of a part that differ between its folder and its document service folder.</summary>
-  public class ChangedFiles
+  public partial class ChangedFiles
   {
     /// <summary>Local files the server lacks (paths below the project folder).</summary>
     public List<string> Added { get; } = new List<string>();
@@ -126,6 +145,8 @@ namespace Autodesk.ProcessPower.ProjectManager
   {
     None = 0,
     /// <summary>Local files the server does not hold are left out (they were deleted there).</summary>
-    CheckDeleted = 1
+    CheckDeleted = 1,
+    CollectSchemaFile = 2,
+    CollectAllFiles = 4
   }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.ProcessPower.ProjectManager;
 
 namespace Autodesk.ProcessPower.Validation
 {
@@ -44,6 +47,36 @@ namespace Autodesk.ProcessPower.Validation
         public Action<Int32> ReleaseDrawingAction
         {
             get { return ReleaseDrawing; }
+        }
+
+        /// <summary>
+        /// The drawings are open already, so loading one hands the same database as acquiring it.
+        /// </summary>
+        public Converter<Int32, Database> LoadDatabaseAction
+        {
+            get { return AcquireDrawing; }
+        }
+
+        /// <summary>
+        /// The project drawing of each drawing, by index: the drawing of the current plant project's
+        /// parts that lies at the drawing's file; null for a drawing outside the project.
+        /// </summary>
+        public List<PnPProjectDrawing> ProjectDrawings
+        {
+            get
+            {
+                PlantProject plant = PlantProject.OpenProjects.LastOrDefault();
+                List<PnPProjectDrawing> projectDrawings = new List<PnPProjectDrawing>();
+                if (plant != null)
+                {
+                    foreach (Project part in plant.ProjectParts)
+                    {
+                        projectDrawings.AddRange(part.GetPnPDrawingFiles());
+                    }
+                }
+                return m_drawings.Select(db => projectDrawings.FirstOrDefault(pd => !String.IsNullOrEmpty(db.Filename)
+                    && String.Equals(Path.GetFullPath(pd.AbsoluteFileName), db.Filename, StringComparison.OrdinalIgnoreCase))).ToList();
+            }
         }
 
         /// <summary>

@@ -405,8 +405,20 @@ namespace Autodesk.ProcessPower.Validation
 
 			AcPpValidationGuidCollection<IAcPpEntityValidationRule> rules = GetRules<IAcPpEntityValidationRule>();
 
-			// The list starts empty and nothing fills it, so no entity rules run here.
+			// The sheet's entities, opened in the transaction ValidateSheets holds.
 			List<Entity> entities = new List<Entity>();
+
+			foreach (ObjectId id in sheet)
+			{
+				Entity ent = id.GetObject(OpenMode.ForRead) as Entity;
+
+				if (ent != null)
+				{
+					entities.Add(ent);
+
+				}
+
+			}
 
 			foreach (Entity entity in entities)
 			{
@@ -434,26 +446,52 @@ namespace Autodesk.ProcessPower.Validation
 
 			AcPpValidationGuidCollection<IAcPpSheetValidationRule> rules = GetRules<IAcPpSheetValidationRule>();
 
-			// The list starts empty and nothing fills it, so no sheet or entity rules run here.
-			List<BlockTableRecord> sheets = new List<BlockTableRecord>();
-
-			foreach (BlockTableRecord sheet in sheets)
+			// The sheets are the drawing's layouts (model space and the paper spaces); a drawing no
+			// enabled rule obtained is null and has none.
+			if (dwg == null)
 			{
-				SheetNotify(OnBeginSheet, sheet);
+				return;
 
-				foreach (IAcPpSheetValidationRule rule in rules)
+			}
+
+			using (Transaction tr = dwg.TransactionManager.StartTransaction())
+			{
+				List<BlockTableRecord> sheets = new List<BlockTableRecord>();
+				BlockTable blocks = (BlockTable)tr.GetObject(dwg.BlockTableId, OpenMode.ForRead);
+
+				foreach (ObjectId id in blocks)
 				{
-					if (enabledGuids.Contains(rule.Guid))
+					BlockTableRecord block = (BlockTableRecord)tr.GetObject(id, OpenMode.ForRead);
+
+					if (block.IsLayout)
 					{
-						rule.Evaluate(sheet);
+						sheets.Add(block);
 
 					}
 
 				}
 
-				ValidateEntities(sheet);
+				foreach (BlockTableRecord sheet in sheets)
+				{
+					SheetNotify(OnBeginSheet, sheet);
 
-				SheetNotify(OnEndSheet, sheet);
+					foreach (IAcPpSheetValidationRule rule in rules)
+					{
+						if (enabledGuids.Contains(rule.Guid))
+						{
+							rule.Evaluate(sheet);
+
+						}
+
+					}
+
+					ValidateEntities(sheet);
+
+					SheetNotify(OnEndSheet, sheet);
+
+				}
+
+				tr.Commit();
 
 			}
 

@@ -2,7 +2,6 @@ using System;
 
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.DatabaseServices;
-using PnP.DataLinks;
 
 namespace PnP.CommonDbx
 {

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Component = Autodesk.ProcessPower.Iso.Data.Component;
 namespace Autodesk.ProcessPower.Iso.Factory
 {
     /// <summary>

@@ -8,6 +8,7 @@ using Autodesk.ProcessPower.Iso.Core;
 using Autodesk.ProcessPower.Iso.Data;
 using Autodesk.ProcessPower.Iso.Core.Service;
 using Autodesk.AutoCAD.ApplicationServices;
+using Table = Autodesk.ProcessPower.Iso.Data.Table;
 
 namespace Autodesk.ProcessPower.Iso.Factory
 {

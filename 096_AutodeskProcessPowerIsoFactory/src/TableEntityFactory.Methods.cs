@@ -6,6 +6,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.ProcessPower.Iso.Config;
 using Autodesk.ProcessPower.Iso.Data;
+using Table = Autodesk.AutoCAD.DatabaseServices.Table;
 
 namespace Autodesk.ProcessPower.Iso.Factory
 {

@@ -695,7 +695,9 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
 		{
             try
             {
-                tgt.DeleteItem(id);
+                // DeleteItem is called with true, the same flag passed to GetItem when reading the
+                // target.
+                tgt.DeleteItem(id, true);
                 c.Resolved = true;
             }
             catch (Exception ex)
@@ -727,7 +729,7 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
                 // null leaves the conflict unresolved, without an error.
                 if (item != null)
                 {
-                    Synchronization.PnPSyncId retid = tgt.InsertItem(item, null, false);
+                    Synchronization.PnPSyncId retid = tgt.InsertItem(item);
                     if (retid != null)
                     {
                         c.Resolved = true;

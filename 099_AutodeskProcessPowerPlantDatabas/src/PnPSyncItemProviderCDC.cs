@@ -71,7 +71,7 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
             base.UpdateItem(src, dst);
         }
 
-        public override void DeleteItem(PnPSyncId id)
+        public override void DeleteItem(PnPSyncId id, bool bByGuid)
         {
             if (id is PnPTagSyncId)
             {
@@ -83,7 +83,7 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
                 m_cdcprovider.DeleteMetadataItem((PnPMetadataSyncId)id);
                 return;
             }
-            base.DeleteItem(id);
+            base.DeleteItem(id, bByGuid);
         }
 
         #endregion

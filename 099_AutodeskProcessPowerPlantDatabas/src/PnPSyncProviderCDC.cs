@@ -2,7 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.Data;
 using System.Text;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
 using System.Collections.Generic;
@@ -601,7 +601,7 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
                         DeleteTableAndDerived(derivedtabname);
                     }
                 }
-                Database.Tables.Remove(t);
+                Database.Tables.Remove(tabname);
             }
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Xml.Serialization;
 using System.Collections.Specialized;
 using System.Diagnostics;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 using System.Threading;
 
 using Autodesk.ProcessPower.DataObjects;

@@ -17,14 +17,14 @@ namespace Autodesk.ProcessPower.DataObjects
         }
 
         /// <summary>
-        /// Keeps a copy of the accepted content beside the database (its name with ".bak"), when
-        /// the database sits in a file.
+        /// Keeps a copy of the accepted content (the database's file) beside it, its name with
+        /// ".bak", when the database sits in a file.
         /// </summary>
         public void BackupDatabase()
         {
             object source = m_engine.Link.Contains(PnPDatabaseLink.DataSourceParam) ? m_engine.Link.GetParameter(PnPDatabaseLink.DataSourceParam) : null;
             if (source is string fileName && !string.IsNullOrEmpty(fileName))
-                PnPDatabaseXml.ToDocument(this).Save(fileName + ".bak");
+                File.Copy(fileName, fileName + ".bak", true);
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace Autodesk.ProcessPower.DataObjects
         public void AcceptSchemaChanges()
         {
             CheckOpenForAccept();
-            Save();
+            Save(new List<DataRow>());
         }
 
         /// <summary>Adds an index over columns of a table of the database.</summary>

@@ -6,8 +6,9 @@ namespace Autodesk.ProcessPower.DataObjects
 {
     /// <summary>
     /// A database of tables and relationship types, opened, created or copied through a link. Its
-    /// rows are kept in memory; edits stay pending until AcceptChanges, which writes the accepted
-    /// content through the link's engine, or RejectChanges, which rolls them back.
+    /// tables are SQL tables of the link's engine (see PnPDatabaseSql), their rows read into
+    /// memory on open; edits stay pending until AcceptChanges, which writes them through the
+    /// engine, or RejectChanges, which rolls them back.
     /// </summary>
     public partial class PnPDatabase : IDisposable
     {
@@ -23,6 +24,9 @@ namespace Autodesk.ProcessPower.DataObjects
         private PnPRelationshipTypes m_relationshipTypes;
         private Dictionary<int, PnPRow> m_rows = new Dictionary<int, PnPRow>();
         private int m_lastRowId;
+        // The stored counter stands at this id: ids up to it are this database's to give out.
+        private int m_reservedRowId;
+        private const int RowIdBlock = 100;
         private bool m_isOpen;
 
         private PnPDatabase(PnPDbEngine engine)
@@ -41,10 +45,11 @@ namespace Autodesk.ProcessPower.DataObjects
         {
             PnPDbEngine engine = PnPDbEngine.Create(link);
             if (engine.Exists())
-                throw new PnPException(PnPCompletionStatus.PNPC_E_DB_ALREADY_EXISTS, "Database " + link.Name + " already exists.");
+                throw new PnPException(PnPCompletionStatus.PNPC_E_DB_ALREADY_EXISTS, "Database " + NameOf(engine) + " already exists.");
+            engine.CreateDatabase();
             PnPDatabase database = new PnPDatabase(engine);
             database.Tables.Add(new PnPTable(PnPBase));
-            database.Save();
+            database.Save(new List<DataRow>());
             return database;
         }
 
@@ -52,11 +57,18 @@ namespace Autodesk.ProcessPower.DataObjects
         {
             PnPDbEngine engine = PnPDbEngine.Create(link);
             if (!engine.Exists())
-                throw new PnPException(PnPCompletionStatus.PNPC_E_CANT_OPEN_DB, "Database " + link.Name + " not found.");
+                throw new PnPException(PnPCompletionStatus.PNPC_E_CANT_OPEN_DB, "Database " + NameOf(engine) + " not found.");
             PnPDatabase database = new PnPDatabase(engine);
             try
             {
-                PnPDatabaseXml.Load(database, engine.Read());
+                if (!IsDatabase(engine))
+                    throw new PnPException(PnPCompletionStatus.InvalidDatabase, NameOf(engine) + " is not a database.");
+                PnPDatabaseSql.Load(database);
+            }
+            catch (PnPException)
+            {
+                engine.Disconnect();
+                throw;
             }
             catch (Exception ex) when (!(ex is PnPException))
             {
@@ -108,9 +120,16 @@ namespace Autodesk.ProcessPower.DataObjects
         {
             PnPDbEngine engine = PnPDbEngine.Create(link);
             if (engine.Exists())
-                throw new PnPException(PnPCompletionStatus.PNPC_E_DB_ALREADY_EXISTS, "Database " + link.Name + " already exists.");
-            engine.Write(PnPDatabaseXml.ToDocument(source));
-            engine.Disconnect();
+                throw new PnPException(PnPCompletionStatus.PNPC_E_DB_ALREADY_EXISTS, "Database " + NameOf(engine) + " already exists.");
+            engine.CreateDatabase();
+            try
+            {
+                PnPDatabaseSql.Copy(engine, source);
+            }
+            finally
+            {
+                engine.Disconnect();
+            }
             return Open(link);
         }
 
@@ -173,16 +192,34 @@ namespace Autodesk.ProcessPower.DataObjects
         /// </summary>
         public string Name
         {
-            get
+            get { return NameOf(m_engine); }
+        }
+
+        /// <summary>
+        /// Whether the engine holds a database's schema tables; a file that is no SQLite database
+        /// holds none.
+        /// </summary>
+        private static bool IsDatabase(PnPDbEngine engine)
+        {
+            try
             {
-                PnPDatabaseLink link = m_engine.Link;
-                if (!string.IsNullOrEmpty(link.Name))
-                    return link.Name;
-                string fileName = link.GetParameter(PnPDatabaseLink.DataSourceParam) as string;
-                if (m_engine is PnPSQLiteDbEngine && !string.IsNullOrEmpty(fileName))
-                    return Path.GetFileNameWithoutExtension(fileName);
-                return link.GetParameter("Initial Catalog") as string;
+                return PnPDatabaseSql.IsDatabase(engine);
             }
+            catch (System.Data.Common.DbException)
+            {
+                return false;
+            }
+        }
+
+        private static string NameOf(PnPDbEngine engine)
+        {
+            PnPDatabaseLink link = engine.Link;
+            if (!string.IsNullOrEmpty(link.Name))
+                return link.Name;
+            string fileName = link.GetParameter(PnPDatabaseLink.DataSourceParam) as string;
+            if (engine is PnPSQLiteDbEngine && !string.IsNullOrEmpty(fileName))
+                return Path.GetFileNameWithoutExtension(fileName);
+            return link.GetParameter("Initial Catalog") as string;
         }
 
         public PnPTables Tables
@@ -232,10 +269,11 @@ namespace Autodesk.ProcessPower.DataObjects
         public void AcceptChanges()
         {
             CheckOpenForAccept();
+            Save(AllDataTables().Concat(RemovedTables.Select(t => t.DataTable)).SelectMany(t => t.Rows.Cast<DataRow>()).Where(r => r.RowState != DataRowState.Unchanged).ToList());
+            RemovedTables.Clear();
             foreach (DataTable table in AllDataTables())
                 table.AcceptChanges();
             ForgetRemovedRows();
-            Save();
         }
 
         /// <summary>
@@ -245,19 +283,21 @@ namespace Autodesk.ProcessPower.DataObjects
         public void AcceptChanges(PnPRowIdArray rowIds)
         {
             CheckOpenForAccept();
-            foreach (DataRow dataRow in FindDataRows(rowIds))
+            List<DataRow> dataRows = FindDataRows(rowIds).Where(r => r.RowState != DataRowState.Unchanged).ToList();
+            Save(dataRows);
+            foreach (DataRow dataRow in dataRows)
                 dataRow.AcceptChanges();
             ForgetRemovedRows();
-            Save();
         }
 
         /// <summary>
-        /// Brings the database's file to the current format: writes its accepted content anew.
+        /// Brings the database's file to the current format: writes its schema tables anew.
         /// </summary>
         public void Upgrade()
         {
             CheckOpenForAccept();
-            Save();
+            WrittenSchema = null;
+            Save(new List<DataRow>());
         }
 
         public void RejectChanges()
@@ -310,11 +350,17 @@ namespace Autodesk.ProcessPower.DataObjects
         internal int LastRowId
         {
             get { return m_lastRowId; }
-            set { m_lastRowId = value; }
+            set { m_lastRowId = m_reservedRowId = value; }
         }
 
+        /// <summary>
+        /// The id of a new row or relationship, from a block of ids reserved in the stored
+        /// counter, so that another opener of the database does not give out the same ids.
+        /// </summary>
         internal int NextRowId()
         {
+            if (m_lastRowId >= m_reservedRowId)
+                ReserveRowIds(RowIdBlock);
             return ++m_lastRowId;
         }
 
@@ -350,9 +396,48 @@ namespace Autodesk.ProcessPower.DataObjects
             }
         }
 
-        internal void Save()
+        /// <summary>
+        /// Writes the schema and the pending edits of the given rows through the engine.
+        /// </summary>
+        internal void Save(IList<DataRow> dataRows)
         {
-            m_engine.Write(PnPDatabaseXml.ToDocument(this));
+            PnPDatabaseSql.Save(this, dataRows);
+        }
+
+        /// <summary>
+        /// The schema as last written by this database, so that an unchanged one is not rewritten.
+        /// </summary>
+        internal string WrittenSchema { get; set; }
+
+        /// <summary>
+        /// Tables taken out since the last AcceptChanges, whose rows are deleted when it writes.
+        /// </summary>
+        internal List<PnPTable> RemovedTables { get; } = new List<PnPTable>();
+
+        /// <summary>
+        /// Reads the rows anew from the engine's tables (after SQL run on its connection), with
+        /// the stored id counter.
+        /// </summary>
+        internal void Reload()
+        {
+            foreach (DataTable table in AllDataTables())
+                table.Clear();
+            m_rows.Clear();
+            PnPDatabaseSql.LoadRows(this);
+            LastRowId = Math.Max(m_lastRowId, PnPDatabaseSql.StoredLastRowId(m_engine));
+        }
+
+        /// <summary>
+        /// Moves the stored id counter past the ids given out here and count more, on the
+        /// engine's connection; the next new rows take the reserved ids. Returns the first.
+        /// </summary>
+        internal int ReserveRowIds(int count)
+        {
+            int last = 0;
+            m_engine.RunInTransaction(delegate { last = PnPDatabaseSql.AdvanceLastRowId(m_engine, m_lastRowId, count); });
+            m_lastRowId = last - count;
+            m_reservedRowId = last;
+            return last - count + 1;
         }
 
         internal IEnumerable<DataTable> AllDataTables()

@@ -71,6 +71,24 @@ namespace Autodesk.ProcessPower.DataObjects
             get { return this[roleType.Name]; }
         }
 
+        /// <summary>
+        /// The relationship's values other than its roles (id, GUID, timestamp), by column name.
+        /// </summary>
+        public Dictionary<string, object> PropertyValues
+        {
+            get
+            {
+                Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+                DataRowVersion version = m_dataRow.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Default;
+                foreach (DataColumn column in m_dataRow.Table.Columns)
+                {
+                    if (m_relationshipType.RoleTypes[column.ColumnName] == null)
+                        values[column.ColumnName] = m_dataRow[column, version];
+                }
+                return values;
+            }
+        }
+
         public void Delete()
         {
             if (m_dataRow.RowState != DataRowState.Deleted && m_dataRow.RowState != DataRowState.Detached)

@@ -115,6 +115,7 @@ namespace Autodesk.ProcessPower.DataObjects
             m_table.Database.OnRowDeleting(this);
             m_deletedValues = m_dataRow.ItemArray;
             m_dataRow.Delete();
+            m_table.Database.FireOperationOccurred(PnPOperationCode.Delete, this);
         }
 
         internal DataRow DataRow

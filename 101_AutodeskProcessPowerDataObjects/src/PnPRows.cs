@@ -28,6 +28,7 @@ namespace Autodesk.ProcessPower.DataObjects
             if (row.DataRow.RowState != DataRowState.Detached)
                 throw new PnPException(PnPCompletionStatus.ePnPDuplicateEntryKey, "The row is already in table " + m_table.Name);
             m_table.Database.AddRow(row);
+            m_table.Database.FireOperationOccurred(PnPOperationCode.Insert, row);
         }
 
         public void Remove(PnPRow row)

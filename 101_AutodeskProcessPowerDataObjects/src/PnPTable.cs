@@ -80,6 +80,12 @@ namespace Autodesk.ProcessPower.DataObjects
             get { return m_name; }
         }
 
+        /// <summary>The name of the table's SQL table when it differs from Name; else null.</summary>
+        public string PhysicalName { get; set; }
+
+        /// <summary>Set by callers that made sure the table's SQL table is there.</summary>
+        public bool PhysicalTableExists { get; set; }
+
         public PnPTable BaseTable
         {
             get { return m_baseTable; }

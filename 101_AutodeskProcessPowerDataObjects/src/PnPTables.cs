@@ -53,6 +53,7 @@ namespace Autodesk.ProcessPower.DataObjects
                 throw new PnPException(PnPCompletionStatus.PnPES_FAIL, "Table " + table.Name + " has derived tables.");
             foreach (PnPRow row in table.Rows.ToList())
                 row.Delete();
+            m_database.RemovedTables.Add(table);
             table.Detach();
             m_tables.Remove(table);
         }

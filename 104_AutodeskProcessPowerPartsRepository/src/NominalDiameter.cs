@@ -1,7 +1,7 @@
 namespace Autodesk.ProcessPower.PartsRepository
 {
     /// <summary>A nominal pipe diameter: a size and its units ("in" or "mm", the values parts keep in NominalUnit).</summary>
-    public class NominalDiameter
+    public partial struct NominalDiameter
     {
         public const string Imperial = "in";
         public const string Metric = "mm";

@@ -5,7 +5,7 @@ namespace Autodesk.ProcessPower.PartsRepository
     /// <summary>
     /// A part of a repository: one row of its part type's table, with its values by property name.
     /// </summary>
-    public class Part
+    public partial class Part
     {
         private PartsRepository m_repository;
         private PnPRow m_row;

@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.PartsRepository
     /// (AddPart, descriptor values) are accepted and written at once while AutoAccept is on;
     /// with it off they wait for AcceptChanges, and a repository closed before that drops them.
     /// </summary>
-    public class PartsRepository : IDisposable
+    public partial class PartsRepository : IDisposable
     {
         public const string RepositoryDescriptorTable = "RepositoryDescriptor";
 
@@ -114,6 +114,7 @@ namespace Autodesk.ProcessPower.PartsRepository
         public void AddPart(Part part)
         {
             part.Row.Table.Rows.Add(part.Row);
+            OnPartAdded(part);
             OnChanged();
         }
 

@@ -157,12 +157,14 @@ namespace CloudServer
             }
         }
 
-        // The drawing in text: the PCF's pipeline reference and each component keyword (unindented line) with its count.
+        // The drawing in text: the PCF's pipeline reference and each component keyword (unindented line after the pipeline
+        // reference, before the MATERIALS section) with its count.
         private static string Drawing(string key, string pcf)
         {
             var lines = pcf.Replace("\r", string.Empty).Split('\n');
             var pipeline = lines.FirstOrDefault(x => x.StartsWith("PIPELINE-REFERENCE"))?.Substring("PIPELINE-REFERENCE".Length).Trim();
-            var components = lines.Where(x => x.Length > 0 && !char.IsWhiteSpace(x[0]) && !x.Contains("-")).Select(x => x.Split(' ')[0])
+            var components = lines.SkipWhile(x => !x.StartsWith("PIPELINE-REFERENCE")).Skip(1).TakeWhile(x => !x.StartsWith("MATERIALS"))
+                .Where(x => x.Length > 0 && !char.IsWhiteSpace(x[0])).Select(x => x.Split(' ')[0])
                 .GroupBy(x => x).Select(x => $"{x.Key} x{x.Count()}");
             return $"ISOMETRIC {key}\nPIPELINE {pipeline ?? "-"}\nCOMPONENTS {string.Join(", ", components)}\n";
         }

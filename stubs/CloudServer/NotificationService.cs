@@ -1,5 +1,6 @@
 // Stands in for the plant notification service (routes under /plant-notification/v1): jobs a client posts, reads,
-// updates and removes, kept in memory as they were sent.
+// updates and removes, kept in memory as they were sent; with a SubscribeKey set, each job added or changed is also
+// published on the realtime channel it names (ChannelName).
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -13,9 +14,12 @@ namespace CloudServer
         private const string JobId = "notification-job-id";
         private const string Status = "notification-status";
         private readonly Dictionary<string, JObject> _jobs = new Dictionary<string, JObject>();
+        private readonly CloudServer _server;
+        private string _subscribeKey;
 
         public NotificationService(CloudServer server)
         {
+            _server = server;
             server.Map("POST", Root + "/job", AddJobs);
             server.Map("PATCH", Root + "/job", UpdateJobs);
             server.Map("GET", Root + "/job/{jobId}", GetJob);
@@ -28,10 +32,22 @@ namespace CloudServer
             get { lock (_jobs) return _jobs.Keys.ToList(); }
         }
 
+        // The realtime key under which each job added or changed is published on its "ChannelName" channel (null: none is).
+        public string SubscribeKey
+        {
+            get => _subscribeKey;
+            set
+            {
+                _subscribeKey = value;
+                if (value != null) _server.Realtime.RegisterKey(value);
+            }
+        }
+
         // A job another service finished (the plant projects service's file jobs): held like a posted one.
         public void Publish(JObject job)
         {
             lock (_jobs) _jobs[Id(job)] = job;
+            Announce(new[] { job });
         }
 
         // A new job is refused (409) when one with its id exists; all are added or none.
@@ -46,6 +62,7 @@ namespace CloudServer
                 foreach (var job in jobs) _jobs[Id(job)] = job;
             }
 
+            Announce(jobs);
             return Answer(201, true, null, jobs);
         }
 
@@ -59,6 +76,7 @@ namespace CloudServer
                 var missing = jobs.Select(Id).FirstOrDefault(id => !_jobs.ContainsKey(id));
                 if (missing != null) return Answer(404, false, "No such job: " + missing);
                 foreach (var job in jobs) _jobs[Id(job)].Merge(job, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+                Announce(jobs.Select(job => _jobs[Id(job)]));
                 return Answer(200, true, null, jobs.Select(job => _jobs[Id(job)]));
             }
         }
@@ -93,6 +111,13 @@ namespace CloudServer
         }
 
         private static string Id(JObject job) => (string)job[JobId];
+
+        private void Announce(IEnumerable<JObject> jobs)
+        {
+            if (_subscribeKey == null) return;
+            foreach (var job in jobs.Where(job => !string.IsNullOrEmpty((string)job["ChannelName"])))
+                _server.Realtime.Publish(_subscribeKey, (string)job["ChannelName"], job.DeepClone());
+        }
 
         private static CloudResponse Answer(int status, bool done, string reason, IEnumerable<JObject> jobs = null) =>
             CloudResponse.Json(status, new JObject

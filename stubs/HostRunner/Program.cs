@@ -4,7 +4,7 @@
 // plug-in assembly, calls every IExtensionApplication.Initialize, runs the commands by their [CommandMethod] global
 // names (prompt answers on standard input, messages on standard output), then calls Terminate. Host commands:
 // QSAVE/SAVE write the drawing back to its file, REGEN prints what the screen would show (one line per primitive,
-// after the drawable overrules).
+// after the drawable overrules), EDITDATAEXTRACTION is a table cell's "Edit Data Extraction" shortcut-menu item.
 using System.Reflection;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -52,6 +52,14 @@ namespace HostRunner
             try
             {
                 Document document;
+                // As the host loads object enablers first: the plug-ins' native classes are known when the drawing is
+                // read (Load below starts each plug-in and reports one that cannot load).
+                foreach (string plugin in plugins)
+                {
+                    m_searchFolders.Add(Path.GetDirectoryName(Path.GetFullPath(plugin)));
+                    try { Assembly.LoadFrom(Path.GetFullPath(plugin)); }
+                    catch (System.Exception) { }
+                }
                 try
                 {
                     document = CoreApplication.DocumentManager.Open(drawingPath);
@@ -175,6 +183,8 @@ namespace HostRunner
                     foreach (string line in Autodesk.AutoCAD.GraphicsSystem.DisplayList.Draw(document.Database, document.Database.CurrentSpaceId))
                         m_output.WriteLine(line);
                 };
+            else if (name.Equals("EDITDATAEXTRACTION", StringComparison.OrdinalIgnoreCase))
+                body = () => EditDataExtraction(document);
             else
             {
                 m_output.WriteLine($"Unknown command \"{name.ToUpperInvariant()}\".");
@@ -190,6 +200,33 @@ namespace HostRunner
             else
                 document.OnCommandCancelled(document.CommandInProgress);
             document.CommandInProgress = string.Empty;
+        }
+
+        /// <summary>
+        /// The host's shortcut-menu item "Edit Data Extraction" on a table cell: asks for the table (handle) and the cell
+        /// (row,column), makes them the pickfirst selection and its sub-selection, and calls the loaded data extraction
+        /// wizard's Commands.EditDataExtraction.
+        /// </summary>
+        private void EditDataExtraction(Document document)
+        {
+            Autodesk.AutoCAD.EditorInput.Editor editor = document.Editor;
+            var picked = editor.GetEntity("\nSelect a table");
+            if (picked.Status != Autodesk.AutoCAD.EditorInput.PromptStatus.OK || !(picked.ObjectId.Object is Table table))
+                return;
+            var cell = editor.GetString("\nCell (row,column)");
+            if (cell.Status != Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
+                return;
+            int[] at = cell.StringResult.Split(',').Select(int.Parse).ToArray();
+            table.SubSelection = CellRange.Create(table, at[0], at[1], at[0], at[1]);
+            editor.SetImpliedSelection(new[] { picked.ObjectId });
+            MethodInfo edit = AppDomain.CurrentDomain.GetAssemblies()
+                .Select(a => a.GetType("Autodesk.AutoCAD.DataExtractionWizard.Commands")).FirstOrDefault(t => t != null)?.GetMethod("EditDataExtraction");
+            if (edit == null)
+                m_output.WriteLine("The data extraction wizard is not loaded.");
+            else
+                m_output.WriteLine("Edit Data Extraction: " + ((bool)edit.Invoke(null, null) ? "done" : "not done"));
+            editor.SetImpliedSelection(new ObjectId[0]);
+            table.SubSelection = null;
         }
 
         /// <summary>One instance of a command class per document, as the host keeps it.</summary>

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.DataExtractionWizard;
 using Xunit;
 
@@ -13,13 +15,77 @@ namespace DataExtractionWizard.Tests
     {
         private static IEnumerable<Control> All(Control root) => root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 
+        /// <summary>Clicks the check box of the unchecked rows showing the value, as the mouse does: the cell is edited, then its content clicked.</summary>
         private static void Check(DataGridView grid, string column, string value)
         {
             int index = grid.Columns.Cast<DataGridViewColumn>().Single(c => c.DataPropertyName == column).Index;
             foreach (DataGridViewRow row in grid.Rows)
-                if (Convert.ToString(row.Cells[index].Value) == value)
-                    row.Cells[0].Value = true;
-            grid.EndEdit();
+                if (Convert.ToString(row.Cells[index].Value) == value && !(bool)row.Cells[0].Value)
+                {
+                    grid.CurrentCell = row.Cells[0];
+                    grid.BeginEdit(false);
+                    ((IDataGridViewEditingCell)row.Cells[0]).EditingCellFormattedValue = true;
+                    grid.NotifyCurrentCellDirty(true);
+                    typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(grid, new object[] { new DataGridViewCellEventArgs(0, row.Index) });
+                    grid.EndEdit();
+                }
+        }
+
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private readonly List<string> m_pages = new List<string>();
+
+        private string Drawing => Path.Combine(m_folder, "plant.txt");
+
+        public WizardTests()
+        {
+            Directory.CreateDirectory(m_folder);
+            File.WriteAllText(Drawing,
+                "BlockTableRecord handle=100 name=PUMP\n" +
+                "BlockReference handle=200 block=PUMP position=10,0,0\n" +
+                "AttributeReference owner=200 tag=TAG text=P-101 position=10,3,0\n" +
+                "BlockReference handle=201 block=PUMP position=20,0,0\n" +
+                "AttributeReference owner=201 tag=TAG text=P-102 position=20,3,0\n");
+        }
+
+        /// <summary>
+        /// Runs the host on the drawing with the wizard loaded; each page shown is filled in (a new extraction: pumps.dxe,
+        /// object PUMP, property TAG, output to pumps.csv; <paramref name="property"/> is checked too) and Next clicked.
+        /// </summary>
+        private int Run(TextReader answers, StringWriter output, string property, params string[] commands)
+        {
+            EventHandler step = (sender, e) =>
+            {
+                WizardBase wizard = Application.OpenForms.OfType<WizardBase>().FirstOrDefault(w => w.Visible);
+                if (wizard == null || wizard.PageArea.Controls.Count == 0)
+                    return;
+                Control page = wizard.PageArea.Controls[0];
+                if (m_pages.LastOrDefault() == page.GetType().Name)
+                    return;
+                m_pages.Add(page.GetType().Name);
+                if (page is BeginPanel)
+                    All(page).OfType<TextBox>().Single(t => t.Name == "DxFileName").Text = Path.Combine(m_folder, "pumps.dxe");
+                if (page is SelectObjectPanel)
+                    Check(All(page).OfType<DataGridView>().Single(), "Object", "PUMP");
+                if (page is SelectPropertyPanel)
+                    Check(All(page).OfType<DataGridView>().Single(), "Property", property ?? "TAG");
+                if (page is ChooseOutputPanel)
+                {
+                    All(page).OfType<CheckBox>().First(c => c.Text.StartsWith("Output")).Checked = true;
+                    All(page).OfType<TextBox>().Single(t => t.Name == "OutputFileName").Text = Path.Combine(m_folder, "pumps.csv");
+                }
+                wizard.NavigateNext.PerformClick();
+            };
+
+            Application.Idle += step;
+            try
+            {
+                return HostRunner.Program.Run(new[] { Drawing, typeof(DXCommandLine).Assembly.Location }.Concat(commands).ToArray(), answers, output);
+            }
+            finally
+            {
+                Application.Idle -= step;
+            }
         }
 
         [Theory]
@@ -27,59 +93,51 @@ namespace DataExtractionWizard.Tests
         [InlineData("EATTEXT")]
         public void WizardExtractsTheCheckedPropertiesAndInsertsTheTable(string command)
         {
-            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(folder);
-            string drawing = Path.Combine(folder, "plant.txt");
-            File.WriteAllText(drawing,
-                "BlockTableRecord handle=100 name=PUMP\n" +
-                "BlockReference handle=200 block=PUMP position=10,0,0\n" +
-                "AttributeReference owner=200 tag=TAG text=P-101 position=10,3,0\n" +
-                "BlockReference handle=201 block=PUMP position=20,0,0\n" +
-                "AttributeReference owner=201 tag=TAG text=P-102 position=20,3,0\n");
-            var pages = new List<string>();
-
-            EventHandler step = (sender, e) =>
-            {
-                WizardBase wizard = Application.OpenForms.OfType<WizardBase>().FirstOrDefault();
-                if (wizard == null || wizard.PageArea.Controls.Count == 0)
-                    return;
-                Control page = wizard.PageArea.Controls[0];
-                if (pages.LastOrDefault() == page.GetType().Name)
-                    return;
-                pages.Add(page.GetType().Name);
-                if (page is BeginPanel)
-                    All(page).OfType<TextBox>().Single(t => t.Name == "DxFileName").Text = Path.Combine(folder, "pumps.dxe");
-                if (page is SelectObjectPanel)
-                    Check(All(page).OfType<DataGridView>().Single(), "Object", "PUMP");
-                if (page is SelectPropertyPanel)
-                    Check(All(page).OfType<DataGridView>().Single(), "Property", "TAG");
-                if (page is ChooseOutputPanel)
-                {
-                    All(page).OfType<CheckBox>().First(c => c.Text.StartsWith("Output")).Checked = true;
-                    All(page).OfType<TextBox>().Single(t => t.Name == "OutputFileName").Text = Path.Combine(folder, "pumps.csv");
-                }
-                wizard.NavigateNext.Enabled = true;
-                wizard.NavigateNext.PerformClick();
-            };
-
-            Application.Idle += step;
             var output = new StringWriter();
-            int exitCode;
-            try
-            {
-                exitCode = HostRunner.Program.Run(new[] { drawing, typeof(DXCommandLine).Assembly.Location, command, "QSAVE" },
-                    new StringReader("50,50\n"), output);
-            }
-            finally
-            {
-                Application.Idle -= step;
-            }
+            int exitCode = Run(new StringReader("50,50\n"), output, null, command, "QSAVE");
 
             Assert.Equal(0, exitCode);
-            Assert.Equal(new[] { "BeginPanel", "DefineSourcePanel", "SelectObjectPanel", "SelectPropertyPanel", "RefineDataPanel", "ChooseOutputPanel", "TableStylePanel", "FinishPanel" }, pages);
-            Assert.Contains("<Object>PUMP</Object>", File.ReadAllText(Path.Combine(folder, "pumps.dxe")));
-            Assert.Equal(new[] { "Count,Name,TAG", "1,PUMP,P-101", "1,PUMP,P-102" }, File.ReadAllLines(Path.Combine(folder, "pumps.csv")));
-            Assert.Contains("Table ", File.ReadAllText(drawing));
+            Assert.Equal(new[] { "BeginPanel", "DefineSourcePanel", "SelectObjectPanel", "SelectPropertyPanel", "RefineDataPanel", "ChooseOutputPanel", "TableStylePanel", "FinishPanel" }, m_pages);
+            Assert.Contains("<Object>PUMP</Object>", File.ReadAllText(Path.Combine(m_folder, "pumps.dxe")));
+            Assert.Equal(new[] { "Count,Name,TAG", "1,PUMP,P-101", "1,PUMP,P-102" }, File.ReadAllLines(Path.Combine(m_folder, "pumps.csv")));
+            // placed at the point given, title row merged over the three columns, header row, two data rows
+            string table = File.ReadAllLines(Drawing).Single(l => l.StartsWith("Table "));
+            Assert.Contains("position=50,50,0 rows=4 columns=3", table);
+            Assert.Contains("cell=Count cell=Name cell=TAG cell=1 cell=PUMP cell=P-101", table);
+            Assert.Contains("merge=0,0,0,2", table);
+        }
+
+        /// <summary>Answer lines, each worked out when it is read (the table's handle exists once the wizard placed it).</summary>
+        private sealed class LaterAnswers : TextReader
+        {
+            private readonly Queue<Func<string>> m_lines;
+
+            public LaterAnswers(params Func<string>[] lines) { m_lines = new Queue<Func<string>>(lines); }
+
+            public override string ReadLine() => m_lines.Count == 0 ? null : m_lines.Dequeue()();
+        }
+
+        [Fact]
+        public void EditingAWizardTableRunsTheWizardAgainOnItsSettings()
+        {
+            Func<string> tableHandle = () =>
+            {
+                Database database = HostApplicationServices.WorkingDatabase;
+                using (Transaction tr = database.TransactionManager.StartTransaction())
+                    return ((BlockTableRecord)tr.GetObject(database.CurrentSpaceId, OpenMode.ForRead)).Cast<ObjectId>()
+                        .Single(id => tr.GetObject(id, OpenMode.ForRead) is Table).Handle.ToString();
+            };
+            var output = new StringWriter();
+            // make the table; then on its cell (2,0) edit the extraction, checking Position X as well
+            int exitCode = Run(new LaterAnswers(() => "50,50", tableHandle, () => "2,0", () => ""), output, "Position X",
+                "DATAEXTRACTION", "EDITDATAEXTRACTION", "QSAVE");
+
+            Assert.Equal(0, exitCode);
+            Assert.Contains("Edit Data Extraction: done", output.ToString());
+            Assert.Equal(new[] { "DefineSourcePanel", "SelectObjectPanel", "SelectPropertyPanel", "RefineDataPanel", "ChooseOutputPanel", "FinishPanel" }, m_pages.Skip(8));
+            Assert.Contains("<Property>Position X</Property>", File.ReadAllText(Path.Combine(m_folder, "pumps.dxe")));
+            Assert.Contains("Position X", File.ReadAllLines(Path.Combine(m_folder, "pumps.csv"))[0]);
+            Assert.Single(File.ReadAllLines(Drawing), l => l.StartsWith("Table "));   // the edit inserts no second table
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Autodesk.ProcessPower.DataObjects;
+using Microsoft.Data.Sqlite;
 using Xunit;
 
 public class DataObjectsTests : IDisposable
@@ -140,5 +141,58 @@ public class DataObjectsTests : IDisposable
             PnPException ex = Assert.Throws<PnPException>(() => PnPDatabase.CreateCopy(Link("copy.dcf"), db));
             Assert.Equal(PnPCompletionStatus.PNPC_E_DB_ALREADY_EXISTS, ex.ErrorCode);
         }
+    }
+
+    // The file is an SQLite database: a plain reader sees each table's level as a table of its
+    // own, the row's values split by the table that declares them.
+    [Fact]
+    public void AProjectFileOpensInAPlainSqliteReader()
+    {
+        int pumpId;
+        using (PnPDatabase db = PnPDatabase.Create(Link("reader.dcf")))
+        {
+            pumpId = AddPlant(db).RowId;
+            db.AcceptChanges();
+        }
+
+        using (SqliteConnection connection = new SqliteConnection("Data Source=" + Path.Combine(m_folder, "reader.dcf") + ";Pooling=False"))
+        {
+            connection.Open();
+            SqliteCommand command = connection.CreateCommand();
+            command.CommandText = "SELECT b.PnPClassName, e.Tag, p.FlowRate FROM PnPBase b JOIN Equipment e ON e.PnPID = b.PnPID JOIN Pump p ON p.PnPID = b.PnPID WHERE b.PnPID = @id";
+            command.Parameters.AddWithValue("@id", pumpId);
+            using (SqliteDataReader reader = command.ExecuteReader())
+            {
+                Assert.True(reader.Read());
+                Assert.Equal("Pump", reader.GetString(0));
+                Assert.Equal("P-101 'A'", reader.GetString(1));
+                Assert.Equal(12.5, reader.GetDouble(2));
+            }
+        }
+    }
+
+    // A second open of an open file shares it; each takes its new rows' ids from the stored
+    // counter, so rows added through both are all kept.
+    [Fact]
+    public void TwoOpensOfOneFileShareItAndItsIds()
+    {
+        using (PnPDatabase db = PnPDatabase.Create(Link("shared.dcf")))
+        {
+            AddPlant(db);
+            db.AcceptChanges();
+            using (PnPDatabase second = PnPDatabase.Open(Path.Combine(m_folder, "shared.dcf")))
+            {
+                Assert.Equal(2, second.Tables["Equipment"].Select().Length);
+                PnPRow first = db.Tables["Pump"].NewRow();
+                db.Tables["Pump"].Rows.Add(first);
+                PnPRow other = second.Tables["Pump"].NewRow();
+                second.Tables["Pump"].Rows.Add(other);
+                Assert.NotEqual(first.RowId, other.RowId);
+                second.AcceptChanges();
+                db.AcceptChanges();
+            }
+        }
+        using (PnPDatabase db = PnPDatabase.Open(Path.Combine(m_folder, "shared.dcf")))
+            Assert.Equal(3, db.Tables["Pump"].Select().Length);
     }
 }

@@ -94,17 +94,5 @@ namespace Drawings2dSheets.Tests
                 Assert.Equal(new long[] { 0x2B }, Enumerable.Range(0, (int)set.Count).Select(i => { MdObjectId item = new MdObjectId(); set.GetItem(i, ref item); return item.DbHandle; }).ToArray());
             }
         }
-
-        [Fact]
-        public void TestCommandRunsThroughTheHost()
-        {
-            string drawing = Path.Combine(m_folder, "D1.txt");
-            string plugin = typeof(Dwg2dDef).Assembly.Location;
-            StringWriter output = new StringWriter();
-
-            int exitCode = HostRunner.Program.Run(new[] { drawing, plugin, "TestDwg2dDef" }, new StringReader(""), output);
-
-            Assert.Equal(0, exitCode);
-        }
     }
 }

@@ -18,7 +18,7 @@ namespace IsometricClient.Tests
     // The isometric client as a program joins it (configuration, AddPlantIsometricClient), against the cloud stand-in.
     public sealed class IsometricClientTests : IDisposable
     {
-        private const string Pcf = "ISOGEN-FILES ISOGEN.FLS\nUNITS-BORE MM\nPIPELINE-REFERENCE P-101\nPIPE\n    END-POINT 0 0 0 100\nELBOW\n    ANGLE 9000\nPIPE\n    END-POINT 0 0 0 100\n";
+        private const string Pcf = "ISOGEN-FILES ISOGEN.FLS\nUNITS-BORE MM\nPIPELINE-REFERENCE P-101\nPIPE\n    END-POINT 0 0 0 100\nELBOW\n    ANGLE 9000\nPIPE\n    END-POINT 0 0 0 100\nREDUCER-CONCENTRIC\n    END-POINT 0 0 0 100\n";
         private readonly CloudServer.CloudServer _server;
         private readonly ServiceProvider _provider;
         private readonly IPlantIsometricClient _client;
@@ -112,7 +112,7 @@ namespace IsometricClient.Tests
             Assert.False(kept.Success);
             Assert.Equal("edited", File.ReadAllText(kept.Path));
             await _client.DownloadPcfResultsFile(drawingUrn, Path.Combine(_folder, "out"), overWriteIfExists: true);
-            Assert.Contains("PIPELINE P-101\nCOMPONENTS PIPE x2, ELBOW x1", File.ReadAllText(kept.Path));
+            Assert.Contains("PIPELINE P-101\nCOMPONENTS PIPE x2, ELBOW x1, REDUCER-CONCENTRIC x1\n", File.ReadAllText(kept.Path));
         }
 
         [Fact]

@@ -74,6 +74,9 @@ namespace MiscClient.Tests
         {
             var file = MakeFile("model.bin", 70000);
 
+            // Three uploads to one host: each PUT's response must be given back (two connections a host).
+            await _client.OSSDirectS3UploadAsync(_bucket, "first.bin", file);
+            await _client.OSSDirectS3UploadAsync(_bucket, "second.bin", file);
             var uploaded = JObject.Parse(await _client.OSSDirectS3UploadAsync(_bucket, "model.bin", file));
             var copy = Path.Combine(_folder, "copy.bin");
             await _client.OSSDirectS3DownloadAsync(_bucket, "model.bin", copy);

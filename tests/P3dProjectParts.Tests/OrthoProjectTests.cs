@@ -5,6 +5,7 @@ using System.Linq;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.P3dProjectParts;
+using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
 using Xunit;
 
@@ -34,20 +35,22 @@ namespace P3dProjectParts.Tests
             Path.Combine(projectDirectory, OrthoProject.OrthosFolderName, OrthoProject.OrthoSytlesFolderName, "orthoTemp.dwt");
 
         [Fact]
-        public void CreateProject_MakesTheOrthoPartFromItsTemplateWithTheViewTables()
+        public void OrthoPart_IsCreatedInAPlantProjectFromItsTemplateClosedAndOpenedAgain()
         {
-            string templateXml = Write(Path.Combine(m_root, "Template", "Ortho.xml"), "<ProjectPart />");
+            new P3dProjectPartsApplication().Initialize();   // as the host loads the assembly: registers the part factories
+            string templateXml = Write(Path.Combine(m_root, "Template", "Ortho.xml"), "<Project />");
             OrthoProject template = new OrthoProject();
             template.InitializeNewContent(templateXml);
-            string partFolder = Path.Combine(m_root, "Ortho");
-            // The part builds its file paths with '\\' (Windows); here the copy lands at "Ortho\\Ortho.xml" beside the
-            // folder while the settings are read at "Ortho/Ortho.xml", so the template's content is put there too.
-            Write(Path.Combine(partFolder, "Ortho.xml"), "<ProjectPart />");
+            string plantFolder = Path.Combine(m_root, "Plant");
+            string partFolder = Path.Combine(plantFolder, "Ortho");
+            // The part builds its file paths with '\' (Windows); here its settings are read at "Ortho/Ortho.xml" while
+            // the copy lands at "Ortho\Ortho.xml" beside the folder, so the template's content is put there too.
+            Write(Path.Combine(partFolder, "Ortho.xml"), "<Project />");
             PnPDatabaseLink link = new PnPDatabaseLink();
             link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
             link.Add("Data Source", Path.Combine(partFolder, "Ortho.dcf"));
-
-            OrthoProject ortho = OrthoProject.CreateProject(new CreateProjectSettings
+            PlantProject plant = PlantProject.CreateProject(plantFolder, "Plant", "");
+            Project created = plant.CreateProjectPart("Ortho", PnPProjectPartFactoryRegistry.GetFactory("Ortho"), new CreateProjectSettings
             {
                 Name = "Orthos",
                 Description = "ortho part",
@@ -56,11 +59,21 @@ namespace P3dProjectParts.Tests
                 Template = template,
                 DatabaseLink = link,
             });
+            Assert.True(created.CacheDatabase.Tables.Contains("PnPDwg2d_ViewConf"));
+            plant.Close();
 
-            Assert.NotNull(ortho);
-            Assert.Equal("Orthos", ortho.ProjectName);
-            Assert.True(ortho.CacheDatabase.Tables.Contains("PnPDwg2d_ViewConf"));
-            Assert.True(ortho.CacheDatabase.Tables.Contains(Project.DRAWINGSTABLE));
+            PlantProject opened = PlantProject.LoadProject(Path.Combine(plantFolder, PlantProject.ProjectFileName), true);
+            try
+            {
+                OrthoProject ortho = Assert.IsType<OrthoProject>(opened.ProjectPart("Ortho"));
+                Assert.Equal("Orthos", ortho.ProjectName);
+                Assert.Equal(Path.Combine(partFolder, "Orthos"), ortho.ProjectDwgDirectory);
+                Assert.True(ortho.CacheDatabase.Tables.Contains(Project.DRAWINGSTABLE));
+            }
+            finally
+            {
+                opened.Close();
+            }
         }
 
         [Fact]

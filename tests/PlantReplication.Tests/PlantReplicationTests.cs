@@ -64,7 +64,7 @@ public class PlantReplicationTests : IDisposable
     }
 
     [Fact]
-    public void RunOnDemandReplicatesEachConfiguredClientOnceAndReportsAnUnreachableServer()
+    public void RunOnDemandReportsAnUnreachableServerAndSkipsTheOfflineClient()
     {
         ReplicationConfig config = new ReplicationConfig();
         config.ReplicationInstances.Add(new ReplicationInstance { DbLink = ServerLink("Plant1_PnId") });

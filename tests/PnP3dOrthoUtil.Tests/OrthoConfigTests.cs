@@ -62,7 +62,7 @@ namespace PnP3dOrthoUtil.Tests
             File.WriteAllText(OrthoCommands.ConfigFile, Config);
             File.WriteAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "acad.lin"), "*DASHED2,Dashed (.5x) _ _ _\nA,.25,-.125\n");
             string drawing = Path.Combine(folder, "d.txt");
-            File.WriteAllText(drawing, "DBDictionary handle=50 key=ACAD_MLEADERSTYLE\nXrecord owner=50 key=Standard\n");
+            File.WriteAllText(drawing, "Line start=0,0,0 end=10,0,0\n");   // a plain drawing: the host gives it the Standard multileader style
             var output = new StringWriter();
             int exitCode = HostRunner.Program.Run(new[] { drawing, typeof(Util).Assembly.Location, typeof(OrthoCommands).Assembly.Location }.Concat(commands).ToArray(), new StringReader(""), output);
             Assert.Equal(0, exitCode);

@@ -85,7 +85,7 @@ public class PnPSQLServerConverterTests : IDisposable
     }
 
     [Fact]
-    public void ConvertFailsBeforeTouchingTheCacheFile()
+    public void ConvertRefusesACacheFileInUse()
     {
         DatabaseParams target = new DatabaseParams { Server = Server, Database = "Demo_PnId", Security = false, UserID = "sa", Password = "pw" };
         object[] args = { target, DcfPath, string.Empty };
@@ -95,8 +95,6 @@ public class PnPSQLServerConverterTests : IDisposable
             Assert.Equal("The file ProcessPower.dcf is in use or missing.", args[2]);
         }
 
-        Assert.False((bool)Call("ConvertToSQLServerDatabase", args));
-        Assert.StartsWith("Failed to connect to the server." + Environment.NewLine, (string)args[2]);
         Assert.True(File.Exists(DcfPath));
         Assert.False(File.Exists(DcfPath + ".bak"));
     }

@@ -57,6 +57,7 @@ namespace PnPUtilMgd.Tests
             PnPDatabaseLink link = new PnPDatabaseLink();
             link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
             link.Add("Data Source", Path.Combine(folder, "Part", "ProcessPower.dcf"));
+            PnPProjectPartFactoryRegistry.RegisterFactory("PnId", new PlainPartFactory());
             created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
             {
                 Name = "Part1",
@@ -98,6 +99,33 @@ namespace PnPUtilMgd.Tests
             Assert.Equal("Ortho", part);
             Assert.False(CommandChecking.CommandCheckWarning("plantpipeadd"));
             Assert.True(CommandChecking.CommandCheckWarning("LINE"));
+        }
+
+        [Fact]
+        public void PipingCommandInPnIdDrawingIsBlockedWithTheWarningDialog()
+        {
+            OpenProjectWithDrawing(m_folder);
+            string seen = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
+                {
+                    seen = form.Text + "|" + string.Join("|", form.Controls.Cast<System.Windows.Forms.Control>().Select(c => c.Text));
+                    form.CancelButton.PerformClick();   // Cancel: no workspace switch
+                }
+            };
+            timer.Start();
+            try
+            {
+                Assert.False(CommandChecking.CommandCheckWarning("PLANTPIPEADD"));
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+
+            Assert.StartsWith("Command Not Supported|This command is not available in this drawing.\nThis feature is unavailable until", seen);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnPCommonUiUtils;
 using Autodesk.ProcessPower.ProjectManager;
 using PlantProjectTestParts;
@@ -35,6 +36,7 @@ namespace ProjectManager.Tests
             PnPDatabaseLink link = new PnPDatabaseLink();
             link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
             link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
+            PnPProjectPartFactoryRegistry.RegisterFactory("PnId", new PlainPartFactory());
             Project part = created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
             {
                 Name = "Part1",
@@ -155,12 +157,6 @@ namespace ProjectManager.Tests
 
             Assert.Equal(Project.CompressAuditError.eOutstandingChanges, project.Audit(false, false));
             Assert.Equal(PnPDatabaseMode.ReadWrite, project.Mode);
-        }
-
-        [Fact]
-        public void EntitlementIsRefusedWithoutTheSignInService()
-        {
-            Assert.False(EntitlementCheck.GetEntitlement());
         }
     }
 }

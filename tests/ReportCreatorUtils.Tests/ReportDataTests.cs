@@ -6,7 +6,10 @@ using System.Linq;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.ReportCreatorUtils.Database;
 using Autodesk.ProcessPower.ReportCreatorUtils.Project;
+using PlantProjectTestParts;
 using Xunit;
+using CreateProjectSettings = Autodesk.ProcessPower.ProjectManager.CreateProjectSettings;
+using ManagedPlantProject = Autodesk.ProcessPower.ProjectManager.PlantProject;
 
 namespace ReportCreatorUtils.Tests
 {
@@ -33,47 +36,34 @@ namespace ReportCreatorUtils.Tests
             return row.RowId;
         }
 
-        // A plant project (Project.xml naming its PnId part, the part's settings naming its cache
-        // database) whose database holds two drawings, three pumps and the links of two of them.
+        // A plant project made by the project manager (070: Project.xml naming its PnId part, the part's settings naming
+        // its cache database) whose database holds two drawings, three pumps and the links of two of them.
         private PlantProject MakeProject()
         {
-            string part = Path.Combine(m_folder, "PnId");
-            Directory.CreateDirectory(part);
-            File.WriteAllText(Path.Combine(m_folder, "Project.xml"),
-                "<Project><ProjectName>Demo</ProjectName><ProjectVersion>2013</ProjectVersion><ProjectParts>" +
-                "<ProjectPart name=\"PnId\" fileName=\"ProcessPower.xml\" relativeFileName=\"PnId/ProcessPower.xml\" uncFileName=\"\" /></ProjectParts></Project>");
-            File.WriteAllText(Path.Combine(part, "ProcessPower.xml"),
-                "<ProjectPart><ProjectStandardType>ePIP_Imperial</ProjectStandardType><ProjectFiles>" +
-                "<DataCacheFile fileName=\"ProcessPower.dcf\" relativeFileName=\"ProcessPower.dcf\" uncFileName=\"\" /></ProjectFiles></ProjectPart>");
-
+            ManagedPlantProject created = ManagedPlantProject.CreateProject(m_folder, "Demo", "report test");
             PnPDatabaseLink link = new PnPDatabaseLink();
             link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", Path.Combine(part, "ProcessPower.dcf"));
-            PnPDatabase db = PnPDatabase.Create(link);
-            PnPTable baseTable = db.Tables[PnPDatabase.PnPBase];
-            PnPTable drawings = new PnPTable("PnPDrawings", baseTable, false);
-            drawings.Columns.Add(new PnPColumn("Dwg Name", typeof(string), 255));
-            drawings.Columns.Add(new PnPColumn("PnPDrawingGuid", typeof(string), 255));
-            drawings.Columns.Add(new PnPColumn("Title", typeof(string), 255));
-            db.Tables.Add(drawings);
-            PnPTable links = new PnPTable("PnPDataLinks", baseTable, false);
-            links.Columns.Add(new PnPColumn("DwgId", typeof(int), -1));
-            links.Columns.Add(new PnPColumn("RowId", typeof(int), -1));
-            links.Columns.Add(new PnPColumn("DwgHandle", typeof(string), 64));
-            db.Tables.Add(links);
-            PnPTable equipment = new PnPTable("Equipment", baseTable, false);
+            link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
+            PnPDatabase db = created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
+            {
+                Name = "PnId",
+                ProjectFolder = m_folder,
+                DrawingFolder = Path.Combine(m_folder, "Drawings"),
+                DatabaseLink = link
+            }).CacheDatabase;
+            PnPTable equipment = new PnPTable("Equipment", db.Tables[PnPDatabase.PnPBase], false);
             equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
             equipment.Columns.Add(new PnPColumn("Description", typeof(string), 255));
             db.Tables.Add(equipment);
             db.AcceptSchemaChanges();
-            int d1 = AddRow(db, "PnPDrawings", "Dwg Name", "D1.dwg", "PnPDrawingGuid", "g1", "Title", "Feed");
-            int d2 = AddRow(db, "PnPDrawings", "Dwg Name", "D2.dwg", "PnPDrawingGuid", "g2", "Title", "Return");
+            int d1 = AddRow(db, "PnPDrawings", "Dwg Name", "D1.dwg", "PnPDrawingGuid", "g1");
+            int d2 = AddRow(db, "PnPDrawings", "Dwg Name", "D2.dwg", "PnPDrawingGuid", "g2");
             int p1 = AddRow(db, "Equipment", "Tag", "P-101", "Description", "Feed pump");
             int p2 = AddRow(db, "Equipment", "Tag", "P-102", "Description", "Return pump");
             AddRow(db, "Equipment", "Tag", "P-103", "Description", "Spare pump");
             AddRow(db, "PnPDataLinks", "DwgId", d1, "RowId", p1, "DwgHandle", "2A");
             AddRow(db, "PnPDataLinks", "DwgId", d2, "RowId", p2, "DwgHandle", "2B");
-            db.Close();
+            created.Close();
 
             m_project = new PlantProject(Path.Combine(m_folder, "Project.xml"), (out string user, out string password, string name) =>
             {

@@ -18,7 +18,7 @@ namespace PlantProjectTestParts
             Directory.CreateDirectory(partFolder);
             Directory.CreateDirectory(settings.DrawingFolder);
             string xml = Path.Combine(partFolder, "ProcessPower.xml");
-            File.WriteAllText(xml, "<ProjectPart />");
+            File.WriteAllText(xml, "<Project />");
             PlainPart part = new PlainPart();
             part.OwnerPlantProject = settings.Owner;
             part.InitializeNewContent(xml);

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
+using PlantProjectTestParts;
 using Autodesk.ProcessPower.Validation;
 using Xunit;
 
@@ -31,8 +34,64 @@ namespace Validation.Tests
         public bool RequeriesLoadDatabase => true;
     }
 
+    internal sealed class SheetAndEntityRule : AcPpValidationRule, IAcPpSheetValidationRule, IAcPpEntityValidationRule
+    {
+        public readonly List<string> Seen = new List<string>();
+        public void Evaluate(BlockTableRecord sheet) => Seen.Add(sheet.Name);
+        public void Evaluate(Entity entity) => Seen.Add(entity.GetType().Name + " " + entity.Handle);
+    }
+
     public class ValidationTests
     {
+        [Fact]
+        public void OpenedDrawingsGetTheirSheetAndEntityRulesAndTheirProjectDrawings()
+        {
+            // A plant project whose PnId part holds D1.dwg; D1 and an unsaved drawing are open.
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "validation-" + Guid.NewGuid().ToString("N"));
+            PlantProject created = PlantProject.CreateProject(folder, "Plant1", "test plant");
+            PnPDatabaseLink link = new PnPDatabaseLink();
+            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
+            link.Add("Data Source", System.IO.Path.Combine(folder, "Part", "ProcessPower.dcf"));
+            PnPProjectPartFactoryRegistry.RegisterFactory("PnId", new PlainPartFactory());
+            Project part = created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
+            {
+                Name = "Part1", ProjectFolder = folder, DrawingFolder = System.IO.Path.Combine(folder, "Drawings"), DatabaseLink = link
+            });
+            string file = System.IO.Path.Combine(folder, "Drawings", "D1.dwg");
+            System.IO.File.WriteAllText(file, "Line handle=2A start=0,0,0 end=10,0,0\n");
+            Database opened = new Database(false, true);
+            opened.ReadDwgFile(file, System.IO.FileShare.Read, true, null);
+            part.DataLinksManager.EnlistDrawing(opened);
+            created.Close();
+            PlantProject plant = PlantProject.LoadProject(System.IO.Path.Combine(folder, PlantProject.ProjectFileName), true);
+
+            AcPpValidationManager manager = new AcPpValidationManager();
+            CountingRule drawingRule = new CountingRule { Guid = "drawing" };
+            SheetAndEntityRule rule = new SheetAndEntityRule { Guid = "sheet" };
+            manager.Rules.Add(drawingRule);
+            manager.Rules.Add(rule);
+            manager.Settings.EnabledRuleGuids.Add("drawing");
+            manager.Settings.EnabledRuleGuids.Add("sheet");
+            List<string> begun = new List<string>();
+            manager.OnBeginDrawing += (s, e) => begun.Add(e.ProjectDrawing?.Name ?? "(not in project)");
+            AcPpValidationAllOpenedDrawingManager drawings = new AcPpValidationAllOpenedDrawingManager();
+            drawings.Add(opened);
+            drawings.Add(new Database());
+            try
+            {
+                manager.ValidateDrawings(drawings);
+            }
+            finally
+            {
+                plant.Close();
+                System.IO.Directory.Delete(folder, true);
+            }
+
+            Assert.Equal(2, drawingRule.Evaluated.Count);
+            Assert.Equal(new[] { "D1.dwg", "(not in project)" }, begun);
+            Assert.Equal(new[] { "*Model_Space", "Line 2A", "*Paper_Space", "*Model_Space", "*Paper_Space" }, rule.Seen);
+        }
+
         [Fact]
         public void ValidateDrawingsRunsOnlyEnabledRulesOnEachProjectDrawing()
         {

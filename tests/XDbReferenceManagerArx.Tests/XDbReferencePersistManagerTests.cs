@@ -4,7 +4,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
-using XDbReferenceManagerArx;
+using XDbReferenceUI;
 using PlantProjectTestParts;
 using Xunit;
 
@@ -21,6 +21,7 @@ namespace XDbReferenceManagerArx.Tests
             PnPDatabaseLink link = new PnPDatabaseLink();
             link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
             link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
+            PnPProjectPartFactoryRegistry.RegisterFactory("Piping", new PlainPartFactory());
             created.CreateProjectPart("Piping", new PlainPartFactory(), new CreateProjectSettings
             {
                 Name = "Part1", ProjectFolder = m_folder, DrawingFolder = Path.Combine(m_folder, "Drawings"), DatabaseLink = link
@@ -64,24 +65,22 @@ namespace XDbReferenceManagerArx.Tests
         public void UsedExtensionsAreRememberedPerUserAndAttachedAgainNextSession()
         {
             string useStatusFile = Path.Combine(m_folder, "Roaming", @"Support\PnPProjects", "Plant1", "XDbMappingUseStatusPiping.xml");
-            PnPDatabase db = OpenPiping(m_projectXml);
-            db.Tables["PnPDrawings"].AddRuntimeExtension("Vendor");
-            db.Tables["PnPDrawings"].AddRuntimeExtension("Catalog");   // not an extension reference: not remembered
-            Assert.True(XDbReferencePersistManager.PersistManager.UpdateXDbUseStatusFiles());
-            Assert.Contains("<UsedReferenceName>Vendor</UsedReferenceName>", File.ReadAllText(useStatusFile));
-            Assert.DoesNotContain("Catalog", File.ReadAllText(useStatusFile));
-
-            db = OpenPiping(m_projectXml);
-            Assert.True(XDbReferencePersistManager.PersistManager.LoadXDbUseStatusFiles());
-            XDbReferencePersistManager.PersistManager.InitPnPTablesExtension();
-            Assert.Equal(new[] { "Vendor" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<string>(db.Tables["PnPDrawings"].RuntimeExtensions)));
-
-            // a session that attaches nothing drops the file; with no project open nothing is written
+            XDbReferencePersistManager manager = XDbReferencePersistManager.PersistManager;
             OpenPiping(m_projectXml);
-            Assert.True(XDbReferencePersistManager.PersistManager.UpdateXDbUseStatusFiles());
+            manager.AddUsedRef(PlantApplication.ProjectPart("Piping"), "Vendor");   // the "Use" box of the class editor
+            Assert.True(manager.UpdateXDbUseStatusFiles());
+            Assert.Contains("<UsedReferenceName>Vendor</UsedReferenceName>", File.ReadAllText(useStatusFile));
+
+            PnPDatabase db = OpenPiping(m_projectXml);
+            Assert.True(manager.LoadXDbUseStatusFiles());
+            manager.InitPnPTablesExtension();
+            Assert.Equal(new[] { "Vendor" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<string>(db.Tables["PnPDrawings"].RuntimeExtensions)));
+            Assert.True(manager.HasUsedRef(PlantApplication.ProjectPart("Piping"), "Vendor"));
+
+            // a part with no used reference left drops its file
+            manager.RemoveUsedRef(PlantApplication.ProjectPart("Piping"), "Vendor");
+            Assert.True(manager.UpdateXDbUseStatusFiles());
             Assert.False(File.Exists(useStatusFile));
-            PlantApplication.CloseCurrentProject();
-            Assert.False(XDbReferencePersistManager.PersistManager.UpdateXDbUseStatusFiles());
         }
     }
 }

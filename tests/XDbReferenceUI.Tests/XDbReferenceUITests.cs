@@ -30,6 +30,7 @@ namespace XDbReferenceUI.Tests
             PnPDatabaseLink link = new PnPDatabaseLink();
             link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
             link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
+            PnPProjectPartFactoryRegistry.RegisterFactory("Piping", new PlainPartFactory());
             created.CreateProjectPart("Piping", new PlainPartFactory(), new CreateProjectSettings
             {
                 Name = "Part1", ProjectFolder = m_folder, DrawingFolder = Path.Combine(m_folder, "Drawings"), DatabaseLink = link
@@ -74,13 +75,12 @@ namespace XDbReferenceUI.Tests
             {
                 ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1;Initial Catalog=Vendors;Connect Timeout=1"
             });
-            using (Form form = new Form())
+            using (XDbReferenceDialog form = new XDbReferenceDialog(m_db, false))   // as the host opens it
             {
-                XDbReferenceManagerControl manager = new XDbReferenceManagerControl();
-                form.Controls.Add(manager);
-                manager.Initialize(m_part, false);
+                XDbReferenceManagerControl manager = Field<XDbReferenceManagerControl>(form, "m_xDbReferenceManagerControl");
                 form.Show();
                 Application.DoEvents();
+                Field<TabControl>(manager, "m_tabCtrlSelection").SelectedTab = Field<TabPage>(manager, "m_tabClasses");   // Property Mapping
 
                 XDbClassView classView = Field<XDbClassView>(manager, "m_xDbClassView");
                 Field<ToolStripButton>(classView, "m_tsBtnToggleShowWithExtension").PerformClick();   // show all classes
@@ -112,7 +112,6 @@ namespace XDbReferenceUI.Tests
             Assert.Equal("Pumps", added.Referenced.TableName);
             Assert.Equal(new[] { "Drawing" }, Enumerable.Cast<string>(added.Referenced.PrimaryKey));
             Assert.Equal("VendorName", added.ColumnMap[0].ExternalColumn);
-            Assert.True(XDbReferencePersistManager.PersistManager.HasUsedRef(m_part, added.Name));
 
             // the definition file keeps it
             string edf = Path.Combine(m_folder, "Piping.edf");

@@ -1,5 +1,4 @@
 using System;
-using CSUtils;
 
 namespace Autodesk.ProcessPower.Exceptions
 {

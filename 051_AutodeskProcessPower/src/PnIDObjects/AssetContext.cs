@@ -12,5 +12,6 @@ public enum AssetContext
     ContextInline = 0,
     ContextStart = 1,
     ContextEnd = 2,
-    ContextAll = 4
+    ContextAll = 4,
+    Undefined = 3
 }

@@ -2,10 +2,8 @@ using System;
 using System.Security.Permissions;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.DatabaseServices;
-using CSUtils;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.ProcessPower.Exceptions;
-using Autodesk.ProcessPower.PnIDProject;
 
 namespace Autodesk.ProcessPower.PnIDObjects
 {
@@ -14,7 +12,7 @@ namespace Autodesk.ProcessPower.PnIDObjects
     /// and decides by autoDelete whether it frees it.
     /// </summary>
     [Wrapper("AcPpLineGroupManager")]
-    public class LineGroupManager : RXObject
+    public partial class LineGroupManager : RXObject
     {
         internal unsafe AcPpLineGroupManager* GetImpObj()
         {

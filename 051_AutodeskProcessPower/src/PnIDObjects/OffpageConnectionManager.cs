@@ -2,7 +2,6 @@ using System;
 using System.Security.Permissions;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.DatabaseServices;
-using CSUtils;
 
 namespace Autodesk.ProcessPower.PnIDObjects
 {
@@ -11,7 +10,7 @@ namespace Autodesk.ProcessPower.PnIDObjects
     /// follows the autoDelete flag given to the base.
     /// </summary>
     [Wrapper("AcPpOffpageConnectionManager")]
-    public class OffpageConnectionManager : RXObject
+    public partial class OffpageConnectionManager : RXObject
     {
         internal unsafe AcPpOffpageConnectionManager* GetImpObj()
         {

@@ -1,6 +1,5 @@
 using Autodesk.ProcessPower.PnPCommonDbx;
 using System;
-using Autodesk.ProcessPower.PlantInstances;
 using Autodesk.AutoCAD.DatabaseServices;
 using System.Runtime.InteropServices;
 using Autodesk.AutoCAD.Runtime;

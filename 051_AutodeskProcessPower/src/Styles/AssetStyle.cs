@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.Styles {
   /// Asset style wrapper; every setting exposed here is read-only.
   /// </summary>
   [global::Autodesk.AutoCAD.Runtime.WrapperAttribute("AcPpAssetStyle")]
-  public class AssetStyle : Style {
+  public partial class AssetStyle : Style {
     internal unsafe global::AcPpAssetStyle* GetImpObj() {
       System.IntPtr ptr = UnmanagedObject;
       void* obj = ptr.ToPointer();

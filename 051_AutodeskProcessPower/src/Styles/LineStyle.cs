@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.Styles {
   /// Line style wrapper; GapPriority and ShowFlowDirection are read-only here.
   /// </summary>
   [global::Autodesk.AutoCAD.Runtime.WrapperAttribute("AcPpLineStyle")]
-  public class LineStyle : Style {
+  public partial class LineStyle : Style {
     internal unsafe global::AcPpLineStyle* GetImpObj() {
       System.IntPtr ptr = UnmanagedObject;
       void* obj = ptr.ToPointer();

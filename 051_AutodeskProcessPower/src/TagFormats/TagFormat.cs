@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.TagFormats {
   /// Database-resident tag format; the strings are copied from native memory on every read.
   /// </summary>
   [global::Autodesk.AutoCAD.Runtime.WrapperAttribute("AcPpTagFormat")]
-  public class TagFormat : DBObject {
+  public partial class TagFormat : DBObject {
     internal unsafe AcPpTagFormat* GetImpObj() {
       System.IntPtr ptr = UnmanagedObject;
       void* obj = ptr.ToPointer();
@@ -45,6 +45,11 @@ string result = new string(Module1.azh(GetImpObj()));
 System.GC.KeepAlive(this);
 return result;
 }
+set {
+AssertWriteEnabled();
+Module1.SetString(ref GetImpObj()->ClassName, value);
+System.GC.KeepAlive(this);
+}
 }
     public unsafe string FormatString
 {
@@ -52,6 +57,11 @@ get {
 string result = new string(Module1.azf(GetImpObj()));
 System.GC.KeepAlive(this);
 return result;
+}
+set {
+AssertWriteEnabled();
+Module1.SetString(ref GetImpObj()->FormatString, value);
+System.GC.KeepAlive(this);
 }
 }
     public unsafe string Description

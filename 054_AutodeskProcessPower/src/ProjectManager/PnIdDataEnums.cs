@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.ProjectManager
     /// <summary>
     /// Kinds of project class an item can belong to.
     /// </summary>
-    public enum ClassType { eLine, eAsset, eClassification, eHandValve, eActuator };
+    public enum ClassType { eLine, eAsset, eClassification, eHandValve, eActuator, eContent = eLine };
 
     public delegate void CurrentPainterStyleChangedEventHandler(object sender, PainterStyleEventArgs args);
 }

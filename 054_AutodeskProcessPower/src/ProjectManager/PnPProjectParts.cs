@@ -38,12 +38,12 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     public class PnIdPartFactory : PnPProjectPartFactory
     {
-        public Project CreateProject(CreateProjectSettings settings)
+        public override Project CreateProject(CreateProjectSettings settings)
         {
             return PnIdProject.CreateProject(settings);
         }
 
-        public Project CreateInstance()
+        public override Project CreateInstance()
         {
             return new PnIdProject();
         }

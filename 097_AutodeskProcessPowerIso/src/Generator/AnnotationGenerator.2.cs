@@ -18,7 +18,6 @@ using Autodesk.ProcessPower.Iso.Config;
 using Autodesk.ProcessPower.Iso.Core.Unit;
 using Autodesk.ProcessPower.Iso.Data;
 using Autodesk.ProcessPower.Iso.Diagnostic;
-using Autodesk.ProcessPower.Iso.Exception;
 using Autodesk.ProcessPower.Iso.Factory;
 
 using Autodesk.ProcessPower.Iso.Service.Units;

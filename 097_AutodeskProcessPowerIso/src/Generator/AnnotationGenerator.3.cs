@@ -10,7 +10,7 @@ using System.Collections.ObjectModel;
 using GF = Autodesk.ProcessPower.Iso.Core;
 using Autd = Autodesk.ProcessPower.PnP;
 using Gen = Autodesk.ProcessPower.Iso.Generator;
-using Util = Autodesk.ProcessPower.Iso.Core.GenUtil;
+using Util = Autodesk.ProcessPower.Iso.Util;
 using Autodesk.ProcessPower.Iso.ModelFilter;
 using Autodesk.ProcessPower.Iso.Data;
 using Autodesk.ProcessPower.Iso.Config;

@@ -20,8 +20,6 @@ namespace Autodesk.ProcessPower.Iso.Generator
         public partial class AnnotationGeneratorWorker : IsoModelFilter
         {
             #region Fields
-            public const string Z = "Z";
-
             private enum AnnotationSchemeType
             {
                 PropBreakerScheme,
@@ -29,24 +27,6 @@ namespace Autodesk.ProcessPower.Iso.Generator
                 PulledPipeScheme,
                 RegularScheme
             }
-
-            private double _leaderMin;
-
-            IsoModel _isoModel;
-
-            WhiteSpaceManager _wsmanager;
-
-            Dictionary<IsoComponent, List<IsoComponent>> _annoDict;
-
-            Dictionary<long, Point3d> _annoBasePtOverrides;
-
-            Dictionary<double, List<IsoComponent>> _processedElevations;
-            #endregion
-
-            #region properties
-            private bool m_bUseSASearch;
-            public IsoModel Model { get; set; }
-            private bool m_addToModel;
             #endregion
 
 

@@ -18,6 +18,8 @@ using System.ComponentModel;
 using Autodesk.ProcessPower.P3DProject;
 using Autodesk.ProcessPower.Iso.Core.Splitter;
 using System.Text.RegularExpressions;
+using Component = Autodesk.ProcessPower.Iso.Data.Component;
+using Dimension = Autodesk.ProcessPower.Iso.Data.Dimension;
 
 namespace Autodesk.ProcessPower.Iso.Generator
 {

@@ -10,6 +10,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.ProcessPower.Iso.Core;
 using Autodesk.ProcessPower.Iso.Data;
 using Autodesk.ProcessPower.Iso.Config;
+using Dimension = Autodesk.ProcessPower.Iso.Data.Dimension;
 
 namespace Autodesk.ProcessPower.Iso.Generator
 {

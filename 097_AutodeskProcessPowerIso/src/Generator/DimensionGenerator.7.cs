@@ -33,6 +33,7 @@ using Autodesk.ProcessPower.NisoCore;
 
 using IsoPoint3d = Autodesk.ProcessPower.Iso.Data.IsoPoint3d;
 using Diagnostics = System.Diagnostics;
+using Dimension = Autodesk.ProcessPower.Iso.Data.Dimension;
 
 namespace Autodesk.ProcessPower.Iso.Generator
     {

@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.ProcessPower.Iso.Core;
 using Autodesk.ProcessPower.Iso.Data;
 using Autodesk.ProcessPower.Iso.Config;
+using Dimension = Autodesk.ProcessPower.Iso.Data.Dimension;
 
 namespace Autodesk.ProcessPower.Iso.Generator
 {

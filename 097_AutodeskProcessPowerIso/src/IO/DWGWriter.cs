@@ -943,7 +943,7 @@ namespace Autodesk.ProcessPower.Iso.IO
         /// <summary>
         /// Only the XY part of the extents is kept; Z is dropped.
         /// </summary>
-        private void GetAllEntityExtents2d(Database db, ObjectIdCollection entityIds, Dictionary<ObjectId, Windows.Rect> ditEntityRects)
+        private void GetAllEntityExtents2d(Database db, ObjectIdCollection entityIds, Dictionary<ObjectId, System.Windows.Rect> ditEntityRects)
         {
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
@@ -951,8 +951,8 @@ namespace Autodesk.ProcessPower.Iso.IO
                 {
                     Entity entity = tr.GetObject(id, OpenMode.ForRead) as Entity;
                     Extents3d extent = entity.GeometricExtents;
-                    Windows.Rect rect = new Windows.Rect(new Windows.Point(extent.MinPoint.X, extent.MinPoint.Y), 
-                                                         new Windows.Point(extent.MaxPoint.X, extent.MaxPoint.Y));
+                    System.Windows.Rect rect = new System.Windows.Rect(new System.Windows.Point(extent.MinPoint.X, extent.MinPoint.Y), 
+                                                         new System.Windows.Point(extent.MaxPoint.X, extent.MaxPoint.Y));
                     ditEntityRects[id] = rect;
                 }
             }
@@ -962,10 +962,10 @@ namespace Autodesk.ProcessPower.Iso.IO
         /// This is a bounding-box test only; boxes that merely touch at an edge already count as
         /// intersecting.
         /// </summary>
-        private bool DoesLeaderIntersectWith(ObjectId idLeader, ObjectId idEntity, Dictionary<ObjectId, Windows.Rect> dictEntityExtents2d)
+        private bool DoesLeaderIntersectWith(ObjectId idLeader, ObjectId idEntity, Dictionary<ObjectId, System.Windows.Rect> dictEntityExtents2d)
         {
-            Windows.Rect rectLeader = dictEntityExtents2d[idLeader];
-            Windows.Rect rectEntity = dictEntityExtents2d[idEntity];
+            System.Windows.Rect rectLeader = dictEntityExtents2d[idLeader];
+            System.Windows.Rect rectEntity = dictEntityExtents2d[idEntity];
             return rectLeader.IntersectsWith(rectEntity);
         }
 
@@ -1016,7 +1016,7 @@ namespace Autodesk.ProcessPower.Iso.IO
             ObjectIdCollection entityIds = new ObjectIdCollection();
             ObjectIdCollection leaderIds = new ObjectIdCollection();
             GetAllMLeaderAndEntityIds(db, leaderIds, entityIds);
-            Dictionary<ObjectId, Windows.Rect> ditEntityExtents2d = new Dictionary<ObjectId, Windows.Rect>();
+            Dictionary<ObjectId, System.Windows.Rect> ditEntityExtents2d = new Dictionary<ObjectId, System.Windows.Rect>();
             GetAllEntityExtents2d(db, entityIds, ditEntityExtents2d);
             List<Pair<ObjectId>> processedLeaderIds = new List<Pair<ObjectId>>();
             foreach (ObjectId idLeader in leaderIds)

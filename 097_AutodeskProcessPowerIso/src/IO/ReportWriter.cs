@@ -8,6 +8,7 @@ using Autodesk.ProcessPower.Iso.Data;
 using Autodesk.ProcessPower.Iso.Config;
 using Autodesk.ProcessPower.Iso.Factory;
 using System.IO;
+using Table = Autodesk.ProcessPower.Iso.Data.Table;
 
 namespace Autodesk.ProcessPower.Iso.IO
 {

@@ -9,7 +9,6 @@ using Autodesk.ProcessPower.Iso.Config;
 using Autodesk.ProcessPower.Iso.Data;
 using Autodesk.ProcessPower.Iso.Core;
 using Autodesk.ProcessPower.Iso.Core.Service;
-using Autodesk.ProcessPower.Iso.Entity;
 using Autodesk.ProcessPower.Iso.Generator;
 
 namespace Autodesk.ProcessPower.Iso.Solver

@@ -19,18 +19,28 @@ namespace Autodesk.ProcessPower.DataObjects.DbEngine
 
         public string ColumnName { get; private set; }
 
+        /// <summary>
+        /// Takes the next id: the database's stored counter moves past it, so no other opener of
+        /// the database takes it too.
+        /// </summary>
         public long NextValue
         {
-            get { return m_database.NextRowId(); }
+            get
+            {
+                int id = m_database.ReserveRowIds(1);
+                m_database.LastRowId = id;
+                return id;
+            }
         }
 
         /// <summary>
-        /// Reserves count ids for inserts to come. The database is held in memory by this process
-        /// alone, so no other writer can take the ids after the last one, and new rows take them
-        /// in order: nothing has to be set aside.
+        /// Reserves count ids for inserts to come: the stored counter moves past them on the
+        /// engine's connection (in its open transaction), and the next new rows take them in order.
+        /// Ids this database had reserved and not given out are left unused.
         /// </summary>
         public void Allocate(int count)
         {
+            m_database.ReserveRowIds(count);
         }
     }
 }

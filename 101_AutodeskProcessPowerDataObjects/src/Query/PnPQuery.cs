@@ -4,7 +4,7 @@ using System.Data;
 namespace Autodesk.ProcessPower.DataObjects
 {
     /// <summary>A query definition run against a database.</summary>
-    public class PnPQuery : IDisposable
+    public partial class PnPQuery : IDisposable
     {
         public PnPQuery(PnPDatabase database, PnPQueryDefinition queryDefinition)
         {
@@ -37,7 +37,7 @@ namespace Autodesk.ProcessPower.DataObjects
             if (QueryDefinition == null || QueryDefinition.QuerySpecification == null)
                 throw new PnPException(PnPCompletionStatus.PnPES_FAIL, "The query has no specification.");
             relation = QueryDefinition.QuerySpecification.Evaluate(Database);
-            PnPQueryResultTable result = PnPQueryResultTable.Build(relation, QueryDefinition.SelectList);
+            PnPQueryResultTable result = BuildResult(relation);
             DataView view = new DataView(result.Table);
             view.RowFilter = QueryDefinition.Filter ?? string.Empty;
             if (QueryDefinition.OrderBy != null && QueryDefinition.OrderBy.Count > 0)

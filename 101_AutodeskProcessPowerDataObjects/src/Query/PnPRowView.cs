@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// query read (a value set here is set on the table row that holds the column). Its id, class and
     /// table are those of the leftmost table's row.
     /// </summary>
-    public class PnPRowView : PnPAbstractRow
+    public partial class PnPRowView : PnPAbstractRow
     {
         private readonly DataRowView m_rowView;
         private readonly PnPQueryRelation m_relation;

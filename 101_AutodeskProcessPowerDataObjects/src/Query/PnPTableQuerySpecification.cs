@@ -1,7 +1,7 @@
 namespace Autodesk.ProcessPower.DataObjects
 {
     /// <summary>The rows of a table (and of the tables derived from it) that pass the filter.</summary>
-    public class PnPTableQuerySpecification : PnPQuerySpecification
+    public partial class PnPTableQuerySpecification : PnPQuerySpecification
     {
         public PnPTableQuerySpecification(string tableName)
         {

@@ -2,7 +2,8 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
 {
     /// <summary>
     /// Reads and writes the items of one side by sync id. GetItem finds a row by its GUID when
-    /// bByGuid is set (ids differ between databases), else by its row id.
+    /// bByGuid is set (ids differ between databases), else by its row id; DeleteItem likewise
+    /// (by GUID when not told).
     /// </summary>
     public interface IPnPSyncItemProvider
     {
@@ -12,8 +13,12 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
 
         PnPSyncId InsertItem(IPnPSyncItem item, Dictionary<string, object> overrides, bool bNewGuid);
 
+        PnPSyncId InsertItem(IPnPSyncItem item);
+
         void UpdateItem(IPnPSyncItem src, IPnPSyncItem dst);
 
         void DeleteItem(PnPSyncId id);
+
+        void DeleteItem(PnPSyncId id, bool bByGuid);
     }
 }

@@ -35,7 +35,7 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
 
         public PnPSyncId ClientSyncId { get; private set; }
 
-        public PnPSyncId ServerSyncId { get; private set; }
+        public PnPSyncId ServerSyncId { get; set; }
 
         public IPnPSyncItemProvider ClientItemProvider { get; private set; }
 

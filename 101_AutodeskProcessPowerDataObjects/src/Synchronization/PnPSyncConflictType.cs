@@ -18,6 +18,7 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         t3 = 3,
         /// <summary>deleted on the client, added or changed on the server</summary>
         t4 = 4,
+        ConflictDelete = t4,
         ConflictClientPkDeleteServerPkUpdate = t4,
         /// <summary>added or changed on the client, deleted on the server</summary>
         t5 = 5,
@@ -30,6 +31,7 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         ConflictClientPkNoneServerPkDel = t9,
         /// <summary>added on the client only</summary>
         t10 = 10,
+        AddToClient = t10,
         ConflictClientPkNoneServerPkInsert = t10,
         /// <summary>added on the server only</summary>
         t11 = 11,

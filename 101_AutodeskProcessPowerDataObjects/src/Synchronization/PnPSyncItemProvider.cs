@@ -29,6 +29,14 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
             return m_provider.Insert((PnPSyncTableItem)item, overrides, bNewGuid);
         }
 
+        /// <summary>
+        /// Inserts the item with its own values and GUID.
+        /// </summary>
+        public PnPSyncId InsertItem(IPnPSyncItem item)
+        {
+            return InsertItem(item, null, false);
+        }
+
         public virtual void UpdateItem(IPnPSyncItem src, IPnPSyncItem dst)
         {
             if (src is PnPSyncRelationshipItem)
@@ -39,9 +47,14 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
 
         public virtual void DeleteItem(PnPSyncId id)
         {
+            DeleteItem(id, true);
+        }
+
+        public virtual void DeleteItem(PnPSyncId id, bool bByGuid)
+        {
             PnPSyncDbId dbId = id as PnPSyncDbId;
             if (dbId != null)
-                m_provider.Delete(dbId, true);
+                m_provider.Delete(dbId, bByGuid);
         }
     }
 }

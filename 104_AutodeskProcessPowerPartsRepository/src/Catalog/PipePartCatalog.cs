@@ -5,7 +5,7 @@ namespace Autodesk.ProcessPower.PartsRepository.Catalog
     /// <summary>
     /// A catalog of pipe parts (.pcat, .acat files).
     /// </summary>
-    public class PipePartCatalog : PartsRepository
+    public partial class PipePartCatalog : PartsRepository
     {
         public const string DataFileExtension = "pcat";
 

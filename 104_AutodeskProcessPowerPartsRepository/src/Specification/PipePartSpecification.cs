@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
     /// A pipe specification (.pspx file): parts taken from catalogs, each spec part naming its
     /// catalog in its CatalogId property.
     /// </summary>
-    public class PipePartSpecification : PartsRepository
+    public partial class PipePartSpecification : PartsRepository
     {
         public const string CatalogIdProperty = "CatalogId";
         public const string PackageFileExtension = "pspx";

@@ -26,11 +26,26 @@ namespace Autodesk.AutoCAD.Colors
             Blue = blue;
         }
 
-        public ColorMethod ColorMethod { get; }
-        public short ColorIndex { get; }
-        public byte Red { get; }
-        public byte Green { get; }
-        public byte Blue { get; }
+        /// <summary>A color by layer, until it is read in (SetFrom, for the product's color serializer).</summary>
+        public Color() : this(ColorMethod.ByLayer, 256, 0, 0, 0)
+        {
+        }
+
+        public ColorMethod ColorMethod { get; private set; }
+        public short ColorIndex { get; private set; }
+        public byte Red { get; private set; }
+        public byte Green { get; private set; }
+        public byte Blue { get; private set; }
+
+        /// <summary>Reads the color's values in, as the native color's dwgIn does.</summary>
+        internal void SetFrom(ColorMethod method, short colorIndex, byte red, byte green, byte blue)
+        {
+            ColorMethod = method;
+            ColorIndex = colorIndex;
+            Red = red;
+            Green = green;
+            Blue = blue;
+        }
 
         public bool IsByLayer => ColorMethod == ColorMethod.ByLayer;
         public bool IsByBlock => ColorMethod == ColorMethod.ByBlock;

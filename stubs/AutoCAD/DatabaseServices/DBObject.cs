@@ -216,13 +216,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        internal object[] CaptureState() => StateFields(GetType()).Select(f => CopyValue(f.GetValue(this))).ToArray();
+        /// <summary>The state fields, then (for a wrapper of a native class) the native object's fields as filed.</summary>
+        internal object[] CaptureState() => StateFields(GetType()).Select(f => CopyValue(f.GetValue(this))).Append(DrawingFile.CaptureNative(this)).ToArray();
 
         internal void RestoreState(object[] state)
         {
             FieldInfo[] fields = StateFields(GetType());
             for (int i = 0; i < fields.Length; i++)
                 fields[i].SetValue(this, CopyValue(state[i]));
+            DrawingFile.RestoreNative(this, (string)state[fields.Length]);
         }
 
         /// <summary>Collections are copied so a snapshot does not change with the live object.</summary>

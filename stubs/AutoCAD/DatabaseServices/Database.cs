@@ -164,6 +164,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
             AddDBObject(tableStyles, NamedObjectsDictionaryId, new Handle(0xD));
             namedObjects.AddEntry("ACAD_TABLESTYLE", tableStyles.ObjectId);
             TableStyleDictionaryId = tableStyles.ObjectId;
+            var mleaderStyles = new DBDictionary();
+            AddDBObject(mleaderStyles, NamedObjectsDictionaryId, new Handle(0xE));
+            namedObjects.AddEntry("ACAD_MLEADERSTYLE", mleaderStyles.ObjectId);
+            var mleaderStandard = new MLeaderStyle();
+            AddDBObject(mleaderStandard, mleaderStyles.ObjectId, new Handle(0x18));
+            mleaderStyles.AddEntry("Standard", mleaderStandard.ObjectId);
+            var tableStandard = new TableStyle();
+            AddDBObject(tableStandard, TableStyleDictionaryId, new Handle(0x19));
+            tableStyles.AddEntry("Standard", tableStandard.ObjectId);
+            Tablestyle = tableStandard.ObjectId;
 
             var modelSpace = new BlockTableRecord { Name = BlockTableRecord.ModelSpace };
             AddDBObject(modelSpace, BlockTableId, new Handle(0x10));
@@ -270,5 +280,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get => s_workingDatabase ??= new Database(true, true);
             set => s_workingDatabase = value;
         }
+
+        public virtual string Program => "acad";
+
+        public virtual string MachineRegistryProductRootKey => string.Empty;
+
+        public virtual string UserRegistryProductRootKey => string.Empty;
+
+        public virtual string AlternateFontName => "simplex.shx";
+
+        /// <summary>The host's environment: the process environment variable of the name.</summary>
+        public virtual string GetEnvironmentVariable(string name) => Environment.GetEnvironmentVariable(name);
+
+        /// <summary>The file's full path when it exists as named, else an empty string.</summary>
+        public virtual string FindFile(string fileName, Database database, FindFileHint hint) => File.Exists(fileName) ? Path.GetFullPath(fileName) : string.Empty;
     }
 }

@@ -31,13 +31,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 var writer = new DrawingFileWriter();
                 Type type = obj.GetType();
-                writer.Line.Append(type.Namespace + "." == TypeNamespace ? type.Name : type.FullName + "," + type.Assembly.GetName().Name);
+                NativeClass native = NativeClassOf(type);
+                writer.Line.Append(native != null ? native.Name : type.Namespace + "." == TypeNamespace ? type.Name : type.FullName + "," + type.Assembly.GetName().Name);
                 writer.Add("handle", obj.Handle.ToString());
                 if (!obj.OwnerId.IsNull)
                     writer.Add("owner", obj.OwnerId.Handle.ToString());
                 if (obj.OwnerId.Object is DBDictionary dictionary && dictionary.KeyOf(obj.ObjectId) is string key)
                     writer.Add("key", key);
                 obj.WriteFields(writer);
+                native?.WriteFields(obj.UnmanagedObject, writer);
                 writer.AddValues("x", obj.RawXData);
                 text.AppendLine(writer.Line.ToString());
             }
@@ -71,7 +73,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (created)
                 {
                     Type type = ResolveType(reader.TypeName) ?? throw reader.Error("unknown object type " + reader.TypeName);
-                    obj = (DBObject)Activator.CreateInstance(type, true);
+                    NativeClass native = NativeClassOf(type);
+                    obj = native == null ? (DBObject)Activator.CreateInstance(type, true)
+                        : (DBObject)Activator.CreateInstance(type, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
+                            null, new object[] { native.Create(), true }, null);
                     if (handleText != null)
                         database.AddDBObject(obj, ObjectId.Null, Handle.Parse(handleText));
                     else
@@ -86,6 +91,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 foreach (var record in group)
                 {
                     record.obj.ReadFields(record.reader);
+                    NativeClassOf(record.obj.GetType())?.ReadFields(record.obj.UnmanagedObject, record.reader);
                     record.obj.RawXData = record.reader.Values("x") ?? record.obj.RawXData;
                 }
                 foreach (var record in group.Where(r => r.created))
@@ -144,7 +150,55 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
                     if ((type = assembly.GetType(name)) != null)
                         break;
+            // A native class name: the wrapper that names it.
+            if (type == null || !typeof(DBObject).IsAssignableFrom(type))
+                type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(LoadableTypes)
+                    .FirstOrDefault(t => typeof(DBObject).IsAssignableFrom(t) && NativeClassOf(t)?.Name == name);
             return type != null && typeof(DBObject).IsAssignableFrom(type) && !type.IsAbstract ? type : null;
+        }
+
+        private static readonly Dictionary<Type, NativeClass> s_nativeClasses = new Dictionary<Type, NativeClass>();
+
+        /// <summary>The native class a wrapper type names with [Wrapper], when its assembly describes it (else null).</summary>
+        internal static NativeClass NativeClassOf(Type type)
+        {
+            lock (s_nativeClasses)
+            {
+                if (!s_nativeClasses.TryGetValue(type, out NativeClass native))
+                {
+                    string name = ((WrapperAttribute)Attribute.GetCustomAttribute(type, typeof(WrapperAttribute), false))?.Name;
+                    native = name == null || type.IsAbstract ? null : LoadableTypes(type.Assembly)
+                        .Where(t => typeof(NativeClass).IsAssignableFrom(t) && !t.IsAbstract)
+                        .Select(t => (NativeClass)Activator.CreateInstance(t, true))
+                        .FirstOrDefault(c => c.Name == name);
+                    s_nativeClasses[type] = native;
+                }
+                return native;
+            }
+        }
+
+        /// <summary>A native object's fields as a drawing file line (null for an object with no native class).</summary>
+        internal static string CaptureNative(DBObject obj)
+        {
+            NativeClass native = NativeClassOf(obj.GetType());
+            if (native == null || obj.UnmanagedObject == IntPtr.Zero)
+                return null;
+            var writer = new DrawingFileWriter();
+            writer.Line.Append(native.Name);
+            native.WriteFields(obj.UnmanagedObject, writer);
+            return writer.Line.ToString();
+        }
+
+        internal static void RestoreNative(DBObject obj, string fields)
+        {
+            if (fields != null && obj.UnmanagedObject != IntPtr.Zero)
+                NativeClassOf(obj.GetType()).ReadFields(obj.UnmanagedObject, new DrawingFileReader(obj.Database, Tokenize(fields, "(undo)", 0), "(undo)", 0));
+        }
+
+        private static IEnumerable<Type> LoadableTypes(System.Reflection.Assembly assembly)
+        {
+            try { return assembly.GetTypes(); }
+            catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
         }
 
         private static List<KeyValuePair<string, string>> Tokenize(string line, string fileName, int lineNumber)
@@ -193,7 +247,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal static bool IsIdCode(int code) => (code >= 330 && code <= 369) || (code >= 390 && code <= 399);
     }
 
-    internal sealed class DrawingFileWriter
+    public sealed class DrawingFileWriter
     {
         public StringBuilder Line { get; } = new StringBuilder();
 
@@ -231,7 +285,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             text.Length > 0 && !text.Any(c => char.IsWhiteSpace(c) || c == '"' || c == '\\') ? text : "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
     }
 
-    internal sealed class DrawingFileReader
+    public sealed class DrawingFileReader
     {
         private readonly Database m_database;
         private readonly List<KeyValuePair<string, string>> m_tokens;
@@ -303,6 +357,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 return Colors.Color.FromRgb(byte.Parse(rgb[0]), byte.Parse(rgb[1]), byte.Parse(rgb[2]));
             return Colors.Color.FromColorIndex(ColorMethod.ByAci, short.Parse(raw, CultureInfo.InvariantCulture));
         }
+
+        public List<ObjectId> Ids(string name) => Strings(name).Select(raw => ResolveHandle(raw.TrimStart('#'))).ToList();
 
         public ObjectId Id(string name, ObjectId fallback)
         {

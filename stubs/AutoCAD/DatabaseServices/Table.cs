@@ -67,7 +67,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public object Value { get => TextString; set => TextString = Convert.ToString(value); }
         public ObjectId DataLink { get; set; }
 
-        public CellRange GetMergeRange() => null;
+        /// <summary>The merged range holding this cell; null when the cell is not merged.</summary>
+        public CellRange GetMergeRange() => Table.Merges.At(TopRow, LeftColumn);
 
         /// <summary>A cell's data link here holds no source data, so an update leaves the cell as it is.</summary>
         public void UpdateDataLink(UpdateDirection direction, UpdateOption option) => Table.AssertWriteEnabled();
@@ -93,9 +94,24 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public IEnumerator GetEnumerator() => Enumerable.Range(0, Count).GetEnumerator();
     }
 
+    /// <summary>The merged cell ranges of a table; a merge takes the place of the merges it overlaps.</summary>
+    internal sealed class MergedCells
+    {
+        private readonly List<CellRange> m_ranges = new List<CellRange>();
+
+        internal IEnumerable<CellRange> Ranges => m_ranges;
+
+        internal void Merge(CellRange range) { Unmerge(range); m_ranges.Add(range); }
+
+        internal void Unmerge(CellRange range) => m_ranges.RemoveAll(r => r.TopRow <= range.BottomRow && range.TopRow <= r.BottomRow && r.LeftColumn <= range.RightColumn && range.LeftColumn <= r.RightColumn);
+
+        internal CellRange At(int row, int column) => m_ranges.FirstOrDefault(r => r.TopRow <= row && row <= r.BottomRow && r.LeftColumn <= column && column <= r.RightColumn);
+    }
+
     public class Table : BlockReference
     {
         private List<List<Cell>> m_cells = new List<List<Cell>>();
+        internal MergedCells Merges { get; private set; } = new MergedCells();
         private ObjectId m_tableStyle;
         private double m_rowHeight = 1;
         private double m_columnWidth = 10;
@@ -122,7 +138,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             AssertWriteEnabled();
             m_cells = Enumerable.Range(0, rows).Select(r => Enumerable.Range(0, columns).Select(c => new Cell(this, r, c)).ToList()).ToList();
+            Merges = new MergedCells();
         }
+
+        public void MergeCells(CellRange range) { AssertWriteEnabled(); Merges.Merge(range); }
+        public void UnmergeCells(CellRange range) { AssertWriteEnabled(); Merges.Unmerge(range); }
 
         public void SetRowHeight(double height) { AssertWriteEnabled(); m_rowHeight = height; }
         public void SetColumnWidth(double width) { AssertWriteEnabled(); m_columnWidth = width; }
@@ -150,16 +170,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
             writer.Add("columns", (double)Columns.Count);
             foreach (Cell cell in m_cells.SelectMany(r => r))
                 writer.Add("cell", cell.TextString);
+            foreach (CellRange range in Merges.Ranges)
+                writer.Add("merge", $"{range.TopRow},{range.LeftColumn},{range.BottomRow},{range.RightColumn}");
         }
 
         internal override void ReadFields(DrawingFileReader reader)
         {
-            Position = reader.Point("position", Position);
+            base.ReadFields(reader);
             int rows = (int)reader.Double("rows", 0), columns = (int)reader.Double("columns", 0);
             m_cells = Enumerable.Range(0, rows).Select(r => Enumerable.Range(0, columns).Select(c => new Cell(this, r, c)).ToList()).ToList();
             List<string> cells = reader.Strings("cell");
             for (int i = 0; i < cells.Count && columns > 0 && i / columns < rows; i++)
                 m_cells[i / columns][i % columns].Contents[0].TextString = cells[i];
+            Merges = new MergedCells();
+            foreach (int[] merge in reader.Strings("merge").Select(m => m.Split(',').Select(int.Parse).ToArray()))
+                Merges.Merge(new CellRange(this, merge[0], merge[1], merge[2], merge[3]));
         }
     }
 
@@ -183,6 +208,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class TableContent : DBObject
     {
         private readonly List<List<object>> m_values = new List<List<object>>();
+        private MergedCells m_merges = new MergedCells();
 
         public ObjectId TableStyleId { get; set; }
         public int NumberOfRows => m_values.Count;
@@ -193,9 +219,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             m_values.Clear();
             for (int r = 0; r < rows; r++)
                 m_values.Add(Enumerable.Repeat<object>(string.Empty, columns).ToList());
+            m_merges = new MergedCells();
         }
 
-        public bool IsMerged(int row, int column) => false;
+        public void MergeCells(CellRange range) => m_merges.Merge(range);
+        public void UnmergeCells(CellRange range) => m_merges.Unmerge(range);
+        public bool IsMerged(int row, int column) => m_merges.At(row, column) != null;
         public object GetValue(int row, int column) => m_values[row][column];
         public void SetValue(int row, int column, object value) => m_values[row][column] = value;
         public string GetCellStyle(int row, int column) => string.Empty;

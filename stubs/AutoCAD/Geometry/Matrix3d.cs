@@ -136,6 +136,15 @@ namespace Autodesk.AutoCAD.Geometry
             + this[0, 2] * (this[1, 0] * this[2, 1] - this[1, 1] * this[2, 0]);
 
         /// <summary>True when the axes stay perpendicular and of one common length.</summary>
+        /// <summary>True when the axes stay perpendicular, whatever their lengths.</summary>
+        public bool IsScaledOrtho()
+        {
+            Vector3d x = Apply(Vector3d.XAxis), y = Apply(Vector3d.YAxis), z = Apply(Vector3d.ZAxis);
+            double e = Tolerance.Global.EqualVector;
+            return Math.Abs(x.GetNormal().DotProduct(y.GetNormal())) <= e && Math.Abs(y.GetNormal().DotProduct(z.GetNormal())) <= e
+                && Math.Abs(x.GetNormal().DotProduct(z.GetNormal())) <= e;
+        }
+
         public bool IsUniscaledOrtho() => IsUniscaledOrtho(Tolerance.Global);
         public bool IsUniscaledOrtho(Tolerance tolerance)
         {

@@ -1,7 +1,7 @@
 // Stand-in for the CAD host's infinite plane (Autodesk.AutoCAD.Geometry.Plane): a point and a unit normal.
 namespace Autodesk.AutoCAD.Geometry
 {
-    public class Plane
+    public class Plane : IDisposable
     {
         public Plane() : this(Point3d.Origin, Vector3d.ZAxis) { }
 
@@ -17,5 +17,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double DistanceTo(Point3d point) => Math.Abs(SignedDistanceTo(point));
         public double SignedDistanceTo(Point3d point) => (point - PointOnPlane).DotProduct(Normal);
         public Point3d ClosestPointTo(Point3d point) => point - Normal * SignedDistanceTo(point);
+        public double GetSignedDistanceTo(Point3d point) => SignedDistanceTo(point);
+        public void Dispose() { }
     }
 }

@@ -16,6 +16,7 @@ namespace Autodesk.AutoCAD.Geometry
 
         public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
         public static Point2d operator -(Point2d p, Vector2d v) => new Point2d(p.X - v.X, p.Y - v.Y);
+        public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
         public static bool operator ==(Point2d a, Point2d b) => a.Equals(b);
         public static bool operator !=(Point2d a, Point2d b) => !a.Equals(b);
 
@@ -31,6 +32,22 @@ namespace Autodesk.AutoCAD.Geometry
 
         public double X { get; }
         public double Y { get; }
+
+        public static Vector2d XAxis => new Vector2d(1, 0);
+        public static Vector2d YAxis => new Vector2d(0, 1);
+
+        public double DotProduct(Vector2d v) => X * v.X + Y * v.Y;
+        public bool IsZeroLength() => Length <= Tolerance.Global.EqualVector;
+        public Vector2d GetNormal() => IsZeroLength() ? this : new Vector2d(X / Length, Y / Length);
+        public double GetAngleTo(Vector2d v) => Math.Acos(Math.Max(-1, Math.Min(1, GetNormal().DotProduct(v.GetNormal()))));
+        public bool IsParallelTo(Vector2d v) => Math.Abs(X * v.Y - Y * v.X) <= Tolerance.Global.EqualVector * Length * v.Length;
+        public bool IsCodirectionalTo(Vector2d v) => IsParallelTo(v) && DotProduct(v) > 0;
+
+        public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
+        public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
+        public static Vector2d operator -(Vector2d a) => new Vector2d(-a.X, -a.Y);
+        public static Vector2d operator *(Vector2d a, double s) => new Vector2d(a.X * s, a.Y * s);
+        public static Vector2d operator *(double s, Vector2d a) => a * s;
 
         public double Length => Math.Sqrt(X * X + Y * Y);
         public double Angle => Math.Atan2(Y, X) < 0 ? Math.Atan2(Y, X) + 2 * Math.PI : Math.Atan2(Y, X);

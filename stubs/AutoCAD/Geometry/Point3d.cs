@@ -24,6 +24,16 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d TransformBy(Matrix3d matrix) => matrix.Apply(this);
         public Point3d RotateBy(double angle, Vector3d axis, Point3d center) => TransformBy(Matrix3d.Rotation(angle, axis, center));
         public Point2d Convert2d() => new Point2d(X, Y);
+
+        /// <summary>The point in the plane's own axes, from the plane's point.</summary>
+        public Point2d Convert2d(Plane plane)
+        {
+            Vector3d v = Matrix3d.WorldToPlane(plane.Normal).Apply(this - plane.PointOnPlane);
+            return new Point2d(v.X, v.Y);
+        }
+
+        public Point3d OrthoProject(Plane plane) => plane.ClosestPointTo(this);
+        public Point3d ScaleBy(double scale, Point3d center) => center + (this - center) * scale;
         public Point3d MultiplyBy(double s) => new Point3d(X * s, Y * s, Z * s);
         public Point3d DivideBy(double s) => new Point3d(X / s, Y / s, Z / s);
 

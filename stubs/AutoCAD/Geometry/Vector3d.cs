@@ -82,6 +82,33 @@ namespace Autodesk.AutoCAD.Geometry
 
         public double[] ToArray() => new[] { X, Y, Z };
 
+        public Vector3d Add(Vector3d v) => this + v;
+        public Vector3d MultiplyBy(double s) => this * s;
+
+        /// <summary>The unit vector, or the zero vector for a zero-length one.</summary>
+        public Vector3d GetSafeNormal() => IsZeroLength() ? new Vector3d(0, 0, 0) : GetNormal();
+
+        /// <summary>Removes the part along the normal: the vector's projection onto the plane of that normal.</summary>
+        public Vector3d OrthoProjectTo(Vector3d planeNormal)
+        {
+            Vector3d n = planeNormal.GetNormal();
+            return this - n * DotProduct(n);
+        }
+
+        /// <summary>Projects the vector along the direction onto the plane of the normal.</summary>
+        public Vector3d ProjectTo(Vector3d planeNormal, Vector3d projectDirection)
+        {
+            double d = projectDirection.DotProduct(planeNormal);
+            return Math.Abs(d) < 1e-12 ? OrthoProjectTo(planeNormal) : this - projectDirection * (DotProduct(planeNormal) / d);
+        }
+
+        /// <summary>The vector in the plane's own axes.</summary>
+        public Vector2d Convert2d(Plane plane)
+        {
+            Vector3d v = Matrix3d.WorldToPlane(plane.Normal).Apply(this);
+            return new Vector2d(v.X, v.Y);
+        }
+
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3d operator -(Vector3d a) => new Vector3d(-a.X, -a.Y, -a.Z);

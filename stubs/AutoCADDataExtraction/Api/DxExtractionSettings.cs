@@ -43,7 +43,8 @@ namespace Autodesk.AutoCAD.DataExtraction
 
     public class DxOutputSettings : IDxOutputSettings
     {
-        public ObjectId TableStyleId { get; set; }
+        /// <summary>The stand-in's .dxe holds no table style: settings take the working drawing's current one.</summary>
+        public ObjectId TableStyleId { get; set; } = HostApplicationServices.WorkingDatabase.Tablestyle;
         public string FileName { get; set; } = string.Empty;
         public bool InsertTable { get; set; }
     }

@@ -1,12 +1,12 @@
-// The stand-in extraction engine's reader: the objects of a drawing's model space as object types (blocks by name,
-// other entities by kind) and their properties (general, geometry, block attributes).
+// Stand-in for the host data extraction engine's drawing reader (Autodesk.AutoCAD.DataExtraction): the objects of a
+// drawing's model space as object types (blocks by name, other entities by kind) and their properties.
 using System.Globalization;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 
-namespace Autodesk.AutoCAD.DataExtractionWizard
+namespace Autodesk.AutoCAD.DataExtraction
 {
-    internal sealed class ScannedObject
+    public sealed class ScannedObject
     {
         public string TypeKey;
         public string TypeName;
@@ -14,7 +14,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
         public Dictionary<string, object> Properties = new Dictionary<string, object>();
     }
 
-    internal static class DrawingScanner
+    public static class DrawingScanner
     {
         public const string GeneralCategory = "General";
         public const string GeometryCategory = "Geometry";

@@ -113,7 +113,7 @@ namespace PlantClientsExample
             var refs = new[] { "P-101", "P-102" }.Select(line =>
             {
                 var path = Path.Combine(folder, line + ".pcf");
-                File.WriteAllText(path, $"ISOGEN-FILES ISOGEN.FLS\nUNITS-BORE MM\nPIPELINE-REFERENCE {line}\nPIPE\n    END-POINT 0 0 0 100\nELBOW\n    ANGLE 9000\nPIPE\n    END-POINT 0 0 0 100\nFLANGE\n    END-POINT 0 0 0 100\n");
+                File.WriteAllText(path, $"ISOGEN-FILES ISOGEN.FLS\nUNITS-BORE MM\nPIPELINE-REFERENCE {line}\nPIPE\n    END-POINT 0 0 0 100\nELBOW\n    ANGLE 9000\nPIPE\n    END-POINT 0 0 0 100\nFLANGE\n    END-POINT 0 0 0 100\nREDUCER-CONCENTRIC\n    END-POINT 0 0 0 100\n");
                 return new IsoFileRef { LocalSourceFile = path, LineNumber = line };
             }).ToArray();
             var response = await client.ProcessPcfFiles(refs, sendNotifications: true);

@@ -1,13 +1,13 @@
-namespace PnP3dCustomControlLibrary.Properties {
+namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary.Properties {
     
     
     [System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "18.0.0.0")]
-    public class Settings : global::System.Configuration.ApplicationSettingsBase {
+    public partial class Settings : global::System.Configuration.ApplicationSettingsBase {
         
         private static Settings m_Value;
 
-        public static Settings Value {
+        public static Settings Default {
             get {
                 if ((m_Value == null)) {
                     System.Threading.Monitor.Enter(m_SyncObject);

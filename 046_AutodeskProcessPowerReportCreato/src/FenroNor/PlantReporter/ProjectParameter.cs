@@ -1,7 +1,6 @@
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraReports.UserDesigner;
 using CustomWizardExample.Wizard;
-using DevExpress.DataAccess.UI.Wizard.Services;
 using DevExpress.XtraReports.Parameters;
 
 namespace FenroNor.PlantReporter

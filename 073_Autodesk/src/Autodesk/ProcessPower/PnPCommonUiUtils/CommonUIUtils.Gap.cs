@@ -58,5 +58,30 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
             ptOut = to == 1 ? world.TransformBy(ucs.Inverse()) : world;
             return true;
         }
+
+        private const int RTNORM = 5100;
+        private const int RTERROR = -5001;
+
+        /// <summary>The host's environment settings (names without case) as this session holds them.</summary>
+        private static readonly System.Collections.Generic.Dictionary<string, string> s_env = new System.Collections.Generic.Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Sets a host environment setting; RTNORM, or RTERROR for an empty name.</summary>
+        public static int acedSetEnv(string name, string value)
+        {
+            if (string.IsNullOrEmpty(name))
+                return RTERROR;
+            s_env[name] = value ?? string.Empty;
+            return RTNORM;
+        }
+
+        /// <summary>Reads a host environment setting into value; RTNORM when set, else RTERROR.</summary>
+        public static int acedGetEnv(string name, System.Text.StringBuilder value)
+        {
+            string found;
+            if (string.IsNullOrEmpty(name) || !s_env.TryGetValue(name, out found))
+                return RTERROR;
+            value.Clear().Append(found);
+            return RTNORM;
+        }
     }
 }

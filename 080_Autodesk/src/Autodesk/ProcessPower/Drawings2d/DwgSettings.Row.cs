@@ -1,3 +1,4 @@
+using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.DataObjects;
 
 namespace Autodesk.ProcessPower.Drawings2d
@@ -6,6 +7,12 @@ namespace Autodesk.ProcessPower.Drawings2d
 	internal partial class DwgSettings
 	{
 		public DwgSettings()
+		{
+		}
+
+		/// <summary>Binds to a settings row, with the sheet definitions of the row's database.</summary>
+		public DwgSettings(PnPRow row)
+			: this(DwgSheetDefs.CreateInstance(new DataLinksManager(row.Table.Database)), row)
 		{
 		}
 

@@ -236,7 +236,7 @@ namespace Autodesk.ProcessPower.Drawings2d
                         m_STS_d_SettingsROLENAME, 0);
                 if (null != row)
                 {
-                    rslt = new DwgSettings(this.SheetDefs, row);
+                    rslt = new DwgSettings(row);
                 }
                 return rslt;
             }

@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace Autodesk.ZenlaTro.PnP3dCustomControlLibrary.Properties {
+namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary.Properties {
     
     
     /// <summary>
@@ -29,7 +29,7 @@ namespace Autodesk.ZenlaTro.PnP3dCustomControlLibrary.Properties {
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Autodesk.ZenlaTro.PnP3dCustomControlLibrary.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Autodesk.ProcessPower.PnP3dCustomControlLibrary.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.ProcessPower.Common
+{
+  /// <summary>
+  /// The localized names of a plant project's classes, properties and runtime strings, by string
+  /// table. A key not in the table is not found (the caller keeps its own name); no string table
+  /// is read in yet, so none is found.
+  /// </summary>
+  public class AppStringTableReader
+  {
+    public enum StringTableType
+    {
+      RuntimeSTB,
+      STT_Class
+    }
+
+    private readonly Dictionary<StringTableType, Dictionary<string, string>> m_tables = new Dictionary<StringTableType, Dictionary<string, string>>();
+
+    /// <summary>The file of the localized display names (per UI culture) and the user's customization file; kept, not yet read.</summary>
+    public string TranslationFile { get; set; }
+
+    public string CustomizationFile { get; set; }
+
+    public bool FindLocalizedString(StringTableType type, string key, ref string value)
+    {
+      Dictionary<string, string> table;
+      string found;
+      if (null == key || !m_tables.TryGetValue(type, out table) || !table.TryGetValue(key, out found))
+      {
+        return false;
+      }
+      value = found;
+      return true;
+    }
+
+    public bool FindLocalizedString(StringTableType type, string tableName, string columnName, ref string value)
+    {
+      return FindLocalizedString(type, tableName + "|" + columnName, ref value);
+    }
+  }
+
+  /// <summary>Helpers shared by the P&amp;ID parts.</summary>
+  public static class PnPCommonMgdHelper
+  {
+    /// <summary>A nozzle's tag made unique by its owner: "N1" on owner 42 gives "N1_42".</summary>
+    public static string BuildNozzleTag(string tag, int ownerId)
+    {
+      return string.Format("{0}_{1}", tag, ownerId);
+    }
+  }
+}

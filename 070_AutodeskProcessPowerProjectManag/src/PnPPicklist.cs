@@ -1,0 +1,86 @@
+using Autodesk.ProcessPower.DataObjects;
+
+namespace Autodesk.ProcessPower.ProjectManager
+{
+  /// <summary>One value of a picklist: a row of PnPPicklistValues.</summary>
+  public class PnPPicklistItem
+  {
+    public string Value { get; set; }
+
+    public string Description { get; set; }
+
+    public override string ToString()
+    {
+      return Value;
+    }
+  }
+
+  /// <summary>A picklist of the part: a row of PnPPickLists with its values (rows of PnPPicklistValues with its id).</summary>
+  public class PnPPicklist : List<PnPPicklistItem>
+  {
+    public string Name { get; set; }
+
+    public string Type { get; set; }
+  }
+
+  /// <summary>The picklists of a part by name; an unknown name throws.</summary>
+  public class PnPPicklistCollection : List<PnPPicklist>
+  {
+    public PnPPicklist this[string name]
+    {
+      get
+      {
+        PnPPicklist list = this.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
+        if (null == list)
+        {
+          throw new KeyNotFoundException(name);
+        }
+        return list;
+      }
+    }
+  }
+
+  public abstract partial class Project
+  {
+    public const string PICKLISTSTABLE = "PnPPickLists";
+    public const string PICKLISTVALUESTABLE = "PnPPicklistValues";
+    public const string PicklistRegular = "Regular";
+
+    /// <summary>The part's picklists as its cache database holds them (PnPPickLists: PickListName, Type;
+    /// PnPPicklistValues: PicklistId, PicklistValue, Description).</summary>
+    public PnPPicklistCollection Picklists
+    {
+      get
+      {
+        PnPPicklistCollection lists = new PnPPicklistCollection();
+        PnPDatabase db = this.CacheDatabase;
+        if (null == db || !db.Tables.Contains(PICKLISTSTABLE))
+        {
+          return lists;
+        }
+        PnPTable values = db.Tables.Contains(PICKLISTVALUESTABLE) ? db.Tables[PICKLISTVALUESTABLE] : null;
+        foreach (PnPRow row in db.Tables[PICKLISTSTABLE].Select())
+        {
+          PnPPicklist list = new PnPPicklist
+          {
+            Name = Convert.ToString(row["PickListName"]),
+            Type = row.Table.AllColumns.Contains("Type") ? Convert.ToString(row["Type"]) : PicklistRegular
+          };
+          if (null != values)
+          {
+            foreach (PnPRow v in values.Select("PicklistId=" + row.RowId))
+            {
+              list.Add(new PnPPicklistItem
+              {
+                Value = Convert.ToString(v["PicklistValue"]),
+                Description = values.AllColumns.Contains("Description") ? Convert.ToString(v["Description"]) : null
+              });
+            }
+          }
+          lists.Add(list);
+        }
+        return lists;
+      }
+    }
+  }
+}

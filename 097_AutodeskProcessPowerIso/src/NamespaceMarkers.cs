@@ -1,0 +1,25 @@
+// Namespaces that 097 names in usings only; none of their classes is called here.
+namespace Autodesk.Internal { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.NativeDBXLib.Measurement { internal static class NamespaceMarker { } }
+namespace Autodesk.Isogen.Graphics { internal static class NamespaceMarker { } }
+namespace Autodesk.Isogen.FileBase { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.GraphUtilities { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnPIso.Data { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnPIso.AdtModel { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Diagnostic { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.SearchFramework { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Data { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.P3DProject { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnPObjects { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Spec { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.P3dWrapper { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnPLogger4Net { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.WinForm.DataLinks { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.NisoCore { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Project { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnPIsoFrustum { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.DataLinker { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Data.Color { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Data.Graph.GeometricPoint { internal static class NamespaceMarker { } }
+namespace Autodesk.AutoCAD.ApplicationServices.DocumentManager { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnP { internal static class NamespaceMarker { } }

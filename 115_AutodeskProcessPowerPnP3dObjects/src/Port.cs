@@ -1,0 +1,24 @@
+using Autodesk.AutoCAD.Geometry;
+
+namespace Autodesk.ProcessPower.PnP3dObjects
+{
+    /// <summary>A connection point of a 3D plant object: its name, position and the direction it faces.</summary>
+    public class Port
+    {
+        public Port(string name, Point3d position, Vector3d direction)
+        {
+            Name = name;
+            Position = position;
+            Direction = direction;
+        }
+
+        public string Name { get; set; }
+        public Point3d Position { get; set; }
+        public Vector3d Direction { get; set; }
+    }
+
+    /// <summary>The ports of a 3D plant object (or of a block that stands for one).</summary>
+    public class PortCollection : List<Port>
+    {
+    }
+}

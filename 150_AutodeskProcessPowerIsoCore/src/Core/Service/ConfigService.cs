@@ -1,0 +1,55 @@
+using System.IO;
+using System.Xml.Serialization;
+using Autodesk.ProcessPower.Iso.Config;
+
+namespace Autodesk.ProcessPower.Iso.Core.Service
+{
+    /// <summary>
+    /// The controller's settings: read at Init from ConfigFilePath (relative to the controller's
+    /// working directory), the job's overrides set over them. With no file the defaults hold.
+    /// </summary>
+    public class ConfigService : ControlledService
+    {
+        public ConfigService(Controller controller)
+            : base(controller)
+        {
+        }
+
+        public string ConfigFilePath { get; set; }
+
+        public IsoConfigOverrides Overrides { get; set; }
+
+        public IsoConfigDefinition Settings { get; set; } = new IsoConfigDefinition();
+
+        /// <summary>
+        /// The configuration file's full path, or null when none is set.
+        /// </summary>
+        public string FullConfigFilePath
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(ConfigFilePath))
+                    return null;
+                if (Path.IsPathRooted(ConfigFilePath) || string.IsNullOrEmpty(Controller.WorkingDirectory))
+                    return ConfigFilePath;
+                return Path.Combine(Controller.WorkingDirectory, ConfigFilePath);
+            }
+        }
+
+        public override void Init()
+        {
+            string path = FullConfigFilePath;
+            if (path != null && File.Exists(path))
+                Settings = Load(path);
+            Overrides?.Apply(Settings);
+            base.Init();
+        }
+
+        public static IsoConfigDefinition Load(string path)
+        {
+            var serializer = new XmlSerializer(typeof(IsoConfigDefinition));
+            using (FileStream stream = File.OpenRead(path))
+                return (IsoConfigDefinition)serializer.Deserialize(stream);
+        }
+    }
+}

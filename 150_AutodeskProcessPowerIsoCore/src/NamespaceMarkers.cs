@@ -1,0 +1,27 @@
+// Namespaces of the iso assembly that the iso parts (096, 097) name in usings only; their classes come with their callers.
+namespace Autodesk.ProcessPower.Iso.Checker { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Controls { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Diagnostic { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Dialogs { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Drawing { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Entities { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Exceptions { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.ModelFilter { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.ModellingBase { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.NativeDb { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Parser { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.PartsList { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Presenter { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Settings { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Support { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Support.Data { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Update { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.View { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Data.Annotations { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Data.Db { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Data.Extension { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Data.Solver { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Core.Algorithms { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Core.Config { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Core.Splitter { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Core.Unit { internal static class NamespaceMarker { } }

@@ -1,0 +1,2 @@
+// The product's Autodesk.ProcessPower.PnPProjectManager namespace; its members come with their callers.
+namespace Autodesk.ProcessPower.PnPProjectManager { internal static class NamespaceMarker { } }

@@ -1,0 +1,157 @@
+// Stands in for the document-vault server's categories, revision schemes, life cycle and administration services
+// (Autodesk.Connectivity.WebServices CategoryService, DocumentServiceExtensions, RevisionService, LifeCycleService,
+// AdminService) over a VaultStore: categories kept per entity class, one revision scheme, no life cycles, one user
+// holding the permissions the store was granted.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Connectivity.WebServices
+{
+    public enum BehaviorAssignmentType { None, Default, Optional, Mandatory }
+
+    public enum AllowNoBehavior { True, False }
+
+    public class Cat
+    {
+        public long Id { get; set; }
+        public string SysName { get; set; }
+        public string Name { get; set; }
+        public int Color { get; set; }
+        public string Descr { get; set; }
+        // The revision schemes assigned to it ("RevisionScheme") by id.
+        public Dictionary<string, long[]> Behaviors { get; } = new Dictionary<string, long[]>();
+    }
+
+    public class RevDef
+    {
+        public long Id { get; set; }
+        public string SysName { get; set; }
+        public string DispName { get; set; }
+    }
+
+    public class RevDefInfo
+    {
+        public RevDef[] RevDefArray { get; set; }
+    }
+
+    public class CategoryService
+    {
+        private readonly VaultStore _store;
+
+        internal CategoryService(VaultStore store)
+        {
+            _store = store;
+        }
+
+        public Cat[] GetCategoriesByEntityClassId(string entityClassId, bool activeOnly)
+        {
+            lock (_store.Lock) return _store.Categories.Values.Where(x => string.Equals(x.EntityClassId, entityClassId, StringComparison.OrdinalIgnoreCase)).Select(x => x.Cat).ToArray();
+        }
+
+        // Refused (1008) when the class has a category of that system name.
+        public Cat AddCategory(string entityClassId, string systemName, string name, int color, string description, BehaviorAssignmentType assignmentType)
+        {
+            lock (_store.Lock)
+            {
+                if (GetCategoriesByEntityClassId(entityClassId, false).Any(x => x.SysName == systemName)) throw VaultStore.Error(1008);
+                var cat = new Cat { Id = _store.NextId(), SysName = systemName, Name = name, Color = color, Descr = description };
+                _store.Categories[cat.Id] = (entityClassId, cat);
+                return cat;
+            }
+        }
+
+        public Cat GetCategoryById(long categoryId)
+        {
+            lock (_store.Lock) return _store.Categories.TryGetValue(categoryId, out var cat) ? cat.Cat : throw VaultStore.Error(1021);
+        }
+
+        public void UpdateCategoryBehaviorAssignmentTypes(long categoryId, string behaviorClassName, AllowNoBehavior allowNoBehavior, long[] behaviorIds,
+            BehaviorAssignmentType[] assignmentTypes, bool updateEntities)
+        {
+            lock (_store.Lock) GetCategoryById(categoryId).Behaviors[behaviorClassName] = behaviorIds;
+        }
+    }
+
+    public class DocumentServiceExtensions
+    {
+        private readonly VaultStore _store;
+        private readonly DocumentService _documents;
+
+        internal DocumentServiceExtensions(VaultStore store, DocumentService documents)
+        {
+            _store = store;
+            _documents = documents;
+        }
+
+        public Folder AddFolderWithCategory(string name, long parentFolderId, bool isLibraryFolder, long categoryId)
+        {
+            lock (_store.Lock)
+            {
+                var cat = new CategoryService(_store).GetCategoryById(categoryId);
+                var folder = _documents.AddFolder(name, parentFolderId, isLibraryFolder);
+                folder.Cat = new FolderCat { CatId = cat.Id, CatName = cat.Name };
+                return folder;
+            }
+        }
+
+        // Each file gets the category as a new version of the same bytes.
+        public File[] UpdateFileCategories(long[] masterIds, long[] categoryIds, string comment)
+        {
+            lock (_store.Lock)
+            {
+                return masterIds.Select((id, i) =>
+                {
+                    var cat = new CategoryService(_store).GetCategoryById(categoryIds[i]);
+                    var latest = _store.Latest(id);
+                    if (latest.CheckedOut) throw VaultStore.Error(1028);
+                    var file = _store.Store(latest, latest.FolderId, latest.Name, comment, latest.ModDate, _store.Bytes(latest), latest.FileClass, latest.Hidden, null);
+                    file.Cat = new FileCat { CatId = cat.Id, CatName = cat.Name };
+                    return file;
+                }).ToArray();
+            }
+        }
+    }
+
+    public class RevisionService
+    {
+        private readonly RevDef _standard;
+
+        internal RevisionService(VaultStore store)
+        {
+            _standard = new RevDef { Id = store.NextId(), SysName = "Standard Alphabetic Format", DispName = "Standard Alphabetic Format" };
+        }
+
+        public RevDefInfo GetAllRevisionDefinitionInfo() => new RevDefInfo { RevDefArray = new[] { _standard } };
+    }
+
+    public class LifeCycleService
+    {
+        // No life cycle states are kept, so none has an access list (1011).
+        public ACL GetStateACLByLifeCycleStateId(long lifeCycleStateId) => throw VaultStore.Error(1011);
+    }
+
+    // The vault's one user and no groups.
+    public class AdminService
+    {
+        private readonly VaultStore _store;
+
+        internal AdminService(VaultStore store)
+        {
+            _store = store;
+        }
+
+        public Permis[] GetPermissionsByUserId(long userId)
+        {
+            lock (_store.Lock) return userId == _store.User.Id ? _store.Permissions.Distinct().Select(id => new Permis { Id = id }).ToArray() : throw VaultStore.Error(1011);
+        }
+
+        public User GetUserByUserId(long userId) => userId == _store.User.Id ? _store.User : throw VaultStore.Error(1011);
+
+        public User GetUserInfoByUserId(long userId) => GetUserByUserId(userId);
+
+        public Group GetGroupById(long groupId) => throw VaultStore.Error(1011);
+
+        public GroupInfo GetGroupInfoByGroupId(long groupId) => throw VaultStore.Error(1011);
+    }
+}
