@@ -18,6 +18,10 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
         eUpdateCatalogListView_DragFlag_SwitchWorkspace,
         eUpdateColumnFilterSource_CatalogEditorV2,
         eIsSpecEditor_MainUIV2,
+        FolderChange,
+        SheetDoubleClicked,
+        OnDataGridDoubleClickEvent,
+        OnDataGridSelectionChangedEvent,
     }
 
     /// <summary>
@@ -35,6 +39,10 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
         eHeader,
         eNotes,
         eInvalidFilters,
+        Regular,
+        Tee,
+        Branch,
+        Xunion,
     }
 
     /// <summary>

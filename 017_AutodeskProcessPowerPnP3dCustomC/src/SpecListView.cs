@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
     {
         public enum ParentType
         {
-            Spec, Catalog
+            Spec, Catalog, Window
         }
     }
 }

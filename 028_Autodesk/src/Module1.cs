@@ -7,7 +7,7 @@ using Autodesk.ProcessPower.PnP3dCommonUIMgd;
 using Autodesk.ProcessPower.Validation;
 using Autodesk.ProcessPower.PipingValidation;
 
-internal partial class Module1
+internal static partial class Module1
 {
 	internal static void AcPp3dInsertJalranixConnectorFunc()
 	{

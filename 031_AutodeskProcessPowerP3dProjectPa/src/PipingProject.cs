@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.P3dProjectParts
 	/// The piping (3D) part of a plant project: its settings file copied from the template part,
 	/// its cache database Piping.dcf in the part's folder.
 	/// </summary>
-	public class PipingProject : Project
+	public partial class PipingProject : Project
 	{
 		public const string DataCacheFileName = "Piping.dcf";
 

@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.Validation;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Autodesk.ProcessPower.PnIDDwgValidation
 {

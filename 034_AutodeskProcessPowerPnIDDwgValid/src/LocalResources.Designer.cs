@@ -656,6 +656,15 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to There are no errors to export.
+        /// </summary>
+        internal static string IDS_ERROR_PROMPT_NO_ERROR {
+            get {
+                return ResourceManager.GetString("IDS_ERROR_PROMPT_NO_ERROR", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Prompt Error.
         /// </summary>
         internal static string IDS_ERROR_PROMPT_TITLE {

@@ -17,6 +17,7 @@ using Autodesk.ProcessPower.Validation;
 using Autodesk.ProcessPower.PnPCommonDbx;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.InternalUtils.Legacy;
+using JoinType = Autodesk.ProcessPower.Styles.JoinType;
 
 
 #pragma warning disable CS0169
@@ -26,7 +27,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
     /// The PnID validation enigne operates on a given drawing to verify the existence of
     /// erroneous objects and connections (in case of pnid, the lines and inline assets).
     /// </summary>
-    class PnIdValidationEngine
+    partial class PnIdValidationEngine
     {
         #region Private members
 
@@ -1125,7 +1126,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                     AssetStyle assetStyle = (trans.GetObject(asset.StyleId, OpenMode.ForRead) as AssetStyle);
                     if (assetStyle != null)
                     {
-                        if (assetStyle.JoinType == JoinType.Silent)
+                        if (assetStyle.JoinType == JoinType.NoJoin)
                             return false;
                     }
                 }
@@ -1575,7 +1576,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                         AssetStyle assetStyle = (trans.GetObject(ent.StyleId, OpenMode.ForRead) as AssetStyle);
                         if (assetStyle != null)
                         {
-                            if (assetStyle.JoinType == JoinType.Silent)
+                            if (assetStyle.JoinType == JoinType.NoJoin)
                                 continue;
                         }
                     }

@@ -1283,7 +1283,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
 
             // None and Ignore work as a pair: a raised error can only be ignored, and an ignored
             // error can only be set back to None.
-            if (oError.Status == ValidationError.ErrorStatus.kRaised)
+            if (oError.Status == ValidationError.ErrorStatus.kUnassigned)
             {
                 amis[0].Enabled = false;
                 amis[1].Enabled = true;
@@ -1751,6 +1751,15 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                 return;
             }
 
+            // The report goes to a CSV file, or to an Excel workbook when the name ends in .xlsx.
+            Autodesk.AutoCAD.Windows.SaveFileDialog dlg = new Autodesk.AutoCAD.Windows.SaveFileDialog(LocalResources.IDS_TOOLTIP_EXPORT,
+                String.Empty, "csv;xlsx", "ValidationReportExport", Autodesk.AutoCAD.Windows.SaveFileDialog.SaveFileDialogFlags.NoUrls);
+            if (dlg.ShowDialog() != DialogResult.OK)
+                return;
+            if (String.Equals(Path.GetExtension(dlg.Filename), ".xlsx", StringComparison.OrdinalIgnoreCase))
+                ExportToExcel(dlg.Filename);
+            else
+                ExportToCSV(dlg.Filename);
         }
 
 

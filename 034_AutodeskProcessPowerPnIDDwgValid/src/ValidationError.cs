@@ -19,7 +19,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
     /// Base for per-drawing rules. Callers go through Evaluate, which wraps SubEvaluate with error
     /// reporting.
     /// </summary>
-    public abstract class DrawingRule : ValidationRule
+    public abstract class DrawingRule : ValidationRule, IAcPpDrawingValidationRule
     {
         /// <summary>
         /// Do not call this method directly.

@@ -1,4 +1,5 @@
 using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.Validation;
 using Autodesk.ProcessPower.ProjectManager;
 using System.Collections.Specialized;
 

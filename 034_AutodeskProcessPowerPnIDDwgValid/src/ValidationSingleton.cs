@@ -53,6 +53,10 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
         #endregion
 
         #region private members
+        private readonly AcPpValidationManager m_manager;
+        private readonly DrawingRuleSet m_ruleSet;
+        private readonly ValidationErrorHistory m_veh;
+
         private ValidationSingleton()
         {
             // The manager must be set before ValidationErrorHistory is built, because that

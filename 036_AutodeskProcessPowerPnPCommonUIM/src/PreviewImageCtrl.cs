@@ -78,7 +78,7 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
 
                 // bOpenInAutoCAD reports whether db is a drawing already open in the editor; only
                 // a database opened just for this read is disposed.
-                var db = PnPProjectUtils.GetDatabase(selecteNodeFile, ref bOpenInAutoCAD);
+                var db = PnPProjectUtils.GetDatabase(selecteNodeFile, out bOpenInAutoCAD);
                 if (db != null)
                 {
                     bmp = db.ThumbnailBitmap;

@@ -12,6 +12,8 @@ using System.Xml.Serialization;
 
 namespace Autodesk.ProcessPower.PnPCommonUIMgdCs;
 
+using PartsRepository = Autodesk.ProcessPower.PartsRepository.PartsRepository;
+
 /// <summary>
 /// Per-class tables of property name, display name and auto-update flag. They are combined with
 /// built-in defaults that are always or never updated.

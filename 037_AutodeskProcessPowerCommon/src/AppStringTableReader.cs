@@ -13,7 +13,13 @@ namespace Autodesk.ProcessPower.Common
     public enum StringTableType
     {
       RuntimeSTB,
-      STT_Class
+      STT_Class,
+      PID_CLASS_USER_NAME,
+      BASIC_USER_CLASS_NAME,
+      DISPLAY,
+      STT_REPORT,
+      TableColumnName,
+      CustomLocStringTable
     }
 
     private readonly Dictionary<StringTableType, Dictionary<string, string>> m_tables = new Dictionary<StringTableType, Dictionary<string, string>>();
@@ -42,7 +48,7 @@ namespace Autodesk.ProcessPower.Common
   }
 
   /// <summary>Helpers shared by the P&amp;ID parts.</summary>
-  public static class PnPCommonMgdHelper
+  public static partial class PnPCommonMgdHelper
   {
     /// <summary>A nozzle's tag made unique by its owner: "N1" on owner 42 gives "N1_42".</summary>
     public static string BuildNozzleTag(string tag, int ownerId)

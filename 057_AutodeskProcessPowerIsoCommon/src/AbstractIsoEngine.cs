@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
+using Exception = System.Exception;
 
 using Autodesk.ProcessPower.Iso.Config;
 using Autodesk.ProcessPower.Iso.Core;

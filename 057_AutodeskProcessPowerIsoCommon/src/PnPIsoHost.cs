@@ -9,6 +9,8 @@ using System.Text;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 using Microsoft.Win32;
+using Registry = Microsoft.Win32.Registry;
+using RegistryKey = Microsoft.Win32.RegistryKey;
 namespace Autodesk.ProcessPower.Iso.Common
 {
     /// <summary>

@@ -13,6 +13,9 @@ namespace Autodesk.ProcessPower.ProjectManager
         /// <summary>Category of the outside database reference (XDb) way points.</summary>
         public const string s_XDB = "XDB";
 
+        /// <summary>Category of the Data Manager's import way points.</summary>
+        public const string s_DMImport = "DMImport";
+
         private readonly string m_category;
         private readonly string m_operation;
         private readonly bool m_bRaw;
@@ -30,6 +33,11 @@ namespace Autodesk.ProcessPower.ProjectManager
             m_attributes.Add(state + "." + attribute + "=" + value);
         }
 
+        public void AddAttribute(string state, string attribute, int value)
+        {
+            AddAttribute(state, attribute, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
         public void LogCIP()
         {
             StringBuilder record = new StringBuilder("CIP " + m_category + "." + m_operation);
@@ -38,6 +46,13 @@ namespace Autodesk.ProcessPower.ProjectManager
             foreach (string attribute in m_attributes)
                 record.Append(' ').Append(attribute);
             Trace.WriteLine(record.ToString());
+        }
+
+        /// <summary>Logs the record with its result (1 succeeded, 0 failed or cancelled).</summary>
+        public void LogCIP(int result)
+        {
+            AddAttribute("Result", "Status", result.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            LogCIP();
         }
     }
 }

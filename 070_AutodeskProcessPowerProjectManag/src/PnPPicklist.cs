@@ -21,11 +21,23 @@ namespace Autodesk.ProcessPower.ProjectManager
     public string Name { get; set; }
 
     public string Type { get; set; }
+
+    /// <summary>Whether a value not in the list may be typed.</summary>
+    public bool AllowTextEdit { get; set; }
+
+    /// <summary>Whether the values are shown with their descriptions.</summary>
+    public bool DisplayDescription { get; set; }
   }
 
   /// <summary>The picklists of a part by name; an unknown name throws.</summary>
   public class PnPPicklistCollection : List<PnPPicklist>
   {
+    /// <summary>Whether a picklist has the name.</summary>
+    public bool Contains(string name)
+    {
+      return this.Any(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
+    }
+
     public PnPPicklist this[string name]
     {
       get
@@ -64,7 +76,9 @@ namespace Autodesk.ProcessPower.ProjectManager
           PnPPicklist list = new PnPPicklist
           {
             Name = Convert.ToString(row["PickListName"]),
-            Type = row.Table.AllColumns.Contains("Type") ? Convert.ToString(row["Type"]) : PicklistRegular
+            Type = row.Table.AllColumns.Contains("Type") ? Convert.ToString(row["Type"]) : PicklistRegular,
+            AllowTextEdit = row.Table.AllColumns.Contains("AllowTextEdit") && !row.IsNull("AllowTextEdit") && Convert.ToBoolean(row["AllowTextEdit"]),
+            DisplayDescription = row.Table.AllColumns.Contains("DisplayDescription") && !row.IsNull("DisplayDescription") && Convert.ToBoolean(row["DisplayDescription"])
           };
           if (null != values)
           {

@@ -6,15 +6,15 @@ namespace Autodesk.ProcessPower.ProjectManager
     public string Name { get; set; }
 
     public string Guid { get; set; }
+
+    /// <summary>The project part the item belongs to.</summary>
+    public Project OwnerProject { get; set; }
   }
 
   /// <summary>A file of the project, kept relative to the project's drawing folder.</summary>
   public class PnPProjectFile : PnPProjectItem
   {
     public string RelativeFileName { get; set; }
-
-    /// <summary>The project part the file belongs to.</summary>
-    public Project OwnerProject { get; set; }
 
     /// <summary>Where the file lies on this machine (under its part's drawing folder).</summary>
     public string AbsoluteFileName
@@ -26,6 +26,12 @@ namespace Autodesk.ProcessPower.ProjectManager
   /// <summary>A drawing of a project part, a row of the part's drawings table.</summary>
   public class PnPProjectDrawing : PnPProjectFile
   {
+    /// <summary>The drawing's guid (its file's Guid).</summary>
+    public string DrawingGuid
+    {
+      get { return Guid; }
+    }
+
     /// <summary>The drawing's row id in its part's drawings table (-1 when the part does not hold it).</summary>
     public int Id
     {

@@ -22,7 +22,13 @@ namespace Autodesk.ProcessPower.ProjectManager
     public static DwgProject DoesCurrentDwgBelongtoCurrentProject(out string partName, out string otherProjectFile)
     {
       partName = otherProjectFile = string.Empty;
-      Document doc = Application.DocumentManager.MdiActiveDocument;
+      return DoesDocumentBelongToCurrentProject(Application.DocumentManager.MdiActiveDocument, ref partName, ref otherProjectFile);
+    }
+
+    /// <summary>Where the document stands against the current project (see DoesCurrentDwgBelongtoCurrentProject).</summary>
+    public static DwgProject DoesDocumentBelongToCurrentProject(Document doc, ref string partName, ref string otherProjectFile)
+    {
+      partName = otherProjectFile = string.Empty;
       string fileName = null == doc ? null : doc.Database.Filename;
       if (string.IsNullOrEmpty(fileName) || !File.Exists(fileName))
       {

@@ -33,13 +33,13 @@ namespace Autodesk.ProcessPower.ProjectManager
   {
     public SpecDrivenPnIdProjectTypeEventArgs(bool bIsSpecDrivenOn)
     {
-      IsSpecDrivenOn = bIsSpecDrivenOn;
+      IsSpecDrivenProject = bIsSpecDrivenOn;
     }
 
-    public bool IsSpecDrivenOn { get; private set; }
+    public bool IsSpecDrivenProject { get; private set; }
   }
 
-  public delegate void SpecDrivenPnIdProjectTypeEventHandler(object sender, SpecDrivenPnIdProjectTypeEventArgs args);
+  public delegate void SpecDrivenPnIdProjectTypeChangedEventHandler(object sender, SpecDrivenPnIdProjectTypeEventArgs args);
 
   /// <summary>A value of a symbol picklist: the value and the block (symbol) it shows.</summary>
   public class PnPSymbolPicklistItem : PnPPicklistItem
@@ -54,7 +54,7 @@ namespace Autodesk.ProcessPower.ProjectManager
     public const string PROJECTSTANDARDCOLUMN = "ProjectStandard";
     public const string PicklistSymbol = "Symbol";
 
-    public event SpecDrivenPnIdProjectTypeEventHandler SpecDrivenPnIdProjectTypeChanged;
+    public event SpecDrivenPnIdProjectTypeChangedEventHandler SpecDrivenPnIdProjectTypeChanged;
 
     protected void RaiseSpecDrivenPnIdProjectTypeChangedEvent(SpecDrivenPnIdProjectTypeEventArgs args)
     {
@@ -93,12 +93,12 @@ namespace Autodesk.ProcessPower.ProjectManager
     }
 
     /// <summary>How far an annotation is placed from its object (0 when not set).</summary>
-    public double AnnotationOffsetDistance
+    public float AnnotationOffsetDistance
     {
       get
       {
-        double value;
-        return double.TryParse(GetProjectPropertyValue(new ProjectProperty(GENERALCATEGORY, "AnnotationOffsetDistance")), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : 0.0;
+        float value;
+        return float.TryParse(GetProjectPropertyValue(new ProjectProperty(GENERALCATEGORY, "AnnotationOffsetDistance")), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : 0.0f;
       }
       set { SetProjectPropertyValue(new ProjectProperty(GENERALCATEGORY, "AnnotationOffsetDistance"), value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
     }

@@ -16,7 +16,14 @@ namespace Search.Framework
         No,
         Yes,
         NoAbandon,
-        YesOptimal
+        YesOptimal,
+        // The iso solvers' names for the same results.
+        Continue = No,
+        NOT_GOAL = No,
+        FOUND_GOAL = Yes,
+        GoalAcheived = YesOptimal,
+        TerminateSuccssors = NoAbandon,
+        SIBLINGS_ARE_BETTER = NoAbandon
     }
 
     /// <summary>

@@ -18,6 +18,17 @@ internal static unsafe class Module1
         return s_activePaletteGroup.ToPointer();
     }
 
+    /// <summary>Makes the named group the active tool palette group; false for an empty name.</summary>
+    internal static bool AcPpSetActivePaletteGroup(string group)
+    {
+        if (string.IsNullOrEmpty(group))
+            return false;
+        IntPtr old = s_activePaletteGroup;
+        s_activePaletteGroup = Marshal.StringToHGlobalUni(group);
+        Marshal.FreeHGlobal(old);
+        return true;
+    }
+
     internal static void* AcPpGetActivePalette()
     {
         return s_activePalette.ToPointer();

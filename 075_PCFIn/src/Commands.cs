@@ -466,7 +466,7 @@ namespace PCFIn
             {
                 progress = Resource.ConnectingPCFPrompt + " " + name + Resource.PeriodSymbol;
             }
-            else if (ProgressType.eComplete == eProgress)
+            else if (ProgressType.eDone == eProgress)
             {
                 progress = name + " " + Resource.PCFCompletePrompt;
             }

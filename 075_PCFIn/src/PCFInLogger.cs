@@ -500,7 +500,7 @@ namespace PCFIn
             {
                 foreach (string file in mSummaryLogDic.Keys)
                 {
-                    if (mSummaryLogDic[file].Status == ImportStatus.Success)
+                    if (mSummaryLogDic[file].Status == ImportStatus.OK)
                     {
                         // Plus successful pcf files
                         succeedPCFs += 1;

@@ -279,7 +279,7 @@ namespace PCFIn
                         // A summary status other than success from an earlier step means the file
                         // is skipped without creating parts.
                         if(Logger.SummaryLogDic.ContainsKey(pcfFile) 
-                            && Logger.SummaryLogDic[pcfFile].Status != ImportStatus.Success)
+                            && Logger.SummaryLogDic[pcfFile].Status != ImportStatus.OK)
                         {
                             return false;
                         }

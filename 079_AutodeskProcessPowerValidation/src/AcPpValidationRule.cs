@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.Validation
 	/// Base for rules; subclasses also implement one or more of the level interfaces that GetRules
 	/// filters by.
 	/// </summary>
-	public abstract class AcPpValidationRule : IAcPpValidationGuidItem
+	public abstract class AcPpValidationRule : IAcPpValidationRule
 	{
 		AcPpValidationNamedItem named;
 

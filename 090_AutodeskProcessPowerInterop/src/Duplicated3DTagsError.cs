@@ -15,7 +15,7 @@ namespace Autodesk.ProcessPower.Interop
     /// case, built from 3D data.
     /// </summary>
     [ComVisible(true)]
-    public class Duplicated3DTagsError : DrawingError
+    public partial class Duplicated3DTagsError : DrawingError
     {
         /// <summary>
         /// Passed by ref to BuildErrorClassDisplayName, which may change it.

@@ -15,7 +15,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Project rule that raises Duplicated3DTagsError; exposed to COM for the validation host.
     /// </summary>
     [ComVisible(true)]
-    public class Duplicated3DTagsRule : ProjectRule, IAcPpProjectValidationRule
+    public partial class Duplicated3DTagsRule : ProjectRule, IAcPpProjectValidationRule
     {
         static public AcPpValidationRule CreateRule()
         {

@@ -15,7 +15,7 @@ namespace Autodesk.ProcessPower.Interop
     /// the repeated tag.
     /// </summary>
     [ComVisible(true)]
-    public class DuplicatedPIDTagsError : DrawingError
+    public partial class DuplicatedPIDTagsError : DrawingError
     {
         /// <summary>
         /// Passed by ref to BuildErrorClassDisplayName, which may change it.

@@ -15,7 +15,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Project rule that raises DuplicatedPIDTagsError; exposed to COM for the validation host.
     /// </summary>
     [ComVisible(true)]
-    public class DuplicatedPIDTagsRule : ProjectRule, IAcPpProjectValidationRule
+    public partial class DuplicatedPIDTagsRule : ProjectRule, IAcPpProjectValidationRule
     {
         static public AcPpValidationRule CreateRule()
         {

@@ -13,7 +13,7 @@ namespace Autodesk.ProcessPower.Interop
     /// to COM.
     /// </summary>
     [ComVisible(true)]
-    public class ExcessNozzlesError : DrawingError
+    public partial class ExcessNozzlesError : DrawingError
     {
         public override LinkedList<ValidationDetail> Details
         {

@@ -16,7 +16,7 @@ namespace Autodesk.ProcessPower.Interop
     /// create it.
     /// </summary>
     [ComVisible(true)]
-    public class ExcessNozzlesRule : ProjectRule, IAcPpProjectValidationRule
+    public partial class ExcessNozzlesRule : ProjectRule, IAcPpProjectValidationRule
     {
         static public AcPpValidationRule CreateRule()
         {

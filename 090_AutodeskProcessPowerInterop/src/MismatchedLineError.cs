@@ -12,7 +12,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Error for a 3D item whose line group differs from its paired P&amp;ID item; the caller must
     /// set PidRowId.
     /// </summary>
-    public class MismatchedLineError : DrawingError
+    public partial class MismatchedLineError : DrawingError
     {
         private int pidRowId;
 

@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Rule for line group mismatches between paired items; enabled state is stored per project
     /// piping part.
     /// </summary>
-    public class MismatchedLineRule : ProjectRule, IAcPpProjectValidationRule
+    public partial class MismatchedLineRule : ProjectRule, IAcPpProjectValidationRule
     {
         public static AcPpValidationRule CreateRule()
         {

@@ -13,7 +13,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Error listing each mapped property whose P&amp;ID and 3D values differ, one formatted line
     /// per mismatch after a header naming the drawing.
     /// </summary>
-    public class MismatchedPropsError : DrawingError
+    public partial class MismatchedPropsError : DrawingError
     {
         private int pidRowId;
 

@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Rule for property value mismatches between paired items; enabled state is stored per project
     /// piping part.
     /// </summary>
-    public class MismatchedPropsRule : ProjectRule, IAcPpProjectValidationRule
+    public partial class MismatchedPropsRule : ProjectRule, IAcPpProjectValidationRule
     {
         public static AcPpValidationRule CreateRule()
         {

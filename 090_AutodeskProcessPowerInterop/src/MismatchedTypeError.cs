@@ -12,7 +12,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Error for a matched pair whose P&amp;ID class and 3D class differ; the caller supplies the
     /// P&amp;ID row and, optionally, a 3D group row.
     /// </summary>
-    public class MismatchedTypeError : DrawingError
+    public partial class MismatchedTypeError : DrawingError
     {
         private int pidRowId;
 

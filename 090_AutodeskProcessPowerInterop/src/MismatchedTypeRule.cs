@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Rule for type mismatches between paired P&amp;ID and 3D items; enabled state is stored per
     /// project piping part.
     /// </summary>
-    public class MismatchedTypeRule : ProjectRule, IAcPpProjectValidationRule
+    public partial class MismatchedTypeRule : ProjectRule, IAcPpProjectValidationRule
     {
         public static AcPpValidationRule CreateRule()
         {

@@ -14,7 +14,7 @@ namespace Autodesk.ProcessPower.Interop
     /// exposed to COM.
     /// </summary>
     [ComVisible(true)]
-    public class MissingNozzlesError : DrawingError
+    public partial class MissingNozzlesError : DrawingError
     {
         public override LinkedList<ValidationDetail> Details
         {

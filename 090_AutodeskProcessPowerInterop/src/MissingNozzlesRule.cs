@@ -18,7 +18,7 @@ namespace Autodesk.ProcessPower.Interop
     /// create it.
     /// </summary>
     [ComVisible(true)]
-    public class MissingNozzlesRule : ProjectRule, IAcPpProjectValidationRule
+    public partial class MissingNozzlesRule : ProjectRule, IAcPpProjectValidationRule
     {
         static public AcPpValidationRule CreateRule()
         {

@@ -12,7 +12,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Caches class and subtype display names in static parallel collections shared by every
     /// validation error, so lookups hit the project string tables once per class name.
     /// </summary>
-    public class RuleUtils
+    public partial class RuleUtils
     {
         private static bool m_bInited = false;
 

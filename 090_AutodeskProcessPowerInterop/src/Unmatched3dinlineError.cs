@@ -11,7 +11,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Error for a 3D inline item with no matching P&amp;ID item; the detail shows class with
     /// subtype, tag, nominal diameter, spec and line group, using "?" for any missing value.
     /// </summary>
-    public class Unmatched3dInlineError : DrawingError
+    public partial class Unmatched3dInlineError : DrawingError
     {
         public override LinkedList<ValidationDetail> Details
         {

@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Rule reporting unmatched 3D inline items; enabled state lives in the project's piping part
     /// under the rule Guid.
     /// </summary>
-    public class Unmatched3dInlineRule : ProjectRule, IAcPpProjectValidationRule
+    public partial class Unmatched3dInlineRule : ProjectRule, IAcPpProjectValidationRule
     {
         public static AcPpValidationRule CreateRule()
         {

@@ -12,7 +12,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Error for a P&amp;ID inline item that has no matching item in the 3D model; its detail text
     /// lists class, tag, size, spec and line group of the P&amp;ID item.
     /// </summary>
-    public class UnmatchedPIDInlineError : DrawingError
+    public partial class UnmatchedPIDInlineError : DrawingError
     {
         public override LinkedList<ValidationDetail> Details
         {

@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.Interop
     /// Rule reporting unmatched P&amp;ID inline items; its enabled state is stored with the piping
     /// part of the project, keyed by the rule Guid.
     /// </summary>
-    public class UnmatchedPIDInlineRule : ProjectRule, IAcPpProjectValidationRule
+    public partial class UnmatchedPIDInlineRule : ProjectRule, IAcPpProjectValidationRule
     {
         public static AcPpValidationRule CreateRule()
         {

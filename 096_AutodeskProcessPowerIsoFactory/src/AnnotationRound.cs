@@ -13,6 +13,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
         DoubleCircle = 5,
         RoundEndedBox = 6,
         DiamondEndedBox = 7,
-        Ellipse = 8
+        Ellipse = 8,
+        Flat = 9
     }
 }

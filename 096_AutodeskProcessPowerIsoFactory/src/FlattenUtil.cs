@@ -10,6 +10,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
     using Autodesk.AutoCAD.Runtime;
     using Autodesk.ProcessPower.Iso.Config;
     using Autodesk.ProcessPower.Iso.Core;
+    using Util = Autodesk.ProcessPower.Iso.Util;
     using Autodesk.ProcessPower.Iso.Data;
     using Autodesk.ProcessPower.Iso.Properties;
 
@@ -512,7 +513,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
             string proposedBlkName,
             AttributeDictionary attributeMap,
             Database db,
-            ReferenceDimensionInfo rfInfo)
+            ReferenceDimensionInfo rfInfo = null)
         {
             ObjectId blkId = ObjectId.Null;
 
@@ -1090,7 +1091,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
         /// <param name="factory">The factory.</param>
         /// <param name="rfInfo">ReddimInfo</param>
         /// <returns>Id of created block def.</returns>
-        public ObjectId CreateProjectedDynBlockDef(BlockReference blkRef3d, Component component, IEntityFactoryService factory, ReferenceDimensionInfo rfInfo)
+        public ObjectId CreateProjectedDynBlockDef(BlockReference blkRef3d, Component component, IEntityFactoryService factory, ReferenceDimensionInfo rfInfo = null)
         {
             if (blkRef3d == null || component == null || factory == null)
             {
@@ -1614,12 +1615,12 @@ namespace Autodesk.ProcessPower.Iso.Factory
             return true;
         }
 
-        public SymbolInfo GetAlignedInfo(BlockReference blk, Vector3d viewDir, Database db, ReferenceDimensionInfo rfInfo)
+        public SymbolInfo GetAlignedInfo(BlockReference blk, Vector3d viewDir, Database db, ReferenceDimensionInfo rfInfo = null)
         {
             return GetAlignedInfo(blk, viewDir, null, db, rfInfo);
         }
 
-        public SymbolInfo GetAlignedInfo(BlockReference blk, Vector3d viewDir, AttributeDictionary attributeMap, Database db, ReferenceDimensionInfo refDimInfo)
+        public SymbolInfo GetAlignedInfo(BlockReference blk, Vector3d viewDir, AttributeDictionary attributeMap, Database db, ReferenceDimensionInfo refDimInfo = null)
         {
             SymbolInfo info = new SymbolInfo();
             if (blk == null)

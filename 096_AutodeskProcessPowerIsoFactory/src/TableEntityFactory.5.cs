@@ -92,7 +92,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
             AddRows(acadtable, rowIndex, rowsToAdd);
         }
 
-        private void RemoveAcadTables(Database db, IEnumerable<ObjectId> objIds, int index, bool till)
+        private void RemoveAcadTables(Database db, IEnumerable<ObjectId> objIds, int index = 0, bool till = false)
         {
             RemoveAcadTables(db, objIds, index, -1, till);
         }
@@ -102,7 +102,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
         /// rowIndex is not -1, the table at index is trimmed instead of erased: with till, rows 0
         /// through rowIndex are deleted; otherwise rows from rowIndex to the end are deleted.
         /// </summary>
-        private void RemoveAcadTables(Database db, IEnumerable<ObjectId> objIds, int index, int rowIndex, bool till)
+        private void RemoveAcadTables(Database db, IEnumerable<ObjectId> objIds, int index, int rowIndex, bool till = false)
         {
             if (db == null || objIds == null)
             {

@@ -9,6 +9,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
     using Autodesk.AutoCAD.Runtime;
     using Autodesk.ProcessPower.Iso.Config;
     using Autodesk.ProcessPower.Iso.Core;
+    using Util = Autodesk.ProcessPower.Iso.Util;
     using Autodesk.ProcessPower.Iso.Data;
     using AD = Autodesk.AutoCAD.DatabaseServices;
     using Table = Autodesk.ProcessPower.Iso.Data.Table;
@@ -115,7 +116,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
                     // Every table must carry the template XData; a table without it makes the
                     // whole list invalid rather than being skipped, while erased or non-table ids
                     // are only skipped.
-                    if (!this.ReadTableXData(table.XData, ref type, ref templateName, ref tableSectionType, this._log))
+                    if (!ReadTableXData(table.XData, ref type, ref templateName, ref tableSectionType, this._log))
                     {
                         return false;
                     }
@@ -300,7 +301,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
                     return false;
                 }
 
-                return this.ReadTableXData(table.XData, ref tt, ref templateName, ref tst, log);
+                return ReadTableXData(table.XData, ref tt, ref templateName, ref tst, log);
             }
         }
 
@@ -337,8 +338,8 @@ namespace Autodesk.ProcessPower.Iso.Factory
                 }
                 
                 // get info from 1st table
-                if (!this.ReadTableXData(table.XData, ref tt, ref tempName, ref tstOrg1, _log) ||
-                    !this.ReadTableXData(table2.XData, ref tt, ref tempName, ref tstOrg2, _log))
+                if (!ReadTableXData(table.XData, ref tt, ref tempName, ref tstOrg1, _log) ||
+                    !ReadTableXData(table2.XData, ref tt, ref tempName, ref tstOrg2, _log))
                 {
                     return false;
                 }
@@ -356,7 +357,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
                     }
 
                     // get each't tabletype and template
-                    if (!this.ReadTableXData(table.XData, ref tt, ref tempName, ref tst, _log))
+                    if (!ReadTableXData(table.XData, ref tt, ref tempName, ref tst, _log))
                     {
                         return false;
                     }
@@ -437,7 +438,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
                 {
                     return false;
                 }
-                this.SetCellValue(table.Cells[titleRowIndex, 0], title);
+                SetCellValue(table.Cells[titleRowIndex, 0], title);
                 trans.Commit();
             }
 
@@ -469,7 +470,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
             // move last table on it (starting point is 1st table's top left position)
             Point3d originalFirstTablePosition = pTableLeft;
             ObjectId id2 = orderedIdList.Last();
-            if (!this.MoveTable(db, id2, originalFirstTablePosition))
+            if (!MoveTable(db, id2, originalFirstTablePosition))
             {
                 return false;
             }
@@ -483,7 +484,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
             // move first table to position below last (now first) table
             tableHeight += tss.TableSpacing;
             pTableLeft = this.GetNextTablePosition(originalFirstTablePosition, tableHeight, tableDirectionDown);
-            if (!this.MoveTable(db, id1, pTableLeft))
+            if (!MoveTable(db, id1, pTableLeft))
             {
                 return false;
             }

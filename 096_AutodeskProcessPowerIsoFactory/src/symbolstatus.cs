@@ -3,6 +3,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
 	using autocad = Autodesk.AutoCAD;
 	using geom = Autodesk.AutoCAD.Geometry;
 	using Autodesk.ProcessPower.Iso.Core;
+	using Util = Autodesk.ProcessPower.Iso.Util;
 	using Autodesk.ProcessPower.Iso.Core.Service;
 	using Autodesk.ProcessPower.Iso.Data;
 

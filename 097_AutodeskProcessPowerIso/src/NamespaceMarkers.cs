@@ -23,3 +23,7 @@ namespace Autodesk.ProcessPower.Iso.Data.Color { internal static class Namespace
 namespace Autodesk.ProcessPower.Iso.Data.Graph.GeometricPoint { internal static class NamespaceMarker { } }
 namespace Autodesk.AutoCAD.ApplicationServices.DocumentManager { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.PnP { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Data.ComponentType { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Data.DimensionType { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Data.LineEnd { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Iso.Data.SdgDebug { internal static class NamespaceMarker { } }

@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// A kind of relationship between rows, with its roles. Its relationships are kept in a
     /// DataTable of their own: id, GUID, timestamp and one row-id column per role.
     /// </summary>
-    public class PnPRelationshipType
+    public partial class PnPRelationshipType
     {
         private string m_name;
         private PnPRoleTypes m_roleTypes;

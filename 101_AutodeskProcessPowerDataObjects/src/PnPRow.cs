@@ -8,6 +8,9 @@ namespace Autodesk.ProcessPower.DataObjects
     /// </summary>
     public abstract partial class PnPRow
     {
+        /// <summary>The id no row has (lookups that find no row answer it).</summary>
+        public const int NULL_ROWID = -1;
+
         private PnPTable m_table;
         private DataRow m_dataRow;
         private int m_rowId;

@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// The rows of one table. Add gives a new row its id, GUID and class; Remove marks it deleted
     /// until the database accepts or rejects its changes.
     /// </summary>
-    public class PnPRows : IEnumerable<PnPRow>
+    public partial class PnPRows : IEnumerable<PnPRow>
     {
         private PnPTable m_table;
 

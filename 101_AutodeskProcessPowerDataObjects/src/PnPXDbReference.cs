@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// attached to its referencing table at run time (PnPTable.AddRuntimeExtension).
     /// </summary>
     [XmlType("XDbReference")]
-    public class PnPXDbReference : ICloneable
+    public partial class PnPXDbReference : ICloneable
     {
         public PnPXDbReference()
         {

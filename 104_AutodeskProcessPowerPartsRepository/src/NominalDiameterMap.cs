@@ -4,7 +4,7 @@ namespace Autodesk.ProcessPower.PartsRepository
     /// Pairs of nominal diameters that stand for the same pipe size in inches and in millimetres
     /// (NPS and DN). The default map holds the standard pairs, from 1/8" (DN 6) to 80" (DN 2000).
     /// </summary>
-    public class NominalDiameterMap
+    public partial class NominalDiameterMap
     {
         private readonly List<KeyValuePair<double, double>> m_pairs = new List<KeyValuePair<double, double>>();
 

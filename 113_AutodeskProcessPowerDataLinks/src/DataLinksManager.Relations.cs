@@ -9,15 +9,45 @@ namespace Autodesk.ProcessPower.DataLinks
   /// <summary>An object of a project drawing as a link names it: the drawing's row id and the object's handle.</summary>
   public class PpObjectId
   {
+    /// <summary>A null id.</summary>
+    public PpObjectId()
+    {
+    }
+
     public PpObjectId(int dwgId, long handle)
     {
       DwgId = dwgId;
       DwgHandle = handle;
     }
 
+    /// <summary>An id with the index of a sub-object of the linked object.</summary>
+    public PpObjectId(int dwgId, long handle, int subIndex) : this(dwgId, handle)
+    {
+      SubIndex = subIndex;
+    }
+
+    public static PpObjectId Null
+    {
+      get { return new PpObjectId(); }
+    }
+
+    public int SubIndex { get; private set; }
+
+    /// <summary>The object's handle in its drawing, under the name serialized ids use.</summary>
+    public long dbHandle
+    {
+      get { return DwgHandle; }
+    }
+
     public int DwgId { get; private set; }
 
     public long DwgHandle { get; private set; }
+
+    /// <summary>True when it names no drawing or no object.</summary>
+    public bool IsNull
+    {
+      get { return DwgId <= 0 || DwgHandle == 0; }
+    }
   }
 
   public class PpObjectIdArray : LinkedList<PpObjectId>
@@ -164,7 +194,7 @@ namespace Autodesk.ProcessPower.DataLinks
     }
 
     /// <summary>The row linked to a drawing object, or -1.</summary>
-    private int FindAcPpRowId(ObjectId id)
+    public int FindAcPpRowId(ObjectId id)
     {
       int drawingId = id.IsNull ? -1 : GetDrawingId(id.Database);
       string handle = id.IsNull ? null : id.Handle.Value.ToString("X");

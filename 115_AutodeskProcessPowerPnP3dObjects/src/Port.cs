@@ -15,10 +15,23 @@ namespace Autodesk.ProcessPower.PnP3dObjects
         public string Name { get; set; }
         public Point3d Position { get; set; }
         public Vector3d Direction { get; set; }
+
+        /// <summary>Whether the port is unset (it has no name).</summary>
+        public bool IsNull
+        {
+            get { return string.IsNullOrEmpty(Name); }
+        }
     }
 
     /// <summary>The ports of a 3D plant object (or of a block that stands for one).</summary>
     public class PortCollection : List<Port>
     {
+        public PortCollection()
+        {
+        }
+
+        public PortCollection(Port[] ports) : base(ports)
+        {
+        }
     }
 }

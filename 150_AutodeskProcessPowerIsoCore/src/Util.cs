@@ -12,13 +12,13 @@ namespace Autodesk.ProcessPower.Iso
     /// Helpers of the iso parts: tolerant comparisons, parsing, files, and questions about a
     /// model's components.
     /// </summary>
-    public static class Util
+    public static partial class Util
     {
         public const double Epsilon = 1e-6;
 
-        public static bool FuzzyZero(double value) => System.Math.Abs(value) < Epsilon;
+        public static bool FuzzyZero(this double value) => System.Math.Abs(value) < Epsilon;
 
-        public static bool FuzzyEqual(double a, double b) => FuzzyZero(a - b);
+        public static bool FuzzyEqual(this double a, double b) => FuzzyZero(a - b);
 
         /// <summary>
         /// Parses a number written with a point; on failure leaves value as it was.
@@ -30,6 +30,9 @@ namespace Autodesk.ProcessPower.Iso
             value = parsed;
             return true;
         }
+
+        public static bool TryParseInvariant(string text, out double value, NumberStyles styles = NumberStyles.Float) =>
+            double.TryParse(text, styles, CultureInfo.InvariantCulture, out value);
 
         public static bool IsApproxParallelTo(Vector3d a, Vector3d b)
         {

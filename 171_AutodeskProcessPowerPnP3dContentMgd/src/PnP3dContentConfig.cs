@@ -80,6 +80,19 @@ namespace Autodesk.ProcessPower.PnP3dContentMgd
             }
         }
 
+        /// <summary>The host system variable that shows the shared content folder.</summary>
+        public static string getRootPathSysVarName()
+        {
+            return "PLANTCONTENTFOLDER";
+        }
+
+        /// <summary>Whether the user may change the shared content folder: its settings file is absent or not read-only.</summary>
+        public static bool isLocalPlantContentFolderKeyRW()
+        {
+            string settings = SettingsFile();
+            return !File.Exists(settings) || (File.GetAttributes(settings) & FileAttributes.ReadOnly) == 0;
+        }
+
         private static string SettingsFile()
         {
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PnP3dContent", "SharedContentFolder.txt");

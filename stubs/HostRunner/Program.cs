@@ -78,6 +78,7 @@ namespace HostRunner
                     while (document.PendingInput.Count > 0)
                         RunCommand(document, document.PendingInput.Dequeue());
                 }
+                CoreApplication.OnQuitWillStart();
                 foreach (IExtensionApplication application in m_applications)
                     Call("Terminate " + application.GetType().FullName, application.Terminate);
             }
@@ -127,6 +128,7 @@ namespace HostRunner
             {
                 types = e.Types.Where(t => t != null).ToArray();
             }
+            types = types.Where(CanLoad).ToArray();
 
             var applicationTypes = assembly.GetCustomAttributes<ExtensionApplicationAttribute>().Select(a => a.Type).ToList();
             if (applicationTypes.Count == 0)
@@ -146,6 +148,21 @@ namespace HostRunner
                         if (!string.IsNullOrEmpty(attribute.GroupName))
                             m_commands[attribute.GroupName + "." + attribute.GlobalName] = method;
                     }
+        }
+
+        /// <summary>A class whose fields name an assembly this runtime lacks (WPF under Mono) cannot be used: reported, passed over.</summary>
+        private bool CanLoad(Type type)
+        {
+            try
+            {
+                typeof(IExtensionApplication).IsAssignableFrom(type);
+                return true;
+            }
+            catch (System.Exception e) when (e is TypeLoadException || e is FileNotFoundException)
+            {
+                m_output.WriteLine($"Cannot load {type.FullName}: {e.Message}");
+                return false;
+            }
         }
 
         private bool Call(string what, Action action)

@@ -5,6 +5,7 @@ using Autodesk.ProcessPower.Iso;
 using Autodesk.ProcessPower.Iso.Config;
 using Autodesk.ProcessPower.Iso.Core;
 using Autodesk.ProcessPower.Iso.Data;
+using Util = Autodesk.ProcessPower.Iso.Util;
 using Xunit;
 
 namespace IsoCore.Tests

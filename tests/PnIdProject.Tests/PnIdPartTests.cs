@@ -191,7 +191,7 @@ namespace PnIdProject.Tests
             PnIdPart part = (PnIdPart)PlantApplication.OpenProject(projectXml).ProjectPart("PnId");
             Assert.False(part.IsSpecDrivenProject());   // no row yet
             bool? told = null;
-            part.SpecDrivenPnIdProjectTypeChanged += (s, e) => told = e.IsSpecDrivenOn;
+            part.SpecDrivenPnIdProjectTypeChanged += (s, e) => told = e.IsSpecDrivenProject;
 
             part.SetIsSpecDrivenProject(true);
 

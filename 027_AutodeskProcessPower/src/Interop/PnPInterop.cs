@@ -8,7 +8,7 @@ using System.Collections.Specialized;
 
 namespace Autodesk.ProcessPower.Interop
 {
-	public class PnPInterop
+	public partial class PnPInterop
 	{
 		/// <summary>
 		/// kBoth bypasses the unit filter and keeps every defined size.

@@ -34,6 +34,8 @@ internal unsafe class AcPpAssetClass : NativeClass
         NativeFields.WriteIds(writer, "start", &asset->StartLines);
         NativeFields.WriteIds(writer, "end", &asset->EndLines);
         NativeFields.WriteId(writer, "annotation", asset->AnnotationId);
+        for (int i = 0; i < asset->AttachmentPoints.Count; i++)
+            writer.Add("attach", asset->AttachmentPoints.Items[i]);
     }
 
     public override void ReadFields(IntPtr obj, DrawingFileReader reader)
@@ -50,6 +52,9 @@ internal unsafe class AcPpAssetClass : NativeClass
         NativeFields.ReadIds(reader, "start", &asset->StartLines);
         NativeFields.ReadIds(reader, "end", &asset->EndLines);
         asset->AnnotationId = Module1.ToNativeId(reader.Id("annotation", ObjectId.Null));
+        asset->AttachmentPoints.Count = 0;
+        foreach (Point3d point in reader.Points("attach"))
+            Module1.Append(&asset->AttachmentPoints, point);
     }
 }
 
@@ -126,9 +131,22 @@ internal sealed unsafe class AcPpPnIDAnnotationClass : NativeClass
 
     public override IntPtr Create() => (IntPtr)Module1.New<AcPpPnIDAnnotation>(Name);
 
-    public override void WriteFields(IntPtr obj, DrawingFileWriter writer) => writer.Add("leader", ((AcPpPnIDAnnotation*)obj)->HasLeaderLine != 0);
+    public override void WriteFields(IntPtr obj, DrawingFileWriter writer)
+    {
+        var annotation = (AcPpPnIDAnnotation*)obj;
+        writer.Add("leader", annotation->HasLeaderLine != 0);
+        if (annotation->FreeStanding != 0)
+            writer.Add("freestanding", true);
+        NativeFields.WriteId(writer, "target", annotation->TargetId);
+    }
 
-    public override void ReadFields(IntPtr obj, DrawingFileReader reader) => ((AcPpPnIDAnnotation*)obj)->HasLeaderLine = reader.Bool("leader", false) ? (byte)1 : (byte)0;
+    public override void ReadFields(IntPtr obj, DrawingFileReader reader)
+    {
+        var annotation = (AcPpPnIDAnnotation*)obj;
+        annotation->HasLeaderLine = reader.Bool("leader", false) ? (byte)1 : (byte)0;
+        annotation->FreeStanding = reader.Bool("freestanding", false) ? (byte)1 : (byte)0;
+        annotation->TargetId = Module1.ToNativeId(reader.Id("target", ObjectId.Null));
+    }
 }
 
 /// <summary>The granular pieces of a line: their place in the line's order.</summary>

@@ -131,6 +131,7 @@ internal unsafe struct AcPpAsset
     public AcDbObjectIdArray InlineLines;
     public AcDbObjectIdArray StartLines;
     public AcDbObjectIdArray EndLines;
+    public AcGePoint3dArray AttachmentPoints;
 }
 
 [StructLayout(LayoutKind.Sequential)]
@@ -156,6 +157,8 @@ internal struct AcPpDynamicOffPage
 internal struct AcPpPnIDAnnotation
 {
     public byte HasLeaderLine;
+    public byte FreeStanding;
+    public AcDbObjectId TargetId;
 }
 
 /// <summary>A line segment: its vertices and the line objects placed along it.</summary>
@@ -189,6 +192,9 @@ internal struct AcPpLineObject
     public byte IsLineSegment;
     public byte CreateGapSymbols;
     public AcDbObjectId ObjectId;
+    public Point3d Position;
+    public AcDbObjectId GapSymbol1Id;
+    public AcDbObjectId GapSymbol2Id;
 }
 
 [StructLayout(LayoutKind.Sequential)]

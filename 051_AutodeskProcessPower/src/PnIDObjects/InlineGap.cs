@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.PnIDObjects {
   /// In-line gap wrapper; its only extra setting controls whether gap symbols are created.
   /// </summary>
   [global::Autodesk.AutoCAD.Runtime.WrapperAttribute("AcPpInlineGap")]
-  public class InlineGap : InlineObject {
+  public partial class InlineGap : InlineObject {
     internal unsafe AcPpInlineGap* GetImpObj() {
       System.IntPtr ptr = UnmanagedObject;
       void* obj = ptr.ToPointer();

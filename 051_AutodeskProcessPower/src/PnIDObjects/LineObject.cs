@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.PnIDObjects {
   /// AcPpLineObject.
   /// </summary>
   [global::Autodesk.AutoCAD.Runtime.WrapperAttribute("AcPpLineObject")]
-  public abstract  class LineObject : RXObject {
+  public abstract partial class LineObject : RXObject {
     internal unsafe AcPpLineObject* GetImpObj() {
       System.IntPtr ptr = UnmanagedObject;
       void* obj = ptr.ToPointer();

@@ -10,7 +10,7 @@ namespace Autodesk.ProcessPower.PnIDObjects {
   /// typed pointer accessor.
   /// </summary>
   [global::Autodesk.AutoCAD.Runtime.WrapperAttribute("AcPpPnIDAnnotation")]
-  public class PnIDAnnotation : global::Autodesk.ProcessPower.PnPCommonDbx.Annotation {
+  public partial class PnIDAnnotation : global::Autodesk.ProcessPower.PnPCommonDbx.Annotation {
     internal PnIDAnnotation(global::System.IntPtr unmanagedPointer, bool autoDelete) : base(unmanagedPointer, autoDelete) {
     }
 

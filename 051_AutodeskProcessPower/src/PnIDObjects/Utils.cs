@@ -7,7 +7,7 @@ using Autodesk.ProcessPower.Exceptions;
 
 namespace Autodesk.ProcessPower.PnIDObjects
 {
-    public class Utils
+    public partial class Utils
     {
         /// <summary>
         /// Passes the raw native pointer of the object on; pObj must not be null, or reading

@@ -900,7 +900,7 @@ namespace Autodesk.ProcessPower.DataGrid
                 }
 
                 // Export all reports of the project part to excel file
-                if (ExcelManager.ExportControl == ExcelManager.ExportType.Report)
+                if (ExcelManager.ExportControl == ExcelManager.ExportType.AllReport)
                 {
                     ExportReportDataDlg dlg = new ExportReportDataDlg(host, ctrlType);
 

@@ -148,7 +148,7 @@ namespace Autodesk.ProcessPower.DataGrid
             if (currentMode == null)
                 return false;
 
-            if (currentMode.ModeType == PnPModeType.DMModeNormal)
+            if (currentMode.ModeType == PnPModeType.DMModeDefault)
                 return false;
 
             // Only the two ids owned by this class pass. Any other non-normal mode is handled
@@ -238,7 +238,7 @@ namespace Autodesk.ProcessPower.DataGrid
 
         private static string ReBuildCurrentCustomTree(PnPDataManager.PnPDataManager dataManager)
         {
-            if (dataManager.DMModes.CurrentMode.ModeType == PnPModeType.DMModeNormal)
+            if (dataManager.DMModes.CurrentMode.ModeType == PnPModeType.DMModeDefault)
                 return null;
 
             StringCollection views = GetViewIdsFromCurrentMode(dataManager);

@@ -542,7 +542,7 @@ namespace Autodesk.ProcessPower.DataGrid
                     if (cell2 is PnPDataGridViewSpecPartComboBoxCell)
                     {
                         PnPDataGridViewSpecPartComboBoxCell? cell3 = cell2 as PnPDataGridViewSpecPartComboBoxCell;
-                        UpdateSpecPartComboCell(ref cell3, isEditMode: false);
+                        UpdateSpecPartComboCell(ref cell3, false);
                         break;
                     }
                 }

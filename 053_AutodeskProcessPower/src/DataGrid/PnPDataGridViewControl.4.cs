@@ -110,9 +110,9 @@ namespace Autodesk.ProcessPower.DataGrid
                                             if (m_acContextMenuStrip.Items.Count.Equals(2))
                                             {
                                                 // Acquire menu
-                                                m_acContextMenuStrip.Items[0].Text = Autodesk.ProcessPower.PnPDataGrid.Properties.Resources.IDS_ACQUIRE_TEXT + " " + PnPAcquisitionDef.SourceProperty.ToString();
+                                                m_acContextMenuStrip.Items[0].Text = PnPDataGrid.Properties.Resources.IDS_ACQUIRE_TEXT + " " + PnPAcquisitionDef.SourceProperty.ToString();
                                                 // assign Local
-                                                m_acContextMenuStrip.Items[1].Text = Autodesk.ProcessPower.PnPDataGrid.Properties.Resources.IDS_LOCAL_TEXT;
+                                                m_acContextMenuStrip.Items[1].Text = PnPDataGrid.Properties.Resources.IDS_LOCAL_TEXT;
                                                 // show the menu at the appropriate position
                                                 m_acContextMenuStrip.Show(menustrippoint);
                                             }

@@ -175,7 +175,7 @@ namespace Autodesk.ProcessPower.DataGrid
                 string strPrefix = null;
 
                 // If the format cannot be read, an empty format string is used for tokenizing.
-                if ( ! project.GetTagFormat(id_tagformat, ref strLink, ref strPrefix))
+                if ( ! project.GetTagFormat(id_tagformat, out strLink, out strPrefix))
                     strLink = string.Empty;
 
                 FormatToolsUtil formatUtil = new FormatToolsUtil();

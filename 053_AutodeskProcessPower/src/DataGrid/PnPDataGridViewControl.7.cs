@@ -25,10 +25,7 @@ namespace Autodesk.ProcessPower.DataGrid
 			// the process's current directory.
 			if (!string.IsNullOrEmpty(m_lastUsedImportLogFolder))
 			{
-				ReadOnlySpan<char> readOnlySpan = path;
-				ReadOnlySpan<char> readOnlySpan2 = m_lastUsedImportLogFolder;
-				char directorySeparatorChar = Path.DirectorySeparatorChar;
-				path = string.Concat(readOnlySpan, readOnlySpan2, new ReadOnlySpan<char>(in directorySeparatorChar));
+				path = path + m_lastUsedImportLogFolder + Path.DirectorySeparatorChar;
 			}
 			if (isAccept)
 			{
@@ -513,7 +510,7 @@ namespace Autodesk.ProcessPower.DataGrid
 		{
 			if (DataManager != null)
 			{
-				Autodesk.ProcessPower.PnPDataManager.PnPDMCellMouseEventArgs pnPDMCellMouseEventArgs = new Autodesk.ProcessPower.PnPDataManager.PnPDMCellMouseEventArgs(DataManager, e.RowIndex, e.ColumnIndex, null, (e.Button == MouseButtons.Left) ? Autodesk.ProcessPower.PnPDataManager.MouseButton.left : Autodesk.ProcessPower.PnPDataManager.MouseButton.right);
+				Autodesk.ProcessPower.PnPDataManager.PnPDMCellMouseEventArgs pnPDMCellMouseEventArgs = new Autodesk.ProcessPower.PnPDataManager.PnPDMCellMouseEventArgs(DataManager, e.RowIndex, e.ColumnIndex, null, (e.Button == MouseButtons.Left) ? Autodesk.ProcessPower.PnPDataManager.MouseButton.Left : Autodesk.ProcessPower.PnPDataManager.MouseButton.Right);
 				DataManager.DMDataView.FireCellMouseDown(this, pnPDMCellMouseEventArgs);
 			}
 			// Records the press cell; the -1 reset below makes any later InitiateDragging for a
@@ -536,7 +533,7 @@ namespace Autodesk.ProcessPower.DataGrid
 		{
 			if (DataManager != null)
 			{
-				Autodesk.ProcessPower.PnPDataManager.PnPDMCellMouseEventArgs pnPDMCellMouseEventArgs = new Autodesk.ProcessPower.PnPDataManager.PnPDMCellMouseEventArgs(DataManager, e.RowIndex, e.ColumnIndex, null, (e.Button == MouseButtons.Left) ? Autodesk.ProcessPower.PnPDataManager.MouseButton.left : Autodesk.ProcessPower.PnPDataManager.MouseButton.right);
+				Autodesk.ProcessPower.PnPDataManager.PnPDMCellMouseEventArgs pnPDMCellMouseEventArgs = new Autodesk.ProcessPower.PnPDataManager.PnPDMCellMouseEventArgs(DataManager, e.RowIndex, e.ColumnIndex, null, (e.Button == MouseButtons.Left) ? Autodesk.ProcessPower.PnPDataManager.MouseButton.Left : Autodesk.ProcessPower.PnPDataManager.MouseButton.Right);
 				DataManager.DMDataView.FireCellMouseUp(this, pnPDMCellMouseEventArgs);
 			}
 			m_lastClickedCellColumnIndex = -1;
@@ -785,7 +782,7 @@ namespace Autodesk.ProcessPower.DataGrid
 							StartModelessOperation();
 							flag = true;
 						}
-						SetCellValue(item, DBNull.Value, setAsDirty: true);
+						SetCellValue(item, DBNull.Value, true);
 						try
 						{
 							string text = "LinearWeight";
@@ -794,7 +791,7 @@ namespace Autodesk.ProcessPower.DataGrid
 							// column.
 							if (item.OwningColumn.DataPropertyName.Equals(text) && m_currentTable.AllColumns.Contains(text2))
 							{
-								SetCellValue(item.OwningRow.Cells[text2], DBNull.Value, setAsDirty: true);
+								SetCellValue(item.OwningRow.Cells[text2], DBNull.Value, true);
 							}
 						}
 						catch (Exception)
@@ -902,7 +899,7 @@ namespace Autodesk.ProcessPower.DataGrid
 								continue;
 							}
 						}
-						SetCellValue(m_pnIDDataGridView.SelectedCells[i], DBNull.Value, setAsDirty: true);
+						SetCellValue(m_pnIDDataGridView.SelectedCells[i], DBNull.Value, true);
 						if (DataManager != null)
 						{
 							Autodesk.ProcessPower.PnPDataManager.PnPDataManagerEndCellEditEventArgs e = new Autodesk.ProcessPower.PnPDataManager.PnPDataManagerEndCellEditEventArgs(DataManager, rowIndex, columnIndex);

@@ -169,7 +169,7 @@ namespace Autodesk.ProcessPower.DataGrid
 
         private void ExportDataDlg_Load(object sender, EventArgs e)
         {
-            if (m_dlgType == ExportDlgType.Export)
+            if (m_dlgType == ExportDlgType.DataManager)
             {
                 m_comboBoxSettings.Items.Add(PnPDataGrid.Properties.Resources.IDS_DISPLAYED_DATA);
 

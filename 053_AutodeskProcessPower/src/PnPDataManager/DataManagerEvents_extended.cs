@@ -36,6 +36,10 @@ public enum PnPModeType
     /// The default mode cannot be removed or edited; custom modes can.
     /// </summary>
     DMModeDefault,
-    DMModeCustom
+    DMModeCustom,
+    /// <summary>
+    /// A mode whose tree is read-only.
+    /// </summary>
+    ThreeTable
 }
 #endregion

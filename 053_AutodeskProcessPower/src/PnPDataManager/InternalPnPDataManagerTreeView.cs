@@ -6,6 +6,7 @@ using System.Windows.Forms;
 
 
 using DataGrid = Autodesk.ProcessPower.DataGrid;
+using Mode = Autodesk.ProcessPower.PnPDataManager;
 using DataObjects = Autodesk.ProcessPower.DataObjects;
 
 namespace Autodesk.ProcessPower.PnPDataManager

@@ -1210,7 +1210,7 @@ namespace Autodesk.ProcessPower.PnPDataManager
 			{
 				// Default depends on the stored type, not on matching the reserved id constants.
 				// An unknown id returns false.
-				if (m.ModeType == PnPModeType.Default)
+				if (m.ModeType == PnPModeType.DMModeDefault)
 				{
 					return true;
 				}

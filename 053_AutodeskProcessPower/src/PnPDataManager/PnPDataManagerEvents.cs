@@ -172,6 +172,9 @@ namespace Autodesk.ProcessPower.PnPDataManager
             get { return m_doc; }
         }
 
+        /// <summary>The application id of the part the document belongs to; null when it belongs to none.</summary>
+        public string ProjectApplicationID { get; set; }
+
         /// <summary>
         /// Any handler can set it true, and a later handler can set it back to false.
         /// </summary>

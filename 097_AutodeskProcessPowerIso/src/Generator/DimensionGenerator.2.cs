@@ -20,6 +20,7 @@ using ACD = Autodesk.AutoCAD.DatabaseServices;
 using GM = Autodesk.AutoCAD.Geometry;
 using Autodesk.ProcessPower.Iso.Exceptions;
 using Autodesk.ProcessPower.Iso.Properties;
+using Component = Autodesk.ProcessPower.Iso.Data.Component;
 
 
 namespace Autodesk.ProcessPower.Iso.Generator

@@ -8,6 +8,7 @@ using Autodesk.ProcessPower.Iso.Core.Service;
 using Autodesk.ProcessPower.Iso.Properties;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
+using Dimension = Autodesk.ProcessPower.Iso.Data.Dimension;
 
 namespace Autodesk.ProcessPower.Iso.Generator
 {

@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Data;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Geometry;
+using LogLevel = Autodesk.ProcessPower.Iso.Data.LogLevel;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.GraphicsInterface;

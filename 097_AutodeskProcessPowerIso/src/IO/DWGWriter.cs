@@ -296,7 +296,7 @@ namespace Autodesk.ProcessPower.Iso.IO
 
                         try
                         {
-                            Pair<List<IEnumerable<DrawingEntity>>> specialDrawOrderList = null;
+                            Pair<List<IEnumerable<DrawingEntity>>> specialDrawOrderList = default;
 
                             //  Generate the entities to put in the dwg
                             Pair<SortedList<int, List<DrawingEntity>>> entities = GenerateEntities(model, out specialDrawOrderList);

@@ -11,11 +11,22 @@ namespace Autodesk.ProcessPower.Common
         private LockType m_lockType;
 
         public FileLock(string filePath, LockType lockType)
+            : this(filePath, lockType, FileMode.Open)
+        {
+        }
+
+        /// <summary>A lock file (made when missing), held shared or exclusively.</summary>
+        public FileLock(string filePath, bool bShared)
+            : this(filePath, bShared ? LockType.Shared : LockType.Exclusive, FileMode.OpenOrCreate)
+        {
+        }
+
+        private FileLock(string filePath, LockType lockType, FileMode mode)
         {
             m_lockType = lockType;
             try
             {
-                m_stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, lockType == LockType.Exclusive ? FileShare.None : FileShare.Read);
+                m_stream = new FileStream(filePath, mode, FileAccess.Read, lockType == LockType.Exclusive ? FileShare.None : FileShare.Read);
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
             {

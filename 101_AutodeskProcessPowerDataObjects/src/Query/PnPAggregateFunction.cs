@@ -8,6 +8,9 @@ namespace Autodesk.ProcessPower.DataObjects
         TypeColumnMax,
         TypeColumnMin,
         TypeColumnCount,
+        Max = TypeColumnMax,
+        Min = TypeColumnMin,
+        Count = TypeColumnCount,
     }
 
     /// <summary>An aggregate of one column (none for a count) over each group of a query's results.</summary>

@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// The results of a query (or the rows of a table) as a list of row views, with a filter over the
     /// result columns that can be changed and removed.
     /// </summary>
-    public class PnPDataView : IEnumerable, IDisposable
+    public partial class PnPDataView : IEnumerable, IDisposable
     {
         private readonly DataView m_view;
         private readonly PnPQueryRelation m_relation;
@@ -18,6 +18,12 @@ namespace Autodesk.ProcessPower.DataObjects
 
         public PnPDataView(PnPTable table)
             : this(new PnPQuery(table.Database, new PnPQueryDefinition(null, new PnPTableQuerySpecification(table.Name))))
+        {
+        }
+
+        /// <summary>The rows of the table (and its derived tables) passing the filter; with rowIds, only those rows.</summary>
+        public PnPDataView(PnPTable table, string filter, PnPRowIdArray rowIds)
+            : this(new PnPQuery(table.Database, new PnPQueryDefinition(null, new PnPTableQuerySpecification(table.Name))), filter, rowIds)
         {
         }
 
@@ -53,6 +59,7 @@ namespace Autodesk.ProcessPower.DataObjects
                 parts.Add(tuples.Count == 0 ? "1 = 0" : "[" + PnPQueryResultTable.TupleColumn + "] IN (" + string.Join(",", tuples) + ")");
             }
             m_baseFilter = string.Join(" AND ", parts);
+            RowIdFilter = rowIds;
             Filter = filter;
         }
 
@@ -84,7 +91,7 @@ namespace Autodesk.ProcessPower.DataObjects
 
         public object this[int index]
         {
-            get { return new PnPRowView(m_view[index], m_relation); }
+            get { return new PnPRowView(m_view[SortedIndex(index)], m_relation); }
         }
 
         public IEnumerator GetEnumerator()
@@ -94,7 +101,7 @@ namespace Autodesk.ProcessPower.DataObjects
         }
 
         /// <summary>The result columns, each with the table it comes from.</summary>
-        public IEnumerable<KeyValuePair<PnPTable, PnPColumn>> DescribeResults()
+        public List<KeyValuePair<PnPTable, PnPColumn>> DescribeResults()
         {
             return m_columns;
         }

@@ -27,9 +27,15 @@ namespace Autodesk.ProcessPower.Common
         public override void Prepare(PnPMap map)
         {
             m_propertyNames.Clear();
+            Rows.Clear();
+            Reset();
             string header;
             using (StreamReader reader = new StreamReader(FileName, true))
+            {
                 header = reader.ReadLine();
+                for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+                    Rows.Add(SplitLine(line, m_tabDelimited ? '\t' : ','));
+            }
             if (header == null)
                 return;
             PnPClassMap classMap = map == null ? null : map.FindClassPropertyMapByClassName(SheetName);

@@ -27,6 +27,9 @@ namespace Autodesk.ProcessPower.Common
         /// <summary>Whether a column's cells are locked in a protected sheet.</summary>
         bool IsReadOnly(string colname);
 
+        /// <summary>The table the source's data came from, as its caller hands it on.</summary>
+        System.Data.DataTable DataTable { get; set; }
+
         void Close();
     }
 
@@ -39,6 +42,12 @@ namespace Autodesk.ProcessPower.Common
         }
 
         public string FilePath { get; private set; }
+
+        /// <summary>Writes the workbook to the file; a target of another format overrides it.</summary>
+        public virtual void Save(IXLWorkbook wb, string filePath)
+        {
+            wb.SaveAs(filePath);
+        }
     }
 
     /// <summary>
@@ -95,7 +104,7 @@ namespace Autodesk.ProcessPower.Common
 
         public virtual void SaveAs(IXLWorkbook wb, string filePath)
         {
-            wb.SaveAs(filePath);
+            m_target.Save(wb, filePath);
         }
 
         public virtual void ExportFromRowAndColumns(IXLWorkbook wb, PnPExportSource source, bool bWriteSheetsWithNoData, ISheetDescription data, bool bProtectSheet = true)
@@ -132,6 +141,13 @@ namespace Autodesk.ProcessPower.Common
     public static class ExcelUtils
     {
         public const int MaxSheetNameLength = 31;
+
+        /// <summary>The names of the workbook file's sheets, in order.</summary>
+        public static List<string> GetSheets(string filePath)
+        {
+            using (XLWorkbook wb = new XLWorkbook(filePath))
+                return wb.Worksheets.Select(ws => ws.Name).ToList();
+        }
 
         /// <summary>
         /// A sheet name Excel takes: []:*?/\ become _, at most 31 characters, never empty. With a suffix other

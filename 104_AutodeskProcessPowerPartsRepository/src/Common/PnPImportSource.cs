@@ -35,6 +35,37 @@ namespace Autodesk.ProcessPower.Common
 
         public abstract StringCollection getPropertyNames();
 
+        /// <summary>The rows Prepare read, each a value per property name.</summary>
+        protected List<List<string>> Rows { get; } = new List<List<string>>();
+
+        private int m_current = -1;
+
+        /// <summary>Goes back before the first row.</summary>
+        public void Reset()
+        {
+            m_current = -1;
+        }
+
+        /// <summary>Moves to the next row; false after the last.</summary>
+        public bool Next()
+        {
+            if (m_current + 1 >= Rows.Count)
+                return false;
+            m_current++;
+            return true;
+        }
+
+        /// <summary>The current row's value of a property; null when the sheet lacks it.</summary>
+        public string this[string propertyName]
+        {
+            get
+            {
+                int index = getPropertyNames().IndexOf(propertyName);
+                List<string> row = Rows[m_current];
+                return index < 0 || index >= row.Count ? null : row[index];
+            }
+        }
+
         public virtual void Dispose()
         {
         }

@@ -19,6 +19,9 @@ namespace Autodesk.ProcessPower.Common
             set { m_classPropertyMaps = value; }
         }
 
+        /// <summary>What the map is for, as its author wrote it.</summary>
+        public string Description { get; set; }
+
         /// <summary>
         /// The map of the class to the external object, or null.
         /// </summary>

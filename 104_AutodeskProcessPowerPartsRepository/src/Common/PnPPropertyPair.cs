@@ -21,6 +21,27 @@ namespace Autodesk.ProcessPower.Common
             get { return m_used; }
             set { m_used = value; }
         }
+
+        /// <summary>How values of the class property (Name) are written on the other side (ExternalValueName).</summary>
+        public PnPValueMapCollection ValueMaps { get; set; } = new PnPValueMapCollection();
+
+        /// <summary>The value map of the class property's value, or null.</summary>
+        public PnPValueMap FindValueMapByName(string value)
+        {
+            return ValueMaps.Contains(value) ? ValueMaps[value] : null;
+        }
+    }
+
+    /// <summary>Maps a value of a class property (Name) to the value the other side uses (ExternalValueName).</summary>
+    [Serializable]
+    public class PnPValueMap : PnPCollectionItem
+    {
+        public string ExternalValueName { get; set; } = string.Empty;
+    }
+
+    [Serializable]
+    public class PnPValueMapCollection : PnPGenericNamedCollection<PnPValueMap>
+    {
     }
 
     [Serializable]

@@ -46,6 +46,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         [XmlArrayItem(typeof(IsoPropLimitScheme), ElementName = "PropertyLimit")]
         [XmlArrayItem(typeof(IsoRefDimensionAnnoScheme), ElementName = "ReferenceDimension")]
         [XmlArrayItem(typeof(IsoAnnoEndConnectionScheme), ElementName = "EndConnection")]
+        [XmlArrayItem(typeof(IsoPulledPipeAnnoScheme), ElementName = "PulledPipe")]
         public Collection<IsoAnnoScheme> AnnotationSchemes { get; set; } = new Collection<IsoAnnoScheme>();
 
         /// <summary>
@@ -54,11 +55,15 @@ namespace Autodesk.ProcessPower.Iso.Config
         public IsoAnnoStyle GetAnnotationStyle(string name) =>
             AnnotationStyles.FirstOrDefault(s => string.Equals(s.Name, name, System.StringComparison.OrdinalIgnoreCase));
 
+        public IsoAnnoStyle GetAnnotationStyle(IsoAnnoScheme scheme) => GetAnnotationStyle(scheme?.AnnotationStyle);
+
         /// <summary>
         /// The leader style of the name, ignoring case; null when there is none.
         /// </summary>
         public IsoAnnoLeaderStyle GetAnnotationLeaderStyle(string name) =>
             LeaderStyles.FirstOrDefault(s => string.Equals(s.Name, name, System.StringComparison.OrdinalIgnoreCase));
+
+        public IsoAnnoLeaderStyle GetAnnotationLeaderStyle(IsoAnnoScheme scheme) => GetAnnotationLeaderStyle(scheme?.LeaderStyle);
     }
 
     public enum GroupAlignment
@@ -108,9 +113,11 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// One annotation scheme: the tag of the component texts it makes, its styles and how the
     /// text lines up with the pipe.
     /// </summary>
-    public class IsoAnnoScheme
+    public class IsoAnnoScheme : IFilterDefinition
     {
         [XmlAttribute] public string Name { get; set; }
+        [XmlAttribute] public string Filter { get; set; }
+        [XmlAttribute] public Positioning Positioning { get; set; }
         [XmlAttribute] public bool Enabled { get; set; } = true;
         [XmlAttribute] public string Tag { get; set; }
         [XmlAttribute] public string AnnotationStyle { get; set; }
@@ -119,6 +126,11 @@ namespace Autodesk.ProcessPower.Iso.Config
         [XmlAttribute] public bool DefaultsOverride { get; set; }
         [XmlAttribute] public Alignment Alignment { get; set; }
         [XmlAttribute] public string Format { get; set; }
+
+        /// <summary>
+        /// Grouped annotations of a higher order are placed first.
+        /// </summary>
+        [XmlAttribute] public int GroupingOrder { get; set; }
     }
 
     public class IsoCompAnnoScheme : IsoAnnoScheme
@@ -128,6 +140,13 @@ namespace Autodesk.ProcessPower.Iso.Config
     }
 
     public class IsoRefDimensionAnnoScheme : IsoCompAnnoScheme
+    {
+    }
+
+    /// <summary>
+    /// The annotation of a pulled (bent) pipe's bends.
+    /// </summary>
+    public class IsoPulledPipeAnnoScheme : IsoCompAnnoScheme
     {
     }
 
@@ -177,12 +196,24 @@ namespace Autodesk.ProcessPower.Iso.Config
         [XmlAttribute] public string SkewAlignDefaultTag { get; set; }
     }
 
-    public class IsoMapAnnoScheme : IsoAnnoScheme
+    public class IsoMapAnnoScheme : IsoCompAnnoScheme
     {
         /// <summary>
-        /// Property name to the tag its value is written under.
+        /// The texts of the scheme: each a tag with the fields and format of its value.
         /// </summary>
-        [XmlIgnore] public System.Collections.Generic.Dictionary<string, string> FieldMap { get; set; } = new System.Collections.Generic.Dictionary<string, string>();
+        [XmlArrayItem("Field")] public Collection<IsoAnnotationField> FieldMap { get; set; } = new Collection<IsoAnnotationField>();
+    }
+
+    /// <summary>
+    /// One entry of a map scheme: the value written under Tag, made from Fields by Format
+    /// (the scheme's Format when it has none).
+    /// </summary>
+    public class IsoAnnotationField
+    {
+        [XmlAttribute] public string Tag { get; set; }
+        [XmlAttribute] public string Format { get; set; }
+        [XmlIgnore] public bool FormatSpecified { get; set; }
+        [XmlArrayItem("Field")] public Collection<string> Fields { get; set; } = new Collection<string>();
     }
 
     public class IsoPropBreakerAnnoScheme : IsoAnnoScheme

@@ -67,13 +67,15 @@ namespace Autodesk.ProcessPower.Iso.Config
         }
 
         public void Merge(IIsoVentAndDrainConfig theme) => Merge((IsoConfig)theme);
+
+        public void Merge(IIsoFittingToFittingConfig theme) => Merge((IsoConfig)theme);
     }
 
     /// <summary>
     /// A vent or drain theme: short branches that start or end with, or hold, the components its
     /// filters choose, with no more than the given number of components and pipes.
     /// </summary>
-    public interface IIsoVentAndDrainConfig
+    public interface IIsoVentAndDrainConfig : IFilterDefinition
     {
         string Name { get; }
         string Filter { get; }
@@ -131,6 +133,10 @@ namespace Autodesk.ProcessPower.Iso.Config
         {
             Merge(fittingToFitting);
         }
+
+        public IsoOverallConfig(IsoConfig ventDrain, IIsoFittingToFittingConfig fittingToFitting) : this(ventDrain, (IsoConfig)fittingToFitting)
+        {
+        }
     }
 
     public class IsoInsulationConfig : IFilterDefinition
@@ -148,6 +154,20 @@ namespace Autodesk.ProcessPower.Iso.Config
 
         [XmlArrayItem("LayerScheme")]
         public System.Collections.ObjectModel.Collection<IsoSymbolLayerScheme> LayerSchemes { get; set; } = new System.Collections.ObjectModel.Collection<IsoSymbolLayerScheme>();
+
+        [XmlArrayItem("AlignmentScheme")]
+        public System.Collections.ObjectModel.Collection<IsoSymbolAlignmentScheme> AlignmentSchemes { get; set; } = new System.Collections.ObjectModel.Collection<IsoSymbolAlignmentScheme>();
+    }
+
+    /// <summary>
+    /// How the symbols a filter chooses are aligned: FlatToView lays them in the view plane.
+    /// </summary>
+    public class IsoSymbolAlignmentScheme : IFilterDefinition
+    {
+        [XmlAttribute] public string Name { get; set; }
+        [XmlAttribute] public bool Enabled { get; set; } = true;
+        [XmlAttribute] public string Filter { get; set; }
+        [XmlAttribute] public bool FlatToView { get; set; }
     }
 
     public class IsoSymbolLayerScheme : IFilterDefinition

@@ -12,7 +12,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// attributes on one element per group. A new definition holds the defaults; a file sets what
     /// it names.
     /// </summary>
-    public class IsoConfigDefinition
+    public partial class IsoConfigDefinition
     {
         public IsoOutputConfig Output { get; set; } = new IsoOutputConfig();
 
@@ -61,7 +61,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         public IsoConfig DefaultTheme => Themes.FirstOrDefault();
     }
 
-    public class IsoViewConfig
+    public partial class IsoViewConfig
     {
         /// <summary>
         /// The direction the isometric is looked at from (x, y, z).
@@ -143,7 +143,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     public class IsoAnnotationOptimizationConfig
     {
         [XmlAttribute] public bool Enabled { get; set; } = true;
-        [XmlAttribute] public bool LogDetails { get; set; }
+        [XmlAttribute] public int LogDetails { get; set; }
         [XmlAttribute] public int Depth { get; set; } = 3;
         [XmlAttribute] public int DesiredSeverity { get; set; }
         [XmlAttribute] public double TargetPercentage { get; set; } = 0.5;
@@ -197,7 +197,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// <summary>
     /// The area of the sheet where nothing is drawn (title block, tables): origin, width, height.
     /// </summary>
-    public class IsoTitleBlockArea
+    public partial class IsoTitleBlockArea
     {
         public double[] Origin { get; set; } = new double[2];
         [XmlAttribute] public double Width { get; set; }
@@ -300,6 +300,12 @@ namespace Autodesk.ProcessPower.Iso.Config
 
         [XmlAttribute]
         public double CongestionLevel { get; set; } = 1.0;
+
+        /// <summary>
+        /// The filters of the components a model is best split at, most preferred first.
+        /// </summary>
+        [XmlArrayItem("Filter")]
+        public System.Collections.ObjectModel.Collection<string> PreferredSplitPoints { get; set; } = new System.Collections.ObjectModel.Collection<string>();
     }
 
     public class IsoFileConfig

@@ -16,6 +16,8 @@ namespace Autodesk.ProcessPower.Iso.Config
         [XmlAttribute] public double OffsetDistance { get; set; } = 10.0;
         [XmlAttribute] public double StackingDistance { get; set; } = 8.0;
         [XmlAttribute] public bool ShowReferenceDimensions { get; set; } = true;
+        // imperial lengths under this many inches (and over a foot) are written in inches only; 0: none
+        [XmlAttribute] public double ImperialDimensionInchCutoff { get; set; }
         [XmlAttribute] public bool AddMakeupLengthForSpool { get; set; }
         [XmlAttribute] public bool DimensionToContinuation { get; set; }
         [XmlAttribute] public bool ShowHacheMarks { get; set; }
@@ -62,7 +64,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// <summary>
     /// Components chosen by a filter expression over their properties.
     /// </summary>
-    public class DimensionComponent
+    public class DimensionComponent : IFilterDefinition
     {
         [XmlAttribute] public string Name { get; set; }
         [XmlAttribute] public string Filter { get; set; }
@@ -129,7 +131,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     public class IsoValveOperatorBasicConfig
     {
         [XmlAttribute] public bool Enabled { get; set; }
-        [XmlAttribute] public string ValveOperatorDirection { get; set; }
+        [XmlAttribute] public ValveOperatorDirection ValveOperatorDirection { get; set; }
     }
 
     public class IsoValveOperatorDimensionedConfig
@@ -150,5 +152,11 @@ namespace Autodesk.ProcessPower.Iso.Data
         None,
         ObjectAware,
         Angle
+    }
+
+    public enum ValveOperatorDirection
+    {
+        Actual,
+        Fixed
     }
 }

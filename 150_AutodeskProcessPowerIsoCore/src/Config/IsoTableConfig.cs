@@ -51,7 +51,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     {
         [XmlAttribute] public string Name { get; set; }
         [XmlAttribute] public bool Enabled { get; set; } = true;
-        [XmlAttribute] public int Order { get; set; }
+        [XmlAttribute] public uint Order { get; set; }
         [XmlAttribute] public string SchemeName { get; set; }
         [XmlAttribute] public string Title { get; set; }
         [XmlAttribute] public TableSectionType TableSectionType { get; set; }

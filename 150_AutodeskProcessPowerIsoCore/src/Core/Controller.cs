@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.Iso.Core
     /// Runs the iso pipeline: the models read by Input pass through each of Filters in turn and
     /// Output writes them. Init sets up the settings, the log and the pipeline's parts.
     /// </summary>
-    public class Controller : IService
+    public partial class Controller : IService
     {
         public Controller()
         {
@@ -48,6 +48,8 @@ namespace Autodesk.ProcessPower.Iso.Core
             Config.Init();
             Log.Init();
             (Input as IService)?.Init();
+            // A step that builds its own inner chain (the geometry solver) takes its source at Init.
+            Chain();
             foreach (IFilter<IsoModel> filter in Filters)
                 filter.Init();
             Output?.Init();
@@ -75,14 +77,20 @@ namespace Autodesk.ProcessPower.Iso.Core
             if (Output == null)
                 throw new OutputNotSpecifiedException();
 
+            Chain();
+            Output.Write();
+        }
+
+        private void Chain()
+        {
             ISource<IsoModel> source = Input;
             foreach (IFilter<IsoModel> filter in Filters)
             {
                 filter.Source = source;
                 source = filter;
             }
-            Output.Source = source;
-            Output.Write();
+            if (Output != null)
+                Output.Source = source;
         }
     }
 }

@@ -26,6 +26,11 @@ namespace Autodesk.ProcessPower.Iso.Core
             DimensionOffsets = new List<double>(offsets);
         }
 
+        public RibbonPlane(Point3d start, Point3d end, Vector3d xAxis, Vector3d yAxis)
+            : this(new IsoPoint3d(start), new IsoPoint3d(end), xAxis, yAxis)
+        {
+        }
+
         public IsoPoint3d Start { get; }
 
         public IsoPoint3d End { get; }
@@ -33,6 +38,11 @@ namespace Autodesk.ProcessPower.Iso.Core
         public Vector3d XAxis { get; }
 
         public Vector3d YAxis { get; }
+
+        /// <summary>
+        /// The normal of the plane (X across Y); zero when the axes are parallel.
+        /// </summary>
+        public Vector3d NormalVector => XAxis.CrossProduct(YAxis).IsZeroLength() ? new Vector3d() : XAxis.CrossProduct(YAxis).GetNormal();
 
         public List<double> DimensionOffsets { get; private set; }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.ProcessPower.Iso.Core.Service;
 
 namespace Autodesk.ProcessPower.Iso.Core
@@ -69,6 +70,11 @@ namespace Autodesk.ProcessPower.Iso.Core
 
     public class ServiceNotInitializedException : InvalidOperationException
     {
+        public ServiceNotInitializedException()
+            : this("The service")
+        {
+        }
+
         public ServiceNotInitializedException(string service)
             : base(service + " is not initialized.")
         {
@@ -104,7 +110,7 @@ namespace Autodesk.ProcessPower.Iso.Core
         {
         }
 
-        public List<IFileWriter<T>> Writers { get; } = new List<IFileWriter<T>>();
+        public List<IWriter<T>> Writers { get; } = new List<IWriter<T>>();
 
         public ISource<T> Source { get; set; }
 
@@ -114,7 +120,7 @@ namespace Autodesk.ProcessPower.Iso.Core
         {
             get
             {
-                foreach (IFileWriter<T> writer in Writers)
+                foreach (IFileWriter<T> writer in Writers.OfType<IFileWriter<T>>())
                     foreach (string file in writer.GeneratedFiles)
                         yield return file;
             }
@@ -122,14 +128,14 @@ namespace Autodesk.ProcessPower.Iso.Core
 
         public override void Init()
         {
-            foreach (IFileWriter<T> writer in Writers)
+            foreach (IWriter<T> writer in Writers)
                 writer.Init();
             base.Init();
         }
 
         public override void Terminate()
         {
-            foreach (IFileWriter<T> writer in Writers)
+            foreach (IWriter<T> writer in Writers)
                 writer.Terminate();
             base.Terminate();
         }
@@ -143,12 +149,13 @@ namespace Autodesk.ProcessPower.Iso.Core
             while (!Source.EndOfStream)
                 items.Add(Source.Read());
 
-            foreach (IFileWriter<T> writer in Writers)
+            foreach (IWriter<T> writer in Writers)
             {
                 var queue = new QueueSource<T>(Controller);
                 items.ForEach(queue.Enqueue);
                 writer.Source = queue;
-                writer.OutputPath = OutputPath;
+                if (writer is IFileWriter<T> fileWriter)
+                    fileWriter.OutputPath = OutputPath;
                 writer.Write();
             }
         }

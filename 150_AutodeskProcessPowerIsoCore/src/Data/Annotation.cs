@@ -18,7 +18,7 @@ namespace Autodesk.ProcessPower.Iso.Data
         public IsoAnnoScheme Scheme { get; set; }
 
         [XmlIgnore]
-        public Point3d Position { get; set; }
+        public IsoPoint3d Position;
 
         [XmlIgnore]
         public Vector3d DirectionVector { get; set; } = Vector3d.XAxis;

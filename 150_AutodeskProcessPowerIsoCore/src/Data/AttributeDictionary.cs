@@ -30,7 +30,12 @@ namespace Autodesk.ProcessPower.Iso.Data
         Measurement_Coordinates,
         Measurement_Size,
         Measurement_BoltDiameter,
-        Measurement_BoltLength
+        Measurement_BoltLength,
+        // the kinds of measurement a drawing writes, in the coordinates' units
+        GENERAL,
+        Dimemsion,
+        Linear,
+        Angle
     }
 
     /// <summary>
@@ -61,5 +66,19 @@ namespace Autodesk.ProcessPower.Iso.Data
         public MeasurementSystem BoltDiameter { get; set; } = new MeasurementSystem();
 
         public MeasurementSystem BoltLength { get; set; } = new MeasurementSystem();
+
+        public MeasurementSystem this[MeasurementType type]
+        {
+            get
+            {
+                switch (type)
+                {
+                    case MeasurementType.Measurement_Size: return Size;
+                    case MeasurementType.Measurement_BoltDiameter: return BoltDiameter;
+                    case MeasurementType.Measurement_BoltLength: return BoltLength;
+                    default: return Coordinates;
+                }
+            }
+        }
     }
 }

@@ -10,9 +10,9 @@ namespace Autodesk.ProcessPower.Iso.Data
     /// attributes, and the PCF text of its block, which writers copy out again.
     /// </summary>
     [XmlInclude(typeof(PipeRunComponent)), XmlInclude(typeof(Pipe)), XmlInclude(typeof(Fitting)), XmlInclude(typeof(Elbow)),
-     XmlInclude(typeof(ThreePortFitting)), XmlInclude(typeof(FourPortFitting)), XmlInclude(typeof(Flange)), XmlInclude(typeof(Bolt)),
+     XmlInclude(typeof(ThreePortFitting)), XmlInclude(typeof(BendComponent)), XmlInclude(typeof(AngleValveBody)), XmlInclude(typeof(FourPortFitting)), XmlInclude(typeof(Flange)), XmlInclude(typeof(Bolt)),
      XmlInclude(typeof(AnchorFitting)), XmlInclude(typeof(Connector)), XmlInclude(typeof(EndConnection)),
-     XmlInclude(typeof(AnnotationText)), XmlInclude(typeof(MultiPortValve)), XmlInclude(typeof(MultiPortValveSubComponent))]
+     XmlInclude(typeof(AnnotationText)), XmlInclude(typeof(MultiPortValve)), XmlInclude(typeof(MultiPortValveSubComponent)), XmlInclude(typeof(Reducer))]
     public partial class Component
     {
         public const string StartName = "Start";
@@ -147,29 +147,13 @@ namespace Autodesk.ProcessPower.Iso.Data
     /// <summary>
     /// A component of the pipe run itself (pipe, fitting, bolt ...), with its material item code.
     /// </summary>
-    public class PipeRunComponent : Component
+    public partial class PipeRunComponent : Component
     {
         [XmlAttribute]
         public string Code { get; set; }
-    }
-
-    public class Pipe : PipeRunComponent
-    {
-    }
-
-    public class Fitting : PipeRunComponent
-    {
-        [XmlAttribute]
-        public string SymbolName { get; set; }
 
         /// <summary>
-        /// A fitting set onto a host rather than in line (a point component, e.g. a support).
-        /// </summary>
-        [XmlIgnore]
-        public bool IsAddOn => IsPointComponent();
-
-        /// <summary>
-        /// The way the fitting faces: its DIRECTION attribute (EAST +X, NORTH +Y, UP +Z and their
+        /// The way the component faces: its DIRECTION attribute (EAST +X, NORTH +Y, UP +Z and their
         /// opposites), else up.
         /// </summary>
         [XmlIgnore]
@@ -188,6 +172,22 @@ namespace Autodesk.ProcessPower.Iso.Data
                 }
             }
         }
+    }
+
+    public partial class Pipe : PipeRunComponent
+    {
+    }
+
+    public partial class Fitting : PipeRunComponent
+    {
+        [XmlAttribute]
+        public string SymbolName { get; set; }
+
+        /// <summary>
+        /// A fitting set onto a host rather than in line (a point component, e.g. a support).
+        /// </summary>
+        [XmlIgnore]
+        public bool IsAddOn => IsPointComponent();
 
         /// <summary>
         /// The fitting's point lies on the pipe, between its ends.
@@ -218,11 +218,11 @@ namespace Autodesk.ProcessPower.Iso.Data
     /// <summary>
     /// A branch of a pipeline: a run of components leaving another run.
     /// </summary>
-    public class Branch : Component
+    public partial class Branch : Component
     {
     }
 
-    public class Elbow : Fitting
+    public partial class Elbow : Fitting
     {
     }
 
@@ -242,14 +242,14 @@ namespace Autodesk.ProcessPower.Iso.Data
     {
     }
 
-    public class Connector : Fitting
+    public partial class Connector : Fitting
     {
     }
 
     /// <summary>
     /// A fitting with a branch (tee, olet ...): its third connection point is Branch1.
     /// </summary>
-    public class ThreePortFitting : Fitting
+    public partial class ThreePortFitting : Elbow
     {
         public const string Branch1Name = "Branch1";
 
@@ -280,7 +280,7 @@ namespace Autodesk.ProcessPower.Iso.Data
     /// <summary>
     /// A pipeline's end: where it meets equipment, another pipeline or (split-marked) another drawing.
     /// </summary>
-    public class EndConnection : Component
+    public partial class EndConnection : Fitting
     {
         [XmlAttribute]
         public bool SplitMark { get; set; }
@@ -293,7 +293,7 @@ namespace Autodesk.ProcessPower.Iso.Data
         public List<MultiPortValveSubComponent> SubComponents { get; set; } = new List<MultiPortValveSubComponent>();
     }
 
-    public class MultiPortValveSubComponent : Fitting
+    public partial class MultiPortValveSubComponent : Fitting
     {
         [XmlAttribute]
         public long ParentMPVID { get; set; }

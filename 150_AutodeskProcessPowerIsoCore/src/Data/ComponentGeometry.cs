@@ -88,12 +88,15 @@ namespace Autodesk.ProcessPower.Iso.Data
         }
 
         /// <summary>
-        /// The named connection points.
+        /// The component's points by end point type (start, end, middle, centre).
         /// </summary>
-        public IEnumerable<KeyValuePair<string, Point3d>> GetEndPoints()
+        public Dictionary<EndPointType, Point3d> GetEndPoints()
         {
-            foreach (var p in ConnectionPoints)
-                yield return new KeyValuePair<string, Point3d>(p.Name, p.Point);
+            var points = new Dictionary<EndPointType, Point3d>();
+            foreach (EndPointType type in new[] { EndPointType.Start, EndPointType.End, EndPointType.Middle, EndPointType.Origin })
+                if (TryGetEndPoint(type, out Point3d point))
+                    points[type] = point;
+            return points;
         }
     }
 
@@ -131,7 +134,7 @@ namespace Autodesk.ProcessPower.Iso.Data
 
         public double EccHeight { get; set; }
 
-        public List<IsoPoint3d> Vertices { get; set; } = new List<IsoPoint3d>();
+        public System.Collections.ObjectModel.Collection<IsoPoint3d> Vertices { get; set; } = new System.Collections.ObjectModel.Collection<IsoPoint3d>();
 
         public List<LinearEntity3d> Segments { get; set; } = new List<LinearEntity3d>();
 
@@ -170,7 +173,8 @@ namespace Autodesk.ProcessPower.Iso.Data
     /// </summary>
     public class Insulation : Component
     {
-        public object AttachedComponent { get; set; }
+        [XmlIgnore]
+        public IsoComponent AttachedComponent { get; set; }
 
         public bool AtachedToElbow { get; set; }
 
@@ -199,15 +203,26 @@ namespace Autodesk.ProcessPower.Iso.Data
         /// </summary>
         public class InsulationSegment
         {
+            public InsulationSegment()
+            {
+            }
+
+            public InsulationSegment(Point2d flattenedStart, Point2d flattenedEnd, bool opposite)
+            {
+                FlattenedPointStart = flattenedStart;
+                FlattenedPointEnd = flattenedEnd;
+                Opposite = opposite;
+            }
+
             public Point3d OriginalPointStart { get; set; }
 
             public Point3d OriginalPointEnd { get; set; }
 
-            public Point3d FlattenedPointStart { get; set; }
+            public Point2d FlattenedPointStart { get; set; }
 
-            public Point3d FlattenedPointEnd { get; set; }
+            public Point2d FlattenedPointEnd { get; set; }
 
-            public double FlattenedLength => FlattenedPointStart.DistanceTo(FlattenedPointEnd);
+            public double FlattenedLength => FlattenedPointStart.GetDistanceTo(FlattenedPointEnd);
 
             public string LayerName { get; set; }
 
@@ -247,7 +262,7 @@ namespace Autodesk.ProcessPower.Iso.Data
             /// The drawn start of the line, its direction and the corner point it turns at; the
             /// ends swap when the line is walked backwards.
             /// </summary>
-            public void GetStartDisplayInfo(out Point3d flattened, out Vector3d direction, out Point3d anglePoint, bool fromStart)
+            public void GetStartDisplayInfo(out Point2d flattened, out Vector2d direction, out Point2d anglePoint, bool fromStart)
             {
                 var start = fromStart ? FlattenedPointStart : FlattenedPointEnd;
                 var end = fromStart ? FlattenedPointEnd : FlattenedPointStart;
@@ -260,7 +275,7 @@ namespace Autodesk.ProcessPower.Iso.Data
             /// <summary>
             /// The drawn end of the line and the corner point it turns at.
             /// </summary>
-            public void GetEndDisplayInfo(out Point3d flattened, out Point3d anglePoint, bool fromStart)
+            public void GetEndDisplayInfo(out Point2d flattened, out Point2d anglePoint, bool fromStart)
             {
                 var start = fromStart ? FlattenedPointStart : FlattenedPointEnd;
                 var end = fromStart ? FlattenedPointEnd : FlattenedPointStart;

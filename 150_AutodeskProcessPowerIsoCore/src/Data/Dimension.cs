@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.Iso.Data
     /// A linear dimension between two points of a run, drawn on the run's ribbon: its measured
     /// length, the text formatted from it, and its dimension style's overrides.
     /// </summary>
-    public class Dimension : Component
+    public partial class Dimension : Component
     {
         public Dimension(Point3d start, Point3d end, RibbonPlane ribbonPlane, double length, string formattedValue, string styleName)
         {

@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.Iso.Data
     /// A vertex of an iso model: the component as read (Model) and the symbol drawn for it
     /// (Representation), with an Id unique in the process.
     /// </summary>
-    public class IsoComponent
+    public partial class IsoComponent
     {
         private static long s_currentId;
 

@@ -12,7 +12,7 @@ namespace Autodesk.ProcessPower.Iso.Data
     /// One pipeline (or one drawing's part of it after a split): its components joined by typed
     /// relations, the PCF's global and pipeline-reference attributes and the materials by item code.
     /// </summary>
-    public class IsoModel : IComponentGraph<IsoComponent>
+    public partial class IsoModel : IComponentGraph<IsoComponent>
     {
         public IsoModel()
         {
@@ -200,11 +200,11 @@ namespace Autodesk.ProcessPower.Iso.Data
         }
 
         /// <summary>
-        /// The components taking part in a relation of the type.
+        /// The components a relation of the type starts from (a branch, not its members), each once.
         /// </summary>
         public IEnumerable<IsoComponent> Find(RelationType type)
         {
-            return Relations.Where(edge => (edge.Type & type) != RelationType.None).SelectMany(edge => new[] { edge.Source, edge.Target }).Distinct();
+            return Relations.Where(edge => (edge.Type & type) != RelationType.None).Select(edge => edge.Source).Distinct();
         }
 
         public IEnumerable<Relation<IsoComponent>> FindRelations(RelationType type)

@@ -49,6 +49,32 @@ namespace Autodesk.ProcessPower.Iso.Data
 
         public static implicit operator Point3d(IsoPoint3d point) => point.Point;
 
+        public static implicit operator IsoPoint3d(Point3d point) => new IsoPoint3d(point);
+
+        public static bool operator ==(IsoPoint3d a, IsoPoint3d b) => a.Point.IsEqualTo(b.Point);
+
+        public static bool operator ==(IsoPoint3d a, Point3d b) => a.Point.IsEqualTo(b);
+
+        public static bool operator !=(IsoPoint3d a, Point3d b) => !(a == b);
+
+        public static bool operator ==(Point3d a, IsoPoint3d b) => b == a;
+
+        public static bool operator !=(Point3d a, IsoPoint3d b) => !(b == a);
+
+        public static Point3d operator -(IsoPoint3d a, Vector3d v) => a.Point - v;
+
+        public bool IsEqualTo(Point3d point) => Point.IsEqualTo(point);
+
+        public Vector3d GetVectorTo(Point3d point) => Point.GetVectorTo(point);
+
+        public Point3d TransformBy(Matrix3d transform) => Point.TransformBy(transform);
+
+        public static bool operator !=(IsoPoint3d a, IsoPoint3d b) => !(a == b);
+
+        public static Point3d operator +(IsoPoint3d a, Vector3d v) => a.Point + v;
+
+        public double DistanceTo(Point3d point) => Point.DistanceTo(point);
+
         public static Vector3d operator -(IsoPoint3d a, Point3d b) => a.Point - b;
 
         public static Vector3d operator -(IsoPoint3d a, IsoPoint3d b) => a.Point - b.Point;

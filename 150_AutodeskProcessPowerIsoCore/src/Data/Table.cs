@@ -148,8 +148,8 @@ namespace Autodesk.ProcessPower.Iso.Data
         public int Order { get; set; }
         public LayoutOption LayoutOption { get; set; }
         public TableDirection Direction { get; set; }
-        public Point2d StartPoint { get; set; }
-        public Point2d TableStartPoint { get; set; }
+        public Point3d StartPoint { get; set; }
+        public Point3d TableStartPoint { get; set; }
         public double Spacing { get; set; }
         public double InternalSpacing { get; set; }
         public double MaxHeight { get; set; }
@@ -196,7 +196,16 @@ namespace Autodesk.ProcessPower.Iso.Data
         public int NumDataColumns { get; set; }
         public int BlankRowStartIndex { get; set; } = -1;
 
-        public int NumColumns => Math.Max(NumDataColumns, Math.Max(m_columnWidths.Count, m_columnHeaders.Count));
+        private int? m_numColumns;
+
+        /// <summary>
+        /// As set, else the most of the data, width and header columns.
+        /// </summary>
+        public int NumColumns
+        {
+            get => m_numColumns ?? Math.Max(NumDataColumns, Math.Max(m_columnWidths.Count, m_columnHeaders.Count));
+            set => m_numColumns = value;
+        }
 
         public IEnumerable<string> ColumnHeaders => m_columnHeaders;
         public IEnumerable<double> ColumnWidths => m_columnWidths;
@@ -204,7 +213,16 @@ namespace Autodesk.ProcessPower.Iso.Data
         public IEnumerable<TableRowStyle> ColumnStyles => m_columnStyles;
         public IEnumerable<string> Data => m_data;
 
-        public bool NoData => m_data == null || m_data.Count == 0;
+        private bool? m_noData;
+
+        /// <summary>
+        /// As set, else whether the sub-table holds no data rows.
+        /// </summary>
+        public bool NoData
+        {
+            get => m_noData ?? (m_data == null || m_data.Count == 0);
+            set => m_noData = value;
+        }
 
         public bool HasBlankRows() => BlankRowStartIndex >= 0;
 
@@ -244,16 +262,16 @@ namespace Autodesk.ProcessPower.Iso.Data
 
         public TableRowStyle(RowType rowType, string styleName, int column) : this(rowType, styleName)
         {
-            Column = column;
+            ColumnIndex = column;
         }
 
         public RowType RowType { get; }
-        public string StyleName { get; }
+        public string StyleName { get; set; }
 
         /// <summary>
         /// The column the style is for; -1 for a whole row.
         /// </summary>
-        public int Column { get; } = -1;
+        public int ColumnIndex { get; } = -1;
     }
 
     /// <summary>

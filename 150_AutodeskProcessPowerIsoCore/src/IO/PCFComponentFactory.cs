@@ -87,13 +87,16 @@ namespace Autodesk.ProcessPower.Iso.IO
                 case "PIPE-FIXED":
                     return new Pipe();
                 case "ELBOW":
-                case "BEND":
                     return new Elbow();
+                case "BEND":
+                    return new BendComponent();
                 case "TEE":
                 case "TEE-SET-ON":
                 case "TEE-STUB":
                 case "OLET":
+                    return new ThreePortFitting();
                 case "VALVE-ANGLE":
+                    return new AngleValveBody();
                 case "VALVE-3WAY":
                 case "INSTRUMENT-ANGLE":
                 case "INSTRUMENT-3WAY":
@@ -108,6 +111,9 @@ namespace Autodesk.ProcessPower.Iso.IO
                     return new Bolt();
                 case "VALVE-MULTIWAY":
                     return new MultiPortValve();
+                case "REDUCER-CONCENTRIC":
+                case "REDUCER-ECCENTRIC":
+                    return new Reducer();
             }
             if (header.StartsWith("END-CONNECTION", StringComparison.Ordinal) || header.StartsWith("END-POSITION", StringComparison.Ordinal))
                 return new EndConnection();

@@ -158,6 +158,8 @@ namespace Autodesk.ProcessPower.Iso.IO
                         each.Materials[code] = materials[code];
                 }
                 Connect(each);
+                foreach (IsoComponent component in each.Components)
+                    component.Representation = component.Model.Clone();
             }
             return models;
         }

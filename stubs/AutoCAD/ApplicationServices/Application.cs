@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace Autodesk.AutoCAD.ApplicationServices.Core
 {
-    public static class Application
+    public static partial class Application
     {
         private static readonly Dictionary<string, object> s_systemVariables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
         {
@@ -39,7 +39,27 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             return value;
         }
 
-        public static void SetSystemVariable(string name, object value) => s_systemVariables[name] = value;
+        public static void SetSystemVariable(string name, object value)
+        {
+            s_systemVariables[name] = value;
+            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name, true));
+        }
+
+        private static readonly Dictionary<string, object> s_startValues = new Dictionary<string, object>(s_systemVariables, StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Gives the variable back its start value; one the host did not start with is dropped.</summary>
+        internal static void ResetSystemVariable(string name)
+        {
+            if (s_startValues.TryGetValue(name, out object value))
+                s_systemVariables[name] = value;
+            else
+                s_systemVariables.Remove(name);
+            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name, true));
+        }
+
+        public static event SystemVariableChangedEventHandler SystemVariableChanged;
+
+        public static Windows.StatusBar StatusBar { get; } = new Windows.StatusBar();
 
         public static void ShowAlertDialog(string message) => HostConsole.Out.WriteLine(message);
 
@@ -50,6 +70,18 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => formToShow.ShowDialog(owner);
 
         public static void ShowModelessDialog(Form formToShow) => formToShow.Show();
+
+        /// <summary>Shows a WPF window modeless (the host would own it by its main window).</summary>
+        public static void ShowModelessWindow(IntPtr owner, global::System.Windows.Window window, bool persistSizeAndPosition) => window.Show();
+
+        /// <summary>Shows a WPF window modal (owned by the host's main window, or by the given window).</summary>
+        public static bool? ShowModalWindow(IntPtr owner, global::System.Windows.Window window, bool persistSizeAndPosition) => window.ShowDialog();
+
+        public static bool? ShowModalWindow(global::System.Windows.Window owner, global::System.Windows.Window window, bool persistSizeAndPosition)
+        {
+            window.Owner = owner;
+            return window.ShowDialog();
+        }
 
         public static Windows.Window MainWindow { get; } = new Windows.Window();
 
@@ -74,7 +106,23 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static void ShowModelessDialog(Form formToShow) => CoreApplication.ShowModelessDialog(formToShow);
         public static Windows.Window MainWindow => CoreApplication.MainWindow;
         public static string Version => CoreApplication.Version;
+        public static Windows.StatusBar StatusBar => CoreApplication.StatusBar;
+
+        public static event SystemVariableChangedEventHandler SystemVariableChanged
+        {
+            add { CoreApplication.SystemVariableChanged += value; }
+            remove { CoreApplication.SystemVariableChanged -= value; }
+        }
     }
+
+    public class SystemVariableChangedEventArgs : EventArgs
+    {
+        public SystemVariableChangedEventArgs(string name, bool changed) { Name = name; Changed = changed; }
+        public string Name { get; }
+        public bool Changed { get; }
+    }
+
+    public delegate void SystemVariableChangedEventHandler(object sender, SystemVariableChangedEventArgs e);
 }
 
 namespace Autodesk.AutoCAD.Windows

@@ -31,7 +31,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
     }
 
-    public sealed class Document : IDisposable
+    public sealed partial class Document : IDisposable
     {
         internal Document(Database database, string name)
         {
@@ -44,6 +44,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Editor Editor { get; }
         public string Name { get; internal set; }
         public bool IsReadOnly => false;
+        /// <summary>True once the document is closed.</summary>
+        public bool IsDisposed { get; private set; }
         /// <summary>The host's native document: a block of native memory of its own per document.</summary>
         public IntPtr UnmanagedObject { get; } = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
         /// <summary>Opens a read-only document for writing; the stand-in's documents are always writable.</summary>
@@ -74,13 +76,18 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public event CommandEventHandler CommandCancelled;
 
         internal void OnCommandWillStart(string name) => CommandWillStart?.Invoke(this, new CommandEventArgs(name));
-        internal void OnCommandEnded(string name) => CommandEnded?.Invoke(this, new CommandEventArgs(name));
+        internal void OnCommandEnded(string name)
+        {
+            CommandEnded?.Invoke(this, new CommandEventArgs(name));
+            Core.Application.OnIdle();
+        }
         internal void OnCommandCancelled(string name) => CommandCancelled?.Invoke(this, new CommandEventArgs(name));
 
         public void CloseAndDiscard()
         {
             BeginDocumentClose?.Invoke(this, EventArgs.Empty);
             Application.DocumentManager.Remove(this);
+            IsDisposed = true;
         }
 
         public void CloseAndSave(string fileName)
@@ -108,13 +115,23 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Document Document { get; }
     }
 
-    public sealed class DocumentCollection : IEnumerable<Document>
+    public class DocumentDestroyedEventArgs : EventArgs
+    {
+        public DocumentDestroyedEventArgs(string fileName) { FileName = fileName; }
+        public string FileName { get; }
+    }
+
+    public delegate void DocumentDestroyedEventHandler(object sender, DocumentDestroyedEventArgs e);
+
+    public sealed partial class DocumentCollection : IEnumerable<Document>
     {
         private readonly List<Document> m_documents = new List<Document>();
         private Document m_active;
 
         public int Count => m_documents.Count;
         public bool IsApplicationContext => false;
+        /// <summary>The stand-in host never disables switching documents.</summary>
+        public bool DocumentActivationEnabled => true;
 
         public Document MdiActiveDocument
         {
@@ -142,11 +159,12 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public event DocumentCollectionEventHandler DocumentBecameCurrent;
         public event DocumentCollectionEventHandler DocumentToBeDeactivated;
         public event DocumentCollectionEventHandler DocumentToBeDestroyed;
-        public event EventHandler DocumentDestroyed;
+        public event DocumentDestroyedEventHandler DocumentDestroyed;
 
         /// <summary>Opens a drawing in the stand-in's text format (a missing file starts an empty drawing of that name) and makes it current.</summary>
         public Document Open(string fileName, bool forReadOnly = false)
         {
+            DocumentCreateStarted?.Invoke(this, new DocumentCollectionEventArgs(null));
             var database = new Database(false, false);
             if (File.Exists(fileName))
                 database.ReadDwgFile(fileName, FileOpenMode.OpenForReadAndAllShare, true, null);
@@ -159,6 +177,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public Document Add(string templateFileName)
         {
+            DocumentCreateStarted?.Invoke(this, new DocumentCollectionEventArgs(null));
             var document = new Document(new Database(true, false), "Drawing" + (m_documents.Count + 1) + ".dwg");
             m_documents.Add(document);
             DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(document));
@@ -174,7 +193,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             m_documents.Remove(document);
             if (m_active == document)
                 m_active = m_documents.LastOrDefault();
-            DocumentDestroyed?.Invoke(this, EventArgs.Empty);
+            DocumentDestroyed?.Invoke(this, new DocumentDestroyedEventArgs(document.Name));
         }
 
         public IEnumerator<Document> GetEnumerator() => m_documents.ToList().GetEnumerator();

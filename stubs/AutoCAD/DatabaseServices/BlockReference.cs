@@ -7,7 +7,7 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public class BlockReference : Entity
+    public partial class BlockReference : Entity
     {
         private ObjectId m_blockTableRecord;
         private Point3d m_position;
@@ -50,6 +50,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     * scale
                     * Matrix3d.Displacement(-origin.GetAsVector());
             }
+            set => SetBlockTransform(value);
         }
 
         private IEnumerable<Entity> BlockEntities() =>

@@ -6,7 +6,7 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public sealed class BlockTableRecord : SymbolTableRecord, IEnumerable<ObjectId>
+    public sealed partial class BlockTableRecord : SymbolTableRecord, IEnumerable<ObjectId>
     {
         public const string ModelSpace = "*Model_Space";
         public const string PaperSpace = "*Paper_Space";

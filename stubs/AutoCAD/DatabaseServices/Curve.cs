@@ -23,6 +23,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public virtual double GetParameterAtDistance(double dist) => throw new Runtime.Exception(ErrorStatus.NotImplementedYet);
         public virtual Point3d GetClosestPointTo(Point3d givenPoint, bool extend) => throw new Runtime.Exception(ErrorStatus.NotImplementedYet);
         public Point3d GetPointAtDist(double value) => GetPointAtParameter(GetParameterAtDistance(value));
+
+        /// <summary>A copy flattened onto the plane along its normal.</summary>
+        public virtual Curve GetOrthoProjectedCurve(Plane planeOfProjection)
+        {
+            Vector3d n = planeOfProjection.Normal;
+            Vector3d shift = n * planeOfProjection.PointOnPlane.GetAsVector().DotProduct(n);
+            var projection = new Matrix3d(new double[] { 1 - n.X * n.X, -n.X * n.Y, -n.X * n.Z, shift.X, -n.Y * n.X, 1 - n.Y * n.Y, -n.Y * n.Z, shift.Y, -n.Z * n.X, -n.Z * n.Y, 1 - n.Z * n.Z, shift.Z, 0, 0, 0, 1 });
+            var copy = (Curve)Clone();
+            copy.SubTransformBy(projection);
+            return copy;
+        }
         public double GetDistAtPoint(Point3d point) => GetDistanceAtParameter(GetParameterAtPoint(point));
     }
 }

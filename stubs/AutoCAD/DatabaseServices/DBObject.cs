@@ -10,7 +10,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     [AttributeUsage(AttributeTargets.Field)]
     internal sealed class NotUndoneAttribute : Attribute { }
 
-    public abstract class DBObject : GraphicsInterface.Drawable, IComparable<DBObject>
+    public abstract partial class DBObject : GraphicsInterface.Drawable, IComparable<DBObject>
     {
         [NotUndone] private Database m_database;
         [NotUndone] private Handle m_handle;
@@ -185,6 +185,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
             m_database = database;
             m_handle = handle;
             m_ownerId = ownerId;
+        }
+
+        /// <summary>A copy outside any database, with its own state (a table record copied to add under a new name).</summary>
+        public override object Clone()
+        {
+            var copy = (DBObject)MemberwiseClone();
+            copy.RestoreState(CaptureState());
+            copy.Detach();
+            copy.Attach(null, new Handle(0), ObjectId.Null);
+            return copy;
         }
 
         internal void Detach()

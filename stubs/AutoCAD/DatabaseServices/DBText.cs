@@ -5,7 +5,7 @@ using Autodesk.AutoCAD.GraphicsInterface;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public class DBText : Entity
+    public partial class DBText : Entity
     {
         private Point3d m_position;
         private string m_textString = string.Empty;
@@ -122,7 +122,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public class AttributeReference : DBText
+    public partial class AttributeReference : DBText
     {
         private string m_tag = string.Empty;
         private bool m_invisible;

@@ -75,6 +75,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>File the drawing was read from or last saved to; empty for a new drawing.</summary>
         public string Filename { get; private set; } = string.Empty;
         public string OriginalFileName => Filename;
+
+        /// <summary>The drawing's identity guid ("{...}"): made when first asked, kept in the drawing file.</summary>
+        public string FingerprintGuid
+        {
+            get { return m_fingerprintGuid ?? (m_fingerprintGuid = Guid.NewGuid().ToString("B").ToUpperInvariant()); }
+            set { m_fingerprintGuid = value; }
+        }
+        internal string m_fingerprintGuid;
+
+        /// <summary>The drawing's insertion units (INSUNITS).</summary>
+        public UnitsValue Insunits { get; set; } = UnitsValue.Undefined;
         public bool IsModified { get; internal set; }
 
         public event ObjectEventHandler ObjectAppended;

@@ -22,11 +22,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
     internal static class DrawingFile
     {
         private const string TypeNamespace = "Autodesk.AutoCAD.DatabaseServices.";
+        private const string FingerprintLine = "# fingerprint ";
 
         public static void Write(Database database, string fileName)
         {
             var text = new StringBuilder();
             text.AppendLine("# drawing (CAD host stand-in text format)");
+            if (database.m_fingerprintGuid != null)
+                text.AppendLine(FingerprintLine + database.m_fingerprintGuid);
             foreach (DBObject obj in database.Objects.Where(o => !o.IsErased))
             {
                 var writer = new DrawingFileWriter();
@@ -54,6 +57,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 lineNumber++;
                 string line = rawLine.Trim();
+                if (line.StartsWith(FingerprintLine, StringComparison.Ordinal))
+                    database.m_fingerprintGuid = line.Substring(FingerprintLine.Length).Trim();
                 if (line.Length > 0 && !line.StartsWith("#", StringComparison.Ordinal))
                     readers.Add(new DrawingFileReader(database, Tokenize(line, fileName, lineNumber), fileName, lineNumber));
             }
@@ -102,6 +107,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private static void Attach(Database database, DrawingFileReader reader, DBObject obj)
         {
             ObjectId ownerId = reader.Id("owner", ObjectId.Null);
+            if (ownerId.IsNull && (obj is SymbolTable || obj is DrawOrderTable))
+            {
+                // A table made on first use (dimension styles, viewports, draw order) has no owner: a root.
+                obj.Attach(database, obj.Handle, ObjectId.Null);
+                return;
+            }
             if (ownerId.IsNull)
             {
                 ownerId = obj switch
@@ -113,6 +124,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     TextStyleTableRecord _ => database.TextStyleTableId,
                     LinetypeTableRecord _ => database.LinetypeTableId,
                     DimStyleTableRecord _ => database.DimStyleTableId,
+                    ViewportTableRecord _ => database.ViewportTableId,
                     _ => database.NamedObjectsDictionaryId,
                 };
             }

@@ -7,7 +7,7 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public abstract class Entity : DBObject
+    public abstract partial class Entity : DBObject
     {
         private Color m_color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
         private ObjectId m_layerId;

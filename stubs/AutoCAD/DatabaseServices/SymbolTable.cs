@@ -91,7 +91,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public sealed class DimStyleTable : SymbolTable { }
 
-    public sealed class DimStyleTableRecord : SymbolTableRecord { }
+    public sealed partial class DimStyleTableRecord : SymbolTableRecord { }
 
     public sealed class RegAppTableRecord : SymbolTableRecord { }
 
@@ -100,7 +100,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string AsciiDescription { get; set; }
     }
 
-    public sealed class TextStyleTableRecord : SymbolTableRecord
+    public sealed partial class TextStyleTableRecord : SymbolTableRecord
     {
         private double m_textSize;
         private string m_fileName = "txt";

@@ -28,7 +28,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         SkipFormat = 131072,
     }
 
-    public class CellRange
+    public partial class CellRange
     {
         internal CellRange(Table table, int topRow, int leftColumn, int bottomRow, int rightColumn)
         {
@@ -51,18 +51,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
             new CellRange(table, topRow, leftColumn, bottomRow, rightColumn);
     }
 
-    public sealed class CellContent
+    public sealed partial class CellContent
     {
         public string TextString { get; set; } = string.Empty;
     }
 
     public sealed class Cell : CellRange
     {
-        private readonly List<CellContent> m_contents = new List<CellContent> { new CellContent() };
+        private readonly CellContentsCollection m_contents = new CellContentsCollection { new CellContent() };
 
         internal Cell(Table table, int row, int column) : base(table, row, column, row, column) { }
 
-        public IList<CellContent> Contents => m_contents;
+        public CellContentsCollection Contents => m_contents;
         public string TextString { get => m_contents[0].TextString; set { Table.AssertWriteEnabled(); m_contents[0].TextString = value ?? string.Empty; } }
         public object Value { get => TextString; set => TextString = Convert.ToString(value); }
         public ObjectId DataLink { get; set; }
@@ -74,7 +74,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void UpdateDataLink(UpdateDirection direction, UpdateOption option) => Table.AssertWriteEnabled();
     }
 
-    public sealed class CellCollection
+    public sealed partial class CellCollection
     {
         private readonly Table m_table;
 
@@ -83,7 +83,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Cell this[int row, int column] => m_table.CellAt(row, column);
     }
 
-    public sealed class RowsCollection : IEnumerable
+    public sealed partial class RowsCollection : IEnumerable
     {
         private readonly Func<int> m_count;
 
@@ -108,7 +108,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal CellRange At(int row, int column) => m_ranges.FirstOrDefault(r => r.TopRow <= row && row <= r.BottomRow && r.LeftColumn <= column && column <= r.RightColumn);
     }
 
-    public class Table : BlockReference
+    public partial class Table : BlockReference
     {
         private List<List<Cell>> m_cells = new List<List<Cell>>();
         internal MergedCells Merges { get; private set; } = new MergedCells();
@@ -119,8 +119,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Table() { }
 
         public CellCollection Cells => new CellCollection(this);
-        public RowsCollection Rows => new RowsCollection(() => m_cells.Count);
-        public RowsCollection Columns => new RowsCollection(() => m_cells.Count == 0 ? 0 : m_cells[0].Count);
+        public RowsCollection Rows => new RowsCollection(this);
+        public ColumnsCollection Columns => new ColumnsCollection(this);
         public ObjectId TableStyle { get => m_tableStyle; set { AssertWriteEnabled(); m_tableStyle = value; } }
         public bool HasSubSelection => SubSelection != null;
         public CellRange SubSelection { get; set; }
@@ -172,6 +172,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 writer.Add("cell", cell.TextString);
             foreach (CellRange range in Merges.Ranges)
                 writer.Add("merge", $"{range.TopRow},{range.LeftColumn},{range.BottomRow},{range.RightColumn}");
+            WriteSizes(writer);
         }
 
         internal override void ReadFields(DrawingFileReader reader)
@@ -185,17 +186,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Merges = new MergedCells();
             foreach (int[] merge in reader.Strings("merge").Select(m => m.Split(',').Select(int.Parse).ToArray()))
                 Merges.Merge(new CellRange(this, merge[0], merge[1], merge[2], merge[3]));
+            ReadSizes(reader);
         }
     }
 
-    public class TableStyle : DBObject
+    public partial class TableStyle : DBObject
     {
         public bool IsTitleSuppressed { get; set; }
         public bool IsHeaderSuppressed { get; set; }
         public double VerticalCellMargin { get; set; } = 0.06;
         public double HorizontalCellMargin { get; set; } = 0.06;
         public string Name { get; set; } = "Standard";
-        public StringCollection CellStyles { get; } = new StringCollection { "_DATA", "_HEADER", "_TITLE" };
+        public ArrayList CellStyles { get; } = new ArrayList { "_DATA", "_HEADER", "_TITLE" };
 
         public double TextHeight(RowType rowType) => rowType == RowType.TitleRow ? 0.25 : 0.18;
 

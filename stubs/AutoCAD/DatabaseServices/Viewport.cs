@@ -2,7 +2,7 @@
 // layout (1 is the paper space viewport itself) and whether its view is locked.
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public class Viewport : Entity
+    public partial class Viewport : Entity
     {
         public int Number { get; set; } = 1;
 

@@ -8,7 +8,7 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.EditorInput
 {
-    public sealed class Editor
+    public sealed partial class Editor
     {
         private ObjectId[] m_impliedSelection = new ObjectId[0];
 
@@ -259,7 +259,11 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptSelectionResult SelectImplied() =>
             m_impliedSelection.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(m_impliedSelection));
 
-        public void SetImpliedSelection(ObjectId[] selectedObjects) => m_impliedSelection = selectedObjects ?? new ObjectId[0];
+        public void SetImpliedSelection(ObjectId[] selectedObjects)
+        {
+            m_impliedSelection = selectedObjects ?? new ObjectId[0];
+            OnImpliedSelectionSet(m_impliedSelection);
+        }
 
         public void SetImpliedSelection(SelectionSet selectionSet) => SetImpliedSelection(selectionSet?.GetObjectIds());
 

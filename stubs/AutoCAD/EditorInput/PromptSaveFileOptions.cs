@@ -12,6 +12,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool AllowUrls { get; set; }
         public string Filter { get; set; }
         public int FilterIndex { get; set; }
+        public bool DisplaySaveOptionsMenuItem { get; set; }
     }
 
     public sealed class PromptFileNameResult : PromptResult

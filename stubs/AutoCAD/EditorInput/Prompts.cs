@@ -152,6 +152,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool SingleOnly { get; set; }
         public bool AllowDuplicates { get; set; }
         public bool RejectObjectsOnLockedLayers { get; set; }
+        public bool AllowSubSelections { get; set; }
         public KeywordCollection Keywords { get; } = new KeywordCollection();
     }
 
@@ -210,7 +211,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public SelectionSet Value { get; }
     }
 
-    public class SelectedObject
+    public partial class SelectedObject
     {
         internal SelectedObject(ObjectId id) { ObjectId = id; }
         public ObjectId ObjectId { get; }

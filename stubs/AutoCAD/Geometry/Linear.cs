@@ -121,6 +121,19 @@ namespace Autodesk.AutoCAD.Geometry
         private bool InRange(double t) => (!HasStart || t >= -1e-9) && (!HasEnd || t <= 1 + 1e-9);
 
         /// <summary>The point where the two meet, if they do; none when parallel or apart.</summary>
+        public Point2d[] IntersectWith(LinearEntity2d other, Tolerance tolerance) => IntersectWith(other);
+
+        public double GetDistanceTo(Point2d point)
+        {
+            double t = GetParameterOf(point);
+            t = HasStart && t < 0 ? 0 : HasEnd && t > 1 ? 1 : t;
+            return point.GetDistanceTo(EvaluatePoint(t));
+        }
+
+        public bool IsOn(Point2d point) => IsOn(point, Tolerance.Global);
+
+        public bool IsOn(Point2d point, Tolerance tolerance) => GetDistanceTo(point) <= tolerance.EqualPoint;
+
         public Point2d[] IntersectWith(LinearEntity2d other)
         {
             double d = Direction.X * other.Direction.Y - Direction.Y * other.Direction.X;
@@ -156,5 +169,7 @@ namespace Autodesk.AutoCAD.Geometry
     public class Ray2d : LinearEntity2d
     {
         public Ray2d(Point2d start, Vector2d direction) : base(start, direction) { }
+
+        public Ray2d(Point2d start, Point2d through) : base(start, start.GetVectorTo(through)) { }
     }
 }

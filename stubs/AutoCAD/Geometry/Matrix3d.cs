@@ -63,6 +63,8 @@ namespace Autodesk.AutoCAD.Geometry
         }
 
         public static Matrix3d WorldToPlane(Vector3d normal) => PlaneToWorld(normal).Inverse();
+        public static Matrix3d WorldToPlane(Plane plane) => PlaneToWorld(plane).Inverse();
+        public static Matrix3d PlaneToWorld(Plane plane) => Displacement(plane.PointOnPlane.GetAsVector()) * PlaneToWorld(plane.Normal);
 
         /// <summary>Maps the world XY plane onto the plane through the origin with this normal (arbitrary axis rule).</summary>
         public static Matrix3d PlaneToWorld(Vector3d normal)

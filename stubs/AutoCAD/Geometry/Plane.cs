@@ -11,6 +11,9 @@ namespace Autodesk.AutoCAD.Geometry
             Normal = normal.GetNormal();
         }
 
+        /// <summary>The plane through three points, its normal by the right-hand rule.</summary>
+        public Plane(Point3d point1, Point3d point2, Point3d point3) : this(point1, (point2 - point1).CrossProduct(point3 - point1)) { }
+
         public Point3d PointOnPlane { get; }
         public Vector3d Normal { get; }
 

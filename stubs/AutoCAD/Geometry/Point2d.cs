@@ -4,6 +4,8 @@ namespace Autodesk.AutoCAD.Geometry
     public struct Point2d : IEquatable<Point2d>
     {
         public Point2d(double x, double y) { X = x; Y = y; }
+        public Point2d(double[] xy) { X = xy[0]; Y = xy[1]; }
+        public double[] ToArray() => new[] { X, Y };
 
         public double X { get; }
         public double Y { get; }
@@ -13,6 +15,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double GetDistanceTo(Point2d p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y));
         public Vector2d GetVectorTo(Point2d p) => new Vector2d(p.X - X, p.Y - Y);
         public bool IsEqualTo(Point2d p) => GetDistanceTo(p) <= Tolerance.Global.EqualPoint;
+        public bool IsEqualTo(Point2d p, Tolerance tolerance) => GetDistanceTo(p) <= tolerance.EqualPoint;
 
         public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
         public static Point2d operator -(Point2d p, Vector2d v) => new Point2d(p.X - v.X, p.Y - v.Y);
@@ -38,6 +41,7 @@ namespace Autodesk.AutoCAD.Geometry
 
         public double DotProduct(Vector2d v) => X * v.X + Y * v.Y;
         public bool IsZeroLength() => Length <= Tolerance.Global.EqualVector;
+        public Vector2d GetPerpendicularVector() => new Vector2d(-Y, X);
         public Vector2d GetNormal() => IsZeroLength() ? this : new Vector2d(X / Length, Y / Length);
         public double GetAngleTo(Vector2d v) => Math.Acos(Math.Max(-1, Math.Min(1, GetNormal().DotProduct(v.GetNormal()))));
         public bool IsParallelTo(Vector2d v) => Math.Abs(X * v.Y - Y * v.X) <= Tolerance.Global.EqualVector * Length * v.Length;

@@ -6,7 +6,7 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.Internal
 {
-    public static class Utils
+    public static partial class Utils
     {
         public static Point2d GetTextExtents(ObjectId textStyleId, string text, double height)
         {

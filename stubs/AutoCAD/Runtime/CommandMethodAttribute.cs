@@ -38,6 +38,12 @@ namespace Autodesk.AutoCAD.Runtime
         public CommandMethodAttribute(string globalName, CommandFlags flags) : this(null, globalName, null, flags, null) { }
         public CommandMethodAttribute(string groupName, string globalName, CommandFlags flags) : this(groupName, globalName, null, flags, null) { }
         public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags) : this(groupName, globalName, localizedNameId, flags, null) { }
+        public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags, Type contextMenuExtensionType, string helpFileName, string helpTopic)
+            : this(groupName, globalName, localizedNameId, flags, helpTopic)
+        {
+            ContextMenuExtensionType = contextMenuExtensionType;
+            HelpFileName = helpFileName;
+        }
         public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags, string helpTopic)
         {
             GroupName = groupName;

@@ -26,6 +26,11 @@ namespace Autodesk.AutoCAD.Runtime
         FileNotFound = 1000,
         InvalidExtents = 158,
         UserBreak = 161,
+        IllegalEntityType = 47,
+        IsLocked = 74,
+        OnLockedLayer = 84,
+        EntityErased = 92,
+        DegenerateSolid = 324,
         NotFromThisDocument = 9999,
     }
 

@@ -13,6 +13,7 @@ namespace Autodesk.AutoCAD.Windows
             DefaultIsFolder = 8,
             ForceDefaultFolder = 16,
             NoOpenDir = 64,
+            AllowFoldersOnly = 128,
             NoPluginsInitDlg = 256,
             AllowMultiple = 4096,
         }
@@ -29,7 +30,7 @@ namespace Autodesk.AutoCAD.Windows
 
         public string Filename => m_dialog.FileName;
         public string[] GetFilenames() => m_dialog.FileNames;
-        public DialogResult ShowDialog() => m_dialog.ShowDialog();
+        public DialogResult ShowDialog() => FileDialogPrompt.Show(m_dialog);
     }
 
     public class SaveFileDialog
@@ -58,6 +59,26 @@ namespace Autodesk.AutoCAD.Windows
         }
 
         public string Filename => m_dialog.FileName;
-        public DialogResult ShowDialog() => m_dialog.ShowDialog();
+        public DialogResult ShowDialog() => FileDialogPrompt.Show(m_dialog);
+    }
+
+    /// <summary>
+    /// As the host does while FILEDIA is 0 (the stand-in's default): the dialog becomes a command-line prompt, its
+    /// title written and the file name read from the host console (end of input or an empty line cancels).
+    /// </summary>
+    internal static class FileDialogPrompt
+    {
+        public static DialogResult Show(FileDialog dialog)
+        {
+            if (Convert.ToInt16(ApplicationServices.Core.Application.GetSystemVariable("FILEDIA")) != 0)
+                return dialog.ShowDialog();
+            ApplicationServices.HostConsole.Out.Write("\n" + dialog.Title + ": ");
+            string answer = ApplicationServices.HostConsole.In.ReadLine();
+            ApplicationServices.HostConsole.Out.WriteLine(answer);
+            if (string.IsNullOrWhiteSpace(answer))
+                return DialogResult.Cancel;
+            dialog.FileName = answer.Trim();
+            return DialogResult.OK;
+        }
     }
 }

@@ -8,7 +8,7 @@ using System.Xml.Linq;
 
 namespace Autodesk.Windows
 {
-    public class TaskDialog
+    public partial class TaskDialog
     {
         public string WindowTitle { get; set; } = string.Empty;
         public string MainInstruction { get; set; } = string.Empty;
@@ -39,8 +39,14 @@ namespace Autodesk.Windows
                     text = text.Replace("%" + pair.Key + "%", pair.Value);
                 return text;
             }
-            return new TaskDialog { WindowTitle = Fill("WindowTitle"), MainInstruction = Fill("MainInstruction"), ContentText = Fill("ContentText") };
+            var dialog = new TaskDialog { WindowTitle = Fill("WindowTitle"), MainInstruction = Fill("MainInstruction"), ContentText = Fill("ContentText") };
+            // The dialog's own buttons (<TaskDialog.Buttons><TaskDialogButton ButtonId=".." ButtonText=".."/>).
+            foreach (XElement button in source.Descendants().Where(e => e.Name.LocalName == "TaskDialogButton"))
+                dialog.Buttons.Add(new TaskDialogButton { ButtonId = (int)button.Attribute("ButtonId"), ButtonText = (string)button.Attribute("ButtonText") ?? string.Empty });
+            return dialog;
         }
+
+        public static TaskDialog CreateFromFile(Uri uri, string key) => CreateFromFile(uri, key, null);
 
         public DialogResult Show(IWin32Window owner) => ShowDialog(owner, TaskDialogCommonButtons.Ok);
 
@@ -54,8 +60,15 @@ namespace Autodesk.Windows
             using (var form = new Form { Text = WindowTitle, FormBorderStyle = FormBorderStyle.FixedDialog, AutoSize = true, StartPosition = FormStartPosition.CenterScreen })
             {
                 var panel = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
+                // A custom id is no DialogResult a form accepts: the button closes the form and its id is returned.
+                DialogResult? pressed = null;
                 foreach (TaskDialogButton custom in Buttons)
-                    panel.Controls.Add(new Button { Text = custom.ButtonText, DialogResult = (DialogResult)custom.ButtonId, AutoSize = true });
+                {
+                    var button = new Button { Text = custom.ButtonText, AutoSize = true };
+                    int id = custom.ButtonId;
+                    button.Click += (sender, e) => { pressed = (DialogResult)id; form.Close(); };
+                    panel.Controls.Add(button);
+                }
                 foreach (var pair in new[] { (TaskDialogCommonButtons.Cancel, DialogResult.Cancel), (TaskDialogCommonButtons.No, DialogResult.No),
                     (TaskDialogCommonButtons.Yes, DialogResult.Yes), (TaskDialogCommonButtons.Ok, DialogResult.OK) })
                     if ((buttons & pair.Item1) != 0 || (buttons == TaskDialogCommonButtons.None && pair.Item2 == DialogResult.OK))
@@ -63,7 +76,8 @@ namespace Autodesk.Windows
                 form.Controls.Add(new Label { Text = MainInstruction + (string.IsNullOrEmpty(ContentText) ? string.Empty : "\n" + ContentText), Dock = DockStyle.Fill, AutoSize = true, MaximumSize = new System.Drawing.Size(480, 0) });
                 form.Controls.Add(panel);
                 form.CancelButton = panel.Controls.Cast<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.Cancel);
-                return form.ShowDialog(owner);
+                DialogResult result = form.ShowDialog(owner);
+                return pressed ?? result;
             }
         }
     }

@@ -13,6 +13,10 @@ namespace Autodesk.Windows
 
     public class TaskDialogButton
     {
+        public TaskDialogButton() { }
+
+        public TaskDialogButton(int id, string text) { ButtonId = id; ButtonText = text; }
+
         public int ButtonId { get; set; }
         public string ButtonText { get; set; } = string.Empty;
     }

@@ -273,7 +273,7 @@ namespace PnPDataGrid.ImportUI
                         }
 
                         // conflicts is passed by reference and is not inspected afterwards.
-                        docService.CheckOut(drawing, string.Empty, false, null, ref conflicts);
+                        docService.CheckOut(drawing, string.Empty, false, null, out conflicts);
                         // Keyed by Guid. checkedoutList is later looked up with the drawing key to
                         // decide on check-in.
                         checkedoutList.Add(drawing.Guid);
@@ -437,7 +437,7 @@ namespace PnPDataGrid.ImportUI
                                 {
                                     // A failed check-in is logged but does not cancel the import.
                                     // The drawing stays saved and checked out.
-                                    docService.CheckIn(drawing, string.Empty, false, null, fileToAssociations, ref checkinConflicts);
+                                    docService.CheckIn(drawing, string.Empty, false, null, fileToAssociations, out checkinConflicts);
                                 }
                                 catch (Exception ex)
                                 {

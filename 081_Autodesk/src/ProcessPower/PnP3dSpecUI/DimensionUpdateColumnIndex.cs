@@ -11,6 +11,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
 		ePartLongDesc,
 		eShowParts,
 		eSpecName,
-		eLast
+		eLast,
+		MaxNum_DimensionUpdateColumn = eLast
 	}
 }

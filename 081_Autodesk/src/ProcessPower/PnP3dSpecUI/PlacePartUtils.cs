@@ -19,6 +19,7 @@ using Autodesk.ProcessPower.P3dProjectParts;
 using Autodesk.ProcessPower.PartsRepository;
 using Autodesk.ProcessPower.PartsRepository.Specification;
 using PNPPartsRepository = Autodesk.ProcessPower.PartsRepository;
+using Exception = System.Exception;
 
 #endregion
 

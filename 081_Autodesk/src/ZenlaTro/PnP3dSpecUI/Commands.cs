@@ -8,25 +8,21 @@ using Autodesk.AutoCAD.Windows;
 using Autodesk.AutoCAD.Publishing;
 using System;
 using System.Windows.Forms;
-using Autodesk.ZenlaTro.PnPUtilMgd;
-using Autodesk.ZenlaTro.PnIDSpecUI;
-using Autodesk.ZenlaTro.PlantInstance;
-using Autodesk.ZenlaTro.P3dUIUtils;
-using Autodesk.ZenlaTro.P3dUI;
-using Autodesk.ZenlaTro.PnPCommonUiUtils;
-using Autodesk.ZenlaTro.PnP3dMain;
-using Autodesk.ZenlaTro.PartsRepository;
+using Autodesk.ProcessPower.PnPUtilMgd;
+using Autodesk.ProcessPower.PnIDSpecUI;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.P3dUI;
+using Autodesk.ProcessPower.PnPCommonUiUtils;
+using Autodesk.ProcessPower.PartsRepository;
 using System.ComponentModel;
 using System.Windows.Interop;
 using System.Linq;
 using System.Text;
-using Autodesk.ZenlaTro.PnP3dCustomControlLibrary;
-using Autodesk.ZenlaTro.P3dUIInterface;
-using Autodesk.ZenlaTro.PlantExtension.Plant3D;
+using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using CadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecUI
+namespace Autodesk.ProcessPower.PnP3dSpecUI
 {
     /// <summary>
     /// Entry points for the spec UI commands; every CommandMethod here is registered under the
@@ -235,11 +231,11 @@ namespace Autodesk.ZenlaTro.PnP3dSpecUI
 
             // Changes are allowed only when the local content folder key is read-write; otherwise
             // only the no-access message is printed.
-            if (Autodesk.ZenlaTro.PnP3dContentMgd.PnP3dContentConfig.isLocalPlantContentFolderKeyRW())
+            if (Autodesk.ProcessPower.PnP3dContentMgd.PnP3dContentConfig.isLocalPlantContentFolderKeyRW())
             {
-                string sOriginalText = Autodesk.ZenlaTro.PnP3dContentMgd.PnP3dContentConfig.getContentRootPath();
+                string sOriginalText = Autodesk.ProcessPower.PnP3dContentMgd.PnP3dContentConfig.getContentRootPath();
 
-                PromptStringOptions pso = new PromptStringOptions(string.Format(LocalResources.IDS_MODIFYSHAREDCONTENTFOLDER_CMD_PROMPT, Autodesk.ZenlaTro.PnP3dContentMgd.PnP3dContentConfig.getRootPathSysVarName()));
+                PromptStringOptions pso = new PromptStringOptions(string.Format(LocalResources.IDS_MODIFYSHAREDCONTENTFOLDER_CMD_PROMPT, Autodesk.ProcessPower.PnP3dContentMgd.PnP3dContentConfig.getRootPathSysVarName()));
                 pso.AllowSpaces = true;
                 // The current root path is offered as the default. AllowSpaces keeps paths
                 // containing spaces in one answer.
@@ -262,8 +258,8 @@ namespace Autodesk.ZenlaTro.PnP3dSpecUI
                         bRelocateContentFile = true;
 
                     // The old path is passed first and the new one second.
-                    Autodesk.ZenlaTro.PnP3dContentMgd.PnP3dContentConfig.updSharedContentFolder(sOriginalText, pr.StringResult, bRelocateContentFile);
-                    Variable myContentVariable = SystemObjects.Variables[Autodesk.ZenlaTro.PnP3dContentMgd.PnP3dContentConfig.getRootPathSysVarName()];					
+                    Autodesk.ProcessPower.PnP3dContentMgd.PnP3dContentConfig.updSharedContentFolder(sOriginalText, pr.StringResult, bRelocateContentFile);
+                    Variable myContentVariable = SystemObjects.Variables[Autodesk.ProcessPower.PnP3dContentMgd.PnP3dContentConfig.getRootPathSysVarName()];					
                     myContentVariable.Reset(); 
                 }
             }
@@ -289,14 +285,14 @@ namespace Autodesk.ZenlaTro.PnP3dSpecUI
                 String sOriginalContentText = null;
 
                 ModifySharedContentFolder modifyFolderDlg = new ModifySharedContentFolder(null, sOriginalPartsText, sOriginalContentText);
-                if (Autodesk.ZenlaTro.PnP3dContentMgd.PnP3dContentConfig.isLocalPlantContentFolderKeyRW())
+                if (Autodesk.ProcessPower.PnP3dContentMgd.PnP3dContentConfig.isLocalPlantContentFolderKeyRW())
                 {
                     WindowInteropHelper helper = new WindowInteropHelper(modifyFolderDlg);
                     helper.Owner = Application.MainWindow.Handle;
                     modifyFolderDlg.ShowDialog();
                     if (modifyFolderDlg.DialogResult.Value)
                     {
-                        Variable myContentPathVariable = SystemObjects.Variables[Autodesk.ZenlaTro.PnP3dContentMgd.PnP3dContentConfig.getRootPathSysVarName()];
+                        Variable myContentPathVariable = SystemObjects.Variables[Autodesk.ProcessPower.PnP3dContentMgd.PnP3dContentConfig.getRootPathSysVarName()];
                         // The variable lookup may yield null here, so Reset is guarded.
                         if (myContentPathVariable != null)
                         {

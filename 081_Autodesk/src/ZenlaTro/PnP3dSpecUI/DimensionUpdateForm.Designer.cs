@@ -5,19 +5,11 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using Autodesk.ZenlaTro.PlantGraphicData.P3DDimensionalSpecification;
-using Autodesk.ZenlaTro.PlantLoader;
-using Autodesk.ZenlaTro.PlantLoader.Plant3D;
-using Autodesk.ZenlaTro.PnPPathUtilMgd;
-using Autodesk.ZenlaTro.Specification.Plant3D;
-using Autodesk.ZenlaTro.Specification.PlantSpecification;
-using Autodesk.ZenlaTro.P3dUIUtils;
-using Autodesk.ZenlaTro.PlantInstance;
-using Autodesk.ZenlaTro.ProjectManager;
-using Autodesk.ZenlaTro.PartsRepository;
-using Autodesk.ZenlaTro.Specification;
-using Autodesk.ZenlaTro.PnIDSpecUI;
-using Autodesk.ZenlaTro.P3dUI;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.PnIDSpecUI;
+using Autodesk.ProcessPower.P3dUI;
 using System.Collections.Generic;
 
 using Autodesk.AutoCAD.EditorInput;
@@ -26,15 +18,13 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.Geometry;
-using Autodesk.ZenlaTro.P3dUIInterface;
-using Autodesk.ZenlaTro.PnPCommonUiUtils;
-using Autodesk.ZenlaTro.PnPUtilMgd;
-using Autodesk.ZenlaTro.DataLinks;
-using Autodesk.ZenlaTro.PnPDataLinks;
-using Autodesk.ZenlaTro.PnPDataObjects;
+using Autodesk.ProcessPower.PnPCommonUiUtils;
+using Autodesk.ProcessPower.PnPUtilMgd;
+using Autodesk.ProcessPower.DataLinks;
+using Autodesk.ProcessPower.PnPDataObjects;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecUI
+namespace Autodesk.ProcessPower.PnP3dSpecUI
 {
     public class DimensionUpdateForm : System.Windows.Forms.UserControl
     {

@@ -1,6 +1,6 @@
 using System.Collections;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecUI
+namespace Autodesk.ProcessPower.PnP3dSpecUI
 {
     /// <summary>
     /// One row of the dimension update grid. New rows have updates enabled, are unselected, and

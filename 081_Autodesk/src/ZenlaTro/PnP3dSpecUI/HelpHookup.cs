@@ -1,4 +1,4 @@
-namespace Autodesk.ZenlaTro.PnP3dSpecUI
+namespace Autodesk.ProcessPower.PnP3dSpecUI
 {
     /// <summary>
     /// Topic ids handed unchanged to InvokeHelpTopic. The dimension update form passes
@@ -15,7 +15,7 @@ namespace Autodesk.ZenlaTro.PnP3dSpecUI
         public const string PNP3D_TOPIC_ID_DYNAMIC_TP_CMD = "PlantDynamicToolPalette";
         public static void InvokeHelp(string topicID)
         {
-            Autodesk.ZenlaTro.HelpHookup.InvokeHelpTopic(topicID);
+            Autodesk.ProcessPower.HelpHookup.InvokeHelpTopic(topicID);
         }
     }
 }

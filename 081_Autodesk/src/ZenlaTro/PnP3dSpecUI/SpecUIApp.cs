@@ -13,29 +13,20 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Windows;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.ZenlaTro.PlantInstance;
-using Autodesk.ZenlaTro.P3dUI;
-using Autodesk.ZenlaTro.PnIDSpecUI;
-using Autodesk.ZenlaTro.DataLinks;
-using Autodesk.ZenlaTro.PnPDataLinks;
-using Autodesk.ZenlaTro.PnPProjectManager;
-using Autodesk.ZenlaTro.P3dUIInterface;
-using Autodesk.ZenlaTro.PnPCommonUiUtils;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.P3dUI;
+using Autodesk.ProcessPower.PnIDSpecUI;
+using Autodesk.ProcessPower.DataLinks;
+using Autodesk.ProcessPower.PnPCommonUiUtils;
 using System.Windows.Forms;
-using Autodesk.ZenlaTro.PnPUtilMgd;
-using Autodesk.ZenlaTro.PnPPathUtilMgd;
-using Autodesk.ZenlaTro.P3dUIUtils;
-using Autodesk.ZenlaTro.PnP3dMain;
-using Autodesk.ZenlaTro.Specification;
-using Autodesk.ZenlaTro.P3dProjectParts;
-using Autodesk.ZenlaTro.PartsRepository;
-using Autodesk.ZenlaTro.ProjectManager;
+using Autodesk.ProcessPower.PnPUtilMgd;
+using Autodesk.ProcessPower.P3dProjectParts;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.ProjectManager;
 using System.Xml.XPath;
-using Autodesk.ZenlaTro.PlantGeneralPartsUtils;
-using Autodesk.ZenlaTro.PnP3dDirectConfig;
 using CadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecUI
+namespace Autodesk.ProcessPower.PnP3dSpecUI
 {
     // This class is instantiated by AutoCAD once the app is loaded
     public class SpecUIApp : IExtensionApplication

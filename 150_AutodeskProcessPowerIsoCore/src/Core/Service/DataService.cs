@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
     /// <summary>
     /// Data shared by the readers of one PCF.
     /// </summary>
-    public static class DataService
+    public partial class DataService
     {
         /// <summary>
         /// Stub-in branches tapped onto a run: the branch component's id and the tap point on the

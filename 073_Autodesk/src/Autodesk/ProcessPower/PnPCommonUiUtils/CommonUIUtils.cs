@@ -25,6 +25,12 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
         /// Gets the name of the current palette group.
         /// </summary>
         /// <returns></returns>
+        /// <summary>Makes the named tool palette group the active one.</summary>
+        public static bool setActivePaletteGroup(string group)
+        {
+            return Module1.AcPpSetActivePaletteGroup(group);
+        }
+
         public static unsafe string getActivePaletteGroup()
         {
             // The native call yields a pointer to a null-terminated UTF-16 string. new String

@@ -1,0 +1,96 @@
+using System.Net;
+using System.Text;
+using Autodesk.ProcessPower.Iso.CommonGRPC.model;
+using Autodesk.ProcessPower.Iso.CommonGRPC.Services;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+
+namespace Autodesk.ProcessPower.Iso.CommonGRPC
+{
+    /// <summary>
+    /// Starts the iso job service: the queue, its worker and the endpoint clients post jobs to
+    /// (setting IsoService:Url, appsettings.json).
+    /// </summary>
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            Host.CreateDefaultBuilder(args)
+                .UseContentRoot(AppContext.BaseDirectory)
+                .ConfigureServices(services =>
+                {
+                    services.AddSingleton<IJobQueue, JobQueue>();
+                    services.AddSingleton<IIsoServiceSubcriberFactory, IsoServiceSubcriberFactory>();
+                    services.AddHostedService<ProcessJobHostedService>();
+                    services.AddHostedService<JobEndpoint>();
+                })
+                .Build()
+                .Run();
+        }
+    }
+
+    /// <summary>
+    /// POST a job (JSON) to the service's URL: it is queued through a subscriber and the reply is
+    /// the completed job (JSON) that the subscriber's JobComplete carries.
+    /// </summary>
+    public class JobEndpoint : BackgroundService
+    {
+        private readonly IIsoServiceSubcriberFactory _factory;
+        private readonly string _url;
+
+        public JobEndpoint(IIsoServiceSubcriberFactory factory, IConfiguration configuration)
+        {
+            _factory = factory;
+            _url = configuration["IsoService:Url"];
+        }
+
+        protected override async Task ExecuteAsync(CancellationToken stoppingToken)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add(_url);
+            listener.Start();
+            Console.WriteLine("Iso job service listening on " + _url);
+            using (stoppingToken.Register(listener.Stop))
+            {
+                while (!stoppingToken.IsCancellationRequested)
+                {
+                    HttpListenerContext context;
+                    try { context = await listener.GetContextAsync(); }
+                    catch (Exception) when (stoppingToken.IsCancellationRequested) { break; }
+                    _ = Task.Run(() => Handle(context));
+                }
+            }
+        }
+
+        private async Task Handle(HttpListenerContext context)
+        {
+            string body;
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+            {
+                body = await reader.ReadToEndAsync();
+            }
+
+            var subscriber = (IsoServiceSubcriber)_factory.GetSubsciber();
+            var completed = new TaskCompletionSource<string>();
+            subscriber.JobComplete += (s, e) => completed.TrySetResult(e.Job);
+            try
+            {
+                await subscriber.EnqueueJob(body);
+                await Reply(context, 200, await completed.Task);
+            }
+            catch (Exception ex)
+            {
+                await Reply(context, 400, ex.Message);
+            }
+        }
+
+        private static async Task Reply(HttpListenerContext context, int status, string text)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            context.Response.StatusCode = status;
+            await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Autodesk.ProcessPower.ProjectManager
+{
+  public partial class Project
+  {
+    /// <summary>The part's drawing whose row in the drawings table has the id, or null.</summary>
+    public PnPProjectItem FindProjectItem(int rowId)
+    {
+      return GetPnPDrawingFiles().FirstOrDefault(dwg => dwg.Id == rowId);
+    }
+  }
+}

@@ -1,0 +1,16 @@
+using System.Resources;
+using Autodesk.ProcessPower.ValidationRules;
+
+namespace Autodesk.ProcessPower.Interop
+{
+    public partial class RuleUtils
+    {
+        private static readonly ResourceManager s_resources = new ResourceManager("Autodesk.ProcessPower.Interop.InteropResources", typeof(RuleUtils).Assembly);
+
+        /// <summary>The rules' resource string of that index.</summary>
+        public static string ResourceString(ResourcesIndex index)
+        {
+            return s_resources.GetString(index.ToString());
+        }
+    }
+}

@@ -1,0 +1,132 @@
+using System;
+using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.ProcessPower.Iso.Core;
+using Autodesk.ProcessPower.Iso.Data;
+using Autodesk.ProcessPower.Iso.Factory;
+using Xunit;
+using IsoDimension = Autodesk.ProcessPower.Iso.Data.Dimension;
+
+namespace IsoFactory.Tests
+{
+    /// <summary>
+    /// 096's entity factory as the iso writers use it: components in, drawing entities in the output drawing.
+    /// </summary>
+    public class IsoFactoryTests : IDisposable
+    {
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "IsoFactoryTests-" + Guid.NewGuid().ToString("N"));
+
+        public IsoFactoryTests() => Directory.CreateDirectory(m_folder);
+
+        public void Dispose() => Directory.Delete(m_folder, true);
+
+        /// <summary>A drawing template whose symbol library holds a VALVE block.</summary>
+        private string WriteTemplate()
+        {
+            var template = new Database(true, true);
+            using (Transaction tr = template.TransactionManager.StartTransaction())
+            {
+                var blocks = (BlockTable)tr.GetObject(template.BlockTableId, OpenMode.ForWrite);
+                var valve = new BlockTableRecord { Name = "VALVE" };
+                blocks.Add(valve);
+                tr.AddNewlyCreatedDBObject(valve, true);
+                var line = new Line(new Point3d(-1, -0.5, 0), new Point3d(1, 0.5, 0));
+                valve.AppendEntity(line);
+                tr.AddNewlyCreatedDBObject(line, true);
+                tr.Commit();
+            }
+            string path = Path.Combine(m_folder, "template.dwg");
+            template.SaveAs(path, DwgVersion.Current);
+            return path;
+        }
+
+        private static (IsoEntityFactory factory, Database db) NewFactory(bool flatten, string template)
+        {
+            var controller = new Controller();
+            controller.Init();
+            controller.Config.Settings.Files.DrawingTemplate = template;
+            var factory = new IsoEntityFactory(controller, flatten);
+            factory.Init();
+            var db = new Database(true, true);
+            factory.Database = db;
+            return (factory, db);
+        }
+
+        private static void Append(Database db, System.Collections.Generic.IEnumerable<DrawingEntity> entities)
+        {
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var model = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
+                foreach (DrawingEntity entity in entities)
+                {
+                    entity.ObjectId = model.AppendEntity(entity.Entity);
+                    tr.AddNewlyCreatedDBObject(entity.Entity, true);
+                }
+                tr.Commit();
+            }
+        }
+
+        [Fact]
+        public void PipeDimensionAndFittingBecomeEntitiesOfTheDrawingFile()
+        {
+            var (factory, db) = NewFactory(false, WriteTemplate());
+            var pipe = new Pipe { Start = new IsoPoint3d(new Point3d(0, 0, 0)), End = new IsoPoint3d(new Point3d(1000, 0, 0)) };
+            var plane = new RibbonPlane(pipe.Start, pipe.End, Vector3d.XAxis, Vector3d.YAxis);
+            var dimension = new IsoDimension(new Point3d(0, 0, 0), new Point3d(1000, 0, 0), plane, 1000, "1000", "Standard");
+            var valve = new Fitting { SymbolName = "VALVE", Start = new IsoPoint3d(new Point3d(1000, 0, 0)), End = new IsoPoint3d(new Point3d(1200, 0, 0)), CenterPoint = new Point3d(1100, 0, 0) };
+            foreach (Component component in new Component[] { pipe, dimension, valve })
+            {
+                var entities = factory.AsEntities(component).ToList();
+                Append(db, entities);
+                factory.ApplyEntitySettings(component, entities);
+            }
+            string path = Path.Combine(m_folder, "iso.dwg");
+            db.SaveAs(path, DwgVersion.Current);
+
+            var read = new Database(false, true);
+            read.ReadDwgFile(path, FileOpenMode.OpenForReadAndAllShare, true, null);
+            using (Transaction tr = read.TransactionManager.StartTransaction())
+            {
+                var model = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(read.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead);
+                var entities = model.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).ToList();
+                Assert.Equal(1000, entities.OfType<Polyline>().Single().Length, 6);
+                Assert.Equal("1000", entities.OfType<RotatedDimension>().Single().FormatMeasurement());
+                var symbol = entities.OfType<BlockReference>().Single();
+                Assert.Equal("VALVE", symbol.Name);
+            }
+        }
+
+        [Fact]
+        public void FlattenedDimensionsShowTheModelValuesInTheIsoView()
+        {
+            var (factory, db) = NewFactory(true, null);
+            var start = new IsoPoint3d(new Point3d(0, 0, 0));
+            var end = new IsoPoint3d(new Point3d(1000, 0, 0));
+            var dimension = new IsoDimension(start, end, new RibbonPlane(start, end, Vector3d.XAxis, Vector3d.YAxis), 1000, "1000", "Standard");
+            var angle = new AngDimension(new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(0, 10, 0), new Point3d(5, 5, 0), "Standard");
+
+            var linear = factory.AsEntities(dimension).ToList();
+            Append(db, linear);
+            factory.ApplyEntitySettings(dimension, linear);
+            var drawn = (RotatedDimension)linear.Single().Entity;
+            // The model X axis is foreshortened in the iso view; the text keeps the model length.
+            Assert.True(drawn.Measurement < 1000);
+            Assert.Equal(1000, drawn.Measurement * drawn.Dimlfac, 6);
+
+            // A right angle in the model's XY plane opens to 120 degrees in the iso view.
+            var angular = (Point3AngularDimension)factory.AsEntities(angle).Single().Entity;
+            Assert.Equal(120, angular.Measurement * 180 / Math.PI, 6);
+        }
+
+        [Fact]
+        public void FittingWithoutItsSymbolDrawsNothing()
+        {
+            var (factory, _) = NewFactory(false, WriteTemplate());
+            var gate = new Fitting { SymbolName = "GATE", Start = new IsoPoint3d(new Point3d(0, 0, 0)), End = new IsoPoint3d(new Point3d(200, 0, 0)), CenterPoint = new Point3d(100, 0, 0) };
+
+            Assert.Empty(factory.AsEntities(gate));
+        }
+    }
+}

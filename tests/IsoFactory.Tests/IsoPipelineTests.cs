@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Autodesk.ProcessPower.Iso.Runtime;
+using Xunit;
+
+namespace IsoFactory.Tests
+{
+    /// <summary>
+    /// 089's PlantPCF2XML through the host runner: a PCF read, passed through the generators and
+    /// solvers (097) and written as the iso model's XML.
+    /// </summary>
+    public class IsoPipelineTests : IDisposable
+    {
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "IsoPipelineTests-" + Guid.NewGuid().ToString("N"));
+
+        public IsoPipelineTests() => Directory.CreateDirectory(m_folder);
+
+        public void Dispose() => Directory.Delete(m_folder, true);
+
+        private const string Pcf =
+            "UNITS-BORE MM\nUNITS-CO-ORDS MM\nPIPELINE-REFERENCE L-200\n" +
+            "PIPE\n    END-POINT 0 0 0 100\n    END-POINT 2000 0 0 100\n    ITEM-CODE P100\n" +
+            "ELBOW\n    END-POINT 2000 0 0 100\n    END-POINT 2150 150 0 100\n    CENTRE-POINT 2150 0 0\n    ITEM-CODE E100\n" +
+            "PIPE\n    END-POINT 2150 150 0 100\n    END-POINT 2150 1500 0 100\n    ITEM-CODE P100\n" +
+            "REDUCER-CONCENTRIC\n    END-POINT 2150 1500 0 100\n    END-POINT 2150 1700 0 80\n    ITEM-CODE R100\n" +
+            "PIPE\n    END-POINT 2150 1700 0 80\n    END-POINT 2150 2500 0 80\n    ITEM-CODE P80\n";
+
+        [Fact]
+        public void PlantPCF2XML_WritesEachComponentWithItsDrawnCopy()
+        {
+            string pcf = Path.Combine(m_folder, "line.pcf");
+            File.WriteAllText(pcf, Pcf);
+            string outFolder = Path.Combine(m_folder, "out");
+            Directory.CreateDirectory(outFolder);
+
+            var output = new StringWriter();
+            int exitCode = HostRunner.Program.Run(new[]
+            {
+                Path.Combine(m_folder, "iso.txt"), typeof(PnPIsoTestCommands).Assembly.Location, "PlantPCF2XML",
+            }, new StringReader(pcf + "\n" + outFolder + "\n"), output);
+
+            Assert.Equal(0, exitCode);
+            string xml = Path.Combine(outFolder, "L-200.xml");
+            Assert.True(File.Exists(xml), output.ToString());
+            XNamespace xsi = "http://www.w3.org/2001/XMLSchema-instance";
+            var components = XDocument.Load(xml).Descendants("IsoComponent").ToList();
+            Assert.Equal(5, components.Count);
+            Assert.All(components, c => Assert.NotNull(c.Element("Representation")));
+            Assert.Contains(components, c => (string)c.Element("Model").Attribute(xsi + "type") == "Reducer");
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Linq;
+using Autodesk.ProcessPower.DataLinks;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using Autodesk.ProcessPower.PnIDDwgValidation;
+using Autodesk.ProcessPower.ProjectManager;
+using PnIdProject.Tests;
+using Xunit;
+using PnIdPart = Autodesk.ProcessPower.ProjectManager.PnIdProject;
+
+namespace PnIDDwgValidation.Tests
+{
+    public class ValidationJobTests : IDisposable
+    {
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "pnidval-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            PlantApplication.CloseCurrentProject();
+            Directory.Delete(m_folder, true);
+        }
+
+        /// <summary>
+        /// A plant project with a P&amp;ID part (made from a template by 054's factory) and one drawing, D1.dwg: a pump
+        /// (block reference 2B) and a valve (2C) linked to equipment rows, both tagged P-101, and a plain line (2A)
+        /// no row is linked to. The rules named are on in the part.
+        /// </summary>
+        private string MakeProject(params string[] enabledRules)
+        {
+            new PnIdProjectPartsApplication().Initialize();
+            PnIdPart template = PnIdTemplate.Make(Path.Combine(m_folder, "Template"));
+            string projectFolder = Path.Combine(m_folder, "Plant");
+            PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant", "P&ID plant");
+            Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
+            File.Copy(template.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
+            plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
+            {
+                Name = "Plant P&ID",
+                Description = "P&ID part",
+                ProjectFolder = Path.Combine(projectFolder, "PnId"),
+                DrawingFolder = Path.Combine(projectFolder, "PnId", "Drawings"),
+                Template = template,
+                Owner = plant
+            });
+            template.Close();
+            plant.Close();
+
+            Project part = PlantApplication.OpenProject(Path.Combine(projectFolder, PlantProject.ProjectFileName)).ProjectPart("PnId");
+            string drawing = Path.Combine(projectFolder, "PnId", "Drawings", "D1.dwg");
+            Directory.CreateDirectory(Path.GetDirectoryName(drawing));
+            File.WriteAllText(drawing,
+                "BlockTableRecord handle=100 name=PUMP\n" +
+                "Line handle=2A start=0,0,0 end=10,0,0\n" +
+                "BlockReference handle=2B block=PUMP position=20,0,0\n" +
+                "BlockReference handle=2C block=PUMP position=30,0,0\n");
+            var db = new Autodesk.AutoCAD.DatabaseServices.Database(false, true);
+            db.ReadDwgFile(drawing, FileShare.Read, true, null);
+            DataLinksManager dlm = part.DataLinksManager;
+            dlm.EnlistDrawing(db);
+            int drawingId = dlm.GetDrawingId(db);
+            // The drawing carries the guid the part knows it by.
+            File.WriteAllText(drawing, "# fingerprint " + dlm.GetDrawingGuid(drawingId) + "\n" + File.ReadAllText(drawing));
+
+            PnPDatabase cache = part.CacheDatabase;
+            PnPTable equipment = new PnPTable("Equipment", cache.Tables[PnPDatabase.PnPBase], false);
+            equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
+            cache.Tables.Add(equipment);
+            int pump = AddRow(cache, "Equipment", "Tag", "P-101");
+            int valve = AddRow(cache, "Equipment", "Tag", "P-101");
+            AddRow(cache, "PnPDataLinks", "DwgId", drawingId, "RowId", pump, "DwgHandle", "2B");
+            AddRow(cache, "PnPDataLinks", "DwgId", drawingId, "RowId", valve, "DwgHandle", "2C");
+            cache.AcceptChanges();
+            foreach (string rule in enabledRules)
+                part.SetReportErrorStateString(rule, true);
+            part.Save();
+            return drawing;
+        }
+
+        private static int AddRow(PnPDatabase db, string table, params object[] values)
+        {
+            PnPRow row = db.Tables[table].NewRow();
+            for (int i = 0; i < values.Length; i += 2)
+                row[(string)values[i]] = values[i + 1];
+            db.Tables[table].Rows.Add(row);
+            return row.RowId;
+        }
+
+        [Fact]
+        public void ValidateFindsTheUnclassifiedLineButNotTheLinkedBlocks()
+        {
+            string drawing = MakeProject("line", "block");
+            var output = new StringWriter();
+
+            HostRunner.Program.Run(new[] { drawing, typeof(ValidateCommands).Assembly.Location, "VALIDATE" }, new StringReader(string.Empty), output);
+
+            DrawingError error = Assert.IsAssignableFrom<DrawingError>(Assert.Single(ValidationSingleton.Manager.Errors.Cast<object>()));
+            Assert.IsType<DrawingErrorAcadPrimitive>(error);
+            Assert.Equal("Line", error.DisplayName);
+            Assert.Equal(0x2A, error.ObjectId.DwgHandle);
+            Assert.Equal("line", error.RuleGuid);
+            // The report palette that follows (and its CSV export) themes itself with WPF colours: not under Mono.
+            Assert.Contains("PresentationCore", output.ToString());
+        }
+
+        [Fact]
+        public void ValidateWithoutAnOpenProjectOnlySaysSo()
+        {
+            Directory.CreateDirectory(m_folder);
+            var output = new StringWriter();
+
+            int exit = HostRunner.Program.Run(new[] { Path.Combine(m_folder, "D1.dwg"), typeof(ValidateCommands).Assembly.Location, "VALIDATE" }, new StringReader(string.Empty), output);
+
+            Assert.Equal(0, exit);
+            Assert.Contains("No projects loaded", output.ToString());
+        }
+    }
+}
