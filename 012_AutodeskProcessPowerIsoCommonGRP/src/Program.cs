@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text;
+using Autodesk.ProcessPower.Iso.Common;
 using Autodesk.ProcessPower.Iso.CommonGRPC.model;
 using Autodesk.ProcessPower.Iso.CommonGRPC.Services;
 using Microsoft.Extensions.Configuration;
@@ -10,13 +11,13 @@ namespace Autodesk.ProcessPower.Iso.CommonGRPC
 {
     /// <summary>
     /// Starts the iso job service: the queue, its worker and the endpoint clients post jobs to
-    /// (setting IsoService:Url, appsettings.json).
+    /// (settings IsoService:Url and :TimeOut, appsettings.json).
     /// </summary>
     public static class Program
     {
         public static void Main(string[] args)
         {
-            Host.CreateDefaultBuilder(args)
+            var host = Host.CreateDefaultBuilder(args)
                 .UseContentRoot(AppContext.BaseDirectory)
                 .ConfigureServices(services =>
                 {
@@ -25,8 +26,10 @@ namespace Autodesk.ProcessPower.Iso.CommonGRPC
                     services.AddHostedService<ProcessJobHostedService>();
                     services.AddHostedService<JobEndpoint>();
                 })
-                .Build()
-                .Run();
+                .Build();
+            // The engine waits this long (ms) for each input; nothing else sets it.
+            PnPIsoHost.TimeOut = host.Services.GetRequiredService<IConfiguration>().GetValue("IsoService:TimeOut", 1800000);
+            host.Run();
         }
     }
 

@@ -8,6 +8,7 @@ namespace Autodesk.ProcessPower.Iso.Common
         Success = 0,
         Warnings,
         Failed,
-        Canceled
+        Canceled,
+        Skipped
     }
 }

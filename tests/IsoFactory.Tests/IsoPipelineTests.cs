@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.Iso.Runtime;
 using Xunit;
 
@@ -49,6 +50,42 @@ namespace IsoFactory.Tests
             Assert.Equal(5, components.Count);
             Assert.All(components, c => Assert.NotNull(c.Element("Representation")));
             Assert.Contains(components, c => (string)c.Element("Model").Attribute(xsi + "type") == "Reducer");
+        }
+    
+        [Fact]
+        public void PlantPCF2DWG_DrawsEachPipelineWithDimensionsAndItsBillOfMaterials()
+        {
+            string outFolder = Path.Combine(m_folder, "out");
+            Directory.CreateDirectory(outFolder);
+            string pcf = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TwoLines.pcf");
+
+            var output = new StringWriter();
+            int exitCode = HostRunner.Program.Run(new[]
+            {
+                Path.Combine(m_folder, "iso.txt"), typeof(PnPIsoTestCommands).Assembly.Location, "PlantPCF2DWG",
+            }, new StringReader(pcf + "\n" + outFolder + "\n"), output);
+
+            Assert.Equal(0, exitCode);
+            string dwg = Path.Combine(outFolder, "L-100.dwg");
+            Assert.True(File.Exists(dwg), output.ToString());
+            Assert.True(File.Exists(Path.Combine(outFolder, "L-200.dwg")), output.ToString());
+            var read = new Database(false, true);
+            read.ReadDwgFile(dwg, FileOpenMode.OpenForReadAndAllShare, true, null);
+            using (Transaction tr = read.TransactionManager.StartTransaction())
+            {
+                var model = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(read.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead);
+                var entities = model.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).ToList();
+                // Flange, tee and elbow by their PCF SKEY symbols; the four pipes drawn, one of them split by the tee.
+                Assert.Equal(new[] { "ELBW", "FLWN", "TEBW" }, entities.OfType<BlockReference>().Where(b => !(b is Table)).Select(b => b.Name).OrderBy(n => n));
+                Assert.Equal(3, entities.OfType<Polyline>().Count());
+                // The string dimensions of the legs, one of them the elbow's 150 leg.
+                Assert.Contains("150", entities.OfType<RotatedDimension>().Select(d => d.DimensionText));
+                // The bill of materials: one row per item code, its description from MATERIALS and its count.
+                var table = entities.OfType<Table>().Single();
+                var rows = Enumerable.Range(0, table.Rows.Count).Select(r => Enumerable.Range(0, table.Columns.Count).Select(c => table.Cells[r, c].TextString).ToArray()).ToList();
+                Assert.Equal(new[] { "PIPE SMLS 100", "P100", "4" }, rows.Single(r => r[2] == "P100").Skip(1));
+                Assert.Equal(new[] { "TEE EQUAL 100", "T100", "1" }, rows.Single(r => r[2] == "T100").Skip(1));
+            }
         }
     }
 }

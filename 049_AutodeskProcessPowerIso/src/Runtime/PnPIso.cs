@@ -12,6 +12,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Management;
+using Exception = System.Exception;
 
 namespace Autodesk.ProcessPower.Iso.Runtime
 {

@@ -10,6 +10,7 @@ namespace Autodesk.ProcessPower.Iso.Data
         DEBUG = Debug,
         Trace = Debug,
         DetailedInfo = Debug,
+        Verbose = Debug,
         Info,
         INFO = Info,
         Information = Info,
@@ -22,7 +23,8 @@ namespace Autodesk.ProcessPower.Iso.Data
         Error,
         ERROR = Error,
         Errors = Error,
-        SEV_1 = Error
+        SEV_1 = Error,
+        Fatal = Error
     }
 }
 
@@ -38,5 +40,7 @@ namespace Autodesk.ProcessPower.Iso.Core
         void Message(LogLevel level, object message);
 
         void MessageFormat(LogLevel level, string format, params object[] args);
+
+        bool IsEnabled(LogLevel level);
     }
 }

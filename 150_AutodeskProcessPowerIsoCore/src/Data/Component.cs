@@ -12,7 +12,7 @@ namespace Autodesk.ProcessPower.Iso.Data
     [XmlInclude(typeof(PipeRunComponent)), XmlInclude(typeof(Pipe)), XmlInclude(typeof(Fitting)), XmlInclude(typeof(Elbow)),
      XmlInclude(typeof(ThreePortFitting)), XmlInclude(typeof(BendComponent)), XmlInclude(typeof(AngleValveBody)), XmlInclude(typeof(FourPortFitting)), XmlInclude(typeof(Flange)), XmlInclude(typeof(Bolt)),
      XmlInclude(typeof(AnchorFitting)), XmlInclude(typeof(Connector)), XmlInclude(typeof(EndConnection)),
-     XmlInclude(typeof(AnnotationText)), XmlInclude(typeof(MultiPortValve)), XmlInclude(typeof(MultiPortValveSubComponent)), XmlInclude(typeof(Reducer))]
+     XmlInclude(typeof(AnnotationText)), XmlInclude(typeof(MultiPortValve)), XmlInclude(typeof(MultiPortValveSubComponent)), XmlInclude(typeof(Reducer)), XmlInclude(typeof(EndFlange))]
     public partial class Component
     {
         public const string StartName = "Start";

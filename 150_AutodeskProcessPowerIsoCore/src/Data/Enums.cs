@@ -105,7 +105,7 @@ namespace Autodesk.ProcessPower.Iso.Data
     /// The rows of a table put on one sheet: from row StartRow of sub-table First to row EndRow of
     /// sub-table Last.
     /// </summary>
-    public class SubTableIndices
+    public struct SubTableIndices
     {
         public int First { get; set; }
 

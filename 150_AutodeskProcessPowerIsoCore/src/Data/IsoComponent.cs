@@ -19,7 +19,8 @@ namespace Autodesk.ProcessPower.Iso.Data
 
         public IsoComponent(Component model)
         {
-            Model = model ?? throw new ArgumentNullException(nameof(model));
+            // A component made in the drawing (dimension, annotation, table) is its own drawn copy.
+            Model = Representation = model ?? throw new ArgumentNullException(nameof(model));
             Id = Interlocked.Increment(ref s_currentId);
         }
 

@@ -86,6 +86,17 @@ namespace Autodesk.ProcessPower.Iso.Data
                     ? new Relation<IsoComponent>(clones[relation.Source], clones[relation.Target], relation.Type)
                     : new Connection<IsoComponent>(clones[relation.Source], clones[relation.Target], connection.SourcePointName, connection.TargetPointName, relation.Type));
             }
+            // The branches' legs hold the cloned components, not the originals.
+            var copies = new Dictionary<Component, Component>();
+            foreach (var pair in clones)
+            {
+                if (pair.Key.Model != null)
+                    copies[pair.Key.Model] = pair.Value.Model;
+                if (pair.Key.Representation != null)
+                    copies[pair.Key.Representation] = pair.Value.Representation;
+            }
+            foreach (Branch branch in clones.Values.SelectMany(c => new[] { c.Model, c.Representation }).OfType<Branch>())
+                branch.Components = branch.Components.Select(c => copies.TryGetValue(c, out Component copy) && copy is PipeRunComponent run ? run : c).ToList();
             return model;
         }
 

@@ -71,6 +71,8 @@ namespace Autodesk.ProcessPower.Iso.IO
             }
             if (component is PipeRunComponent run)
                 run.Code = block.Attributes["ITEM-CODE"];
+            if (component is Fitting fitting)
+                fitting.SymbolName = block.Attributes["SKEY"];
             if (component is AnnotationText text)
                 text.Content = block.Attributes["TEXT"] ?? block.HeaderValue;
 

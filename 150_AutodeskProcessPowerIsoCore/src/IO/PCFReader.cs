@@ -37,8 +37,10 @@ namespace Autodesk.ProcessPower.Iso.IO
 
         public override void Init()
         {
+            // The engine initializes its controller when the config is set, before any input
+            // file: the reader then stays uninitialized and is initialized once FilePath is set.
             if (string.IsNullOrEmpty(FilePath))
-                throw new InvalidOperationException("No PCF file is set.");
+                return;
 
             m_models.Clear();
             m_factory.Init();

@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
 {
     /// <summary>
     /// The controller's settings: read at Init from ConfigFilePath (relative to the controller's
-    /// working directory), the job's overrides set over them. With no file the defaults hold.
+    /// working directory, as is the drawing template it names), the job's overrides set over them. With no file the defaults hold.
     /// </summary>
     public class ConfigService : ControlledService
     {
@@ -41,6 +41,9 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
             string path = FullConfigFilePath;
             if (path != null && File.Exists(path))
                 Settings = Load(path);
+            string template = Settings.Files?.DrawingTemplate;
+            if (!string.IsNullOrEmpty(template) && !Path.IsPathRooted(template) && !string.IsNullOrEmpty(Controller.WorkingDirectory))
+                Settings.Files.DrawingTemplate = Path.Combine(Controller.WorkingDirectory, template);
             Overrides?.Apply(Settings);
             base.Init();
         }

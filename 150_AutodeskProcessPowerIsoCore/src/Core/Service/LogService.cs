@@ -68,6 +68,9 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
             public void Message(LogLevel level, object message) => m_log.Add(level, m_type, message);
 
             public void MessageFormat(LogLevel level, string format, params object[] args) => m_log.Add(level, m_type, string.Format(CultureInfo.CurrentCulture, format, args));
+
+            // The log keeps messages of every level.
+            public bool IsEnabled(LogLevel level) => true;
         }
     }
 }
