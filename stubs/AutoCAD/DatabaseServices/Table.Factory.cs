@@ -156,14 +156,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return text + 2 * margin;
         }
 
-        /// <summary>The cells rebuilt so that each knows its row and column again.</summary>
+        /// <summary>The cells rebuilt so that each knows its row and column again. A cell of this table keeps its
+        /// contents, so a cell taken before rows or columns were inserted still writes into the table (as the host's
+        /// cells do); cells copied from another table get copies.</summary>
         private void Renumber(List<List<Cell>> rows)
         {
             m_cells = rows.Select((cells, r) => cells.Select((old, c) =>
             {
                 var cell = new Cell(this, r, c) { Style = old.Style, TextHeight = old.TextHeight, State = old.State, Alignment = old.Alignment, ContentColor = old.ContentColor };
                 cell.Contents.Clear();
-                cell.Contents.AddRange(old.Contents.Select(content => new CellContent { TextString = content.TextString }));
+                cell.Contents.AddRange(old.Table == this ? old.Contents : old.Contents.Select(content => new CellContent { TextString = content.TextString }));
                 return cell;
             }).ToList()).ToList();
             Merges = new MergedCells();
