@@ -216,6 +216,8 @@ namespace Autodesk.ProcessPower.ProjectManager
         drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGPARENTGUIDPROP, typeof(string), 255));
         drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGENTRYTYPE, typeof(string), 255));
         drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGRELATIVEPATHCOLUMN, typeof(string), 255));
+        // The drawing number, which the Data Manager's project view and the tagging dialog select as "PnID".
+        drawings.Columns.Add(new PnPDataObj.PnPColumn("PnID", typeof(string), 255));
         db.Tables.Add(drawings);
       }
       if (!db.Tables.Contains(DataLinksManager.LinksTable))

@@ -14,14 +14,14 @@ namespace Autodesk.ProcessPower.DataObjects
 
     public partial class PnPRowView
     {
-        /// <summary>The value of the view's result column at the index (the order DescribeResults gives).</summary>
+        /// <summary>The value of the view's result column at the index (the order DescribeResults gives); an empty one as DBNull, as the result table holds it.</summary>
         public object this[int index]
         {
             get
             {
                 string name = m_rowView.DataView.Table.Columns.Cast<System.Data.DataColumn>()
                     .Where(c => c.ColumnName != PnPQueryResultTable.TupleColumn).ElementAt(index).ColumnName;
-                return this[name];
+                return this[name] ?? DBNull.Value;
             }
         }
 

@@ -110,7 +110,7 @@ namespace Autodesk.ProcessPower.Common
         public virtual void ExportFromRowAndColumns(IXLWorkbook wb, PnPExportSource source, bool bWriteSheetsWithNoData, ISheetDescription data, bool bProtectSheet = true)
         {
             List<string> columns = source.GetPropertyNames() ?? new List<string>();
-            List<List<string>> rows = source.GetRows() ?? new List<List<string>>();
+            List<List<string>> rows = source.GetRows() ?? RowsOf(source.DataTable, columns);
             if (rows.Count == 0 && !bWriteSheetsWithNoData && !source.IsFlag)
                 return;
 
@@ -130,6 +130,14 @@ namespace Autodesk.ProcessPower.Common
                 ws.Protect();
             }
             DecorateSheet(ws, data);
+        }
+
+        /// <summary>The rows of a source that holds them in its data table (053's sources), the columns' values in order.</summary>
+        private static List<List<string>> RowsOf(System.Data.DataTable table, List<string> columns)
+        {
+            if (table == null)
+                return new List<List<string>>();
+            return table.Rows.Cast<System.Data.DataRow>().Select(r => columns.Select(c => r.IsNull(c) ? string.Empty : r[c].ToString()).ToList()).ToList();
         }
 
         /// <summary>Adds to a written sheet what its description asks for; the base adds nothing.</summary>

@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.ProcessPower.Common;
+using Autodesk.ProcessPower.DataGrid;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using Autodesk.ProcessPower.ProjectManager;
+using PnIdProject.Tests;
+using Xunit;
+using PnIdPart = Autodesk.ProcessPower.ProjectManager.PnIdProject;
+
+namespace DataManager.Tests
+{
+    /// <summary>
+    /// The Data Manager's job through the logic its frame calls (the frame itself themes itself with WPF
+    /// colours, not under Mono): a P&amp;ID table in the project view, an edit saved, the view exported to
+    /// CSV and the file compared back against the grid.
+    /// </summary>
+    public class DataManagerJobTests : IDisposable
+    {
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "datamgr-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            PlantApplication.CloseCurrentProject();
+            Directory.Delete(m_folder, true);
+        }
+
+        private Project OpenPart()
+        {
+            return PlantApplication.OpenProject(Path.Combine(m_folder, "Plant", PlantProject.ProjectFileName)).ProjectPart("PnId");
+        }
+
+        private Project MakeProject()
+        {
+            new PnIdProjectPartsApplication().Initialize();
+            PnIdPart template = PnIdTemplate.Make(Path.Combine(m_folder, "Template"));
+            string projectFolder = Path.Combine(m_folder, "Plant");
+            PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant", "P&ID plant");
+            Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
+            File.Copy(template.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
+            plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
+            {
+                Name = "Plant P&ID",
+                Description = "P&ID part",
+                ProjectFolder = Path.Combine(projectFolder, "PnId"),
+                DrawingFolder = Path.Combine(projectFolder, "PnId", "Drawings"),
+                Template = template,
+                Owner = plant
+            });
+            template.Close();
+            plant.Close();
+
+            Project part = OpenPart();
+            PnPDatabase cache = part.CacheDatabase;
+            PnPTable equipment = new PnPTable("Equipment", cache.Tables[PnPDatabase.PnPBase], false);
+            equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
+            cache.Tables.Add(equipment);
+            foreach (string tag in new[] { "P-101", "P-102" })
+            {
+                PnPRow row = equipment.NewRow();
+                row["Tag"] = tag;
+                equipment.Rows.Add(row);
+            }
+            cache.AcceptChanges();
+            part.Save();
+            return part;
+        }
+
+        [Fact]
+        public void ProjectViewIsEditedSavedExportedAndImportedBack()
+        {
+            Project part = MakeProject();
+            var data = new ExportObjectDataSet("Equipment", "Equipment", part.DataLinksManager, true, null);
+
+            PnPDataView view = data.DataView;
+            PnPRowView pump = view.Cast<PnPRowView>().Single(r => (string)r["Tag"] == "P-101");
+            Assert.Equal(2, view.Count);
+            pump["Tag"] = "P-201";
+            part.CacheDatabase.AcceptChanges();
+            int pumpId = pump.RowId;
+            PlantApplication.CloseCurrentProject();
+
+            part = OpenPart();
+            Assert.Equal("P-201", part.CacheDatabase.Tables["Equipment"].Select("PnPID=" + pumpId).Single()["Tag"]);
+
+            data = new ExportObjectDataSet("Equipment", "Equipment", part.DataLinksManager, true, null);
+            string csv = Path.Combine(m_folder, "Equipment.csv");
+            var source = new PnPDataViewExportSource(data, "ProjectView", part, null, PnPDatabase.PnPID, "Equipment");
+            new PnPExportManager(null, ExcelManager.CreateExportTarget(csv, "Equipment"), source).Export(false, null, true);
+            Assert.True(source.HadValidData);
+            Assert.Contains("P-201", File.ReadAllText(csv));
+
+            // The file is edited outside, then compared with the grid the frame shows the view in.
+            File.WriteAllText(csv, File.ReadAllText(csv).Replace("P-201", "P-301"));
+            using (var grid = new DataGridView { BindingContext = new BindingContext() })
+            {
+                grid.DataSource = data.DataView;
+                var diff = new PnPImportManager(PnPDatabase.PnPID, PnPInformationSchema.PNPBASE_TABLE.PNPGUID,
+                    new PnPDataGridViewImportTarget(grid, "Equipment"), ExcelManager.CreateImportSource(csv, "Equipment")).FindDifferances();
+
+                MapCellValue change = (MapCellValue)Assert.Single(diff.HashTable.Values.Cast<object>());
+                Assert.Equal("P-201", change.cellOldValue);
+                Assert.Equal("P-301", change.cellNewValue);
+                Assert.Equal(new MapCellKey { id = pumpId, colName = "Tag" }, Assert.Single(diff.HashTable.Keys.Cast<object>()));
+            }
+        }
+    }
+}
