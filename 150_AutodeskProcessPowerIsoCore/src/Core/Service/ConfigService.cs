@@ -44,6 +44,9 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
             string template = Settings.Files?.DrawingTemplate;
             if (!string.IsNullOrEmpty(template) && !Path.IsPathRooted(template) && !string.IsNullOrEmpty(Controller.WorkingDirectory))
                 Settings.Files.DrawingTemplate = Path.Combine(Controller.WorkingDirectory, template);
+            string map = Settings.Files?.PropertyNameMap;
+            if (!string.IsNullOrEmpty(map) && !Path.IsPathRooted(map) && !string.IsNullOrEmpty(Controller.WorkingDirectory))
+                Settings.Files.PropertyNameMap = Path.Combine(Controller.WorkingDirectory, map);
             Overrides?.Apply(Settings);
             base.Init();
         }
