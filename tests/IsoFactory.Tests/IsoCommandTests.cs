@@ -66,6 +66,8 @@ namespace IsoFactory.Tests
                 var tee = entities.OfType<BlockReference>().Single(b => b.Name == "TEBW");
                 Assert.Equal(1150, tee.Position.X, 6);
                 Assert.Contains(entities.OfType<Polyline>(), p => p.Length > 899.999 && p.Length < 900.001);
+                // The pipe running along Z, drawn in a plane through it.
+                Assert.Contains(entities.OfType<Polyline>(), p => p.Length > 849.999 && p.Length < 850.001);
             }
         }
 

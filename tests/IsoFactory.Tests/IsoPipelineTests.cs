@@ -75,11 +75,11 @@ namespace IsoFactory.Tests
             {
                 var model = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(read.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead);
                 var entities = model.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).ToList();
-                // Flange, tee and elbow by their PCF SKEY symbols; the four pipes drawn, one of them split by the tee.
+                // Flange, tee and elbow by their PCF SKEY symbols; the four pipes drawn, the one along Z too.
                 Assert.Equal(new[] { "ELBW", "FLWN", "TEBW" }, entities.OfType<BlockReference>().Where(b => !(b is Table)).Select(b => b.Name).OrderBy(n => n));
-                Assert.Equal(3, entities.OfType<Polyline>().Count());
-                // The string dimensions of the legs, one of them the elbow's 150 leg.
-                Assert.Contains("150", entities.OfType<RotatedDimension>().Select(d => d.DimensionText));
+                Assert.Equal(4, entities.OfType<Polyline>().Count());
+                // The string dimensions of the legs read the PCF's lengths, not the drawn ones.
+                Assert.Equal(new[] { "150", "2000", "650", "850" }, entities.OfType<RotatedDimension>().Select(d => d.DimensionText).OrderBy(t => t));
                 // The bill of materials: one row per item code, its description from MATERIALS and its count.
                 var table = entities.OfType<Table>().Single();
                 var rows = Enumerable.Range(0, table.Rows.Count).Select(r => Enumerable.Range(0, table.Columns.Count).Select(c => table.Cells[r, c].TextString).ToArray()).ToList();

@@ -174,6 +174,21 @@ namespace Autodesk.ProcessPower.Iso.Data
         }
 
         /// <summary>
+        /// A leg through the given segments, from the first segment's direction back to front.
+        /// </summary>
+        private static Branch MakeBranch(List<Tuple<Point3d, Point3d>> segments)
+        {
+            Vector3d dir = (segments[0].Item2 - segments[0].Item1).GetNormal();
+            var ends = segments.SelectMany(m => new[] { m.Item1, m.Item2 }).ToList();
+            Point3d origin = ends[0];
+            var branch = new Branch { ClassName = "BRANCH" };
+            branch.Start.Point = ends.OrderBy(p => (p - origin).DotProduct(dir)).First();
+            branch.End.Point = ends.OrderBy(p => (p - origin).DotProduct(dir)).Last();
+            branch.CenterPoint = branch.Start.Point + (branch.End.Point - branch.Start.Point) / 2;
+            return branch;
+        }
+
+        /// <summary>
         /// Builds the legs of a model from its pipe run components (as seen in the given model type)
         /// and adds each as a component related to its members (RelationType.BRANCH, branch to member).
         /// Legs already in the model are removed first. Returns the new branch components.
@@ -185,21 +200,25 @@ namespace Autodesk.ProcessPower.Iso.Data
 
             // Each component gives its legs: a straight part from start to end, or for a fitting that
             // turns or branches the run, one leg from its centre to each connection point.
-            var legs = new List<Tuple<IsoComponent, Point3d, Point3d>>();
+            ModelType otherType = type == ModelType.Representation ? ModelType.Model : ModelType.Representation;
+            var legs = new List<Tuple<IsoComponent, Point3d, Point3d, Tuple<Point3d, Point3d>>>();
             var points = new List<IsoComponent>();
             foreach (IsoComponent iso in model.Components)
             {
                 var c = iso[type] as PipeRunComponent;
                 if (c == null)
                     continue;
+                var o = iso[otherType] as PipeRunComponent ?? c;
                 bool turns = c is Elbow || c is ThreePortFitting;
                 if (turns && !c.IsPointComponent())
                 {
-                    foreach (Point3d p in c.GetConnectionPoints().Where(p => !p.IsEqualTo(c.CenterPoint)))
-                        legs.Add(Tuple.Create(iso, c.CenterPoint, p));
+                    Point3d[] own = c.GetConnectionPoints().ToArray(), theirs = o.GetConnectionPoints().ToArray();
+                    for (int i = 0; i < own.Length; i++)
+                        if (!own[i].IsEqualTo(c.CenterPoint))
+                            legs.Add(Tuple.Create(iso, c.CenterPoint, own[i], Tuple.Create(o.CenterPoint, i < theirs.Length ? theirs[i] : own[i])));
                 }
                 else if (!c.IsPointComponent())
-                    legs.Add(Tuple.Create(iso, c.Start.Point, c.End.Point));
+                    legs.Add(Tuple.Create(iso, c.Start.Point, c.End.Point, Tuple.Create(o.Start.Point, o.End.Point)));
                 else
                     points.Add(iso);
             }
@@ -223,21 +242,27 @@ namespace Autodesk.ProcessPower.Iso.Data
             foreach (var g in Enumerable.Range(0, legs.Count).GroupBy(root))
             {
                 var members = g.Select(i => legs[i]).ToList();
-                Vector3d dir = (members[0].Item3 - members[0].Item2).GetNormal();
-                var ends = members.SelectMany(m => new[] { m.Item2, m.Item3 }).ToList();
-                Point3d origin = ends[0];
-                Point3d start = ends.OrderBy(p => (p - origin).DotProduct(dir)).First();
-                Point3d end = ends.OrderBy(p => (p - origin).DotProduct(dir)).Last();
-                var branch = new Branch { ClassName = "BRANCH" };
-                branch.Start.Point = start;
-                branch.End.Point = end;
-                branch.CenterPoint = start + (end - start) / 2;
+                Branch branch = MakeBranch(members.Select(m => Tuple.Create(m.Item2, m.Item3)).ToList());
                 foreach (IsoComponent iso in members.Select(m => m.Item1).Distinct())
                     branch.Components.Add((PipeRunComponent)iso[type]);
-                foreach (IsoComponent iso in points.Where(p => branch.IsOn(p[type].Start.Point)))
+                List<IsoComponent> onBranch = points.Where(p => branch.IsOn(p[type].Start.Point)).ToList();
+                foreach (IsoComponent iso in onBranch)
                     branch.Components.Add((PipeRunComponent)iso[type]);
 
-                var isoBranch = new IsoComponent(branch) { Representation = branch };
+                // The same leg as the other model type has it (the PCF geometry beside its drawn copy),
+                // its components in the same order, so dimensions measure the model's lengths.
+                Branch other = MakeBranch(members.Select(m => m.Item4).ToList());
+                foreach (IsoComponent iso in members.Select(m => m.Item1).Distinct().Concat(onBranch))
+                    other.Components.Add((PipeRunComponent)iso[otherType]);
+                // Both legs hold their components in this leg's order along it, so an index names the
+                // same component in either (generators index a leg as ordered).
+                int[] order = Enumerable.Range(0, branch.Count).OrderBy(i => branch.ParameterOf(branch.Middle(branch[i]))).ToArray();
+                branch.Components = order.Select(i => branch[i]).ToList();
+                other.Components = order.Select(i => other[i]).ToList();
+
+                var isoBranch = type == ModelType.Representation
+                    ? new IsoComponent(other) { Representation = branch }
+                    : new IsoComponent(branch) { Representation = other };
                 model.Add(isoBranch);
                 foreach (IsoComponent iso in model.Components.Where(c => c[type] is PipeRunComponent p && branch.Contains(p)).ToList())
                     model.Relate(RelationType.BRANCH, isoBranch, iso);

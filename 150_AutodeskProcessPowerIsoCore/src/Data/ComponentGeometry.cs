@@ -24,8 +24,18 @@ namespace Autodesk.ProcessPower.Iso.Data
             }
         }
 
+        private Vector3d _normalVector = Vector3d.ZAxis;
+
+        /// <summary>
+        /// The normal of the plane the component is drawn in; one along the component's own axis
+        /// gives way to a perpendicular, so a run along it still has a plane.
+        /// </summary>
         [XmlIgnore]
-        public Vector3d NormalVector { get; set; } = Vector3d.ZAxis;
+        public Vector3d NormalVector
+        {
+            get => !XAxis.IsZeroLength() && _normalVector.IsParallelTo(XAxis) ? XAxis.GetPerpendicularVector() : _normalVector;
+            set => _normalVector = value;
+        }
 
         [XmlAttribute]
         public double Height { get; set; }
