@@ -117,7 +117,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 
                 Dictionary<string, bool> classWithContent = this.GetClassesWithContent();
 
-                PnPTableCollection tables = db.Tables;
+                PnPTables tables = db.Tables;
                 foreach (PnPTable table in db.Tables)
                 {
                     // Only root tables, the ones with no base, are walked. Their derived classes
@@ -274,7 +274,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             m_detailedPropsDataGridView.Rows.Clear();
             m_detailedPropsDataGridView.Show();
             int nCountProp = m_table.AllColumns.Count;
-            int nCountAttrb = m_table.GetTableAttributeNames().Count;
+            int nCountAttrb = m_table.GetTableAttributeNames().Length;
 
             if (nCountProp + nCountAttrb < 1)
             {
@@ -641,7 +641,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             m_derivedAttrbNum = 0; //users can not interact with derived base attributes
 
             int nCountProp = m_table.AllColumns.Count;
-            int nCountAttrb = m_table.GetTableAttributeNames().Count;
+            int nCountAttrb = m_table.GetTableAttributeNames().Length;
 
             if (nCountProp + nCountAttrb < 1)
             {

@@ -16,7 +16,7 @@ using AEI = Autodesk.AutoCAD.EditorInput;
 
 namespace Autodesk.ProcessPower.PnIDGUIUtil
 {
-    public class DrawingCheckerUtils
+    public partial class DrawingCheckerUtils
     {
         // Revision cloud layer name
         private const string RevisionCloudLayerName = "REVCLOUD";

@@ -1,4 +1,3 @@
-using Autodesk.ProcessPower.HelpHookup;
 
 namespace Autodesk.ProcessPower.PnIDGUIUtil
 {
@@ -16,7 +15,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
         public const string TOPIC_PNPGUIUTIL_SLREGROUP_CMD = "SLREGROUP";
         public static void InvokeHelp(string topicID)
         {
-            HelpHookUpUtil.InvokeHelpTopic(topicID);
+            Autodesk.ProcessPower.HelpHookup.InvokeHelpTopic(topicID);
         }
     }
 }

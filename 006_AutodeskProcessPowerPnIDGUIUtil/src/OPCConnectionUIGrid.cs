@@ -133,7 +133,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             try
             {
                 // get the full table first
-                PnPRowCollection rows = database.Tables[sClassname].Select();
+                PnPRow[] rows = database.Tables[sClassname].Select();
 
                 foreach (PnPRow r in rows)
                 {

@@ -8,6 +8,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 {
     using Autodesk.AutoCAD.ApplicationServices.Core;
     using Autodesk.AutoCAD.ApplicationServices;
+    using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
     using Autodesk.AutoCAD.DatabaseServices;
     using Autodesk.ProcessPower.Common;
     using Autodesk.ProcessPower.DataLinks;

@@ -42,7 +42,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 
             try
             {
-                HelpHookup.InvokeHelpTopic(m_helpTopic);
+                Autodesk.ProcessPower.HelpHookup.InvokeHelpTopic(m_helpTopic);
             }
             catch { }
         }

@@ -12,6 +12,7 @@ using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnIDObjects;
 using Autodesk.ProcessPower.PnPCommonUIMgdCs;
+using Exception = System.Exception;
 
 namespace Autodesk.ProcessPower.PnIDGUIUtil
 {

@@ -508,7 +508,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 						return string.Empty;
 					string strFormatString = string.Empty;
 					string strClass = string.Empty;
-					project.GetTagFormat(strStyleName, ref strClass, ref strFormatString);
+					project.GetTagFormat(strStyleName, out strClass, out strFormatString);
 					return strClass;
 				}
 				catch

@@ -1,3 +1,4 @@
+extern alias IsoAssembly;
 using System;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -186,7 +187,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                     // This is set only after GetPnPDictionary has succeeded. A drawing without the
                     // P&ID dictionary throws before this line and is treated as up to date.
                     bTimeStampAvial = true;
-                    sTimestamp = (new PnPDrawingHintInfo(oTransaction, m_oDatabase).TimeStamp);
+                    sTimestamp = (new IsoAssembly::Autodesk.ProcessPower.Iso.PnPDrawingHintInfo(oTransaction, m_oDatabase).TimeStamp);
                 }
             }
             catch (Autodesk.AutoCAD.Runtime.Exception)

@@ -12,15 +12,9 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.PnP3dObjects;
 using Autodesk.ProcessPower.PnPProjectManager;
-using Autodesk.ProcessPower.PnP3dParts;
 
-using PnPCommonDbx;
-using PnPCommonUI;
 using Autodesk.ProcessPower.PnPCommonUIMgd;
-using Autodesk.ProcessPower.PnPCommonUIMgd.UI;
 using Autodesk.ProcessPower.PnP3dCommonUIMgd;
-using Autodesk.ProcessPower.PnP3dUIUtils;
-using Autodesk.ProcessPower.PnP3dHelp;
 using DlMgd = Autodesk.ProcessPower.DataLinks;
 using AcadAp = Autodesk.AutoCAD.ApplicationServices;
 
@@ -28,7 +22,6 @@ using Autodesk.ProcessPower.ACPUtils;
 using Autodesk.ProcessPower.PnPDataObjects;
 using Autodesk.ProcessPower.PnP3dEquipment;
 using Autodesk.ProcessPower.PnP3dEquipmentUI;
-using StratUtil = Autodesk.ProcessPower.PnPCommonArxUtilMgd.ProjDBStrategyUtil;
 
 namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 {

@@ -11,7 +11,6 @@ using Autodesk.ProcessPower.PnP3dObjects;
 using Autodesk.ProcessPower.PnP3dEquipment;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Autodesk.ProcessPower.PnP3dUIUtils;
 using Autodesk.AutoCAD.Colors;
 
 namespace Autodesk.ProcessPower.PnP3dEquipmentUI

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Windows;
+using OpenFileDialog = Autodesk.AutoCAD.Windows.OpenFileDialog;
 
 using Autodesk.ProcessPower.ACPUtils;
 using Autodesk.ProcessPower.PnPCommonUIMgdCs;

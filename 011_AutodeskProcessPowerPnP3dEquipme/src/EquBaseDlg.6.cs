@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.EditorInput;
-using Autodesk.ProcessPower.ACPPartMembers;
 using Autodesk.ProcessPower.ACPUtils;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PartsRepository;
@@ -20,7 +19,6 @@ using Autodesk.Windows.Palettes;
 using Autodesk.Windows.Themes;
 
 using AcadApp = Autodesk.AutoCAD.ApplicationServices;
-using DPOps = Autodesk.ProcessPower.DataObjects.Operations;
 using PnP3dEquRes = Autodesk.ProcessPower.PnP3dEquipmentUI.Properties.Resources;
 
 namespace Autodesk.ProcessPower.PnP3dEquipmentUI
@@ -392,19 +390,19 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
                         // these calls from changing the neighbour.
                         if (newPrim.Name == PNP3D_EQ_ACC_BODYFLANGE)
                         {
-                            updateBodyFlangeParameter(newPrim, neighborPrimitive, bNoChangeFlangeToEqp: true, bToTargetFlange: true);
+                            updateBodyFlangeParameter(newPrim, neighborPrimitive, true, true);
                         }
                         else if (newPrim.Name == PNP3D_EQ_ACC_STIFFENINGRING)
                         {
-                            updateStiffRingParameter(newPrim, neighborPrimitive, bNoChangeFlangeToEqp: true, bToTargetFlange: true);
+                            updateStiffRingParameter(newPrim, neighborPrimitive, true, true);
                         }
                         else if (newPrim.Name == PNP3D_EQ_ACC_SKIRT)
                         {
-                            updateSkirtParameter(newPrim, neighborPrimitive, bNoChangeFlangeToEqp: true);
+                            updateSkirtParameter(newPrim, neighborPrimitive, true);
                         }
                         else if (newPrim.Name == PNP3D_EQ_ACC_LUG)
                         {
-                            updateLugParameters(newPrim, neighborPrimitive, bNoChangeFlangeToEqp: true);
+                            updateLugParameters(newPrim, neighborPrimitive, true);
                         }
                         else if (newPrim.Name == PNP3D_EQ_ACC_PLATFORM)
                         {
@@ -412,11 +410,11 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
                         }
                         else if (newPrim.Name == PNP3D_EQ_ACC_SADDLE)
                         {
-                            updateSaddleParameters(newPrim, neighborPrimitive, bNoChangeFlangeToEqp: true);
+                            updateSaddleParameters(newPrim, neighborPrimitive, true);
                         }
                         else if (newPrim.Name == PNP3D_EQ_ACC_LEG)
                         {
-                            updateLegParameters(newPrim, neighborPrimitive, bNoChangeFlangeToEqp: true);
+                            updateLegParameters(newPrim, neighborPrimitive, true);
                         }
                     }
                 }

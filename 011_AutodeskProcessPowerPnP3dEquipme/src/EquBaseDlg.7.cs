@@ -7,13 +7,8 @@ using System.Dynamic;
 using System.Linq;
 
 using acad = Autodesk . AutoCAD . ApplicationServices . Application;
-using acPlantDatabase = Autodesk.ProcessPower.PlantInstance . Database;
-using acPlantModel5 = Autodesk.ProcessPower.PlantInstance.PlantModel5;
-using acPlantProject = Autodesk.ProcessPower.PlantInstance . Project;
 using AcDb = Autodesk . AutoCAD . DatabaseServices;
 using acPlantDb = Autodesk . ProcessPower . PlantInstance;
-using Autodesk.ProcessPower.PnP3dUIUtilsMgd;
-using Autodesk.ProcessPower.PnP3dUIUtilitiesMgd;
 using Autodesk.ProcessPower.PnP3dObjects;
 using Autodesk.ProcessPower.PnP3dObjectsMgd;
 using Autodesk.ProcessPower.PartsRepository;
@@ -22,21 +17,12 @@ using acGi = Autodesk.AutoCAD.GraphicsInterface;
 using acadCmd = Autodesk . AutoCAD . Windows;
 using acPp3dUtils = Autodesk.ProcessPower.AcPp3dObjectsUtils;
 using acaComp = Autodesk . AutoCAD . ApplicationServices;
-using acBrwsr = Autodesk.ProcessPower.PlantInstance.Browser;
-using acPlantInstUiUtilsGlobalsMgd = Autodesk.ProcessPower.PlantInstance.UiUtilities.Globals.Managed;
 using acWin = System . Windows;
 using acDbCore = Autodesk . AutoCAD . DatabaseServices;
-using acPlantInstUiUtilsMgd = Autodesk . ProcessPower . PlantInstance . UiUtilities . Managed;
-using acPp3dMainMgd = Autodesk . ProcessPower . PnP3dMain . Managed;
-using acPp3DParMgd = Autodesk . ProcessPower . PnP3dPartEditors . Managed;
-using acPpUI = Autodesk . ProcessPower . PnP3dUIUtilsMgd;
 using acPpUtils = Autodesk . ProcessPower . PartsRepository;
 
 
-using PnP3dPipeUI;
 using PartsRepository = Autodesk.ProcessPower.PartsRepository;
-using PnP3dProjectPartsMgd = Autodesk.ProcessPower.PnP3dProjectParts.Managed;
-using PlantInstUtilsMgd = Autodesk.ProcessPower.PlantInstance.UiUtilities.Managed;
 
 using acDbMgd = Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.PnP3dPipeRoutingUI;

@@ -11,15 +11,10 @@ using Autodesk.ProcessPower.PnP3dEquipmentUI.Properties;
 using Autodesk.ProcessPower.PnP3dEquipment;
 using Autodesk.ProcessPower.PnPCommonUIMgdCs;
 using Autodesk.ProcessPower.PlantInstance;
-using Autodesk.ProcessPower.PrjDataManager;
-using Autodesk.ProcessPower.PProjectManager;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.HiPPI;
-using Autodesk.ProcessPower.P3dAccessoryComponent;
-using Autodesk.ProcessPower.P3dCatalogFilterData.PnPCatalogAccessMgd;
 using Autodesk.ProcessPower.P3dProjectParts;
-using Autodesk.ProcessPower.AutoCADInterfaceServices;
 using Autodesk.ProcessPower.ACPUtils;
 
 namespace Autodesk.ProcessPower.PnP3dEquipmentUI

@@ -1,11 +1,9 @@
 using System;
 using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.EditorInput.FuncEvalContext;
 using Autodesk.ProcessPower.PnP3dCommonUIMgd;
 using ACA = Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.ProcessPower.PnP3dEquipment;
 using System.Collections.Generic;
-using IBSU.Notify;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Autodesk.ProcessPower.ACPUtils;
@@ -606,15 +604,15 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
             TabPage    tp = m_Tabs.SelectedTab;
             if (tp == m_TabEquipment)
             {
-                IBSU.Notify.HelpHookup.InvokeHelp("ModifyEquipmentDialogEquipmentTab");
+                HelpHookup.InvokeHelp("ModifyEquipmentDialogEquipmentTab");
             }
             else if (tp == m_TabData)
             {
-                IBSU.Notify.HelpHookup.InvokeHelp("ModifyEquipmentDialogDataTab");
+                HelpHookup.InvokeHelp("ModifyEquipmentDialogDataTab");
             }
             else
             {
-                IBSU.Notify.HelpHookup.InvokeHelp("ModifyEquipmentDialog");
+                HelpHookup.InvokeHelp("ModifyEquipmentDialog");
             }
         }
         protected override void CallSettingDialog(int iType, List<string> settings)

@@ -4,7 +4,6 @@ using Autodesk.ProcessPower.ACPUtils;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.ProcessPower.PartsRepository;
-using Autodesk.ProcessPower.PnP3dObjectsExtensionMethods;
 
 namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 {

@@ -5,7 +5,6 @@ using System;
 using Autodesk.ProcessPower.PnP3dEquipment;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
-using Autodesk.ProcessPower.AcPp3dObjects;
                                                          
 namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 {

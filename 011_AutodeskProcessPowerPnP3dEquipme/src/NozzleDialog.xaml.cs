@@ -6,9 +6,7 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Autodesk.ProcessPower.ACPUtils;
-using Autodesk.ProcessPower.PC3dObjects;
 using Autodesk.ProcessPower.PnP3dObjects;
-using Autodesk.ProcessPower.PnP3dPipeCtrls;
 using Autodesk.ProcessPower.Windows;
 
 namespace Autodesk.ProcessPower.PnP3dEquipmentUI

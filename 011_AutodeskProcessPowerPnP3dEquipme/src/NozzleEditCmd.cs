@@ -20,7 +20,7 @@ using Autodesk.ProcessPower.Windows;
 
 namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 {
-    internal class NozzleEditCmd
+    internal partial class NozzleEditCmd
     {
         protected enum State
         {

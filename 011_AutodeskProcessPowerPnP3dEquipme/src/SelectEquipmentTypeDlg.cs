@@ -46,7 +46,7 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
         private void AddDerivedTables(TreeNode node, PnPTable tab)
         {
             PnPDatabase pnpDb       = tab.Database;
-            System.Array derivedTab = tab.DerivedTables;
+            var derivedTab = tab.DerivedTables;
 
             // Recurses depth-first, placing each derived table under its base table's node.
             foreach (String otherTable in derivedTab)

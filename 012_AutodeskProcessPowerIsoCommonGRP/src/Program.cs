@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Text;
 using Autodesk.ProcessPower.Iso.Common;
@@ -17,6 +18,10 @@ namespace Autodesk.ProcessPower.Iso.CommonGRPC
     {
         public static void Main(string[] args)
         {
+            // 030's PnPIsoService starts the service as "/port:<n> /language:.. /regroot:.. /timeout:<ms>".
+            args = args.Select(a => a.StartsWith("/port:", StringComparison.OrdinalIgnoreCase) ? "--IsoService:Url=http://localhost:" + a.Substring(6) + "/"
+                : a.StartsWith("/timeout:", StringComparison.OrdinalIgnoreCase) && a.Length > 9 ? "--IsoService:TimeOut=" + a.Substring(9)
+                : a).Where(a => !a.StartsWith("/", StringComparison.Ordinal)).ToArray();
             var host = Host.CreateDefaultBuilder(args)
                 .UseContentRoot(AppContext.BaseDirectory)
                 .ConfigureServices(services =>
@@ -41,10 +46,12 @@ namespace Autodesk.ProcessPower.Iso.CommonGRPC
     {
         private readonly IIsoServiceSubcriberFactory _factory;
         private readonly string _url;
+        private readonly IHostApplicationLifetime _lifetime;
 
-        public JobEndpoint(IIsoServiceSubcriberFactory factory, IConfiguration configuration)
+        public JobEndpoint(IIsoServiceSubcriberFactory factory, IConfiguration configuration, IHostApplicationLifetime lifetime)
         {
             _factory = factory;
+            _lifetime = lifetime;
             _url = configuration["IsoService:Url"];
         }
 
@@ -72,6 +79,22 @@ namespace Autodesk.ProcessPower.Iso.CommonGRPC
             using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
             {
                 body = await reader.ReadToEndAsync();
+            }
+            // the client's other calls: a new time-out (ms) for each input, and the service's end
+            string path = context.Request.Url.AbsolutePath.Trim('/');
+            if (path == "timeout")
+            {
+                int timeOut;
+                if (int.TryParse(body, out timeOut))
+                    PnPIsoHost.TimeOut = timeOut;
+                await Reply(context, 200, string.Empty);
+                return;
+            }
+            if (path == "terminate")
+            {
+                await Reply(context, 200, string.Empty);
+                _lifetime.StopApplication();
+                return;
             }
 
             var subscriber = (IsoServiceSubcriber)_factory.GetSubsciber();

@@ -1259,7 +1259,6 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                         MakeColumn(PropName, PropDisplayName, width);
                     }
                 }
-
             }
             else
             {
@@ -1336,7 +1335,6 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
 
                 var customCols = m_CatalogListViewData.CatalogPartRows.Cast<CatalogPartRowGeneral>().SelectMany(c => c.RowAdditionalData.Values).Where(c => c.IsCustomer);
                 props.AddRange(customCols.Select(c => c.PropValue).Distinct().ToList());
-
             }
             return props;
         }
@@ -1736,7 +1734,6 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                 RemoveColumn(propname);
             }
             SaveColumnSetting();
-
         }
 
         private void DescriptionMenu_Click(object sender, RoutedEventArgs e)
@@ -2679,7 +2676,8 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
 
         public enum ParentType
         {
-            eMainUIV2, eWallThicknessSpecPreview, eWallThicknessPortView
+            eMainUIV2, eWallThicknessSpecPreview, eWallThicknessPortView,
+            Catalog
         }
     }
 }

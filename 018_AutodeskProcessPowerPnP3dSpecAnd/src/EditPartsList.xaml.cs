@@ -14,7 +14,7 @@ using System.Windows.Media;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PartsRepository;
 using Autodesk.ProcessPower.PnPDataObjects;
-using Autodesk.ProcessPower.PnPLogging;
+using PnPLogging;
 using Autodesk.ProcessPower.PnPCommonUIMgdCs;
 using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
 using Autodesk.ProcessPower.PnPHIGControls;

@@ -3,7 +3,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
     public enum CatalogTabType
     {
         eFamily = 0,
-        eSize = 1
+        eSize = 1,
+        PartFamiliesGroup
     }
 
     public enum CatalogViewUpdateActionType
@@ -34,7 +35,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         /// </summary>
         eNone = -1,
         eBlockBased = 0,                          // represents block
-        eP3dParametric = 1                        // represents parametric                    
+        eP3dParametric = 1,                       // represents parametric                    
+        eRouting
     }
     
 
@@ -49,7 +51,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         eNone = 0,
         eSameClassSameGeoName = 1,
         eSameClassDiffGeoName = 2,
-        eDiffClassDiffGeoName = 3
+        eDiffClassDiffGeoName = 3,
+        eSameGeoNameDiffSize
     }
 
     public enum SelectMode

@@ -21,7 +21,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         /// ReturnStatus tells the caller what to do next: eRepeat means pick another file,
         /// eContinue means open this one read-only, eBreak means stop.
         /// </summary>
-        public enum OpenReadOnlyFileReturnStatus { eRepeat, eContinue, eBreak };
+        public enum OpenReadOnlyFileReturnStatus { eRepeat, eContinue, eBreak, eRetry = eRepeat, eReOpenBrowse = eRepeat, ePickFromAnotherStart = eRepeat };
         string m_FilePath = string.Empty;
         /// <summary>
         /// Starts as eBreak so that closing the window any other way, such as from the title bar,

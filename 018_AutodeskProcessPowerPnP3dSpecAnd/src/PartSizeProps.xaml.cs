@@ -3,7 +3,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
     using Autodesk.ProcessPower.PartsRepository;
     using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
     using Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties;
-    using Autodesk.ProcessPower.PnPLogging;
+    using PnPLogging;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -430,7 +430,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 var isHeight = item.IdentityName.Contains(HelperUtils.ActuatorHeight);
                 // The size property is linked to the first geometry parameter whose identity name
                 // contains the localized height or width resource text.
-                var act = m_SizeParameterList.FirstOrDefault(c => c.IdentityName.Contains(isHeight ? Resources.IDS_ACTUATOR_HEIGHT : Resources.IDS_ACTUATOR_WIDTH));
+                var act = m_SizeParameterList.FirstOrDefault(c => c.IdentityName.Contains(isHeight ? Properties.Resources.IDS_ACTUATOR_HEIGHT : Properties.Resources.IDS_ACTUATOR_WIDTH));
                 if (act == null)
                     continue;
 

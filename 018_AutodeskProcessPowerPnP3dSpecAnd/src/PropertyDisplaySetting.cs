@@ -1,5 +1,6 @@
 using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
 using Autodesk.ProcessPower.PnPHIGControls;
+using Autodesk.ProcessPower.PartsRepository;
 using System;
 using System.Data;
 using System.Linq;

@@ -5,6 +5,7 @@ using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
 
 namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
+    using PartsRepository = Autodesk.ProcessPower.PartsRepository.PartsRepository;
     class SpecSheetEditorHelper
     {
         #region private members

@@ -23,6 +23,7 @@ using GridUnitType = System.Windows.GridUnitType;
 
 namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
+    using PartsRepository = Autodesk.ProcessPower.PartsRepository.PartsRepository;
     public partial class SpecSheetV2 : UserControl, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;

@@ -10,7 +10,7 @@ using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
 using Autodesk.ProcessPower.PnP3dPartsRepository;
 using Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.MigrationUpgrade;
 using Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties;
-using Autodesk.ProcessPower.PnPLogging;
+using PnPLogging;
 using ClosedXML.Excel;
 using PnPCommonMgd;
 using Autodesk.ProcessPower.Common;
@@ -70,7 +70,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     }
 
                     OpenFileDialog openFileDialog = new OpenFileDialog();
-                    openFileDialog.Title = Resources.IDS_IMPORT_FROM;
+                    openFileDialog.Title = Properties.Resources.IDS_IMPORT_FROM;
                     openFileDialog.Filter = "*.xlsx|*.xlsx";
                     DialogResult importResult = openFileDialog.ShowDialog();
                     if (importResult == System.Windows.Forms.DialogResult.OK)
@@ -82,7 +82,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         // = 4 percent per step. The +4 also keeps the divisor nonzero when the
                         // spec reports no part types.
                         progressDialog.ProgressIncrement = 100.0 / (partTypes.Count + 4);
-                        progressDialog.SetMainOperationText(Resources.IDS_IMPORT_FROM_EXCEL_CHECK_EXCEL);
+                        progressDialog.SetMainOperationText(Properties.Resources.IDS_IMPORT_FROM_EXCEL_CHECK_EXCEL);
                         progressDialog.Show();
                         wb = ExcelUtils.GetWorkbook(openFileDialog.FileName, false);
                         List<string> sheetnames = ExcelUtils.GetSheets(wb);
@@ -115,20 +115,20 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                             issueView.Owner = m_SnCManager.MainWindow;
                             issueView.ShowDialog();
                         }
-                        else if (ExcelUtils.HasSheet(sheetnames, Resources.IDS_EXPORT_SPECSHEET))
+                        else if (ExcelUtils.HasSheet(sheetnames, Properties.Resources.IDS_EXPORT_SPECSHEET))
                         {
                             // The workbook has a sheet with the spec sheet display name but no
                             // import marker sheet, so it gets the "not importable" message rather
                             // than "not spec data".
                             progressDialog.ProgressStepComplete();
                             progressDialog.Close();
-                            MessageBox.Show(Resources.IDS_IMPORT_ERROR_NOTIMPORTABLESPECDATA, Resources.IDS_IMPORT_FAILD, MessageBoxButton.OK, MessageBoxImage.Error);
+                            MessageBox.Show(Properties.Resources.IDS_IMPORT_ERROR_NOTIMPORTABLESPECDATA, Properties.Resources.IDS_IMPORT_FAILD, MessageBoxButton.OK, MessageBoxImage.Error);
                         }
                         else
                         {
                             progressDialog.ProgressStepComplete();
                             progressDialog.Close();
-                            MessageBox.Show(Resources.IDS_IMPORT_ERROR_NOTSPECDATA, Resources.IDS_IMPORT_FAILD, MessageBoxButton.OK, MessageBoxImage.Error);
+                            MessageBox.Show(Properties.Resources.IDS_IMPORT_ERROR_NOTSPECDATA, Properties.Resources.IDS_IMPORT_FAILD, MessageBoxButton.OK, MessageBoxImage.Error);
                         }
                         // This is checked on every path, including the failure messages, so any
                         // change the review applied is broadcast as a rules change.
@@ -157,7 +157,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         StringCollection partTypes = s_ExcelImportInCatalog.PartsRepository.GetAvailablePartTypes();
                         ProgressDialog progressDialog = new ProgressDialog();
                         progressDialog.ProgressIncrement = 100.0 / (partTypes.Count + 4);
-                        progressDialog.SetMainOperationText(Resources.IDS_IMPORT_FROM_EXCEL_CHECK_EXCEL);
+                        progressDialog.SetMainOperationText(Properties.Resources.IDS_IMPORT_FROM_EXCEL_CHECK_EXCEL);
                         progressDialog.Show();
 
                         wb = ExcelUtils.GetWorkbook(openFileDialog.FileName, false);
@@ -189,7 +189,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         {
                             progressDialog.ProgressStepComplete();
                             progressDialog.Close();
-                            MessageBox.Show(Resources.IDS_IMPORT_FAILD_MESSAGE, Resources.IDS_IMPORT_FAILD, MessageBoxButton.OK, MessageBoxImage.Error);
+                            MessageBox.Show(Properties.Resources.IDS_IMPORT_FAILD_MESSAGE, Properties.Resources.IDS_IMPORT_FAILD, MessageBoxButton.OK, MessageBoxImage.Error);
                         }
                         // Same rule as for specs: only a modified catalog raises CATALOG_MODIFIED,
                         // and only when a manager exists.
@@ -225,12 +225,12 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             StringCollection btnOptions = new StringCollection()
             {
-                Resources.IDS_IMPORT_MORE_PARTS_OPTION_IGNORE,
-                Resources.IDS_IMPORT_MORE_PARTS_OPTION_CANCLE
+                Properties.Resources.IDS_IMPORT_MORE_PARTS_OPTION_IGNORE,
+                Properties.Resources.IDS_IMPORT_MORE_PARTS_OPTION_CANCLE
             };
             TaskDialog view = new TaskDialog(
-                Resources.IDS_IMPORT_MORE_PARTS_TITLE,
-                Resources.IDS_IMPORT_MORE_PARTS_MAININSTRUCTION,
+                Properties.Resources.IDS_IMPORT_MORE_PARTS_TITLE,
+                Properties.Resources.IDS_IMPORT_MORE_PARTS_MAININSTRUCTION,
                 "",
                 MessageBoxImage.Warning,
                 Autodesk.Windows.TaskDialogCommonButtons.Close,
@@ -286,7 +286,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 OpenFileDialog fileDialog = null;
                 // Catalog opening uses a fresh dialog that restores the working directory. Other
                 // filters reuse m_OpenFile_Dialog, so its state carries over between calls.
-                if (string.Compare(FileTypeFilter, Resources.IDS_CATALOG_FILE_FILTER, StringComparison.OrdinalIgnoreCase) == 0)
+                if (string.Compare(FileTypeFilter, Properties.Resources.IDS_CATALOG_FILE_FILTER, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     fileDialog = new OpenFileDialog();
                     fileDialog.RestoreDirectory = true;
@@ -300,11 +300,11 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 fileDialog.FilterIndex = 1;
                 fileDialog.CheckFileExists = true;
                 fileDialog.Multiselect = true;
-                if (string.Compare(FileTypeFilter, Resources.IDS_SPEC_FILE_FILTER, StringComparison.OrdinalIgnoreCase) == 0)
+                if (string.Compare(FileTypeFilter, Properties.Resources.IDS_SPEC_FILE_FILTER, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     fileDialog.InitialDirectory = string.IsNullOrEmpty(Settings.Default.SpecFileOpenPath) ? Helper.GetDefaultSpecPath() : Settings.Default.SpecFileOpenPath;
                 }
-                else if (string.Compare(FileTypeFilter, Resources.IDS_CATALOG_FILE_FILTER, StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(FileTypeFilter, Properties.Resources.IDS_CATALOG_FILE_FILTER, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     fileDialog.InitialDirectory = string.IsNullOrEmpty(Settings.Default.CatalogFileOpenPath) ? Helper.GetDefaultCatalogPath() : Settings.Default.CatalogFileOpenPath;
                 }
@@ -330,7 +330,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 
                     if (!isSpec && !isCatalog)
                     {
-                        MessageBox.Show(Resources.IDS_ERR_INVALID_FILE_TYPE, Resources.IDS_DLG_TITLE_ERROR);
+                        MessageBox.Show(Properties.Resources.IDS_ERR_INVALID_FILE_TYPE, Properties.Resources.IDS_DLG_TITLE_ERROR);
                         return;
                     }
 
@@ -383,8 +383,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     {
                         // A failure on one file is reported, and the loop goes on with the
                         // remaining files.
-                        TaskDialog vTaskDialog = new TaskDialog(Resources.IDS_INVALIDFILE, Resources.IDS_INVALIDFILE, 
-                            string.Format(Resources.IDS_INVALIDFILE_MESSAGE, s), MessageBoxImage.Error);
+                        TaskDialog vTaskDialog = new TaskDialog(Properties.Resources.IDS_INVALIDFILE, Properties.Resources.IDS_INVALIDFILE, 
+                            string.Format(Properties.Resources.IDS_INVALIDFILE_MESSAGE, s), MessageBoxImage.Error);
                         vTaskDialog.Show(this);
                     }
                 }
@@ -453,7 +453,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     else
                         strErrorMsg = Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties.Resources.IDS_FAILED_TO_CREATE_SPEC;
                 }
-                System.Windows.MessageBox.Show(strErrorMsg, Resources.IDS_ERROR, MessageBoxButton.OK, MessageBoxImage.Error);
+                System.Windows.MessageBox.Show(strErrorMsg, Properties.Resources.IDS_ERROR, MessageBoxButton.OK, MessageBoxImage.Error);
             }
             catch (Exception ex)
             {

@@ -2,7 +2,7 @@ using Autodesk.ProcessPower.PartsRepository;
 using Autodesk.ProcessPower.PartsRepository.Catalog;
 using Autodesk.ProcessPower.PartsRepository.Specification;
 using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
-using Autodesk.ProcessPower.PnPLogging;
+using PnPLogging;
 using Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties;
 using Autodesk.ProcessPower.PnPCommonUIMgdCs;
 using Autodesk.ProcessPower.DataObjects;

@@ -30,6 +30,7 @@ namespace CatalogBuilderUI
         eFamilyView,
         eGroupTileView,
         eGroupListView,
+        AddCompleteFittings,
     }
 
     public enum PortPropertyView

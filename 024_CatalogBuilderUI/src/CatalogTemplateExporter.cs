@@ -439,7 +439,7 @@ namespace CatalogBuilderUI
             ACPC.PnPExcelMultiSheetExportTarget target = new ACPC.PnPExcelMultiSheetExportTarget(FileName, orderedSheetNames);
             // The export manager drives the same progress dialog, and the dialog is completed and
             // closed once the export returns.
-            ACPC.PnPExportManager manager = new ACPCCL.PnP3dExportManager(null, target, sources);
+            ACPCCL.PnP3dExportManager manager = new ACPCCL.PnP3dExportManager(null, target, sources);
             manager.ProgressBar = progressDialog;
             manager.Export(false, sheetDescriptionData, true);
             progressDialog.ProgressStepComplete();

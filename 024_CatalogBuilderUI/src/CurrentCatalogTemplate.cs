@@ -281,9 +281,9 @@ namespace CatalogBuilderUI
             // Converts back to a display string. Null or unparsable input gives an empty string.
             if (value == null)
                 return "";
-            Autodesk.ProcessPower.PartsRepository.NominalDiameter nd;
+            Autodesk.ProcessPower.PartsRepository.NominalDiameter nd = default(Autodesk.ProcessPower.PartsRepository.NominalDiameter);
             bool success = Autodesk.ProcessPower.PartsRepository.NominalDiameter.
-                TryParse(value.ToString(), Autodesk.ProcessPower.PartsRepository.NominalDiameterMap.DefaultMap, out nd, true);
+                TryParse(value.ToString(), Autodesk.ProcessPower.PartsRepository.NominalDiameterMap.DefaultMap, ref nd, true);
             var result = "";
             if (success)
             {
@@ -469,7 +469,7 @@ namespace CatalogBuilderUI
             {
                 // The copy keeps its Guid only in the AddCompleteFittings view. In any other view
                 // the current family's Guid is cleared after duplication.
-                if (CurrentCatalogTemplate.mainWin.ViewState != EnumViewState.AddCompleteFittings)
+                if (CurrentCatalogTemplate.mainWin.ViewState != MainAreaType.AddCompleteFittings)
                 {
                     CurrentCatalogTemplate.CurrentFamily.Guid = null;
                 }

@@ -2091,7 +2091,7 @@ namespace CatalogBuilderUI
 
         private void RefreshCategoryNum()
         {
-            List<string> categorys = PropertiesLists.Categories;
+            List<string> categorys = PropertiesLists.Categories.ToList();
             foreach (string category in categorys)
             {
                 RefreshCategoryNum(category);
@@ -2101,7 +2101,7 @@ namespace CatalogBuilderUI
         private void RefreshCategoryNum(string category)
         {
             int iNum = 0;
-            List<string> componentList = PropertiesLists.ComponentList(category);
+            List<string> componentList = PropertiesLists.ComponentList(category).ToList();
             foreach (string component in componentList)
             {
                 FamilyCollection families = CurrentCatalogTemplate.Template.FindFamilies(category, component);
@@ -2204,7 +2204,7 @@ namespace CatalogBuilderUI
             //To remove all items from class item expand node.
             this.CategoryTreeRoot.Items.Clear();
 
-            List<string> componentList = PropertiesLists.ComponentList(category);
+            List<string> componentList = PropertiesLists.ComponentList(category).ToList();
             foreach (string component in componentList)
             {
                 TreeViewItem classItem = new TreeViewItem();

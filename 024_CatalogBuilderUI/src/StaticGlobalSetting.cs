@@ -150,7 +150,7 @@ namespace CatalogBuilderUI
                 newTable.Columns.Add(matchingODCol);
                 // The table starts with every valid size for the unit, each checked and paired
                 // with its original default OD.
-                List<NominalDiameter> nds = HelperUtils.GetSortedValidNDList(unit);
+                List<NominalDiameter> nds = HelperUtils.GetSortedValidNDList(unit).Cast<NominalDiameter>().ToList();
                 foreach (var nominalDiameter in nds)
                 {
                     string od = HelperUtils.GetOriginalDefaultODByND(nominalDiameter);

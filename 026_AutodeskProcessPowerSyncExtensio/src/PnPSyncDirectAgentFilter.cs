@@ -3,7 +3,7 @@ using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
 
 namespace Autodesk.ProcessPower.SyncExtension {
-	public class PnPSyncDirectAgentFilter : PnPSyncAgentFilter {
+	public partial class PnPSyncDirectAgentFilter : PnPSyncAgentFilter {
 		public PnPSyncDirectAgentFilter(
 			PnPSyncDirection dir
 			, PnPSyncConflictResolution res) :

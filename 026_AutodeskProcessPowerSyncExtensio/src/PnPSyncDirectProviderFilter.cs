@@ -15,7 +15,7 @@ namespace Autodesk.ProcessPower.SyncExtension
     /// immediately, inside the session transaction. Row-relation links and tag registry changes are
     /// queued and applied in EndSession.
     /// </summary>
-    public class PnPSyncDirectProviderFilter : PnPSyncProviderFilter
+    public partial class PnPSyncDirectProviderFilter : PnPSyncProviderFilter
     {
         private PnPRowIdArray m_rowids;
         private bool m_bClosed = false;

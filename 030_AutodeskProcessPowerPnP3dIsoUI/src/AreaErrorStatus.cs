@@ -8,6 +8,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         Ok = 0,
         NotIntersectWithDrawArea = 1,
         IntersectWithNodrawArea = 2,
-        None = 3
+        None = 3,
+        IntersectsWithOtherNoDrawArea = IntersectWithNodrawArea
     }
 }

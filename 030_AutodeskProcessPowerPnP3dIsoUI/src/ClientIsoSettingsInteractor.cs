@@ -18,6 +18,12 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             m_isoClientSettings = isoclientSettings;
         }
 
+        public PnPClientIsoSettings IsoClientSettings
+        {
+            get { return m_isoClientSettings; }
+            set { m_isoClientSettings = value; }
+        }
+
         public string StyleFilesDirectory
         {
             get

@@ -11,5 +11,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         /// root without its own trailing separator.
         /// </summary>
         public const string ISOPROJECTTEMPLATESDIR = "\\ISOProjectTemplates\\";
+        public const string LDSFILE = PnP3dIsoDbx.ConstantStrings.LDSFILE;
+        public const string LDTFILE = PnP3dIsoDbx.ConstantStrings.LDTFILE;
     }
 }

@@ -1,3 +1,4 @@
+using Window = System.Windows.Window;
 using Autodesk.AutoCAD.Windows;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnP3dCustomControlLibrary;

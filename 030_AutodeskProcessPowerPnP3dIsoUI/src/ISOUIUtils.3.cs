@@ -1,3 +1,4 @@
+using Table = Autodesk.AutoCAD.DatabaseServices.Table;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;

@@ -209,6 +209,8 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             On,
 
             Off,
+
+            End = OneEndOnly,
         }
 
         public enum GasketHandlingUI

@@ -15,6 +15,8 @@ using Autodesk.ProcessPower.P3dProjectParts;
 
 namespace Autodesk.ProcessPower.PnP3dIsoUI
 {
+    using Project = Autodesk.ProcessPower.ProjectManager.Project;
+
     /// <summary>
     /// Static, process-wide holder of the current iso creation choices; per-mode options live in
     /// ContextDependentSettings and most properties here forward to it.
@@ -278,7 +280,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             isoQuick_LineNumber,
             isoProd,
             isoExportPCF,
-            isoPCFtoIso
+            isoPCFtoIso,
+            QuickIso = isoQuick_LineNumber,
+            ProdIso = isoProd,
+            ExportPcf = isoExportPCF
         }
     }
 }

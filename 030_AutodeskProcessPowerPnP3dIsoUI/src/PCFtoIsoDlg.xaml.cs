@@ -1,3 +1,4 @@
+using Window = System.Windows.Window;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnPIso;
@@ -20,6 +21,8 @@ using System.Text;
 
 namespace Autodesk.ProcessPower.PnP3dIsoUI
 {
+    using Project = Autodesk.ProcessPower.ProjectManager.PlantProject;
+
 
     /// <summary>
     /// Interaction logic for PCFtoIsoDlg.xaml

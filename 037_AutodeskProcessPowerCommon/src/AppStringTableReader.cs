@@ -19,7 +19,25 @@ namespace Autodesk.ProcessPower.Common
       DISPLAY,
       STT_REPORT,
       TableColumnName,
-      CustomLocStringTable
+      CustomLocStringTable,
+      PID,
+      // Tables 006 reads (annotation styles, property names, application/user data, 2D/3D class configuration,
+      // table aliases, data link classes).
+      AnnotationStyle,
+      PropertyName,
+      ApplicationData,
+      UserData,
+      P2PConfiguration,
+      P3PConfiguration,
+      TableAlias,
+      DataLinks,
+      // Tables 036's tagging dialog reads.
+      PnPBaseProject,
+      PnPProject,
+      PARAM_NAME,
+      PIDFORMATNAME,
+      TAGFORMAT,
+      eStyles
     }
 
     private readonly Dictionary<StringTableType, Dictionary<string, string>> m_tables = new Dictionary<StringTableType, Dictionary<string, string>>();

@@ -207,13 +207,13 @@ namespace Autodesk.ProcessPower.CloudService
                                         // than as an ordinary local drawing id.
                                         if (iteminfo.ContainsKey(info.Name))
                                         {
-                                            renameddwgids[info.Id] = info;
+                                            renameddwgids[LocalRowId(prj, info)] = info;
                                             //
                                             Trace.TraceInformation("++++++++ Syncv2: renamed item: {0}", info.Name);
                                         }
                                         else
                                         {
-                                            localdwgids.Add(info.Id);
+                                            localdwgids.Add(LocalRowId(prj, info));
                                         }
                                         iteminfo[info.Name] = info;
                                     }
@@ -223,7 +223,7 @@ namespace Autodesk.ProcessPower.CloudService
                                     lock (iteminfo)
                                     {
                                         iteminfo[info.Name] = info;
-                                        localdwgids.Add(info.Id);
+                                        localdwgids.Add(LocalRowId(prj, info));
                                     }
                                 }, OnDocOperationException, ct).ConfigureAwait(false);
                         });

@@ -38,7 +38,7 @@ namespace Autodesk.ProcessPower.CloudService
         /// Counts 429 retries across every call that shares one instance, so one handler bounds the
         /// total retries of a whole operation.
         /// </summary>
-        internal class TooManyRequestHandler
+        internal partial class TooManyRequestHandler
         {
             private int _maxRetry;
             private int _count;
@@ -67,7 +67,7 @@ namespace Autodesk.ProcessPower.CloudService
                 // triggers a wait.
                 while (ex != null)
                 {
-                    if (ex is HttpResponseException hre && hre.Response.StatusCode == HttpStatusCode.TooManyRequests)
+                    if (ex is HttpResponseException hre && hre.Response.StatusCode == (HttpStatusCode)429)
                     {
                         lock (this)
                         {
@@ -306,7 +306,7 @@ namespace Autodesk.ProcessPower.CloudService
         /// </summary>
         /// <param name="jobsCount">Total jobs pending</param>
         /// <returns></returns>
-        internal static int GetMaxTasks(int jobsCount)
+        internal static int GetMaxTasks(int jobsCount = 0)
         {
             // Upper bound on concurrent runners. PLANTUPLOADJOBS can lower it but never raise it
             // above 8.

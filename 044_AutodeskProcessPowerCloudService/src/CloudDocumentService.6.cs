@@ -5,7 +5,7 @@ using Autodesk.Plant.Projects.Client;
 using Autodesk.Plant.PubNub;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
-using Autodesk.ProcessPower.DataLinks.DataLinksManager;
+using static Autodesk.ProcessPower.DataLinks.DataLinksManager;
 using Autodesk.ProcessPower.P360.Data;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.ProjectManager.Metadata;

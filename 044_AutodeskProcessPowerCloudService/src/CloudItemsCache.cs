@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 
 namespace Autodesk.ProcessPower.CloudService
 {
-    class CloudItemsCache
+    partial class CloudItemsCache
     {
         internal enum BuildStatus
         {

@@ -53,7 +53,7 @@ namespace Autodesk.ProcessPower.CloudService
         #region docsvr.obj---> DocServer implementation
 
         // events
-        public event NotifyDocumentActivityProgressEventHandler DocProgressEventHandler
+        public override event NotifyDocumentActivityProgressEventHandler DocProgressEventHandler
         {
             add { _cds.DocProgressEventHandler += value; }
             remove { _cds.DocProgressEventHandler -= value; }
@@ -72,12 +72,12 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         // misc
-        public string Name => _cds.Name;
+        public override string Name => _cds.Name;
         public StringCollection ConnectionParameters => _cds.ConnectionParameters;
         public bool IsWorkingFolderEnforced => _cds.IsWorkingFolderEnforced;
         public string RequiredWorkingFolder => _cds.RequiredWorkingFolder;
         public bool ReadyForUse => _cds.ReadyForUse;
-        public bool SignedIn => _cds.SignedIn;
+        public override bool SignedIn => _cds.SignedIn;
         public string SignInUrl => _cds.SignInUrl;
         public string RootFolderName => _cds.RootFolderName;
         public string ProjectName => _cds.ProjectName;
@@ -127,7 +127,7 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         // add
-        public DocFile AddFile(DocFolder folder, string docname, string docpath, string comments)
+        public override DocFile AddFile(DocFolder folder, string docname, string docpath, string comments)
         {
             return NonBlockingWait(Task.Run(async () =>
             {
@@ -135,7 +135,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public void AddNonProjectFile(DocFolder folder, string filename, string comments)
+        public override void AddNonProjectFile(DocFolder folder, string filename, string comments)
         {
             NonBlockingWait(Task.Run(async () =>
             {
@@ -143,14 +143,14 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public DocItem AddProjectFileToFolder(PnPProjectDrawing dwg, string comments, DocFolder folder, bool bSyncMasterDb, SyncHandler syncHandler, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
+        public override DocItem AddProjectFileToFolder(PnPProjectDrawing dwg, string comments, DocFolder folder, bool bSyncMasterDb, SyncHandler syncHandler, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
         {
             // This one is called synchronously on the caller's thread, so the UI does not pump
             // while it runs.
             return _cds.AddProjectFileToFolder(dwg,comments,folder, bSyncMasterDb, syncHandler, out conflicts);
         }
 
-        public DocItem AddProjectItem(PnPProjectItem projectItem, string comments, bool bKeepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> assoc, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
+        public override DocItem AddProjectItem(PnPProjectItem projectItem, string comments, bool bKeepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> assoc, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
         {
             // The service returns the item and its conflicts as a tuple. Item1 is the DocItem and
             // Item2 is the conflicts, and both are split out here because an out parameter cannot
@@ -163,7 +163,7 @@ namespace Autodesk.ProcessPower.CloudService
             conflicts = res.Item2;
             return res.Item1;
         }
-        public DocItem AddProjectItem(PnPProjectItem projectItem, string comments, bool bKeepCheckedOut, bool bSyncMasterDb, SyncHandler syncHandler, List<ProjectFileAssociation> assoc, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
+        public override DocItem AddProjectItem(PnPProjectItem projectItem, string comments, bool bKeepCheckedOut, bool bSyncMasterDb, SyncHandler syncHandler, List<ProjectFileAssociation> assoc, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
         {
             var res = NonBlockingWait(Task.Run(async () =>
             {
@@ -179,7 +179,7 @@ namespace Autodesk.ProcessPower.CloudService
             _cds.AddSiteMasterDatabaseLink(project, projectpart, Server, sitemasterdb);
         }
 
-        public void AttachVisualization(PnPProjectFile pfile, string visualizationFile)
+        public override void AttachVisualization(PnPProjectFile pfile, string visualizationFile)
         {
             _cds.AttachVisualization(pfile, visualizationFile);
         }
@@ -247,7 +247,7 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         // checked out
-        public bool CheckedOutByMe(PnPProjectFile pfile)
+        public override bool CheckedOutByMe(PnPProjectFile pfile)
         {
             return _cds.CheckedOutByMe(pfile);
         }
@@ -259,7 +259,7 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         // checkin/out
-        public void CheckIn(PnPProjectItem projectItem, string comments, bool bKeepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> assoc, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
+        public override void CheckIn(PnPProjectItem projectItem, string comments, bool bKeepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> assoc, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
         {
             conflicts = NonBlockingWait(Task.Run(async () =>
                 {
@@ -283,7 +283,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public void CheckOut(PnPProjectFile projectFile, string comments, bool downloadFile, SyncHandler syncHandler, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
+        public override void CheckOut(PnPProjectFile projectFile, string comments, bool downloadFile, SyncHandler syncHandler, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
         {
             conflicts =  NonBlockingWait(Task.Run(async () =>
             {
@@ -306,7 +306,7 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         // folders file
-        public DocFolder CreateFolder(DocFolder parent, string name)
+        public override DocFolder CreateFolder(DocFolder parent, string name)
         {
             return NonBlockingWait(Task.Run(async () =>
             {
@@ -357,7 +357,7 @@ namespace Autodesk.ProcessPower.CloudService
 
         }
 
-        public void DownloadDocVersion(DocFile docfile, DocVersion ver, string localpath)
+        public override void DownloadDocVersion(DocFile docfile, DocVersion ver, string localpath)
         {
             NonBlockingWait(Task.Run(async () =>
             {
@@ -497,7 +497,7 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         // docfile
-        public DocFile GetDocFile(PnPProjectFile projectItem)
+        public override DocFile GetDocFile(PnPProjectFile projectItem)
         {
             return _cds.GetDocFile(projectItem, default);
         }
@@ -532,22 +532,22 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.GetDocFiles(pitems,default);
         }
 
-        public DocFolder GetDocFolder(PnPProjectFolder folder)
+        public override DocFolder GetDocFolder(PnPProjectFolder folder)
         {
             return _cds.GetDocFolder(folder,default);
         }
 
-        public DocFolder GetDocFolder(string folderpath)
+        public override DocFolder GetDocFolder(string folderpath)
         {
             return _cds.GetDocFolder(folderpath,default);
         }
 
-        public DocFolder[] GetDocFolders(DocFolder parent)
+        public override DocFolder[] GetDocFolders(DocFolder parent)
         {
             return _cds.GetDocFolders(parent,default);
         }
 
-        public DocItem[] GetDocItems(DocFolder parent)
+        public override DocItem[] GetDocItems(DocFolder parent)
         {
             return _cds.GetDocItems(parent,default);
         }
@@ -570,7 +570,7 @@ namespace Autodesk.ProcessPower.CloudService
             }).Result;
         }
 
-        public DocFolder GetFileDocFolder(DocFile file)
+        public override DocFolder GetFileDocFolder(DocFile file)
         {
             return _cds.GetFileDocFolder(file,default);
         }
@@ -591,7 +591,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.GetLatestDocumentVersion(item,default);
         }
 
-        public DocVersion GetLatestDocumentVersion(DocItem docitem)
+        public override DocVersion GetLatestDocumentVersion(DocItem docitem)
         {
             return _cds.GetLatestDocumentVersion(docitem);
         }
@@ -614,12 +614,12 @@ namespace Autodesk.ProcessPower.CloudService
             }).Result;
         }
 
-        public DocFolder GetParentDocFolder(DocFolder folder)
+        public override DocFolder GetParentDocFolder(DocFolder folder)
         {
             return _cds.GetParentDocFolder(folder);
         }
 
-        public DocFolder GetProjectFolder()
+        public override DocFolder GetProjectFolder()
         {
             return _cds.GetProjectFolder();
         }
@@ -652,7 +652,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.GetRevisionDefinitions();
         }
 
-        public Stream GetThumbnail(PnPProjectDrawing dwg)
+        public override Stream GetThumbnail(PnPProjectDrawing dwg)
         {
             return Task.Run(async () =>
             {
@@ -660,7 +660,7 @@ namespace Autodesk.ProcessPower.CloudService
             }).Result;
         }
 
-        public ProjectDifferences GetToLocalDiffs(Project prj)
+        public override ProjectDifferences GetToLocalDiffs(Project prj)
         {
             return Task.Run(async () =>
             {
@@ -779,7 +779,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.IsOnSite(pfile);
         }
 
-        public bool IsUnderDocumentControl(PnPProjectFile pfile)
+        public override bool IsUnderDocumentControl(PnPProjectFile pfile)
         {
             return _cds.IsUnderDocumentControl(pfile);
         }
@@ -792,7 +792,7 @@ namespace Autodesk.ProcessPower.CloudService
             _cds.LocalProjectModified(prj,default);
         }
 
-        public string LocalResolvedFilePath(PnPProjectFile pfile)
+        public override string LocalResolvedFilePath(PnPProjectFile pfile)
         {
             return _cds.LocalResolvedFilePath(pfile);
         }
@@ -845,7 +845,7 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         // removing
-        public void RemoveFile(DocFolder folder, DocFile file)
+        public override void RemoveFile(DocFolder folder, DocFile file)
         {
             NonBlockingWait(Task.Run(async () =>
             {
@@ -853,14 +853,14 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public void RemoveProjectItem(PnPProjectItem projectItem)
+        public override void RemoveProjectItem(PnPProjectItem projectItem)
         {
             NonBlockingWait(Task.Run(async () =>
             {
                 await _cds.RemoveProjectItem(projectItem, _cts.Token);
             }));
         }
-        public void RemoveProjectItem(PnPProjectItem projectItem, bool isRecycle)
+        public override void RemoveProjectItem(PnPProjectItem projectItem, bool isRecycle)
         {
             NonBlockingWait(Task.Run(async () =>
             {
@@ -868,7 +868,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public void RemoveProjectItems(PnPProjectItem[] projectItems, bool isRecycle)
+        public override void RemoveProjectItems(PnPProjectItem[] projectItems, bool isRecycle)
         {
             NonBlockingWait(Task.Run(async () =>
             {
@@ -1029,7 +1029,7 @@ namespace Autodesk.ProcessPower.CloudService
                 return await _cds.ValidateLocalWorkspace(bCheckPermissions, _cts.Token).ConfigureAwait(false);
             }).Result;
         }
-        public bool WasAddedToServer(PnPProjectItem pitem)
+        public override bool WasAddedToServer(PnPProjectItem pitem)
         {
             return _cds.WasAddedToServer(pitem);
         }

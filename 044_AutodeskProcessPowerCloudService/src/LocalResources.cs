@@ -112,6 +112,14 @@ namespace Autodesk.ProcessPower.CloudService
 		/// Text for a file lock held by someone else. If the stored text has format placeholders,
 		/// callers fill them, and a count mismatch throws inside string.Format.
 		/// </summary>
+		internal static string IDS_ADDNEWFILE_REQUEST_FAILED
+		{
+			get
+			{
+				return ResourceManager.GetString("IDS_ADDNEWFILE_REQUEST_FAILED", resourceCulture);
+			}
+		}
+
 		internal static string IDS_ERR_FILE_LOCKED_BY
 		{
 			get

@@ -43,6 +43,7 @@ namespace Autodesk.ProcessPower.PnP3dCOGUI
         /// </summary>
         private const double FuzzyZero = 1.0e-7;
 
+        [CommandMethod(PnP3dCOGUICMDGroupName, "PLANTCREATEREPORT", "PLANTCREATEREPORT", CommandFlags.Modal)]
         public static void PlantCreateReport()
         {
             AcPp.ProjectManager.Project Pipingproj = AcPp.PlantInstance.PlantApplication.ProjectPart("Piping");
@@ -79,6 +80,7 @@ namespace Autodesk.ProcessPower.PnP3dCOGUI
             }
         }
 
+        [CommandMethod(PnP3dCOGUICMDGroupName, "PLANTSNAPSHOTCOG", "PLANTSNAPSHOTCOG", CommandFlags.Modal)]
         public static void PlantSnapshotCOG()
         {
             Document acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;

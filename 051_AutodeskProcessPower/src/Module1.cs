@@ -404,7 +404,11 @@ internal static unsafe class Module1
         SetString(ref style->ClassName, new string(source->ClassName));
         SetString(ref style->Description, new string(source->Description));
         style->Scale = source->Scale;
+        style->BlockTableRecord = source->BlockTableRecord;
     }
+
+    /// <summary>Copies the settings a style of any class shares (AcPpStyle's own).</summary>
+    internal static void AssignBaseStyle(AcPpStyle* style, AcPpStyle* source) => AssignStyle(style, source);
 
     internal static void aym(AcPpAssetStyle* style, AcPpAssetStyle* source)
     {

@@ -28,7 +28,7 @@ namespace Autodesk.ProcessPower.VaultService
         /// Saves the target's merge type and forces Planar for the lifetime of the helper; Dispose
         /// restores it and removes the handlers, so it must be disposed.
         /// </summary>
-        public SyncHandlerHelper(DataLinksManager target, DataLinksManager source, Autodesk.ProcessPower.ProjectManager.SyncType type, SyncHandler syncHandler)
+        public SyncHandlerHelper(DataLinksManager target, DataLinksManager source, Autodesk.ProcessPower.ProjectManager.SyncType type, SyncHandler syncHandler = null)
         {
             m_dlmTarget = target;
             m_dlmSource = source;

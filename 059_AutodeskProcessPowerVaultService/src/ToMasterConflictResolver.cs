@@ -471,9 +471,9 @@ namespace Autodesk.ProcessPower.VaultService
         /// </summary>
         protected override void PreprocessConflicts(PnPSyncConflicts conflicts, Project from, Project to, List<PnPSyncConflict> removeFiles, List<PnPSyncConflict> addFiles, List<PnPSyncConflict> updateFiles, List<PnPSyncConflict> removeFolder, List<PnPSyncConflict> addFolder, List<PnPSyncConflict> updateFolders, List<PnPSyncConflict> other)
         {
-            for (int i = 0; i < conflicts.Count; i++)
+            for (int ic = 0; ic < conflicts.Count; ic++)
             {
-                PnPSyncConflict c = conflicts[i];
+                PnPSyncConflict c = conflicts[ic];
                 if (c.Resolved) continue;
 
                 // The table name is taken from the server id, or from the client id when there is

@@ -27,7 +27,7 @@ using FilePathAbsolute = Autodesk.DataManagement.Client.Framework.Vault.Currency
 using File = Autodesk.Connectivity.WebServices.File;
 using OpenSaveOption = Autodesk.DataManagement.Client.Framework.Vault.Forms.Settings.OpenSaveOption;
 using Autodesk.ProcessPower.ProjectManager.DTO.Xml.ItemTypes;
-using WebServiceManager = Autodesk.ProcessPower.LibDocServers.WebServiceManager;
+using WebServiceManager = Autodesk.Connectivity.WebServicesTools.WebServiceManager;
 using Res = Autodesk.ProcessPower.ProjectManager.Res;
 using Autodesk.ProcessPower.ProjectManager.Dgn;
 using WSBlockingState = Autodesk.Connectivity.WebServices.BlockingState;
@@ -931,7 +931,7 @@ public partial class VaultDocumentServer : Autodesk.ProcessPower.ProjectManager.
         return;
     }
 
-    public void DownloadProjectMetadata(PlantProject prj, MetadataSyncHandler handler)
+    public void DownloadProjectMetadata(PlantProject prj, MetadataSyncHandler handler = null)
     {
         DownloadProjectMetadata(prj, handler, true);
     }

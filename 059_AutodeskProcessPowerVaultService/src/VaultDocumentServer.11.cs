@@ -442,7 +442,7 @@ namespace Autodesk.ProcessPower.VaultService {
 			return null;
 		}
 
-		public Stream GetThumbnail(PnPProjectDrawing dwg) {
+		public override Stream GetThumbnail(PnPProjectDrawing dwg) {
 			return null;
 		}
 		public string GetProjectFolderUrl(DocFolder dfolder, PlantProject plantPrj) {

@@ -428,23 +428,24 @@ namespace Autodesk.ProcessPower.VaultService
 			// result to localpath.
 			DownloadFile(localpath, bytes);
 		}
-		internal void DownloadFile(Autodesk.Connectivity.WebServices.File file, out ByteArray bytearr, string docpath)
+		internal Autodesk.Connectivity.WebServices.File DownloadFile(Autodesk.Connectivity.WebServices.File file, out ByteArray bytearr, string docpath = null)
 		{
 			byte[] bytes = null;
 			this.DownloadFile(file, out bytes, docpath);  // sets bytes if successful
 			bytearr = new ByteArray();
 			bytearr.Bytes = bytes;
+			return file;
 		}
 		/// <summary>
 		/// Fetches the whole file into memory through a download ticket, then records its checksum
 		/// and dates with WriteVFile against docpath.
 		/// </summary>
-		internal void DownloadFile(Autodesk.Connectivity.WebServices.File file, out byte[] bytes, string docpath)
+		internal void DownloadFile(Autodesk.Connectivity.WebServices.File file, out byte[] bytes, string docpath = null)
 		{
 			NotifyDocOperationProgessCustom(string.Format(LocalResources.IDS_PROGRESS_DOWLOADING_FILE, docpath));
 			ByteArray[] byteTickets = this.ServiceManager.DocumentService.GetDownloadTicketsByFileIds(new long[] {file.Id});
 			this.DownloadFileUsingTicket(byteTickets[0].Bytes, file.FileSize, out bytes);
-			this.WriteVFile(docpath, file.Cksum, file.ModDate, file.CreateDate, file.Cksum);
+			WriteVFile(docpath, file.Cksum, file.ModDate, file.CreateDate, file.Cksum);
 		}
 		internal void DownloadFile(String localpath, ByteArray bytes)
 		{
@@ -457,7 +458,7 @@ namespace Autodesk.ProcessPower.VaultService
 		/// With bytes null nothing is uploaded and CheckinUploadedFile gets a null upload ticket.
 		/// Without a new name, the latest version's name is used for the upload extension.
 		/// </summary>
-		private File CheckinFile(long masterId, string comments, bool bKeepCheckedOut, DateTime lastWrite, FileAssocParam[] associations, BOM bom, bool copyBom, string newFileName, FileClassification classification, bool hidden, ByteArray bytes, string docpath)
+		private File CheckinFile(long masterId, string comments, bool bKeepCheckedOut, DateTime lastWrite, FileAssocParam[] associations, BOM bom, bool copyBom, string newFileName, FileClassification classification, bool hidden, ByteArray bytes, string docpath = null)
 		{
 			ByteArray resultBytes = null;
 			if (bytes != null)
@@ -478,11 +479,11 @@ namespace Autodesk.ProcessPower.VaultService
 			}
 
 			File file = this.ServiceManager.DocumentService.CheckinUploadedFile(masterId, comments, bKeepCheckedOut, lastWrite, associations, bom, copyBom, newFileName, classification, hidden, resultBytes);
-			this.WriteVFile(docpath, file.Cksum, file.ModDate, file.CreateDate, file.Cksum);
+			WriteVFile(docpath, file.Cksum, file.ModDate, file.CreateDate, file.Cksum);
 
 			return file;
 		}
-		private File AddFile(long folderId, string filename, string comments, DateTime lastWrite, FileAssocParam[] assocs, BOM bom, FileClassification classification, bool hidden, ByteArray bytes, string docpath)
+		private File AddFile(long folderId, string filename, string comments, DateTime lastWrite, FileAssocParam[] assocs, BOM bom, FileClassification classification, bool hidden, ByteArray bytes, string docpath = null)
 		{
 			ByteArray resultBytes = null;
 			using (MemoryStream memoyStrem = new MemoryStream(bytes.Bytes))
@@ -491,11 +492,11 @@ namespace Autodesk.ProcessPower.VaultService
 			}
 			File file = this.ServiceManager.DocumentService.AddUploadedFile(folderId, filename, comments, lastWrite, assocs, null, classification, hidden, resultBytes);
 
-			this.WriteVFile(docpath, file.Cksum, file.ModDate, file.CreateDate, file.Cksum);
+			WriteVFile(docpath, file.Cksum, file.ModDate, file.CreateDate, file.Cksum);
 
 			return file;
 		}
-		private File CheckoutFile(long fileId, CheckoutFileOptions options, string machine, string localpath, string comments, bool bDownload, out ByteArray bytes, string docpath)
+		private File CheckoutFile(long fileId, CheckoutFileOptions options, string machine, string localpath, string comments, bool bDownload, out ByteArray bytes, string docpath = null)
 		{
 			ByteArray ticket = new ByteArray();
 			bytes = null;
@@ -514,7 +515,7 @@ namespace Autodesk.ProcessPower.VaultService
 
 			return file;
 		}
-		private File UndoCheckoutFile(long masterId, bool bDownload, out ByteArray bytes, string docpath)
+		private File UndoCheckoutFile(long masterId, bool bDownload, out ByteArray bytes, string docpath = null)
 		{
 			ByteArray ticket = new ByteArray();
 			bytes = null;

@@ -27,7 +27,7 @@ namespace Autodesk.ProcessPower.VaultService
             long masterid, long fileid,
             string localitempath, string dwgrelfolder, string newname,
             bool bDeleting, bool bUpdateMasterDatabase,
-            PnPProjectFile pLocalFile
+            PnPProjectFile pLocalFile = null
         )
         {
             // Renames or retires one project file on the server. When bDeleting it renames the

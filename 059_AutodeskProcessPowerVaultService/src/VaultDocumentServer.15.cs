@@ -500,7 +500,7 @@ namespace Autodesk.ProcessPower.VaultService
             }
         }
 
-        public string LocalResolvedFilePath(PnPProjectFile pfile)
+        public override string LocalResolvedFilePath(PnPProjectFile pfile)
         {
             // With an XML path on the owner project, the file is resolved relative to the
             // directory that holds Project.xml.

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.IO;
+using File = System.IO.File;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -1039,7 +1040,7 @@ namespace Autodesk.ProcessPower.VaultService
             SetFileIdsForProjectItem(projectItem, partname, masterfileid, fileid, syncid, checkOutState, bCloaked, null, bMaster, bCommit);
         }
 
-        internal void SetFileIdsForProjectItem(PnPProjectItem projectItem, string partname, long? masterfileid, long? fileid, string syncid, CheckOutState checkOutState, bool? bCloaked, long? ts, bool bMaster, bool bCommit)
+        internal void SetFileIdsForProjectItem(PnPProjectItem projectItem, string partname, long? masterfileid, long? fileid, string syncid, CheckOutState checkOutState, bool? bCloaked, long? ts = null, bool bMaster = false, bool bCommit = true)
         {
             PnPRow row = GetProjectItemRow(projectItem, partname, bMaster);
             SetFileIdsForProjectItemRow(row, masterfileid, fileid, syncid, checkOutState, bCloaked, ts, bCommit);

@@ -323,7 +323,7 @@ namespace Autodesk.ProcessPower.VaultService
         /// that was already cached; a freshly opened entry is not refreshed again. Returns null,
         /// caching nothing, when no project factory is registered for the part name.
         /// </summary>
-        internal Tuple<Project, PnPDatabase> GetMasterProjectPartData(string pname, bool bFull, bool bRefresh, bool bRefreshSchema)
+        internal Tuple<Project, PnPDatabase> GetMasterProjectPartData(string pname, bool bFull, bool bRefresh, bool bRefreshSchema = false)
         {
             Tuple<Project, PnPDatabase> masterdata = null;
 

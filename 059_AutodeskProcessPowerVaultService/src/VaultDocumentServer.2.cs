@@ -1,15 +1,17 @@
 using System.Data;
+using System.IO;
 using System.Xml.Serialization;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.PnPDataLinks;
+using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.ProjectManager;
 using Microsoft.Data.SqlClient;
 using File = Autodesk.Connectivity.WebServices.File;
 using Folder = Autodesk.Connectivity.WebServices.Folder;
 using ByteArray = Autodesk.Connectivity.WebServices.ByteArray;
 using CheckoutFileOptions = Autodesk.Connectivity.WebServices.CheckoutFileOptions;
-using PnPProjectPartFactory = Autodesk.ProcessPower.PlantInstance.PnPProjectPartFactory;
+using PnPProjectPartFactory = Autodesk.ProcessPower.ProjectManager.PnPProjectPartFactory;
 using PnPProjectPartFactoryRegistry = Autodesk.ProcessPower.PlantInstance.PnPProjectPartFactoryRegistry;
 using FileExistsChecker = Autodesk.ProcessPower.Common.FileExistsChecker;
 
@@ -757,7 +759,7 @@ namespace Autodesk.ProcessPower.VaultService
 		/// </summary>
 		/// <param name="prj"></param>
 		/// <returns>Project Differences</returns>
-		public ProjectDifferences GetToLocalDiffs( Project prj )
+		public override ProjectDifferences GetToLocalDiffs( Project prj )
 		{
 			if( m_login == null )
 				throw new DocumentServiceException( ErrorCode.NotLoggedIn, null );

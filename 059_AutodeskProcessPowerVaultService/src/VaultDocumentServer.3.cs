@@ -224,7 +224,7 @@ namespace Autodesk.ProcessPower.VaultService
             }
         }
 
-        public bool SignedIn
+        public override bool SignedIn
         {
             // Signed-in state rests only on m_login, which every failure and sign-out path sets
             // back to null.
@@ -723,7 +723,7 @@ namespace Autodesk.ProcessPower.VaultService
             return docfolder;
         }
 
-        public DocFolder CreateFolder(DocFolder parent, string name)
+        public override DocFolder CreateFolder(DocFolder parent, string name)
         {
             if (null == m_login)
                 throw new DocumentServiceException(ErrorCode.eNotSignedIn);
@@ -863,7 +863,7 @@ namespace Autodesk.ProcessPower.VaultService
             }
         }
 
-        public DocFolder GetProjectFolder()
+        public override DocFolder GetProjectFolder()
         {
             return GetProjectFolder(true);
         }

@@ -8,7 +8,6 @@ using System.Threading;
 
 using Autodesk.Connectivity.WebServicesTools;
 using Autodesk.Connectivity.WebServices;
-using Autodesk.ProcessPower.PnP.Internal;
 using Autodesk.ProcessPower.PnPActiveDataBase;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.Models;

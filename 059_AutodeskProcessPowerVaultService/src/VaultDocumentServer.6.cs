@@ -574,7 +574,7 @@ namespace Autodesk.ProcessPower.VaultService
 
 		#region Workflows
 		//! explicit check out to the vault service
-		public void CheckOut(PnPProjectFile projectFile, string comments, bool bDownloadFile, SyncHandler syncHandler, out PnPSyncConflicts conflicts)
+		public override void CheckOut(PnPProjectFile projectFile, string comments, bool bDownloadFile, SyncHandler syncHandler, out PnPSyncConflicts conflicts)
 		{
 			conflicts = null;
 			if (m_login == null)
@@ -692,7 +692,7 @@ namespace Autodesk.ProcessPower.VaultService
 			}
 		}
 
-		public void CheckIn(PnPProjectItem projectItem, string comments, bool bKeepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> assoc, out PnPSyncConflicts conflicts)
+		public override void CheckIn(PnPProjectItem projectItem, string comments, bool bKeepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> assoc, out PnPSyncConflicts conflicts)
 		{
 			conflicts = null;
 			if (m_login == null)

@@ -333,7 +333,7 @@ namespace Autodesk.ProcessPower.VaultService
     /// Checks in a non-drawing project file as-is under the same name and path. The whole file is
     /// always uploaded, and no sync id is recorded.
     /// </summary>
-    internal void CheckInMiscItem(PnPProjectMiscItem misc, string comments, bool bKeepCheckedOut)
+    internal void CheckInMiscItem(PnPProjectMiscItem misc, string comments, bool bKeepCheckedOut = false)
     {
       if (!File.Exists(LocalResolvedFilePath(misc)))
       {
@@ -421,7 +421,7 @@ namespace Autodesk.ProcessPower.VaultService
     /// Checks in a spec item. The companion .pspc file is checked in first, then the spec file,
     /// with a dependency association to the .pspc file.
     /// </summary>
-    internal void CheckInSpecItem(PnPProjectSpecItem spec, string comments, bool bKeepCheckedOut)
+    internal void CheckInSpecItem(PnPProjectSpecItem spec, string comments, bool bKeepCheckedOut = false)
     {
       if (!File.Exists(LocalResolvedFilePath(spec)))
       {
@@ -760,7 +760,7 @@ namespace Autodesk.ProcessPower.VaultService
     /// <summary>
     /// Uses only the locally stored checkout user id. -1 means no checkout is recorded.
     /// </summary>
-    public bool CheckedOutByMe(PnPProjectFile pfile)
+    public override bool CheckedOutByMe(PnPProjectFile pfile)
     {
       if (pfile == null)
       {
@@ -835,7 +835,7 @@ namespace Autodesk.ProcessPower.VaultService
     /// <summary>
     /// A file counts as under control when a non-negative vault master id is stored locally.
     /// </summary>
-    public bool IsUnderDocumentControl(PnPProjectFile pfile)
+    public override bool IsUnderDocumentControl(PnPProjectFile pfile)
     {
       if (pfile == null)
       {
@@ -853,7 +853,7 @@ namespace Autodesk.ProcessPower.VaultService
     /// <summary>
     /// A file counts as added once a vault file id other than -1 is stored.
     /// </summary>
-    public bool WasAddedToServer(PnPProjectItem pitem)
+    public override bool WasAddedToServer(PnPProjectItem pitem)
     {
       if (pitem == null)
       {

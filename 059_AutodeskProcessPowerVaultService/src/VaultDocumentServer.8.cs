@@ -412,7 +412,7 @@ namespace Autodesk.ProcessPower.VaultService
 
         #region AccessVaultFiles
 
-        public DocFile GetDocFile(PnPProjectFile projectItem) { return TryGetDocFile(projectItem, true); }
+        public override DocFile GetDocFile(PnPProjectFile projectItem) { return TryGetDocFile(projectItem, true); }
 
         /// <summary>
         /// Reads the server file id from the project row. When bThrow is false, errors are

@@ -509,7 +509,7 @@ namespace Autodesk.ProcessPower.VaultService
         }
 
 
-        public DocVersion GetLatestDocumentVersion(DocItem docitem)
+        public override DocVersion GetLatestDocumentVersion(DocItem docitem)
         {
             if (m_login == null)
             {
@@ -669,7 +669,7 @@ namespace Autodesk.ProcessPower.VaultService
             }
         }
 
-        public void DownloadDocVersion(DocFile docfile, DocVersion ver, string localpath)
+        public override void DownloadDocVersion(DocFile docfile, DocVersion ver, string localpath)
         {
             if (m_login == null)
             {

@@ -109,7 +109,7 @@ namespace Autodesk.ProcessPower.VaultService
         #endregion
 
         #region Events
-        public event NotifyDocumentActivityProgressEventHandler DocProgressEventHandler;
+        public override event NotifyDocumentActivityProgressEventHandler DocProgressEventHandler;
         public event UnableToSignInEventHandler UnableToSignIn;
         public event FileTransferEventHandler FileTransferHandler;
         #endregion
@@ -229,7 +229,7 @@ namespace Autodesk.ProcessPower.VaultService
 
 
 		#region DocumentServer Implementation
-		public string Name
+		public override string Name
 		{ get { return ParamVault; } }
 
 		[XmlIgnore]
@@ -713,7 +713,7 @@ namespace Autodesk.ProcessPower.VaultService
                     Project prj = project.ProjectParts[part];
                     // The new cache has to be deleted first, or the File.Move below fails because
                     // the target exists.
-                    this.DeleteFileForced(prj.DataCacheFile);
+                    DeleteFileForced(prj.DataCacheFile);
                     File.Move(GetMasterDatabaseLinkPath(part, false), prj.DataCacheFile);
                 }
 

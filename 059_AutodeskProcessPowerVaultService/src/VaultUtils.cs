@@ -17,6 +17,10 @@ namespace Autodesk.ProcessPower.VaultService
     Undefined = -1,
     CheckedOut = 1,
     CheckedIn = 0,
+    // The same states under the names other callers read them by.
+    CheckedOutToMe = CheckedOut,
+    NotCheckedOut = CheckedIn,
+    None = Undefined,
   }
 
   /// <summary>

@@ -25,5 +25,8 @@ namespace Autodesk.ProcessPower.ProjectManager
         Defined = Aucquisition,
         Local = Overridden,
         ForcedOverride = Overridden,
+        // 006's names: a property acquired from another; no status could be read.
+        Acquiring = Aucquisition,
+        Error = 0x1000,
     }
 }

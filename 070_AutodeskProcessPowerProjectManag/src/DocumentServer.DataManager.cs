@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.ProjectManager
   public abstract partial class DocumentServer
   {
     /// <summary>Raised as documents are checked out, checked in or downloaded, one notice a document.</summary>
-    public event NotifyDocumentActivityProgressEventHandler DocProgressEventHandler;
+    public virtual event NotifyDocumentActivityProgressEventHandler DocProgressEventHandler;
 
     /// <summary>Tells the DocProgressEventHandler listeners of a document's progress (the services call it).</summary>
     protected void RaiseDocProgress(NotifyDocumentActivityProgressEventArgs args)

@@ -2,32 +2,39 @@ using System.Collections.Generic;
 
 namespace Autodesk.ProcessPower.ProjectManager
 {
-  /// <summary>An entry of a document service folder: a file (DocFile) or a folder (DocFolder).</summary>
-  public class DocItem
+  /// <summary>An entry of a document service folder: a file (DocFile) or a folder (DocFolder); the services implement it.</summary>
+  public interface DocItem
   {
-    public string Name { get; set; }
+    string Name { get; }
 
-    /// <summary>The folder that holds it (null for the project folder).</summary>
-    public DocFolder Parent { get; set; }
+    /// <summary>Hidden from the signed-in user.</summary>
+    bool IsCloaked { get; }
 
-    /// <summary>Its path below the project folder.</summary>
-    public string RelativePath
-    {
-      get { return null == Parent ? Name ?? string.Empty : Path.Combine(Parent.RelativePath, Name); }
-    }
+    bool IsLocked { get; }
   }
 
   /// <summary>A folder as the document service keeps it.</summary>
-  public class DocFolder : DocItem
+  public interface DocFolder : DocItem
   {
+    /// <summary>The folder's full path on the service.</summary>
+    string Path { get; }
   }
 
   /// <summary>One stored version of a document service file.</summary>
-  public class DocVersion
+  public interface DocVersion
   {
-    public int Number { get; set; }
+    string Name { get; }
 
-    public string Comment { get; set; }
+    bool IsCloaked { get; }
+
+    DateTime CreatedTime { get; }
+
+    string CreatedBy { get; }
+
+    string Comments { get; }
+
+    /// <summary>The file as it stands at this version.</summary>
+    DocFile Document { get; }
   }
 
   /// <summary>
@@ -72,9 +79,9 @@ namespace Autodesk.ProcessPower.ProjectManager
       throw new NotSupportedException(localPath);
     }
 
-    public virtual DocVersion GetLatestDocumentVersion(DocFile file)
+    public virtual DocVersion GetLatestDocumentVersion(DocItem docitem)
     {
-      throw new NotSupportedException(file.Name);
+      throw new NotSupportedException(docitem.Name);
     }
 
     /// <summary>Writes a version of a file to a local path.</summary>

@@ -3,16 +3,24 @@ using Autodesk.ProcessPower.DataObjects.Synchronization;
 
 namespace Autodesk.ProcessPower.ProjectManager
 {
-  /// <summary>A file as the document service keeps it.</summary>
-  public class DocFile : DocItem
+  /// <summary>A file as the document service keeps it (the services implement it).</summary>
+  public interface DocFile : DocItem
   {
+    bool CheckedOut { get; }
 
-    public bool CheckedOut { get; set; }
+    string CheckedOutBy { get; }
 
-    public string CheckedOutBy { get; set; }
+    /// <summary>The machine the file was checked out on.</summary>
+    string CheckOutMachine { get; }
+
+    /// <summary>When the file was checked out, null when it is not.</summary>
+    DateTime? CheckedOutTime { get; }
 
     /// <summary>When the file was last checked in.</summary>
-    public DateTime CheckedInTime { get; set; }
+    DateTime CheckedInTime { get; }
+
+    /// <summary>The file's latest version.</summary>
+    DocVersion Version { get; }
   }
 
   /// <summary>
@@ -31,9 +39,9 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     public abstract bool CheckedOutByMe(PnPProjectFile file);
 
-    public abstract void CheckOut(PnPProjectFile file, string comment, bool download, object progress, out PnPSyncConflicts unresolvedConflicts);
+    public abstract void CheckOut(PnPProjectFile projectFile, string comments, bool bDownloadFile, SyncHandler syncHandler, out PnPSyncConflicts conflicts);
 
-    public abstract void CheckIn(PnPProjectFile file, string comment, bool keepCheckedOut, object progress, List<ProjectFileAssociation> associations, out PnPSyncConflicts conflicts);
+    public abstract void CheckIn(PnPProjectItem projectItem, string comments, bool bKeepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> assoc, out PnPSyncConflicts conflicts);
 
     /// <summary>Whether the item has been added to the service (not only made locally).</summary>
     public abstract bool WasAddedToServer(PnPProjectItem item);

@@ -15,6 +15,16 @@ namespace Autodesk.ProcessPower.ProjectManager
       Arguments = arguments ?? new List<Tuple<string, string>>();
     }
 
+    public DocumentServiceException(ErrorCode error)
+      : this(error, null, null)
+    {
+    }
+
+    public DocumentServiceException(ErrorCode error, Exception innerException)
+      : this(error, null, innerException)
+    {
+    }
+
     public ErrorCode Error { get; private set; }
 
     public List<Tuple<string, string>> Arguments { get; private set; }

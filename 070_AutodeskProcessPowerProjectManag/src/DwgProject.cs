@@ -8,6 +8,8 @@ namespace Autodesk.ProcessPower.ProjectManager
   {
     /// <summary>A part of the current project holds the drawing.</summary>
     Belongs,
+    /// <summary>The same as Belongs.</summary>
+    Yes = Belongs,
     /// <summary>The drawing has never been saved to a file.</summary>
     FileNotSaved,
     /// <summary>No part of the current project holds the drawing.</summary>

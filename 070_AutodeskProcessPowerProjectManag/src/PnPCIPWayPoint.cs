@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.ProjectManager
     /// state/attribute/value triples added to it. LogCIP hands the record to the trace listeners; no usage
     /// service is reached.
     /// </summary>
-    public class PnPCIPWayPoint
+    public partial class PnPCIPWayPoint
     {
         /// <summary>Category of the outside database reference (XDb) way points.</summary>
         public const string s_XDB = "XDB";

@@ -58,6 +58,9 @@ namespace Autodesk.ProcessPower.ProjectManager
     public const string PICKLISTVALUESTABLE = "PnPPicklistValues";
     public const string PicklistRegular = "Regular";
 
+    /// <summary>The picklist of the lines' end connections.</summary>
+    public const string PicklistEndConnection = "EndConnections";
+
     /// <summary>The part's picklists as its cache database holds them (PnPPickLists: PickListName, Type;
     /// PnPPicklistValues: PicklistId, PicklistValue, Description).</summary>
     public PnPPicklistCollection Picklists

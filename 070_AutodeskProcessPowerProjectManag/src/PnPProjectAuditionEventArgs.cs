@@ -11,7 +11,10 @@ namespace Autodesk.ProcessPower.ProjectManager
     eTag,
     eAcquisition,
     Customized,
-    Unknown
+    Unknown,
+    // The names the cloud document server (044) reports its audit under.
+    File = eProjectDrawing,
+    TagRegistry = eTagRegistry
   }
 
   public enum PnPAuditState

@@ -143,6 +143,7 @@ namespace Autodesk.ProcessPower.ProjectManager
         foreach (PnPDataObj.PnPRow row in DrawingRows(part).Where(r => !r.IsNull(Project.DWGNAMECOLUMN)
           && string.Equals(Convert.ToString(r[Project.DWGNAMECOLUMN]), Path.GetFileName(dwgFileName), StringComparison.OrdinalIgnoreCase)).ToList())
         {
+          part.OnDrawingToBeRemoved(row.RowId);
           part.DataLinksManager.RemoveDrawing(row.RowId);
         }
       }

@@ -40,6 +40,9 @@ namespace Autodesk.ProcessPower.ProjectManager.Acquisition
     {
     }
 
+    /// <summary>The settings category the property is in.</summary>
+    public string CategoryName { get; set; } = Project.GENERALCATEGORY;
+
     public override string ToString()
     {
       return "Project." + PropertyName;
@@ -53,6 +56,9 @@ namespace Autodesk.ProcessPower.ProjectManager.Acquisition
       : base(propertyName)
     {
     }
+
+    /// <summary>The drawing property category the property is in.</summary>
+    public string CategoryName { get; set; } = Project.GENERALCATEGORY;
 
     public override string ToString()
     {
@@ -156,14 +162,14 @@ namespace Autodesk.ProcessPower.ProjectManager
     /// Sets the row's property to its source's value while it is acquired: a project variable, a property of the
     /// row's drawing, or the property of the row of the source class related to it (when exactly one is).
     /// </summary>
-    public void RefreshAcquisitionValue(int rowId, string propertyName)
+    public bool RefreshAcquisitionValue(int rowId, string propertyName)
     {
       PnPDatabase db = DataLinksManager == null ? null : DataLinksManager.GetPnPDatabase();
       PnPRow row = null == db ? null : db.GetRow(rowId);
       AcquisitionStatus? status = GetAcquisitionStatus(rowId, propertyName);
       if (null == row || !status.HasValue || (status.Value & AcquisitionStatus.Overridden) != 0)
       {
-        return;
+        return false;
       }
       PnPProperty source = FindAcquisitionDefinition(row.Table.Name, propertyName).SourceProperty;
       object value = null;
@@ -195,6 +201,7 @@ namespace Autodesk.ProcessPower.ProjectManager
       {
         row[propertyName] = value;
       }
+      return null != value;
     }
 
     private PnPAcquisitionDefinition FindAcquisitionDefinition(string className, string propertyName)

@@ -9,22 +9,31 @@ namespace Autodesk.ProcessPower.ProjectManager
   /// </summary>
   public abstract partial class Project
   {
-    /// <summary>The part's folder relative to the plant project folder ("PnId").</summary>
+    /// <summary>The part's folder relative to the plant project folder ("PnId"; empty for a part kept in the project folder itself).</summary>
     protected string PartRelativeFolder
     {
       get
       {
-        string root = Path.GetFullPath(this.OwnerPlantProject.ProjectFolderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-        string dir = Path.GetFullPath(this.ProjectDirectory);
-        return dir.StartsWith(root, StringComparison.OrdinalIgnoreCase) ? dir.Substring(root.Length) : this.PartName;
+        string root = Path.GetFullPath(this.OwnerPlantProject.ProjectFolderPath).TrimEnd(Path.DirectorySeparatorChar);
+        string dir = Path.GetFullPath(this.ProjectDirectory).TrimEnd(Path.DirectorySeparatorChar);
+        if (string.Equals(dir, root, StringComparison.OrdinalIgnoreCase))
+          return string.Empty;
+        return dir.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) ? dir.Substring(root.Length + 1) : this.PartName;
       }
+    }
+
+    /// <summary>The part's folder on the server (the project folder for a part kept there), or null.</summary>
+    private DocFolder PartDocFolder(DocumentServer srv)
+    {
+      return PartRelativeFolder.Length == 0 ? srv.GetProjectFolder() : srv.GetDocFolder(PartRelativeFolder);
     }
 
     /// <summary>The folder of that name in a folder of the server, made when it is not there.</summary>
     protected static DocFolder CreateFolderCheck(DocumentServer srv, DocFolder parent, string name)
     {
-      string path = null == parent ? name : Path.Combine(parent.RelativePath, name);
-      return srv.GetDocFolder(path) ?? srv.CreateFolder(parent, name);
+      DocFolder folder = null == parent ? srv.GetDocFolder(name)
+        : srv.GetDocFolders(parent).FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
+      return folder ?? srv.CreateFolder(parent, name);
     }
 
     /// <summary>
@@ -33,7 +42,7 @@ namespace Autodesk.ProcessPower.ProjectManager
     /// </summary>
     public virtual void EnableDocumentManagement(DocumentServer srv, DocFolder prjfolder)
     {
-      DocFolder partFolder = CreateFolderCheck(srv, prjfolder, PartRelativeFolder);
+      DocFolder partFolder = PartRelativeFolder.Length == 0 ? prjfolder : CreateFolderCheck(srv, prjfolder, PartRelativeFolder);
       if (!string.IsNullOrEmpty(this.ProjectXmlFile) && File.Exists(this.ProjectXmlFile))
         srv.AddFile(partFolder, Path.GetFileName(this.ProjectXmlFile), this.ProjectXmlFile, string.Empty);
     }
@@ -52,7 +61,7 @@ namespace Autodesk.ProcessPower.ProjectManager
     {
       if (!bDownloadFiles)
         return;
-      DocFolder partFolder = srv.GetDocFolder(PartRelativeFolder);
+      DocFolder partFolder = PartDocFolder(srv);
       if (null == partFolder)
         return;
       Directory.CreateDirectory(this.ProjectDirectory);
@@ -75,7 +84,7 @@ namespace Autodesk.ProcessPower.ProjectManager
       DocumentServer server = this.OwnerPlantProject.DocumentService;
       if (null == server || string.IsNullOrEmpty(this.ProjectXmlFile))
         return;
-      DocFolder partFolder = server.GetDocFolder(PartRelativeFolder);
+      DocFolder partFolder = PartDocFolder(server);
       List<DocFile> docFiles = new List<DocFile>();
       if (null != partFolder)
       {

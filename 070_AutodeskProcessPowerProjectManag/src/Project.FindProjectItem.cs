@@ -2,10 +2,10 @@ namespace Autodesk.ProcessPower.ProjectManager
 {
   public partial class Project
   {
-    /// <summary>The part's drawing whose row in the drawings table has the id, or null.</summary>
+    /// <summary>The part's item whose row in the drawings table has the id, or null.</summary>
     public PnPProjectItem FindProjectItem(int rowId)
     {
-      return GetPnPDrawingFiles().FirstOrDefault(dwg => dwg.Id == rowId);
+      return GetProjectItem(rowId);
     }
   }
 }

@@ -31,10 +31,12 @@ namespace Autodesk.ProcessPower.ProjectManager
       Failed,
       DuplicateRelationships,
       Cancelled,
+      PartNotFound,
       Okay = eOk,
       NoError = eOk,
       SystemError = Failed,
-      DataCorruptionHasBeenFixedInDB = DatabaseChanges
+      DataCorruptionHasBeenFixedInDB = DatabaseChanges,
+      AuditOK = eOk
     }
 
     public const string DRAWINGSTABLE = DataLinksManager.DrawingsTable;
@@ -89,9 +91,15 @@ namespace Autodesk.ProcessPower.ProjectManager
       set { SetRootAttribute("Description", value); }
     }
 
+    /// <summary>The part's data links manager; opened over its cache database when first asked for after a Load without it.</summary>
     public DataLinksManager DataLinksManager
     {
-      get { return m_dataLinkManager; }
+      get
+      {
+        if (null == m_dataLinkManager && m_bOpenCacheOnDemand && File.Exists(this.DataCacheFile))
+          InitializeWithDataLinksManager(new DataLinksManager(PnPDataObj.PnPDatabase.Open(this.DataCacheFile)));
+        return m_dataLinkManager;
+      }
     }
 
     public PnPDataObj.PnPDatabase CacheDatabase
@@ -135,6 +143,17 @@ namespace Autodesk.ProcessPower.ProjectManager
     /// </summary>
     public virtual bool Open(string projectXmlFile, string dataCacheFile)
     {
+      if (!ReadLocations(projectXmlFile, dataCacheFile))
+      {
+        return false;
+      }
+      InitializeWithDataLinksManager(new DataLinksManager(PnPDataObj.PnPDatabase.Open(this.DataCacheFile)));
+      return LoadContent(true);
+    }
+
+    /// <summary>Reads the settings file and the part's folders and cache file from it.</summary>
+    private bool ReadLocations(string projectXmlFile, string dataCacheFile)
+    {
       if (!InitializeNewContent(projectXmlFile))
       {
         return false;
@@ -147,8 +166,7 @@ namespace Autodesk.ProcessPower.ProjectManager
       }
       XmlElement dataCache = this.DocumentElement.SelectSingleNode(DataCacheFileSection) as XmlElement;
       this.DataCacheFile = dataCacheFile ?? (null == dataCache ? null : ResolveFileAttributes(dataCache, this.ProjectDirectory));
-      InitializeWithDataLinksManager(new DataLinksManager(PnPDataObj.PnPDatabase.Open(this.DataCacheFile)));
-      return LoadContent(true);
+      return true;
     }
 
     /// <summary>Parts read their own sections of the settings here.</summary>
@@ -218,6 +236,8 @@ namespace Autodesk.ProcessPower.ProjectManager
         drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGRELATIVEPATHCOLUMN, typeof(string), 255));
         // The drawing number, which the Data Manager's project view and the tagging dialog select as "PnID".
         drawings.Columns.Add(new PnPDataObj.PnPColumn("PnID", typeof(string), 255));
+        // The stamp of the drawing's last save through the data links (the drawing carries the same one).
+        drawings.Columns.Add(new PnPDataObj.PnPColumn(DataLinksManager.SaveTimestampColumn, typeof(Guid), 0));
         db.Tables.Add(drawings);
       }
       if (!db.Tables.Contains(DataLinksManager.LinksTable))
@@ -243,12 +263,8 @@ namespace Autodesk.ProcessPower.ProjectManager
       }
       foreach (PnPDataObj.PnPRow row in db.Tables[DRAWINGSTABLE].Select())
       {
-        PnPProjectDrawing dwg = new PnPProjectDrawing();
-        dwg.Name = row.IsNull(DWGNAMECOLUMN) ? string.Empty : Convert.ToString(row[DWGNAMECOLUMN]);
-        dwg.Guid = row.IsNull(DWGGUIDPROP) ? string.Empty : Convert.ToString(row[DWGGUIDPROP]);
-        dwg.RelativeFileName = row.IsNull(DWGRELATIVEPATHCOLUMN) ? dwg.Name : Convert.ToString(row[DWGRELATIVEPATHCOLUMN]);
-        dwg.OwnerProject = this;
-        drawings.Add(dwg);
+        if (ItemTypeOf(row) == "DWG")
+          drawings.Add((PnPProjectDrawing)MakeProjectItem(row));
       }
       return drawings;
     }

@@ -27,6 +27,9 @@ namespace Autodesk.ProcessPower.ProjectManager
     public string Category { get; private set; }
 
     public string Name { get; private set; }
+
+    /// <summary>The name the setting is shown by (its element's DisplayName attribute); the name when it has none.</summary>
+    public string DisplayName { get; set; }
   }
 
   public class SpecDrivenPnIdProjectTypeEventArgs : EventArgs
@@ -126,12 +129,10 @@ namespace Autodesk.ProcessPower.ProjectManager
       GetSectionElement(property.Category + "/" + property.Name).InnerText = value ?? string.Empty;
     }
 
-    /// <summary>The project item (drawing) of a row of the drawings table, or null.</summary>
+    /// <summary>The project item of a row of the drawings table, or null.</summary>
     public PnPProjectItem GetProjectItem(int rowId)
     {
-      DataLinksManager dlm = this.DataLinksManager;
-      string guid = null == dlm ? null : dlm.GetDrawingGuid(rowId);
-      return string.IsNullOrEmpty(guid) ? null : GetDwgFile(guid);
+      return GetProjectItems().FirstOrDefault(i => i.Id == rowId);
     }
 
     /// <summary>The name of a table (class) as the plant project shows it: its localized name, else its own.</summary>

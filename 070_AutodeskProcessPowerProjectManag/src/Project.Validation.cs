@@ -49,10 +49,10 @@ namespace Autodesk.ProcessPower.ProjectManager
       return GetLocalResolvedFilePath(file);
     }
 
-    /// <summary>The item (drawing) of the part with the guid, or null.</summary>
+    /// <summary>The item of the part with the guid, or null.</summary>
     public PnPProjectItem FindProjectItem(string guid)
     {
-      return GetDwgFile(guid);
+      return GetProjectItem(guid);
     }
 
     /// <summary>

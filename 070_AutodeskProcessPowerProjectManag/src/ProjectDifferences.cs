@@ -20,5 +20,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     public List<PnPSyncConflict> RemovedFiles { get; } = new List<PnPSyncConflict>();
 
     public List<PnPSyncConflict> UpdatedFiles { get; } = new List<PnPSyncConflict>();
+
+    /// <summary>The differences that are no project item's.</summary>
+    public List<PnPSyncConflict> Others { get; } = new List<PnPSyncConflict>();
   }
 }

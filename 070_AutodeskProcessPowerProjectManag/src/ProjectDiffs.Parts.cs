@@ -140,6 +140,27 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     /// <summary>The server's file, or null when the server lacks it.</summary>
     public DocFile File { get; private set; }
+
+    /// <summary>The file's path below the project folder (RelativePath).</summary>
+    public string LocalPath
+    {
+      get { return RelativePath; }
+    }
+
+    /// <summary>The folder of LocalPath below the project folder.</summary>
+    public string LocalDir
+    {
+      get { return Path.GetDirectoryName(RelativePath) ?? string.Empty; }
+    }
+
+    /// <summary>The server folder the file is (or goes) in, where known.</summary>
+    public DocFolder Folder { get; set; }
+
+    /// <summary>Whether the difference is to be carried over (the user's choice).</summary>
+    public bool Resolve { get; set; }
+
+    /// <summary>The local file's full path (set by whoever compares against a project folder).</summary>
+    public string AbsolutePath { get; set; }
   }
 
   public partial class ChangedFiles

@@ -147,6 +147,10 @@ namespace Autodesk.ProcessPower.ProjectManager
     /// <summary>Local files the server does not hold are left out (they were deleted there).</summary>
     CheckDeleted = 1,
     CollectSchemaFile = 2,
-    CollectAllFiles = 4
+    CollectAllFiles = 4,
+    /// <summary>Collected for the vault document server.</summary>
+    Vault = 8,
+    /// <summary>Collected for the plant project's own files.</summary>
+    ProcessPower = 16
   }
 }

@@ -3,7 +3,7 @@ using System.Collections;
 namespace Autodesk.ProcessPower.ProjectManager
 {
   /// <summary>The parts of a plant project by their part names ("PnId", "Piping", ...), names compared without case.</summary>
-  public class ProjectPartCollection : IEnumerable<Project>
+  public partial class ProjectPartCollection : IEnumerable<Project>
   {
     private readonly Dictionary<string, Project> m_parts = new Dictionary<string, Project>(StringComparer.OrdinalIgnoreCase);
 
@@ -20,7 +20,7 @@ namespace Autodesk.ProcessPower.ProjectManager
         Project part;
         return m_parts.TryGetValue(partName, out part) ? part : null;
       }
-      internal set { m_parts[partName] = value; }
+      set { m_parts[partName] = value; }
     }
 
     public bool Contains(string partName)

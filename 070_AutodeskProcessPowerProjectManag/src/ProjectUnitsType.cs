@@ -4,6 +4,37 @@ namespace Autodesk.ProcessPower.ProjectManager
   public enum ProjectUnitsType
   {
     Imperial,
-    Metric
+    Metric,
+    /// <summary>Metric sizes, model in millimetres.</summary>
+    MetricMM = Metric,
+    SAE = Imperial,
+    English = Imperial,
+    pum_Imperial = Imperial,
+    pum_Metric = Metric,
+    /// <summary>Imperial sizes, model in feet.</summary>
+    ModelUnitsSAEFt = 2,
+    /// <summary>Imperial sizes, model in metres.</summary>
+    English_Meter = 3,
+    /// <summary>Metric, model in centimetres.</summary>
+    Centimeters = 4,
+    // the model length units under the names the iso UI (030) reads them by
+    Millimeter = Metric,
+    METRIC = Metric,
+    MetricUnits = Metric,
+    Inch = Imperial,
+    Inches = Imperial,
+    Feet = ModelUnitsSAEFt,
+    Centimeter = Centimeters,
+    MetricImperial = English_Meter,
+    /// <summary>Metric, model in metres.</summary>
+    MetricMeter = 5,
+    // the units under the names PCF import (075) reads them by: US customary, international metric, and imperial sizes
+    // with a metric (metre) model
+    ENGLISH = Imperial,
+    METRIC_MILLIMETERS = Metric,
+    METRIC_METER = MetricMeter,
+    eUSCustomary = Imperial,
+    eIntlMetric = Metric,
+    eIntlFPS = English_Meter
   }
 }

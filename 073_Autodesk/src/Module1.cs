@@ -34,10 +34,15 @@ internal static unsafe class Module1
         return s_activePalette.ToPointer();
     }
 
-    /// <summary>The tool palette window; the stand-in host shows none, so null.</summary>
+    private static readonly IntPtr s_toolPaletteWindow = Marshal.AllocHGlobal(sizeof(CAdUiPaletteSet));
+
+    /// <summary>The tool palette window (never rolled up here) while the host shows it (TPSTATE 1), else null.</summary>
     internal static void* AcTcUiGetToolPaletteWindow()
     {
-        return null;
+        if (Convert.ToInt32(Application.GetSystemVariable("TPSTATE")) != 1)
+            return null;
+        ((CAdUiPaletteSet*)s_toolPaletteWindow)->RolledUp = 0;
+        return s_toolPaletteWindow.ToPointer();
     }
 
     /// <summary>Whether the palette set is rolled up (non-zero).</summary>

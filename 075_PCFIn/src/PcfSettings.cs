@@ -12,7 +12,7 @@ namespace PCFIn
         public string LineNumber = "";
         public string PCFFile = "";
         public int LineGroupId = 0;
-        public PCFUnits NDUnit = null;
+        public PCFUnits NDUnit;
     }
 
     public static class PCFSetting

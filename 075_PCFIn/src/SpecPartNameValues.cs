@@ -31,7 +31,7 @@ namespace PCFIn
             EndTypes.Clear();
         }
 
-        public void Add(string name, string value, bool optional)
+        public void Add(string name, string value, bool optional = false)
         {
             // Pairs with an empty name or value are ignored.
             if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(value))
@@ -90,7 +90,7 @@ namespace PCFIn
             }
         }
 
-        public void Add(string name, List<string> values, bool optional)
+        public void Add(string name, List<string> values, bool optional = false)
         {
             if (values == null || values.Count == 0)
             {

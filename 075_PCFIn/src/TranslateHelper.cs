@@ -14,7 +14,7 @@ using Autodesk.ProcessPower.PartsRepository;
 using Autodesk.ProcessPower.PnP3dObjects;
 using Autodesk.ProcessPower.PCFIn;
 using Autodesk.ProcessPower.PnP3dPipeRouting;
-using PCFInLogger;
+using static PCFIn.PCFInLogger;
 using Autodesk.ProcessPower.PnPCommonDbx;
 using Autodesk.ProcessPower.Iso.Data;
 using Autodesk.ProcessPower.ProjectManager;

@@ -5,6 +5,7 @@ namespace Autodesk.ProcessPower.ContentUpgrade
 		/// <summary>
 		/// Identifies the event raised when the original content cannot be found.
 		/// </summary>
-		OriginalContentNotFound
+		OriginalContentNotFound,
+		MigrationSourceNeeded
     }
 }

@@ -118,7 +118,9 @@ namespace Autodesk.Plant.Common.Entities
             /// </summary>
             None = 0x00000000,
             MasterProjectChanged = 0x00000001,
-            MasterProjectItemChanged = 0x00000002
+            MasterProjectItemChanged = 0x00000002,
+            FilesTable = 0x00000004,
+            AppletsTable = 0x00000008
         }
 
         /// <summary>

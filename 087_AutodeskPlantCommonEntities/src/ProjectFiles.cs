@@ -7,7 +7,7 @@ namespace Autodesk.Plant.Common.Entities
     /// <summary>
     /// A file as sent by a client. Every key is optional.
     /// </summary>
-    public class ProjectFile
+    public partial class ProjectFile
     {
         [JsonProperty(PropertyName = "file-hidden", Required = Required.Default)]
         public bool FileHidden { get; set; } = false;
@@ -56,7 +56,7 @@ namespace Autodesk.Plant.Common.Entities
     /// <summary>
     /// A file as returned by the service, including checkout state and xrefs in both directions.
     /// </summary>
-    public class ProjectFileDetail
+    public partial class ProjectFileDetail
     {
         /// <summary>
         /// Kept as a string, so no date parsing happens during deserialization.

@@ -23,7 +23,7 @@ namespace Autodesk.ProcessPower.PnIDSpecUI
     /// PlantSpecNotifyTime, PlantSpecAutoUpdate, PlantSpecLastCheck), the check timer, the project
     /// parts the check reads, the tray item and the dialogs.
     /// </summary>
-    public static class PnPSpecUIHelper
+    public static partial class PnPSpecUIHelper
     {
         /// <summary>The check intervals, in the order of the settings dialog's list; manual last.</summary>
         public enum CheckNotifyTime { eQuarter, eHalf, eOne, eTwo, eFour, eManual }

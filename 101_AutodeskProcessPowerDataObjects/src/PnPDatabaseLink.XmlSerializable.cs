@@ -41,7 +41,7 @@ namespace Autodesk.ProcessPower.DataObjects
         {
             if (m_name != null)
                 writer.WriteAttributeString("name", m_name);
-            foreach (KeyValuePair<string, object> parameter in m_parameters)
+            foreach (PnPDatabaseLinkParameter parameter in m_parameters)
             {
                 writer.WriteStartElement("Parameter");
                 writer.WriteAttributeString("name", parameter.Key);

@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// and read from a small XML file, which is what a project's data cache file holds once its
     /// database has moved to a server.
     /// </summary>
-    public partial class PnPDatabaseLink : ICloneable
+    public partial class PnPDatabaseLink : ICloneable, IEnumerable<PnPDatabaseLinkParameter>
     {
         public const string DatabaseEngineParam = "DatabaseEngine";
         public const string UserIDParam = "User ID";
@@ -18,7 +18,7 @@ namespace Autodesk.ProcessPower.DataObjects
         internal const string DataSourceParam = "Data Source";
         internal const string RootElement = "PnPDatabaseLink";
 
-        private List<KeyValuePair<string, object>> m_parameters = new List<KeyValuePair<string, object>>();
+        private List<PnPDatabaseLinkParameter> m_parameters = new List<PnPDatabaseLinkParameter>();
         private string m_name;
 
         public string Name
@@ -38,18 +38,29 @@ namespace Autodesk.ProcessPower.DataObjects
         }
 
         /// <summary>
-        /// The named parameter as a pair; its Value is null when the link lacks it.
+        /// The named parameter (setting its Value changes the link); a detached one whose Value is null
+        /// when the link lacks it.
         /// </summary>
-        public KeyValuePair<string, object> this[string name]
+        public PnPDatabaseLinkParameter this[string name]
         {
-            get { return m_parameters.FirstOrDefault(p => string.Compare(p.Key, name, StringComparison.OrdinalIgnoreCase) == 0); }
+            get { return m_parameters.FirstOrDefault(p => string.Compare(p.Key, name, StringComparison.OrdinalIgnoreCase) == 0) ?? new PnPDatabaseLinkParameter(name, null); }
+        }
+
+        public IEnumerator<PnPDatabaseLinkParameter> GetEnumerator()
+        {
+            return m_parameters.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         public void Add(string name, object value)
         {
             if (Contains(name))
                 throw new PnPException(PnPCompletionStatus.ERR_DUP_NAME, "The link already has a parameter " + name);
-            m_parameters.Add(new KeyValuePair<string, object>(name, value));
+            m_parameters.Add(new PnPDatabaseLinkParameter(name, value));
         }
 
         public bool Remove(string name)
@@ -70,7 +81,7 @@ namespace Autodesk.ProcessPower.DataObjects
         public Dictionary<string, object> ToDictionary()
         {
             Dictionary<string, object> parameters = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            foreach (KeyValuePair<string, object> parameter in m_parameters)
+            foreach (PnPDatabaseLinkParameter parameter in m_parameters)
                 parameters[parameter.Key] = parameter.Value;
             return parameters;
         }
@@ -79,7 +90,7 @@ namespace Autodesk.ProcessPower.DataObjects
         {
             PnPDatabaseLink link = new PnPDatabaseLink();
             link.m_name = m_name;
-            link.m_parameters.AddRange(m_parameters);
+            link.m_parameters.AddRange(m_parameters.Select(p => new PnPDatabaseLinkParameter(p.Name, p.Value)));
             return link;
         }
 
@@ -88,7 +99,7 @@ namespace Autodesk.ProcessPower.DataObjects
             XElement root = new XElement(RootElement);
             if (m_name != null)
                 root.Add(new XAttribute("name", m_name));
-            foreach (KeyValuePair<string, object> parameter in m_parameters)
+            foreach (PnPDatabaseLinkParameter parameter in m_parameters)
             {
                 object value = parameter.Value;
                 root.Add(new XElement("Parameter",
@@ -130,5 +141,25 @@ namespace Autodesk.ProcessPower.DataObjects
                 return false;
             }
         }
+    }
+
+    /// <summary>One parameter of a database link: its name and value.</summary>
+    public class PnPDatabaseLinkParameter
+    {
+        public PnPDatabaseLinkParameter(string name, object value)
+        {
+            Name = name;
+            Value = value;
+        }
+
+        public string Name { get; private set; }
+
+        /// <summary>The name (as a pair's Key).</summary>
+        public string Key
+        {
+            get { return Name; }
+        }
+
+        public object Value { get; set; }
     }
 }

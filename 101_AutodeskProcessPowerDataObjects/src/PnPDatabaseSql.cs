@@ -15,7 +15,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// listed per role in PnPRowRelations. The schema tables (PnPInformationSchema) describe the
     /// tables, columns, attributes and roles.
     /// </summary>
-    internal static class PnPDatabaseSql
+    internal static partial class PnPDatabaseSql
     {
         // A schema table: its columns (name, type pairs), keyed by the first keyLength of them.
         private static DataTable Schema(string name, int keyLength, params object[] columns)

@@ -43,6 +43,7 @@ namespace Autodesk.ProcessPower.DataObjects
         public Guid RowGuid
         {
             get { return (Guid)m_dataRow[PnPTable.GuidColumn]; }
+            set { m_dataRow[PnPTable.GuidColumn] = value; }
         }
 
         public long Timestamp

@@ -237,7 +237,7 @@ namespace Autodesk.ProcessPower.DataObjects
         /// The distinct values of the given columns over the rows matching the filter, sorted by
         /// sort (a DataView sort expression) when given.
         /// </summary>
-        public DataTable SelectDistinct(StringCollection columns, string filter, string sort)
+        internal DataTable SelectDistinct(StringCollection columns, string filter, string sort)
         {
             DataTable result = new DataTable(m_name);
             foreach (string name in columns)

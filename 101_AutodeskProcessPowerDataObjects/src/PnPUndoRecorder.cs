@@ -5,7 +5,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// source and hands each operation to WriteOperationOccurred); Undo reverts the last one through the
     /// subclass's RevertOperation.
     /// </summary>
-    public class PnPUndoRecorder
+    public partial class PnPUndoRecorder
     {
         private readonly List<PnPDatabaseOperation> m_operations = new List<PnPDatabaseOperation>();
 

@@ -12,6 +12,12 @@ namespace Autodesk.ProcessPower.PartsRepository
             Value = value;
         }
 
+        /// <summary>A size given by its value alone: in inches, as a size read without units (see TryParse).</summary>
+        public NominalDiameter(double value)
+            : this(Imperial, value)
+        {
+        }
+
         public string Units { get; set; }
 
         public double Value { get; set; }

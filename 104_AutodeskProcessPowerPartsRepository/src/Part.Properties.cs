@@ -11,7 +11,7 @@ namespace Autodesk.ProcessPower.PartsRepository
         }
 
         /// <summary>The part's properties: its type's non-system columns.</summary>
-        public StringCollection PropertyNames
+        public override StringCollection PropertyNames
         {
             get { return ColumnNames(m_row.Table); }
         }
@@ -23,7 +23,7 @@ namespace Autodesk.ProcessPower.PartsRepository
         }
 
         /// <summary>The description of one of the part's properties, or null.</summary>
-        public PartProperty GetPropertyDesc(string propertyName)
+        public override PartProperty GetPropertyDesc(string propertyName)
         {
             return PartProperty.Find(m_row.Table, propertyName);
         }
@@ -33,14 +33,14 @@ namespace Autodesk.ProcessPower.PartsRepository
         {
             get
             {
-                return new PartGeometry(ReadString(m_row, "ContentDomain"), ReadString(m_row, "ContentGeometryTemplate"));
+                return new PartGeometry(this, ReadString(m_row, "ContentDomain"), ReadString(m_row, "ContentGeometryTemplate"));
             }
         }
 
         /// <summary>The part's ports (Port rows related to it by the PartPort relationship).</summary>
         public PortCollection Ports
         {
-            get { return new PortCollection(m_repository.GetPortRows(RowId).Select(row => new Port(row))); }
+            get { return new PortCollection(this, m_repository.GetPortRows(RowId).Select(row => new Port(this, row)).Concat(m_newPorts)); }
         }
 
         internal static StringCollection ColumnNames(PnPTable table)

@@ -5,7 +5,7 @@ namespace Autodesk.ProcessPower.PartsRepository
     /// <summary>
     /// A part of a repository: one row of its part type's table, with its values by property name.
     /// </summary>
-    public partial class Part
+    public partial class Part : PropertyContainer
     {
         private PartsRepository m_repository;
         private PnPRow m_row;
@@ -37,9 +37,10 @@ namespace Autodesk.ProcessPower.PartsRepository
             get { return m_row.RowId; }
         }
 
-        public Guid PartGuid
+        public string PartGuid
         {
-            get { return m_row.RowGuid; }
+            get { return m_row.IsNull("PnPGuid") ? string.Empty : m_row.RowGuid.ToString(); }
+            set { m_row.RowGuid = new Guid(value); }
         }
 
         /// <summary>
@@ -53,7 +54,7 @@ namespace Autodesk.ProcessPower.PartsRepository
         /// <summary>
         /// A property value; one that is not set reads as null.
         /// </summary>
-        public object this[string propertyName]
+        public override object this[string propertyName]
         {
             get { return m_row[propertyName]; }
             set { m_row[propertyName] = value; }

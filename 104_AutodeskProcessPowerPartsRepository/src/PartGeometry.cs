@@ -12,7 +12,26 @@ namespace Autodesk.ProcessPower.PartsRepository
             Name = name ?? string.Empty;
         }
 
-        public string Domain { get; private set; }
+        private readonly Part m_part;
+        private string m_domain;
+
+        internal PartGeometry(Part part, string domain, string name)
+            : this(domain, name)
+        {
+            m_part = part;
+        }
+
+        /// <summary>The content domain; set on a part's geometry, it is written to the part's ContentDomain.</summary>
+        public string Domain
+        {
+            get { return m_domain; }
+            set
+            {
+                m_domain = value ?? string.Empty;
+                if (m_part != null)
+                    m_part["ContentDomain"] = m_domain;
+            }
+        }
         public string Name { get; private set; }
     }
 }

@@ -49,11 +49,13 @@ namespace Autodesk.ProcessPower.PartsRepository
         }
 
         /// <summary>
-        /// The repository's name: its file name without the extension, or the name its link gives.
+        /// The repository's name: its file name without the extension, or the name its link gives. Setting it
+        /// writes the name into the descriptor (the editor renames a spec after its file).
         /// </summary>
         public string Name
         {
             get { return m_database.Name; }
+            set { SetDescriptorValue("Name", value); }
         }
 
         public bool AutoAccept
@@ -114,6 +116,7 @@ namespace Autodesk.ProcessPower.PartsRepository
         public void AddPart(Part part)
         {
             part.Row.Table.Rows.Add(part.Row);
+            part.AddNewPorts();
             OnPartAdded(part);
             OnChanged();
         }

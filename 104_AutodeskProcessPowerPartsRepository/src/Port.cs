@@ -5,16 +5,31 @@ using Autodesk.ProcessPower.DataObjects;
 namespace Autodesk.ProcessPower.PartsRepository
 {
     /// <summary>A port of a part: a row of the Port table related to the part (PartPort), its values by property name.</summary>
-    public class Port
+    public partial class Port : PropertyContainer
     {
         private readonly PnPRow m_row;
 
-        internal Port(PnPRow row)
+        internal Port(Part part, PnPRow row)
         {
+            Part = part;
             m_row = row;
         }
 
-        public object this[string propertyName]
+        /// <summary>The part the port belongs to.</summary>
+        public Part Part { get; private set; }
+
+        /// <summary>The port's end condition (its EndType: FL, BW ...).</summary>
+        public string EndCondition
+        {
+            get { return PropertyNames.Contains("EndType") ? Convert.ToString(m_row["EndType"]) : string.Empty; }
+        }
+
+        public override PartProperty GetPropertyDesc(string propertyName)
+        {
+            return PartProperty.Find(m_row.Table, propertyName);
+        }
+
+        public override object this[string propertyName]
         {
             get { return m_row[propertyName]; }
             set { m_row[propertyName] = value; }
@@ -26,7 +41,7 @@ namespace Autodesk.ProcessPower.PartsRepository
         }
 
         /// <summary>The port's properties (the Port table's non-system columns).</summary>
-        public StringCollection PropertyNames
+        public override StringCollection PropertyNames
         {
             get { return Part.ColumnNames(m_row.Table); }
         }
@@ -39,13 +54,20 @@ namespace Autodesk.ProcessPower.PartsRepository
     }
 
     /// <summary>The ports of a part, in row id order.</summary>
-    public class PortCollection : IEnumerable<Port>
+    public partial class PortCollection : IEnumerable<Port>
     {
         private readonly List<Port> m_ports;
+        private readonly Part m_part;
 
         internal PortCollection(IEnumerable<Port> ports)
         {
             m_ports = ports.ToList();
+        }
+
+        internal PortCollection(Part part, IEnumerable<Port> ports)
+            : this(ports)
+        {
+            m_part = part;
         }
 
         public int Count

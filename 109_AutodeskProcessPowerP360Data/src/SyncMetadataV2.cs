@@ -27,7 +27,7 @@ namespace Autodesk.ProcessPower.P360.Data
     /// </summary>
     public class SyncItemInfoV2
     {
-        public string Id { get; set; }
+        public Guid Id { get; set; }
 
         public string CloudId { get; set; }
 
@@ -64,6 +64,9 @@ namespace Autodesk.ProcessPower.P360.Data
         public string ProjectId { get; set; }
 
         public string A360Link { get; set; }
+
+        /// <summary>The URN of the folder the item lies in on the host project.</summary>
+        public string ParentFolderUrn { get; set; }
 
         public string A360Id { get; set; }
 

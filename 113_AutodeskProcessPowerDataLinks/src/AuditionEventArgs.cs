@@ -15,6 +15,22 @@ namespace Autodesk.ProcessPower.DataLinks
     public int RowId { get; private set; }
 
     public string Message { get; private set; }
+
+    /// <summary>A finding of a service's audit of the tag registry (044): the tag and whether it was added or removed.</summary>
+    public AuditionEventArgs()
+    {
+    }
+
+    public AuditionEventType Type { get; set; }
+
+    public string Tag { get; set; }
+  }
+
+  /// <summary>What a service's audit did to a tag: added it to the registry or removed it from it.</summary>
+  public enum AuditionEventType
+  {
+    AddedToP3d,
+    RemovedFromP3d
   }
 
   public delegate void AuditionEventHandler(object sender, AuditionEventArgs e);

@@ -8,7 +8,10 @@ namespace Autodesk.ProcessPower.DataLinks
   {
     Add,
     Delete,
-    Modify
+    Modify,
+    // 006's names for the same actions.
+    Deleted = Delete,
+    Updated = Modify
   }
 
   public class DataLinkEventArgs : EventArgs

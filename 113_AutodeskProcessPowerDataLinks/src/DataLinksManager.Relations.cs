@@ -58,7 +58,7 @@ namespace Autodesk.ProcessPower.DataLinks
   public partial class DataLinksManager
   {
     /// <summary>Resolves the conflicts of merging a drawing's data into this database.</summary>
-    public PnPSyncConflictResolver ConflictResolver { get; set; }
+    public PnPSyncConflictResolver ConflictResolver { get; set; } = new PnPSyncDefaultConflictResolver(PnPSyncDirection.ClientToServer, PnPSyncConflictResolution.ClientWins);
 
     /// <summary>The drawing rows' ids of a drawing database's objects' rows (of a table and the tables derived from it).</summary>
     public PnPRowIdArray SelectAcPpRowIds(Database db)

@@ -61,6 +61,10 @@ namespace Autodesk.ProcessPower.DataLinks
     /// <summary>The row id of the drawing whose file the database was read from, or -1.</summary>
     public int GetDrawingId(Database db)
     {
+      if (EnlistedDrawingId(db) > 0)
+      {
+        return EnlistedDrawingId(db);
+      }
       if (db == null || string.IsNullOrEmpty(db.Filename))
       {
         return -1;
@@ -103,7 +107,7 @@ namespace Autodesk.ProcessPower.DataLinks
       m_database.AcceptChanges(new PnPRowIdArray(new[] { row.RowId }));
     }
 
-    /// <summary>Takes the drawing out of the drawings table together with its links.</summary>
+    /// <summary>Lets go of a drawing database enlisted (the drawing and its data stay in the project).</summary>
     public void UnenlistDrawing(Database db)
     {
       int drawingId = GetDrawingId(db);
@@ -111,7 +115,7 @@ namespace Autodesk.ProcessPower.DataLinks
       {
         throw new ArgumentException("The drawing is not in the project.", "db");
       }
-      RemoveDrawing(drawingId);
+      ForgetEnlisted(db);
     }
 
     /// <summary>Deletes the drawing row and every link of that drawing.</summary>

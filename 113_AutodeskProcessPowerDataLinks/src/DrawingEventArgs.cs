@@ -9,7 +9,9 @@ namespace Autodesk.ProcessPower.DataLinks
     PnPValueChanging,
     PnPValueChanged,
     PnPRelationshipCreating,
-    PnPRelationshipCreated
+    PnPRelationshipCreated,
+    /// <summary>A drawing's rows are being written to another database: handlers add the ids of further rows to carry (RowIdsSet).</summary>
+    WriteBlobRowsToDatabase
   }
 
   public delegate void DrawingEventHandler(object sender, DrawingEventArgs e);

@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.Geometry;
 namespace Autodesk.ProcessPower.PnP3dObjects
 {
     /// <summary>A connection point of a 3D plant object: its name, position and the direction it faces.</summary>
-    public class Port
+    public partial class Port
     {
         public Port(string name, Point3d position, Vector3d direction)
         {

@@ -127,12 +127,13 @@ namespace Autodesk.ProcessPower.Iso
         /// line number) joined by '-'; the line number when none is named or none has a value. Made fit
         /// for a file name when asked.
         /// </summary>
-        public static string GetModelPropertyComposition(IsoModel model, IEnumerable<string> properties, bool forFileName)
+        public static string GetModelPropertyComposition(IsoModel model, IEnumerable<Config.IsoModelPropertyInName> properties, bool forFileName)
         {
-            var values = (properties ?? Enumerable.Empty<string>())
-                .Select(p => p == "LineNumber" ? model.LineNumber : model.PipelienReferenceAttributes[p] ?? model.GlobalAttributes[p])
-                .Where(v => !string.IsNullOrEmpty(v)).ToList();
-            string name = values.Count > 0 ? string.Join("-", values) : model.LineNumber ?? string.Empty;
+            // each value is followed by its property's delimiter ("-" when it has none), the last one by nothing
+            var values = (properties ?? Enumerable.Empty<Config.IsoModelPropertyInName>())
+                .Select(p => new { Value = p.Name == "LineNumber" ? model.LineNumber : model.PipelienReferenceAttributes[p.Name] ?? model.GlobalAttributes[p.Name], Delimiter = p.Delimiter ?? "-" })
+                .Where(v => !string.IsNullOrEmpty(v.Value)).ToList();
+            string name = values.Count > 0 ? string.Concat(values.Select((v, i) => i < values.Count - 1 ? v.Value + v.Delimiter : v.Value)) : model.LineNumber ?? string.Empty;
             return forFileName ? RemoveInvalidFileNameChars(name) : name;
         }
 
@@ -262,7 +263,7 @@ namespace Autodesk.ProcessPower.Iso
         /// </summary>
         public static Autodesk.AutoCAD.DatabaseServices.Extents3d GetDrawingAreaExtentsWithoutRestriction(IsoViewConfig view, double rightMargin, double leftMargin)
         {
-            var areas = (view?.TitleBlockArea?.DrawingAreas ?? new List<IsoTitleBlockArea>()).Where(a => a.AreaType == AreaType.Drawing).ToList();
+            var areas = (view?.TitleBlockArea?.DrawingAreas ?? Enumerable.Empty<IsoTitleBlockArea>()).Where(a => a.AreaType == AreaType.Drawing).ToList();
             if (areas.Count == 0)
                 return new Autodesk.AutoCAD.DatabaseServices.Extents3d();
             double minX = areas.Min(a => a.Extents.MinPoint.X), minY = areas.Min(a => a.Extents.MinPoint.Y);

@@ -41,6 +41,7 @@ namespace Autodesk.ProcessPower.PnP3dContentMgd
             TYPE_PNGT,
             TYPE_GIF,
             TYPE_PNG,
+            PNG = TYPE_PNG
         }
 
         public PnP3dContentAdapter(string domain)
@@ -88,7 +89,7 @@ namespace Autodesk.ProcessPower.PnP3dContentMgd
     /// ScriptGroups.xml (a data set whose first table has the columns ScriptName, Group and ShortTip) in its
     /// content folder.
     /// </summary>
-    public class PnP3dACPAdapter : PnP3dContentAdapter
+    public partial class PnP3dACPAdapter : PnP3dContentAdapter
     {
         public const string ScriptGroupsFile = "ScriptGroups.xml";
 
@@ -126,7 +127,9 @@ namespace Autodesk.ProcessPower.PnP3dContentMgd
             DataRow row = table.Rows.Cast<DataRow>().FirstOrDefault(r => string.Equals(r["ScriptName"] as string, scriptName, StringComparison.OrdinalIgnoreCase));
             if (row == null)
                 return null;
-            return new PnP3dACPScript(scriptName, Read(row, "Group"), Read(row, "ShortTip"));
+            PnP3dACPScript script = new PnP3dACPScript(scriptName, Read(row, "Group"), Read(row, "ShortTip"));
+            script.ReadParams(Read(row, "Params"), Read(row, "ConnPortNum"));
+            return script;
         }
 
         private static string Read(DataRow row, string column)
@@ -136,7 +139,7 @@ namespace Autodesk.ProcessPower.PnP3dContentMgd
     }
 
     /// <summary>A scripted shape as its adapter lists it.</summary>
-    public class PnP3dACPScript
+    public partial class PnP3dACPScript
     {
         public PnP3dACPScript(string name, string group, string shortTip)
         {

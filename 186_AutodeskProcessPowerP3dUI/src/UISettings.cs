@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.P3dUI
     /// The piping settings the user picks in the UI, kept with the working drawing: the named objects dictionary
     /// entry "P3dUISettings", an Xrecord of name/value pairs (code 1 each).
     /// </summary>
-    public class UISettings
+    public partial class UISettings
     {
         public const string SettingsKey = "P3dUISettings";
 

@@ -3,7 +3,7 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 namespace Autodesk.ProcessPower.PnP3dCommonUIMgd
 {
     /// <summary>The common 3D task dialogs.</summary>
-    public static class TaskDialogs
+    public static partial class TaskDialogs
     {
         public const string LineLockedMessage = "The selected part is on a locked line. Unlock the line to change its parts.";
 
@@ -11,6 +11,12 @@ namespace Autodesk.ProcessPower.PnP3dCommonUIMgd
         public static void ShowLineLockedAlertDialog(System.Windows.Forms.Control owner)
         {
             Application.ShowAlertDialog(LineLockedMessage);
+        }
+
+        /// <summary>Tells the user that the named spec could not be loaded (not in the project's spec sheets).</summary>
+        public static void ShowPipeSpecificationNotLoadedAlertDialog(System.Windows.Forms.Control owner, string specName)
+        {
+            Application.ShowAlertDialog(string.Format("The pipe specification {0} could not be loaded.", specName));
         }
     }
 }

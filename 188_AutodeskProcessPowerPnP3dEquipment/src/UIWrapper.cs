@@ -7,7 +7,7 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 namespace Autodesk.ProcessPower.PnP3dEquipment
 {
     /// <summary>The plant commands' prompts around the 3D objects: attaching supports to parts and detaching them.</summary>
-    public static class UIWrapper
+    public static partial class UIWrapper
     {
         /// <summary>
         /// Asks for the parts to attach the support to and connects its port S1 to each (other supports and

@@ -12,7 +12,7 @@ namespace Autodesk.ProcessPower.PnP3dObjects
     /// connection 1000 its own port, 1005 the other part's handle, 1000 the other part's port).
     /// Drawn as lines from its position to each port.
     /// </summary>
-    public class Part : Entity
+    public partial class Part : Entity
     {
         public const string PartApplication = "AcPp3dPart";
         public const string ConnectionsApplication = "AcPp3dConnections";
@@ -47,6 +47,7 @@ namespace Autodesk.ProcessPower.PnP3dObjects
                 Point3d direction = (Point3d)values[i + 2].Value;
                 ports.Add(new Port((string)values[i].Value, (Point3d)values[i + 1].Value, new Vector3d(direction.X, direction.Y, direction.Z)));
             }
+            ReadPortData(ports);
             return ports;
         }
 
@@ -60,6 +61,7 @@ namespace Autodesk.ProcessPower.PnP3dObjects
                 values.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXCoordinate, new Point3d(port.Direction.X, port.Direction.Y, port.Direction.Z)));
             }
             XData = new ResultBuffer(values.ToArray());
+            WritePortData(ports);
         }
 
         /// <summary>The port nearest to a point (null for a part without ports).</summary>
@@ -180,7 +182,7 @@ namespace Autodesk.ProcessPower.PnP3dObjects
     }
 
     /// <summary>A part in a pipe run (an elbow, a flange, a valve ...): its ports join pipes.</summary>
-    public class PipeInlineAsset : Part
+    public partial class PipeInlineAsset : Part
     {
     }
 

@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.PnIDUi
     /// <summary>
     /// The P&amp;ID UI's open specs, by spec name (without case).
     /// </summary>
-    public static class SpecUtils
+    public static partial class SpecUtils
     {
         private static readonly Dictionary<string, PipePartSpecification> s_specs = new Dictionary<string, PipePartSpecification>(StringComparer.OrdinalIgnoreCase);
 

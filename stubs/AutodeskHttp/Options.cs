@@ -47,7 +47,8 @@ namespace Autodesk.Http
     public enum RequestSignerType
     {
         None,
-        Bearer
+        Bearer,
+        RS256
     }
 
     public class AuthorizationOptions

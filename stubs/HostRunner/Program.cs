@@ -4,7 +4,8 @@
 // plug-in assembly, calls every IExtensionApplication.Initialize, runs the commands by their [CommandMethod] global
 // names (prompt answers on standard input, messages on standard output), then calls Terminate. Host commands:
 // QSAVE/SAVE write the drawing back to its file, REGEN prints what the screen would show (one line per primitive,
-// after the drawable overrules), EDITDATAEXTRACTION is a table cell's "Edit Data Extraction" shortcut-menu item.
+// after the drawable overrules), EDITDATAEXTRACTION is a table cell's "Edit Data Extraction" shortcut-menu item,
+// TOOLPALETTES/TOOLPALETTESCLOSE show and hide the tool palette window (TPSTATE).
 using System.Reflection;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -142,7 +143,7 @@ namespace HostRunner
 
             foreach (Type type in types.Where(t => t.IsClass))
                 foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-                    foreach (CommandMethodAttribute attribute in method.GetCustomAttributes<CommandMethodAttribute>())
+                    foreach (CommandMethodAttribute attribute in CommandsOf(type, method))
                     {
                         m_commands[attribute.GlobalName] = method;
                         if (!string.IsNullOrEmpty(attribute.GroupName))
@@ -151,6 +152,20 @@ namespace HostRunner
         }
 
         /// <summary>A class whose fields name an assembly this runtime lacks (WPF under Mono) cannot be used: reported, passed over.</summary>
+        /// <summary>The method's command attributes; none when its signature names types that cannot load (WPF under Mono).</summary>
+        private IEnumerable<CommandMethodAttribute> CommandsOf(Type type, MethodInfo method)
+        {
+            try
+            {
+                return method.GetCustomAttributes<CommandMethodAttribute>().ToList();
+            }
+            catch (System.Exception e) when (e is TypeLoadException || e is FileNotFoundException)
+            {
+                m_output.WriteLine($"Cannot load a method of {type.FullName}: {e.Message}");
+                return Enumerable.Empty<CommandMethodAttribute>();
+            }
+        }
+
         private bool CanLoad(Type type)
         {
             try
@@ -202,6 +217,8 @@ namespace HostRunner
                 };
             else if (name.Equals("EDITDATAEXTRACTION", StringComparison.OrdinalIgnoreCase))
                 body = () => EditDataExtraction(document);
+            else if (name.Equals("TOOLPALETTES", StringComparison.OrdinalIgnoreCase) || name.Equals("TOOLPALETTESCLOSE", StringComparison.OrdinalIgnoreCase))
+                body = () => CoreApplication.SetSystemVariable("TPSTATE", (short)(name.Length == "TOOLPALETTES".Length ? 1 : 0));
             else
             {
                 m_output.WriteLine($"Unknown command \"{name.ToUpperInvariant()}\".");

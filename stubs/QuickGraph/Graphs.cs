@@ -90,6 +90,13 @@ namespace QuickGraph
             graph.AddVerticesAndEdgeRange(edges);
             return graph;
         }
+
+        /// <summary>The graph the edges make, seen without directions.</summary>
+        public static UndirectedBidirectionalGraph<TVertex, TEdge> ToUndirectedGraph<TVertex, TEdge>(this IEnumerable<TEdge> edges)
+            where TEdge : IEdge<TVertex>
+        {
+            return new UndirectedBidirectionalGraph<TVertex, TEdge>(edges.ToBidirectionalGraph<TVertex, TEdge>());
+        }
     }
 }
 

@@ -19,8 +19,28 @@ namespace Autodesk.Connectivity.WebServices
         public string Name { get; set; }
         public int Color { get; set; }
         public string Descr { get; set; }
-        // The revision schemes assigned to it ("RevisionScheme") by id.
+        // The behaviors assigned to it by behavior class ("RevisionScheme"): their ids and assignment types.
         public Dictionary<string, long[]> Behaviors { get; } = new Dictionary<string, long[]>();
+        public Dictionary<string, BehaviorAssignmentType[]> AssignTypes { get; } = new Dictionary<string, BehaviorAssignmentType[]>();
+    }
+
+    public class Bhv
+    {
+        public long Id { get; set; }
+        public BehaviorAssignmentType AssignTyp { get; set; }
+    }
+
+    public class BhvCfg
+    {
+        public string Name { get; set; }
+        public Bhv[] BhvArray { get; set; }
+    }
+
+    // A category's behaviors of the classes asked for.
+    public class CatCfg
+    {
+        public Cat Cat { get; set; }
+        public BhvCfg[] BhvCfgArray { get; set; }
     }
 
     public class RevDef
@@ -28,6 +48,7 @@ namespace Autodesk.Connectivity.WebServices
         public long Id { get; set; }
         public string SysName { get; set; }
         public string DispName { get; set; }
+        public string Descr { get; set; }
     }
 
     public class RevDefInfo
@@ -69,7 +90,33 @@ namespace Autodesk.Connectivity.WebServices
         public void UpdateCategoryBehaviorAssignmentTypes(long categoryId, string behaviorClassName, AllowNoBehavior allowNoBehavior, long[] behaviorIds,
             BehaviorAssignmentType[] assignmentTypes, bool updateEntities)
         {
-            lock (_store.Lock) GetCategoryById(categoryId).Behaviors[behaviorClassName] = behaviorIds;
+            lock (_store.Lock)
+            {
+                var cat = GetCategoryById(categoryId);
+                cat.Behaviors[behaviorClassName] = behaviorIds;
+                cat.AssignTypes[behaviorClassName] = assignmentTypes;
+            }
+        }
+
+        public CatCfg GetCategoryConfigurationById(long categoryId, string[] behaviorClassNames)
+        {
+            lock (_store.Lock)
+            {
+                var cat = GetCategoryById(categoryId);
+                return new CatCfg
+                {
+                    Cat = cat,
+                    BhvCfgArray = behaviorClassNames.Where(cat.Behaviors.ContainsKey).Select(name => new BhvCfg
+                    {
+                        Name = name,
+                        BhvArray = cat.Behaviors[name].Select((id, i) => new Bhv
+                        {
+                            Id = id,
+                            AssignTyp = cat.AssignTypes.TryGetValue(name, out var types) && types != null && i < types.Length ? types[i] : BehaviorAssignmentType.Optional,
+                        }).ToArray(),
+                    }).ToArray(),
+                };
+            }
         }
     }
 
@@ -111,18 +158,63 @@ namespace Autodesk.Connectivity.WebServices
                 }).ToArray();
             }
         }
+
+        // Each file version (by id) gets a scheme and a label, as a new version of its latest bytes; refused (1013)
+        // while the file is checked out.
+        public File[] UpdateRevisionDefinitionAndNumbers(long[] fileIds, long[] revisionDefinitionIds, string[] revisionNumbers, string comment)
+        {
+            lock (_store.Lock)
+            {
+                return fileIds.Select((id, i) =>
+                {
+                    var latest = _store.Latest(_store.Version(id).MasterId);
+                    if (latest.CheckedOut) throw VaultStore.Error(1013);
+                    var file = _store.Store(latest, latest.FolderId, latest.Name, comment, latest.ModDate, _store.Bytes(latest), latest.FileClass, latest.Hidden, null);
+                    file.FileRev = new FileRev { RevId = _store.NextId(), Label = revisionNumbers[i], RevDefId = revisionDefinitionIds[i], MaxFileId = file.Id };
+                    return file;
+                }).ToArray();
+            }
+        }
     }
 
     public class RevisionService
     {
+        private readonly VaultStore _store;
         private readonly RevDef _standard;
 
         internal RevisionService(VaultStore store)
         {
-            _standard = new RevDef { Id = store.NextId(), SysName = "Standard Alphabetic Format", DispName = "Standard Alphabetic Format" };
+            _store = store;
+            _standard = new RevDef { Id = store.NextId(), SysName = "Standard Alphabetic Format", DispName = "Standard Alphabetic Format", Descr = "A, B, ... Z, AA, AB ..." };
         }
 
         public RevDefInfo GetAllRevisionDefinitionInfo() => new RevDefInfo { RevDefArray = new[] { _standard } };
+
+        // Only the one scheme is known (1011 for another id).
+        public RevDefInfo GetRevisionDefinitionInfoByIds(long[] revisionDefinitionIds) =>
+            new RevDefInfo { RevDefArray = revisionDefinitionIds.Select(id => id == _standard.Id ? _standard : throw VaultStore.Error(1011)).ToArray() };
+
+        // The label each file takes next under the scheme: "A" for a file without one, else the following letters.
+        public RevNumInfo[] GetNextRevisionNumbersByMasterIds(long[] masterIds, long[] revisionDefinitionIds)
+        {
+            lock (_store.Lock)
+            {
+                GetRevisionDefinitionInfoByIds(revisionDefinitionIds);
+                return masterIds.Select(id => new RevNumInfo { MasterId = id, Items = new[] { Next(_store.Latest(id).FileRev?.Label) } }).ToArray();
+            }
+        }
+
+        internal static string Next(string label)
+        {
+            if (string.IsNullOrEmpty(label)) return "A";
+            var chars = label.ToCharArray();
+            for (int i = chars.Length - 1; i >= 0; i--)
+            {
+                if (chars[i] < 'Z') { chars[i]++; return new string(chars); }
+                chars[i] = 'A';
+            }
+            return "A" + new string(chars);
+        }
     }
 
     public class LifeCycleService

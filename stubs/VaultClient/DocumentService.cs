@@ -124,6 +124,10 @@ namespace Autodesk.Connectivity.WebServices
             }
         }
 
+        // The latest files of each folder, in the order of the ids.
+        public FileArray[] GetLatestFilesByFolderIds(long[] folderIds, bool includeHidden) =>
+            folderIds.Select(id => new FileArray { Files = GetLatestFilesByFolderId(id, includeHidden) }).ToArray();
+
         // One entry per path; a path with no file gives a file of Id -1.
         public File[] FindLatestFilesByPaths(string[] filePaths)
         {

@@ -37,6 +37,9 @@ namespace Autodesk.Connectivity.WebServices
         public DateTime ModDate { get; set; }
         public DateTime CkInDate { get; set; }
         public string CreateUserName { get; set; }
+        public long CreateUserId { get; set; }
+        // The version's name: its number.
+        public string VerName { get; set; }
         public int Cksum { get; set; }
         public long FileSize { get; set; }
         public bool Cloaked { get; set; }
@@ -46,14 +49,32 @@ namespace Autodesk.Connectivity.WebServices
         public FileCat Cat { get; set; }
         // No life cycles are kept here: every file stands in state 0 with no name.
         public FileLfCyc FileLfCyc { get; set; } = new FileLfCyc();
-        // No revision schemes are applied here: no file has a revision record.
+        // A file gets a revision record once a revision scheme and label are set on it.
         public FileRev FileRev { get; set; }
     }
 
+    // A file's revision: its label under its scheme, and the last version (MaxFileId) and last released version
+    // (MaxConsumeFileId; no life cycles release anything here, so it stays 0) carrying it.
     public class FileRev
     {
         public long RevId { get; set; }
         public string Label { get; set; }
+        public long RevDefId { get; set; }
+        public long MaxFileId { get; set; }
+        public long MaxConsumeFileId { get; set; }
+    }
+
+    // The next labels a file may take under a scheme.
+    public class RevNumInfo
+    {
+        public long MasterId { get; set; }
+        public string[] Items { get; set; }
+    }
+
+    // The latest files of one folder.
+    public class FileArray
+    {
+        public File[] Files { get; set; }
     }
 
     public class FileCat
@@ -86,6 +107,8 @@ namespace Autodesk.Connectivity.WebServices
         public string Name { get; set; }
         // The vault path, "$/A/B".
         public string FullName { get; set; }
+        // The folder's path on a replicated file share (none here).
+        public string FullUncName { get; set; }
         public bool IsLib { get; set; }
         public bool Cloaked { get; set; }
         public bool Locked { get; set; }
@@ -224,9 +247,13 @@ namespace Autodesk.Connectivity.WebServices
         public User User { get; set; }
     }
 
+    public enum ReplicationState { Local, Replicated }
+
     public class Wkgrp
     {
         public long Id { get; set; }
         public string Name { get; set; }
+        // One workgroup, not replicated.
+        public ReplicationState ReplState { get; set; }
     }
 }

@@ -93,11 +93,13 @@ namespace Autodesk.Connectivity.WebServices
             var file = new File
             {
                 Id = NextId(), MasterId = previous?.MasterId ?? 0, Name = name, VerNum = (previous?.VerNum ?? 0) + 1, FolderId = folderId,
-                Comm = comment, CreateDate = previous?.CreateDate ?? now, ModDate = lastWrite, CkInDate = now, CreateUserName = User.Name,
+                Comm = comment, CreateDate = previous?.CreateDate ?? now, ModDate = lastWrite, CkInDate = now, CreateUserName = User.Name, CreateUserId = User.Id,
                 Cksum = Checksum(bytes), FileSize = bytes.LongLength, Hidden = hidden, FileClass = classification, Cat = previous?.Cat,
                 CheckedOut = false,
             };
             if (file.MasterId == 0) file.MasterId = file.Id;
+            file.VerName = file.VerNum.ToString();
+            if (previous?.FileRev != null) file.FileRev = new FileRev { RevId = previous.FileRev.RevId, Label = previous.FileRev.Label, RevDefId = previous.FileRev.RevDefId, MaxFileId = file.Id };
             System.IO.File.WriteAllBytes(Path.Combine(Root, ".versions", file.Id.ToString()), bytes);
             Versions.Add(file);
             foreach (var version in Master(file.MasterId)) version.MaxCkInVerNum = file.VerNum;

@@ -40,6 +40,7 @@ namespace Autodesk.Connectivity.WebServicesTools
 
         public WebServiceManager(VaultStore store)
         {
+            Store = store;
             DocumentService = new DocumentService(store);
             FilestoreService = new FilestoreService(store);
             PropertyService = new PropertyService(store);
@@ -74,6 +75,11 @@ namespace Autodesk.Connectivity.WebServicesTools
         public LifeCycleService LifeCycleService { get; }
 
         public AdminService AdminService { get; }
+
+        internal VaultStore Store { get; }
+
+        // A second session of the same user on the same vault.
+        public WebServiceManager Clone() => new WebServiceManager(Store);
 
         public void Dispose()
         {

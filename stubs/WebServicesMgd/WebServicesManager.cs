@@ -17,5 +17,17 @@ namespace Autodesk.WebServicesMgd
     {
       return false;
     }
+
+    /// <summary>Nobody is signed in: there is no access token to give.</summary>
+    public string GetOAuth2AccessToken(bool refresh)
+    {
+      return null;
+    }
+
+    /// <summary>The sign-in service cannot be reached: there is no sign-in page to open.</summary>
+    public string InitiateLogin()
+    {
+      return null;
+    }
   }
 }

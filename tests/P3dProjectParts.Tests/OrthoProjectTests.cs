@@ -150,25 +150,44 @@ namespace P3dProjectParts.Tests
             public override bool IsUnderDocumentControl(PnPProjectFile file) => false;
             public override DocFile GetDocFile(PnPProjectFile file) => null;
             public override bool CheckedOutByMe(PnPProjectFile file) => false;
-            public override void CheckOut(PnPProjectFile file, string comment, bool download, object progress, out PnPSyncConflicts unresolvedConflicts) => throw new NotSupportedException();
-            public override void CheckIn(PnPProjectFile file, string comment, bool keepCheckedOut, object progress, List<ProjectFileAssociation> associations, out PnPSyncConflicts conflicts) => throw new NotSupportedException();
+            public override void CheckOut(PnPProjectFile file, string comment, bool download, SyncHandler syncHandler, out PnPSyncConflicts unresolvedConflicts) => throw new NotSupportedException();
+            public override void CheckIn(PnPProjectItem item, string comment, bool keepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> associations, out PnPSyncConflicts conflicts) => throw new NotSupportedException();
             public override bool WasAddedToServer(PnPProjectItem item) => false;
             public override ProjectDifferences GetToLocalDiffs(Project project) => new ProjectDifferences();
 
             public override DocFolder GetDocFolder(string relativePath) => m_folders.TryGetValue(relativePath, out DocFolder folder) ? folder : null;
 
+            public override DocFolder[] GetDocFolders(DocFolder parent) => m_folders.Values.Where(f => ((Item)f).Parent == parent).ToArray();
+
             public override DocFolder CreateFolder(DocFolder parent, string name)
             {
-                DocFolder folder = new DocFolder { Name = name, Parent = parent };
+                Item folder = new Item { Name = name, Parent = (Item)parent };
                 m_folders[folder.RelativePath] = folder;
                 return folder;
             }
 
             public override DocFile AddFile(DocFolder folder, string name, string localPath, string comment)
             {
-                DocFile file = new DocFile { Name = name, Parent = folder };
+                Item file = new Item { Name = name, Parent = (Item)folder };
                 Files[file.RelativePath] = File.ReadAllText(localPath);
                 return file;
+            }
+
+            /// <summary>A folder or file of the server, under its path below the project folder.</summary>
+            private class Item : DocFolder, DocFile
+            {
+                public string Name { get; set; }
+                public Item Parent { get; set; }
+                public string RelativePath => null == Parent ? Name : System.IO.Path.Combine(Parent.RelativePath, Name);
+                public bool IsCloaked => false;
+                public bool IsLocked => false;
+                public bool CheckedOut => false;
+                public string CheckedOutBy => null;
+                public string CheckOutMachine => null;
+                public DateTime? CheckedOutTime => null;
+                public DateTime CheckedInTime => DateTime.MinValue;
+                public DocVersion Version => null;
+                public string Path => RelativePath;
             }
         }
     }

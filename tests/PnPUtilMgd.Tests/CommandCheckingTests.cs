@@ -22,8 +22,8 @@ namespace PnPUtilMgd.Tests
         public override bool IsUnderDocumentControl(PnPProjectFile file) => true;
         public override DocFile GetDocFile(PnPProjectFile file) => null;
         public override bool CheckedOutByMe(PnPProjectFile file) => true;
-        public override void CheckOut(PnPProjectFile file, string comment, bool download, object progress, out PnPSyncConflicts unresolvedConflicts) { unresolvedConflicts = null; }
-        public override void CheckIn(PnPProjectFile file, string comment, bool keepCheckedOut, object progress, List<ProjectFileAssociation> associations, out PnPSyncConflicts conflicts) { conflicts = null; }
+        public override void CheckOut(PnPProjectFile file, string comment, bool download, SyncHandler syncHandler, out PnPSyncConflicts unresolvedConflicts) { unresolvedConflicts = null; }
+        public override void CheckIn(PnPProjectItem item, string comment, bool keepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> associations, out PnPSyncConflicts conflicts) { conflicts = null; }
         public override bool WasAddedToServer(PnPProjectItem item) => false;
         public override ProjectDifferences GetToLocalDiffs(Project project)
         {

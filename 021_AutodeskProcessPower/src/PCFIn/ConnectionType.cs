@@ -29,6 +29,15 @@ namespace Autodesk.ProcessPower.PCFIn
         /// <summary>
         /// An undefined connection.
         /// </summary>
-        Undefined
+        Undefined,
+
+        // The same types as PCFIn (075) names them.
+        Buttweld = ButtWeld,
+        BUTT = ButtWeld,
+        Socketweld = SocketWeld,
+        SOCKET = SocketWeld,
+        SLIPON = SocketWeld,
+        Thread = Threaded,
+        WIRE = FusionWeld
     }
 }

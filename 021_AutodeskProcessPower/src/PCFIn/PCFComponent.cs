@@ -662,7 +662,7 @@ namespace Autodesk.ProcessPower.PCFIn
         /// shape. mayBeWye reports that the class, description and SKEY alone were enough to
         /// suggest a wye, even when the result is false.
         /// </summary>
-        public bool TeeIsWye(out bool mayBeWye)
+        public bool TeeIsWye(ref bool mayBeWye)
         {
             mayBeWye = false;
             if (Model.ClassName.ToLower() == "tee")

@@ -31,6 +31,9 @@ namespace Autodesk.ProcessPower.PCFIn
         /// Units are metric, the fractional part is
         /// hundredth of a millimetre.
         /// </summary>
-        MmHundredths
+        MmHundredths,
+
+        // Millimetres as PCFIn (075) names them.
+        mm = Mm
     }
 }

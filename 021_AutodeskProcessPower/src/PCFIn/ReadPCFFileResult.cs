@@ -28,6 +28,18 @@ namespace Autodesk.ProcessPower.PCFIn
         /// <summary>
         /// The file has not specifications.
         /// </summary>
-        NoSpecs
+        NoSpecs,
+
+        // The same results as PCFIn (075) names them: read OK (its specs still to be found in the project), read
+        // without specs, and the failures.
+        eParseOK = OK,
+        eWithoutRequiredSpecs = OK,
+        Success = OK,
+        eNoneResult = NoSpecs,
+        eMissingSpec = NoSpecs,
+        Partial = NoSpecs,
+        eFileIsEmpty = Empty,
+        eInvalidPCFFile = Invalid,
+        eNoComponents = NoComponents
     }
 }

@@ -149,7 +149,7 @@ namespace Autodesk.ProcessPower.HiPPI
 		}
 	}
 
-	public static class ImageUtils
+	public static partial class ImageUtils
 	{
 		/// <summary>
 		/// Acts only under a dark palette theme; it turns white background pixels into the theme's

@@ -64,5 +64,22 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs.Properties
         public static string IDS_Tooltip_MultipleSource => ResourceManager.GetString("IDS_Tooltip_MultipleSource", Culture);
         public static string IDS_Tooltip_NoDataSource => ResourceManager.GetString("IDS_Tooltip_NoDataSource", Culture);
         public static string IDS_Tooltip_Overriden => ResourceManager.GetString("IDS_Tooltip_Overriden", Culture);
+
+        // The tag fields' button and menu images, drawn plainly: browse (three dots), acquiring (a link), local (a
+        // pencil), automatic value (a star) and next number (a plus).
+        public static System.Drawing.Bitmap BrowseTag => Glyph("...");
+        public static System.Drawing.Bitmap AcquiringMode_Icon => Glyph("~");
+        public static System.Drawing.Bitmap LocalMode_Icon => Glyph("/");
+        public static System.Drawing.Bitmap AutoGenerateValue => Glyph("*");
+        public static System.Drawing.Bitmap AutoGenerateNumber => Glyph("+");
+
+        private static System.Drawing.Bitmap Glyph(string text)
+        {
+            var bitmap = new System.Drawing.Bitmap(16, 16);
+            using (var g = System.Drawing.Graphics.FromImage(bitmap))
+            using (var font = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 8))
+                g.DrawString(text, font, System.Drawing.Brushes.Black, 0, 1);
+            return bitmap;
+        }
     }
 }

@@ -22,7 +22,7 @@ namespace Autodesk.ProcessPower.CloudService.Web
       /// <summary>
       /// Always fails; this type exists only to build request addresses.
       /// </summary>
-      public override async Task<P360Response> GetResponseAsync(string region, string sessionId, System.Threading.CancellationToken ct = default)
+      public override async Task<P360Response> GetResponseAsync(string region, System.Threading.CancellationToken ct = default)
       {
          await Task.Yield();
          throw new NotSupportedException();

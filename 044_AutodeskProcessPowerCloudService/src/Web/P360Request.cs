@@ -31,7 +31,7 @@ namespace Autodesk.ProcessPower.CloudService.Web
         {
         }
 
-        public abstract Task<P360Response> GetResponseAsync(string region, string sessionId, CancellationToken ct = default(CancellationToken));
+        public virtual Task<P360Response> GetResponseAsync(string region, CancellationToken ct = default(CancellationToken)) { throw new NotSupportedException(); }
 
         #endregion // Public Methods
 

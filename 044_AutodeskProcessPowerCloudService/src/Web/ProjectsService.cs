@@ -3,6 +3,7 @@ using Autodesk.Http;
 using Autodesk.Plant.MiscClient;
 using Autodesk.Plant.Projects.Client;
 using Autodesk.Plant.PubNub;
+using Autodesk.ProcessPower.CloudService.Core;
 using Autodesk.ProcessPower.Common;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.Storage.Client;

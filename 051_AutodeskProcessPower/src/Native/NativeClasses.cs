@@ -34,6 +34,8 @@ internal unsafe class AcPpAssetClass : NativeClass
         NativeFields.WriteIds(writer, "start", &asset->StartLines);
         NativeFields.WriteIds(writer, "end", &asset->EndLines);
         NativeFields.WriteId(writer, "annotation", asset->AnnotationId);
+        NativeFields.WriteId(writer, "block", asset->BlockTableRecord);
+        NativeFields.WriteId(writer, "ownerasset", asset->OwnerAssetId);
         for (int i = 0; i < asset->AttachmentPoints.Count; i++)
             writer.Add("attach", asset->AttachmentPoints.Items[i]);
     }
@@ -43,6 +45,8 @@ internal unsafe class AcPpAssetClass : NativeClass
         var asset = (AcPpAsset*)obj;
         asset->Position = reader.Point("position", Point3d.Origin);
         asset->XAxisAngle = reader.Double("angle", 0);
+        asset->BlockTableRecord = Module1.ToNativeId(reader.Id("block", ObjectId.Null));
+        asset->OwnerAssetId = Module1.ToNativeId(reader.Id("ownerasset", ObjectId.Null));
         asset->Type = NativeFields.Enum(reader, "type", AcPpAsset.AssetType.UnAssigned);
         asset->IsFlipped = reader.Bool("flipped", false) ? (byte)1 : (byte)0;
         asset->IsWithSline = reader.Bool("sline", false) ? (byte)1 : (byte)0;
@@ -138,6 +142,10 @@ internal sealed unsafe class AcPpPnIDAnnotationClass : NativeClass
         if (annotation->FreeStanding != 0)
             writer.Add("freestanding", true);
         NativeFields.WriteId(writer, "target", annotation->TargetId);
+        NativeFields.WriteId(writer, "style", annotation->StyleId);
+        writer.Add("position", annotation->Position);
+        if (annotation->FormatStrings != null)
+            writer.Add("formats", new string(annotation->FormatStrings));
     }
 
     public override void ReadFields(IntPtr obj, DrawingFileReader reader)
@@ -146,6 +154,9 @@ internal sealed unsafe class AcPpPnIDAnnotationClass : NativeClass
         annotation->HasLeaderLine = reader.Bool("leader", false) ? (byte)1 : (byte)0;
         annotation->FreeStanding = reader.Bool("freestanding", false) ? (byte)1 : (byte)0;
         annotation->TargetId = Module1.ToNativeId(reader.Id("target", ObjectId.Null));
+        annotation->StyleId = Module1.ToNativeId(reader.Id("style", ObjectId.Null));
+        annotation->Position = reader.Point("position", Point3d.Origin);
+        Module1.SetString(ref annotation->FormatStrings, reader.String("formats", null));
     }
 }
 
@@ -191,6 +202,7 @@ internal abstract unsafe class AcPpStyleClass : NativeClass
         writer.Add("class", new string(style->ClassName));
         writer.Add("description", new string(style->Description));
         writer.Add("scalemode", style->Scale);
+        NativeFields.WriteId(writer, "block", style->BlockTableRecord);
     }
 
     public override void ReadFields(IntPtr obj, DrawingFileReader reader)
@@ -200,6 +212,7 @@ internal abstract unsafe class AcPpStyleClass : NativeClass
         Module1.SetString(ref style->ClassName, reader.String("class", null));
         Module1.SetString(ref style->Description, reader.String("description", null));
         style->Scale = NativeFields.Enum(reader, "scalemode", AcPpStyle.ScaleMode.none);
+        style->BlockTableRecord = Module1.ToNativeId(reader.Id("block", ObjectId.Null));
     }
 }
 

@@ -132,6 +132,8 @@ internal unsafe struct AcPpAsset
     public AcDbObjectIdArray StartLines;
     public AcDbObjectIdArray EndLines;
     public AcGePoint3dArray AttachmentPoints;
+    public AcDbObjectId BlockTableRecord;
+    public AcDbObjectId OwnerAssetId;
 }
 
 [StructLayout(LayoutKind.Sequential)]
@@ -154,11 +156,15 @@ internal struct AcPpDynamicOffPage
 
 /// <summary>An asset's annotation: whether it draws a leader line to its asset.</summary>
 [StructLayout(LayoutKind.Sequential)]
-internal struct AcPpPnIDAnnotation
+internal unsafe struct AcPpPnIDAnnotation
 {
     public byte HasLeaderLine;
     public byte FreeStanding;
     public AcDbObjectId TargetId;
+    public AcDbObjectId StyleId;
+    public Point3d Position;
+    /// <summary>The annotation's format strings (one a line of the annotation), joined by newlines.</summary>
+    public char* FormatStrings;
 }
 
 /// <summary>A line segment: its vertices and the line objects placed along it.</summary>
@@ -292,6 +298,7 @@ internal unsafe struct AcPpStyle
     public char* ClassName;
     public char* Description;
     public ScaleMode Scale;
+    public AcDbObjectId BlockTableRecord;
 }
 
 /// <summary>An asset style: how assets join lines, how they are inserted, and the style of the nozzles it adds.</summary>

@@ -17,5 +17,8 @@ public enum AssetType
     SpecBreak = 5,
     ControlValve = 6,
     Actuator = 7,
-    Flag = 8
+    Flag = 8,
+    // Kinds 006 reads: the cross graph drawn for a pipe (owned by an asset) and label assets.
+    PipeCrossGraph = 9,
+    Labels = 10
 }

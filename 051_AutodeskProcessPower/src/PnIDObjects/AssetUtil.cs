@@ -5,7 +5,7 @@ using msclr.interop;
 
 namespace Autodesk.ProcessPower.PnIDObjects
 {
-    public class AssetUtil
+    public partial class AssetUtil
     {
         /// <summary>
         /// assetId must point to a valid id; it is dereferenced with no null check.

@@ -10,7 +10,7 @@ namespace Autodesk.ProcessPower.PnIDObjects {
   /// is.
   /// </summary>
   [global::Autodesk.AutoCAD.Runtime.WrapperAttribute("AcPpDynamicAsset")]
-  public class DynamicAsset : Asset {
+  public partial class DynamicAsset : Asset {
     internal unsafe AcPpDynamicAsset* GetImpObj() {
       System.IntPtr ptr = UnmanagedObject;
       void* obj = ptr.ToPointer();

@@ -9,5 +9,13 @@ namespace Autodesk.ProcessPower.PnIDObjects;
 public enum GroupType
 {
     PipeLineGroup = 0,
-    SignalLineGroup = 1
+    SignalLineGroup = 1,
+    // The names 006 reads: the same two groups (a pipe line group is a line, a signal line group a loop), and
+    // the ad hoc group of connectors that belong to no line group.
+    PIPELINEGROUP = PipeLineGroup,
+    SIGNALLINEGROUP = SignalLineGroup,
+    Line = PipeLineGroup,
+    LinearService = PipeLineGroup,
+    Loop = SignalLineGroup,
+    AdHoc = 2
 }

@@ -38,7 +38,7 @@ namespace Autodesk.ProcessPower.PnIDObjects {
   /// <summary>
   /// Which entities are P&amp;ID annotations.
   /// </summary>
-  public static class AnnotationUtil {
+  public static partial class AnnotationUtil {
     public static bool isPnIDAnnotationType(Entity ent) {
       return ent is PnIDAnnotation;
     }

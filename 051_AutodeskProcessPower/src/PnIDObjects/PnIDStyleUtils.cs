@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.PnIDObjects
     /// <summary>
     /// Holds no members yet.
     /// </summary>
-    public class PnIDStyleUtils
+    public partial class PnIDStyleUtils
     {
     }
 }

@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.Styles
     /// The style of an annotation (the tag or label an asset or line shows).
     /// </summary>
     [Wrapper("AcPpAnnotationStyle")]
-    public class AnnotationStyle : Style
+    public partial class AnnotationStyle : Style
     {
         internal unsafe global::AcPpAnnotationStyle* GetImpObj()
         {

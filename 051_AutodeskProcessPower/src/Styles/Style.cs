@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.Styles
     /// Base of the P&amp;ID styles: a database object over its native style.
     /// </summary>
     [Wrapper("AcPpStyle")]
-    public abstract class Style : DBObject
+    public abstract partial class Style : DBObject
     {
         internal unsafe global::AcPpStyle* GetImpObj()
         {
@@ -62,6 +62,12 @@ namespace Autodesk.ProcessPower.Styles
                 string result = new string(GetImpObj()->ClassName);
                 GC.KeepAlive(this);
                 return result;
+            }
+            set
+            {
+                AssertWriteEnabled();
+                Module1.SetString(ref GetImpObj()->ClassName, value);
+                GC.KeepAlive(this);
             }
         }
     }

@@ -71,6 +71,11 @@ string result = new string(Module1.azd(GetImpObj()));
 System.GC.KeepAlive(this);
 return result;
 }
+set {
+AssertWriteEnabled();
+Module1.SetString(ref GetImpObj()->Description, value);
+System.GC.KeepAlive(this);
+}
 }
     public unsafe int FlagValue
 {

@@ -6,9 +6,6 @@ namespace Autodesk.ProcessPower.ProjectManager
         /// <summary>The kind of data in the P&amp;ID part's file fingerprints (as "Ortho" is the ortho part's).</summary>
         public const string PnIdDataTitle = "PnId";
 
-        /// <summary>The picklist of the lines' end connections.</summary>
-        public const string PicklistEndConnection = "EndConnections";
-
         /// <summary>The user's fixed profile key of the host, where the last used classes are kept.</summary>
         private static string sRegUserFixedProfile
         {

@@ -40,5 +40,19 @@ namespace Autodesk.ProcessPower.ProjectManager
         /// JIS Metric drawings
         /// </summary>
         eJIS_Metric=6,        
+
+        // Other names 006 reads for the same standards.
+        Undefined = eUnknown,
+        ISA = eISA_Imperial,
+        Iso = eISO_Metric,
+        Jis = eJIS_Metric,
+        PnidStandard_PIP = ePIP_Imperial,
+        PnidStandard_ISA = eISA_Imperial,
+        PnidStandard_ISO = eISO_Metric,
+        PnidStandard_DIN = eDIN_Metric,
+        PnidStandard_JIS = eJIS_Metric,
+        // Standards 006 reads that a project here never has (PnidStandard returns only the six above).
+        PnId = 100, UScs, CNS,
+        pds_BS_7_Imperial, pds_BS_7_Metric, pds_ISO_7_Imperial, pds_ISO_7_Metric, pds_BS_JIS_Metric, pds_ISO_JIS_Metric,
     }
 }

@@ -14,5 +14,11 @@ namespace Autodesk.ProcessPower.PnPCommonDbx
             : base(unmanagedPointer, autoDelete)
         {
         }
+
+        /// <summary>The number of format strings (lines) of the annotation; the kinds of annotation keep them.</summary>
+        public virtual int NumFormatStrings => 0;
+
+        /// <summary>A format string as stored, before its fields are evaluated.</summary>
+        public virtual string GetPreProcFormatString(int index) => throw new ArgumentOutOfRangeException(nameof(index));
     }
 }

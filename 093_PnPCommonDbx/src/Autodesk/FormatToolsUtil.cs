@@ -10,6 +10,9 @@ namespace Autodesk.ProcessPower.PnPCommonDbx
     public enum FormatSource
     {
         Literal = 0,
+        None = Literal,
+        Project = 1,
+        Drawing = 2,
         Class = 3
     }
 
@@ -21,10 +24,15 @@ namespace Autodesk.ProcessPower.PnPCommonDbx
         public string msPropertyName;
         public string msFormatCharacters;
         public string msValue;
+        /// <summary>The text that follows the field in its format, up to the next field.</summary>
+        public string msDelimiter;
+        public bool mbAutogen;
+        public string msAutogenKey;
+        public bool mbAutogenSourceIsProject;
     }
 
     /// <summary>Tag format tools: a format is text with property fields in braces, "{Number}" (the object's own property) or "{Category.Property}".</summary>
-    public class FormatToolsUtil
+    public partial class FormatToolsUtil
     {
         private static readonly Regex s_field = new Regex(@"\{([^{}]+)\}");
 

@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.DataObjects.Expression
     /// (double-quoted when they hold spaces), 'string' literals (a doubled quote inside), numbers and function
     /// calls Name(argument, ...); operators are + - * / and || (concatenation), with unary - and parentheses.
     /// </summary>
-    public class PnPQryParser
+    public partial class PnPQryParser
     {
         private string m_text;
         private int m_position;

@@ -18,6 +18,11 @@ namespace Autodesk.ProcessPower.DataObjects
             OrderBy = orderBy;
         }
 
+        public PnPQueryDefinition(StringCollection selectList, PnPQuerySpecification querySpecification, string filter, List<PnPSortItem> orderBy)
+            : this(selectList, querySpecification, null, filter, null, orderBy)
+        {
+        }
+
         public List<PnPDerivedProperty> DerivedProperties { get; set; }
 
         /// <summary>The columns whose distinct values form the groups.</summary>

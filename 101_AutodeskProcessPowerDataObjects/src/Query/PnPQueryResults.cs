@@ -3,7 +3,7 @@ using System.Data;
 namespace Autodesk.ProcessPower.DataObjects
 {
     /// <summary>The results of a query, read one row at a time (Next, then CurrentRow).</summary>
-    public class PnPQueryResults
+    public class PnPQueryResults : System.IDisposable
     {
         private readonly PnPQueryRelation m_relation;
         private readonly DataView m_view;
@@ -14,6 +14,11 @@ namespace Autodesk.ProcessPower.DataObjects
             m_relation = relation;
             m_view = view;
         }
+
+        /// <summary>Ends reading: no result is current any more.</summary>
+        public void Close() => m_position = m_view.Count;
+
+        public void Dispose() => Close();
 
         /// <summary>Moves to the next result; false after the last.</summary>
         public bool Next()

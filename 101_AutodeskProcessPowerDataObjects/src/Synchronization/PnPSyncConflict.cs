@@ -31,6 +31,14 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
             Data = message;
         }
 
+        /// <summary>A conflict that is no row pair: its status and what it is about (e.g. a duplicated tag).</summary>
+        public PnPSyncConflict(int status, object data)
+        {
+            ConflictType = PnPSyncConflictType.PNP_SYNC_CONFLICT_NOT_CONFLICT;
+            Status = status;
+            Data = data;
+        }
+
         public PnPSyncConflictType ConflictType { get; private set; }
 
         public PnPSyncId ClientSyncId { get; private set; }
@@ -55,6 +63,20 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         }
 
         public object Data { get; set; }
+
+        /// <summary>The table of the conflict's row (on the side that holds it), or null.</summary>
+        public PnPTable Table
+        {
+            get
+            {
+                PnPSyncId id = ServerSyncId ?? ClientSyncId;
+                IPnPSyncItemProvider items = ServerSyncId != null ? ServerItemProvider : ClientItemProvider;
+                PnPSyncProvider provider = items == null ? null : items.SyncProvider as PnPSyncProvider;
+                if (id == null || provider == null || !provider.Database.Tables.Contains(id.TableName))
+                    return null;
+                return provider.Database.Tables[id.TableName];
+            }
+        }
 
         public Exception Error { get; set; }
     }

@@ -8,6 +8,7 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         ServerWins = 0,
         ClientWins = 1,
         /// <summary>Each row is relayed from the side it changed on; a row changed on both sides keeps the server's values.</summary>
-        eRelayChangesForEachRow = 2
+        eRelayChangesForEachRow = 2,
+        RESOLVED_WITHIN_CONTENT_ORDER = eRelayChangesForEachRow
     }
 }

@@ -16,9 +16,18 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
 
         public PnPSyncConflictResolution Resolution { get; private set; }
 
+        /// <summary>How the rows behind a drawing are merged (the data links manager's merge reads it).</summary>
+        public DrawingBlobMergeType MergeType { get; set; }
+
+        /// <summary>Raised as resolving begins; a listener may map rows or cancel.</summary>
+        public event MergingConflictsEventHandler StartConflictMerging;
+
+        /// <summary>Tells the StartConflictMerging listeners; resolving goes on unless one cancels.</summary>
         public virtual bool StartResolving(PnPSyncConflicts conflicts)
         {
-            return true;
+            MergeConflictsEventArgs args = new MergeConflictsEventArgs(conflicts);
+            StartConflictMerging?.Invoke(this, args);
+            return !args.Cancel;
         }
 
         public virtual void DoneResolving(PnPSyncConflicts conflicts, bool bCanceled)

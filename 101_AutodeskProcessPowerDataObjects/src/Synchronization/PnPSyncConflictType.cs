@@ -41,6 +41,22 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         ConflictClientPkNoneServerPkUpdate = t12,
         /// <summary>changed on the server only</summary>
         t13 = 13,
-        ConflictClientPkUpdateServerPkNone = t13
+        ConflictClientPkUpdateServerPkNone = t13,
+
+        // The names the vault document server (059) reads the same kinds under.
+        /// <summary>no difference between the two rows</summary>
+        RowAreEqual = PNP_SYNC_CONFLICT_NOT_CONFLICT,
+        UpdateConcurrencyConflict = t1,
+        DeepMergeConflict = t1,
+        LOCAL_CHANGED_MASTER_CHANGED_PROPERTY = t1,
+        LOCAL_REMOVED_MASTER_CHANGED_CONTENT = t4,
+        LOCAL_CHANGED_MASTER_REMOVED = t5,
+        /// <summary>on the client only (the server lacks it)</summary>
+        ForeignKeyDeletionConflict = t10,
+        LOCAL_CREATED_MASTER_CHANGED_PARENT = t10,
+        /// <summary>on the server only (the client lacks it)</summary>
+        NewInsertionSyncConflict = t11,
+        // The name the cloud document server (044) reads a row changed on both sides under.
+        COrSVersionsDifferentCDirty = t1
     }
 }

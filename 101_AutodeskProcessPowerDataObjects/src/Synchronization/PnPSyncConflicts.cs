@@ -26,6 +26,29 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
             m_conflicts.Clear();
         }
 
+        private List<PnPSyncMetadataConflict> m_metadataConflicts = new List<PnPSyncMetadataConflict>();
+
+        /// <summary>The classes and properties the two sides changed differently.</summary>
+        public int MetadataConflictsCount
+        {
+            get { return m_metadataConflicts.Count; }
+        }
+
+        public void AddMetadataConflict(PnPSyncMetadataConflict conflict)
+        {
+            m_metadataConflicts.Add(conflict);
+        }
+
+        public PnPSyncMetadataConflict GetMetadataConflict(int index)
+        {
+            return m_metadataConflicts[index];
+        }
+
+        public void RemoveMetadataConflict(PnPSyncMetadataConflict conflict)
+        {
+            m_metadataConflicts.Remove(conflict);
+        }
+
         public IEnumerator<PnPSyncConflict> GetEnumerator()
         {
             return m_conflicts.GetEnumerator();

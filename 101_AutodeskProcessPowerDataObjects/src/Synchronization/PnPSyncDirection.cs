@@ -9,6 +9,10 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         PNP_SYNC_DIR_MERGE = 0,
         ClientToServer = 1,
         eLocalWorkspaceToExternalDataSource = ClientToServer,
-        ServerToClient = 2
+        ServerToClient = 2,
+        DownloadOnly = ServerToClient,
+        SyncDown = ServerToClient,
+        FROM_SERVER = ServerToClient,
+        UploadOnly = ClientToServer
     }
 }

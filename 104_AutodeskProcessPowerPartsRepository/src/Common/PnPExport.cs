@@ -146,7 +146,7 @@ namespace Autodesk.ProcessPower.Common
         }
     }
 
-    public static class ExcelUtils
+    public static partial class ExcelUtils
     {
         public const int MaxSheetNameLength = 31;
 

@@ -9,22 +9,30 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
     public class PartUsePriorities
     {
         private readonly PipePartSpecification m_spec;
-        private readonly Dictionary<string, string> m_preferred = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         internal PartUsePriorities(PipePartSpecification spec)
         {
             m_spec = spec;
         }
 
-        /// <summary>Makes the family the one used for the class's size.</summary>
+        /// <summary>The families' order of use set for a class's sizes (the first family is the one used).</summary>
+        public PartUsePriorityCollection PartUsePriorites { get; } = new PartUsePriorityCollection();
+
+        /// <summary>Makes the family the one used for the class's size (first in its order of use).</summary>
         public void SetPreferred(string className, NominalDiameter size, string partFamilyId)
         {
-            m_preferred[Key(className, size)] = partFamilyId;
+            if (!PartUsePriorites.Contains(className, size))
+                PartUsePriorites.Add(new PartTypeUsePriority(className, size));
+            List<SpecPartReference> order = PartUsePriorites[className, size].PartFamilyUseOrder;
+            order.RemoveAll(r => string.Equals(r.PartFamilyId, partFamilyId, StringComparison.OrdinalIgnoreCase));
+            Part part = m_spec.SelectPartsByFamilyGuid(className, partFamilyId).FirstOrDefault();
+            object name = part != null && part.PropertyNames.Contains("PartFamilyLongDesc") ? part["PartFamilyLongDesc"] : null;
+            order.Insert(0, new SpecPartReference(className, partFamilyId, Convert.ToString(name)));
         }
 
         public bool IsResolved(string className, NominalDiameter size)
         {
-            return m_preferred.ContainsKey(Key(className, size));
+            return PartUsePriorites.Contains(className, size) && PartUsePriorites[className, size].PartFamilyUseOrder.Count > 0;
         }
 
         /// <summary>
@@ -32,9 +40,9 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
         /// unresolvedOnly, only the sizes no preferred family is set for. With includeSingleFamilies every size
         /// is listed, a conflict or not.
         /// </summary>
-        public IEnumerable<KeyValuePair<NominalDiameter, LinkedList<SpecPartReference>>> FindSizeConflicts(string className, bool unresolvedOnly, bool includeSingleFamilies)
+        public Dictionary<NominalDiameter, LinkedList<SpecPartReference>> FindSizeConflicts(string className, bool unresolvedOnly, bool includeSingleFamilies)
         {
-            List<KeyValuePair<NominalDiameter, LinkedList<SpecPartReference>>> conflicts = new List<KeyValuePair<NominalDiameter, LinkedList<SpecPartReference>>>();
+            Dictionary<NominalDiameter, LinkedList<SpecPartReference>> conflicts = new Dictionary<NominalDiameter, LinkedList<SpecPartReference>>();
             IEnumerable<Part> parts = m_spec.SelectParts(className, null).Where(part => part.PartType == className && !part.NominalDiameter.IsNull);
             foreach (IGrouping<string, Part> size in parts.GroupBy(part => part.NominalDiameter.ToDisplayString()))
             {
@@ -46,14 +54,66 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
                     continue;
                 if (unresolvedOnly && IsResolved(className, nd))
                     continue;
-                conflicts.Add(new KeyValuePair<NominalDiameter, LinkedList<SpecPartReference>>(nd, families));
+                conflicts.Add(nd, families);
             }
             return conflicts;
         }
 
-        private static string Key(string className, NominalDiameter size)
+    }
+
+    /// <summary>The order in which a class's families are used for one size.</summary>
+    public class PartTypeUsePriority
+    {
+        public PartTypeUsePriority(string partType, NominalDiameter size)
         {
-            return className + "|" + size.ToDisplayString();
+            PartType = partType;
+            NominalDiameter = size;
+        }
+
+        public string PartType { get; private set; }
+        public NominalDiameter NominalDiameter { get; private set; }
+        public List<SpecPartReference> PartFamilyUseOrder { get; set; } = new List<SpecPartReference>();
+    }
+
+    /// <summary>The use priorities of a spec, one per class and size (sizes compare as shown, classes without case).</summary>
+    public class PartUsePriorityCollection : IEnumerable<PartTypeUsePriority>
+    {
+        private readonly List<PartTypeUsePriority> m_items = new List<PartTypeUsePriority>();
+
+        public bool Contains(string partType, NominalDiameter size)
+        {
+            return Find(partType, size) != null;
+        }
+
+        public PartTypeUsePriority this[string partType, NominalDiameter size]
+        {
+            get { return Find(partType, size); }
+            set
+            {
+                m_items.Remove(Find(partType, size));
+                m_items.Add(value);
+            }
+        }
+
+        public void Add(PartTypeUsePriority priority)
+        {
+            m_items.Add(priority);
+        }
+
+        public IEnumerator<PartTypeUsePriority> GetEnumerator()
+        {
+            return m_items.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        private PartTypeUsePriority Find(string partType, NominalDiameter size)
+        {
+            return m_items.FirstOrDefault(p => string.Equals(p.PartType, partType, StringComparison.OrdinalIgnoreCase)
+                && p.NominalDiameter.ToDisplayString() == size.ToDisplayString());
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
     }
 
     /// <summary>A part of a spec's package (a content kept beside the spec's parts, saved with the spec).</summary>
-    public interface SpecificationPackagePart
+    public partial interface SpecificationPackagePart
     {
     }
 }

@@ -14,7 +14,7 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
     /// How a spec's sheet is shown: grouping, headers, the units sizes are shown in and the delimiter of a size
     /// range, the saved order of categories and classes, class aliases and the classes shown without a title.
     /// </summary>
-    public class SpecSheetSettings
+    public partial class SpecSheetSettings
     {
         public PartGrouping SpecSheetGrouping { get; set; } = PartGrouping.ePartCategoryAndClass;
         public bool DisplayHeaders { get; set; } = true;

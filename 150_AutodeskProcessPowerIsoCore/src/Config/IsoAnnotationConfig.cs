@@ -10,7 +10,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// A theme's annotation settings: the texts that place compass and elevation words, the
     /// annotation and leader styles, and the schemes that say which components get which text.
     /// </summary>
-    public class IsoAnnotationConfig
+    public partial class IsoAnnotationConfig
     {
         [XmlAttribute] public bool Enabled { get; set; } = true;
         [XmlAttribute] public bool Grouping { get; set; } = true;
@@ -113,7 +113,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// One annotation scheme: the tag of the component texts it makes, its styles and how the
     /// text lines up with the pipe.
     /// </summary>
-    public class IsoAnnoScheme : IFilterDefinition
+    public partial class IsoAnnoScheme : IFilterDefinition
     {
         [XmlAttribute] public string Name { get; set; }
         [XmlAttribute] public string Filter { get; set; }

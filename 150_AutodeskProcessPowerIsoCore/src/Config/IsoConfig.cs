@@ -22,7 +22,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// </summary>
     [XmlInclude(typeof(IsoVentAndDrainConfig))]
     [XmlInclude(typeof(IsoFittingToFittingConfig))]
-    public class IsoConfig : IFilterDefinition
+    public partial class IsoConfig : IFilterDefinition
     {
         public IsoConfig() { }
 
@@ -44,7 +44,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         public IsoAnnotationConfig Annotations { get; set; }
         public IsoDimensionConfig Dimensions { get; set; }
         public IsoInsulationConfig Insulation { get; set; }
-        public IsoSymbolsConfig Symbols { get; set; }
+        public IsoSymbolConfig Symbols { get; set; }
 
         /// <summary>
         /// The name of a configuration merged from the two.
@@ -90,6 +90,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     public interface IIsoFittingToFittingConfig
     {
         string Name { get; }
+        bool ElbowTeeMakeupDimensionEnabled { get; set; }
     }
 
     public class IsoVentAndDrainConfig : IsoConfig, IIsoVentAndDrainConfig
@@ -117,7 +118,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         [XmlAttribute] public int MaxPipeCount { get; set; } = int.MaxValue;
     }
 
-    public class IsoFittingToFittingConfig : IsoConfig, IIsoFittingToFittingConfig
+    public partial class IsoFittingToFittingConfig : IsoConfig, IIsoFittingToFittingConfig
     {
         public IsoFittingToFittingConfig() { }
 
@@ -139,7 +140,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         }
     }
 
-    public class IsoInsulationConfig : IFilterDefinition
+    public partial class IsoInsulationConfig : IFilterDefinition
     {
         [XmlAttribute] public string Filter { get; set; }
         [XmlAttribute] public double InsulationTracingOffsetDistance { get; set; }
@@ -148,7 +149,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         [XmlAttribute] public bool UseOffsetLineInsulation { get; set; }
     }
 
-    public class IsoSymbolsConfig
+    public partial class IsoSymbolConfig
     {
         [XmlAttribute] public double Scale { get; set; } = 1.0;
 

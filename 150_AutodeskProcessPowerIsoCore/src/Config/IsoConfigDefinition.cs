@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
@@ -42,9 +43,9 @@ namespace Autodesk.ProcessPower.Iso.Config
         /// The themes; the first is the default theme every component starts with.
         /// </summary>
         [XmlIgnore]
-        public List<IsoConfig> Themes { get; set; } = new List<IsoConfig>
+        public Collection<IsoConfig> Themes { get; set; } = new Collection<IsoConfig>
         {
-            new IsoConfig { Name = "Default", Annotations = new IsoAnnotationConfig(), Dimensions = new IsoDimensionConfig(), Insulation = new IsoInsulationConfig(), Symbols = new IsoSymbolsConfig() }
+            new IsoConfig { Name = "Default", Annotations = new IsoAnnotationConfig(), Dimensions = new IsoDimensionConfig(), Insulation = new IsoInsulationConfig(), Symbols = new IsoSymbolConfig() }
         };
 
         /// <summary>
@@ -54,7 +55,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         public IsoConfig[] ThemesXml
         {
             get => Themes.ToArray();
-            set => Themes = value.ToList();
+            set => Themes = new Collection<IsoConfig>(value.ToList());
         }
 
         [XmlIgnore]
@@ -103,10 +104,10 @@ namespace Autodesk.ProcessPower.Iso.Config
     {
         [XmlArrayItem(typeof(IsoGeneralDataListConfig), ElementName = "General")]
         [XmlArrayItem(typeof(IsoCompositeDataListConfig), ElementName = "Composite")]
-        public List<IsoDataListConfig> AggregatedLists { get; set; } = new List<IsoDataListConfig>();
+        public Collection<IsoDataListConfig> AggregatedLists { get; set; } = new Collection<IsoDataListConfig>();
     }
 
-    public class IsoGeometryConfig
+    public partial class IsoGeometryConfig
     {
         [XmlAttribute]
         public double PipeGapLength { get; set; }
@@ -180,7 +181,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         [XmlAttribute] public string Symbol { get; set; }
 
         [XmlArrayItem("Attribute")]
-        public List<IsoTitleBlockAttribute> Attributes { get; set; } = new List<IsoTitleBlockAttribute>();
+        public Collection<IsoTitleBlockAttribute> Attributes { get; set; } = new Collection<IsoTitleBlockAttribute>();
     }
 
     public class IsoTitleBlockAttribute
@@ -205,14 +206,14 @@ namespace Autodesk.ProcessPower.Iso.Config
     }
 
     [XmlInclude(typeof(IsoFileNameFormatConfig))]
-    public class IsoNameFormatConfig
+    public partial class IsoNameFormatConfig
     {
         [XmlAttribute] public string Format { get; set; }
 
         /// <summary>
         /// Model properties whose values make the start of the name.
         /// </summary>
-        [XmlArrayItem("Property")] public List<string> PrefixModelProperties { get; set; } = new List<string>();
+        [XmlArrayItem("Property")] public Collection<IsoModelPropertyInName> PrefixModelProperties { get; set; } = new Collection<IsoModelPropertyInName>();
 
         public IsoSheetNumberConfig SheetNumber { get; set; } = new IsoSheetNumberConfig();
     }
@@ -221,12 +222,12 @@ namespace Autodesk.ProcessPower.Iso.Config
     {
     }
 
-    public class IsoSheetNumberConfig
+    public partial class IsoSheetNumberConfig
     {
         [XmlAttribute] public bool AutoIncludeSheetNumber { get; set; } = true;
     }
 
-    public class IsoOutputConfig
+    public partial class IsoOutputConfig
     {
         /// <summary>
         /// Existing output files are overwritten; otherwise a numbered name is taken.
@@ -271,17 +272,17 @@ namespace Autodesk.ProcessPower.Iso.Config
         UserAIntrant
     }
 
-    public class IsoSpoolConfig
+    public partial class IsoSpoolConfig
     {
         public IsoSpoolNameFormatConfig SpoolNameFormat { get; set; } = new IsoSpoolNameFormatConfig();
     }
 
-    public class IsoSpoolNameFormatConfig
+    public partial class IsoSpoolNameFormatConfig
     {
         public IsoSpoolNumberConfig SpoolNumber { get; set; } = new IsoSpoolNumberConfig();
     }
 
-    public class IsoSpoolNumberConfig
+    public partial class IsoSpoolNumberConfig
     {
         [XmlAttribute] public string Name { get; set; }
         [XmlAttribute] public bool UseModelPropertyAsSpoolNumber { get; set; }
@@ -346,7 +347,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// <summary>
     /// Settings a job sets over those of the configuration file; a group left null keeps the file's.
     /// </summary>
-    public class IsoConfigOverrides
+    public partial class IsoConfigOverrides
     {
         public IsoFileConfig Files { get; set; }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 
@@ -10,14 +11,14 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// A theme's dimension settings: the dimension types applied from overall to locating, their
     /// offset from the pipe and the distance between stacked dimension lines.
     /// </summary>
-    public class IsoDimensionConfig
+    public partial class IsoDimensionConfig
     {
         [XmlAttribute] public bool Enabled { get; set; } = true;
         [XmlAttribute] public double OffsetDistance { get; set; } = 10.0;
         [XmlAttribute] public double StackingDistance { get; set; } = 8.0;
         [XmlAttribute] public bool ShowReferenceDimensions { get; set; } = true;
         // imperial lengths under this many inches (and over a foot) are written in inches only; 0: none
-        [XmlAttribute] public double ImperialDimensionInchCutoff { get; set; }
+        [XmlAttribute] public int ImperialDimensionInchCutoff { get; set; }
         [XmlAttribute] public bool AddMakeupLengthForSpool { get; set; }
         [XmlAttribute] public bool DimensionToContinuation { get; set; }
         [XmlAttribute] public bool ShowHacheMarks { get; set; }
@@ -34,7 +35,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// One kind of dimension line ("overall", "string", or a locating type) and the points on the
     /// components that it measures between.
     /// </summary>
-    public class IsoDimensionType
+    public partial class IsoDimensionType
     {
         public const string Overall = "overall";
         public const string String = "string";
@@ -45,10 +46,10 @@ namespace Autodesk.ProcessPower.Iso.Config
         [XmlAttribute] public bool UseBranchAsRefPoint { get; set; }
 
         [XmlArrayItem("AnchorPoint")]
-        public Collection<DimensionAnchorPoint> AnchorPointsToApply { get; set; } = new Collection<DimensionAnchorPoint>();
+        public List<DimensionAnchorPoint> AnchorPointsToApply { get; set; } = new List<DimensionAnchorPoint>();
 
         [XmlArrayItem("Exclusion")]
-        public Collection<DimensionComponent> ExclusionsToApply { get; set; } = new Collection<DimensionComponent>();
+        public List<DimensionComponent> ExclusionsToApply { get; set; } = new List<DimensionComponent>();
 
         [XmlArrayItem("PropertyChange")]
         public Collection<PropertyChangeAnchorPoint> PropertyChangeAnchorPointsToApply { get; set; } = new Collection<PropertyChangeAnchorPoint>();
@@ -64,7 +65,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// <summary>
     /// Components chosen by a filter expression over their properties.
     /// </summary>
-    public class DimensionComponent : IFilterDefinition
+    public partial class DimensionComponent : IFilterDefinition
     {
         [XmlAttribute] public string Name { get; set; }
         [XmlAttribute] public string Filter { get; set; }
@@ -73,13 +74,13 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// <summary>
     /// Points of the components the filter chooses that dimension lines start or end at.
     /// </summary>
-    public class DimensionAnchorPoint : DimensionComponent
+    public partial class DimensionAnchorPoint : DimensionComponent
     {
         [XmlAttribute] public bool IsLocatingPoint { get; set; }
         [XmlAttribute] public string ConnectionType { get; set; }
 
         [XmlArrayItem("EndPoint")]
-        public Collection<EndPoint> EndPoints { get; set; } = new Collection<EndPoint>();
+        public List<EndPoint> EndPoints { get; set; } = new List<EndPoint>();
     }
 
     /// <summary>
@@ -115,6 +116,13 @@ namespace Autodesk.ProcessPower.Iso.Config
         PipeEdge,
         Measurement,
         Dynamic,
+        Center,
+        BUTTWELD,
+        CENTER_TO_END,
+        FLANGED,
+        LAYOUT,
+        OUTLET,
+        SOCKETWELD,
         START = Start,
         END = End
     }

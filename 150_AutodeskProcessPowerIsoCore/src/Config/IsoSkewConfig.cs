@@ -50,7 +50,10 @@ namespace Autodesk.ProcessPower.Iso.Data
         XY,
         VH,
         Vertical,
-        DOWNWARD
+        DOWNWARD,
+        SkewBox,
+        SkewTriangleWithAlternativeDimensioning,
+        SkewTriangleWithNormalDimensioning
     }
 
     public enum Skew3D
@@ -61,7 +64,9 @@ namespace Autodesk.ProcessPower.Iso.Data
         Y,
         XY,
         Skew3d2Plane,
-        Skew3d3Plane
+        Skew3d3Plane,
+        SkewBox,
+        TwoSkewTriangles
     }
 
     public enum Slope
@@ -73,7 +78,10 @@ namespace Autodesk.ProcessPower.Iso.Data
         Positive,
         Negative,
         Neutral,
-        Slope3
+        Slope3,
+        SkewBox,
+        TriangleWithFallIndicator,
+        TwoSkewTriangles
     }
 
     public enum SlopeSymbolType
@@ -83,7 +91,14 @@ namespace Autodesk.ProcessPower.Iso.Data
         Fraction,
         Fraction_in,
         Fraction_mm,
-        Fraction_in_model
+        Fraction_in_model,
+        Angle,
+        Gradient,
+        ImperialIncline,
+        MetricIncline,
+        Percentage,
+        Ratio,
+        SuppressIndication
     }
 
     public enum SkewDimAngularStyle
@@ -92,6 +107,8 @@ namespace Autodesk.ProcessPower.Iso.Data
         ArcNSuffixOn,
         ArcNSuffixOff,
         ArcOffNSuffixOn,
-        ArcOffNSuffixoff
+        ArcOffNSuffixoff,
+        Imperial,
+        ImperialDecimal
     }
 }

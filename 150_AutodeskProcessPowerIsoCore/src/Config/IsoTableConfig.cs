@@ -94,7 +94,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         public Collection<IsoTableTemplate> Templates { get; set; } = new Collection<IsoTableTemplate>();
 
         [XmlArrayItem("Column")]
-        public Collection<IsoTableColumn> ColumnMappings { get; set; } = new Collection<IsoTableColumn>();
+        public Collection<IsoColumnMapping> ColumnMappings { get; set; } = new Collection<IsoColumnMapping>();
 
         public TableScheme Clone()
         {
@@ -166,7 +166,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         [XmlAttribute] public string Name { get; set; }
     }
 
-    public class IsoTableColumn
+    public partial class IsoTableColumn
     {
         [XmlAttribute] public string Label { get; set; }
         [XmlAttribute] public string HeaderName { get; set; }
@@ -220,7 +220,10 @@ namespace Autodesk.ProcessPower.Iso.Config
     public enum AutoLabelOption
     {
         Numeric,
-        Alphabetic
+        Alphabetic,
+        Digit = Numeric,
+        Alphabet = Alphabetic,
+        AlphaNumeric
     }
 
     /// <summary>
@@ -229,22 +232,21 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// </summary>
     [XmlInclude(typeof(IsoGeneralDataListConfig))]
     [XmlInclude(typeof(IsoCompositeDataListConfig))]
-    public class IsoDataListConfig
+    public partial class IsoDataListConfig
     {
         [XmlAttribute] public string Name { get; set; }
         public IsoDataListIndex Index { get; set; } = new IsoDataListIndex();
     }
 
-    public class IsoDataListIndex
+    public partial class IsoDataListIndex
     {
         [XmlAttribute] public string Name { get; set; }
         [XmlAttribute] public bool ContinuousIndexing { get; set; }
     }
 
-    public class IsoGeneralDataListConfig : IsoDataListConfig
+    public partial class IsoGeneralDataListConfig : IsoDataListConfig
     {
         [XmlAttribute] public string DispName { get; set; }
-        public IsoFilterConfig RowFilter { get; set; } = new IsoFilterConfig();
 
         [XmlArrayItem("Label")]
         public Collection<IsoLabel> Labels { get; set; } = new Collection<IsoLabel>();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Serialization;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -14,7 +15,9 @@ namespace Autodesk.ProcessPower.Iso.Config
         Drawing,
         Table,
         No_Draw,
-        TITLEBLOCK
+        TITLEBLOCK,
+        FOR_ISO = Drawing,
+        NO_DRAW_AREA = No_Draw
     }
 
     public partial class IsoTitleBlockArea
@@ -30,10 +33,10 @@ namespace Autodesk.ProcessPower.Iso.Config
     public class IsoTitleBlockAreas
     {
         [XmlArrayItem("Area")]
-        public List<IsoTitleBlockArea> DrawingAreas { get; set; } = new List<IsoTitleBlockArea>();
+        public Collection<IsoTitleBlockArea> DrawingAreas { get; set; } = new Collection<IsoTitleBlockArea>();
 
         [XmlArrayItem("Area")]
-        public List<IsoTitleBlockArea> TableAreas { get; set; } = new List<IsoTitleBlockArea>();
+        public Collection<IsoTitleBlockArea> TableAreas { get; set; } = new Collection<IsoTitleBlockArea>();
     }
 
     public partial class IsoViewConfig

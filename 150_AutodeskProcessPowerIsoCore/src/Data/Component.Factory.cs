@@ -24,7 +24,11 @@ namespace Autodesk.ProcessPower.Iso.Data
     public enum BendElbowRepresentation
     {
         R1_5,
-        Square
+        Square,
+        Round,
+        Simple,
+        NoBend,
+        WithBend
     }
 
     public partial class Elbow
@@ -176,7 +180,7 @@ namespace Autodesk.ProcessPower.Iso.Config
     /// <summary>
     /// A named filter expression over the model's component table (as the model data views take).
     /// </summary>
-    public class IsoFilter : IFilterDefinition
+    public partial class IsoFilter : IFilterDefinition
     {
         public string Name { get; set; }
 

@@ -14,7 +14,15 @@ namespace Autodesk.ProcessPower.Iso.Data
         SpoolList,
         PIPELINE_LIST,
         WELD_LIST,
-        OVERRUN_LIST
+        OVERRUN_LIST,
+        FieldBOM,
+        ShopBOM,
+        None,
+        ReferenceLeader,
+        Default,
+        CutPiece = CutPieceList,
+        Weld = WeldList,
+        Spool = SpoolList
     }
 
     /// <summary>
@@ -25,7 +33,10 @@ namespace Autodesk.ProcessPower.Iso.Data
         None,
         Default,
         Shopped,
-        Installed
+        Installed,
+        EntireBOM,
+        FabricBOM,
+        FieldBOM
     }
 
     /// <summary>
@@ -36,7 +47,14 @@ namespace Autodesk.ProcessPower.Iso.Data
         Down,
         Up,
         ByRow,
-        ByColumn
+        ByColumn,
+        DownLeft,
+        DownRight,
+        Left,
+        Right,
+        Under,
+        DOWN = Down,
+        UP = Up
     }
 
     /// <summary>
@@ -51,7 +69,8 @@ namespace Autodesk.ProcessPower.Iso.Data
         StackedHeaders,
         StackedTables,
         UseAllRegions,
-        TableLayoutOption
+        TableLayoutOption,
+        MidBottomLeft
     }
 
     /// <summary>
@@ -76,7 +95,9 @@ namespace Autodesk.ProcessPower.Iso.Data
         Global,
         Parallel,
         Normal,
-        Skewed
+        Skewed,
+        None,
+        Iso
     }
 
     /// <summary>

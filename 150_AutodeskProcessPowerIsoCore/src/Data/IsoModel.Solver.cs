@@ -159,7 +159,7 @@ namespace Autodesk.ProcessPower.Iso.Data
             get
             {
                 var lists = new Dictionary<IsoDataListConfig, DataTable>();
-                foreach (IsoDataListConfig list in Controller?.Config?.Settings?.Data?.AggregatedLists ?? new List<IsoDataListConfig>())
+                foreach (IsoDataListConfig list in Controller?.Config?.Settings?.Data?.AggregatedLists ?? Enumerable.Empty<IsoDataListConfig>())
                     lists[list] = Aggregate(list);
                 return lists;
             }

@@ -20,6 +20,9 @@ namespace Autodesk.ProcessPower.Iso.Data
         Mechanical = 1 << 1,
         Two = Mechanical,
         Piping = Connect | Mechanical,
+        PIPINGELEMENT = Piping,
+        /// <summary>A flange joint: a connection (PCF import looks up a gland's connections by it).</summary>
+        Flange = Connect,
         Annotation = 1 << 2,
         ANNOTATION = Annotation,
         HAS_ANNOTATION = Annotation,

@@ -1,5 +1,6 @@
 // Stand-in for the CAD host's application object (Autodesk.AutoCAD.ApplicationServices.Application and
-// ...ApplicationServices.Core.Application): the document manager, system variables and dialogs.
+// ...ApplicationServices.Core.Application): the document manager, system variables (TPSTATE 0: the stand-in shows no tool palettes; CMDACTIVE 1 while a
+// command runs) and dialogs.
 using System.Windows.Forms;
 
 namespace Autodesk.AutoCAD.ApplicationServices.Core
@@ -18,6 +19,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["DWGPREFIX"] = string.Empty,
             ["LOCALE"] = "enu",
             ["PROJECTNAME"] = string.Empty,
+            ["CMDDIA"] = (short)1,
+            ["TPSTATE"] = (short)0,
         };
 
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
@@ -33,6 +36,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
                     return Path.GetDirectoryName(Path.GetFullPath(document.Name)) + Path.DirectorySeparatorChar;
                 if (string.Equals(name, "DBMOD", StringComparison.OrdinalIgnoreCase))
                     return (short)(document.Database.IsModified ? 1 : 0);
+                if (string.Equals(name, "CMDACTIVE", StringComparison.OrdinalIgnoreCase))
+                    return (short)(string.IsNullOrEmpty(document.CommandInProgress) ? 0 : 1);
             }
             if (!s_systemVariables.TryGetValue(name, out object value))
                 throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "Unknown system variable " + name);
@@ -67,9 +72,19 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => formToShow.ShowDialog(owner);
 
+        public static DialogResult ShowModalDialog(IntPtr owner, Form formToShow) => formToShow.ShowDialog();
+
         public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => formToShow.ShowDialog(owner);
 
         public static void ShowModelessDialog(Form formToShow) => formToShow.Show();
+
+        public static void ShowModelessDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => formToShow.Show(owner);
+
+        public static void ShowModelessDialog(IWin32Window owner, Form formToShow) => formToShow.Show(owner);
+
+        public static bool? ShowModalWindow(global::System.Windows.Window window) => window.ShowDialog();
+
+        public static UserConfigurationManager UserConfigurationManager { get; } = new UserConfigurationManager();
 
         /// <summary>Shows a WPF window modeless (the host would own it by its main window).</summary>
         public static void ShowModelessWindow(IntPtr owner, global::System.Windows.Window window, bool persistSizeAndPosition) => window.Show();
@@ -94,7 +109,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
     using System.Windows.Forms;
     using CoreApplication = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
-    public static class Application
+    public static partial class Application
     {
         public static DocumentCollection DocumentManager => CoreApplication.DocumentManager;
         public static object GetSystemVariable(string name) => CoreApplication.GetSystemVariable(name);
@@ -104,6 +119,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => CoreApplication.ShowModalDialog(owner, formToShow);
         public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => CoreApplication.ShowModalDialog(owner, formToShow, persistSizeAndPosition);
         public static void ShowModelessDialog(Form formToShow) => CoreApplication.ShowModelessDialog(formToShow);
+        public static void ShowModelessDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => CoreApplication.ShowModelessDialog(owner, formToShow, persistSizeAndPosition);
+        public static void ShowModelessDialog(IWin32Window owner, Form formToShow) => CoreApplication.ShowModelessDialog(owner, formToShow);
+        public static bool? ShowModalWindow(global::System.Windows.Window window) => CoreApplication.ShowModalWindow(window);
+        public static UserConfigurationManager UserConfigurationManager => CoreApplication.UserConfigurationManager;
         public static Windows.Window MainWindow => CoreApplication.MainWindow;
         public static string Version => CoreApplication.Version;
         public static Windows.StatusBar StatusBar => CoreApplication.StatusBar;

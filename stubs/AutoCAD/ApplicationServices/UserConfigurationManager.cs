@@ -1,21 +1,13 @@
-// Stand-in for the CAD host's user profile store (Autodesk.AutoCAD.ApplicationServices.UserConfigurationManager):
-// one settings section (ConfigurationSection, in Windows/PaletteSet.cs) per dialog class, kept in memory for the life
-// of the host.
+// Stand-in for the host's user settings store (Autodesk.AutoCAD.ApplicationServices.UserConfigurationManager): the
+// global section (a ConfigurationSection kept in memory for the session) and a document's section.
 namespace Autodesk.AutoCAD.ApplicationServices
 {
     public sealed class UserConfigurationManager
     {
-        private readonly ConfigurationSection m_root = new ConfigurationSection();
+        private readonly ConfigurationSection m_global = new ConfigurationSection();
 
-        /// <summary>The section of a dialog, by its class name.</summary>
-        public IConfigurationSection OpenDialogSection(object dialog) => m_root.CreateSubsection(dialog.GetType().FullName);
-    }
-}
+        public IConfigurationSection OpenGlobalSection() => m_global;
 
-namespace Autodesk.AutoCAD.ApplicationServices.Core
-{
-    public static partial class Application
-    {
-        public static UserConfigurationManager UserConfigurationManager { get; } = new UserConfigurationManager();
+        public IConfigurationSection OpenDialogSection(object dialog) => m_global.CreateSubsection(dialog.GetType().FullName);
     }
 }

@@ -12,6 +12,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         MiddleRight = 6,
         BottomLeft = 7,
         BottomCenter = 8,
-        BottomRight = 9
+        BottomRight = 9,
+        BaseLeft = 10,
+        BaseCenter = 11,
+        BaseRight = 12
     }
 }

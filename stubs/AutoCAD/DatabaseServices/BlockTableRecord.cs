@@ -86,6 +86,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         object IEnumerator.Current => Current;
         public bool MoveNext() => ++m_index < m_ids.Count;
         public void Reset() => m_index = -1;
-        public void Dispose() { }
+        public void Dispose() { IsDisposed = true; }
+        public bool IsDisposed { get; private set; }
     }
 }

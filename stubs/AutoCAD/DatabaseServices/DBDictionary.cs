@@ -97,6 +97,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal DbDictionaryEnumerator(List<DBDictionaryEntry> entries) { m_entries = entries; }
 
         public DBDictionaryEntry Current => m_entries[m_index];
+        public string Key => Current.Key;
         object IEnumerator.Current => Current;
         public bool MoveNext() => ++m_index < m_entries.Count;
         public void Reset() => m_index = -1;

@@ -46,7 +46,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void Erase() => Erase(true);
 
-        public void Erase(bool erasing)
+        public void Erase(bool erasing) =>
+            OverruleChain.Start<ObjectOverrule, bool>(this, o => { o.Erase(this, erasing); return true; }, () => { EraseOwn(erasing); return true; });
+
+        internal void EraseOwn(bool erasing)
         {
             AssertWriteEnabled();
             if (m_erased == erasing)

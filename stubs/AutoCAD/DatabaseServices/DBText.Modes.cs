@@ -11,7 +11,28 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Oblique { get; set; }
         public TextHorizontalMode HorizontalMode { get; set; }
         public TextVerticalMode VerticalMode { get; set; }
-        public TextHorizontalMode Justify { get => HorizontalMode; set => HorizontalMode = value; }
+        /// <summary>The justification as one attachment point: the vertical and horizontal modes together.</summary>
+        public AttachmentPoint Justify
+        {
+            get
+            {
+                int column = HorizontalMode == TextHorizontalMode.TextRight ? 2 : HorizontalMode == TextHorizontalMode.TextCenter || HorizontalMode == TextHorizontalMode.TextMid ? 1 : 0;
+                switch (VerticalMode)
+                {
+                    case TextVerticalMode.TextTop: return (AttachmentPoint)(1 + column);
+                    case TextVerticalMode.TextVerticalMid: return (AttachmentPoint)(4 + column);
+                    case TextVerticalMode.TextBottom: return (AttachmentPoint)(7 + column);
+                    default: return (AttachmentPoint)(10 + column);
+                }
+            }
+            set
+            {
+                int point = (int)value;
+                int column = point >= 10 ? point - 10 : (point - 1) % 3;
+                HorizontalMode = column == 2 ? TextHorizontalMode.TextRight : column == 1 ? TextHorizontalMode.TextCenter : TextHorizontalMode.TextLeft;
+                VerticalMode = point >= 10 ? TextVerticalMode.TextBase : point <= 3 ? TextVerticalMode.TextTop : point <= 6 ? TextVerticalMode.TextVerticalMid : TextVerticalMode.TextBottom;
+            }
+        }
 
         /// <summary>Justification is kept on the position here, so there is nothing to recompute.</summary>
         public void AdjustAlignment(Database database) { }

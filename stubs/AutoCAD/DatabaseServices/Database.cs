@@ -11,6 +11,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         Newest = 0,
         AC1027 = 1,
         AC1032 = 2,
+        AC1800 = 3,
+        AC1021
     }
 
     public enum FileOpenMode
@@ -19,6 +21,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         OpenForReadAndWriteNoShare = 2,
         OpenForReadAndAllShare = 3,
         OpenTryForReadShare = 4,
+        OpenForReadAndWriteShare = 5,
     }
 
     public sealed partial class Database : DisposableWrapper
@@ -68,6 +71,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Geometry.Point3d Pucsorg { get; set; } = Geometry.Point3d.Origin;
         public Geometry.Vector3d Pucsxdir { get; set; } = Geometry.Vector3d.XAxis;
         public Geometry.Vector3d Pucsydir { get; set; } = Geometry.Vector3d.YAxis;
+        /// <summary>The model space user coordinate system's axes.</summary>
+        public Geometry.Vector3d Ucsxdir { get; set; } = Geometry.Vector3d.XAxis;
+        public Geometry.Vector3d Ucsydir { get; set; } = Geometry.Vector3d.YAxis;
         public ObjectId Clayer { get; set; }
         public ObjectId Textstyle { get; set; }
         public ObjectId Tablestyle { get; set; }

@@ -165,8 +165,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
             // A native class name: the wrapper that names it.
             if (type == null || !typeof(DBObject).IsAssignableFrom(type))
                 type = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(LoadableTypes)
-                    .FirstOrDefault(t => typeof(DBObject).IsAssignableFrom(t) && NativeClassOf(t)?.Name == name);
+                    .FirstOrDefault(t => IsDBObjectType(t) && NativeClassOf(t)?.Name == name);
             return type != null && typeof(DBObject).IsAssignableFrom(type) && !type.IsAbstract ? type : null;
+        }
+
+        /// <summary>Whether the type is a database object; a type whose fields' types cannot load (WPF under Mono) is not.</summary>
+        private static bool IsDBObjectType(Type type)
+        {
+            try
+            {
+                return typeof(DBObject).IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
 
         private static readonly Dictionary<Type, NativeClass> s_nativeClasses = new Dictionary<Type, NativeClass>();

@@ -103,6 +103,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void Highlight() { }
         public void Unhighlight() { }
+        public void Highlight(FullSubentityPath subId, bool highlightAll) { }
+        public void Unhighlight(FullSubentityPath subId, bool highlightAll) { }
         public void Draw() { }
 
         public void SetDatabaseDefaults() => SetDatabaseDefaults(Database ?? HostApplicationServices.WorkingDatabase);

@@ -16,6 +16,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d MinPoint { get; private set; }
         public Point3d MaxPoint { get; private set; }
 
+        /// <summary>Grows the box to take in its corners moved by the vector.</summary>
+        public void ExpandBy(Vector3d vector)
+        {
+            Point3d min = MinPoint + vector, max = MaxPoint + vector;
+            MinPoint = new Point3d(Math.Min(MinPoint.X, min.X), Math.Min(MinPoint.Y, min.Y), Math.Min(MinPoint.Z, min.Z));
+            MaxPoint = new Point3d(Math.Max(MaxPoint.X, max.X), Math.Max(MaxPoint.Y, max.Y), Math.Max(MaxPoint.Z, max.Z));
+        }
+
         internal static Extents3d Of(IEnumerable<Point3d> points)
         {
             Point3d[] all = points.ToArray();

@@ -10,6 +10,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         NotApplicable = 0,
         Ignore = 1,
         Replace = 2,
+        MangleName
     }
 
     public struct IdPair
@@ -31,7 +32,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly Dictionary<ObjectId, IdPair> m_pairs = new Dictionary<ObjectId, IdPair>();
 
+        public Database DestinationDatabase { get; set; }
+
         public void Add(IdPair pair) => m_pairs[pair.Key] = pair;
+
+        public bool Contains(ObjectId key) => m_pairs.ContainsKey(key);
+
+        public IdPair this[ObjectId key] => Lookup(key);
 
         public IdPair Lookup(ObjectId key) => m_pairs.TryGetValue(key, out IdPair pair) ? pair : new IdPair(key, ObjectId.Null, false);
 

@@ -82,7 +82,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public class Solid : PointListEntity
+    public partial class Solid : PointListEntity
     {
         public Solid() { }
         public Solid(Point3d point1, Point3d point2, Point3d point3) { m_points = new List<Point3d> { point1, point2, point3 }; }
@@ -110,7 +110,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 namespace Autodesk.AutoCAD.DatabaseServices
 {
     /// <summary>A closed area given by its boundary points.</summary>
-    public class Region : Entity
+    public partial class Region : Entity
     {
         private List<Point3d> m_points = new List<Point3d>();
 

@@ -23,6 +23,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Elevation { get => m_elevation; set { AssertWriteEnabled(); m_elevation = value; } }
         public new bool Closed { get => m_closed; set { AssertWriteEnabled(); m_closed = value; } }
         public double ConstantWidth { get; set; }
+        public double Thickness { get; set; }
         public bool Plinegen { get; set; }
 
         /// <summary>From the polyline's plane (x, y, elevation) to the world.</summary>

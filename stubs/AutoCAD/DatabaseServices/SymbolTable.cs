@@ -98,6 +98,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public sealed class LinetypeTableRecord : SymbolTableRecord
     {
         public string AsciiDescription { get; set; }
+
+        private readonly List<(ObjectId shapeStyle, double shapeScale)> m_dashes = new List<(ObjectId, double)>();
+        public int NumDashes { get => m_dashes.Count; set { while (m_dashes.Count < value) m_dashes.Add((ObjectId.Null, 0)); m_dashes.RemoveRange(value, m_dashes.Count - value); } }
+        public ObjectId ShapeStyleAt(int index) => m_dashes[index].shapeStyle;
+        public void SetShapeStyleAt(int index, ObjectId id) => m_dashes[index] = (id, m_dashes[index].shapeScale);
+        public double ShapeScaleAt(int index) => m_dashes[index].shapeScale;
+        public void SetShapeScaleAt(int index, double scale) { AssertWriteEnabled(); m_dashes[index] = (m_dashes[index].shapeStyle, scale); }
     }
 
     public sealed partial class TextStyleTableRecord : SymbolTableRecord

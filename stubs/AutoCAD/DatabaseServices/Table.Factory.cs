@@ -12,7 +12,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum CellAlignment { TopLeft = 1, TopCenter = 2, TopRight = 3, MiddleLeft = 4, MiddleCenter = 5, MiddleRight = 6, BottomLeft = 7, BottomCenter = 8, BottomRight = 9 }
 
-    public enum FlowDirection { Down = 0, Up = 1 }
+    public enum FlowDirection { Down = 0, Up = 1, TopToBottom = Down, BottomToTop = Up }
 
     [Flags]
     public enum TableCopyOptions { None = 0, ExpandOrContractTable = 1, SkipContent = 2, SkipValue = 4, SkipField = 8, SkipFormat = 16, SkipBlock = 32, SkipDataLink = 64, SkipCellStyle = 1024, SkipCellState = 4096, SkipMerges = 0x1000000, SkipRowHeight = 0x2000000, SkipColumnWidth = 0x4000000 }

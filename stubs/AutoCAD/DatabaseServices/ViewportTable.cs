@@ -14,6 +14,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point2d CenterPoint { get; set; }
         public double Height { get; set; } = 10;
         public double Width { get; set; } = 10;
+        public double ViewTwist { get; set; }
         public CoordinateSystem3d Ucs { get; private set; } = CoordinateSystem3d.Identity;
 
         public void SetUcs(Point3d origin, Vector3d xAxis, Vector3d yAxis) => Ucs = new CoordinateSystem3d(origin, xAxis, yAxis);

@@ -164,6 +164,10 @@ namespace Autodesk.AutoCAD.Geometry
         protected override bool HasEnd => true;
 
         public double Length => Direction.Length;
+
+        /// <summary>The given number of points evenly spaced from the start to the end.</summary>
+        public Point2d[] GetSamplePoints(int numSample) =>
+            Enumerable.Range(0, numSample).Select(i => StartPoint + Direction * (numSample == 1 ? 0.0 : (double)i / (numSample - 1))).ToArray();
     }
 
     public class Ray2d : LinearEntity2d

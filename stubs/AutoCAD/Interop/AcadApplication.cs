@@ -4,5 +4,16 @@ namespace Autodesk.AutoCAD.Interop
 {
   public interface AcadApplication
   {
+    AcadDocuments Documents { get; }
+  }
+
+  public interface AcadDocuments
+  {
+    AcadDocument Add(object template);
+  }
+
+  public interface AcadDocument
+  {
+    void SaveAs(string fullFileName, object saveAsType);
   }
 }

@@ -12,7 +12,7 @@ namespace Autodesk.AutoCAD.Runtime
         Fractional = 5,
     }
 
-    public static class Converter
+    public static partial class Converter
     {
         /// <summary>The host's default linear precision (LUPREC), taken when precision is -1.</summary>
         private const int DefaultPrecision = 4;

@@ -25,6 +25,7 @@ namespace Autodesk.AutoCAD.Runtime
         InvalidOwnerObject = 138,
         FileNotFound = 1000,
         InvalidExtents = 158,
+        NoDatabase = 25,
         UserBreak = 161,
         IllegalEntityType = 47,
         IsLocked = 74,

@@ -8,7 +8,7 @@ namespace Autodesk.AutoCAD.Runtime
         public static RegistryKey CurrentUser => new RegistryKey(Microsoft.Win32.Registry.CurrentUser);
     }
 
-    public sealed class RegistryKey
+    public sealed class RegistryKey : IDisposable
     {
         readonly Microsoft.Win32.RegistryKey m_key;
 
@@ -24,5 +24,8 @@ namespace Autodesk.AutoCAD.Runtime
         public string[] GetSubKeyNames() => m_key.GetSubKeyNames();
         public int SubKeyCount => m_key.SubKeyCount;
         public object GetValue(string name) => m_key.GetValue(name);
+        public RegistryKey CreateSubKey(string name) => new RegistryKey(m_key.CreateSubKey(name));
+        public void SetValue(string name, object value) => m_key.SetValue(name, value);
+        public void Dispose() => m_key.Dispose();
     }
 }

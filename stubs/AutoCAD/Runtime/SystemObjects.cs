@@ -25,6 +25,12 @@ namespace Autodesk.AutoCAD.Runtime
 
         public string Name { get; private set; }
 
+        public object Value
+        {
+            get => ApplicationServices.Core.Application.GetSystemVariable(Name);
+            set => ApplicationServices.Core.Application.SetSystemVariable(Name, value);
+        }
+
         public void Reset()
         {
             ApplicationServices.Core.Application.ResetSystemVariable(Name);

@@ -16,6 +16,13 @@ namespace Autodesk.AutoCAD.Windows
             AllowFoldersOnly = 128,
             NoPluginsInitDlg = 256,
             AllowMultiple = 4096,
+            NoUrls = 2,
+            NoMyPlacesShortCuts = 32,
+            AllowFoldersSelection = 512,
+            AllowFoldersInFileView = 1024,
+            DoNotTransferRemoteFiles = 2048,
+            NoFtpSites = 4,
+            ShowPreview = 8192,
         }
 
         private readonly System.Windows.Forms.OpenFileDialog m_dialog = new System.Windows.Forms.OpenFileDialog();

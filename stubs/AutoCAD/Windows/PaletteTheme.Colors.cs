@@ -17,5 +17,10 @@ namespace Autodesk.Windows.Palettes
         public Color RibbonTextBoxBackgroundColor => Pick(0xFF, 0x2E);
         public Color RibbonComboBoxBorderColor => Pick(0xB4, 0x22);
         public Color RibbonComboBoxBackgroundColor1 => Pick(0xFF, 0x2E);
+        public Color ControlInactiveTextColor => Pick(0x80, 0x9A);
+        public Color PaletteContainerBorderColor => Pick(0xC8, 0x22);
+        public Color ListBoxColumnHeaderBackgroundTopColor => Pick(0xEE, 0x44);
+        public Color ListBoxClickBackgroundTopColor => Pick(0xCC, 0x55);
+        public Color ListBoxInactiveTextColor => Pick(0x80, 0x9A);
     }
 }

@@ -28,6 +28,7 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Linq;
 using Autodesk.ProcessPower.PnPProjectManager;
+using Autodesk.ProcessPower.ProjectManager;
 using Point = System.Windows.Point;
 using Path = System.IO.Path;
 using Autodesk.AutoCAD.Runtime;

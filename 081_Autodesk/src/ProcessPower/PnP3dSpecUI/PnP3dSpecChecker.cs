@@ -12,6 +12,8 @@ using Autodesk.ProcessPower.DataObjects;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
+using Autodesk.ProcessPower.ProjectManager;
+using Exception = System.Exception;
 
 namespace Autodesk.ProcessPower.PnP3dSpecUI
 {
@@ -361,12 +363,11 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
                     {
                         NonGraphicCheckValueItem item;
 
-                        // A whole-part item records the raw spec value; a port item records
-                        // newPropValue, which carries any unit conversion, together with the port
-                        // index used later to find the port to update.
+                        // Both items record newPropValue, which carries any unit conversion; a port
+                        // item also records the port index used later to find the port to update.
                         Part partInDrawing = compareObjectInDrawing as Part;
                         if (partInDrawing != null)
-                            item = new NonGraphicCheckValueItem(partInDrawing, propName, compareObjectInSpec[propName]);
+                            item = new NonGraphicCheckValueItem(partInDrawing, propName, newPropValue);
                         else
                         {
                             Part partInDrawingByPortIndex =

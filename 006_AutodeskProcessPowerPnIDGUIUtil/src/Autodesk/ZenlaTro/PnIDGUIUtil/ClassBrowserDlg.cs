@@ -6,9 +6,9 @@ using System.Windows.Documents;
 using System.Runtime.InteropServices;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Autodesk.ZenlaTro.ProjectManager;
+using Autodesk.ProcessPower.ProjectManager;
 
-namespace Autodesk.ZenlaTro.PnIDGUIUtil
+namespace Autodesk.ProcessPower.PnIDGUIUtil
 {
     /// <summary>
     /// Interaction logic for ClassBrowserDlg.xaml

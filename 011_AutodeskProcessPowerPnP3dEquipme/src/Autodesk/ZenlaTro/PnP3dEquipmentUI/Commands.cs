@@ -7,16 +7,15 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
-using Autodesk.ZenlaTro.DataObjects;
-using Autodesk.ZenlaTro.PlantInstance;
-using Autodesk.ZenlaTro.ProjectManager;
-using Autodesk.ZenlaTro.PnP3dEquipment;
-using Autodesk.ZenlaTro.PnP3dEquipmentUI;
-using Autodesk.ZenlaTro.PnP3dUIUtils;
-using Autodesk.ZenlaTro.PnP3dPipeRoutingUI;
-using Autodesk.ZenlaTro.PnP3dCommonUIMgd;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.PnP3dEquipment;
+using Autodesk.ProcessPower.PnP3dEquipmentUI;
+using Autodesk.ProcessPower.PnP3dPipeRoutingUI;
+using Autodesk.ProcessPower.PnP3dCommonUIMgd;
 
-namespace Autodesk.ZenlaTro.PnP3dEquipmentUI
+namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 {
     /// <summary>
     /// Cleaner class for the wrapped UI commands, used together with
@@ -204,7 +203,7 @@ namespace Autodesk.ZenlaTro.PnP3dEquipmentUI
                     // Both collections grow together, so index i in names and displayNames always
                     // refers to the same table, parent before its derived tables.
                     names.Add(s);
-                    displayNames.Add(Autodesk.ZenlaTro.PnP3dCommonUIMgd.DisplayNames.FindTableName(s)); // Based on s, find out the corresponding table display name.
+                    displayNames.Add(Autodesk.ProcessPower.PnP3dCommonUIMgd.DisplayNames.FindTableName(s)); // Based on s, find out the corresponding table display name.
                     GetDerivedTables(tab.Database.Tables[s], names, displayNames);
                 }
             }
@@ -221,7 +220,7 @@ namespace Autodesk.ZenlaTro.PnP3dEquipmentUI
 
             var internalNames = new StringCollection();
             var displayNames = new StringCollection();
-            Autodesk.ZenlaTro.ProjectManager.Project MEPProj = PlantApplication.ProjectPart("Piping");
+            Autodesk.ProcessPower.ProjectManager.Project MEPProj = PlantApplication.ProjectPart("Piping");
             if (null != MEPProj)
             {
                 PnPDatabase MEP = MEPProj.DataLinksManager.GetPnPDatabase();
@@ -369,7 +368,7 @@ namespace Autodesk.ZenlaTro.PnP3dEquipmentUI
                 {
                     // The document is locked explicitly because inserting equipment writes to the
                     // drawing from a dialog-driven call.
-                    using (Document doc =
+                    using (DocumentLock doc =
                         Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.
                         LockDocument())
                     {
@@ -423,7 +422,7 @@ namespace Autodesk.ZenlaTro.PnP3dEquipmentUI
 
         public static void InvokeHelp(string topicID)
         {
-            global::Autodesk.ZenlaTro.HelpHookup.InvokeHelpTopic(topicID);
+            global::Autodesk.ProcessPower.HelpHookup.InvokeHelpTopic(topicID);
         }
     }
 }

@@ -3,17 +3,16 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Forms;
-using Autodesk.ZenlaTro.PartsRepository;
-using Autodesk.ZenlaTro.DataObjects;
-using Autodesk.ZenlaTro.ACPUtils;
-using Autodesk.ZenlaTro.PnP3dCommonUIMgd;
-using Autodesk.ZenlaTro.PnP3dEquipment;
-using Autodesk.ZenlaTro.PnP3dObjects;
-using Autodesk.ZenlaTro.PnP3dEquipmentUI;
-using Autodesk.ZenlaTro.PnP3dPipeRoutingUI;
-using Autodesk.ZenlaTro.PnP3dUIUtils;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.ACPUtils;
+using Autodesk.ProcessPower.PnP3dCommonUIMgd;
+using Autodesk.ProcessPower.PnP3dEquipment;
+using Autodesk.ProcessPower.PnP3dObjects;
+using Autodesk.ProcessPower.PnP3dEquipmentUI;
+using Autodesk.ProcessPower.PnP3dPipeRoutingUI;
 
-namespace Autodesk.ZenlaTro.PnP3dEquipmentUI
+namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 {
     public class CreateEquipmentDlg : EquBaseDlg
     {

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.ZenlaTro.PartsRepository;
-using Autodesk.ZenlaTro.PnP3dContentMgd;
-using Autodesk.ZenlaTro.PnP3dEquipment;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.PnP3dContentMgd;
+using Autodesk.ProcessPower.PnP3dEquipment;
 
-namespace Autodesk.ZenlaTro.PnP3dEquipmentUI
+namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 {
 	/// <summary>
 	/// Dialog state for editing an equipment item's nozzles. It owns the sorted nozzle contexts and

@@ -4,7 +4,7 @@ using System.Windows.Data;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
+namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
     public class AddReducerVisConverter : IMultiValueConverter
     {

@@ -3,12 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using Autodesk.ZenlaTro.DataObjects;
-using Autodesk.ZenlaTro.PartsRepository;
-using Autodesk.ZenlaTro.PartsRepository.Specification;
-using Autodesk.ZenlaTro.PnP3dCustomControlLibrary;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.PartsRepository.Specification;
+using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
+namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
     /// <summary>
     /// Class for renamed symbols

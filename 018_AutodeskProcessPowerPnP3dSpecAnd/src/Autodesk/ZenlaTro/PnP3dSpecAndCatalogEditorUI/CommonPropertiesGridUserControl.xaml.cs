@@ -2,11 +2,11 @@ using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
-using Autodesk.ZenlaTro.PartsRepository.Specification;
-using Autodesk.ZenlaTro.PnP3dCustomControlLibrary;
+using Autodesk.ProcessPower.PartsRepository.Specification;
+using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
 using System.Windows.Markup;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
+namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
     public partial class CommonPropertiesGrid
     {

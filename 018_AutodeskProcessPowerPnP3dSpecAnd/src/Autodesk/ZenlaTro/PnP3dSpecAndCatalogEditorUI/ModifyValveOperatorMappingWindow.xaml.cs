@@ -12,18 +12,18 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using Autodesk.ZenlaTro.DataObjects;
-using Autodesk.ZenlaTro.PartsRepository;
-using Autodesk.ZenlaTro.PartsRepository.Catalog;
-using Autodesk.ZenlaTro.PnP3dContentMgd;
-using Autodesk.ZenlaTro.PnP3dCustomControlLibrary;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.PartsRepository.Catalog;
+using Autodesk.ProcessPower.PnP3dContentMgd;
+using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
 using DataGrid = System.Windows.Controls.DataGrid;
 using Path = System.IO.Path;
-using Autodesk.ZenlaTro.PnPAcExeBrandRes;
-using Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI.Properties;
-using NominalDiameter=Autodesk.ZenlaTro.PartsRepository.NominalDiameter;
+using Autodesk.ProcessPower.PnPAcExeBrandRes;
+using Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties;
+using NominalDiameter=Autodesk.ProcessPower.PartsRepository.NominalDiameter;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
+namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
     /// <summary>
     /// ModifyValveOperatorMappingWindow.xaml 的交互逻辑

@@ -3,18 +3,18 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using Autodesk.ZenlaTro.ProjectManager;
-using Autodesk.ZenlaTro.ProjectManager.Std;
-using Autodesk.ZenlaTro.PnPDataManager;
-using Autodesk.ZenlaTro.Common;
+using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.ProjectManager.Std;
+using Autodesk.ProcessPower.PnPDataManager;
+using Autodesk.ProcessPower.Common;
 using System.Collections.Generic;
-using Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI.Properties;
-using Autodesk.ZenlaTro.Logging;
+using Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties;
+using Autodesk.ProcessPower.Logging;
 using System.ComponentModel;
-using Autodesk.ZenlaTro.PnPUtilities;
+using Autodesk.ProcessPower.PnPUtilities;
 using System.Collections;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
+namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 
 {
     /// <summary>

@@ -1,8 +1,8 @@
-using Autodesk.ZenlaTro.PartsRepository;
-using Autodesk.ZenlaTro.PartsRepository.Catalog;
-using Autodesk.ZenlaTro.PartsRepository.Specification;
-using Autodesk.ZenlaTro.PnP3dCustomControlLibrary;
-using Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI.Properties;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.PartsRepository.Catalog;
+using Autodesk.ProcessPower.PartsRepository.Specification;
+using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
+using Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties;
 using ClosedXML.Excel;
 using Microsoft.Win32;
 using PnPLogging;
@@ -20,11 +20,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using Autodesk.ZenlaTro.DataObjects;
+using Autodesk.ProcessPower.DataObjects;
 using System.Linq.Expressions;
 using Autodesk.AutoCAD.ApplicationServices;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
+namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
     /// <summary>
     /// Interaction logic for TabContainer.xaml
@@ -1613,7 +1613,7 @@ namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
             return true;
         }
 
-        private Autodesk.ZenlaTro.PartsRepository.PartsRepository? m_PartsRepository
+        private Autodesk.ProcessPower.PartsRepository.PartsRepository? m_PartsRepository
         {
             get
             {

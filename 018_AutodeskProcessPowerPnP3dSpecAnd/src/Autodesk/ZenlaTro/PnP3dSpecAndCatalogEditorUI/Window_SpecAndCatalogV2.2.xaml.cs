@@ -1,12 +1,12 @@
-using Autodesk.ZenlaTro.Common;
-using Autodesk.ZenlaTro.DataObjects;
-using Autodesk.ZenlaTro.P3dCatalogUtilities;
-using Autodesk.ZenlaTro.P3dHelpHookups;
-using Autodesk.ZenlaTro.P3dVersionUtility;
-using Autodesk.ZenlaTro.P3dVersionVerifier;
-using Autodesk.ZenlaTro.PartsRepository;
-using Autodesk.ZenlaTro.PnP3dCustomControlLibrary;
-using Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI.Properties;
+using Autodesk.ProcessPower.Common;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.P3dCatalogUtilities;
+using Autodesk.ProcessPower.P3dHelpHookups;
+using Autodesk.ProcessPower.P3dVersionUtility;
+using Autodesk.ProcessPower.P3dVersionVerifier;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
+using Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties;
 using Autodesk.Windows;
 using System;
 using System.Collections.Generic;
@@ -19,9 +19,9 @@ using DialogResult = System.Windows.Forms.DialogResult;
 using FileDialog = System.Windows.Forms.FileDialog;
 using IWin32Window = System.Windows.Forms.IWin32Window;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
-using TaskDialog = Autodesk.ZenlaTro.PnP3dCustomControlLibrary.TaskDialog;
+using TaskDialog = Autodesk.ProcessPower.PnP3dCustomControlLibrary.TaskDialog;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
+namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
     public partial class Window_SpecAndCatalogV2 : Window
     {
@@ -518,8 +518,8 @@ namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
 
         private void ModifySharedContentFolder_Click(object sender, RoutedEventArgs e)
         {
-            Autodesk.ZenlaTro.PnP3dCustomControlLibrary.ModifySharedContentFolder change_shared_cf_dlg =
-                new Autodesk.ZenlaTro.PnP3dCustomControlLibrary.ModifySharedContentFolder(null, null, null);
+            Autodesk.ProcessPower.PnP3dCustomControlLibrary.ModifySharedContentFolder change_shared_cf_dlg =
+                new Autodesk.ProcessPower.PnP3dCustomControlLibrary.ModifySharedContentFolder(null, null, null);
             // The dialog is owned by this window's owner rather than by this window.
             change_shared_cf_dlg.Owner = Owner;
             // Without write access to the local content folder setting, only the no-access message

@@ -1,13 +1,13 @@
-using Autodesk.ZenlaTro.Common;
-using Autodesk.ZenlaTro.PartsRepository;
-using Autodesk.ZenlaTro.PnP3dCustomControlLibrary;
-using Autodesk.ZenlaTro.PnP3dPlantContentUpgrade;
-using Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI.Properties;
-using Autodesk.ZenlaTro.PnPAcExeBrandRes;
-using Autodesk.ZenlaTro.PnPAssemblyLoader;
-using Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorMgd;
-using Autodesk.ZenlaTro.PnPCommonArxMgd;
-using Autodesk.ZenlaTro.PnPCommonMgd;
+using Autodesk.ProcessPower.Common;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
+using Autodesk.ProcessPower.PnP3dPlantContentUpgrade;
+using Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties;
+using Autodesk.ProcessPower.PnPAcExeBrandRes;
+using Autodesk.ProcessPower.PnPAssemblyLoader;
+using Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorMgd;
+using Autodesk.ProcessPower.PnPCommonArxMgd;
+using Autodesk.ProcessPower.PnPCommonMgd;
 using PnPLogging;
 using ClosedXML.Excel;
 using Jot;
@@ -25,7 +25,7 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Shapes;
 
-namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
+namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
     /// <summary>
     /// Interaction logic for Window_SpecAndCatalogV2.xaml
@@ -134,7 +134,7 @@ namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
                     // The wait cursor covers both selecting the part and switching to the catalog
                     // tab; an exception in between would leave it showing.
                     this.Cursor = System.Windows.Input.Cursors.Wait;
-                    Autodesk.ZenlaTro.PartsRepository.Part partToSelect = (READ as PartData).Part;
+                    Autodesk.ProcessPower.PartsRepository.Part partToSelect = (READ as PartData).Part;
                     SelectPartsInCatalog(partToSelect);
                     this.SetCustomControlForTab(SnCTabType.eCatalogEditor);
                     this.Cursor = System.Windows.Input.Cursors.Arrow;
@@ -455,7 +455,7 @@ namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
                         // Enabled only when at least one part is selected and the first one has an
                         // actuator; other selected parts are not checked.
                         EditOperatorsAssignments.IsEnabled = (partLst != null
-                            && partLst.Count > 0 && Autodesk.ZenlaTro.PnP3dCustomControlLibrary.HelperUtils.HaveActuator(partLst[0], false));
+                            && partLst.Count > 0 && Autodesk.ProcessPower.PnP3dCustomControlLibrary.HelperUtils.HaveActuator(partLst[0], false));
                     }
                 }
             }
@@ -470,7 +470,7 @@ namespace Autodesk.ZenlaTro.PnP3dSpecAndCatalogEditorUI
             {
                 return;
             }
-            Autodesk.ZenlaTro.PartsRepository.Units editUnit = Helper.GetEditUnit(m_TabContainer.CurrentOpenCatalog());
+            Autodesk.ProcessPower.PartsRepository.Units editUnit = Helper.GetEditUnit(m_TabContainer.CurrentOpenCatalog());
             // Metric and Imperial are mutually exclusive; any other unit value leaves both
             // unchecked.
             switch(editUnit)

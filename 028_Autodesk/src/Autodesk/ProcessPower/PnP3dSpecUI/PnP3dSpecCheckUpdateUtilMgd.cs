@@ -9,9 +9,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.DataLinks;
-using Autodesk.ProcessPower.Part;
 using Autodesk.ProcessPower.PnP3dObjects;
-using Autodesk.ProcessPower.ToolsLibrary;
 using System.IO.MemoryMappedFiles;
 using System.Security.Permissions;
 using System.Windows.Forms;
@@ -67,7 +65,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
         private bool m_bDetached;
     }
 
-    public sealed class PnP3dSpecCheckUpdateUtilMgd
+    public sealed partial class PnP3dSpecCheckUpdateUtilMgd
     {
 
         /// <summary>
@@ -198,7 +196,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
         }
 
     }
-    public class PnP3dInsertPartsWhileRouting
+    public partial class PnP3dInsertPartsWhileRouting
     {
 
         /// <summary>

@@ -1,3 +1,4 @@
+using Table = Autodesk.AutoCAD.DatabaseServices.Table;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -7,12 +8,12 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 
-using Autodesk.ZenlaTro.Iso;
-using Autodesk.ZenlaTro.Iso.Config;
-using Autodesk.ZenlaTro.Iso.Core;
-using Autodesk.ZenlaTro.Iso.Data;
+using Autodesk.ProcessPower.Iso;
+using Autodesk.ProcessPower.Iso.Config;
+using Autodesk.ProcessPower.Iso.Core;
+using Autodesk.ProcessPower.Iso.Data;
 
-namespace Autodesk.ZenlaTro.PnP3dIsoUI;
+namespace Autodesk.ProcessPower.PnP3dIsoUI;
 
 public partial class ISOUIUtils
 {

@@ -12,17 +12,17 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Interop.Common;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.ZenlaTro.Common;
-using Autodesk.ZenlaTro.Iso.Core;
-using Autodesk.ZenlaTro.PnP3dCommonUIMgd;
+using Autodesk.ProcessPower.Common;
+using Autodesk.ProcessPower.Iso.Core;
+using Autodesk.ProcessPower.PnP3dCommonUIMgd;
 using AcadApp = Autodesk.AutoCAD.Interop.AcadApplication;
 using ClosedXML.Excel;
 using AcadDb = Autodesk.AutoCAD.DatabaseServices;
 using Region = Autodesk.AutoCAD.DatabaseServices.Region;
-using Autodesk.ZenlaTro.PnPProjectManager;
-using Autodesk.ZenlaTro.Iso.Print;
+using Autodesk.ProcessPower.PnPProjectManager;
+using Autodesk.ProcessPower.Iso.Print;
 
-namespace Autodesk.ZenlaTro.PnP3dIsoUI
+namespace Autodesk.ProcessPower.PnP3dIsoUI
 {
     public partial class ISOUIUtils
     {
@@ -745,7 +745,7 @@ namespace Autodesk.ZenlaTro.PnP3dIsoUI
             pDoc.CloseAndDiscard();
             // The ISOTBEDITOR system variable is reset to 0 only after a matching document has
             // been closed.
-            Autodesk.ZenlaTro.PnP3dCommonUIMgd.IsoOrthoUtils.SetBooleanSystemVar("ISOTBEDITOR", (short)0);
+            Autodesk.ProcessPower.PnP3dCommonUIMgd.IsoOrthoUtils.SetBooleanSystemVar("ISOTBEDITOR", (short)0);
         }
         /// <summary>
         /// The polyline is added to the given model space in the caller's transaction, so the

@@ -2,12 +2,12 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using Autodesk.ZenlaTro.PnPHIGControls;
+using Autodesk.ProcessPower.PnPHIGControls;
 
-using Autodesk.ZenlaTro.PlantInstance;
-using Autodesk.ZenlaTro.ProjectManager;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.ProjectManager;
 
-namespace Autodesk.ZenlaTro.PnP3dIsoUI
+namespace Autodesk.ProcessPower.PnP3dIsoUI
 {
     public partial class QuickIsoCreate : System.Windows.Window
     {
@@ -73,9 +73,9 @@ namespace Autodesk.ZenlaTro.PnP3dIsoUI
         /// </summary>
         public void setLabelSelectedLines(string lines)
         {
-            if (string.Compare(lines, Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_USER_DEFINED_LINE, StringComparison.OrdinalIgnoreCase) == 0)
+            if (string.Compare(lines, Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_USER_DEFINED_LINE, StringComparison.OrdinalIgnoreCase) == 0)
             {
-                label_SelectedLines.Content = Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_USER_SELECTION_SET;
+                label_SelectedLines.Content = Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_USER_SELECTION_SET;
             }
             else
             {

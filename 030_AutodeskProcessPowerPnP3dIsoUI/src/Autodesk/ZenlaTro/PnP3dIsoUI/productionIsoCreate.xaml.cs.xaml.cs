@@ -10,14 +10,14 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 
-using Autodesk.ZenlaTro.PlantInstance;
-using Autodesk.ZenlaTro.PnPIsoSettingsAccess;
-using Autodesk.ZenlaTro.P3dProjectParts;
-using Autodesk.ZenlaTro.PnP3dCustomControlLibrary;
-using Autodesk.ZenlaTro.PnPHIGControls;
-using Autodesk.ZenlaTro.ProjectManager;
+using Autodesk.ProcessPower.PlantInstance;
+using static Autodesk.ProcessPower.PnP3dIsoUI.PnPIsoSettingsAccess;
+using Autodesk.ProcessPower.P3dProjectParts;
+using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
+using Autodesk.ProcessPower.PnPHIGControls;
+using Autodesk.ProcessPower.ProjectManager;
 
-namespace Autodesk.ZenlaTro.PnP3dIsoUI
+namespace Autodesk.ProcessPower.PnP3dIsoUI
 {
     public partial class ProductionIsoCreate : System.Windows.Window
     {
@@ -71,10 +71,10 @@ namespace Autodesk.ZenlaTro.PnP3dIsoUI
             m_labelCancelInfo.Visibility = System.Windows.Visibility.Hidden;
 
             // add two different creation modes
-            m_combobox_creation_type.Items.Add(Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_LINE);
+            m_combobox_creation_type.Items.Add(Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_LINE);
             // The order and text of these two items are compared against the resource strings
             // elsewhere, so both places must use the same resources.
-            m_combobox_creation_type.Items.Add(Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_SHEET);
+            m_combobox_creation_type.Items.Add(Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_SHEET);
 
             // set source for l eftside combo box with iso styles
             comboBox_IsoType.ItemsSource = m_isoTypes;
@@ -223,8 +223,8 @@ namespace Autodesk.ZenlaTro.PnP3dIsoUI
                 // show message box if status
                 if (string.IsNullOrEmpty(createdDir))
                 {
-                    MessageBox.Show(Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_OUTPUTDIRECTORY_INVALID,
-                                    Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_TITLE_ERROR,
+                    MessageBox.Show(Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_OUTPUTDIRECTORY_INVALID,
+                                    Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_TITLE_ERROR,
                                     System.Windows.MessageBoxButton.OK,
                                     System.Windows.MessageBoxImage.Warning);
                     m_buttonCreate.IsEnabled = true;
@@ -269,7 +269,7 @@ namespace Autodesk.ZenlaTro.PnP3dIsoUI
                 m_ContextualIsoUserSettings.OverwriteExisting = checkBox_OverwriteExisting.IsChecked ?? false;
                 // Taken from the current combo text, not from the value cached by the selection
                 // handler, so what is on screen wins.
-                m_ContextualIsoUserSettings.IsoInOneDWG = (m_combobox_creation_type.Text == Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_LINE);
+                m_ContextualIsoUserSettings.IsoInOneDWG = (m_combobox_creation_type.Text == Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_LINE);
                 IsoUserSettings.ContextDependentSettings = m_ContextualIsoUserSettings;
 
                 // indicate to Pcf2Dwg plugin that we are using the production iso commands
@@ -409,7 +409,7 @@ namespace Autodesk.ZenlaTro.PnP3dIsoUI
         private void m_combobox_creation_type_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             // store selection in settings class, Single Dwg for each production iso, or iso per line/sheet
-            if (m_combobox_creation_type.Text == Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_LINE)
+            if (m_combobox_creation_type.Text == Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_LINE)
             {
                 m_ContextualIsoUserSettings.IsoInOneDWG = true;
             }
@@ -454,11 +454,11 @@ namespace Autodesk.ZenlaTro.PnP3dIsoUI
             // ISO creation in one or several files in a production iso?
             if (m_ContextualIsoUserSettings.IsoInOneDWG)
             {
-                m_combobox_creation_type.SelectedItem = Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_LINE;
+                m_combobox_creation_type.SelectedItem = Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_LINE;
             }
             else
             {
-                m_combobox_creation_type.SelectedItem = Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_SHEET;
+                m_combobox_creation_type.SelectedItem = Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_PROD_ISO_CREATE_TYPE_SHEET;
             }
         }
 
@@ -490,7 +490,7 @@ namespace Autodesk.ZenlaTro.PnP3dIsoUI
             m_isoProgressBar.Value = 100.0;
 
             // show message about completion
-            m_isoProgressBarText.Text = Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_PCF_CREATION_COMPLETE;
+            m_isoProgressBarText.Text = Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_PCF_CREATION_COMPLETE;
 
             // let now the dispatcher handle the progress changed, such that the user can see it sooner.
             await Dispatcher.Yield(System.Windows.Threading.DispatcherPriority.Render);
@@ -540,7 +540,7 @@ namespace Autodesk.ZenlaTro.PnP3dIsoUI
         public void UpdateProgressText(string lineNumber)
         {
             // The resource is a format string whose {0} receives the line number.
-            string ProgressMessage = String.Format(Autodesk.ZenlaTro.PnP3dIsoUI.Properties.Resources.ISO_PCF_CREATION_PROGRESS, lineNumber);
+            string ProgressMessage = String.Format(Autodesk.ProcessPower.PnP3dIsoUI.Properties.Resources.ISO_PCF_CREATION_PROGRESS, lineNumber);
             SetMainOperationText(ProgressMessage);
         }
         #endregion

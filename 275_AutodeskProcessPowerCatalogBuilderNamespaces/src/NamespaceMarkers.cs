@@ -1,0 +1,25 @@
+// Namespaces that 024 names in usings only; none of their classes is called.
+namespace Autodesk.PnP.PlantSTEP3D.PartsRepository { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.PartsRepository.Content { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.PartsRepository.Engineering.DimensionStandards { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.PartsRepository.Normalization { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.PartsRepository.UDP { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.PartsRepository.UDT { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.SpecAndCatalogEditor.Conversion { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.SpecAndCatalogEditor.Core { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.SpecAndCatalogEditor.Filter { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.SpecAndCatalogEditor.Filter.Normalization { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.SpecAndCatalogEditor.Generation { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.SpecAndCatalogEditor.Loader.Xls { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.SpecAndCatalogEditor.Loader.Xml { internal static class NamespaceMarker { } }
+namespace Autodesk.PnP.PlantSTEP3D.SpecAndCatalogEditor.Validation { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.LegacyBridge { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PartsListPopulator { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PartsRepositoryControl { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PartsRepositoryManager { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnP3dApplication { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnP3dCommonMgd { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnP3dCustomControlLib { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorHelp { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.SpecDataProvider { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Data { internal static class NamespaceMarker { } }

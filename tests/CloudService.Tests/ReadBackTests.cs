@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Autodesk.ProcessPower.CloudService;
+using Autodesk.ProcessPower.CloudService.Web;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.P360.Data;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.ProjectManager;
+using Microsoft.Win32;
+using PlantProjectTestParts;
+using Xunit;
+
+namespace CloudService.Tests
+{
+    // The cloud stand-in on 127.0.0.1, the service pointed at it by its own configuration file (PnPCloudConfig.json
+    // in the product's folder, which the registry names). A drawing another copy of the project checked in (and keeps
+    // checked out) is read back through this copy's document server.
+    public sealed class ReadBackTests : IDisposable
+    {
+        private const string Root = @"SOFTWARE\CloudServiceTests\R24.3\ACAD-8017:409";
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "cloudrb-" + Guid.NewGuid().ToString("N"));
+        private readonly CloudServer.CloudServer m_server;
+        private PlantProject m_plant;
+
+        public ReadBackTests()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            m_server = new CloudServer.CloudServer(port).Start();
+
+            string config = Path.Combine(m_folder, "product");
+            Directory.CreateDirectory(config);
+            string address = m_server.BaseAddress.ToString();
+            File.WriteAllText(Path.Combine(config, "PnPCloudConfig.json"),
+                "{ \"p360\": { \"BaseAddress\": \"" + address + "p360/api/\" }, \"p360data\": { \"BaseAddress\": \"" + address + "p360data/\" } }");
+            Environment.SetEnvironmentVariable("ProductRegRoot", Root);
+            using (var machine = Registry.LocalMachine.CreateSubKey(Root))
+                machine.CreateSubKey("VerticalEnvPath").SetValue(null, config);
+        }
+
+        public void Dispose()
+        {
+            m_plant?.Close();
+            m_server.Dispose();
+            if (Directory.Exists(m_folder))
+                Directory.Delete(m_folder, true);
+        }
+
+        private PnPProjectFile MakeLocalCopy()
+        {
+            string folder = Path.Combine(m_folder, "copy");
+            PlantProject created = PlantProject.CreateProject(folder, "Plant1", "cloud test plant");
+            PnPDatabaseLink link = new PnPDatabaseLink { DatabaseEngine = PnPDatabase.SQLiteEngineClass };
+            link.Add("Data Source", Path.Combine(folder, "Part", "ProcessPower.dcf"));
+            PnPProjectPartFactoryRegistry.RegisterFactory("PnId", new PlainPartFactory());
+            Project part = created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
+            {
+                Name = "Part1",
+                ProjectFolder = folder,
+                DrawingFolder = Path.Combine(folder, "Drawings"),
+                DatabaseLink = link
+            });
+            PnPRow row = part.CacheDatabase.Tables[Project.DRAWINGSTABLE].NewRow();
+            row[Project.DWGNAMECOLUMN] = "PID-001.dwg";
+            row[Project.DWGGUIDPROP] = "g1";
+            row[Project.DWGRELATIVEPATHCOLUMN] = "PID-001.dwg";
+            part.CacheDatabase.Tables[Project.DRAWINGSTABLE].Rows.Add(row);
+            part.CacheDatabase.AcceptChanges();
+            created.Close();
+            m_plant = PlantProject.LoadProject(Path.Combine(folder, PlantProject.ProjectFileName), true);
+            return m_plant.ProjectPart("PnId").ProjectFiles.Single();
+        }
+
+        [Fact]
+        public async Task ADrawingCheckedInByAnotherCopyIsReadBack()
+        {
+            // The other copy: the project is on the service and PID-001.dwg checked in there, kept checked out.
+            ProjectServiceJob created = await P360Service.UploadProjectV2(null, "s1", new CreateProjectMetadataV2
+            {
+                ProjectInfo = new ProjectInfo { Name = "Plant1", ProjectHubId = "b." + Guid.NewGuid(), ProjectFolderUrn = "urn:adsk.wipprod:fs.folder:co.plant1", A360_Link = new ProjectLink { Link = "b." + Guid.NewGuid() } }
+            });
+            string projectId = (string)Newtonsoft.Json.Linq.JObject.Parse(created.Data)["ProjectId"];
+            m_server.Storage.Put("plant-bucket", "pid-001", Encoding.ASCII.GetBytes("Line handle=2A start=0,0,0 end=10,0,0\n"));
+            string otherCopy = Guid.NewGuid().ToString();
+            await P360Service.CheckInProjectItemsV2(null, "s1", new SyncMetadataV2
+            {
+                ProjectId = projectId,
+                ProjectPartType = "PnId",
+                ClientId = otherCopy,
+                Items =
+                {
+                    new SyncItemInfoV2
+                    {
+                        FullName = "PID-001.dwg", ItemType = "FILE", OpType = "ADD", ModifiedAt = DateTime.UtcNow, Comments = "issued for review",
+                        KeepCheckedOut = true, StorageUrn = "urn:adsk.objects:os.object:plant-bucket/pid-001"
+                    }
+                }
+            });
+
+            // This copy: the service on the same project, past its sign-in (its project-open step lists the project).
+            PnPProjectFile drawing = MakeLocalCopy();
+            CloudDocumentService service = new CloudDocumentService { ProjectId = projectId, SessionId = "s1" };
+            DocumentServer server = new DocumentServerWrap(service);
+            await service.ItemsCache.ForceBuildAsync();
+
+            DocFile file = server.GetDocFile(drawing);
+            Assert.Equal("PID-001.dwg", file.Name);
+            Assert.Equal("issued for review", file.Version.Comments);
+            Assert.True(file.CheckedOut);
+            Assert.Equal(otherCopy, file.CheckOutMachine);
+            Assert.False(((DocumentServerWrap)server).CheckedOutByMe(file));
+            Assert.Equal(new[] { "PID-001.dwg" }, server.GetDocItems(server.GetProjectFolder()).Select(i => i.Name));
+            Assert.Equal(38L, ((CloudDocFile)file).ItemInfo.Length);
+            // Not under this copy's document control until its row takes the service's id.
+            Assert.False(server.IsUnderDocumentControl(drawing));
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using Autodesk.ProcessPower.DataLinks;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using Autodesk.ProcessPower.ProjectManager;
+using PnIdProject.Tests;
+using PnIdPart = Autodesk.ProcessPower.ProjectManager.PnIdProject;
+
+namespace PnIDGUIUtil.Tests
+{
+    /// <summary>
+    /// A plant project with a P&amp;ID part made from the template (painter style "Color by Service": Water 5, Steam 1)
+    /// and one drawing D1.dwg holding the given lines (the stand-in's drawing text), each linked to a PipeLines row
+    /// with the Service given for its handle.
+    /// </summary>
+    internal static class PnIdDrawing
+    {
+        public static string Make(string folder, string drawingText, params (string Handle, string Service)[] lines)
+        {
+            new PnIdProjectPartsApplication().Initialize();
+            PnIdPart template = PnIdTemplate.Make(Path.Combine(folder, "Template"));
+            string projectFolder = Path.Combine(folder, "Plant");
+            PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant", "P&ID plant");
+            Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
+            File.Copy(template.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
+            plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
+            {
+                Name = "Plant P&ID",
+                Description = "P&ID part",
+                ProjectFolder = Path.Combine(projectFolder, "PnId"),
+                DrawingFolder = Path.Combine(projectFolder, "PnId", "Drawings"),
+                Template = template,
+                Owner = plant
+            });
+            template.Close();
+            plant.Close();
+
+            Project part = PlantApplication.OpenProject(Path.Combine(projectFolder, PlantProject.ProjectFileName)).ProjectPart("PnId");
+            string drawing = Path.Combine(projectFolder, "PnId", "Drawings", "D1.dwg");
+            Directory.CreateDirectory(Path.GetDirectoryName(drawing));
+            File.WriteAllText(drawing, drawingText);
+            // The drawing names P&ID classes: their wrappers' assembly is loaded first, as the host loads object enablers.
+            GC.KeepAlive(typeof(Autodesk.ProcessPower.PnIDObjects.LineSegment).Assembly);
+            var db = new Autodesk.AutoCAD.DatabaseServices.Database(false, true);
+            db.ReadDwgFile(drawing, FileShare.Read, true, null);
+            DataLinksManager dlm = part.DataLinksManager;
+            dlm.EnlistDrawing(db);
+            int drawingId = dlm.GetDrawingId(db);
+            File.WriteAllText(drawing, "# fingerprint " + dlm.GetDrawingGuid(drawingId) + "\n" + drawingText);
+
+            PnPDatabase cache = part.CacheDatabase;
+            foreach (var line in lines)
+            {
+                int row = AddRow(cache, "PipeLines", "Service", line.Service);
+                AddRow(cache, "PnPDataLinks", "DwgId", drawingId, "RowId", row, "DwgHandle", line.Handle);
+            }
+            cache.AcceptChanges();
+            part.Save();
+            return drawing;
+        }
+
+        public static int AddRow(PnPDatabase db, string table, params object[] values)
+        {
+            PnPRow row = db.Tables[table].NewRow();
+            for (int i = 0; i < values.Length; i += 2)
+                row[(string)values[i]] = values[i + 1];
+            db.Tables[table].Rows.Add(row);
+            return row.RowId;
+        }
+    }
+}

@@ -1,0 +1,160 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Runtime;
+using Autodesk.AutoCAD.Windows.ToolPalette;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.PartsRepository.Specification;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnIDSpecUI;
+using Autodesk.ProcessPower.PnP3dContentMgd;
+using Autodesk.ProcessPower.PnP3dSpecUI;
+using Autodesk.ProcessPower.PnPCommonUiUtils;
+using SpecUIApp = Autodesk.ProcessPower.PnP3dSpecUI.SpecUIApp;
+using Xunit;
+
+namespace PnP3dSpecUI.Tests
+{
+    public class SpecUITests : IDisposable
+    {
+        private const string Model = "Xrecord key=P3dUISettings data=1:CurrentSpec data=1:" + SpecProject.Spec + "\n";
+
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "spec3d-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            foreach (Document doc in Application.DocumentManager.ToList())
+                doc.CloseAndDiscard();
+            PlantApplication.CloseCurrentProject();
+            Directory.Delete(m_folder, true);
+        }
+
+        private static string RunHost(string drawing, string answers, params string[] commands)
+        {
+            string[] args = new[] { drawing, typeof(SpecUIApp).Assembly.Location }.Concat(commands).ToArray();
+            StringWriter output = new StringWriter();
+            int exitCode = HostRunner.Program.Run(args, new StringReader(answers), output);
+            Assert.True(exitCode == 0, output.ToString());
+            return output.ToString();
+        }
+
+        private static string DynamicPaletteSetting()
+        {
+            StringBuilder value = new StringBuilder();
+            CommonUIUtils.acedGetEnv("PlantDynamicToolPalette", value);
+            return value.ToString();
+        }
+
+        [Fact]
+        public void DynamicToolPaletteIsBuiltFromTheCurrentSpecOnceTurnedOnAndRemovedWhenTurnedOff()
+        {
+            string drawing = SpecProject.Open(m_folder, Model);
+
+            string on = RunHost(drawing, "Disable\nEnable\n", "PLANTDYNAMICTOOLPALETTE", "TOOLPALETTES", "PLANTDYNAMICTOOLPALETTE");
+            Assert.Contains("Dynamic tool palettes are enabled.", on);   // on until then (the unset setting is on)
+            Assert.Equal("1", DynamicPaletteSetting());
+            Assert.Equal(SpecProject.Spec, SpecUIApp.LastSpecInDynamicToolPalette);
+            Palette palette = ToolPaletteManager.Manager.FindPalette("Dynamic Piping");
+            Assert.Equal(new[] { "Pipe P1", "Elbow E1", "Elbow E2" }, palette.Tools.Select(t => t.Name));
+            Assert.Equal("4\", 6\"", palette.Tools[1].Properties["Sizes"]);
+            Assert.Null(ToolPaletteManager.Manager.FindPalette("Dynamic Pipe Supports"));   // the project has no support spec
+
+            string off = RunHost(drawing, "\nDisable\n", "PLANTDYNAMICTOOLPALETTE", "PLANTDYNAMICTOOLPALETTE", "TOOLPALETTESCLOSE");
+            Assert.Contains("Dynamic tool palettes are enabled.", off);   // the empty answer kept it on
+            Assert.Equal("0", DynamicPaletteSetting());
+            Assert.False(SpecUIApp.IsDynamicTP);
+            Assert.Null(ToolPaletteManager.Manager.FindPalette("Dynamic Piping"));
+        }
+
+        // The command's method names the WPF folder dialog (its no-access branch), so Mono cannot compile it: the
+        // job runs the calls -PLANTMODIFYSHAREDCONTENTFOLDER makes, in its order, on the host's command line.
+        [Fact]
+        public void SharedContentFolderIsMovedWithItsContent()
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(m_folder, "user"));
+            string drawing = SpecProject.Open(m_folder, Model);
+            string oldFolder = PnP3dContentConfig.getContentRootPath();
+            string newFolder = Path.Combine(m_folder, "Shared Content");   // not there yet, with a space
+            Assert.True(PnP3dContentConfig.updSharedContentFolder(null, Path.Combine(m_folder, "Content"), false));
+            File.WriteAllText(Path.Combine(m_folder, "Content", "Pipe.pcat"), "catalog");
+            HostConsole.In = new StringReader(newFolder + "\nYes\n");
+            HostConsole.Out = new StringWriter();
+            Editor ed = Application.DocumentManager.Open(drawing).Editor;
+
+            Assert.True(PnP3dContentConfig.isLocalPlantContentFolderKeyRW());
+            string original = PnP3dContentConfig.getContentRootPath();
+            PromptStringOptions pso = new PromptStringOptions(string.Format("Enter the new shared content folder ({0})", PnP3dContentConfig.getRootPathSysVarName()));
+            pso.AllowSpaces = true;
+            pso.DefaultValue = original;
+            PromptResult pr = ed.GetString(pso);
+            PromptKeywordOptions keyword = new PromptKeywordOptions("Copy the content to the new folder?", "Yes No");
+            keyword.Keywords.Default = "No";
+            keyword.AllowNone = true;
+            bool relocate = ed.GetKeywords(keyword).StringResult == "Yes";
+            PnP3dContentConfig.updSharedContentFolder(original, pr.StringResult, relocate);
+            SystemObjects.Variables[PnP3dContentConfig.getRootPathSysVarName()].Reset();
+
+            Assert.NotEqual(oldFolder, original);
+            Assert.Equal(newFolder, PnP3dContentConfig.getContentRootPath());
+            Assert.Equal("catalog", File.ReadAllText(Path.Combine(newFolder, "Pipe.pcat")));
+            Assert.Contains("Enter the new shared content folder (PLANTCONTENTFOLDER): " + newFolder, HostConsole.Out.ToString());
+        }
+
+        [Fact]
+        public void SpecPartsAreSelectedBySizeAndByEndTypeUnlessAllIsAsked()
+        {
+            SpecProject.Open(m_folder, Model);
+
+            Part[] flanged = PlacePartUtils.SelectSpecParts(SpecProject.Spec, "4\"", "FL");
+            Part[] all = PlacePartUtils.SelectSpecParts(SpecProject.Spec, "4\"", "All");
+
+            Assert.Equal(new[] { "E1" }, flanged.Select(p => p.PartFamilyID));
+            Assert.Equal(new[] { "P1", "E1", "E2" }, all.Select(p => p.PartFamilyID));
+            Assert.Empty(PlacePartUtils.SelectSpecParts("CS900", "4\"", "FL"));   // a spec the project lacks
+            Assert.Equal(Units.SAE, PlacePartUtils.GetPipingProjectUnits());
+        }
+
+        [Fact]
+        public void NonGraphicCheckConvertsWeightUnitsSkipsFilteredAndUnknownPartsAndUpdatesTheDrawingParts()
+        {
+            SpecProject.Open(m_folder, Model);
+            string modelParts = Path.Combine(m_folder, "model.dcf");
+            SpecProject.MakeRepository(modelParts, false);
+            using (PipePartSpecification spec = PnP3dSpecCheckUpdateUtilMgd.GetSpec(SpecProject.Spec))
+            using (PartsRepository model = PartsRepository.Open(modelParts))
+            {
+                Part[] specParts = spec.SelectParts("EngineeringItems", null).ToArray();
+                Part same = InModel(model, specParts[0], 22.046, "LB");      // 10 KG in the spec: the same weight
+                Part heavier = InModel(model, specParts[1], 20.0, "LB");     // 5 KG in the spec: 11.023 LB
+                heavier["Length"] = 3.0;                                      // Length is never checked (not a valve)
+                Part custom = InModel(model, specParts[2], 1.0, "KG");
+                custom["ComponentDesignation"] = "Custom";
+                InModel(model, specParts[3], 1.0, "KG")["SpecRecordId"] = 999;   // not in the spec
+                model.AcceptChanges();
+
+                new SpecUIApp().Initialize();   // the plug-in's start sets up the 3D checker
+                PnPSpecChecker checker = PnPSpecUIHelper.P3dSpecChecker;
+                checker.ResetNonGraphicPropsCheckResult();
+                Assert.True(checker.CheckNonGraphicProperties(SpecProject.Spec, spec, model));
+                Assert.Equal(1, checker.NonGraphicPropsCount());
+
+                checker.UpdateNonGraphicData();
+                Assert.Equal(5.0 * 2.2046, (double)model.FindPart(heavier.RowId)["Weight"], 6);
+                Assert.Equal(22.046, (double)model.FindPart(same.RowId)["Weight"], 6);
+                Assert.Equal(3.0, (double)model.FindPart(heavier.RowId)["Length"]);
+            }
+        }
+
+        private static Part InModel(PartsRepository model, Part specPart, double weight, string weightUnit)
+        {
+            Part part = SpecProject.Add(model, specPart.PartType, specPart.PartFamilyID, specPart.NominalDiameter.Value,
+                (string)specPart["EndType"], weight, weightUnit);
+            part["Spec"] = SpecProject.Spec;
+            part["SpecRecordId"] = specPart.RowId;
+            return part;
+        }
+    }
+}

@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using VaultStore = Autodesk.Connectivity.WebServices.VaultStore;
+using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.P3dProjectParts;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.VaultService;
+using WebServiceManager = Autodesk.Connectivity.WebServicesTools.WebServiceManager;
+
+namespace VaultService.Tests
+{
+    /// <summary>
+    /// A plant project with a P&amp;ID part (in its folder) and a piping part (its settings at the project folder, its
+    /// drawings below it, as the document server resolves them), whose databases stand on a "server" (each part's cache
+    /// file a link to its database in a shared folder, as a project on SQL Server keeps them); and the vault stand-in in
+    /// a folder with one user granted every permission.
+    /// </summary>
+    internal sealed class VaultSetup : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "vault-" + Guid.NewGuid().ToString("N"));
+        public readonly VaultStore Store;
+
+        public VaultSetup()
+        {
+            Store = new VaultStore(Path.Combine(Folder, "Vault"), "Vault", "designer");
+            Store.Grant(Enumerable.Range(1, 400).Select(i => (long)i).ToArray());
+            new PnIdProjectPartsApplication().Initialize();
+            new P3dProjectPartsApplication().Initialize();
+        }
+
+        public string ProjectXml => Path.Combine(Folder, "Plant", PlantProject.ProjectFileName);
+
+        public PlantProject MakePlant()
+        {
+            string projectFolder = Path.Combine(Folder, "Plant");
+            PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant1", "vault plant");
+            var pnidTemplate = PnIdProject.Tests.PnIdTemplate.Make(Path.Combine(Folder, "PnIdTemplate"));
+            Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
+            File.Copy(pnidTemplate.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
+            plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
+            {
+                Name = "Plant1 P&ID", Description = "P&ID part", ProjectFolder = Path.Combine(projectFolder, "PnId"),
+                DrawingFolder = Path.Combine(projectFolder, "PnId", "Drawings"), Template = pnidTemplate, Owner = plant
+            });
+            pnidTemplate.Close();
+            string pipingTemplateFolder = Path.Combine(Folder, "PipingTemplate");
+            Directory.CreateDirectory(pipingTemplateFolder);
+            File.WriteAllText(Path.Combine(pipingTemplateFolder, "Piping.xml"), "<Project Units=\"Imperial\" />");
+            PipingProject pipingTemplate = new PipingProject();
+            pipingTemplate.InitializeNewContent(Path.Combine(pipingTemplateFolder, "Piping.xml"));
+            Project piping = plant.CreateProjectPart("Piping", new PipingPartFactory(), new CreateProjectSettings
+            {
+                Name = "Plant1 3D", Description = "piping part", ProjectFolder = projectFolder, DrawingFolder = projectFolder,
+                Template = pipingTemplate
+            });
+            PnPTable pipes = new PnPTable("Pipe", piping.CacheDatabase.Tables[PnPDatabase.PnPBase], false);
+            pipes.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
+            piping.CacheDatabase.Tables.Add(pipes);
+            piping.CacheDatabase.AcceptSchemaChanges();
+            foreach (Project part in plant.ProjectParts)
+                MoveToServer(part);
+            plant.Close();
+            return PlantProject.LoadProject(ProjectXml, true);
+        }
+
+        // The part's database goes to the server folder; its cache file becomes the link to it.
+        private void MoveToServer(Project part)
+        {
+            string cache = part.DataCacheFile.Replace('\\', Path.DirectorySeparatorChar);
+            string serverDb = Path.Combine(Folder, "Server", part.PartName + ".dcf");
+            Directory.CreateDirectory(Path.GetDirectoryName(serverDb));
+            part.Close();
+            File.Move(cache, serverDb);
+            PnPDatabaseLink link = new PnPDatabaseLink { DatabaseEngine = PnPDatabase.SQLiteEngineClass };
+            link.Add("Data Source", serverDb);
+            link.Add("Integrated Security", true);
+            link.ToXmlFile(cache);
+        }
+
+        /// <summary>
+        /// A drawing of the piping part at a path below the project folder (the stand-in's text drawing) holding one
+        /// pipe tagged tag, linked to a row of the part's Pipe table.
+        /// </summary>
+        public PnPProjectDrawing AddDrawing(PlantProject plant, string relativePath, string tag)
+        {
+            Project part = plant.ProjectPart("Piping");
+            string file = Path.Combine(part.ProjectDwgDirectory, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            System.IO.File.WriteAllText(file, "BlockTableRecord handle=100 name=NOZZLE\nBlockReference handle=2B block=NOZZLE position=20,0,0\n");
+            var db = new Autodesk.AutoCAD.DatabaseServices.Database(false, true);
+            db.ReadDwgFile(file, FileShare.Read, true, null);
+            part.DataLinksManager.EnlistDrawing(db);
+            int drawingId = part.DataLinksManager.GetDrawingId(db);
+            PnPDatabase cache = part.CacheDatabase;
+            cache.GetRow(drawingId)[Project.DWGRELATIVEPATHCOLUMN] = relativePath;
+            PnPRow nozzle = cache.Tables["Pipe"].NewRow();
+            nozzle["Tag"] = tag;
+            cache.Tables["Pipe"].Rows.Add(nozzle);
+            PnPRow link = cache.Tables["PnPDataLinks"].NewRow();
+            link["DwgId"] = drawingId;
+            link["RowId"] = nozzle.RowId;
+            link["DwgHandle"] = "2B";
+            cache.Tables["PnPDataLinks"].Rows.Add(link);
+            cache.AcceptChanges();
+            // The drawing carries the guid the part knows it by.
+            System.IO.File.WriteAllText(file, "# fingerprint " + part.DataLinksManager.GetDrawingGuid(drawingId) + "\n" + System.IO.File.ReadAllText(file));
+            return part.GetDwgFile(drawingId);
+        }
+
+        /// <summary>The vault server signed in (the sign-in itself stands refused: the session begins after it).</summary>
+        public VaultDocumentServer SignIn(string url = "MasterDbConnect=false")
+        {
+            Connection connection = new Connection(new WebServiceManager(Store), "Vault", Store.User.Id, "localhost", AuthenticationFlags.Standard);
+            Type loginType = typeof(VaultDocumentServer).Assembly.GetType("Autodesk.ProcessPower.VaultService.VaultDocLogIn");
+            object login = Activator.CreateInstance(loginType, true);
+            loginType.GetField("m_conn", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(login, connection);
+            VaultDocumentServer server = new VaultDocumentServer();
+            server.SignIn((DocLogIn)login, url);
+            return server;
+        }
+
+        public void Dispose()
+        {
+            PlantApplication.CloseCurrentProject();
+            foreach (PlantProject open in PlantProject.OpenProjects.ToList())
+                open.Close();
+            Directory.Delete(Folder, true);
+        }
+    }
+}
