@@ -10,5 +10,8 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
         eAnnotation = 3,
         eSegmentBreaker = 4,
         e3dAnnotation = 5,
+        // the names the ortho drawings UI (022) reads them by
+        General = eGraphical,
+        Annotation = eAnnotation,
     }
 }

@@ -53,7 +53,9 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             kStyle,
             kAnnotation,
             kTag,
-            k3dAnnotation
+            k3dAnnotation,
+            // the ortho annotations' styles are the 3D annotation styles
+            OrthoAnnotation = k3dAnnotation
         }
 
         #endregion

@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
     /// One row of the spec sheet (SpecHelper.FetchSpecRows builds them): a part family row, or a special row
     /// (file details, conversion error, header, category/class separator, notes) whose text is Text.
     /// </summary>
-    public class SpecSheetEditorRow
+    public partial class SpecSheetEditorRow
     {
         public enum PartPriorityType
         {

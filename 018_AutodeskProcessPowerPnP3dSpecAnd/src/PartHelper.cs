@@ -11,7 +11,7 @@ using System.Linq;
 using System.Windows;
 namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
-    public class PartHelper
+    public static class PartHelper
     {
         /// <summary>
         /// Port names listed here go to the per-port family group. getPartFamilyPipingProperties
@@ -305,7 +305,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         /// Family-level custom properties are user-added properties not marked as custom size
         /// properties. getPartSizeCustomProperties takes the complementary set.
         /// </summary>
-        public static OrderedKeyValueCollection<string, PartPortProperty> getPartFamilyCustomProperties(Part part)
+        public static OrderedKeyValueCollection<string, PartPortProperty> getPartFamilyCustomProperties(this Part part)
         {
         	if (part == null) {return null;}
         	OrderedKeyValueCollection<string, PartPortProperty> item_OKVC = new OrderedKeyValueCollection<string, PartPortProperty>();
@@ -331,7 +331,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         	return item_OKVC;
         }
 
-        public static OrderedKeyValueCollection<string, PartPortProperty> getPartSizeCustomProperties(Part part)
+        public static OrderedKeyValueCollection<string, PartPortProperty> getPartSizeCustomProperties(this Part part)
         {
         	if (part == null) {return null;}
         	OrderedKeyValueCollection<string, PartPortProperty> item_OKVC = new OrderedKeyValueCollection<string, PartPortProperty>();

@@ -141,7 +141,7 @@ namespace PnP3dDataManager
             string projectName = string.Empty;
             string partName = string.Empty;
             Autodesk.ProcessPower.ProjectManager.DwgProject dwgProject =
-                Autodesk.ProcessPower.ProjectManager.PnPProjectUtils.DoesCurrentDwgBelongtoCurrentProject(ref partName, ref projectName);
+                Autodesk.ProcessPower.ProjectManager.PnPProjectUtils.DoesCurrentDwgBelongtoCurrentProject(out partName, out projectName);
             if (dwgProject == Autodesk.ProcessPower.ProjectManager.DwgProject.kCurrentProject
                 && string.Compare(partName, "pnid", StringComparison.OrdinalIgnoreCase) == 0)
             {

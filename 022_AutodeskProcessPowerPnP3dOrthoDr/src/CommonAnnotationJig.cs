@@ -10,7 +10,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
     /// <summary>
     /// The base class for the position and angle jigs used to place annotations.
     /// </summary>
-    public abstract class CommonAnnotationJig : DrawJig
+    public abstract partial class CommonAnnotationJig : DrawJig
     {
         /// <summary>
         /// The ObjectIds of the annotation block references.

@@ -20,7 +20,7 @@ using Autodesk.ProcessPower.PlantInstance;
 
 namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 {
-   public class PlantOrthoAnnotation
+   public partial class PlantOrthoAnnotation
    {
    #region Member variables 
       PlantProject plantProject           =  PlantApplication.CurrentProject;      
@@ -588,7 +588,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
             }
 
             // Finally filter all the styles...
-            StyleUtil.GetStylesForClassName(ref annotStyles, with_derived_classes, StyleType.Annotation, false);
+            StyleUtil.GetStylesForClassName(out annotStyles, with_derived_classes, StyleType.Annotation, false);
             // An empty style list is returned as null, never as an empty collection.
             if (null == annotStyles || 0==annotStyles.Count)
             {

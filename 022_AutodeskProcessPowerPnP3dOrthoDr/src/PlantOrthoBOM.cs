@@ -12,6 +12,7 @@ using Autodesk.ProcessPower.Iso.Data;
 using Autodesk.ProcessPower.Iso.Generator;
 using Autodesk.ProcessPower.Iso.Factory;
 using Autodesk.ProcessPower.Drawings2d;
+using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -481,7 +482,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 
             DefaultController ctrl = new DefaultController();
             ctrl.Config.Settings = config;
-            TableGenerator generator = new TableGenerator(ctrl);
+            Autodesk.ProcessPower.Iso.Generator.TableGenerator generator = new Autodesk.ProcessPower.Iso.Generator.TableGenerator(ctrl);
             generator.Init();
             generator.TableTemplate = true;
 
@@ -515,7 +516,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
                             List<ObjectId> tableIds = null;
 
                             List<PnPCIPWayPoint> lstRegen = CreateWaypoint(true, bTemplate, scheme.TableType, orthoConfig);
-                            bool bSuccess = generator.UpdateTableTemplates(db, scheme.TableType, tableDict, tuple.Value, ref tableIds);
+                            bool bSuccess = generator.UpdateTableTemplates(db, scheme.TableType, tableDict, tuple.Value, out tableIds);
                             if (lstRegen != null)
                                 lstRegen.ForEach(x => x.LogCIP(bSuccess ? 1 : 0));
                             if (bSuccess)

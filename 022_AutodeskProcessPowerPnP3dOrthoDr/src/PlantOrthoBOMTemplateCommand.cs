@@ -238,7 +238,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
                                 return;
                             }
                             List<ObjectId> newTables= PlantOrthoBOM.PlaceBOMTemplateCore(tableType,
-                                doc, configTool.OrthoBOMConfig, bDwtInsertion:true);
+                                doc, configTool.OrthoBOMConfig, bTemplate:true);
                             // Nothing to erase when placement produced no tables or there were no
                             // old tables of this type; the new tables simply stay in place.
                             if (newTables== null || newTables.Count == 0 || exisitngPaperSpaceTables == null || exisitngPaperSpaceTables.Count == 0)

@@ -319,7 +319,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
                 {
                     // Can only make edits to orthos on projects we own.
                     Document readonlyDoc = null;
-                    if (Autodesk.ProcessPower.ProjectManager.PnPProjectUtils.IsDrawingReadOnly(strCurrentDwgName, ref readonlyDoc))
+                    if (Autodesk.ProcessPower.ProjectManager.PnPProjectUtils.IsDrawingReadOnly(strCurrentDwgName, out readonlyDoc))
                     {
                         if (currentDoc.Editor != null)
                         {
@@ -496,7 +496,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 
                                     // A failed checkout is ignored. The read-only test further
                                     // down then decides how the drawing is opened.
-                                    docSvr.CheckOut(orthoDrawingFile, "", true, null, ref checkOutConflict);
+                                    docSvr.CheckOut(orthoDrawingFile, "", true, null, out checkOutConflict);
                                 }
                                 catch { }
                             }
@@ -522,7 +522,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 
                     // This is evaluated after any checkout or download, so the open mode matches
                     // the final file state.
-                    bool isReadOnlyMode = PnPProjectUtils.IsDrawingReadOnly(dir, ref openedDoc);
+                    bool isReadOnlyMode = PnPProjectUtils.IsDrawingReadOnly(dir, out openedDoc);
 
                     UIUtils.OpenDocument(dir, out openedDoc, isReadOnlyMode);
                     currentDoc = openedDoc;

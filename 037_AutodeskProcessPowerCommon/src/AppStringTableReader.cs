@@ -25,6 +25,8 @@ namespace Autodesk.ProcessPower.Common
       // table aliases, data link classes).
       AnnotationStyle,
       PropertyName,
+      // The class properties' display names the P&ID line list (063) reads.
+      PROPERTIES,
       ApplicationData,
       UserData,
       P2PConfiguration,
@@ -37,7 +39,13 @@ namespace Autodesk.ProcessPower.Common
       PARAM_NAME,
       PIDFORMATNAME,
       TAGFORMAT,
-      eStyles
+      eStyles,
+      // The part (class) table display names the 3D data manager (019) reads.
+      kPartTables,
+      // The class and table display names the ortho drawings UI (022) reads.
+      Class = STT_Class,
+      DisplayName = DISPLAY,
+      ScopeTableDef
     }
 
     private readonly Dictionary<StringTableType, Dictionary<string, string>> m_tables = new Dictionary<StringTableType, Dictionary<string, string>>();

@@ -676,6 +676,8 @@ namespace Autodesk.ProcessPower.CloudService
             };
             foreach (Project part in project.ProjectParts)
             {
+                // The drawings table gets the cloud columns first: the entries are read with them.
+                AlterWorkspaceDb(part.DataLinksManager.GetPnPDatabase(), ct);
                 List<Tuple<string, CheckInOp>> ops = part.GetProjectItems().Select(i => new Tuple<string, CheckInOp>(i.Guid, new CheckInOp())).ToList();
                 create.Items.AddRange(MakeDbEntries(part, ops));
             }
@@ -687,7 +689,6 @@ namespace Autodesk.ProcessPower.CloudService
 
             foreach (Project part in project.ProjectParts)
             {
-                AlterWorkspaceDb(part.DataLinksManager.GetPnPDatabase(), ct);
                 PnPProjectItem[] items = part.GetProjectItems().OrderBy(i => i is PnPProjectFolder ? 0 : 1).ToArray();
                 if (items.Length > 0)
                     await SendItems(part, items, OP_ADD, string.Empty, false, assoc, ct).ConfigureAwait(false);

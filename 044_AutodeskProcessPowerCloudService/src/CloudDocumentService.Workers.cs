@@ -82,7 +82,7 @@ namespace Autodesk.ProcessPower.CloudService
         internal static readonly ConcurrentDictionary<string, string[]> s_fileProjects = new ConcurrentDictionary<string, string[]>();
 
         // The state MoveFileAsync works on: the cloud project, its recycle bin folder and the files that could not go there.
-        private CloudDocProject cloudprj;
+        private CloudDocProject cloudprj => GetDocProject((PlantProject)null) as CloudDocProject;
         private CloudDocFolder recycleFolder;
         private readonly ConcurrentBag<CloudDocItem> failedToMoveFiles = new ConcurrentBag<CloudDocItem>();
         // MoveFileAsync asks the service itself, under this name, whether a failed move came from a locked file.

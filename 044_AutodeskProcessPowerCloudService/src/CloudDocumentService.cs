@@ -235,7 +235,7 @@ namespace Autodesk.ProcessPower.CloudService
       try
       {
         object value = row[propname];
-        if (value != DBNull.Value)
+        if (value != null && value != DBNull.Value)
         {
           return value;
         }

@@ -365,7 +365,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public void DownloadHeadRevision(Project prj, bool bFoldersOnly, bool bCreateFiles, SyncHandler syncHandler, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts, CancellationToken ct)
+        public override void DownloadHeadRevision(Project prj, bool bFoldersOnly, bool bCreateFiles, SyncHandler syncHandler, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts, CancellationToken ct)
         {
             conflicts = NonBlockingWait(Task.Run(async () =>
             {

@@ -206,20 +206,20 @@ namespace Autodesk.ProcessPower.PnIdDataManager
         // -------------
         private void PnPDataManager_DMEventHandler(object sender, PnPDataManagerApplicationEventArgs args)
         {
-            if (args.OperationType == PnPDMOperationType.NewDrawingFileOpened)
+            if (args.OperationType == PnPDMOperationType.DMLoad)
             {
                 // Reads Data Manager setting for Show Annotation Info
                 s_bShowAnnotationInfoDlg = ((int)args.ConfigurationSection.ReadProperty("ShowAnnotationInfo", 0) == 0);
             }
-            else if (args.OperationType == PnPDMOperationType.DocumentSaveCompleted)
+            else if (args.OperationType == PnPDMOperationType.DMSave)
             {
                 // Writes Data Manager setting for Show Annotation Info
                 args.ConfigurationSection.WriteProperty("ShowAnnotationInfo", (!s_bShowAnnotationInfoDlg ? 1 : 0));
             }
-            else if (args.OperationType == PnPDMOperationType.Starting)
+            else if (args.OperationType == PnPDMOperationType.DMInitializing)
             {
             }
-            else if (args.OperationType == PnPDMOperationType.Closing)
+            else if (args.OperationType == PnPDMOperationType.DMClosing)
             {
                 if (m_revcloud != null)
                     m_revcloud.ImportChangesReset(m_dm);
@@ -646,7 +646,7 @@ namespace Autodesk.ProcessPower.PnIdDataManager
 
                 // Checks the group tag as it would be with only this one property replaced by the
                 // new value.
-                return TagUtil.checkLineGroupTagUniqueness(nPnPID, pPropertyNames, pPropertyValues, oDataLinksManager, ref matchingPpId, ref tagsMatched, false);
+                return TagUtil.checkLineGroupTagUniqueness(nPnPID, pPropertyNames, pPropertyValues, oDataLinksManager, out matchingPpId, out tagsMatched, false);
             }
             catch (Exception)
             {
@@ -1033,7 +1033,7 @@ namespace Autodesk.ProcessPower.PnIdDataManager
             // it off for good through the saved setting.
             if ((args.Button == MouseButton.Left) && s_bDataGridViewCellFirstClick && s_bShowAnnotationInfoDlg)
             {
-                DataGridInfoDialog AnnoInfoDlg = new DataGridInfoDialog(InfoDialogs.AnnotationInfoDlg);
+                DataGridInfoDialog AnnoInfoDlg = new DataGridInfoDialog(InfoDialogs.AnnotationInfoDialog);
                 Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(null, AnnoInfoDlg, false);
                 s_bShowAnnotationInfoDlg = !AnnoInfoDlg.Checked;
                 AnnoInfoDlg.Dispose();
@@ -1074,7 +1074,7 @@ namespace Autodesk.ProcessPower.PnIdDataManager
         private void DataManager_ValidateImportTagValue(object sender, PnPDMImportTagValueValidateEvetArgs args)
         {
             // An earlier handler's Invalid verdict stands and is never overridden.
-            if (args.Validated == ImportTagValidationStatus.Invalid)
+            if (args.Validated == ImportTagValidationStatus.ValidatedWrong)
                 return;
 
             PnPDataManager dm = args.DataManager;
@@ -1089,7 +1089,7 @@ namespace Autodesk.ProcessPower.PnIdDataManager
             // Only classes derived from Lines are checked here. All others are marked Ignored.
             if (!IsKindOf(db, strclassname, LINESTABLE))
             {
-                args.Validated = ImportTagValidationStatus.Ignored;
+                args.Validated = ImportTagValidationStatus.Skipped;
                 return;
             }
 
@@ -1098,7 +1098,7 @@ namespace Autodesk.ProcessPower.PnIdDataManager
 
             if (pnpTable == null)
             {
-                args.Validated = ImportTagValidationStatus.Valid;
+                args.Validated = ImportTagValidationStatus.ValidatedGood;
                 return;
             }
 
@@ -1107,7 +1107,7 @@ namespace Autodesk.ProcessPower.PnIdDataManager
             String userTagFormat = null;
 
             // An unknown tag format falls back to an empty mask.
-            if (!project.GetTagFormat(tagformatname, ref mask, ref userTagFormat))
+            if (!project.GetTagFormat(tagformatname, out mask, out userTagFormat))
                 mask = string.Empty;
 
             FormatToolsUtil formatToolsUtil = new FormatToolsUtil();
@@ -1117,7 +1117,7 @@ namespace Autodesk.ProcessPower.PnIdDataManager
             if (tokenizedValues.Length == 0) // a tag value is missing
             {
                 args.ErrorMessage = PnIDDataGrid.Properties.Resources.IDS_TagValueNotAcceptForFormat_Text;
-                args.Validated = ImportTagValidationStatus.Invalid;
+                args.Validated = ImportTagValidationStatus.ValidatedWrong;
                 return;
             }
 
@@ -1145,12 +1145,12 @@ namespace Autodesk.ProcessPower.PnIdDataManager
                         if (tvalue.msPropertyName == LINENUMBERCOLUMN &&
                             String.Compare(tvalue.msValue, strLineNumber, StringComparison.OrdinalIgnoreCase) != 0)
                         {
-                            args.Validated = ImportTagValidationStatus.Invalid;
+                            args.Validated = ImportTagValidationStatus.ValidatedWrong;
                             return;
                         }
                         if (tvalue.msPropertyName == SERVICECOLUMN && String.Compare(tvalue.msValue, strService, StringComparison.OrdinalIgnoreCase) != 0)
                         {
-                            args.Validated = ImportTagValidationStatus.Invalid;
+                            args.Validated = ImportTagValidationStatus.ValidatedWrong;
                             return;
                         }
                     }
@@ -1160,7 +1160,7 @@ namespace Autodesk.ProcessPower.PnIdDataManager
                 }
             }
 
-            args.Validated = ImportTagValidationStatus.Valid;
+            args.Validated = ImportTagValidationStatus.ValidatedGood;
         }
 
         /// <summary>

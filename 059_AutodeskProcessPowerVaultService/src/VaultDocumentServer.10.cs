@@ -467,7 +467,7 @@ public partial class VaultDocumentServer : Autodesk.ProcessPower.ProjectManager.
     /// <param name="syncHandler">Delegate resposnsible for hadnling synchronization notifications.</param>
     /// <param name="conflicts">A collection of conflicts resolved during the operation.</param>
     /// <param name="ct">Token used to cancel the operation.</param>
-    public void DownloadHeadRevision( Project project, bool bFoldersOnly, bool bCreateFiles, SyncHandler syncHandler, out PnPSyncConflicts conflicts, CancellationToken ct = default)
+    public override void DownloadHeadRevision( Project project, bool bFoldersOnly, bool bCreateFiles, SyncHandler syncHandler, out PnPSyncConflicts conflicts, CancellationToken ct = default)
     {
         conflicts = null;
 

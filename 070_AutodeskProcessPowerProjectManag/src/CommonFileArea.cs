@@ -17,11 +17,6 @@ namespace Autodesk.ProcessPower.ProjectManager
       get { return s_area; }
     }
 
-    public IList<string> UnresolvedPaths
-    {
-      get { return m_unresolved.AsReadOnly(); }
-    }
-
     public void StartCollectUnresolvedPaths()
     {
       m_collecting = true;
@@ -30,13 +25,6 @@ namespace Autodesk.ProcessPower.ProjectManager
     public void StopCollectUnresolvedPaths()
     {
       m_collecting = false;
-    }
-
-    /// <summary>Notes a path that could not be resolved (while collecting).</summary>
-    public void AddUnresolvedPath(string path)
-    {
-      if (m_collecting && !m_unresolved.Contains(path))
-        m_unresolved.Add(path);
     }
 
     public void ClearUnresolvedPaths()

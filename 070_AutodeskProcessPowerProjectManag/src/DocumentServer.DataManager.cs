@@ -20,6 +20,12 @@ namespace Autodesk.ProcessPower.ProjectManager
     /// </summary>
     public virtual void DownloadHeadRevision(Project project, bool bForce, bool bIncludeDrawings, object progress, ref PnPSyncConflicts conflicts, CancellationToken cancellationToken)
     {
+      DownloadHeadRevision(project, bForce, bIncludeDrawings, progress as SyncHandler, out conflicts, cancellationToken);
+    }
+
+    /// <summary>The services' form of the download (bFoldersOnly, bCreateFiles, their sync handler).</summary>
+    public virtual void DownloadHeadRevision(Project project, bool bFoldersOnly, bool bCreateFiles, SyncHandler syncHandler, out PnPSyncConflicts conflicts, CancellationToken ct = default)
+    {
       throw new NotSupportedException("This document service keeps no revisions to download.");
     }
   }

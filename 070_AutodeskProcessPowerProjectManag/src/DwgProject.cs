@@ -10,6 +10,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     Belongs,
     /// <summary>The same as Belongs.</summary>
     Yes = Belongs,
+    /// <summary>The same as Belongs (the 3D data manager's name).</summary>
+    kCurrentProject = Belongs,
     /// <summary>The drawing has never been saved to a file.</summary>
     FileNotSaved,
     /// <summary>No part of the current project holds the drawing.</summary>

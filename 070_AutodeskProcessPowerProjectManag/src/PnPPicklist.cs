@@ -16,7 +16,7 @@ namespace Autodesk.ProcessPower.ProjectManager
   }
 
   /// <summary>A picklist of the part: a row of PnPPickLists with its values (rows of PnPPicklistValues with its id).</summary>
-  public class PnPPicklist : List<PnPPicklistItem>
+  public partial class PnPPicklist : List<PnPPicklistItem>
   {
     public string Name { get; set; }
 
@@ -78,6 +78,8 @@ namespace Autodesk.ProcessPower.ProjectManager
         {
           PnPPicklist list = new PnPPicklist
           {
+            RowId = row.RowId,
+            ValuesTable = values,
             Name = Convert.ToString(row["PickListName"]),
             Type = row.Table.AllColumns.Contains("Type") ? Convert.ToString(row["Type"]) : PicklistRegular,
             AllowTextEdit = row.Table.AllColumns.Contains("AllowTextEdit") && !row.IsNull("AllowTextEdit") && Convert.ToBoolean(row["AllowTextEdit"]),

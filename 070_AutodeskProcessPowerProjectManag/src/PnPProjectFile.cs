@@ -54,6 +54,7 @@ namespace Autodesk.ProcessPower.ProjectManager
     public string DrawingGuid
     {
       get { return Guid; }
+      set { Guid = value; }
     }
 
     /// <summary>The drawing's row id in its part's drawings table (-1 when the part does not hold it).</summary>

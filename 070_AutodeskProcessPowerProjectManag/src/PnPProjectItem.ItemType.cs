@@ -7,7 +7,10 @@ namespace Autodesk.ProcessPower.ProjectManager
     Folder,
     Misc,
     Spec,
-    File
+    File,
+    // the names the ortho drawings UI (022) reads them by
+    PnPProjectDrawing = Drawing,
+    PnPProjectFolder = Folder
   }
 
   // The item's kind, as 006 (PnIDGUIUtil) reads it.

@@ -78,6 +78,9 @@ namespace Autodesk.ProcessPower.ProjectManager.Acquisition
     public PnPProperty SourceProperty { get; private set; }
 
     public PnPObjectProperty TargetProperty { get; private set; }
+
+    /// <summary>The target takes the source's value when the object is made only, not on later changes of the source.</summary>
+    public bool InitializeOnly { get; set; }
   }
 }
 

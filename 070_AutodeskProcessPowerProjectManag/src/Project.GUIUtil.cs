@@ -10,7 +10,9 @@ namespace Autodesk.ProcessPower.ProjectManager
   public enum CategoryType
   {
     PickList,
-    PickLists = PickList
+    PickLists = PickList,
+    // a picklist's values, under the name the ortho drawings UI (022) reads them by
+    Values = PickList
   }
 
   /// <summary>The entries of a category: value and description.</summary>

@@ -5,6 +5,9 @@ namespace Autodesk.ProcessPower.ProjectManager
   {
     Imperial,
     Metric,
+    ProjectUnitsType_Imperial = Imperial,
+    ProjectUnitsType_Metric = Metric,
+    US = Imperial,
     /// <summary>Metric sizes, model in millimetres.</summary>
     MetricMM = Metric,
     SAE = Imperial,
@@ -35,6 +38,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     METRIC_METER = MetricMeter,
     eUSCustomary = Imperial,
     eIntlMetric = Metric,
-    eIntlFPS = English_Meter
+    eIntlFPS = English_Meter,
+    // imperial under the name the 3D data manager (019) reads it by
+    kFractionalInch = Imperial
   }
 }

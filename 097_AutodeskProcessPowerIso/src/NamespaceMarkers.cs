@@ -16,7 +16,6 @@ namespace Autodesk.ProcessPower.P3dWrapper { internal static class NamespaceMark
 namespace Autodesk.ProcessPower.PnPLogger4Net { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.WinForm.DataLinks { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.NisoCore { internal static class NamespaceMarker { } }
-namespace Autodesk.ProcessPower.Project { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.PnPIsoFrustum { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.DataLinker { internal static class NamespaceMarker { } }
 namespace Autodesk.ProcessPower.Iso.Data.Color { internal static class NamespaceMarker { } }

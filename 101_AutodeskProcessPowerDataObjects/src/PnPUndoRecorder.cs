@@ -36,25 +36,16 @@ namespace Autodesk.ProcessPower.DataObjects
         {
             if (IsRecording)
                 m_operations.Add(operation);
+            else
+                m_redoStep?.Add(operation);
         }
 
-        /// <summary>Reverts the last recorded operation, which is not recorded again.</summary>
+        /// <summary>Reverts the last recorded operation, which is not recorded again (what reverting it reports is kept for Redo).</summary>
         public void Undo()
         {
             if (m_operations.Count == 0)
                 return;
-            PnPDatabaseOperation operation = m_operations[m_operations.Count - 1];
-            m_operations.RemoveAt(m_operations.Count - 1);
-            bool recording = IsRecording;
-            IsRecording = false;
-            try
-            {
-                operation.Revert();
-            }
-            finally
-            {
-                IsRecording = recording;
-            }
+            RevertTo(m_operations.Count - 1);
         }
     }
 

@@ -32,6 +32,28 @@ namespace Autodesk.ProcessPower.PartsRepository
                     m_part["ContentDomain"] = m_domain;
             }
         }
-        public string Name { get; private set; }
+        /// <summary>The shape's name; set on a part's geometry, it is written to the part's ContentGeometryTemplate.</summary>
+        public string Name
+        {
+            get { return m_name; }
+            set
+            {
+                m_name = value ?? string.Empty;
+                if (m_part != null)
+                    m_part["ContentGeometryTemplate"] = m_name;
+            }
+        }
+        private string m_name;
+
+        /// <summary>The shape's parameters (the part's ContentGeometryParamDefinition); empty without a part.</summary>
+        public string Definition
+        {
+            get { return m_part == null ? string.Empty : System.Convert.ToString(m_part["ContentGeometryParamDefinition"]); }
+            set
+            {
+                if (m_part != null)
+                    m_part["ContentGeometryParamDefinition"] = value;
+            }
+        }
     }
 }

@@ -19,7 +19,6 @@ namespace Autodesk.ProcessPower.PartsRepository
             DisplayName = desc.DisplayName;
             IsHidden = desc.IsHidden;
             IsReadOnly = desc.IsQueryOnly || desc.IsExpression;
-            PropertyDesc = desc;
         }
 
         public PartPortProperty(string name, Type type, bool isRequired, bool isReadOnly, bool isHidden, string displayName)
@@ -48,7 +47,6 @@ namespace Autodesk.ProcessPower.PartsRepository
         public string DisplayName { get; set; }
         public Type Type { get; set; }
         public string PortName { get; set; }
-        public PartProperty PropertyDesc { get; }
         public bool IsRequired { get; set; }
         public bool IsReadOnly { get; set; }
         public bool IsHidden { get; set; }

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Specialized;
 using System.IO;
+using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.DbEngine;
 
 namespace Autodesk.ProcessPower.PartsRepository
@@ -20,5 +23,23 @@ namespace Autodesk.ProcessPower.PartsRepository
         /// AppStringTableReader, typed here as object: that reader's assembly references this one).
         /// </summary>
         public object StringTable { get; set; }
+
+        /// <summary>The kind of content the repository holds (its descriptor's ContentType, e.g. "Structural"); empty when not set.</summary>
+        public string ContentType
+        {
+            get { return GetDescriptorValue("ContentType"); }
+        }
+
+        /// <summary>The part with that GUID (given as text), or null.</summary>
+        public Part FindPart(string partGuid)
+        {
+            return Guid.TryParse(partGuid, out Guid guid) ? FindPart(guid) : null;
+        }
+
+        /// <summary>The parts of a type that pass the filter, only those row ids (when given), ordered by the sort properties.</summary>
+        public PartQueryResults SelectParts(string partType, string filter, PnPRowIdArray rowIds, StringCollection sortProperties)
+        {
+            return SelectParts(partType, filter, null, rowIds, sortProperties);
+        }
     }
 }

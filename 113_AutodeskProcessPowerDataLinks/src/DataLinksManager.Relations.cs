@@ -109,6 +109,12 @@ namespace Autodesk.ProcessPower.DataLinks
       return LinkRows().Any(l => !l.IsNull(RowIdColumn) && Convert.ToInt32(l[RowIdColumn]) == rowId);
     }
 
+    /// <summary>Whether the drawing object is linked to a row.</summary>
+    public bool HasLinks(ObjectId id)
+    {
+      return FindAcPpRowId(id) > 0;
+    }
+
     /// <summary>The objects linked to the rows.</summary>
     public PpObjectIdArray SelectAcPpObjectIds(PnPRowIdArray rowIds)
     {

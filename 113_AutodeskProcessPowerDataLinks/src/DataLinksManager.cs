@@ -103,6 +103,11 @@ namespace Autodesk.ProcessPower.DataLinks
       PnPRow row = m_database.Tables[DrawingsTable].NewRow();
       row[DrawingNameColumn] = System.IO.Path.GetFileName(db.Filename);
       row[DrawingGuidColumn] = Guid.NewGuid().ToString();
+      // its entry type (PnPType), which the data managers' drawing queries select drawings by
+      if (row.Table.AllColumns.Contains("PnPType"))
+      {
+        row["PnPType"] = "DWG";
+      }
       m_database.Tables[DrawingsTable].Rows.Add(row);
       m_database.AcceptChanges(new PnPRowIdArray(new[] { row.RowId }));
     }

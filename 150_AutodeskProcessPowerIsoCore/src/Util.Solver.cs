@@ -299,11 +299,21 @@ namespace Autodesk.ProcessPower.Iso
         }
 
         /// <summary>
-        /// The largest elbow of the model as laid out: its centre to its farthest end.
+        /// The largest elbow of the model as drawn, in drawing units (the resize limits are multiples
+        /// of it): its symbol at its theme's scale, else (no symbol) its centre to its farthest end.
         /// </summary>
         public static double GetElbowSize(IsoModel model) =>
-            model.Components.Select(c => c.Representation ?? c.Model).OfType<Elbow>()
-                .Select(e => e.GetConnectionPoints().Max(p => p.DistanceTo(e.CenterPoint))).DefaultIfEmpty(0).Max();
+            model.Components.Where(c => (c.Representation ?? c.Model) is Elbow).Select(c => GetElbowSize(model, c)).DefaultIfEmpty(0).Max();
+
+        private static double GetElbowSize(IsoModel model, IsoComponent component)
+        {
+            var elbow = (Elbow)(component.Representation ?? component.Model);
+            var symbol = model.Controller == null ? Autodesk.AutoCAD.DatabaseServices.ObjectId.Null : model.Controller.Symbol.FindBlock(elbow.SymbolName, true);
+            if (symbol.IsNull)
+                return elbow.GetConnectionPoints().Max(p => p.DistanceTo(elbow.CenterPoint));
+            Autodesk.AutoCAD.DatabaseServices.Extents3d e = model.Controller.Symbol.GetBlockExtents(symbol, elbow);
+            return Math.Max(e.MaxPoint.X - e.MinPoint.X, e.MaxPoint.Y - e.MinPoint.Y) * (component.Config?.Symbols?.Scale ?? 1);
+        }
 
         /// <summary>
         /// Reads the XML file written by Serialize.

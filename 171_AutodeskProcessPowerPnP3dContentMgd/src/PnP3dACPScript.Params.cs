@@ -5,7 +5,8 @@ namespace Autodesk.ProcessPower.PnP3dContentMgd
 {
     /// <summary>
     /// What the script list (ScriptGroups.xml) says of a script's parameters and ports, in its optional columns:
-    /// Params ("D:Outside diameter,L:Length", name and tip pairs) and ConnPortNum (the number of ports).
+    /// Params ("D:Outside diameter,L:Length", name and tip pairs, each optionally followed by ":type:default", e.g.
+    /// "L:Length:LENGTH:100") and ConnPortNum (the number of ports).
     /// </summary>
     public partial class PnP3dACPScript
     {
@@ -17,8 +18,11 @@ namespace Autodesk.ProcessPower.PnP3dContentMgd
         {
             foreach (string item in (parameters ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                string[] pair = item.Split(new[] { ':' }, 2);
-                Params.Add(new PnP3dACPParam(pair[0].Trim(), pair.Length > 1 ? pair[1].Trim() : string.Empty));
+                string[] pair = item.Split(new[] { ':' }, 4);
+                PnP3dACPParam param = new PnP3dACPParam(pair[0].Trim(), pair.Length > 1 ? pair[1].Trim() : string.Empty);
+                param.ParamType = pair.Length > 2 ? pair[2].Trim() : string.Empty;
+                param.DefaultValue = pair.Length > 3 ? pair[3].Trim() : string.Empty;
+                Params.Add(param);
             }
             int count;
             ConnPortNum = int.TryParse(portCount, out count) ? count : 0;
@@ -36,6 +40,9 @@ namespace Autodesk.ProcessPower.PnP3dContentMgd
 
         public string ParamName { get; private set; }
         public string LongTip { get; private set; }
+        /// <summary>The kind of value (LENGTH, ANGLE ...); empty when the list gives none.</summary>
+        public string ParamType { get; internal set; }
+        public string DefaultValue { get; internal set; }
     }
 
     public partial class PnP3dACPAdapter

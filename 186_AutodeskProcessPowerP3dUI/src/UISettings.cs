@@ -35,7 +35,7 @@ namespace Autodesk.ProcessPower.P3dUI
         {
         }
 
-        public enum SettingType { CurrentSpec, CurrentSize }
+        public enum SettingType { CurrentSpec, CurrentSize, Ortho }
 
         public delegate void SettingChangedEventHandler(object sender, SettingType type);
 

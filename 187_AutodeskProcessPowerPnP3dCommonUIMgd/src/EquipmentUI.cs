@@ -27,43 +27,6 @@ namespace Autodesk.ProcessPower.PnP3dCommonUIMgd
         }
     }
 
-    /// <summary>Plant tags of placed parts.</summary>
-    public static class P3dTagInvokeUtil
-    {
-        /// <summary>Whether the equipment's tag in the drawing differs from the tag it had before (a new tag was given).</summary>
-        public static bool checkTag(ObjectId id, string oldTag)
-        {
-            if (id.IsNull)
-                return false;
-            using (Transaction tr = id.Database.TransactionManager.StartOpenCloseTransaction())
-            {
-                Equipment equipment = tr.GetObject(id, OpenMode.ForRead) as Equipment;
-                return equipment != null && !string.Equals(equipment.Tag ?? string.Empty, oldTag ?? string.Empty, StringComparison.Ordinal);
-            }
-        }
-
-        /// <summary>
-        /// Gives the part a tag no other part has: the old tag (or the part's Tag property) when it is free, else the
-        /// first free "PartType-n". False only when no part type is given.
-        /// </summary>
-        public static bool acppAssignPlantTag(string partType, PropertyList partProps, string oldTag, ref string newTag, StringCollection existingTags)
-        {
-            if (string.IsNullOrEmpty(partType))
-                return false;
-            string wanted = !string.IsNullOrEmpty(oldTag) ? oldTag : partProps?["Tag"]?.Value;
-            if (!string.IsNullOrEmpty(wanted) && (existingTags == null || !existingTags.Contains(wanted)))
-            {
-                newTag = wanted;
-                return true;
-            }
-            int n = 1;
-            while (existingTags != null && existingTags.Contains(partType + "-" + n))
-                n++;
-            newTag = partType + "-" + n;
-            return true;
-        }
-    }
-
     /// <summary>Checks a parameter's value against its type; the error text, or null when the value is valid.</summary>
     public static class Converter
     {

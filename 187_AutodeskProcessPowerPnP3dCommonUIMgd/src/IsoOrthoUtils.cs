@@ -10,5 +10,17 @@ namespace Autodesk.ProcessPower.PnP3dCommonUIMgd
         {
             Application.SetSystemVariable(name, value);
         }
+
+        /// <summary>
+        /// Whether a title block editor command of the kind ("Iso", "Ortho") may run: while that kind's title block
+        /// editor is open (system variable ISOTBEDITOR / ORTHOTBEDITOR is 1).
+        /// </summary>
+        public static bool CommandCanBeExecuted(string kind)
+        {
+            object value;
+            try { value = Application.GetSystemVariable(kind.ToUpperInvariant() + "TBEDITOR"); }
+            catch (System.Exception) { return false; }
+            return value != null && System.Convert.ToInt32(value) == 1;
+        }
     }
 }

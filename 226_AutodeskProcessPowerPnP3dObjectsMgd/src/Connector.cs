@@ -26,9 +26,7 @@ namespace Autodesk.ProcessPower.PnP3dObjects
             BlockSubPart block = subPart as BlockSubPart;
             if (block != null && !block.SymbolId.IsNull)
             {
-                using (Db3dXData data = new Db3dXData(block.SymbolId))
-                    ports = data.GetBlockStaticPorts();
-                ReadPortData(block.SymbolId.GetObject(OpenMode.ForRead), ports);
+                ports = SymbolPorts(block.SymbolId);
             }
             else if (subPart.Length >= 0 && !(subPart is BoltSetSubPart))
             {

@@ -127,6 +127,18 @@ namespace Autodesk.ProcessPower.PnP3dObjects
             }
         }
 
+        /// <summary>A block's (symbol's) ports with their end types and sizes.</summary>
+        internal static PortCollection SymbolPorts(ObjectId symbolId)
+        {
+            using (Transaction tr = symbolId.Database.TransactionManager.StartOpenCloseTransaction())
+            using (Db3dXData data = new Db3dXData(symbolId))
+            {
+                PortCollection ports = data.GetBlockStaticPorts();
+                ReadPortData(tr.GetObject(symbolId, OpenMode.ForRead), ports);
+                return ports;
+            }
+        }
+
         internal void WritePortData(PortCollection ports)
         {
             XData = PortData(ports);
@@ -158,14 +170,13 @@ namespace Autodesk.ProcessPower.PnP3dObjects
             set
             {
                 m_symbolId = value;
-                PortCollection ports;
-                using (Db3dXData data = new Db3dXData(value))
-                    ports = data.GetBlockStaticPorts();
-                ReadPortData(value.GetObject(OpenMode.ForRead), ports);
-                BlockTableRecord block = value.GetObject(OpenMode.ForRead) as BlockTableRecord;
-                if (block != null)
-                    ScriptName = block.Name;
-                SetPorts(ports);
+                SetPorts(SymbolPorts(value));
+                using (Transaction tr = value.Database.TransactionManager.StartOpenCloseTransaction())
+                {
+                    BlockTableRecord block = tr.GetObject(value, OpenMode.ForRead) as BlockTableRecord;
+                    if (block != null)
+                        ScriptName = block.Name;
+                }
             }
         }
     }

@@ -165,7 +165,7 @@ namespace Autodesk.ProcessPower.PnP3dObjects
     }
 
     /// <summary>A straight pipe: ports S1 and S2 at its ends.</summary>
-    public class Pipe : Part
+    public partial class Pipe : Part
     {
         public Point3d StartPoint => GetPorts().FirstOrDefault()?.Position ?? Position;
         public Point3d EndPoint => GetPorts().LastOrDefault()?.Position ?? Position;

@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.PnP3dDataLinks
     /// The 3D side of a piping part's data links manager: one per manager, its parts repository
     /// being the part's cache database seen as part tables.
     /// </summary>
-    public class DataLinksManager3d
+    public partial class DataLinksManager3d
     {
         private static readonly Dictionary<DataLinksManager, DataLinksManager3d> s_managers = new Dictionary<DataLinksManager, DataLinksManager3d>();
 

@@ -4,7 +4,7 @@ using Autodesk.AutoCAD.GraphicsSystem;
 namespace Autodesk.ProcessPower.PnIDServices
 {
     /// <summary>The graphics objects of a preview control: a device on the control's window, a view and a model.</summary>
-    public static class GsUtil
+    public static partial class GsUtil
     {
         public static Device acppCreateGsDevice(Manager manager, IntPtr windowHandle, bool bGS1) => manager == null ? null : new Device();
 

@@ -188,6 +188,18 @@ namespace CloudServer
             return job;
         }
 
+        // A finished job is also published by the notification stand-in on the channel the client names (its ChannelName header).
+        private void Announce(CloudRequest request, JObject job, string type)
+        {
+            var channel = request.Headers["ChannelName"];
+            if (string.IsNullOrEmpty(channel)) return;
+            _server.Notification.Publish(new JObject
+            {
+                ["notification-job-id"] = job["Id"], ["notification-status"] = "COMPLETED", ["notification-type"] = type,
+                ["notification-data"] = job["Data"], ["ChannelName"] = channel,
+            });
+        }
+
         private CloudResponse ProjectDbItems(CloudRequest request)
         {
             lock (_lock)
@@ -202,7 +214,8 @@ namespace CloudServer
             }
         }
 
-        // The project and a data set per part its entries name; the job's data is the new project's id.
+        // The project and a data set per part its entries name; the job's data is the new project's id. The projects
+        // service knows it from then on as "plant.<id>" in its host project (A360_Link), its files in the folder it names.
         private CloudResponse UploadProject(CloudRequest request)
         {
             var body = request.Json<JObject>();
@@ -220,6 +233,8 @@ namespace CloudServer
                     .Select(part => new JObject { ["Id"] = part, ["Name"] = part, ["ModifiedAt"] = DateTimeOffset.UtcNow }));
                 project["Documents"] = new JArray();
                 _projects.Add(project);
+                if ((string)info["ProjectFolderUrn"] != null)
+                    _server.PlantProjects.AddSharedProject((string)project["Id"], link, (string)info["Name"], (string)info["ProjectFolderUrn"]);
                 return CloudResponse.Json(200, NewJob(new { ProjectId = project["Id"] }));
             }
         }
@@ -291,10 +306,11 @@ namespace CloudServer
             return null;
         }
 
+        // A released lock stays as an empty one: the clients read every document's Lock and its User.
         private static void SetLock(JObject document, JObject item, string clientId, string user) =>
             document["Lock"] = (bool?)item["KeepCheckedOut"] == true
                 ? new JObject { ["Client"] = clientId, ["Date"] = DateTimeOffset.UtcNow, ["User"] = new JObject { ["Id"] = user, ["Name"] = user } }
-                : null;
+                : new JObject { ["Client"] = null, ["Date"] = null, ["User"] = new JObject { ["Id"] = null, ["Name"] = null } };
 
         // A new revision per item (a new document for an item without a cloud id); the lock kept or released as each item asks.
         private CloudResponse CheckIn(CloudRequest request, bool partItems)
@@ -345,7 +361,10 @@ namespace CloudServer
                     if (dataSet != null) dataSet["ModifiedAt"] = DateTimeOffset.UtcNow;
                 }
 
-                return CloudResponse.Json(200, new { Id = NewJob(infos.Count)["Id"], Result = new { ItemsInfo = infos, ConflictsInfo = new JArray() } });
+                var result = new { ItemsInfo = infos, ConflictsInfo = new JArray() };
+                var job = NewJob(result);
+                Announce(request, job, "CheckInProjectItems");
+                return CloudResponse.Json(200, new { Id = job["Id"], Result = result });
             }
         }
 

@@ -1,7 +1,8 @@
 // Stands in for the plant projects service (routes under /plant-projects/v1): plant projects inside host projects, and
 // the host projects' folders and files (names, versions, stored objects, locks), kept in memory. Calls that the service
 // answers with a job id (adding files, checking in, notifying, deleting by job) do their work at once and publish the
-// finished job, its data the answer, to the notification stand-in, where the caller reads it.
+// finished job, its data the answer, to the notification stand-in, where the caller reads it (and, when the request names
+// a ChannelName, on that realtime channel). A project the collaboration service makes is a plant project here too.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -53,12 +54,30 @@ namespace CloudServer
                 File(h, request.Route["file"]) is JObject file ? CloudResponse.Json(200, file) : NoFile(request.Route["file"])));
             server.Map("PATCH", Plant + "/lockFile/{file}", request => Locked(request, false, (h, user) => Lock(request, h, user, true)));
             server.Map("PATCH", Plant + "/unlockFile/{file}", request => Locked(request, false, (h, user) => Lock(request, h, user, false)));
+            // The realtime keys jobs are published under: (cipher key, subscribe key); messages go unciphered here.
+            server.Map("GET", Root + "/pubnub/channel/key", request => CloudResponse.Json(200, new { Item1 = "plant-cipher", Item2 = _server.Notification.SubscribeKey }));
         }
 
         // A host project's folder that projects are made in (its top folder "Project Files", say).
         public void AddHostFolder(string hostProjectId, string folderUrn, string name)
         {
             lock (_lock) Folders(hostProjectId)[folderUrn] = NewFolder(folderUrn, name, null, false);
+        }
+
+        // A project shared through the collaboration service: the same project here, as "plant.<its id>", its folder
+        // the one it was shared into (made under the host project when missing).
+        public void AddSharedProject(string projectId, string hostProjectId, string name, string folderUrn)
+        {
+            lock (_lock)
+            {
+                if (Folder(hostProjectId, folderUrn) == null) AddHostFolder(hostProjectId, folderUrn, name);
+                var plantProjectId = "plant." + projectId;
+                _plantProjects[plantProjectId] = new JObject
+                {
+                    ["PlantProjectId"] = plantProjectId, ["HostProjectId"] = hostProjectId, ["ProjectName"] = name, ["ProjectRootFolderUrn"] = folderUrn,
+                    ["ProjectFolderUrn"] = folderUrn, ["BucketKey"] = "plant-" + Guid.NewGuid().ToString("N").Substring(0, 16), ["AcmNamespace"] = "plant",
+                };
+            }
         }
 
         private static bool Is(JToken value, string wanted) => string.Equals((string)value, wanted, StringComparison.OrdinalIgnoreCase);
@@ -120,7 +139,7 @@ namespace CloudServer
             return folder;
         }
 
-        private JObject AddFile(string host, JObject sent, string parent)
+        private JObject AddFile(string host, JObject sent, string parent, string bucket)
         {
             if (Folder(host, parent) == null) throw new KeyNotFoundException("No folder " + parent);
             var name = (string)sent["file-name"];
@@ -129,31 +148,31 @@ namespace CloudServer
             var file = new JObject
             {
                 ["file-urn"] = "urn:adsk.wipprod:dm.lineage:" + lineage, ["file-name"] = name, ["file-title"] = name, ["file-size"] = sent["file-size"] ?? 0,
-                ["file-storage-object"] = sent["file-storage-object"], ["parent-urn"] = parent, ["file-hidden"] = sent["file-hidden"] ?? false,
+                ["file-storage-object"] = (string)sent["file-storage-object"] ?? $"urn:adsk.objects:os.object:{bucket}/{lineage}", ["parent-urn"] = parent, ["file-hidden"] = sent["file-hidden"] ?? false,
                 ["version-urn"] = $"urn:adsk.wipprod:fs.file:vf.{lineage}?version=1", ["version-comment"] = sent["version-comment"], ["status"] = "Added",
             };
             _files[host][(string)file["file-urn"]] = file;
             return file;
         }
 
-        // Publishes the finished job with the answer as its data; the caller gets the job id.
-        private CloudResponse Job(string type, object answer)
+        // Publishes the finished job with the answer as its data (on the caller's realtime channel, when it names one); the caller gets the job id.
+        private CloudResponse Job(CloudRequest request, string type, object answer)
         {
             var id = Guid.NewGuid().ToString();
             _server.Notification.Publish(new JObject
             {
                 ["notification-job-id"] = id, ["notification-status"] = "COMPLETED", ["notification-type"] = type,
-                ["notification-data"] = JsonConvert.SerializeObject(answer),
+                ["notification-data"] = JsonConvert.SerializeObject(answer), ["ChannelName"] = request.Headers["ChannelName"],
             });
             return Text(id);
         }
 
         // Adds the trees' folders and files under parent; a clash or a missing parent throws before anything is answered.
-        private JObject AddTree(string host, JObject tree, string parent)
+        private JObject AddTree(string host, JObject tree, string parent, string bucket)
         {
             var folder = AddFolder(host, (string)tree["folder"]?["folder-name"], parent, (bool?)tree["folder"]?["folder-hidden"] ?? false);
-            foreach (var file in ((tree["files"] as JArray) ?? new JArray()).OfType<JObject>()) AddFile(host, file, (string)folder["folder-urn"]);
-            foreach (var child in ((tree["folders"] as JArray) ?? new JArray()).OfType<JObject>()) AddTree(host, child, (string)folder["folder-urn"]);
+            foreach (var file in ((tree["files"] as JArray) ?? new JArray()).OfType<JObject>()) AddFile(host, file, (string)folder["folder-urn"], bucket);
+            foreach (var child in ((tree["folders"] as JArray) ?? new JArray()).OfType<JObject>()) AddTree(host, child, (string)folder["folder-urn"], bucket);
             return folder;
         }
 
@@ -183,8 +202,8 @@ namespace CloudServer
                     ["PlantProjectId"] = "plant." + Guid.NewGuid(), ["HostProjectId"] = host, ["ProjectName"] = name, ["ProjectRootFolderUrn"] = rootUrn,
                     ["ProjectFolderUrn"] = folderUrn, ["BucketKey"] = "plant-" + Guid.NewGuid().ToString("N").Substring(0, 16), ["AcmNamespace"] = "plant",
                 };
-                foreach (var tree in ((body["folders"] as JArray) ?? new JArray()).OfType<JObject>()) AddTree(host, tree, folderUrn);
-                foreach (var file in ((body["files"] as JArray) ?? new JArray()).OfType<JObject>()) AddFile(host, file, folderUrn);
+                foreach (var tree in ((body["folders"] as JArray) ?? new JArray()).OfType<JObject>()) AddTree(host, tree, folderUrn, (string)project["BucketKey"]);
+                foreach (var file in ((body["files"] as JArray) ?? new JArray()).OfType<JObject>()) AddFile(host, file, folderUrn, (string)project["BucketKey"]);
                 _plantProjects[(string)project["PlantProjectId"]] = project;
                 return Text(Details(project).ToString(Formatting.None));
             }
@@ -231,7 +250,7 @@ namespace CloudServer
             {
                 ["PlantProjectId"] = request.Route["plant"], ["host-project-id"] = host, ["bucket"] = _plantProjects[request.Route["plant"]]["BucketKey"], ["files"] = new JArray(files),
             };
-            return request.Headers["ByJob"] == "true" || type != null ? Job(type ?? "DeleteFiles", answer) : CloudResponse.Json(200, answer);
+            return request.Headers["ByJob"] == "true" || type != null ? Job(request, type ?? "DeleteFiles", answer) : CloudResponse.Json(200, answer);
         }
 
         private CloudResponse Notify(CloudRequest request, string host)
@@ -298,7 +317,7 @@ namespace CloudServer
             if (missing != null) return NoFolder(missing);
             var clash = sent.FirstOrDefault(f => _files[host].Values.Any(x => Is(x["parent-urn"], (string)f["parent-urn"]) && Is(x["file-name"], (string)f["file-name"])));
             if (clash != null) return Plant(400, "InvalidInput", $"File {clash["file-name"]} already exists");
-            return Answer(request, host, "AddNewFiles", sent.Select(f => AddFile(host, f, (string)f["parent-urn"])).ToList());
+            return Answer(request, host, "AddNewFiles", sent.Select(f => AddFile(host, f, (string)f["parent-urn"], (string)_plantProjects[request.Route["plant"]]["BucketKey"])).ToList());
         }
 
         private CloudResponse DeleteFiles(CloudRequest request, string host)

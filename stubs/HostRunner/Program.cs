@@ -200,6 +200,8 @@ namespace HostRunner
         private void RunCommand(Document document, string name)
         {
             m_output.WriteLine("\nCommand: " + name);
+            // "_" (untranslated name) and "." (built-in, not a redefinition) prefixes name the same command.
+            name = name.TrimStart('_', '.');
             Action body;
             if (m_commands.TryGetValue(name, out MethodInfo method))
                 body = () => method.Invoke(method.IsStatic ? null : CommandObject(method.DeclaringType), null);

@@ -13,7 +13,7 @@ using CatalogBuilderUI.Models;
 using Helpers = CatalogBuilderUI.HelperUtils;
 
 /// <summary>
-/// What the tests build on: a catalog schema made with 104 (part types Pipe, Flange, Valve under
+/// What the tests build on: the catalog schema 024 ships (part types Pipe, Flange, Valve ... under
 /// EngineeringItems, a Port table related to parts by PartPort), a template of two families (a pipe in two
 /// sizes, 2" to 2 1/2", and a 2" flange), and the workbook the template export writes for it.
 /// </summary>
@@ -34,34 +34,13 @@ internal static class CatalogFiles
         return link;
     }
 
+    /// <summary>
+    /// A copy of the schema 024 ships beside its exe.
+    /// </summary>
     public static string Schema(string folder)
     {
         string fileName = Path.Combine(folder, "Pn3DCatalogSchema.dcfx");
-        using (PnPDatabase db = PnPDatabase.Create(Link(fileName)))
-        {
-            PnPTable descriptor = new PnPTable("RepositoryDescriptor");
-            descriptor.Columns.Add(new PnPColumn("Name", typeof(string), 255));
-            db.Tables.Add(descriptor);
-            PnPTable items = new PnPTable("EngineeringItems");
-            foreach (string name in new[] { "PartFamilyId", "PartCategory", "ShortDescription", "PartFamilyLongDesc", "PartSizeLongDesc",
-                "NominalUnit", "ContentDomain", "ContentGeometryTemplate", "Material" })
-                items.Columns.Add(new PnPColumn(name, typeof(string), 255));
-            items.Columns.Add(new PnPColumn("NominalDiameter", typeof(double), 0));
-            items.Columns.Add(new PnPColumn("ConnectionPortCount", typeof(int), 0));
-            db.Tables.Add(items);
-            foreach (string type in new[] { "Pipe", "Flange", "Valve" })
-                db.Tables.Add(new PnPTable(type, items, false));
-            PnPTable port = new PnPTable("Port");
-            foreach (string name in new[] { "PortName", "NominalUnit", "EndType", "SizeRecordId" })
-                port.Columns.Add(new PnPColumn(name, typeof(string), 255));
-            port.Columns.Add(new PnPColumn("NominalDiameter", typeof(double), 0));
-            db.Tables.Add(port);
-            PnPRelationshipType partPort = new PnPRelationshipType("PartPort");
-            partPort.RoleTypes.Add(new PnPRoleType("Part", "EngineeringItems", RoleCardinality.One));
-            partPort.RoleTypes.Add(new PnPRoleType("Port", "Port", RoleCardinality.Many));
-            db.RelationshipTypes.Add(partPort);
-            db.AcceptChanges();
-        }
+        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Pn3DCatalogSchema.dcfx"), fileName);
         return fileName;
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Autodesk.ProcessPower.CloudService;
@@ -11,44 +10,28 @@ using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.P360.Data;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
-using Microsoft.Win32;
 using PlantProjectTestParts;
 using Xunit;
 
 namespace CloudService.Tests
 {
-    // The cloud stand-in on 127.0.0.1, the service pointed at it by its own configuration file (PnPCloudConfig.json
-    // in the product's folder, which the registry names). A drawing another copy of the project checked in (and keeps
+    // The cloud stand-in on 127.0.0.1 (CloudStandIn). A drawing another copy of the project checked in (and keeps
     // checked out) is read back through this copy's document server.
+    [Collection("cloud")]
     public sealed class ReadBackTests : IDisposable
     {
-        private const string Root = @"SOFTWARE\CloudServiceTests\R24.3\ACAD-8017:409";
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "cloudrb-" + Guid.NewGuid().ToString("N"));
         private readonly CloudServer.CloudServer m_server;
         private PlantProject m_plant;
 
-        public ReadBackTests()
+        public ReadBackTests(CloudStandIn standIn)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            m_server = new CloudServer.CloudServer(port).Start();
-
-            string config = Path.Combine(m_folder, "product");
-            Directory.CreateDirectory(config);
-            string address = m_server.BaseAddress.ToString();
-            File.WriteAllText(Path.Combine(config, "PnPCloudConfig.json"),
-                "{ \"p360\": { \"BaseAddress\": \"" + address + "p360/api/\" }, \"p360data\": { \"BaseAddress\": \"" + address + "p360data/\" } }");
-            Environment.SetEnvironmentVariable("ProductRegRoot", Root);
-            using (var machine = Registry.LocalMachine.CreateSubKey(Root))
-                machine.CreateSubKey("VerticalEnvPath").SetValue(null, config);
+            m_server = standIn.Server;
         }
 
         public void Dispose()
         {
             m_plant?.Close();
-            m_server.Dispose();
             if (Directory.Exists(m_folder))
                 Directory.Delete(m_folder, true);
         }

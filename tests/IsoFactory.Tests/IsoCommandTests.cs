@@ -48,7 +48,7 @@ namespace IsoFactory.Tests
             Assert.StartsWith("digraph G {", dot);
             Assert.Contains("ThreePortFitting (TEE | TEBW)", dot);
             // The tee's branch end leads through its weld to the branch pipe.
-            Assert.Contains("(Branch1|Start)", dot);
+            Assert.Contains("(S3|S1)", dot);
             Assert.True(File.Exists(Path.Combine(Out, "L-200.dot")));
         }
 

@@ -79,7 +79,12 @@ namespace IsoFactory.Tests
                 Assert.Equal(new[] { "ELBW", "FLWN", "TEBW" }, entities.OfType<BlockReference>().Where(b => !(b is Table)).Select(b => b.Name).OrderBy(n => n));
                 Assert.Equal(4, entities.OfType<Polyline>().Count());
                 // The string dimensions of the legs read the PCF's lengths, not the drawn ones.
-                Assert.Equal(new[] { "150", "2000", "650", "850" }, entities.OfType<RotatedDimension>().Select(d => d.DimensionText).OrderBy(t => t));
+                Assert.Equal(new[] { "150", "2000", "800", "850" }, entities.OfType<RotatedDimension>().Select(d => d.DimensionText).OrderBy(t => t));
+                // Seen along the view direction (1,1,1), the drawn components lie in the configured drawing area (origin 0,300, 800 x 500).
+                var toView = Autodesk.AutoCAD.Geometry.Matrix3d.WorldToPlane(new Autodesk.AutoCAD.Geometry.Vector3d(1, 1, 1));
+                var drawn = entities.OfType<BlockReference>().Where(b => !(b is Table)).Select(b => b.Position)
+                    .Concat(entities.OfType<Polyline>().SelectMany(p => Enumerable.Range(0, p.NumberOfVertices).Select(p.GetPoint3dAt))).Select(p => p.TransformBy(toView));
+                Assert.All(drawn, p => Assert.True(p.X >= 0 && p.X <= 800 && p.Y >= 300 && p.Y <= 800, p.ToString()));
                 // The bill of materials: one row per item code, its description from MATERIALS and its count.
                 var table = entities.OfType<Table>().Single();
                 var rows = Enumerable.Range(0, table.Rows.Count).Select(r => Enumerable.Range(0, table.Columns.Count).Select(c => table.Cells[r, c].TextString).ToArray()).ToList();

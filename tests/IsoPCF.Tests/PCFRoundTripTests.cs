@@ -84,7 +84,7 @@ namespace IsoPCF.Tests
             IsoComponent tee = line.Components.Single(c => c.Model.ClassName == "TEE");
 
             Connection<IsoComponent>[] connections = line.FindConnections(tee).ToArray();
-            Assert.Equal(new[] { "Branch1", "End", "Start" }, connections.Select(c => c.SourcePointName).OrderBy(n => n));
+            Assert.Equal(new[] { "S1", "S2", "S3" }, connections.Select(c => c.SourcePointName).OrderBy(n => n));
             Assert.All(connections, c => Assert.IsType<Pipe>(c.Target.Model));
             Assert.Equal(3, line.FindRelated(RelationType.Mechanical, tee).Count());
 

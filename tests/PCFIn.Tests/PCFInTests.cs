@@ -28,7 +28,7 @@ namespace PCFIn.Tests
         private const string Pcf =
             "ISOGEN-FILES ISOGEN.FLS\nUNITS-BORE MM\nUNITS-CO-ORDS MM\nUNITS-WEIGHT KGS\nUNITS-BOLT-DIA MM\nUNITS-BOLT-LENGTH MM\nPIPELINE-REFERENCE L-100\n    PIPING-SPEC CS150\n" +
             "PIPE\n    END-POINT 0.0 0.0 0.0 100 BW\n    END-POINT 1000.0 0.0 0.0 100 BW\n    PIPING-SPEC CS150\n" +
-            "ELBOW\n    END-POINT 1000.0 0.0 0.0 100 BW\n    END-POINT 1150.0 150.0 0.0 100 BW\n    CENTRE-POINT 1150.0 0.0 0.0\n    ANGLE 90\n    SKEY ELBW\n    PIPING-SPEC CS150\n" +
+            "ELBOW\n    END-POINT 1000.0 0.0 0.0 100 BW\n    END-POINT 1150.0 150.0 0.0 100 BW\n    CENTRE-POINT 1150.0 0.0 0.0\n    ANGLE 9000\n    SKEY ELBW\n    PIPING-SPEC CS150\n" +
             "PIPE\n    END-POINT 1150.0 150.0 0.0 100 BW\n    END-POINT 1150.0 1000.0 0.0 100 BW\n    PIPING-SPEC CS150\n" +
             "TEE\n    END-POINT 1150.0 1000.0 0.0 100 BW\n    END-POINT 1150.0 1300.0 0.0 100 BW\n    CENTRE-POINT 1150.0 1150.0 0.0\n    BRANCH1-POINT 1300.0 1150.0 0.0 100 BW\n    SKEY TEBW\n    PIPING-SPEC CS150\n" +
             "PIPE\n    END-POINT 1300.0 1150.0 0.0 100 BW\n    END-POINT 2000.0 1150.0 0.0 100 BW\n    PIPING-SPEC CS150\n" +
@@ -69,7 +69,6 @@ namespace PCFIn.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(m_drawing));
             File.WriteAllText(m_drawing, string.Empty);
             m_pcf = Path.Combine(m_folder, "L-100.pcf");
-            File.WriteAllText(m_pcf, Pcf);
         }
 
         /// <summary>The spec: EngineeringItems (size, end type, family description, geometry definition) with Pipe, Elbow, Tee, Flange, Valve, and Port rows related by PartPort.</summary>
@@ -157,6 +156,7 @@ namespace PCFIn.Tests
         [Fact]
         public void PcfBecomesConnectedPipingOfTheSpec()
         {
+            File.WriteAllText(m_pcf, Pcf);
             var output = new StringWriter();
             Assert.Equal(0, Run("-PLANTPCFTOPIPE", m_pcf + "\n", output));
 
@@ -173,6 +173,37 @@ namespace PCFIn.Tests
             Assert.Equal("S1:Valve.S1 S2:Pipe.S2", Neighbours(flange, parts));
             Assert.Equal("CS150", flange.PartSizeProperties.Spec);
             Assert.Contains("L-100", output.ToString());
+        }
+
+        [Fact]
+        public void MissingFileIsRefusedAndAskedForAgain()
+        {
+            var output = new StringWriter();
+            Assert.Equal(0, Run("-PLANTPCFTOPIPE", Path.Combine(m_folder, "none.pcf") + "\n", output));
+
+            Assert.Contains("The file is not a piping PCF file.", output.ToString());
+            Assert.Equal(2, output.ToString().Split(new[] { "Enter PCF name" }, StringSplitOptions.None).Length - 1);
+            Assert.Empty(Parts());
+        }
+
+        [Fact]
+        public void ValveWhoseKindTheSpecLacksIsDrawnAsCenterLinesOnItsOwnLayer()
+        {
+            File.WriteAllText(m_pcf, Pcf.Replace("GATE VALVE, FLANGED", "BALL VALVE, FLANGED"));
+            var output = new StringWriter();
+            Assert.Equal(0, Run("-PLANTPCFTOPIPE", m_pcf + "\n", output));
+
+            List<Part> parts = Parts();
+            Assert.DoesNotContain(parts, p => p.PartType == "Valve");
+            Assert.Equal("S2:Pipe.S2", Neighbours(parts.Single(p => p.PartType == "Flange"), parts));
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartOpenCloseTransaction())
+            {
+                BlockReference centerLines = ((BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForRead)).Cast<ObjectId>()
+                    .Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>().Single();
+                Assert.Equal("SpecPartNotFound", centerLines.Layer);
+                Assert.Equal("VALVE_", centerLines.Name);
+            }
         }
     }
 }

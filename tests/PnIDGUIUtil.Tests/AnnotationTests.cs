@@ -35,7 +35,7 @@ namespace PnIDGUIUtil.Tests
 
         /// <summary>
         /// A drawing with the annotation style "Tag" (its block shows "{Service}" and "{Size}") and a line (20) linked to a
-        /// PipeLines row (Service Water, Size 4").
+        /// PipeLines row (Service Water, no Size).
         /// </summary>
         private string MakeDrawing() => PnIdDrawing.Make(m_folder,
             "DBDictionary handle=40 key=Autodesk_PNP\n" +
@@ -56,12 +56,11 @@ namespace PnIDGUIUtil.Tests
             int exit = HostRunner.Program.Run(new[] { drawing, typeof(StyleUtil).Assembly.Location, typeof(AnnotationCommands).Assembly.Location,
                 "TESTPLACEANNOTATION", "QSAVE" }, new StringReader("20\n5,3\n"), output);
 
-            File.WriteAllText("/tmp/anno_out.txt", output.ToString() + "\n----\n" + File.ReadAllText(drawing));
             Assert.Equal(0, exit);
             Assert.Contains("Select annotation position:", output.ToString());
             string saved = File.ReadAllText(drawing);
-            Assert.Matches(@"AcPpPnIDAnnotation handle=\w+ .*target=#20 style=#50 position=5,3,0 formats=""\{Service\}\n?\{Size\}""", saved.Replace("\\n", "\n"));
-            Assert.Contains("PnPAnnotationValues", saved);
+            // The annotation of the style's two format strings for line 20, showing its values (Service Water, no Size).
+            Assert.Matches(@"AcPpPnIDAnnotation handle=\w+ owner=10 .*target=#20 style=#50 position=5,3,0 format=\{Service\} format=\{Size\} x=1001:PnPAnnotationValues x=1000:Water x=1000:\r?\n", saved);
         }
 
         [Fact]

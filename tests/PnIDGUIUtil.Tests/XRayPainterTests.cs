@@ -25,6 +25,8 @@ namespace PnIDGUIUtil.Tests
 
         public void Dispose()
         {
+            // Painter mode off again: its idle and data link handlers go with it.
+            XRayUtils.DeXRayEntities();
             PlantApplication.CloseCurrentProject();
             Directory.Delete(m_folder, true);
         }

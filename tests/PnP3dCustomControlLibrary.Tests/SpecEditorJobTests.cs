@@ -169,4 +169,31 @@ public class SpecEditorJobTests
             File.SetAttributes(specFile, FileAttributes.Normal);
         }
     }
+
+    [Fact]
+    public void UndoToAMarkRemovesOnlyThePartsAddedSinceIt()
+    {
+        var (catalogFile, specFile) = Files();
+        using (PipePartCatalog catalog = PipePartCatalog.OpenCatalog(catalogFile))
+        using (PipePartSpecification spec = PipePartSpecification.OpenSpecification(specFile))
+        {
+            UndoRecorder recorder = new UndoRecorder(spec);
+            recorder.WriteStartMark("Adding parts to specification");
+            spec.AddPart(spec.NewPartFromCatalogPart(catalog.SelectParts("Flange", null).Single()));
+            recorder.WriteStartMark("Paste spec parts");
+            foreach (Part pipe in catalog.SelectParts("Pipe", null))
+                spec.AddPart(spec.NewPartFromCatalogPart(pipe));
+            Assert.Equal(2, spec.SelectParts("Pipe", null).Count());
+
+            recorder.Undo("Paste spec parts");
+            Assert.Empty(spec.SelectParts("Pipe", null));
+            Assert.Single(spec.SelectParts("Flange", null));
+
+            recorder.DiscardUndo("Adding parts to specification");
+            Assert.True(recorder.IsUndoStackEmpty);
+            recorder.Undo(1);
+            Assert.Single(spec.SelectParts("Flange", null));
+            recorder.Dispose();
+        }
+    }
 }

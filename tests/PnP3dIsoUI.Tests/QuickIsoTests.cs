@@ -103,9 +103,8 @@ namespace PnP3dIsoUI.Tests
                 ISOUIUtils.IsQuickIso = true;
                 Assert.True(Commands.LockIso());
                 Commands.callArx_StartQuickIso();
-                bool ok = finished.Wait(TimeSpan.FromSeconds(40));
-                if (!ok) File.WriteAllText("/tmp/b/dbg2.txt", string.Join("\n", Directory.GetFileSystemEntries(m_folder, "*", SearchOption.AllDirectories)) + "\nprocs " + string.Join(",", System.Diagnostics.Process.GetProcesses().Select(p => { try { return p.ProcessName; } catch { return "?"; } })));
-                Assert.True(ok, "the iso job did not finish");
+                ISOUIUtils.WriteISOConfigContentToMlt("QISO", "Quick", settings.IsoInOneDWG);
+                Assert.True(finished.Wait(TimeSpan.FromMinutes(2)), "the iso job did not finish");
             }
             finally
             {

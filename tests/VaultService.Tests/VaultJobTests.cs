@@ -54,5 +54,92 @@ namespace VaultService.Tests
             PnPProjectDrawing copyDwg = copyPart.GetPnPDrawingFiles().Single();
             Assert.Contains("handle=2C", File.ReadAllText(copyDwg.AbsoluteFileName));
         }
+
+        [Fact]
+        public void DrawingAddedFromOneCopyComesToTheOtherThroughTheConflictResolver()
+        {
+            PlantProject plant = m_setup.MakePlant();
+            var server = m_setup.SignIn();
+            server.EnableProject(plant, string.Empty, "$/Projects", null, null, CancellationToken.None);
+            plant.DocumentService = server;
+            PnPSyncConflicts conflicts;
+            server.AddProjectItem(m_setup.AddDrawing(plant, Path.Combine("Plant 3D Models", "Pipe1.dwg"), "L-1"), "added", false, null, null, out conflicts);
+            var other = m_setup.SignIn("ProjectFolder=$/Projects/Plant1;MasterDbConnect=false");
+            PlantProject copy = other.DownloadProject(other.GetDocProject(plant), Path.Combine(m_setup.Folder, "Copy"));
+
+            server.AddProjectItem(m_setup.AddDrawing(plant, Path.Combine("Plant 3D Models", "Pipe2.dwg"), "L-2"), "second", false, null, null, out conflicts);
+            Project copyPart = copy.ProjectPart("Piping");
+            other.DownloadHeadRevision(copyPart, false, true, null, out conflicts);
+
+            PnPProjectDrawing pipe2 = copyPart.GetPnPDrawingFiles().Single(d => d.Name == "Pipe2.dwg");
+            Assert.True(File.Exists(pipe2.AbsoluteFileName));
+            Assert.Equal(new[] { "L-1", "L-2" }, copyPart.CacheDatabase.Tables["Pipe"].Select().Select(r => (string)r["Tag"]).OrderBy(t => t).ToArray());
+        }
+
+        [Fact]
+        public void CheckingInADrawingNotCheckedOutIsRefusedAndLeavesTheVaultAsItWas()
+        {
+            PlantProject plant = m_setup.MakePlant();
+            var server = m_setup.SignIn();
+            server.EnableProject(plant, string.Empty, "$/Projects", null, null, CancellationToken.None);
+            plant.DocumentService = server;
+            PnPProjectDrawing dwg = m_setup.AddDrawing(plant, Path.Combine("Plant 3D Models", "Pipe1.dwg"), "L-1");
+            PnPSyncConflicts conflicts;
+            server.AddProjectItem(dwg, "added", false, null, null, out conflicts);
+            int versions = server.SelectDocumentVersions(dwg).Length;
+
+            DocumentServiceException refused = Assert.Throws<DocumentServiceException>(() => server.CheckIn(dwg, "not checked out", false, null, null, out conflicts));
+
+            Assert.Equal(ErrorCode.ObjectNotCheckedIn, refused.Error);
+            Assert.Equal(versions, server.SelectDocumentVersions(dwg).Length);
+        }
+
+        [Fact]
+        public void ADrawingCheckedOutInOneCopyIsNotCheckedOutToTheOther()
+        {
+            PlantProject plant = m_setup.MakePlant();
+            var server = m_setup.SignIn();
+            server.EnableProject(plant, string.Empty, "$/Projects", null, null, CancellationToken.None);
+            plant.DocumentService = server;
+            PnPProjectDrawing dwg = m_setup.AddDrawing(plant, Path.Combine("Plant 3D Models", "Pipe1.dwg"), "L-1");
+            PnPSyncConflicts conflicts;
+            server.AddProjectItem(dwg, "added", false, null, null, out conflicts);
+            var other = m_setup.SignIn("ProjectFolder=$/Projects/Plant1;MasterDbConnect=false");
+            PlantProject copy = other.DownloadProject(other.GetDocProject(plant), Path.Combine(m_setup.Folder, "Copy"));
+            server.CheckOut(dwg, "edit", true, null, out conflicts);
+
+            PnPProjectDrawing copyDwg = copy.ProjectPart("Piping").GetPnPDrawingFiles().Single();
+            DocumentServiceException refused = Assert.Throws<DocumentServiceException>(() => other.CheckOut(copyDwg, "edit too", true, null, out conflicts));
+            Assert.Equal(ErrorCode.ObjectCheckedOut, refused.Error);
+
+            Assert.True(server.CheckedOutByMe(dwg));
+            Assert.False(other.CheckedOutByMe(copyDwg));
+        }
+
+        [Fact]
+        public void CheckInTakesTheDrawingsRowsAsTheyNowStandToTheMaster()
+        {
+            PlantProject plant = m_setup.MakePlant();
+            var server = m_setup.SignIn();
+            server.EnableProject(plant, string.Empty, "$/Projects", null, null, CancellationToken.None);
+            plant.DocumentService = server;
+            PnPProjectDrawing dwg = m_setup.AddDrawing(plant, Path.Combine("Plant 3D Models", "Pipe1.dwg"), "L-1");
+            PnPSyncConflicts conflicts;
+            server.AddProjectItem(dwg, "added", false, null, null, out conflicts);
+            server.CheckOut(dwg, "edit", true, null, out conflicts);
+            PnPDatabase local = dwg.OwnerProject.CacheDatabase;
+            PnPRow link = local.Tables["PnPDataLinks"].Select().Single();
+            local.GetRow((int)link["RowId"]).Delete();   // the pipe L-1 was erased in the drawing and L-9 drawn
+            PnPRow pipe = local.Tables["Pipe"].NewRow();
+            pipe["Tag"] = "L-9";
+            local.Tables["Pipe"].Rows.Add(pipe);
+            link["RowId"] = pipe.RowId;
+            local.AcceptChanges();
+
+            server.CheckIn(dwg, "pipe replaced", false, null, null, out conflicts);
+
+            using (PnPDatabase master = PnPDatabase.Open(Path.Combine(m_setup.Folder, "Server", "Piping.dcf")))
+                Assert.Equal(new[] { "L-9" }, master.Tables["Pipe"].Select().Select(r => (string)r["Tag"]).ToArray());
+        }
     }
 }

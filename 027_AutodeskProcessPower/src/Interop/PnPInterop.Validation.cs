@@ -13,7 +13,7 @@ namespace Autodesk.ProcessPower.Interop
     /// A P&amp;ID row as the interop validation sees it: its row id, its tag and, for a nozzle, the tag of
     /// the equipment owning it (empty otherwise).
     /// </summary>
-    public class PnPInteropPIDDataItem
+    public partial class PnPInteropPIDDataItem
     {
         public int RowId { get; set; }
 
@@ -163,10 +163,12 @@ namespace Autodesk.ProcessPower.Interop
             return Property(Get3dLinksManager(), rowId, "Spec");
         }
 
-        /// <summary>The 3D size a P&amp;ID size stands for: the project maps no sizes, so the same size.</summary>
+        /// <summary>The 3D size a P&amp;ID size stands for: its entry in the interop size map, else the same size.</summary>
         public static string Get3dEquivalentSize(string pidSize)
         {
-            return pidSize == null ? null : pidSize.Trim();
+            PnPInteropMapping mapping = pidSize == null ? null : PnPInteropMapping.GetInteropMapping();
+            string mapped = mapping == null ? null : mapping.Mapped3dSize(pidSize.Trim());
+            return string.IsNullOrEmpty(mapped) ? (pidSize == null ? null : pidSize.Trim()) : mapped;
         }
 
         private static void GetAllClassNames(Project project, AppStringTableReader.StringTableType table, StringCollection classNames, StringCollection displayNames)

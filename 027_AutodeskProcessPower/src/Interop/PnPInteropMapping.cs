@@ -18,7 +18,7 @@ namespace Autodesk.ProcessPower.Interop
         private static PnPInteropMapping s_mapping;
 
         private readonly string m_fileName;
-        private readonly PnPMap m_map;
+        private PnPMap m_map;
         private readonly HashSet<string> m_unvalidatedClasses = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         private PnPInteropMapping(string fileName)

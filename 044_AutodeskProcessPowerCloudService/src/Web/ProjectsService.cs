@@ -727,8 +727,8 @@ namespace Autodesk.ProcessPower.CloudService.Web
             {
                 options.PubnubConfiguration = new PNConfiguration(new UserId(Guid.NewGuid().ToString()))
                 {
-                    Secure = true,
-                    Origin = "notifications.example",
+                    Secure = m_config.GetValue("plant-notification:Secure", true),
+                    Origin = m_config["plant-notification:Origin"] ?? "notifications.example",
                     UseRandomInitializationVector = false,
                     SubscribeKey = subkey,
                     CipherKey = cipherkey

@@ -145,7 +145,10 @@ internal sealed unsafe class AcPpPnIDAnnotationClass : NativeClass
         NativeFields.WriteId(writer, "style", annotation->StyleId);
         writer.Add("position", annotation->Position);
         if (annotation->FormatStrings != null)
-            writer.Add("formats", new string(annotation->FormatStrings));
+            foreach (string format in new string(annotation->FormatStrings).Split('\n'))
+                writer.Add("format", format);
+        if (annotation->Rotation != 0)
+            writer.Add("rotation", annotation->Rotation);
     }
 
     public override void ReadFields(IntPtr obj, DrawingFileReader reader)
@@ -156,7 +159,9 @@ internal sealed unsafe class AcPpPnIDAnnotationClass : NativeClass
         annotation->TargetId = Module1.ToNativeId(reader.Id("target", ObjectId.Null));
         annotation->StyleId = Module1.ToNativeId(reader.Id("style", ObjectId.Null));
         annotation->Position = reader.Point("position", Point3d.Origin);
-        Module1.SetString(ref annotation->FormatStrings, reader.String("formats", null));
+        System.Collections.Generic.List<string> formats = reader.Strings("format");
+        Module1.SetString(ref annotation->FormatStrings, formats.Count == 0 ? null : string.Join("\n", formats));
+        annotation->Rotation = reader.Double("rotation", 0);
     }
 }
 

@@ -165,6 +165,8 @@ internal unsafe struct AcPpPnIDAnnotation
     public Point3d Position;
     /// <summary>The annotation's format strings (one a line of the annotation), joined by newlines.</summary>
     public char* FormatStrings;
+    /// <summary>The angle of a simple annotation's text.</summary>
+    public double Rotation;
 }
 
 /// <summary>A line segment: its vertices and the line objects placed along it.</summary>

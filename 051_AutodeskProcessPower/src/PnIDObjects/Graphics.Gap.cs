@@ -1,3 +1,4 @@
+using System;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
@@ -14,6 +15,22 @@ namespace Autodesk.ProcessPower.PnIDObjects
       for (int i = 0; i + 1 < vertices.Count; i++)
         wd.Geometry.WorldLine(vertices[i], vertices[i + 1]);
       return true;
+    }
+
+    /// <summary>The point of the segment's path nearest the given one (its ends are not extended).</summary>
+    public override Point3d GetClosestPointTo(Point3d givenPoint, bool extend)
+    {
+      Point3dCollection vertices = Vertices;
+      Point3d best = vertices.Count > 0 ? vertices[0] : givenPoint;
+      for (int i = 0; i + 1 < vertices.Count; i++)
+      {
+        Vector3d span = vertices[i].GetVectorTo(vertices[i + 1]);
+        double t = span.Length == 0 ? 0 : Math.Max(0, Math.Min(1, vertices[i].GetVectorTo(givenPoint).DotProduct(span) / span.DotProduct(span)));
+        Point3d candidate = vertices[i] + span * t;
+        if (candidate.DistanceTo(givenPoint) < best.DistanceTo(givenPoint))
+          best = candidate;
+      }
+      return best;
     }
 
     public override Extents3d GeometricExtents

@@ -36,6 +36,11 @@ namespace Autodesk.ProcessPower.PnIDObjects {
       Highlight();
     }
 
+    public void UnhighlightOnlySline()
+    {
+      Unhighlight();
+    }
+
     /// <summary>
     /// The segment's vertices, from its start to its end.
     /// </summary>

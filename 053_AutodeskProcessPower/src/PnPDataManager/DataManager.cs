@@ -16,7 +16,14 @@ public enum PnPDMOperationType
     DMInitializing,
     DMClosing,
     DMLoad,
-    DMSave
+    DMSave,
+    ActiveDocumentActivated
+}
+
+/// <summary>The operation types under the name the 3D data manager (019) compares them by.</summary>
+public static class PnPDataManagerApplicationOperationType
+{
+    public const PnPDMOperationType ActiveDocumentActivated = PnPDMOperationType.ActiveDocumentActivated;
 }
 
 #endregion

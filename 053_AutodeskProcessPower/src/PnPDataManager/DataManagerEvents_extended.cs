@@ -40,6 +40,8 @@ public enum PnPModeType
     /// <summary>
     /// A mode whose tree is read-only.
     /// </summary>
-    ThreeTable
+    ThreeTable,
+    /// <summary>The same as DMModeDefault (the 3D data manager's name for its own modes).</summary>
+    BuiltIn = DMModeDefault
 }
 #endregion

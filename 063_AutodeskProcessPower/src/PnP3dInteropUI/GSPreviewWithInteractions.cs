@@ -18,7 +18,7 @@ namespace Autodesk.ProcessPower.PnP3dInteropUI
     /// Drawing preview with wheel zoom, left-drag pan, background color toggle and highlighting of
     /// piping and other entities.
     /// </summary>
-    public class GSPreviewWithInteractions : GSPreviewCtrlA
+    public partial class GSPreviewWithInteractions : GSPreviewCtrlA
     {
         private CursorSetter PanCursor
         {

@@ -74,10 +74,13 @@ namespace Autodesk.ProcessPower.PnPCommonDbx
             return text.ToString();
         }
 
+        private static readonly Regex s_annotationField = new Regex(@"\{([^{}]+)\}|#\(([^()]+)\)");
+
         /// <summary>The format with each field replaced by the object's value of it.</summary>
         public string Evaluate(string format, ObjectId targetId)
         {
-            return s_field.Replace(format ?? string.Empty, m => RetrieveProperty(m.Groups[1].Value, targetId));
+            // Annotation formats write their fields as "#(TargetObject.Property)" too.
+            return s_annotationField.Replace(format ?? string.Empty, m => RetrieveProperty(m.Groups[m.Groups[1].Success ? 1 : 2].Value, targetId));
         }
 
         /// <summary>The values a tag holds for the fields of its format; empty when the tag does not follow it.</summary>

@@ -13,7 +13,13 @@ namespace Autodesk.ProcessPower.PnPCommonDbx
         None = Literal,
         Project = 1,
         Drawing = 2,
-        Class = 3
+        Class = 3,
+        // Names 047 (AutoPLANT import) reads: a property of the object (or of the annotation's target), and the date and
+        // line number fields, which the tokenizer does not make.
+        FormatSource_Property = Class,
+        SOURCE_TARGET_OBJECT = Class,
+        FormatSource_Date = 4,
+        FormatSource_LinerNumber = 5
     }
 
     /// <summary>A part of a value split along its format: its source, the property's category ("TargetObject" for the object's own) and name, and its text.</summary>

@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 namespace Autodesk.ProcessPower.PnPCommonDbx
 {
     /// <summary>Styles of the working drawing by name, in its graphical (PNP_STYLES) or annotation styles dictionary.</summary>
-    public static class StyleUtils
+    public static partial class StyleUtils
     {
         public static ObjectId GetStyleIdFromName(string name, bool bAnnotationStyle, bool bCreate)
         {

@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// The left specification's results joined to the right's where each left join column equals the
     /// right join column at the same position (numbers compared by value).
     /// </summary>
-    public class PnPEqualJoinQuerySpecification : PnPQuerySpecification
+    public partial class PnPEqualJoinQuerySpecification : PnPQuerySpecification
     {
         public PnPQuerySpecification LeftQuerySpecification { get; set; }
 
@@ -37,6 +37,7 @@ namespace Autodesk.ProcessPower.DataObjects
             joined.Tables.AddRange(left.Tables);
             joined.Tables.AddRange(right.Tables);
             int rightWidth = right.Tables.Count;
+            HashSet<PnPRow[]> rightMatched = new HashSet<PnPRow[]>();
             foreach (PnPRow[] leftTuple in left.Tuples)
             {
                 bool matched = false;
@@ -45,10 +46,19 @@ namespace Autodesk.ProcessPower.DataObjects
                     if (!Matches(left, leftTuple, right, rightTuple))
                         continue;
                     matched = true;
+                    rightMatched.Add(rightTuple);
                     joined.Tuples.Add(Concat(leftTuple, rightTuple, rightWidth));
                 }
                 if (!matched && JoinOperation == JoinType.LeftOuterJoin)
                     joined.Tuples.Add(Concat(leftTuple, null, rightWidth));
+            }
+            if (JoinOperation == JoinType.Right)
+            {
+                foreach (PnPRow[] rightTuple in right.Tuples)
+                {
+                    if (!rightMatched.Contains(rightTuple))
+                        joined.Tuples.Add(Concat(new PnPRow[left.Tables.Count], rightTuple, rightWidth));
+                }
             }
             joined.ApplyFilter(Filter);
             return joined;

@@ -61,7 +61,7 @@ namespace Autodesk.ProcessPower.DataObjects
                 for (int c = 0; c < result.Columns.Count; c++)
                 {
                     PnPRow row = relation.Tuples[t][result.Columns[c].Key];
-                    values[c] = row == null ? null : row[sourceNames[c]];
+                    values[c] = row == null || !row.Table.AllColumns.Contains(sourceNames[c]) ? null : row[sourceNames[c]];
                     if (values[c] == null)
                         values[c] = DBNull.Value;
                 }

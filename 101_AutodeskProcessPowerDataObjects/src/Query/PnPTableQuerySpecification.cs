@@ -12,6 +12,8 @@ namespace Autodesk.ProcessPower.DataObjects
 
         internal override PnPQueryRelation Evaluate(PnPDatabase database)
         {
+            if (DatabaseName != null)
+                database = database.AttachedDatabases[DatabaseName];
             if (!database.Tables.Contains(TableName))
                 throw new PnPException(PnPCompletionStatus.ErrorNoTable, "Table " + TableName + " not found.");
             return PnPQueryRelation.FromTable(database.Tables[TableName], TableName, string.IsNullOrEmpty(Filter) ? null : Filter);

@@ -22,6 +22,9 @@ namespace Autodesk.ProcessPower.Common
             set { m_used = value; }
         }
 
+        /// <summary>Whether the other side's property is kept in step with the class property.</summary>
+        public bool SyncExtProperty { get; set; }
+
         /// <summary>How values of the class property (Name) are written on the other side (ExternalValueName).</summary>
         public PnPValueMapCollection ValueMaps { get; set; } = new PnPValueMapCollection();
 
@@ -47,5 +50,11 @@ namespace Autodesk.ProcessPower.Common
     [Serializable]
     public class PnPPropertyPairCollection : PnPGenericNamedCollection<PnPPropertyPair>
     {
+        /// <summary>Removes the pair of the class property; false when there is none.</summary>
+        public bool Remove(string name)
+        {
+            PnPPropertyPair pair = this[name];
+            return pair != null && Remove(pair);
+        }
     }
 }

@@ -31,5 +31,9 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
     public partial class SpecSheetSettings
     {
         public BranchTableEditorSettings BranchTableEditorSettings { get; set; }
+
+        /// <summary>The long description styles (by name) the spec gives its part families and its part sizes.</summary>
+        public string LongDescPartFamilyStyle { get; set; }
+        public string LongDescPartSizeStyle { get; set; }
     }
 }

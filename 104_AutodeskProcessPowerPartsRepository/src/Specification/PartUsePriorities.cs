@@ -73,6 +73,9 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
         public string PartType { get; private set; }
         public NominalDiameter NominalDiameter { get; private set; }
         public List<SpecPartReference> PartFamilyUseOrder { get; set; } = new List<SpecPartReference>();
+
+        /// <summary>Whether the user settled the order for this size (the spec editor's priority dialog sets it).</summary>
+        public bool IsResolved { get; set; }
     }
 
     /// <summary>The use priorities of a spec, one per class and size (sizes compare as shown, classes without case).</summary>

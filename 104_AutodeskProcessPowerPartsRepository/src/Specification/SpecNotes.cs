@@ -32,5 +32,10 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
         {
             m_notes[note.GroupName] = note;
         }
+
+        public bool Remove(string groupName)
+        {
+            return groupName != null && m_notes.Remove(groupName);
+        }
     }
 }

@@ -15,8 +15,9 @@ namespace Autodesk.ProcessPower.Iso.Data
      XmlInclude(typeof(AnnotationText)), XmlInclude(typeof(MultiPortValve)), XmlInclude(typeof(MultiPortValveSubComponent)), XmlInclude(typeof(Reducer)), XmlInclude(typeof(EndFlange))]
     public partial class Component
     {
-        public const string StartName = "Start";
-        public const string EndName = "End";
+        // The point names are the port names of the parts made of them (S1, S2, branches S3, S4), as PCF import (075) connects them.
+        public const string StartName = "S1";
+        public const string EndName = "S2";
 
         public IsoPoint3d Start;
         public IsoPoint3d End;
@@ -251,7 +252,7 @@ namespace Autodesk.ProcessPower.Iso.Data
     /// </summary>
     public partial class ThreePortFitting : Elbow
     {
-        public const string Branch1Name = "Branch1";
+        public const string Branch1Name = "S3";
 
         public IsoPoint3d Branch1;
 
@@ -265,7 +266,7 @@ namespace Autodesk.ProcessPower.Iso.Data
 
     public class FourPortFitting : ThreePortFitting
     {
-        public const string Branch2Name = "Branch2";
+        public const string Branch2Name = "S4";
 
         public IsoPoint3d Branch2;
 

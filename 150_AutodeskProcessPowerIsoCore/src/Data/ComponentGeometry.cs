@@ -53,13 +53,17 @@ namespace Autodesk.ProcessPower.Iso.Data
         public bool Orientable { get; set; } = true;
 
         /// <summary>
-        /// Moves the component's points and turns its normal.
+        /// Moves the component's points (branch points too) and turns its normal.
         /// </summary>
         public virtual void TransformBy(Matrix3d transform)
         {
             Start.Point = Start.Point.TransformBy(transform);
             End.Point = End.Point.TransformBy(transform);
             CenterPoint = CenterPoint.TransformBy(transform);
+            if (this is ThreePortFitting tee)
+                tee.Branch1.Point = tee.Branch1.Point.TransformBy(transform);
+            if (this is FourPortFitting cross)
+                cross.Branch2.Point = cross.Branch2.Point.TransformBy(transform);
             for (int i = 0; i < DynamicConnectionPoints.Count; i++)
             {
                 var p = DynamicConnectionPoints[i];

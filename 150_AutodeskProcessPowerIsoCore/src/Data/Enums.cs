@@ -22,7 +22,13 @@ namespace Autodesk.ProcessPower.Iso.Data
         Default,
         CutPiece = CutPieceList,
         Weld = WeldList,
-        Spool = SpoolList
+        Spool = SpoolList,
+        // the ortho drawings' table types (022)
+        Bom = BOM,
+        Equipment = 100,
+        Nozzles,
+        PipePackage,
+        Steel
     }
 
     /// <summary>

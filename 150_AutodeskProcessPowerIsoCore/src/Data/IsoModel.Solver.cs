@@ -220,15 +220,19 @@ namespace Autodesk.ProcessPower.Iso.Data
             new[] { "Type", "ClassName", "SymbolName", "Component" }.Contains(name, StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
-        /// The box around the points of the components (in the model type), as laid out.
+        /// The box around the points of the components (in the model type), as laid out, in the
+        /// drawing plane's coordinates (the view's X/Y; Z along the view direction), where the
+        /// solvers compare it with the drawing area. A centre counts where the run turns there
+        /// (elbows, tees); others lie between their ends or are unset (dimensions).
         /// </summary>
         public Extents3d GetExtents(ModelType type)
         {
             var extents = new Extents3d();
             bool any = false;
+            Matrix3d toPlane = ViewTransform;
             foreach (Component c in Components.Select(i => i[type]).Where(c => c != null))
             {
-                foreach (Point3d p in c.GetConnectionPoints().Concat(new[] { c.CenterPoint }))
+                foreach (Point3d p in c.GetConnectionPoints().Concat(c is Elbow ? new[] { c.CenterPoint } : new Point3d[0]).Select(q => q.TransformBy(toPlane)))
                 {
                     if (any)
                         extents.AddPoint(p);

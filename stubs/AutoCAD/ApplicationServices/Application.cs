@@ -21,6 +21,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["PROJECTNAME"] = string.Empty,
             ["CMDDIA"] = (short)1,
             ["TPSTATE"] = (short)0,
+            ["CVPORT"] = (short)2,
         };
 
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
@@ -38,6 +39,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
                     return (short)(document.Database.IsModified ? 1 : 0);
                 if (string.Equals(name, "CMDACTIVE", StringComparison.OrdinalIgnoreCase))
                     return (short)(string.IsNullOrEmpty(document.CommandInProgress) ? 0 : 1);
+                if (string.Equals(name, "CMDNAMES", StringComparison.OrdinalIgnoreCase))
+                    return document.CommandInProgress ?? string.Empty;
             }
             if (!s_systemVariables.TryGetValue(name, out object value))
                 throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "Unknown system variable " + name);
@@ -92,6 +95,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         /// <summary>Shows a WPF window modal (owned by the host's main window, or by the given window).</summary>
         public static bool? ShowModalWindow(IntPtr owner, global::System.Windows.Window window, bool persistSizeAndPosition) => window.ShowDialog();
 
+        public static bool? ShowModalWindow(IntPtr owner, global::System.Windows.Window window) => window.ShowDialog();
+
         public static bool? ShowModalWindow(global::System.Windows.Window owner, global::System.Windows.Window window, bool persistSizeAndPosition)
         {
             window.Owner = owner;
@@ -118,6 +123,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static DialogResult ShowModalDialog(Form formToShow) => CoreApplication.ShowModalDialog(formToShow);
         public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => CoreApplication.ShowModalDialog(owner, formToShow);
         public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => CoreApplication.ShowModalDialog(owner, formToShow, persistSizeAndPosition);
+        public static DialogResult ShowModalDialog(IntPtr owner, Form formToShow, bool persistSizeAndPosition) => CoreApplication.ShowModalDialog(owner, formToShow);
         public static void ShowModelessDialog(Form formToShow) => CoreApplication.ShowModelessDialog(formToShow);
         public static void ShowModelessDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => CoreApplication.ShowModelessDialog(owner, formToShow, persistSizeAndPosition);
         public static void ShowModelessDialog(IWin32Window owner, Form formToShow) => CoreApplication.ShowModelessDialog(owner, formToShow);
@@ -156,5 +162,10 @@ namespace Autodesk.AutoCAD.Windows
 
         /// <summary>The host's application icon.</summary>
         public System.Drawing.Icon GetIcon() => Visuals.ApplicationIcon;
+
+        public enum State { Normal, Minimized, Maximized }
+
+        /// <summary>Whether the window is shown normal, minimized or maximized.</summary>
+        public State WindowState { get; set; }
     }
 }

@@ -109,6 +109,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
 
+    public delegate void ExecuteInApplicationContextCallback(object userData);
+
     public class DocumentCollectionEventArgs : EventArgs
     {
         public DocumentCollectionEventArgs(Document document) { Document = document; }
@@ -130,8 +132,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public int Count => m_documents.Count;
         public bool IsApplicationContext => false;
-        /// <summary>The stand-in host never disables switching documents.</summary>
-        public bool DocumentActivationEnabled => true;
+        /// <summary>Whether documents may be switched (on unless a caller turns it off).</summary>
+        public bool DocumentActivationEnabled { get; set; } = true;
 
         public Document MdiActiveDocument
         {
@@ -153,6 +155,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
 
         public Document CurrentDocument => m_active;
+
+        /// <summary>Runs the callback at once: the stand-in host has no application context apart from the command's.</summary>
+        public void ExecuteInApplicationContext(ExecuteInApplicationContextCallback callback, object userData) => callback(userData);
 
         public event DocumentCollectionEventHandler DocumentCreated;
         public event DocumentCollectionEventHandler DocumentActivated;

@@ -147,6 +147,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public IEnumerator<ObjectId> GetEnumerator() => m_owner.AttributeIds.Where(id => !id.IsErased).ToList().GetEnumerator();
+        public void CopyTo(ObjectId[] array, int index) => this.ToList().CopyTo(array, index);
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -22,6 +22,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public virtual double GetDistanceAtParameter(double value) => throw new Runtime.Exception(ErrorStatus.NotImplementedYet);
         public virtual double GetParameterAtDistance(double dist) => throw new Runtime.Exception(ErrorStatus.NotImplementedYet);
         public virtual Point3d GetClosestPointTo(Point3d givenPoint, bool extend) => throw new Runtime.Exception(ErrorStatus.NotImplementedYet);
+        public virtual DBObjectCollection GetSplitCurves(Point3dCollection points) => throw new Runtime.Exception(ErrorStatus.NotImplementedYet);
         public Point3d GetPointAtDist(double value) => GetPointAtParameter(GetParameterAtDistance(value));
 
         /// <summary>A copy flattened onto the plane along its normal.</summary>

@@ -9,6 +9,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public partial class DBText
     {
         public double Oblique { get; set; }
+        public double Thickness { get; set; }
+        public bool IsMirroredInX { get; set; }
+        public bool IsMirroredInY { get; set; }
         public TextHorizontalMode HorizontalMode { get; set; }
         public TextVerticalMode VerticalMode { get; set; }
         /// <summary>The justification as one attachment point: the vertical and horizontal modes together.</summary>

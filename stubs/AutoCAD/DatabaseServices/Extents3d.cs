@@ -16,6 +16,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d MinPoint { get; private set; }
         public Point3d MaxPoint { get; private set; }
 
+        public void Set(Point3d min, Point3d max) => this = new Extents3d(min, max);
+
         /// <summary>Grows the box to take in its corners moved by the vector.</summary>
         public void ExpandBy(Vector3d vector)
         {

@@ -130,5 +130,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public SystemVariable(string name) { m_name = name; }
 
         public object Value { get => Application.GetSystemVariable(m_name); set => Application.SetSystemVariable(m_name, value); }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
     }
 }

@@ -6,6 +6,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private string m_layoutName;
 
+        public ObjectId BlockTableRecordId { get; set; }
+
         public string LayoutName
         {
             get => m_layoutName;

@@ -25,6 +25,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Plane m_plane = new Plane();
 
         public int NumVertices => m_vertices.Count;
+        /// <summary>The annotation (text or block) the leader points from.</summary>
+        public ObjectId Annotation { get; set; }
         public double Dimasz { get; set; } = 0.18;
         public bool HasArrowHead { get; set; } = true;
         public Vector3d Normal => m_plane.Normal;

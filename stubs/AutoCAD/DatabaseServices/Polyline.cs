@@ -19,6 +19,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Polyline(int vertices) { }
 
         public int NumberOfVertices => m_vertices.Count;
+
+        /// <summary>Runs the polyline the other way: vertices in reverse order, each arc's bulge negated, widths swapped.</summary>
+        public void ReverseCurve()
+        {
+            AssertWriteEnabled();
+            int n = m_vertices.Count;
+            var reversed = new List<(Point2d point, double bulge, double startWidth, double endWidth)>();
+            for (int i = n - 1; i >= 0; i--)
+            {
+                // The segment that ends at vertex i now starts there (for a closed polyline, the closing segment ends at 0).
+                int before = i > 0 ? i - 1 : (m_closed ? n - 1 : -1);
+                var segment = before < 0 ? (point: m_vertices[i].point, bulge: 0.0, startWidth: 0.0, endWidth: 0.0) : m_vertices[before];
+                reversed.Add((m_vertices[i].point, -segment.bulge, segment.endWidth, segment.startWidth));
+            }
+            m_vertices.Clear();
+            m_vertices.AddRange(reversed);
+        }
         public Vector3d Normal { get => m_normal; set { AssertWriteEnabled(); m_normal = value.GetNormal(); } }
         public double Elevation { get => m_elevation; set { AssertWriteEnabled(); m_elevation = value; } }
         public new bool Closed { get => m_closed; set { AssertWriteEnabled(); m_closed = value; } }

@@ -19,6 +19,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool ShowHistory { get; set; }
         public bool IsNull => m_vertices.Count == 0;
 
+        private readonly Dictionary<long, Colors.Color> m_subentityColors = new Dictionary<long, Colors.Color>();
+        public void SetSubentityColor(SubentityId subentityId, Colors.Color color) { AssertWriteEnabled(); m_subentityColors[subentityId.IndexPtr.ToInt64()] = color; }
+        public Colors.Color GetSubentityColor(SubentityId subentityId) => m_subentityColors.TryGetValue(subentityId.IndexPtr.ToInt64(), out Colors.Color color) ? color : Color;
+
         internal IReadOnlyList<Point3d> Vertices => m_vertices;
         internal IReadOnlyList<int[]> Faces => m_faces;
 

@@ -146,7 +146,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             var style = m_tableStyle.Object as TableStyle;
             double margin = style?.VerticalCellMargin ?? 0.06;
-            double fallback = style?.TextHeight(RowType.DataRow) ?? 0.18;
+            double fallback = style?.TextHeight(DatabaseServices.RowType.DataRow) ?? 0.18;
             double text = m_cells[row].Max(c =>
             {
                 double height = c.TextHeight ?? fallback;

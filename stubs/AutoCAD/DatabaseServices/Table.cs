@@ -199,7 +199,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Name { get; set; } = "Standard";
         public ArrayList CellStyles { get; } = new ArrayList { "_DATA", "_HEADER", "_TITLE" };
 
-        public double TextHeight(RowType rowType) => rowType == RowType.TitleRow ? 0.25 : 0.18;
+        public double TextHeight(RowType rowType) => m_textHeights.TryGetValue((int)rowType, out double height) ? height : rowType == RowType.TitleRow ? 0.25 : 0.18;
 
         public ObjectId TextStyle(RowType rowType) => Database?.Textstyle ?? ObjectId.Null;
 

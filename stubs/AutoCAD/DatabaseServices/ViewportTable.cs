@@ -39,6 +39,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public sealed partial class Database
     {
         public double Textsize { get; set; } = 0.2;
+        public double Dimtxt { get; set; } = 0.18;
         public ObjectId Ucsname { get; set; }
         public bool UndoRecording { get; private set; } = true;
 
@@ -77,6 +78,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public const string TextStyleStandardName = "Standard";
         public const string ViewportActiveName = "*Active";
+        public static bool IsBlockLayoutName(string name) => name != null && (name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase) || name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase));
+
+        private static readonly char[] s_invalidSymbolChars = "<>/\\\":;?*|,=`".ToCharArray();
+
+        private static bool IsInvalidSymbolChar(char c, bool allowVerticalBar) => Array.IndexOf(s_invalidSymbolChars, c) >= 0 && !(allowVerticalBar && c == '|');
+
+        /// <summary>Throws eInvalidInput for a name a symbol table record cannot take (blank, or holding &lt;&gt;/\":;?*|,=`).</summary>
+        public static void ValidateSymbolName(string name, bool allowVerticalBar)
+        {
+            if (string.IsNullOrWhiteSpace(name) || name.Any(c => IsInvalidSymbolChar(c, allowVerticalBar)))
+                throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput);
+        }
+
+        /// <summary>The name with each character a symbol name cannot hold replaced by an underscore.</summary>
+        public static string RepairSymbolName(string name, bool allowVerticalBar) =>
+            new string((name ?? string.Empty).Select(c => IsInvalidSymbolChar(c, allowVerticalBar) ? '_' : c).ToArray());
+
         public const string LayerZeroName = "0";
 
         public static bool IsTextStyleStandardName(string name) => string.Equals(name, TextStyleStandardName, StringComparison.OrdinalIgnoreCase);
@@ -98,5 +116,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public sealed partial class TextStyleTableRecord
     {
         public double ObliquingAngle { get; set; }
+        public double XScale { get; set; } = 1;
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the CAD host's editor screen mapping (Autodesk.AutoCAD.EditorInput.Editor.GetViewportNumber /
-// PointToScreen): the stand-in host shows model space in one tiled viewport (number 2, as the host numbers tiled
+// PointToScreen / PointToWorld): the stand-in host shows model space in one tiled viewport (number 2, as the host numbers tiled
 // viewports) with one pixel per drawing unit and the drawing origin at the screen origin.
 using System.Drawing;
 using Autodesk.AutoCAD.Geometry;
@@ -13,5 +13,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public int GetViewportNumber(Point point) => TiledViewportNumber;
 
         public Point PointToScreen(Point3d pt, int viewportNumber) => new Point((int)Math.Round(pt.X), (int)Math.Round(-pt.Y));
+
+        public Point3d PointToWorld(Point pt) => new Point3d(pt.X, -pt.Y, 0);
     }
 }

@@ -248,6 +248,25 @@ namespace Autodesk.AutoCAD.EditorInput
             return selected.Count == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(selected));
         }
 
+        /// <summary>The current space's entities whose extents reach into the window (in plan).</summary>
+        public PromptSelectionResult SelectCrossingWindow(Point3d pt1, Point3d pt2)
+        {
+            double minX = Math.Min(pt1.X, pt2.X), maxX = Math.Max(pt1.X, pt2.X), minY = Math.Min(pt1.Y, pt2.Y), maxY = Math.Max(pt1.Y, pt2.Y);
+            List<ObjectId> selected = CurrentSpaceEntities().Where(id =>
+            {
+                try
+                {
+                    Extents3d ext = ((Entity)id.Object).GeometricExtents;
+                    return ext.MinPoint.X <= maxX && ext.MaxPoint.X >= minX && ext.MinPoint.Y <= maxY && ext.MaxPoint.Y >= minY;
+                }
+                catch (Runtime.Exception)
+                {
+                    return false;
+                }
+            }).ToList();
+            return selected.Count == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(selected));
+        }
+
         public PromptSelectionResult SelectAll() => SelectAll(null);
 
         public PromptSelectionResult SelectAll(SelectionFilter filter)

@@ -46,6 +46,15 @@ namespace Autodesk.AutoCAD.EditorInput
         public JigPromptPointOptions(string message) { Message = message; }
         public Point3d BasePoint { get; set; }
         public bool UseBasePoint { get; set; }
+        public CursorType Cursor { get; set; }
+    }
+
+    public enum CursorType
+    {
+        NotSpecified = 0,
+        Crosshair = 1,
+        RectangularCursor = 2,
+        RubberBand = 3,
     }
 
     public sealed class JigPrompts

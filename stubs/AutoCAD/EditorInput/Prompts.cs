@@ -153,6 +153,8 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool AllowDuplicates { get; set; }
         public bool RejectObjectsOnLockedLayers { get; set; }
         public bool AllowSubSelections { get; set; }
+        public bool ForceSubSelections { get; set; }
+        public bool SinglePickInSpace { get; set; }
         public KeywordCollection Keywords { get; } = new KeywordCollection();
     }
 

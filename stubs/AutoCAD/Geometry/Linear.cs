@@ -33,12 +33,17 @@ namespace Autodesk.AutoCAD.Geometry
         public double GetDistanceTo(Point3d point) => point.DistanceTo(GetClosestPointTo(point));
 
         public bool IsOn(Point3d point) => GetDistanceTo(point) <= Tolerance.Global.EqualPoint;
+        public bool IsOn(Point3d point, Tolerance tolerance) => GetDistanceTo(point) <= tolerance.EqualPoint;
 
         protected double Clamp(double t) => HasStart && t < 0 ? 0 : HasEnd && t > 1 ? 1 : t;
 
         protected bool InRange(double t, double eps) => (!HasStart || t >= -eps) && (!HasEnd || t <= 1 + eps);
 
         /// <summary>The point where the two meet, if they do; none when parallel or apart.</summary>
+        public bool IsParallelTo(LinearEntity3d other, Tolerance tolerance) => Direction.IsParallelTo(other.Direction, tolerance);
+
+        public Point3d[] IntersectWith(LinearEntity3d other, Tolerance tolerance) => IntersectWith(other);
+
         public Point3d[] IntersectWith(LinearEntity3d other)
         {
             Vector3d n = Direction.CrossProduct(other.Direction);

@@ -40,7 +40,13 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         public double Thickness { get; set; }
     }
 
-    public class SubEntityTraits : DrawableTraits { }
+    public class SubEntityTraits : DrawableTraits
+    {
+        public ObjectId Layer { get; set; }
+        public ObjectId LineType { get; set; }
+        public double LineTypeScale { get; set; } = 1;
+        public ObjectId Material { get; set; }
+    }
 
     public abstract class Geometry : Runtime.RXObject
     {

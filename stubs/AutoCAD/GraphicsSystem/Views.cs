@@ -24,6 +24,7 @@ namespace Autodesk.AutoCAD.GraphicsSystem
         private readonly List<View> m_views = new List<View>();
 
         public System.Drawing.Size Size { get; private set; }
+        public System.Drawing.Color BackgroundColor { get; set; }
         public IList<View> Views => m_views;
 
         public void OnSize(System.Drawing.Size size) => Size = size;
@@ -97,6 +98,10 @@ namespace Autodesk.AutoCAD.GraphicsSystem
         public bool Erase(Drawable drawable) => m_drawables.Remove(drawable);
         public void EraseAll() => m_drawables.Clear();
         public void Invalidate() { }
+        /// <summary>Whether the view is being moved interactively (between BeginInteractivity and EndInteractivity).</summary>
+        public bool IsInteractive { get; private set; }
+        public void BeginInteractivity(double frameRateInHz) => IsInteractive = true;
+        public void EndInteractivity() => IsInteractive = false;
 
         public void Update()
         {

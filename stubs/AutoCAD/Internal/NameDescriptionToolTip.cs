@@ -13,6 +13,8 @@ namespace Autodesk.AutoCAD.Internal.Windows
         public string Details { get; set; }
         public bool TitleIsBold { get; set; }
         public bool ShowDetails { get; set; }
+        /// <summary>Whether a line separates the title from the details.</summary>
+        public bool ShowSeparator { get; set; } = true;
 
         public void Show()
         {

@@ -29,6 +29,7 @@ namespace Autodesk.AutoCAD.Runtime
         NoActionRecording = 67108864,
         ActionMacro = 134217728,
         NoInferConstraint = 1073741824,
+        AuditPreview = 262144,
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]

@@ -18,6 +18,7 @@ namespace Autodesk.AutoCAD.Runtime
         NotOpenForWrite = 85,
         NotOpenForRead = 86,
         WasErased = 87,
+        WasNotErased = 89,
         WasOpenForWrite = 88,
         NotInDatabase = 91,
         NoActiveTransactions = 130,

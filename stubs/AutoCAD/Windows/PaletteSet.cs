@@ -105,6 +105,9 @@ namespace Autodesk.AutoCAD.Windows
     public class DropTarget
     {
         public virtual void OnDrop(DragEventArgs e) { }
+        public virtual void OnDragEnter(DragEventArgs e) { }
+        public virtual void OnDragLeave() { }
+        public virtual void OnDragOver(DragEventArgs e) { }
     }
 
     public static class WindowExtension
@@ -121,6 +124,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         object ReadProperty(string name, object defaultValue);
         void WriteProperty(string name, object value);
         bool ContainsSubsection(string name);
+        bool Contains(string name);
         IConfigurationSection OpenSubsection(string name);
         IConfigurationSection CreateSubsection(string name);
         void DeleteSubsection(string name);
@@ -133,6 +137,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         readonly Dictionary<string, ConfigurationSection> m_sections = new Dictionary<string, ConfigurationSection>(StringComparer.OrdinalIgnoreCase);
         public object ReadProperty(string name, object defaultValue) => m_values.TryGetValue(name, out object v) ? v : defaultValue;
         public void WriteProperty(string name, object value) { m_values[name] = value; }
+        public bool Contains(string name) => m_values.ContainsKey(name);
         public bool ContainsSubsection(string name) => m_sections.ContainsKey(name);
         public IConfigurationSection OpenSubsection(string name) =>
             m_sections.TryGetValue(name, out ConfigurationSection section) ? section : throw new Runtime.Exception(Runtime.ErrorStatus.KeyNotFound, name);

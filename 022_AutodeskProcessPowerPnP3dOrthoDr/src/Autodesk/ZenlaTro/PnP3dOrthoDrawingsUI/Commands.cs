@@ -9,20 +9,20 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Windows;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.ZenlaTro.ProjectManager;
-using Autodesk.ZenlaTro.ProjectManager.Ortho;
-using Autodesk.ZenlaTro.PnIDObjects;
-using Autodesk.ZenlaTro.PartsRepository;
+using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.ProjectManager.Ortho;
+using Autodesk.ProcessPower.PnIDObjects;
+using Autodesk.ProcessPower.PartsRepository;
 
-using PnPCmd = Autodesk.ZenlaTro.PlantCommands;
+using PnPCmd = Autodesk.ProcessPower.PlantCommands;
 using Autodesk.AutoCAD.Colors;
-using Autodesk.ZenlaTro.Ortho.Geometry;
-using Autodesk.ZenlaTro.Ortho.Config;
+using Autodesk.ProcessPower.Ortho.Geometry;
+using Autodesk.ProcessPower.Ortho.Config;
 using DataLinks;
 using Autodesk.AutoCAD.DatabaseServices.Filters;
 using Autodesk.AutoCAD.Geometry;
 
-namespace Autodesk.ZenlaTro.PnP3dOrthoDrawingsUI
+namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 {
     /// <summary>
     /// Commands class that defines AutoCAD commands to work with PlantOrthoView objects
@@ -342,7 +342,7 @@ namespace Autodesk.ZenlaTro.PnP3dOrthoDrawingsUI
         {
             // The command does nothing unless the shared Iso/Ortho check allows the "Ortho"
             // command.
-            if (!Autodesk.ZenlaTro.PnP3dCommonUIMgd.IsoOrthoUtils.CommandCanBeExecuted("Ortho"))
+            if (!Autodesk.ProcessPower.PnP3dCommonUIMgd.IsoOrthoUtils.CommandCanBeExecuted("Ortho"))
                 return;
 
             // Get the current document and database
@@ -411,7 +411,7 @@ namespace Autodesk.ZenlaTro.PnP3dOrthoDrawingsUI
                     }
 
                     // set to zero for coming back back
-                    Autodesk.ZenlaTro.PnP3dCommonUIMgd.IsoOrthoUtils.SetBooleanSystemVar("ORTHOTBEDITOR", 0);
+                    Autodesk.ProcessPower.PnP3dCommonUIMgd.IsoOrthoUtils.SetBooleanSystemVar("ORTHOTBEDITOR", 0);
 
                     acDoc.SendStringToExecute("_.PROJECTSETUP\r", true, false, false);
                 }
@@ -699,18 +699,18 @@ namespace Autodesk.ZenlaTro.PnP3dOrthoDrawingsUI
             {
             using (FileStream fs = File.Create(saveFileResult.StringResult))
             {
-                Autodesk.ZenlaTro.Ortho.Util.Serialize(fs, configDef);
+                Autodesk.ProcessPower.Ortho.Util.Serialize(fs, configDef);
             }
 
             // The second file is read back from the first, so it holds the same content as was
             // just written. File.Create overwrites both files if they already exist.
-            OrthoConfigDefinition confDef = Autodesk.ZenlaTro.Ortho.Util.Deserialize<OrthoConfigDefinition>(saveFileResult.StringResult);
+            OrthoConfigDefinition confDef = Autodesk.ProcessPower.Ortho.Util.Deserialize<OrthoConfigDefinition>(saveFileResult.StringResult);
 
             // The metric file is always named OrthoConfigMetric.xml and is placed in the same
             // folder as the chosen file.
             using (FileStream fs = File.Create(Path.Combine(Path.GetDirectoryName(saveFileResult.StringResult), "OrthoConfigMetric.xml")))
             {
-                Autodesk.ZenlaTro.Ortho.Util.Serialize(fs, confDef);
+                Autodesk.ProcessPower.Ortho.Util.Serialize(fs, confDef);
             }
             }
             catch
@@ -784,7 +784,15 @@ namespace Autodesk.ZenlaTro.PnP3dOrthoDrawingsUI
             NW = 7,
             NE = 8,
             SW = 9,
-            SE = 10
+            SE = 10,
+            // a view made beside another one (PLANTORTHOADJACENT)
+            Adjacent = 11,
+            // the names PlantOrthoCube reads the side views by
+            ViewNone = Unknown,
+            ViewFront = Front,
+            ViewBack = Back,
+            ViewLeft = Left,
+            ViewRight = Right
         }
         #endregion
     }

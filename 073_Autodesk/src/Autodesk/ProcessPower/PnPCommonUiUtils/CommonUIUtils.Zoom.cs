@@ -30,17 +30,17 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
 
         /// <summary>
         /// Zooms the active viewport of the drawing that holds the objects (opened or activated through the part)
-        /// to their extents. Objects of other drawings and objects that are gone are left out.
+        /// to their extents. Objects of other drawings and objects that are gone are left out. 0 when it zoomed.
         /// </summary>
-        public static void acppZoomToEntities(PpObjectIdArray ids, Project oProject)
+        public static int acppZoomToEntities(PpObjectIdArray ids, Project oProject)
         {
             if (ids == null || ids.Count == 0 || oProject == null)
-                return;
+                return 1;
             DataLinksManager dlm = oProject.DataLinksManager;
             int dwgId = ids.First.Value.DwgId;
             Document doc = acppOpenOrActivateDrawing(dlm.GetDrawingGuid(dwgId), oProject);
             if (doc == null)
-                return;
+                return 1;
             Extents3d? extents = null;
             using (Transaction tr = doc.Database.TransactionManager.StartTransaction())
             {
@@ -70,6 +70,7 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
                 }
                 tr.Commit();
             }
+            return extents.HasValue ? 0 : 1;
         }
     }
 }

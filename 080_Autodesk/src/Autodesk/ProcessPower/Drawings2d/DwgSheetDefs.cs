@@ -58,6 +58,19 @@ namespace Autodesk.ProcessPower.Drawings2d
 				m_saveSet.AddLast(rowId);
 		}
 
+		public void Add(IDwgSheetDef sheetDef)
+		{
+			// a sheet enlisted as a drawing of the part: its relationships are made with the first one
+			if (!m_projectDb.RelationshipTypes.Contains(DwgSheetDef.m_SheetDefToViewDefsRELNAME))
+				DwgSheetDef.CreateDatabaseSchema(m_projectDb);
+			AddToSaveSet(((DwgSheetDef)sheetDef).GetRowId());
+		}
+
+		public void ClearSaveSet()
+		{
+			m_saveSet.Clear();
+		}
+
 		/// <summary>Writes the rows changed since the last call.</summary>
 		public void AcceptChanges()
 		{

@@ -20,5 +20,8 @@ namespace Autodesk.ProcessPower.Drawings2d
 		int DwgVersion { get; set; }
 
 		void Erase();
+
+		/// <summary>Caches the ids of the rows the view's query relates to the sheet.</summary>
+		void CacheDwgQueryRelatedIds(IDwgViewDef viewDef);
 	}
 }

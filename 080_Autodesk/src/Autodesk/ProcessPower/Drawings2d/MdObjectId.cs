@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 	/// drawing outside the project), the object's handle, a sub-entity index and the drawing's
 	/// transform into the view's model (the columns BusinessObject.CreateMdObjectIdSchema makes).
 	/// </summary>
-	public struct MdObjectId : IComparable<MdObjectId>
+	public partial struct MdObjectId : IComparable<MdObjectId>
 	{
 		public int DbId;
 		public long DbHandle;

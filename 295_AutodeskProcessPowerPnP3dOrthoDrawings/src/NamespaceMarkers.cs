@@ -1,0 +1,20 @@
+// Namespaces 022 names in usings only; their classes come with their callers.
+namespace Autodesk.ProcessPower.PnP3dOrthoDrawings { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnP3dOrthoUtils { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.P3dOrthoUtil { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.P3dParts { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PlantProjectDataAccess { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnID3dDataAccess { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnIDObjects.Annos { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnIDObjectsMgd { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnP3dDataLinkMgr { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnPDwg2dAnno { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PnPObjectsMgd { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.ProjectManager.IsoFileSystem { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.ProjectManager.Ortho { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.TableGenerator { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.PlantCommands { internal static class NamespaceMarker { } }
+namespace Autodesk.ProcessPower.Ortho.Geometry { internal static class NamespaceMarker { } }
+namespace DataLinks { internal static class NamespaceMarker { } }
+namespace PnPIsoCore { internal static class NamespaceMarker { } }
+namespace PnP3dOrthoUtilMgd { internal static class NamespaceMarker { } }

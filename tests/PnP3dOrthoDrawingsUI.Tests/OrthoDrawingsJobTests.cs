@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.Runtime;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.Drawings2d;
+using Autodesk.ProcessPower.Ortho;
+using Autodesk.ProcessPower.Ortho.Config;
+using Autodesk.ProcessPower.P3dProjectParts;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnP3dOrthoDrawingsUI;
+using Autodesk.ProcessPower.ProjectManager;
+using Xunit;
+
+namespace PnP3dOrthoDrawingsUI.Tests
+{
+    /// <summary>
+    /// Stands in for the interactive part of PLANTORTHOCREATE (ortho drawing dialog, cube editor, viewport jig): makes
+    /// the view the way PlantOrthoView.CreateOrthoView does once those are answered, through 022's UIUtils.
+    /// </summary>
+    public class OrthoViewCommands
+    {
+        internal static string ModelFile;
+
+        [CommandMethod("TESTORTHOFRONTVIEW")]
+        public static void FrontView()
+        {
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            // the ortho drawing joins the ortho part (the non-UI "new drawing" of PlantOrthoView)
+            Assert.True(PnPProjectUtils.cchNewProjectDwgRun("Ortho", false));
+            Assert.True(UIUtils.GetDwgSheetFromOrthoDwg(db, out IDwgSheetDef sheetDef));
+            IDwgSheetDefs sheetDefs = UIUtils.OrthoDwgSheetDefs;
+            UIUtils.GetViewVectors(UIUtils.GetViewTypeFromName(UIUtils.s_FrontView), Matrix3d.Identity, out Vector3d viewDir, out Vector3d upDir);
+            Assert.True(UIUtils.CreateDwgViewDef(sheetDef, "Front", sheetDefs, 10, viewDir, upDir, new Point3d(5, 2, 1), 20, 10, out IDwgViewDef viewDef));
+            Assert.True(UIUtils.CreateDwgQueryByBox(viewDef, sheetDefs, new Point3d(-5, -3, -4), new Point3d(15, 7, 6), out IDwgQueryByBox query));
+            query.ModelFiles = new[] { new ModelFile(ModelFile, Matrix3d.Identity) };
+            sheetDefs.Add(sheetDef);
+            sheetDef.DwgViewDefs.Add(viewDef);
+            // the view's paper space viewport (the viewport jig's result) and the view in the ortho drawing
+            ObjectId viewportId;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var paperSpace = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockPaperSpaceId(db), OpenMode.ForWrite);
+                var viewport = new Viewport { CenterPoint = new Point3d(100, 100, 0), Width = 20, Height = 10, CustomScale = 1, ViewTarget = new Point3d(0, 0, 0) };
+                viewportId = paperSpace.AppendEntity(viewport);
+                tr.AddNewlyCreatedDBObject(viewport, true);
+                tr.Commit();
+            }
+            Assert.True(UIUtils.CreateDwgSheet(db, out IDwgSheet sheet));
+            Assert.True(UIUtils.CreateDwgView(sheet, "Front", viewportId, out IDwgView view));
+            IDwgSetClipper clipper = Dwg2dGen.NewDwgSetClipper(viewDef, UIUtils.GetClipInlateBy());
+            UIUtils.CreateOrUpdateOrthoView(null, sheetDef, "Front", UIUtils.OrthoProjectPart, false, false, clipper, 0, new StringCollection(), new StringCollection(), null, new Vector3d(0, 0, 0), 0, viewDef.ViewDirection, null);
+        }
+    }
+
+    public class OrthoDrawingsJobTests : IDisposable
+    {
+        private readonly string m_root = Path.Combine(Path.GetTempPath(), "ortho022-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (PlantApplication.CurrentProject != null)
+                PlantApplication.CloseCurrentProject();
+            if (Directory.Exists(m_root))
+                Directory.Delete(m_root, true);
+        }
+
+        private string RunHost(string drawing, string input, params string[] commands)
+        {
+            var output = new StringWriter();
+            string[] args = new[] { drawing, typeof(UIUtils).Assembly.Location, typeof(OrthoViewCommands).Assembly.Location }.Concat(commands).ToArray();
+            int exitCode = HostRunner.Program.Run(args, new StringReader(input), output);
+            Assert.True(exitCode == 0, output.ToString());
+            return output.ToString().Replace("\r", "");
+        }
+
+        [Fact]
+        public void PlantOrthoWriteConfig_WritesTheOrthoConfigurationAndItsMetricCopy()
+        {
+            Directory.CreateDirectory(m_root);
+            string file = Path.Combine(m_root, "OrthoConfig.xml");
+
+            string output = RunHost(Path.Combine(m_root, "d.txt"), file + "\n", "PlantOrthoWriteConfig");
+
+            Assert.Contains("Command: PlantOrthoWriteConfig", output);
+            OrthoConfigDefinition written = Util.Deserialize<OrthoConfigDefinition>(file);
+            Assert.Contains(written.DefaultTheme.Symbols.LayerSchemes, s => s.Name == "Centerlines" && s.LayerName == "CENTER");
+            Assert.True(File.Exists(Path.Combine(m_root, "OrthoConfigMetric.xml")));
+        }
+
+        [Fact]
+        public void FrontViewOfAModelBox_IsItsOutlineInTheOrthoDrawing()
+        {
+            // a plant project with an ortho part, open as the current project
+            new P3dProjectPartsApplication().Initialize();
+            string templateXml = Path.Combine(m_root, "Template", "Ortho.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(templateXml));
+            File.WriteAllText(templateXml, "<Project />");
+            OrthoProject template = new OrthoProject();
+            template.InitializeNewContent(templateXml);
+            string plantFolder = Path.Combine(m_root, "Plant"), partFolder = Path.Combine(plantFolder, "Ortho");
+            Directory.CreateDirectory(partFolder);
+            File.WriteAllText(Path.Combine(partFolder, "Ortho.xml"), "<Project />");
+            PnPDatabaseLink link = new PnPDatabaseLink();
+            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
+            link.Add("Data Source", Path.Combine(partFolder, "Ortho.dcf"));
+            PlantProject plant = PlantProject.CreateProject(plantFolder, "Plant", "");
+            plant.CreateProjectPart("Ortho", PnPProjectPartFactoryRegistry.GetFactory("Ortho"), new CreateProjectSettings
+            {
+                Name = "Orthos", ProjectFolder = partFolder, DrawingFolder = Path.Combine(partFolder, "Orthos"), Template = template, DatabaseLink = link,
+            });
+            plant.Close();
+            PlantApplication.OpenProject(Path.Combine(plantFolder, PlantProject.ProjectFileName));
+            // the 3D model: a 10x4x2 box solid at the origin and a line far outside the view
+            OrthoViewCommands.ModelFile = Path.Combine(m_root, "Model.txt");
+            string vertices = string.Concat(Enumerable.Range(0, 8).Select(i => string.Format(" vertex={0},{1},{2}", (i & 1) == 0 ? 0 : 10, (i & 2) == 0 ? 0 : 4, (i & 4) == 0 ? 0 : 2)));
+            File.WriteAllText(OrthoViewCommands.ModelFile, "Solid3d handle=2A" + vertices + " face=0,2,3,1 face=4,5,7,6 face=0,1,5,4 face=2,6,7,3 face=0,4,6,2 face=1,3,7,5\n" +
+                "Line handle=2B start=50,50,0 end=60,50,0\n");
+            string orthoDrawing = Path.Combine(partFolder, "Orthos", "Ortho1.dwg");
+            Directory.CreateDirectory(Path.GetDirectoryName(orthoDrawing));
+            File.WriteAllText(orthoDrawing, "");   // an empty ortho drawing file
+
+            RunHost(orthoDrawing, "", "TESTORTHOFRONTVIEW", "QSAVE");
+
+            // read back: the view's lines in the saved ortho drawing
+            var db = new Database(false, true);
+            db.ReadDwgFile(orthoDrawing, FileOpenMode.OpenForReadAndAllShare, true, null);
+            IDwgSheet sheet = Dwg2dDbx.GetSheet(db);
+            Assert.Equal(1u, sheet.NumViews);
+            IDwgView view = sheet.GetView("Front");
+            string[] lines;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                lines = view.DwgRepresentations.Cast<ObjectId>().Select(id => (Line)tr.GetObject(id, OpenMode.ForRead))
+                    .Select(l => string.Format("({0:0.##},{1:0.##})-({2:0.##},{3:0.##})", l.StartPoint.X, l.StartPoint.Y, l.EndPoint.X, l.EndPoint.Y))
+                    .OrderBy(s => s, StringComparer.Ordinal).ToArray();
+                Assert.Equal(0x2A, view.GetModelEntity(view.DwgRepresentations[0]).DbHandle);
+            }
+            // the box seen from the front (x right, z up) about the view centre (5,2,1): a 10x2 rectangle; the far line is clipped away
+            Assert.Equal(new[] { "(-5,-1)-(-5,1)", "(-5,-1)-(5,-1)", "(-5,1)-(5,1)", "(5,-1)-(5,1)" }, lines);
+        }
+    }
+}
