@@ -31,21 +31,9 @@ namespace PnIDDwgValidation.Tests
         private string MakeProject(params string[] enabledRules)
         {
             new PnIdProjectPartsApplication().Initialize();
-            PnIdPart template = PnIdTemplate.Make(Path.Combine(m_folder, "Template"));
             string projectFolder = Path.Combine(m_folder, "Plant");
             PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant", "P&ID plant");
-            Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
-            File.Copy(template.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
-            plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
-            {
-                Name = "Plant P&ID",
-                Description = "P&ID part",
-                ProjectFolder = Path.Combine(projectFolder, "PnId"),
-                DrawingFolder = Path.Combine(projectFolder, "PnId", "Drawings"),
-                Template = template,
-                Owner = plant
-            });
-            template.Close();
+            PnIdTemplate.AddPart(plant, projectFolder, Path.Combine(m_folder, "Template"));
             plant.Close();
 
             Project part = PlantApplication.OpenProject(Path.Combine(projectFolder, PlantProject.ProjectFileName)).ProjectPart("PnId");

@@ -20,21 +20,9 @@ namespace PnIDGUIUtil.Tests
         public static string Make(string folder, string drawingText, params (string Handle, string Service)[] lines)
         {
             new PnIdProjectPartsApplication().Initialize();
-            PnIdPart template = PnIdTemplate.Make(Path.Combine(folder, "Template"));
             string projectFolder = Path.Combine(folder, "Plant");
             PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant", "P&ID plant");
-            Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
-            File.Copy(template.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
-            plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
-            {
-                Name = "Plant P&ID",
-                Description = "P&ID part",
-                ProjectFolder = Path.Combine(projectFolder, "PnId"),
-                DrawingFolder = Path.Combine(projectFolder, "PnId", "Drawings"),
-                Template = template,
-                Owner = plant
-            });
-            template.Close();
+            PnIdTemplate.AddPart(plant, projectFolder, Path.Combine(folder, "Template"));
             plant.Close();
 
             Project part = PlantApplication.OpenProject(Path.Combine(projectFolder, PlantProject.ProjectFileName)).ProjectPart("PnId");

@@ -30,20 +30,9 @@ namespace PnIDSpecUI.Tests
         {
             new PnIdProjectPartsApplication().Initialize();   // as the host loads the parts' assemblies
             new P3dProjectPartsApplication().Initialize();
-            Autodesk.ProcessPower.ProjectManager.PnIdProject template = PnIdProject.Tests.PnIdTemplate.Make(Path.Combine(m_folder, "Template"));
             string projectFolder = Path.Combine(m_folder, "Plant");
             PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant", "P&ID plant");
-            Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
-            File.Copy(template.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
-            Project pid = plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
-            {
-                Name = "Plant P&ID",
-                ProjectFolder = Path.Combine(projectFolder, "PnId"),
-                DrawingFolder = Path.Combine(projectFolder, "PnId", "Drawings"),
-                Template = template,
-                Owner = plant
-            });
-            template.Close();
+            Project pid = global::PnIdProject.Tests.PnIdTemplate.AddPart(plant, projectFolder, Path.Combine(m_folder, "Template"));
             string pipingTemplate = Path.Combine(m_folder, "PipingTemplate");
             Directory.CreateDirectory(pipingTemplate);
             File.WriteAllText(Path.Combine(pipingTemplate, "Piping.xml"), "<Project Units=\"Imperial\" />");

@@ -25,24 +25,9 @@ namespace PnIdProject.Tests
         private PlantProject CreatePlant(string name)
         {
             new PnIdProjectPartsApplication().Initialize();   // as the host loads the part's assembly
-            PnIdPart template = PnIdTemplate.Make(Path.Combine(m_folder, "Template-" + name));
             string projectFolder = Path.Combine(m_folder, name);
             PlantProject plant = PlantProject.CreateProject(projectFolder, name, "P&ID plant");
-            // The part builds its paths with '\' (Windows): it copies the settings to "PnId\ProcessPower.xml",
-            // which the settings reader (XmlDocument.Load) reads as PnId/ProcessPower.xml under Mono. The
-            // template's settings are put at that path too.
-            Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
-            File.Copy(template.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
-            plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
-            {
-                Name = name + " P&ID",
-                Description = "P&ID part",
-                ProjectFolder = Path.Combine(projectFolder, "PnId"),
-                DrawingFolder = Path.Combine(projectFolder, "PnId", "Drawings"),
-                Template = template,
-                Owner = plant
-            });
-            template.Close();
+            PnIdTemplate.AddPart(plant, projectFolder, Path.Combine(m_folder, "Template-" + name), name + " P&ID");
             return plant;
         }
 

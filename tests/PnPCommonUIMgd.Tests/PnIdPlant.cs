@@ -27,17 +27,9 @@ namespace PnPCommonUIMgd.Tests
         public PnIdPlant()
         {
             new PnIdProjectPartsApplication().Initialize();
-            Autodesk.ProcessPower.ProjectManager.PnIdProject template = global::PnIdProject.Tests.PnIdTemplate.Make(Path.Combine(Folder, "Template"));
             string projectFolder = Path.Combine(Folder, "Plant");
             PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant", "P&ID plant");
-            Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
-            File.Copy(template.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
-            plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
-            {
-                Name = "Plant P&ID", Description = "P&ID part", ProjectFolder = Path.Combine(projectFolder, "PnId"),
-                DrawingFolder = Path.Combine(projectFolder, "PnId", "Drawings"), Template = template, Owner = plant
-            });
-            template.Close();
+            global::PnIdProject.Tests.PnIdTemplate.AddPart(plant, projectFolder, Path.Combine(Folder, "Template"));
             plant.Close();
 
             Plant = PlantApplication.OpenProject(Path.Combine(projectFolder, PlantProject.ProjectFileName));

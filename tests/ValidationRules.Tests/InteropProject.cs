@@ -30,21 +30,9 @@ namespace ValidationRules.Tests
         {
             new PnIdProjectPartsApplication().Initialize();   // as the host loads the parts' assemblies
             new P3dProjectPartsApplication().Initialize();
-            Autodesk.ProcessPower.ProjectManager.PnIdProject template = PnIdProject.Tests.PnIdTemplate.Make(Path.Combine(m_folder, "Template"));
             string projectFolder = Path.Combine(m_folder, "Plant");
             m_plant = PlantProject.CreateProject(projectFolder, "Plant", "P&ID plant");
-            // The part copies its settings to "PnId\ProcessPower.xml" (a Windows path, read as PnId/ProcessPower.xml here).
-            Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
-            File.Copy(template.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
-            Project pid = m_plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
-            {
-                Name = "Plant P&ID",
-                ProjectFolder = Path.Combine(projectFolder, "PnId"),
-                DrawingFolder = Path.Combine(projectFolder, "PnId", "Drawings"),
-                Template = template,
-                Owner = m_plant
-            });
-            template.Close();
+            Project pid = global::PnIdProject.Tests.PnIdTemplate.AddPart(m_plant, projectFolder, Path.Combine(m_folder, "Template"));
             AddSchema(pid.CacheDatabase, "Nozzles");
             if (withPiping)
             {

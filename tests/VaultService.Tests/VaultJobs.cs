@@ -39,15 +39,7 @@ namespace VaultService.Tests
         {
             string projectFolder = Path.Combine(Folder, "Plant");
             PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant1", "vault plant");
-            var pnidTemplate = PnIdProject.Tests.PnIdTemplate.Make(Path.Combine(Folder, "PnIdTemplate"));
-            Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
-            File.Copy(pnidTemplate.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
-            plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
-            {
-                Name = "Plant1 P&ID", Description = "P&ID part", ProjectFolder = Path.Combine(projectFolder, "PnId"),
-                DrawingFolder = Path.Combine(projectFolder, "PnId", "Drawings"), Template = pnidTemplate, Owner = plant
-            });
-            pnidTemplate.Close();
+            global::PnIdProject.Tests.PnIdTemplate.AddPart(plant, projectFolder, Path.Combine(Folder, "PnIdTemplate"), "Plant1 P&ID");
             string pipingTemplateFolder = Path.Combine(Folder, "PipingTemplate");
             Directory.CreateDirectory(pipingTemplateFolder);
             File.WriteAllText(Path.Combine(pipingTemplateFolder, "Piping.xml"), "<Project Units=\"Imperial\" />");
