@@ -70,7 +70,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
         public static CatalogListViewData FetchRowArray(
             Autodesk.ProcessPower.PartsRepository.PartsRepository PR, String sFileName, String sClassName,
             String sOrderby, String sFilter, string sPortFilter, StringCollection PropertyNames, StringCollection PortPropertyNames,
-            bool bGroup, bool bIncludeCustomProps)
+            bool bGroup, bool bIncludeCustomProps = false)
         {
             // Always includes special rows such as the invalid-filter placeholder.
             return FetchRowArray(PR, sFileName, sClassName, sOrderby, sFilter, sPortFilter, PropertyNames, PortPropertyNames, true, bGroup, bIncludeCustomProps);

@@ -239,6 +239,12 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
         /// <param name="part"></param>
         /// <param name="IsSpec"></param>
         /// <returns></returns>
+        /// <summary>HaveActuator for a part of a spec or of a catalog, as its repository tells.</summary>
+        public static bool HaveActuator(Part part)
+        {
+            return HaveActuator(part, part?.Repository is PartsRepository.Specification.PipePartSpecification);
+        }
+
         public static bool HaveActuator(Part part, bool IsSpec)
         {
             if (part == null)
@@ -405,7 +411,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
         /// Prints out error messages
         /// </summary>
         /// <param name="e"></param>
-        public static void PrintException(System.Exception e, bool bShowMsgBox)
+        public static void PrintException(System.Exception e, bool bShowMsgBox = true)
         {
             string msg = "";
 
@@ -1139,6 +1145,15 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
             reader.TranslationFile = transFile;
             reader.CustomizationFile = custFile;
             return reader;
+        }
+    }
+
+    /// <summary>PrintException in the extension form the spec editor calls (e.PrintException(true)).</summary>
+    public static class HelperUtilsExceptionExtensions
+    {
+        public static void PrintException(this System.Exception e, bool bShowMsgBox)
+        {
+            HelperUtils.PrintException(e, bShowMsgBox);
         }
     }
 }

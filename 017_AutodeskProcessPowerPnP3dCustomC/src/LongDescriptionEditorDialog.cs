@@ -48,6 +48,13 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
             Content = panel;
         }
 
+        /// <summary>The spec editor's form: the style given by its file's path, the names read from the spec's string table.</summary>
+        public LongDescriptionEditorDialog(SpecFileObject specFile, string styleFile)
+            : this(string.IsNullOrEmpty(styleFile) ? styleFile : Path.GetFileNameWithoutExtension(styleFile),
+                   specFile?.PartsRepository?.StringTable as AppStringTableReader)
+        {
+        }
+
         /// <summary>The part type display names the caller reads (kept for the style's part types).</summary>
         public AppStringTableReader DisplayNamesReader { get; private set; }
 

@@ -220,7 +220,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             }
 
             var loaded_BranchSymbolRows = BranchTableSetupHelper.LoadBranchSymbolRows(m_CurSpecFile);
-            foreach (var row in loaded_BranchSymbolRows)
+            foreach (BranchSymbolRow row in loaded_BranchSymbolRows)
             {
                 //load combo box values
                 row.PartTypes = BranchTableSetupHelper.getBSRPartTypes(row, m_CurSpecFile);

@@ -103,7 +103,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     System.Windows.MessageBox.Show(Properties.Resources.IDS_FILENAME_ERROR, Properties.Resources.IDS_WARNING);
                     return;
                 case PnPCommonMgdHelper.CheckFileResult.BadDrive:
-                    Autodesk.ProcessPower.PnP3dCustomControlLibrary.MessageBox.Show(Properties.Resources.IDS_FILENAME_ERROR, Properties.Resources.IDS_WARNING);
+                    System.Windows.MessageBox.Show(Properties.Resources.IDS_FILENAME_ERROR, Properties.Resources.IDS_WARNING);
                     return;
             }
 

@@ -23,6 +23,9 @@ using Bitmap = System.Drawing.Bitmap;
 
 namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
+    using PartsRepository = Autodesk.ProcessPower.PartsRepository.PartsRepository;
+    using PipePartCatalog = Autodesk.ProcessPower.PartsRepository.Catalog.PipePartCatalog;
+
     /// <summary>
     /// Interaction logic for ManageSizes.xaml
     /// </summary>

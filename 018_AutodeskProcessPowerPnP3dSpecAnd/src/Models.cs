@@ -149,7 +149,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             // property. A port name wins even on a child-part property.
             if (!string.IsNullOrEmpty(ppp.PortName))
                 return this.Part.Ports[ppp.PortName][ppp.Name];
-            if (ppp is Autodesk.ProcessPower.PartsRepository.ChildPartPortProperty)
+            if (ppp is ChildPartPortProperty)
                 return this.PartChildProperties[ppp.Name].PropertyValue;
             return this.Part[ppp.Name];
 		}
@@ -402,9 +402,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 Autodesk.ProcessPower.PartsRepository.PartPortProperty item = source[key];
                 Autodesk.ProcessPower.PartsRepository.PartPortProperty itemCopy;
 
-                if (item is Autodesk.ProcessPower.PartsRepository.ChildPartPortProperty childPPP)
+                if (item is ChildPartPortProperty childPPP)
                 {
-                    itemCopy = new Autodesk.ProcessPower.PartsRepository.ChildPartPortProperty(
+                    itemCopy = new ChildPartPortProperty(
                         childPPP.Name,
                         childPPP.Type,
                         childPPP.IsAdded,

@@ -3,6 +3,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
     public enum CatalogTabType
     {
         eFamily = 0,
+        // The part families tab, as CatalogPropsV2 names it.
+        ePart = eFamily,
         eSize = 1,
         PartFamiliesGroup
     }
@@ -52,7 +54,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         eSameClassSameGeoName = 1,
         eSameClassDiffGeoName = 2,
         eDiffClassDiffGeoName = 3,
-        eSameGeoNameDiffSize
+        eSameGeoNameDiffSize,
+        // No families of several kinds selected, as the main window reads it (PartFamilyType.Unknown).
+        Unknown = eNone
     }
 
     public enum SelectMode
@@ -60,6 +64,16 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         eNone = 0,
         eFamily = 1,
         eGroup = 2
+    }
+
+    /// <summary>
+    /// The buttons of a task dialog with two options (017's TaskDialog.Show returns 1001 + the option's index):
+    /// ButtonOk the first option, ButtonId1 the second.
+    /// </summary>
+    public enum ButtonType
+    {
+        ButtonOk = 1001,
+        ButtonId1 = 1002
     }
 
     public enum SnCTabType

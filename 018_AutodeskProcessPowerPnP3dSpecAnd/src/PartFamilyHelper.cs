@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Autodesk.ProcessPower.PartsRepository;
 using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
@@ -41,7 +42,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             // family to the new family id.
             if (parts[0].PartType == HelperUtils.ValveBody)
             {
-                List<ValveActuatorMapEntry> list = srccat.PartsRepository.SelectValveActuatorMapEntries(new Guid(PartFamilyGUID));
+                List<ValveActuatorMapEntry> list = srccat.PartsRepository.SelectValveActuatorMapEntries(new Guid(PartFamilyGUID)).ToList();
                 foreach (ValveActuatorMapEntry entry in list)
                 {
                     Part newpart = dstcat.PartsRepository.NewPart("ValveActuatorMap");

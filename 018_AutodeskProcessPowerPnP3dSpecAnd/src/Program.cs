@@ -1,12 +1,25 @@
 using System;
 using System.Windows;
+using System.Windows.Media;
 
 namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {
-    /// <summary>The editor's application: its tracked settings (the main window tracks App.Settings).</summary>
+    /// <summary>
+    /// The editor's application: its tracked settings (the main window tracks App.Settings) and the brushes the branch
+    /// table reads from the application's resources (selected cell, its row and column, unselected and disabled cells).
+    /// </summary>
     public class App : Application
     {
         public static AppSettings Settings { get; } = new AppSettings();
+
+        public App()
+        {
+            Resources["Background.Select"] = new SolidColorBrush(Color.FromRgb(0xDD, 0xEE, 0xFF));
+            Resources["Border.Select"] = new SolidColorBrush(Color.FromRgb(0x33, 0x99, 0xFF));
+            Resources["RowCol.Background.Select"] = new SolidColorBrush(Color.FromRgb(0xEE, 0xF6, 0xFF));
+            Resources["Background.UnSelect"] = new SolidColorBrush(Colors.White);
+            Resources["Background.Disabled"] = new SolidColorBrush(Color.FromRgb(0xE0, 0xE0, 0xE0));
+        }
     }
 
     /// <summary>

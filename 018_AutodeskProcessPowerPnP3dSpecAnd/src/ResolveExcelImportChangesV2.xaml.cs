@@ -1122,6 +1122,58 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 			AcceptRejectImportDataGrid(isAccept, parentNode, node, gridCells);
 		}
 
+		/// <summary>
+		/// Accepts (or rejects) the given pending cell changes of one family: each moves to the approved (or rejected)
+		/// cells and leaves the pending ones; the family's grid is then shown again.
+		/// </summary>
+		private void AcceptRejectImportDataGrid(bool isAccept, string parentNode, string node, List<MapCellKey> cells)
+		{
+			Hashtable changes = m_changeCellsDic[parentNode][node];
+			foreach (MapCellKey key in cells)
+			{
+				if (!changes.ContainsKey(key))
+					continue;
+				if (isAccept)
+					AddToApprovedCellsDic(key, (MapCellValue)changes[key], parentNode, node);
+				else
+					AddToRejectedCellsDic(key, (MapCellValue)changes[key], parentNode, node);
+				changes.Remove(key);
+			}
+			var pfHelper = m_partFamilyNames[parentNode][node];
+			SheetDescriptionData sheetDesData = null;
+			if (m_sheetsDes.ContainsKey(pfHelper.PartFamilyShortDescription))
+				sheetDesData = m_sheetsDes[pfHelper.PartFamilyShortDescription] as SheetDescriptionData;
+			m_dataContext.Clear();
+			GridView.Columns.Clear();
+			BindDataGrid(pfHelper.PartFamilyDataTable, parentNode, node, sheetDesData);
+		}
+
+		/// <summary>
+		/// Whether every pending change of the part type's families holds a value its column takes (see IsValid); the
+		/// first that does not is reported and false returned.
+		/// </summary>
+		private bool CheckChangedValueIsValid(string type)
+		{
+			if (!m_changeCellsDic.ContainsKey(type) || !m_partFamilyNames.ContainsKey(type))
+				return true;
+			foreach (var family in m_changeCellsDic[type])
+			{
+				SheetDescriptionData sheetDesData = null;
+				if (m_partFamilyNames[type].TryGetValue(family.Key, out var pfHelper) && m_sheetsDes.ContainsKey(pfHelper.PartFamilyShortDescription))
+					sheetDesData = m_sheetsDes[pfHelper.PartFamilyShortDescription] as SheetDescriptionData;
+				foreach (DictionaryEntry cell in family.Value)
+				{
+					MapCellKey key = (MapCellKey)cell.Key;
+					if (!IsValid(sheetDesData, key.colName, ((MapCellValue)cell.Value).cellNewValue))
+					{
+						MessageBox.Show(Properties.Resources.IDS_INVALID_NUM_MSG + " (" + family.Key + ", " + key.colName + ")", Properties.Resources.IDS_WARNING);
+						return false;
+					}
+				}
+			}
+			return true;
+		}
+
 		private void AcceptRejectImportDataGridByPartType(bool isAccept, string type)
 		{
 			if (!m_changeCellsDic.ContainsKey(type) || m_changeCellsDic[type].Count == 0)

@@ -501,9 +501,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 if (Helper.CreateCatalogSupportFolder(srcFileName, NewCatalogName))
                 {
                     string srcsupportdir = string.Empty;
-                    bool srchassupport = Helper.GetCatalogSupportDirectory(srcFileName, out srcsupportdir);
+                    bool srchassupport = Helper.GetCatalogSupportDirectory(srcFileName, ref srcsupportdir);
                     string destsupportdir = string.Empty;
-                    bool destHasSupport = Helper.GetCatalogSupportDirectory(NewCatalogName, out destsupportdir);
+                    bool destHasSupport = Helper.GetCatalogSupportDirectory(NewCatalogName, ref destsupportdir);
                     if (srchassupport && destHasSupport)
                     {
                         Helper.copyDirectory(srcsupportdir, destsupportdir);

@@ -63,7 +63,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     e.CanExecute = false;
                     break;
                 case SnCTabType.eBranchTableEditor:
-                    e.CanExecute = Autodesk.ProcessPower.PnP3dCustomControlLibrary.BranchTableControls.AllowCut();
+                    e.CanExecute = BranchTableControls.AllowCut();
                     break;
                 case SnCTabType.eCatalogEditor:
                 default:

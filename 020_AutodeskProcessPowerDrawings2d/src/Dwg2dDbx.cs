@@ -760,6 +760,9 @@ namespace Autodesk.ProcessPower.Drawings2d
     [XmlRoot("PlantOrthoBOMConfig")]
     public class PlantOrthoBOMConfig
     {
+        /// <summary>How an ortho BOM table groups its rows (074's table setup lists them in this order).</summary>
+        public enum OrthoTableGroupBy { Default, Mixed, Itemized }
+
         [XmlAttribute] public int OrthoConfigVersion { get; set; }
 
         [XmlElement("IsoConfigDefinition")] public IsoConfigDefinition orthoConfigDefinition { get; set; }

@@ -25,9 +25,9 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
     /// through Dwg2dGen into the ortho drawing's model space, seen through the view's paper space viewport), scales,
     /// extents of model drawings, documents.
     /// </summary>
-    public static class UIUtils
+    public static partial class UIUtils
     {
-        public enum EditType { Unknown, Create, Edit, Update, Delete, Validate, Zoom, Adjacent, SingleLine }
+        public enum EditType { Unknown, Create, Edit, Update, Delete, Validate, Zoom, Adjacent, SingleLine, INS }
 
         public const string s_TopView = "Top";
         public const string s_BottomView = "Bottom";
@@ -136,6 +136,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
                 case "NE": return Commands.ViewType.NE;
                 case "SW": return Commands.ViewType.SW;
                 case "SE": return Commands.ViewType.SE;
+                case "CURRENT": return Commands.ViewType.View;
                 default: return Commands.ViewType.Unknown;
             }
         }
@@ -154,6 +155,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
                 case Commands.ViewType.NE: return s_NEView;
                 case Commands.ViewType.SW: return s_SWView;
                 case Commands.ViewType.SE: return s_SEView;
+                case Commands.ViewType.View: return s_CurrentView;
                 default: return string.Empty;
             }
         }

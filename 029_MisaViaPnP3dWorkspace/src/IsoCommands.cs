@@ -392,7 +392,7 @@ namespace MisaVia.PnP3dWorkspace
             if (mIsNorthArrowModified && (modifiedNorthArrowId != ObjectId.Null))
             {
                 Autodesk.ProcessPower.PnP3dIsoUI.NorthArrowData data = null;
-                Autodesk.ProcessPower.PnP3dIsoUI.Commands.m_doesNorthArrowExist = ISOUIUtils.DoesNorthArrowExist(ref data);
+                Autodesk.ProcessPower.PnP3dIsoUI.Commands.m_doesNorthArrowExist = ISOUIUtils.DoesNorthArrowExist(out data);
                 if (data != null)
                 {
                     Autodesk.ProcessPower.PnP3dIsoUI.Commands.NAData = data;

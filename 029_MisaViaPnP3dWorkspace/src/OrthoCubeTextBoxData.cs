@@ -464,8 +464,8 @@ namespace MisaVia.PnP3dWorkspace
             if (!double.IsNaN(dScale))
             {
                 //  Get the viewport width and height
-                Autodesk.ProcessPower.PnP3dOrthoDrawingsUI.UIUtils.GetViewportDataForRibbon(dScale, ref dWidth, ref dHeight, ref dMaximumModelExtent,
-                    ref vType, ref strUpVector, ref vWicsMinor, ref vWicsIsoMajor);
+                Autodesk.ProcessPower.PnP3dOrthoDrawingsUI.UIUtils.GetViewportDataForRibbon(dScale, out dWidth, out dHeight, out dMaximumModelExtent,
+                    out vType, out strUpVector, out vWicsMinor, out vWicsIsoMajor);
 
                 this.ViewPortWidth = dWidth;
                 this.ViewPortHeight = dHeight;

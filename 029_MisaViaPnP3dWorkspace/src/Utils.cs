@@ -97,7 +97,7 @@ namespace MisaVia.PnP3dWorkspace
                 RibbonControl ribbonControl = RibbonServices.RibbonPaletteSet.RibbonControl;
                 string activeTabName = "";
                 // Maps Left 1, Top 2, Right 3, Bottom 4; Floating and any other state stay 0.
-                RibbonDock ribbonDockPosition = RibbonServices.RibbonPaletteSet.DockState;
+                RibbonDock ribbonDockPosition = (RibbonDock)Enum.Parse(typeof(RibbonDock), RibbonServices.RibbonPaletteSet.DockState.ToString());
                 int dockPosition = 0;
                 switch (ribbonDockPosition)
                 {

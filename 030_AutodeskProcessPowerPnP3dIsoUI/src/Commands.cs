@@ -21,7 +21,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
     /// model are written as PCF and sent as one job to the iso service (PnPIsoService), whose results come back
     /// through arx_resultsList2GUI/arx_results2GUI.
     /// </summary>
-    public static class Commands
+    public static partial class Commands
     {
         private static bool s_isoLocked;
 

@@ -39,6 +39,14 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             SkewBox3D,
 
             TwoSkewTriangles,
+
+            // the names 074's sloped dimensions page uses
+            Box = SkewBox,
+            TriangleWithNormal = SkewTriangleWithNormalDimensioning,
+            TriangleWithAlternate = SkewTriangleWithAlternativeDimensioning,
+            TriangleWithFall = TriangleWithFallIndicator,
+            Box3D = SkewBox3D,
+            TwoTriangles = TwoSkewTriangles,
         }
 
         public enum ShowCoordinatesUI
@@ -136,7 +144,14 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         {
             IsoDwg = 0,
 
-            SpoolDwg
+            SpoolDwg,
+
+            // the names 074's iso paths page uses
+            IsoDrawing = IsoDwg,
+            SpoolDrawing = SpoolDwg,
+            // and 074's iso configurator
+            Iso = IsoDwg,
+            Spool = SpoolDwg
         }
 
         public enum DimensionComponentsUI
@@ -179,7 +194,9 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
 
             Valves,
 
-            Default
+            Default,
+            // the name 074's iso configurator gives the default
+            BOM = Default
         }
 
         /// <summary>
@@ -211,6 +228,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             Off,
 
             End = OneEndOnly,
+            // the names 074's setup pages use
+            OneEnd = OneEndOnly,
+            CenterLine = Center,
+            BothEnds = OverallLength,
         }
 
         public enum GasketHandlingUI

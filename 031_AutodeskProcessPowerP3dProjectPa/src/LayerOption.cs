@@ -57,7 +57,14 @@ namespace Autodesk.ProcessPower.P3dProjectParts
         //
         // Summary:
         //     Miscellaneous
-        Misc = 8
+        Misc = 8,
+        // the number of categories
+        Max = 9,
+        // the names 074's general iso settings page uses
+        Gridlines = GridLine,
+        Horsteel = HorizontalSteel,
+        Versteel = VerticalSteel,
+        Miscellaneous = Misc
     }
 
     // Summary:

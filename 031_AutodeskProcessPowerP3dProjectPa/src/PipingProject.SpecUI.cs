@@ -9,22 +9,12 @@ using Autodesk.ProcessPower.ProjectManager;
 namespace Autodesk.ProcessPower.P3dProjectParts
 {
 	/// <summary>
-	/// What the 3D spec screens ask the piping part: its units (the Units attribute of its settings), its specs,
+	/// What the 3D spec screens ask the piping part (its units are 070's Project.ProjectUnitsType): its specs,
 	/// the specs a drawing's parts use (their Spec values) and which of those changed after the drawing's last sync.
 	/// </summary>
 	public partial class PipingProject
 	{
 		public const string SpecProperty = "Spec";
-
-		public ProjectUnitsType ProjectUnitsType
-		{
-			get
-			{
-				ProjectUnitsType units;
-				string value = DocumentElement == null ? null : DocumentElement.GetAttribute("Units");
-				return Enum.TryParse(value, true, out units) ? units : ProjectUnitsType.Imperial;
-			}
-		}
 
 		/// <summary>The names of the specs in the part's Spec Sheets folder, without case order.</summary>
 		public StringCollection GetSpecNames()

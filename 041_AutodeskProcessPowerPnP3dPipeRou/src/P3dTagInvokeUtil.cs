@@ -12,7 +12,7 @@ using Autodesk.ProcessPower.PnP3dObjects;
 namespace Autodesk.ProcessPower.PnP3dPipeRoutingUI
 {
     /// <summary>Plant tags of placed parts.</summary>
-    public static class P3dTagInvokeUtil
+    public static partial class P3dTagInvokeUtil
     {
         /// <summary>Whether the equipment's tag in the drawing differs from the tag it had before (a new tag was given).</summary>
         public static bool checkTag(ObjectId id, string oldTag)

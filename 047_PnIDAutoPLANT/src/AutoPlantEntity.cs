@@ -19,7 +19,7 @@ namespace PnID_AutoPLANT
     /// with the bubble's Id, if any. The Id of a linked entity is extracted from the DataLinks
     /// manager, or if Null, the id of the AutoPLANT entity is used instead.
     /// </summary>
-    public class AutoPlantEntity
+    public partial class AutoPlantEntity
     {
         public ObjectId ObjectId { get; set; }
         public string ProjId { get; set; }

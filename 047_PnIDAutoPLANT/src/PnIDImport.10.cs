@@ -5,6 +5,7 @@ using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.PnIDObjects;
 using Autodesk.AutoCAD.ApplicationServices.Core;
+using Document = Autodesk.AutoCAD.ApplicationServices.Document;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Geometry;

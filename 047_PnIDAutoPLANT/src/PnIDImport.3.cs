@@ -10,6 +10,7 @@ using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PnIDObjects;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.Styles;
+using JoinType = Autodesk.ProcessPower.Styles.JoinType;
 namespace PnID_AutoPLANT
 {
     public partial class PnIDImport

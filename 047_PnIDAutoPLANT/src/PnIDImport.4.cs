@@ -10,6 +10,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.LayerManager;
 using Autodesk.ProcessPower.Styles;
+using JoinType = Autodesk.ProcessPower.Styles.JoinType;
 using Autodesk.ProcessPower.PnPLicensing;
 using Autodesk.ProcessPower.ProjectManager;
 using ProjectDatabaseLayoutManager = Autodesk.ProcessPower.ProjectDatabaseLayoutManager;

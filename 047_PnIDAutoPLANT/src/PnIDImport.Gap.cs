@@ -1,6 +1,7 @@
 using System;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
+using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PnIDObjects;
 
 namespace PnID_AutoPLANT
@@ -18,6 +19,31 @@ namespace PnID_AutoPLANT
     // Members the PnIDImport partial files call that none of them holds.
     public partial class PnIDImport
     {
+        /// <summary>Writes the mapped properties of a new row (one no existing part was merged into).</summary>
+        public int SetProperties(int rowId, AutoPlantEntity ent, Section.PropertiesMapping secMapping, Section.PropertiesMapping dscMapping)
+        {
+            return SetProperties(rowId, ent, secMapping, dscMapping, false);
+        }
+
+        /// <summary>Assigns the annotation style to the classes that name it, in the section (every section when null).</summary>
+        private void UpdateStyleInClasses(Section sec, string annoName)
+        {
+            if (sec == null)
+            {
+                UpdateStyleInClasses((string)null, annoName);
+                return;
+            }
+            PnPDatabase dbpp = PlantPnIDProject.DataLinksManager.GetPnPDatabase();
+            foreach (Section.ClassDsc dsc in sec.Classes)
+            {
+                if (!string.IsNullOrEmpty(dsc.Name) && !string.IsNullOrEmpty(annoName) && dbpp.Tables.Contains(dsc.Name)
+                    && string.Compare(dsc.AnnotationStyle, annoName, StringComparison.OrdinalIgnoreCase) == 0)
+                {
+                    dbpp.Tables[dsc.Name].SetTableAttribute("AnnotationStyleName", annoName, "PnPAnnotation");
+                }
+            }
+        }
+
         public string MakeUniqueBlockName(string name, BlockTable bt)
         {
             return MakeUniqueBlockName(name, bt, null);

@@ -45,6 +45,7 @@ internal static unsafe class Module1
         style->Name = NewString(new string(source->Name));
         style->ClassName = NewString(new string(source->ClassName));
         style->Description = NewString(new string(source->Description));
+        style->SymbolName = NewString(new string(source->SymbolName));
         return style;
     }
 

@@ -12,9 +12,17 @@ namespace Autodesk.ProcessPower.ProjectManager
     eAcquisition,
     Customized,
     Unknown,
+    WholeProject,
     // The names the cloud document server (044) reports its audit under.
     File = eProjectDrawing,
-    TagRegistry = eTagRegistry
+    TagRegistry = eTagRegistry,
+    // The names the project manager UI (015) reads them under.
+    Drawing = eDrawing,
+    Registry = eTagRegistry,
+    Tag = eTag,
+    PartsList = eAcquisition,
+    DrawingStatus = eProjectDrawing,
+    Project = eCustom
   }
 
   public enum PnPAuditState
@@ -27,7 +35,12 @@ namespace Autodesk.ProcessPower.ProjectManager
     Failed,
     Fix,
     Erase,
-    Error
+    Error,
+    // The names the project manager UI (015) reads them under.
+    Started = None,
+    Progress = Processing,
+    Finished = Processed,
+    Partially_Failed = Error
   }
 
   public enum DrawingAuditStatus
@@ -40,7 +53,19 @@ namespace Autodesk.ProcessPower.ProjectManager
     eDrawingCheckingOut,
     eDrawingCheckOutFailed,
     eDrawingCheckingIn,
-    eDrawingCheckInFailed
+    eDrawingCheckInFailed,
+    eDrawingCheckedInNeedsRefresh,
+    eDrawingCheckedOutNeedsRefresh,
+    // The names the project manager UI (015) reads them under.
+    NotFound = eDrawingNotFound,
+    ProjectSettingOutOfSyncWithVault = eDrawingNotConsistent,
+    ProjectSettingOutOfSyncWithVault_Checkin = eDrawingCheckedInNeedsRefresh,
+    ProjectSettingOutOfSyncWithVault_Checkout = eDrawingCheckedOutNeedsRefresh,
+    ProjectSettingOutOfSyncWithVault_Other = eDrawingCheckedOutByOther,
+    ProjectSettingOutOfSyncWithVault_Checkout_Working = eDrawingCheckingOut,
+    ProjectSettingOutOfSyncWithVault_Checkout_Failed = eDrawingCheckOutFailed,
+    ProjectSettingOutOfSyncWithVault_Checkin_Working = eDrawingCheckingIn,
+    ProjectSettingOutOfSyncWithVault_Checkin_Failed = eDrawingCheckInFailed
   }
 
   /// <summary>One step of a project audit, as reported to the audit's listeners; a listener sets Cancel to stop the audit.</summary>
@@ -86,6 +111,12 @@ namespace Autodesk.ProcessPower.ProjectManager
 
   /// <summary>A file transfer with the document service that a progress display follows.</summary>
   public class DownloadProgressEventArgs : EventArgs
+  {
+    /// <summary>The window of the progress display a listener shows for the transfer (its Hide listener closes it).</summary>
+    public IntPtr Handle { get; set; }
+  }
+
+  public class UndoCheckoutProgressEventArgs : DownloadProgressEventArgs
   {
   }
 

@@ -65,7 +65,9 @@ namespace Autodesk.ProcessPower.ProjectManager
     }
 
     /// <summary>The settings sections whose children are all plain values.</summary>
-    public IEnumerable<ProjectCategory> GetProjectCategoryMetadata()
+    public List<ProjectCategory> GetProjectCategoryMetadata() => ProjectCategoryMetadata().ToList();
+
+    private IEnumerable<ProjectCategory> ProjectCategoryMetadata()
     {
       if (DocumentElement == null)
         yield break;
@@ -74,7 +76,9 @@ namespace Autodesk.ProcessPower.ProjectManager
           yield return new ProjectCategory { Name = section.Name, DisplayName = section.GetAttribute("DisplayName") };
     }
 
-    public IEnumerable<ProjectProperty> GetProjectPropertyMetadata(string category)
+    public List<ProjectProperty> GetProjectPropertyMetadata(string category) => ProjectPropertyMetadata(category).ToList();
+
+    private IEnumerable<ProjectProperty> ProjectPropertyMetadata(string category)
     {
       XmlElement section = DocumentElement?.SelectSingleNode(category) as XmlElement;
       if (section == null)

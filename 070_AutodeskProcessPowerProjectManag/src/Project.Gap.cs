@@ -124,6 +124,14 @@ namespace Autodesk.ProcessPower.ProjectManager
     public virtual void InitializeWithDataLinksManager(DataLinksManager dlm)
     {
       m_dataLinkManager = dlm;
+      if (dlm != null)
+      {
+        dlm.DrawingFileResolver = id =>
+        {
+          PnPProjectDrawing dwg = GetDwgFile(dlm.GetDrawingGuid(id));
+          return dwg == null ? null : dwg.AbsoluteFileName;
+        };
+      }
     }
 
     /// <summary>Reads the part's settings file as this document.</summary>

@@ -8,19 +8,19 @@ namespace Autodesk.ProcessPower.ProjectManager
     /// <summary>The section of the part's settings that lists its import/export settings.</summary>
     public const string ImportExportMapsSection = "ImportExportMaps";
 
-    private PnPGenericNamedCollection<PnPMap> m_importExportMaps;
+    private PnPImportExportMapCollection m_importExportMaps;
 
     /// <summary>
     /// The part's import/export settings (maps of classes to sheets), by name: the PnPMap files its settings list as
     /// &lt;ImportExportMaps&gt;&lt;Map File="..."/&gt;..., a relative file name taken from the part's folder. Read once.
     /// </summary>
-    public PnPGenericNamedCollection<PnPMap> ImportExportMaps
+    public PnPImportExportMapCollection ImportExportMaps
     {
       get
       {
         if (null == m_importExportMaps)
         {
-          m_importExportMaps = new PnPGenericNamedCollection<PnPMap>();
+          m_importExportMaps = new PnPImportExportMapCollection();
           XmlElement section = DocumentElement == null ? null : DocumentElement.SelectSingleNode(ImportExportMapsSection) as XmlElement;
           if (null != section)
           {

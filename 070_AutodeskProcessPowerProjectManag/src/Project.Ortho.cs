@@ -36,8 +36,11 @@ namespace Autodesk.ProcessPower.ProjectManager
       Project part = plantProject == null ? null : plantProject.ProjectParts[partName];
       if (doc == null || part == null || part.DataLinksManager == null || string.IsNullOrEmpty(doc.Database.Filename))
         return false;
+      plantProject.OnDrawingBeginAdd(part, Path.GetFileName(doc.Database.Filename));
       part.DataLinksManager.EnlistDrawing(doc.Database);
-      return part.DataLinksManager.GetDrawingId(doc.Database) > 0;
+      bool added = part.DataLinksManager.GetDrawingId(doc.Database) > 0;
+      plantProject.OnDrawingEndAdd(added, partName);
+      return added;
     }
   }
 

@@ -12,7 +12,10 @@ namespace Autodesk.ProcessPower.ProjectManager
   {
     Never,
     OnSave,
-    Always
+    Always,
+    // the names the project compare window (015) reads them by
+    AlwaysOnClose = OnSave,
+    AlwaysOnOpen = Always
   }
 
   /// <summary>A setting of the part: its category (settings section) and name.</summary>

@@ -16,7 +16,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     public enum ErrorType
     {
       etStyleError,
-      etStyleTypesError
+      etStyleTypesError,
+      TableInBaseClassMissing
     }
 
     public ErrorType Type { get; set; }
@@ -67,18 +68,48 @@ namespace Autodesk.ProcessPower.ProjectManager
   public class AttributeConflict : Conflict
   {
     public List<Conflict> PicklistConflicts { get; } = new List<Conflict>();
+
+    /// <summary>The differences of the graphical styles, annotation styles and tag formats the attribute names.</summary>
+    public List<Conflict> GraphStyleConflicts { get; } = new List<Conflict>();
+
+    public List<Conflict> AnnoStyleConflicts { get; } = new List<Conflict>();
+
+    public List<Conflict> TagConflicts { get; } = new List<Conflict>();
   }
 
   /// <summary>A difference of a table column, by its attributes.</summary>
   public class ColumnConflict : Conflict
   {
     public List<AttributeConflict> AttributeConflicts { get; } = new List<AttributeConflict>();
+
+    /// <summary>The differences of the column's acquisitions.</summary>
+    public List<Conflict> AcqConflicts { get; } = new List<Conflict>();
   }
 
   /// <summary>A difference of a table (class), by its columns.</summary>
   public class TableConflict : Conflict
   {
     public Dictionary<string, ColumnConflict> ColumnConflicts { get; } = new Dictionary<string, ColumnConflict>(StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>The differences of the table's own attributes and acquisitions.</summary>
+    public List<AttributeConflict> AttributeConflicts { get; } = new List<AttributeConflict>();
+
+    public List<Conflict> AcqConflicts { get; } = new List<Conflict>();
+
+    /// <summary>Whether the table, or one of its columns, can't be merged as it stands.</summary>
+    public bool HasErrors
+    {
+      get { return Error != null || Type == ConflictType.Error || ColumnConflicts.Values.Any(x => x.Error != null || x.Type == ConflictType.Error || x.Type == ConflictType.Warning); }
+    }
+  }
+
+  /// <summary>A difference of a picklist: its values, the values the merge leaves in the target, and the list's shared setting.</summary>
+  public class PickListConflict : ObjectConflict
+  {
+    public SortedList<string, PnPPicklistItem> MergedTargetItems { get; set; }
+
+    /// <summary>The difference of the list's shared setting, or null.</summary>
+    public Conflict ListSettingConflict { get; set; }
   }
 
   public partial class ProjectDiffs

@@ -8,13 +8,34 @@ namespace Autodesk.ProcessPower.ProjectManager
     Modified,
     Deleted,
     Updated = Modified,
-    Unchanged,
+    Unchanged = Deleted + 1,
     SourceMismatch,
     Unique,
     cfMissingInTarget = Added,
     cfMissingInSource = Deleted,
     cfGeneralConflict = Modified,
-    cfIdentical = Unchanged
+    cfIdentical = Unchanged,
+    // the names the compare window's pages (015) read the kinds by
+    Missing = Added,
+    MISSING = Added,
+    New = Added,
+    Conflict = Modified,
+    Different = Modified,
+    MODIFIED = Modified,
+    SettingDifferent = Modified,
+    OldOnly = Deleted,
+    Identical = Unchanged,
+    IDENTICAL = Unchanged,
+    None = Unchanged,
+    // a difference that can't be merged (Error) or is only reported (Warning); a heading of others (Parent, General);
+    // a difference of a whole object or of one of its properties; a value neither project holds
+    Warning = 20,
+    Error,
+    Parent,
+    General,
+    OBJECT,
+    PROPERTY,
+    MissingInBoth
   }
 
   public enum ConflictCategory
@@ -33,7 +54,16 @@ namespace Autodesk.ProcessPower.ProjectManager
     PainterStyleProperty,
     cgAnnotation,
     cgSymbols,
-    cgTable
+    cgTable,
+    Picklist,
+    PipingVariables,
+    PnPColorSettings,
+    PnPDataLinks,
+    PnPPiping,
+    ProjectSettings,
+    ProjectSettingsFileFormat,
+    ProjectSettingsWorkHistoryPromptType,
+    SpecLevel
   }
 
   public enum ProjectDiffsLogLevel

@@ -40,6 +40,14 @@ namespace Autodesk.ProcessPower.ProjectManager
     eIntlMetric = Metric,
     eIntlFPS = English_Meter,
     // imperial under the name the 3D data manager (019) reads it by
-    kFractionalInch = Imperial
+    kFractionalInch = Imperial,
+    // the names the project setup pages (074) read them by: metric with DN sizes, and a metric model with inch sizes
+    IMPERIAL = Imperial,
+    MetricDD = Metric,
+    METRIC_INCHES = English_Meter,
+    MetricM = English_Meter,
+    // 074's iso pages: imperial, and imperial sizes with a metric model
+    British = Imperial,
+    ImpAndMetric = English_Meter
   }
 }

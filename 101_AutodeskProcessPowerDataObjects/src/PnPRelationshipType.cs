@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.DataObjects
     public partial class PnPRelationshipType
     {
         private string m_name;
-        private PnPRoleTypes m_roleTypes;
+        private RelTypeRoleTypeCollection m_roleTypes;
         private PnPRelationships m_relationships;
         private PnPDatabase m_database;
         private DataTable m_dataTable;
@@ -19,7 +19,7 @@ namespace Autodesk.ProcessPower.DataObjects
             if (string.IsNullOrEmpty(name))
                 throw new ArgumentNullException("name");
             m_name = name;
-            m_roleTypes = new PnPRoleTypes(this);
+            m_roleTypes = new RelTypeRoleTypeCollection(this);
             m_relationships = new PnPRelationships(this);
         }
 
@@ -31,7 +31,7 @@ namespace Autodesk.ProcessPower.DataObjects
         /// <summary>Whether changes of the type's relationships are announced (set off while many are changed at once).</summary>
         public bool NoticationsEnabled { get; set; } = true;
 
-        public PnPRoleTypes RoleTypes
+        public RelTypeRoleTypeCollection RoleTypes
         {
             get { return m_roleTypes; }
         }

@@ -5,12 +5,12 @@ namespace Autodesk.ProcessPower.DataObjects
     /// <summary>
     /// The roles of a relationship type, in the order they were added.
     /// </summary>
-    public class PnPRoleTypes : IEnumerable<PnPRoleType>
+    public class RelTypeRoleTypeCollection : IEnumerable<PnPRoleType>
     {
         private List<PnPRoleType> m_roleTypes = new List<PnPRoleType>();
         private PnPRelationshipType m_owner;
 
-        internal PnPRoleTypes(PnPRelationshipType owner)
+        internal RelTypeRoleTypeCollection(PnPRelationshipType owner)
         {
             m_owner = owner;
         }

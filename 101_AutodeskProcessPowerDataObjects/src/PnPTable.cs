@@ -303,9 +303,9 @@ namespace Autodesk.ProcessPower.DataObjects
         /// <summary>
         /// The names of the table attributes, inherited ones included, each once.
         /// </summary>
-        public string[] GetTableAttributeNames()
+        public PnPAttributeNames GetTableAttributeNames()
         {
-            List<string> names = m_baseTable == null ? new List<string>() : m_baseTable.GetTableAttributeNames().ToList();
+            List<string> names = m_baseTable == null ? new List<string>() : m_baseTable.GetTableAttributeNames().Cast<string>().ToList();
             foreach (string name in m_tableAttributes.Keys)
             {
                 if (!names.Contains(name, StringComparer.OrdinalIgnoreCase))
@@ -345,9 +345,9 @@ namespace Autodesk.ProcessPower.DataObjects
             return null;
         }
 
-        public string[] GetColumnAttributeNames(string columnName)
+        public PnPAttributeNames GetColumnAttributeNames(string columnName)
         {
-            List<string> names = m_baseTable == null ? new List<string>() : m_baseTable.GetColumnAttributeNames(columnName).ToList();
+            List<string> names = m_baseTable == null ? new List<string>() : m_baseTable.GetColumnAttributeNames(columnName).Cast<string>().ToList();
             Dictionary<string, string> attributes;
             if (m_columnAttributes.TryGetValue(columnName, out attributes))
             {

@@ -21,9 +21,21 @@ namespace Autodesk.ProcessPower.PartsRepository
             IsReadOnly = desc.IsQueryOnly || desc.IsExpression;
         }
 
-        public PartPortProperty(string name, Type type, bool isRequired, bool isReadOnly, bool isHidden, string displayName)
-            : this(name, type, isRequired, isReadOnly, isHidden, displayName, string.Empty)
+        /// <summary>A property the caller describes: added by a user or not, hidden, read-only.</summary>
+        public PartPortProperty(string name, Type type, bool isAdded, bool isHidden, bool isReadOnly, string displayName)
+            : this(name, type, false, isReadOnly, isHidden, displayName, string.Empty)
         {
+            IsAdded = isAdded;
+        }
+
+        /// <summary>A copy of the property (its description, flags and value).</summary>
+        public PartPortProperty(PartPortProperty other)
+            : this(other.Name, other.Type, other.IsRequired, other.IsReadOnly, other.IsHidden, other.DisplayName, other.PortName, other.PropertyValue)
+        {
+            IsAdded = other.IsAdded;
+            IsFamilyProperty = other.IsFamilyProperty;
+            IsPartParameter = other.IsPartParameter;
+            IsUnitProperty = other.IsUnitProperty;
         }
 
         public PartPortProperty(string name, Type type, bool isRequired, bool isReadOnly, bool isHidden, string displayName, string portName)

@@ -198,17 +198,13 @@ namespace Autodesk.ProcessPower.PartsRepository
         public ValveActuatorMapEntry[] SelectValveActuatorMapEntries()
         {
             PnPTable table = GetPartTable(ValveActuatorMapTable);
-            return table == null ? new ValveActuatorMapEntry[0] : table.Select(null).Select(row => new ValveActuatorMapEntry(row)).ToArray();
+            return table == null ? new ValveActuatorMapEntry[0] : table.Select(null).Select(row => new ValveActuatorMapEntry(this, row)).ToArray();
         }
 
-        /// <summary>The valve actuator map's rows (as parts) for one valve body family.</summary>
-        public Part[] SelectValveActuatorMapEntries(Guid valveBodyFamilyId)
+        /// <summary>The valve actuator map's entries (rows, also read as parts) for one valve body family.</summary>
+        public ValveActuatorMapEntry[] SelectValveActuatorMapEntries(Guid valveBodyFamilyId)
         {
-            PnPTable table = GetPartTable(ValveActuatorMapTable);
-            if (table == null)
-                return new Part[0];
-            return table.Select(null).Where(row => new ValveActuatorMapEntry(row).ValveBodyFamilyId == valveBodyFamilyId)
-                .Select(row => new Part(this, row)).ToArray();
+            return SelectValveActuatorMapEntries().Where(entry => entry.ValveBodyFamilyId == valveBodyFamilyId).ToArray();
         }
 
         /// <summary>Undoes an operation the repository reported (a part added: the part is deleted).</summary>

@@ -110,7 +110,7 @@ namespace Autodesk.ProcessPower.PartsRepository
             PnPTable table = GetPartTable(partType);
             if (table == null)
                 throw new PnPException(PnPCompletionStatus.TableNotFound, "Part type " + partType + " not found in " + Name);
-            return new Part(this, table.NewRow());
+            return CreatePartFromRow(table.NewRow());
         }
 
         public void AddPart(Part part)
@@ -130,7 +130,7 @@ namespace Autodesk.ProcessPower.PartsRepository
             PnPTable table = GetPartTable(partType);
             if (table == null)
                 return new PartQueryResults(new Part[0]);
-            return new PartQueryResults(table.Select(filter).Select(row => new Part(this, row)).ToArray());
+            return new PartQueryResults(table.Select(filter).Select(row => CreatePartFromRow(row)).ToArray());
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace Autodesk.ProcessPower.PartsRepository
             {
                 PnPRow row = table.Rows.FirstOrDefault(r => r.RowGuid == partGuid);
                 if (row != null)
-                    return new Part(this, row);
+                    return CreatePartFromRow(row);
             }
             return null;
         }
@@ -167,7 +167,7 @@ namespace Autodesk.ProcessPower.PartsRepository
         public Part FindPart(int rowId)
         {
             PnPRow row = m_database.GetRow(rowId);
-            return row == null ? null : new Part(this, row);
+            return row == null ? null : CreatePartFromRow(row);
         }
 
         public void AcceptChanges()

@@ -22,6 +22,7 @@ namespace Autodesk.ProcessPower.PartsRepository
         public string EndCondition
         {
             get { return PropertyNames.Contains("EndType") ? Convert.ToString(m_row["EndType"]) : string.Empty; }
+            set { m_row["EndType"] = value; }
         }
 
         public override PartProperty GetPropertyDesc(string propertyName)
@@ -50,6 +51,11 @@ namespace Autodesk.ProcessPower.PartsRepository
         public NominalDiameter NominalDiameter
         {
             get { return Part.ReadNominalDiameter(m_row); }
+            set
+            {
+                m_row["NominalDiameter"] = value.Value;
+                m_row["NominalUnit"] = value.Units;
+            }
         }
     }
 
@@ -73,6 +79,12 @@ namespace Autodesk.ProcessPower.PartsRepository
         public int Count
         {
             get { return m_ports.Count; }
+        }
+
+        /// <summary>Whether one of the ports has the name (its PortName).</summary>
+        public bool Contains(string portName)
+        {
+            return this.Any(port => port.Name == portName);
         }
 
         public Port this[int index]

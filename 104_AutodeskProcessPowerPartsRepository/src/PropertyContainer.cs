@@ -17,6 +17,7 @@ namespace Autodesk.ProcessPower.PartsRepository
         public Units LinearUnit
         {
             get { return NominalDiameter.UnitsOf(PropertyNames.Contains("NominalUnit") ? this["NominalUnit"] as string : null); }
+            set { this["NominalUnit"] = value == Units.Metric ? NominalDiameter.Metric : value == Units.Imperial ? NominalDiameter.Imperial : null; }
         }
     }
 }

@@ -5,11 +5,12 @@ namespace Autodesk.ProcessPower.PartsRepository
     /// <summary>
     /// One entry of the valve actuator map (a ValveActuatorMap row): the actuator size (ActuatorSizeRecordId)
     /// that fits a valve body family (ValveBodyFamilyId) from size NdFrom to NdTo (NominalDiameterFrom,
-    /// NominalDiameterTo, both in NominalUnit).
+    /// NominalDiameterTo, both in NominalUnit), also read as a part of that table.
     /// </summary>
-    public class ValveActuatorMapEntry
+    public class ValveActuatorMapEntry : Part
     {
-        internal ValveActuatorMapEntry(PnPRow row)
+        internal ValveActuatorMapEntry(PartsRepository repository, PnPRow row)
+            : base(repository, row)
         {
             ValveBodyFamilyId = ReadGuid(row, "ValveBodyFamilyId");
             ActuatorSizeRecordId = ReadGuid(row, "ActuatorSizeRecordId");

@@ -30,7 +30,11 @@ namespace Autodesk.ProcessPower.DataLinks
   public enum AuditionEventType
   {
     AddedToP3d,
-    RemovedFromP3d
+    RemovedFromP3d,
+    ShowDBRecord,
+    RowDontExist,
+    TagDeleted,
+    TagAdded
   }
 
   public delegate void AuditionEventHandler(object sender, AuditionEventArgs e);

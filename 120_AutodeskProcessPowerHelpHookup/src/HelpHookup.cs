@@ -19,5 +19,8 @@ namespace Autodesk.ProcessPower
       }
       Process.Start(url);
     }
+
+    /// <summary>The same, under the name the project setup dialogs (015, 074) call it by.</summary>
+    public static void InvokeHelp(string topicId) => InvokeHelpTopic(topicId);
   }
 }

@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.PnP3dContentMgd
     /// default PlantContent under the common application data) and its common content pack ("CPak Common").
     /// A content folder holds the configuration file PnP3dContentConfig.xml.
     /// </summary>
-    public class PnP3dContentConfig
+    public partial class PnP3dContentConfig
     {
         public const string ConfigFileXmlName = "PnP3dContentConfig.xml";
         public const string CommonPackFolder = "CPak Common";

@@ -4,7 +4,7 @@ using Autodesk.ProcessPower.PartsRepository;
 
 namespace Autodesk.ProcessPower.PnP3dContentMgd
 {
-    /// <summary>The content adapters by the content domain whose shapes they draw (the one here: "P3D", the scripted shapes).</summary>
+    /// <summary>The content adapters by the content domain whose shapes they draw ("P3D", the scripted shapes; "BLK", blocks).</summary>
     public class PnP3dContentManager
     {
         private static PnP3dContentManager s_manager;
@@ -14,6 +14,8 @@ namespace Autodesk.ProcessPower.PnP3dContentMgd
         {
             PnP3dACPAdapter acp = new PnP3dACPAdapter();
             m_adapters[acp.Domain] = acp;
+            PnP3dGenericAdapter blk = new PnP3dGenericAdapter();
+            m_adapters[blk.Domain] = blk;
         }
 
         public static PnP3dContentManager getContentManager()
@@ -33,7 +35,7 @@ namespace Autodesk.ProcessPower.PnP3dContentMgd
     /// What draws a content domain's shapes: here their images, files in the domain's folder of the common
     /// content pack named after the shape (preview &lt;shape&gt;.&lt;type&gt;, sizing &lt;shape&gt;_sizing.png).
     /// </summary>
-    public class PnP3dContentAdapter
+    public partial class PnP3dContentAdapter
     {
         public enum imageType
         {

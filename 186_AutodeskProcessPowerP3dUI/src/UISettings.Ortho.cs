@@ -11,7 +11,7 @@ namespace Autodesk.ProcessPower.P3dUI
         public string OrthoView
         {
             get { return Setting("OrthoView"); }
-            set { SetSetting("OrthoView", value, SettingType.Ortho); }
+            set { SetSetting("OrthoView", value, SettingType.OrthoView); }
         }
 
         public string OrthoViewName
@@ -23,25 +23,25 @@ namespace Autodesk.ProcessPower.P3dUI
         public string OrthoScale
         {
             get { return Setting("OrthoScale"); }
-            set { SetSetting("OrthoScale", value, SettingType.Ortho); }
+            set { SetSetting("OrthoScale", value, SettingType.ORTHOSCALE); }
         }
 
         public bool DisplayInsulation
         {
             get { return Setting("DisplayInsulation") == "1"; }
-            set { SetSetting("DisplayInsulation", value ? "1" : "0", SettingType.Ortho); }
+            set { SetSetting("DisplayInsulation", value ? "1" : "0", SettingType.INSULATION_FLAG); }
         }
 
         public bool DisplayMarkers
         {
             get { return Setting("DisplayMarkers") == "1"; }
-            set { SetSetting("DisplayMarkers", value ? "1" : "0", SettingType.Ortho); }
+            set { SetSetting("DisplayMarkers", value ? "1" : "0", SettingType.DISCONNECT_MARKERS); }
         }
 
         public bool DisplayPlaceholder
         {
             get { return Setting("DisplayPlaceholder") == "1"; }
-            set { SetSetting("DisplayPlaceholder", value ? "1" : "0", SettingType.Ortho); }
+            set { SetSetting("DisplayPlaceholder", value ? "1" : "0", SettingType.PLACE_HOLDER_DISPLAY); }
         }
 
         /// <summary>Whether the drawing regenerates when a display switch changes (on unless set off).</summary>
@@ -52,10 +52,10 @@ namespace Autodesk.ProcessPower.P3dUI
         }
 
         /// <summary>The piping part's line groups (with bNumberedOnly, those that have a line number); none without a project.</summary>
-        public LineGroup[] AllPipingLineNumbers(bool bNumberedOnly)
+        public PipeLineGroupData[] AllPipingLineNumbers(bool bNumberedOnly)
         {
             PipingProject piping = PlantApplication.CurrentProject == null ? null : PlantApplication.CurrentProject.ProjectParts["Piping"] as PipingProject;
-            return piping == null ? new LineGroup[0] : piping.DataLinksManager3d.GetLineGroups(bNumberedOnly).ToArray();
+            return piping == null ? new PipeLineGroupData[0] : piping.DataLinksManager3d.GetLineGroups(bNumberedOnly).ToArray();
         }
     }
 }

@@ -28,6 +28,7 @@ namespace Autodesk.ProcessPower.P3dUI
         public bool DisplayNativeSize
         {
             get { return Setting("DisplayNativeSize") == "1"; }
+            set { SetSetting("DisplayNativeSize", value ? "1" : "0", SettingType.COMPONENT_SIZE_DISPLAY); }
         }
 
         /// <summary>Settings are read from the drawing on each call, so there is no spec list kept to clear.</summary>
@@ -35,7 +36,24 @@ namespace Autodesk.ProcessPower.P3dUI
         {
         }
 
-        public enum SettingType { CurrentSpec, CurrentSize, Ortho }
+        /// <summary>
+        /// What changed. Several names stand for one change (Spec/CurrentSpec, Compass/CompassEnabled/COMPASS_ENABLED ...),
+        /// as the ribbon items test them under either name.
+        /// </summary>
+        public enum SettingType
+        {
+            CurrentSpec, CurrentSize, Ortho,
+            Spec = CurrentSpec, SpecSize = CurrentSize,
+            CompassEnabled, Compass = CompassEnabled, COMPASS_ENABLED = CompassEnabled,
+            CompassSnapEnabled, COMPASS_ROUTING_ENABLED = CompassSnapEnabled,
+            CompassTickmarkEnabled, COMPASS_TICKMARK_ROUTING_ENABLED = CompassTickmarkEnabled,
+            CompassToleranceRoutingEnabled, COMPASS_TOLERANCE_ROUTING_ENABLED = CompassToleranceRoutingEnabled,
+            CUT_BACK_ROUTING_ENABLED, CompassSnapIncrement, CompassTickmarkIncrement, CompassToleranceSnapIncrement,
+            CompassDiameter, CompassColorSetting, Elevation, ELEVATION_LOCK, Slope, SLOPE_LOCK_FLAG, STUBIN_FLAG,
+            OFF_SET_CONNECT, LOCK_POINT_OF_SUPPORT, ROUTE_BEND_RADIUS, HorizontalOffset, Justification, LineNumChanged,
+            PIDLineNumChanged, UnitLabel, OrthoView, ORTHOSCALE, INSULATION_FLAG, DISCONNECT_MARKERS, PLACE_HOLDER_DISPLAY,
+            COMPONENT_SIZE_DISPLAY,
+        }
 
         public delegate void SettingChangedEventHandler(object sender, SettingType type);
 

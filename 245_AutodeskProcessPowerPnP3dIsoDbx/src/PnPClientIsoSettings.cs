@@ -18,7 +18,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoDbx
         B31Description,
         NONE,
         PREPEND,
-        APPEND
+        APPEND,
+        // the cutback elbow formats of 074's BOM setup: length then angle (prefix), angle then length (suffix)
+        Cutback_LengthAngle_Format = PREPEND,
+        Cutback_AngleLength_Format = APPEND
     }
 
     /// <summary>Where the bill of materials takes its long descriptions from.</summary>
@@ -26,7 +29,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoDbx
     {
         Table,
         PartFamilyLongDesc,
-        PartSizeLongDesc
+        PartSizeLongDesc,
+        // the names 074's BOM setup uses
+        ByFamilies = PartFamilyLongDesc,
+        BySizes = PartSizeLongDesc
     }
 
     public class PnPIsoCutbackElbowsParameters
@@ -113,7 +119,12 @@ namespace Autodesk.ProcessPower.PnP3dIsoDbx
             DDMONYY,
             MMDDYY,
             DDMMYY,
-            DD_MON_YY
+            DD_MON_YY,
+            // the names 074's iso defaults page lists them by: American, British, standard (year first), European
+            US = MMDDYY,
+            International = DDMMYY,
+            ISO = Year,
+            Europe = DDMONYY
         }
 
         [XmlIgnore] public string IsoStyleName { get; set; }
@@ -132,6 +143,8 @@ namespace Autodesk.ProcessPower.PnP3dIsoDbx
         public PnPIsoFixedLengthPipeParameters IsoFixedLengthPipes { get; set; }
         public PnPIsoBOMColumns IsoBOMColumns { get; set; }
         public PnPIsoBOMDescriptions IsoBOMDescriptions { get; set; }
+        /// <summary>Whether the bill of materials lists pipes as cut pieces.</summary>
+        public bool CutList { get; set; }
         public List<ConnectionText> ConnectionsTexts { get; set; } = new List<ConnectionText>();
         public List<PnPIsoPath> Paths { get; set; } = new List<PnPIsoPath>();
 

@@ -10,5 +10,8 @@ namespace MSDASC
 
         /// <summary>Edits the given connection's settings; false when cancelled.</summary>
         bool PromptEdit(ref object connection);
+
+        /// <summary>The window the dialog is owned by.</summary>
+        int hWnd { get; set; }
     }
 }

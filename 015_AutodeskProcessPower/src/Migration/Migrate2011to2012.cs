@@ -17,10 +17,9 @@ using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.P3dProjectParts;
 
-using PnPProjectManager = Autodesk.ProcessPower.ProjectManager;
-
 namespace Autodesk.ProcessPower.Migration
 {
+    using PnPProjectManager = Autodesk.ProcessPower.ProjectManager;
 
     /// <summary>
     /// Upgrade step for projects whose stored version string equals VERSION_4. It moves drawing and

@@ -8,12 +8,10 @@ using Autodesk.AutoCAD.DatabaseServices;
 
 using Autodesk.ProcessPower.ProjectManager;
 
-using Autodesk.ProcessPower.ProjectSetup.UI;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PnPProjectSetup;
 using Autodesk.ProcessPower.PnPIsoCore.Collections;
 using Autodesk.ProcessPower.P3dProjectParts;
-using Autodesk.ProcessPower.ProjectSetup.UI.Migration;
 using Autodesk.ProcessPower.ProjectManager.Migration;
 using System.Globalization;
 using System.Runtime.CompilerServices;

@@ -13,6 +13,7 @@ using Autodesk.Windows;
 using PnP3dApplication = Autodesk.ProcessPower.PlantInstance.PlantApplication;
 using TaskDialog = Autodesk.Windows.TaskDialog;
 using TaskDialogButton = Autodesk.Windows.TaskDialogButton;
+using Window = System.Windows.Window;
 using Autodesk.AutoCAD.Windows;
 using System.Runtime.InteropServices;
 using System.Windows.Interop;

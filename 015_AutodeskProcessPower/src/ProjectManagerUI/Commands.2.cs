@@ -28,7 +28,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
     {
         #region Main
 
-        [CommandMethod("PnPProjectManagerUI", "PlantOutOfSyncCheck", "POSC", CommandFlags.NoTileMenu | CommandFlags.Session)]
+        [CommandMethod("PnPProjectManagerUI", "PlantOutOfSyncCheck", "POSC", CommandFlags.NoTileMode | CommandFlags.Session)]
         public static void CheckSyncWithCip()
         {
             var cmdInst = Commands.CmdInstances["PnPProjectManagerUI"] as Commands;

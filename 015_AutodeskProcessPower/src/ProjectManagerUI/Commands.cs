@@ -23,7 +23,7 @@ using Autodesk.Internal.Windows;
 using System.Windows.Forms;
 using Autodesk.ProcessPower.PnPCommonUIMgdCs;
 using System.Collections.Generic;
-using Autodesk.ProcessPower.ProjectManagerUI.Internal.Utilities;
+using static Autodesk.ProcessPower.ProjectManagerUI.Internal.Utilities;
 using Autodesk.AutoCAD.Internal.Windows;
 using Autodesk.ProcessPower.ProjectManager.Internal;
 using ErrorReportTaskDialog = Autodesk.ProcessPower.PartErrorReport.ErrorReport.ErrorReportTaskDialog;
@@ -538,7 +538,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                     string sServer = String.Empty;
                     string sDatabase = String.Empty;
 
-                    Autodesk.ProcessPower.ProjectManager.Internal.SqlServerSignIn.GetSqlAuthInfoFromProject(ref sServer, ref sDatabase, ref username, ref password, prj);
+                    Autodesk.ProcessPower.ProjectManager.Internal.SqlServerSignIn.GetSqlAuthInfoFromProject(out sServer, out sDatabase, out username, out password, prj);
                 }
                 catch { }
 

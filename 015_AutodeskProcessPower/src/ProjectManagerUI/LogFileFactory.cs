@@ -7,7 +7,6 @@ using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.DataLinks;
 
-using PnPProject = Autodesk.ProcessPower.ProjectManager.Project;
 using PnPFile = Autodesk.ProcessPower.ProjectManager.PnPProjectFile;
 using PnPFolder = Autodesk.ProcessPower.ProjectManager.PnPProjectFolder;
 using PnPDLM = Autodesk.ProcessPower.DataLinks.DataLinksManager;
@@ -21,6 +20,7 @@ using System.Collections;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI
 {
+    using PnPProject = Autodesk.ProcessPower.ProjectManager.Project; // inside the namespace: a namespace of this name would hide it at the top
     public class SyncDwgsEventArgs
     {
         Autodesk.AutoCAD.ApplicationServices.Document m_DocToSync;

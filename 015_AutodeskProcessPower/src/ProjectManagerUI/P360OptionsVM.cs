@@ -188,7 +188,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 {
                 // A stored interval that matches no list entry leaves the combo box with no
                 // selection.
-                UpdateFrequencySelectedValue = Autodesk.ProcessPower.ProjectManager.Commands.P360ProjectSyncCheckInterval;
+                UpdateFrequencySelectedValue = Commands.P360ProjectSyncCheckInterval;
                 }
 
 
@@ -198,7 +198,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             CheckOutOptions.Add(new P360OptionsCheckOut(false,
                 LocalResources.IDS_P360OPTIONS_MANUALLY));
 
-            CheckOutOptionsSelectedValue = Autodesk.ProcessPower.ProjectManager.Commands.P360AllowAutoCheckOut;
+            CheckOutOptionsSelectedValue = Commands.P360AllowAutoCheckOut;
 
             CheckInOptions = new ObservableCollection<P360OptionsCheckIn>();
             CheckInOptions.Add(new P360OptionsCheckIn(1,
@@ -209,10 +209,10 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 LocalResources.IDS_P360OPTIONS_MANUALLY));
 
 
-            CheckInOptionsSelectedValue = Autodesk.ProcessPower.ProjectManager.Commands.P360AutoCheckInMode;
+            CheckInOptionsSelectedValue = Commands.P360AutoCheckInMode;
 
-            EnforceWorkingFolder = Autodesk.ProcessPower.ProjectManager.Commands.P360EnforceWorkingFolder;
-            WorkingFolder = Autodesk.ProcessPower.ProjectManager.Commands.P360WorkingFolder;
+            EnforceWorkingFolder = Commands.P360EnforceWorkingFolder;
+            WorkingFolder = Commands.P360WorkingFolder;
             }
 
         /// <summary>
@@ -225,24 +225,24 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             //notifications 
             if (UpdateFrequencySelectedValue.Equals(-1L))
                 {
-                Autodesk.ProcessPower.ProjectManager.Commands.P360NotificationMode = 0;
+                Commands.P360NotificationMode = 0;
                 }
             else
                 {
-                Autodesk.ProcessPower.ProjectManager.Commands.P360NotificationMode = 4;
-                Autodesk.ProcessPower.ProjectManager.Commands.P360ProjectSyncCheckInterval = UpdateFrequencySelectedValue;
+                Commands.P360NotificationMode = 4;
+                Commands.P360ProjectSyncCheckInterval = UpdateFrequencySelectedValue;
                 if (PromptUpdates)
-                    Autodesk.ProcessPower.ProjectManager.Commands.P360NotificationMode = 1;
+                    Commands.P360NotificationMode = 1;
                 else
-                    Autodesk.ProcessPower.ProjectManager.Commands.P360NotificationMode = 4;
+                    Commands.P360NotificationMode = 4;
                 }
 
-            Autodesk.ProcessPower.ProjectManager.Commands.P360AllowAutoCheckOut = CheckOutOptionsSelectedValue;
+            Commands.P360AllowAutoCheckOut = CheckOutOptionsSelectedValue;
 
-            Autodesk.ProcessPower.ProjectManager.Commands.P360AutoCheckInMode = CheckInOptionsSelectedValue;
+            Commands.P360AutoCheckInMode = CheckInOptionsSelectedValue;
 
-            Autodesk.ProcessPower.ProjectManager.Commands.P360EnforceWorkingFolder = EnforceWorkingFolder;
-            Autodesk.ProcessPower.ProjectManager.Commands.P360WorkingFolder = WorkingFolder;
+            Commands.P360EnforceWorkingFolder = EnforceWorkingFolder;
+            Commands.P360WorkingFolder = WorkingFolder;
             }
         }
 

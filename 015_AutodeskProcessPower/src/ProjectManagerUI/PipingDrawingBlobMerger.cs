@@ -11,6 +11,7 @@ using Autodesk.ProcessPower.PnPDataLinks;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.DataObjects.Synchronization;
 
 using AcApDocManager = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Autodesk.ProcessPower.P3dProjectParts;

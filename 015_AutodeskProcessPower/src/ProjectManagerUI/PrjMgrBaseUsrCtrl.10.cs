@@ -24,7 +24,7 @@ using Autodesk.ProcessPower.IsometricCore;
 using Autodesk.ProcessPower.PnIDProjectParts;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataLinks;
-using Autodesk.ProcessPower.HelpHookup;
+using static Autodesk.ProcessPower.HelpHookup;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI
 {
@@ -138,7 +138,36 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
 
             FileDeleted = 0x0002,
 
-            FileNotSynced = 0x0080
+            FileNotSynced = 0x0080,
+
+            // The states the tree shows (UpdateStateImages, UpdateVaultFolderStatus); none holds the two bits above.
+            CheckoutByOther = 0x100,
+            CheckoutByOtherNotSameVersion = 0x200,
+            CheckoutByOtherSameVersion = 0x300,
+            CheckoutByUserNotSameVersion = 0x400,
+            CheckoutByUserOffline = 0x500,
+            CheckoutByUserSameVersion = 0x600,
+            DeletedByServer = 0x700,
+            DeletedByServerOffline = 0x800,
+            FileStorageRemoved = 0x900,
+            HistoryItem = 0xA00,
+            LifeCycleLocked = 0xB00,
+            LocalCheckOutSameAsVault = 0xC00,
+            Locked = 0xD00,
+            NoDocControl = 0xE00,
+            NoDocControlOffline = 0xF00,
+            NotCheckout = 0x1000,
+            NotCheckoutNewerVersion = 0x1100,
+            NotCheckoutNotSameVersion = 0x1200,
+            NotCheckoutSameVersion = 0x1300,
+            Offline = 0x1400,
+            OutOfSync = 0x1500,
+            OutOfSyncOffline = 0x1600,
+            SpecFileOutsideProject = 0x1700,
+            VaultCheckInLocalNewer = 0x1800,
+            VaultCheckOutButLocalDifferent = 0x1900,
+            VaultCheckOutLocalMissing = 0x1A00,
+            VaultCheckedIn = 0x1B00
         }
 
 

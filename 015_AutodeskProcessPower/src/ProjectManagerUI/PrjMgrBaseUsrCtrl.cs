@@ -19,6 +19,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Interop;
 using Autodesk.AutoCAD.Interop.Common;
 using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.PnP3dManagers.Custom;
 using Autodesk.ProcessPower.ProjectManagerUI;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.Recovery;

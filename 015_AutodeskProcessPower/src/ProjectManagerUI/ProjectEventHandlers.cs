@@ -19,6 +19,7 @@ using Autodesk.ProcessPower.ProjectManagerUI;
 using Autodesk.Windows;
 using Autodesk.ProcessPower.Common;
 using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.DataObjects.Synchronization;
 using TaskDialog = Autodesk.Windows.TaskDialog;
 using TaskDialogIcon = Autodesk.Windows.TaskDialogIcon;
 using TaskDialogCommonButtons = Autodesk.Windows.TaskDialogCommonButtons;

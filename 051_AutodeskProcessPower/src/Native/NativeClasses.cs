@@ -36,6 +36,9 @@ internal unsafe class AcPpAssetClass : NativeClass
         NativeFields.WriteId(writer, "annotation", asset->AnnotationId);
         NativeFields.WriteId(writer, "block", asset->BlockTableRecord);
         NativeFields.WriteId(writer, "ownerasset", asset->OwnerAssetId);
+        NativeFields.WriteId(writer, "tagstyle", asset->TagStyleId);
+        if (asset->ScaleX != 0)
+            writer.Add("scalefactors", new Point3d(asset->ScaleX, asset->ScaleY, asset->ScaleZ));
         for (int i = 0; i < asset->AttachmentPoints.Count; i++)
             writer.Add("attach", asset->AttachmentPoints.Items[i]);
     }
@@ -47,6 +50,11 @@ internal unsafe class AcPpAssetClass : NativeClass
         asset->XAxisAngle = reader.Double("angle", 0);
         asset->BlockTableRecord = Module1.ToNativeId(reader.Id("block", ObjectId.Null));
         asset->OwnerAssetId = Module1.ToNativeId(reader.Id("ownerasset", ObjectId.Null));
+        asset->TagStyleId = Module1.ToNativeId(reader.Id("tagstyle", ObjectId.Null));
+        Point3d scale = reader.Point("scalefactors", Point3d.Origin);
+        asset->ScaleX = scale.X;
+        asset->ScaleY = scale.Y;
+        asset->ScaleZ = scale.Z;
         asset->Type = NativeFields.Enum(reader, "type", AcPpAsset.AssetType.UnAssigned);
         asset->IsFlipped = reader.Bool("flipped", false) ? (byte)1 : (byte)0;
         asset->IsWithSline = reader.Bool("sline", false) ? (byte)1 : (byte)0;
@@ -208,6 +216,10 @@ internal abstract unsafe class AcPpStyleClass : NativeClass
         writer.Add("description", new string(style->Description));
         writer.Add("scalemode", style->Scale);
         NativeFields.WriteId(writer, "block", style->BlockTableRecord);
+        if (style->SymbolName != null)
+            writer.Add("symbol", new string(style->SymbolName));
+        writer.Add("tagtype", style->TagType);
+        writer.Add("usedatabase", style->UseDatabaseFlags);
     }
 
     public override void ReadFields(IntPtr obj, DrawingFileReader reader)
@@ -218,6 +230,9 @@ internal abstract unsafe class AcPpStyleClass : NativeClass
         Module1.SetString(ref style->Description, reader.String("description", null));
         style->Scale = NativeFields.Enum(reader, "scalemode", AcPpStyle.ScaleMode.none);
         style->BlockTableRecord = Module1.ToNativeId(reader.Id("block", ObjectId.Null));
+        Module1.SetString(ref style->SymbolName, reader.String("symbol", null));
+        style->TagType = (int)reader.Double("tagtype", 0);
+        style->UseDatabaseFlags = (int)reader.Double("usedatabase", 0);
     }
 }
 

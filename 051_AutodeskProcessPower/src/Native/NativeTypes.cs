@@ -134,6 +134,9 @@ internal unsafe struct AcPpAsset
     public AcGePoint3dArray AttachmentPoints;
     public AcDbObjectId BlockTableRecord;
     public AcDbObjectId OwnerAssetId;
+    // The style of the asset's tag annotation, and the scale its block is drawn at (0 as 1: never set).
+    public AcDbObjectId TagStyleId;
+    public double ScaleX, ScaleY, ScaleZ;
 }
 
 [StructLayout(LayoutKind.Sequential)]
@@ -177,6 +180,7 @@ internal unsafe struct AcPpLineSegment
     public AcGePoint3dArray Vertices;
     public AcPpLineObject* LineObjects;
     public int LineObjectCount;
+    public AcDbObjectIdArray Annotations;
 }
 
 /// <summary>
@@ -301,6 +305,11 @@ internal unsafe struct AcPpStyle
     public char* Description;
     public ScaleMode Scale;
     public AcDbObjectId BlockTableRecord;
+    // The settings 047's import sets: the block's name, the tag kind, and which entity properties come from the drawing
+    // (UseDatabase* flags, one bit each: color, layer, linetype, linetype scale, lineweight, plot style).
+    public char* SymbolName;
+    public int TagType;
+    public int UseDatabaseFlags;
 }
 
 /// <summary>An asset style: how assets join lines, how they are inserted, and the style of the nozzles it adds.</summary>
@@ -338,7 +347,7 @@ internal struct AcPpOffPageConnectorStyle
 /// styles of its flow arrows and multilines.
 /// </summary>
 [StructLayout(LayoutKind.Sequential)]
-internal struct AcPpLineStyle
+internal unsafe struct AcPpLineStyle
 {
     internal enum FlagType
     {
@@ -359,13 +368,31 @@ internal struct AcPpLineStyle
     public SlineType Sline;
     public AcDbObjectId FlowArrowStyleId;
     public AcDbObjectId MlineStyleId;
+    // The entity properties the line style draws with (color: its method, index and RGB; method 0 when never set).
+    public byte ColorMethod;
+    public short ColorIndex;
+    public byte Red, Green, Blue;
+    public AcDbObjectId LayerId;
+    public AcDbObjectId LinetypeId;
+    public double LinetypeScale;
+    public int LineWeight;
+    public char* PlotStyleName;
 }
 
-/// <summary>An annotation style.</summary>
+/// <summary>An annotation style: how its annotations are inserted, led, turned, offset and scaled.</summary>
 [StructLayout(LayoutKind.Sequential)]
 internal struct AcPpAnnotationStyle
 {
     public AcPpStyle Style;
+    public byte Simple;
+    public int AutoInsert;
+    public int Leader;
+    public int Orientation;
+    public byte Linked;
+    public byte UseTargetProps;
+    public byte ScaleOnInsert;
+    public Point2d PositionalOffset;
+    public double ScaleFactor;
 }
 
 /// <summary>The line group manager: the data links manager (a handle of it) whose project holds the groups.</summary>

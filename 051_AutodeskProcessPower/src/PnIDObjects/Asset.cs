@@ -91,7 +91,7 @@ System.GC.KeepAlive(this);
 return (AssetType)result;
 }
 set {
-Module1.apb(GetImpObj(), (AcPpAsset.AssetType)value);
+Module1.apb(GetImpObj(), NativeType(value));
 System.GC.KeepAlive(this);
 }
 }

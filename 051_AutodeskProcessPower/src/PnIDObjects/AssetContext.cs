@@ -13,5 +13,7 @@ public enum AssetContext
     ContextStart = 1,
     ContextEnd = 2,
     ContextAll = 4,
-    Undefined = 3
+    Undefined = 3,
+    // 047's context for an asset set into a line (LineUtil.ConnectLineWithAsset takes it as ContextInline).
+    AssetConnects = 5
 }

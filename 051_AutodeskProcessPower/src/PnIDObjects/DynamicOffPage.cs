@@ -18,6 +18,10 @@ namespace Autodesk.ProcessPower.PnIDObjects {
       return (AcPpDynamicOffPage*)obj;
     }
 
+    /// <summary>A new connector, not yet in a drawing (its type unassigned until set).</summary>
+    public unsafe DynamicOffPage() : this((System.IntPtr)NewNative<AcPpDynamicOffPage>("AcPpDynamicOffPage"), true) {
+    }
+
     internal
     DynamicOffPage(System.IntPtr unmanagedPointer, bool autoDelete) : base (unmanagedPointer, autoDelete) {
     }

@@ -53,7 +53,10 @@ namespace Autodesk.ProcessPower.PnIDObjects
     /// <summary>Whether a block needs a dynamic asset to draw it (a dynamic block).</summary>
     public static bool BlockRequiresDynamicAsset(ObjectId blockId)
     {
-      return !blockId.IsNull && blockId.GetObject(OpenMode.ForRead) is AutoCAD.DatabaseServices.BlockTableRecord record && record.IsDynamicBlock;
+      if (blockId.IsNull)
+        return false;
+      using (Transaction tr = blockId.Database.TransactionManager.StartOpenCloseTransaction())
+        return tr.GetObject(blockId, OpenMode.ForRead) is AutoCAD.DatabaseServices.BlockTableRecord record && record.IsDynamicBlock;
     }
 
     /// <summary>Takes the block of the asset's style again.</summary>
@@ -78,6 +81,12 @@ namespace Autodesk.ProcessPower.PnIDObjects
         ObjectId result = Module1.ToObjectId(GetImpObj()->Entity.StyleId);
         GC.KeepAlive(this);
         return result;
+      }
+      set
+      {
+        AssertWriteEnabled();
+        GetImpObj()->Entity.StyleId = Module1.ToNativeId(value);
+        GC.KeepAlive(this);
       }
     }
   }

@@ -4,7 +4,7 @@ using Autodesk.ProcessPower.Exceptions;
 
 namespace Autodesk.ProcessPower.PnIDObjects
 {
-    public class LineUtil
+    public partial class LineUtil
     {
         /// <summary>
         /// lineId must point to a valid id; it is dereferenced with no null check.

@@ -17,6 +17,10 @@ namespace Autodesk.ProcessPower.PnIDObjects {
       return (AcPpOffPage*)obj;
     }
 
+    /// <summary>A new connector, not yet in a drawing (its type unassigned until set).</summary>
+    public unsafe OffPage() : this((System.IntPtr)NewNative<AcPpOffPage>("AcPpOffPage"), true) {
+    }
+
     internal
     OffPage(System.IntPtr unmanagedPointer, bool autoDelete) : base (unmanagedPointer, autoDelete) {
     }

@@ -11,7 +11,7 @@ namespace Autodesk.ProcessPower.PnIDObjects
     /// <summary>
     /// Copies the project's symbol styles between drawings.
     /// </summary>
-    public class ProjectSymbolStyleUtils
+    public partial class ProjectSymbolStyleUtils
     {
         /// <summary>
         /// Copies the graphical (or, with bAnno, annotation) style of that name from sourceDb's style dictionary into

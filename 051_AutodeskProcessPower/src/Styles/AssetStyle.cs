@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 namespace Autodesk.ProcessPower.Styles {
   /// <summary>
-  /// Asset style wrapper; every setting exposed here is read-only.
+  /// Asset style wrapper.
   /// </summary>
   [global::Autodesk.AutoCAD.Runtime.WrapperAttribute("AcPpAssetStyle")]
   public partial class AssetStyle : Style {
@@ -13,6 +13,10 @@ namespace Autodesk.ProcessPower.Styles {
       void* obj = ptr.ToPointer();
       System.GC.KeepAlive(this);
       return (global::AcPpAssetStyle*)obj;
+    }
+
+    /// <summary>A new asset style, not yet in a drawing (PnIDStyleUtils.AddStyle files it).</summary>
+    public unsafe AssetStyle() : this((System.IntPtr)global::Module1.New<global::AcPpAssetStyle>("AcPpAssetStyle"), true) {
     }
 
     internal
@@ -52,6 +56,11 @@ global::AcPpAssetStyle.JoinType result = global::Module1.arq(GetImpObj());
 System.GC.KeepAlive(this);
 return (JoinType)result;
 }
+set {
+AssertWriteEnabled();
+GetImpObj()->Join = NativeJoin(value);
+System.GC.KeepAlive(this);
+}
 }
     public unsafe ScaleMode ScaleMode
 {
@@ -60,6 +69,11 @@ get {
 global::AcPpStyle.ScaleMode result = global::Module1.ayl(GetImpObj());
 System.GC.KeepAlive(this);
 return (ScaleMode)result;
+}
+set {
+AssertWriteEnabled();
+GetImpObj()->Style.Scale = (global::AcPpStyle.ScaleMode)value;
+System.GC.KeepAlive(this);
 }
 }
     public unsafe bool RotateOnInsert
@@ -70,6 +84,11 @@ bool result = global::Module1.ayk(GetImpObj());
 System.GC.KeepAlive(this);
 return result;
 }
+set {
+AssertWriteEnabled();
+GetImpObj()->RotateOnInsert = value ? (byte)1 : (byte)0;
+System.GC.KeepAlive(this);
+}
 }
     public unsafe bool ScaleOnInsert
 {
@@ -78,6 +97,11 @@ get {
 bool result = global::Module1.ayj(GetImpObj());
 System.GC.KeepAlive(this);
 return result;
+}
+set {
+AssertWriteEnabled();
+GetImpObj()->ScaleOnInsert = value ? (byte)1 : (byte)0;
+System.GC.KeepAlive(this);
 }
 }
     public unsafe bool MirrorOnInsert
@@ -88,6 +112,11 @@ bool result = global::Module1.ayi(GetImpObj());
 System.GC.KeepAlive(this);
 return result;
 }
+set {
+AssertWriteEnabled();
+GetImpObj()->MirrorOnInsert = value ? (byte)1 : (byte)0;
+System.GC.KeepAlive(this);
+}
 }
     public unsafe double ScaleFactor
 {
@@ -95,6 +124,11 @@ get {
 double result = global::Module1.ayh(GetImpObj());
 System.GC.KeepAlive(this);
 return result;
+}
+set {
+AssertWriteEnabled();
+GetImpObj()->ScaleFactor = value;
+System.GC.KeepAlive(this);
 }
 }
     public unsafe bool AutoNozzle

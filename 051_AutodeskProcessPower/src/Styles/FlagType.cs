@@ -9,5 +9,7 @@ namespace Autodesk.ProcessPower.Styles;
 public enum FlagType
 {
     PromptToInsertFlag = 0,
-    NoFlag = 1
+    NoFlag = 1,
+    // 047's name (LineStyle.FlagType stores it as NoFlag): the line shows its flow arrows and prompts for no flag.
+    flowArrow = 100
 }

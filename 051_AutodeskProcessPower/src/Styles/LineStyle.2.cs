@@ -9,6 +9,11 @@ namespace Autodesk.ProcessPower.Styles {
         System.GC.KeepAlive(this);
         return (FlagType)result;
       }
+      set {
+        AssertWriteEnabled();
+        GetImpObj()->Flag = value == FlagType.flowArrow ? global::AcPpLineStyle.FlagType.NoFlag : (global::AcPpLineStyle.FlagType)value;
+        System.GC.KeepAlive(this);
+      }
     }
 
     public unsafe SlineType SlineType
@@ -17,6 +22,11 @@ namespace Autodesk.ProcessPower.Styles {
         global::AcPpLineStyle.SlineType result = GetImpObj()->Sline;
         System.GC.KeepAlive(this);
         return (SlineType)result;
+      }
+      set {
+        AssertWriteEnabled();
+        GetImpObj()->Sline = value == SlineType.linearWithLabel ? global::AcPpLineStyle.SlineType.PolylineType : (global::AcPpLineStyle.SlineType)value;
+        System.GC.KeepAlive(this);
       }
     }
 

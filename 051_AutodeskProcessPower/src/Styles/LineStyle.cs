@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 namespace Autodesk.ProcessPower.Styles {
   /// <summary>
-  /// Line style wrapper; GapPriority and ShowFlowDirection are read-only here.
+  /// Line style wrapper.
   /// </summary>
   [global::Autodesk.AutoCAD.Runtime.WrapperAttribute("AcPpLineStyle")]
   public partial class LineStyle : Style {
@@ -13,6 +13,10 @@ namespace Autodesk.ProcessPower.Styles {
       void* obj = ptr.ToPointer();
       System.GC.KeepAlive(this);
       return (global::AcPpLineStyle*)obj;
+    }
+
+    /// <summary>A new line style, not yet in a drawing (PnIDStyleUtils.AddStyle files it).</summary>
+    public unsafe LineStyle() : this((System.IntPtr)global::Module1.New<global::AcPpLineStyle>("AcPpLineStyle"), true) {
     }
 
     internal
@@ -52,6 +56,11 @@ int result = global::Module1.ayr(GetImpObj());
 System.GC.KeepAlive(this);
 return result;
 }
+set {
+AssertWriteEnabled();
+GetImpObj()->GapPriority = value;
+System.GC.KeepAlive(this);
+}
 }
     public unsafe bool ShowFlowDirection
 {
@@ -60,6 +69,11 @@ get {
 bool result = global::Module1.ayq(GetImpObj());
 System.GC.KeepAlive(this);
 return result;
+}
+set {
+AssertWriteEnabled();
+GetImpObj()->ShowFlowDirection = value ? (byte)1 : (byte)0;
+System.GC.KeepAlive(this);
 }
 }
   }

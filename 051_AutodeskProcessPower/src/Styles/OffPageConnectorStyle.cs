@@ -16,6 +16,10 @@ namespace Autodesk.ProcessPower.Styles {
       return (global::AcPpOffPageConnectorStyle*)obj;
     }
 
+    /// <summary>A new off-page connector style, not yet in a drawing.</summary>
+    public unsafe OffPageConnectorStyle() : this((System.IntPtr)global::Module1.New<global::AcPpOffPageConnectorStyle>("AcPpOffPageConnectorStyle"), true) {
+    }
+
     internal
     OffPageConnectorStyle(System.IntPtr unmanagedPointer, bool autoDelete) : base (unmanagedPointer, autoDelete) {
     }

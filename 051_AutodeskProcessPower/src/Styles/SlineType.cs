@@ -9,5 +9,7 @@ namespace Autodesk.ProcessPower.Styles;
 public enum SlineType
 {
     PolylineType = 0,
-    MultilineType = 1
+    MultilineType = 1,
+    // 047's name (LineStyle.SlineType stores it as PolylineType): a plain sline that carries its label.
+    linearWithLabel = 100
 }

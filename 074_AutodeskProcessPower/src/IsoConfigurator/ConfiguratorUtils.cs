@@ -13,7 +13,7 @@ using Autodesk.ProcessPower.Common;
 
 namespace Autodesk.ProcessPower.IsoConfigurator
 {
-    public class ConfiguratorUtils
+    public partial class ConfiguratorUtils
     {
         #region Generic Utils
 

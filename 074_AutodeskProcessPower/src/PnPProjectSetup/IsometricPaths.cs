@@ -10,9 +10,7 @@ using Autodesk.ProcessPower.PnPProjectManagerUI;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.ProjectManagerUI;
 using Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup;
-using Autodesk.ProcessPower.ProjectSetup;
 
-using PnP3dIsoUI;
 
 using System;
 using System.Collections;

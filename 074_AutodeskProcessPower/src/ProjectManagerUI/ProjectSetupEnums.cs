@@ -24,7 +24,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
     {
         Standard,
         Advanced,
-        None
+        None,
+        StandardTab = Standard,
+        AdvancedTab = Advanced
     }
 
     public enum DialogType
@@ -100,7 +102,10 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
         /// these values are stored or compared.
         /// </summary>
         PipingComponnet = 0,
-        PropertyChange
+        PropertyChange,
+        PipingText = PipingComponnet,
+        IsoFilter = PipingComponnet,
+        IsoToken = PropertyChange
     }
 
     public enum LeaderConnectionPointEnum
@@ -202,7 +207,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
     {
         None,
         General,
-        ComboBox
+        ComboBox,
+        Label
     };
 
     #region UI Tokens

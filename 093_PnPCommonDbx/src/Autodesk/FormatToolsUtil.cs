@@ -18,6 +18,8 @@ namespace Autodesk.ProcessPower.PnPCommonDbx
         // line number fields, which the tokenizer does not make.
         FormatSource_Property = Class,
         SOURCE_TARGET_OBJECT = Class,
+        // and the fields of a tag format (each a property of the object or of its line group) that 047 reads from a tag.
+        Tag = Class,
         FormatSource_Date = 4,
         FormatSource_LinerNumber = 5
     }

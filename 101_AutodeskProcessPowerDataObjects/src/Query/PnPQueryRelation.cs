@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// The evaluated form of a query specification: the tables read (each under the name the
     /// specification gave it) and the result tuples, one row of each table per tuple.
     /// </summary>
-    internal sealed class PnPQueryRelation
+    internal sealed partial class PnPQueryRelation
     {
         internal PnPQueryRelation()
         {

@@ -33,6 +33,8 @@ namespace Autodesk.ProcessPower.DataObjects
                 {
                     string columnName;
                     int index = relation.FindColumn(name, out columnName);
+                    if (index < 0 && relation.JoinRelated(name))
+                        index = relation.FindColumn(name, out columnName);
                     if (index < 0)
                         throw new PnPException(PnPCompletionStatus.ColumnNotFound, "Column " + name + " not found in the query results.");
                     result.Add(relation, index, relation.Tables[index].AllColumns[columnName], name);

@@ -1,3 +1,4 @@
+using System.Collections.Specialized;
 using Autodesk.ProcessPower.DataObjects;
 
 namespace Autodesk.ProcessPower.PartsRepository.Catalog
@@ -7,7 +8,7 @@ namespace Autodesk.ProcessPower.PartsRepository.Catalog
     /// their Schedule) each size (NominalDiameter in NominalUnit) comes in, further keyed by other columns
     /// (material, standard ...).
     /// </summary>
-    public class WallThicknessMappingTable
+    public partial class WallThicknessMappingTable
     {
         public const string TableName = "WallThicknessMap";
         private readonly PipePartCatalog m_catalog;

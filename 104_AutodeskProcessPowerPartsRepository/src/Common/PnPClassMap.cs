@@ -7,7 +7,7 @@ namespace Autodesk.ProcessPower.Common
     /// their properties and the names of the properties that identify an object.
     /// </summary>
     [Serializable]
-    public class PnPClassMap : PnPCollectionItem
+    public partial class PnPClassMap : PnPCollectionItem
     {
         private string m_externalObjectName = string.Empty;
         private StringCollection m_uidPropertyNames = new StringCollection();

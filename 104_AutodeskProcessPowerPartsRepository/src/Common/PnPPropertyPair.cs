@@ -5,7 +5,7 @@ namespace Autodesk.ProcessPower.Common
     /// tells whether the pair takes part in the mapping.
     /// </summary>
     [Serializable]
-    public class PnPPropertyPair : PnPCollectionItem
+    public partial class PnPPropertyPair : PnPCollectionItem
     {
         private string m_externalPropertyName = string.Empty;
         private bool m_used = true;

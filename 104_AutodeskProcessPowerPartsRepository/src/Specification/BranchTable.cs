@@ -1,13 +1,13 @@
 namespace Autodesk.ProcessPower.PartsRepository.Specification
 {
     /// <summary>A spec's branch table: its branch symbols.</summary>
-    public class BranchTable
+    public partial class BranchTable
     {
-        public List<BranchSymbol> BranchSymbols { get; } = new List<BranchSymbol>();
+        public BranchSymbols BranchSymbols { get; } = new BranchSymbols();
     }
 
     /// <summary>A branch symbol of the table, with the spec parts it uses.</summary>
-    public class BranchSymbol
+    public partial class BranchSymbol
     {
         public BranchSymbol(string symbol)
         {
@@ -19,7 +19,7 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
     }
 
     /// <summary>A spec part a branch symbol uses.</summary>
-    public class BranchPartReference
+    public partial class BranchPartReference
     {
         public BranchPartReference(SpecPartReference partReference)
         {

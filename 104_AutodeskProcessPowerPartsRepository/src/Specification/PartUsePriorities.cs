@@ -23,11 +23,12 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
         {
             if (!PartUsePriorites.Contains(className, size))
                 PartUsePriorites.Add(new PartTypeUsePriority(className, size));
-            List<SpecPartReference> order = PartUsePriorites[className, size].PartFamilyUseOrder;
-            order.RemoveAll(r => string.Equals(r.PartFamilyId, partFamilyId, StringComparison.OrdinalIgnoreCase));
+            System.Collections.ArrayList order = PartUsePriorites[className, size].PartFamilyUseOrder;
+            foreach (SpecPartReference same in order.Cast<SpecPartReference>().Where(r => string.Equals(r.PartFamilyId, partFamilyId, StringComparison.OrdinalIgnoreCase)).ToList())
+                order.Remove(same);
             Part part = m_spec.SelectPartsByFamilyGuid(className, partFamilyId).FirstOrDefault();
             object name = part != null && part.PropertyNames.Contains("PartFamilyLongDesc") ? part["PartFamilyLongDesc"] : null;
-            order.Insert(0, new SpecPartReference(className, partFamilyId, Convert.ToString(name)));
+            order.Insert(0, new SpecPartReference(className, Convert.ToString(name), partFamilyId));
         }
 
         public bool IsResolved(string className, NominalDiameter size)
@@ -40,6 +41,13 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
         /// unresolvedOnly, only the sizes no preferred family is set for. With includeSingleFamilies every size
         /// is listed, a conflict or not.
         /// </summary>
+        /// <summary>FindSizeConflicts for one size only.</summary>
+        public Dictionary<NominalDiameter, LinkedList<SpecPartReference>> FindSizeConflicts(string className, NominalDiameter size, bool unresolvedOnly, bool includeSingleFamilies)
+        {
+            return FindSizeConflicts(className, unresolvedOnly, includeSingleFamilies).Where(pair => pair.Key.CompareTo(size) == 0)
+                .ToDictionary(pair => pair.Key, pair => pair.Value);
+        }
+
         public Dictionary<NominalDiameter, LinkedList<SpecPartReference>> FindSizeConflicts(string className, bool unresolvedOnly, bool includeSingleFamilies)
         {
             Dictionary<NominalDiameter, LinkedList<SpecPartReference>> conflicts = new Dictionary<NominalDiameter, LinkedList<SpecPartReference>>();
@@ -49,7 +57,7 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
                 NominalDiameter nd = size.First().NominalDiameter;
                 LinkedList<SpecPartReference> families = new LinkedList<SpecPartReference>();
                 foreach (Part part in size.GroupBy(part => part.PartFamilyID, StringComparer.OrdinalIgnoreCase).Select(g => g.First()))
-                    families.AddLast(new SpecPartReference(part.PartType, part.PartFamilyID, Convert.ToString(part.PropertyNames.Contains("PartFamilyLongDesc") ? part["PartFamilyLongDesc"] : null)));
+                    families.AddLast(new SpecPartReference(part.PartType, Convert.ToString(part.PropertyNames.Contains("PartFamilyLongDesc") ? part["PartFamilyLongDesc"] : null), part.PartFamilyID));
                 if (families.Count < 2 && !includeSingleFamilies)
                     continue;
                 if (unresolvedOnly && IsResolved(className, nd))
@@ -72,7 +80,7 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
 
         public string PartType { get; private set; }
         public NominalDiameter NominalDiameter { get; private set; }
-        public List<SpecPartReference> PartFamilyUseOrder { get; set; } = new List<SpecPartReference>();
+        public System.Collections.ArrayList PartFamilyUseOrder { get; set; } = new System.Collections.ArrayList();
 
         /// <summary>Whether the user settled the order for this size (the spec editor's priority dialog sets it).</summary>
         public bool IsResolved { get; set; }

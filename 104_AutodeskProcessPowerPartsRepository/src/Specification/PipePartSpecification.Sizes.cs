@@ -3,9 +3,6 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
     /// <summary>The spec's parts by size: the sizes it offers and its parts of one size (sizes compare across units).</summary>
     public partial class PipePartSpecification
     {
-        /// <summary>The units sizes are shown in (Any: each size in its own units).</summary>
-        public Units SizeUnits { get; set; } = Units.Any;
-
         /// <summary>The distinct sizes of the spec's parts, smallest first.</summary>
         public NominalDiameter[] GetNominalSizes()
         {
@@ -27,11 +24,6 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
         public PartQueryResults SelectParts(string partType, NominalDiameter size, string endType)
         {
             return new PartQueryResults(SelectParts(partType, size).Where(part => HasEndType(part, endType)).ToArray());
-        }
-
-        public PartQueryResults SelectPartByFamilyGuidNominalDiameter(string partType, string partFamilyId, NominalDiameter size)
-        {
-            return new PartQueryResults(SelectPartsByFamilyGuid(partType, partFamilyId).Where(part => part.NominalDiameter.CompareTo(size) == 0).ToArray());
         }
 
         private static NominalDiameter[] DistinctSizes(IEnumerable<Part> parts)

@@ -10,7 +10,7 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
     /// <summary>A spec part family, by type, family id and family name.</summary>
     public class SpecPartReference
     {
-        public SpecPartReference(string partType, string partFamilyId, string partFamilyName)
+        public SpecPartReference(string partType, string partFamilyName, string partFamilyId)
         {
             PartType = partType;
             PartFamilyId = partFamilyId;

@@ -42,7 +42,7 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
     /// The saved order of the sheet's categories and classes. A category (a class in a category) sorts by its
     /// first place in the list; one not listed comes after the listed ones, by name.
     /// </summary>
-    public class SpecSheetClassOrder : List<SpecSheetClassOrderItem>
+    public partial class SpecSheetClassOrder : List<SpecSheetClassOrderItem>
     {
         public int CompareCategories(string category1, string category2)
         {
@@ -66,7 +66,7 @@ namespace Autodesk.ProcessPower.PartsRepository.Specification
     }
 
     /// <summary>Names the sheet shows in place of class names.</summary>
-    public class SpecSheetAliasNames : Dictionary<string, string>
+    public partial class SpecSheetAliasNames : Dictionary<string, string>
     {
         public bool HasAlias(string name)
         {

@@ -77,7 +77,10 @@ namespace Autodesk.ProcessPower.Iso.Config
     {
         When_Necessary,
         Always,
-        Disabled
+        Disabled,
+        // the names the project setup pages (074) use
+        Standard = Disabled,
+        OnlyNeed = When_Necessary
     }
 
     public enum LeaderConnectsTo

@@ -5,21 +5,25 @@ using System.Linq;
 using System.Xml.Serialization;
 using Autodesk.ProcessPower.Iso.Data;
 
-namespace Autodesk.ProcessPower.Iso.Config
+namespace Autodesk.ProcessPower.Iso.Data
 {
-    public partial class IsoConfigDefinition
-    {
-        public IsoUnitsConfig Units { get; set; } = new IsoUnitsConfig();
-    }
-
+    // Iso.Data is where 074's iso setup pages (and 030's settings interactor) name these; the second names of a
+    // value are the ones those pages use.
     public enum UnitFormat
     {
         Decimal,
         Fractional,
         // feet and inches: 2'-3 1/2"
         Architectural,
+        ArchitecturalStacked = Architectural,
         // inches with a fraction, no feet: 27 1/2
-        ArchitecturalMod
+        ArchitecturalMod,
+        // 2.75E+001
+        Scientific,
+        // feet and decimal inches: 2'-3.50"
+        EngineeringStacked,
+        // a decimal in the machine's number format
+        WindowsDesktop
     }
 
     /// <summary>
@@ -29,16 +33,43 @@ namespace Autodesk.ProcessPower.Iso.Config
     {
         Zero,
         NoDecimal = Zero,
+        ZeroDecimalDigits = Zero,
         One,
+        OneDecimalDigit = One,
         Two,
+        TwoDecimalDigits = Two,
         Three,
+        ThreeDecimalDigits = Three,
         Four,
+        FourDecimalDigits = Four,
+        FiveDecimalDigits,
+        SixDecimalDigits,
+        SevenDecimalDigits,
+        EightDecimalDigits,
+        // whole units
+        FractionTo1,
         Halves,
+        FractionTo1Over2 = Halves,
         Quarters,
+        FractionTo1Over4 = Quarters,
         Eighths,
+        FractionTo1Over8 = Eighths,
         Sixteenths,
+        FractionTo1Over16 = Sixteenths,
         ThirtySeconds,
-        SixtyFourths
+        FractionTo1Over32 = ThirtySeconds,
+        SixtyFourths,
+        FractionTo1Over64 = SixtyFourths,
+        FractionTo1Over128,
+        FractionTo1Over256
+    }
+}
+
+namespace Autodesk.ProcessPower.Iso.Config
+{
+    public partial class IsoConfigDefinition
+    {
+        public IsoUnitsConfig Units { get; set; } = new IsoUnitsConfig();
     }
 
     /// <summary>
@@ -75,16 +106,25 @@ namespace Autodesk.ProcessPower.Iso.Config
             if (scale)
                 value *= Scale;
             string text;
-            if (UnitFormat == UnitFormat.Decimal || Precision < Precision.Halves)
+            int digits = Precision < Precision.FractionTo1 ? (int)Precision : 0;
+            if (UnitFormat == UnitFormat.Scientific)
+                text = value.ToString("E" + digits, CultureInfo.InvariantCulture);
+            else if (UnitFormat == UnitFormat.WindowsDesktop)
+                text = value.ToString("F" + digits, CultureInfo.CurrentCulture);
+            else if (UnitFormat == UnitFormat.EngineeringStacked)
             {
-                int digits = Precision < Precision.Halves ? (int)Precision : 0;
+                int feet = (int)(Math.Abs(value) / 12);
+                text = (value < 0 ? "-" : string.Empty) + feet + "'-" + (Math.Abs(value) - feet * 12).ToString("F" + digits, CultureInfo.InvariantCulture) + "\"";
+            }
+            else if (UnitFormat == UnitFormat.Decimal || Precision < Precision.FractionTo1)
+            {
                 text = value.ToString("F" + digits, CultureInfo.InvariantCulture);
                 if (!string.IsNullOrEmpty(Decimal) && Decimal != ".")
                     text = text.Replace(".", Decimal);
             }
             else
             {
-                int denominator = 2 << (Precision - Precision.Halves);
+                int denominator = 1 << (Precision - Precision.FractionTo1);
                 bool negative = value < 0;
                 double inches = Math.Abs(value);
                 int feet = 0;

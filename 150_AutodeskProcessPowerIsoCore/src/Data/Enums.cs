@@ -103,7 +103,11 @@ namespace Autodesk.ProcessPower.Iso.Data
         Normal,
         Skewed,
         None,
-        Iso
+        Iso,
+        // the names the project setup pages (074) use
+        FlatHorizontal = Global,
+        FlatAligned = Parallel,
+        IsoPlane = Iso
     }
 
     /// <summary>

@@ -85,6 +85,9 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         public static void ShowModelessDialog(IWin32Window owner, Form formToShow) => formToShow.Show(owner);
 
+        public static void ShowModelessDialog(IntPtr owner, Form formToShow, bool persistSizeAndPosition) => formToShow.Show();
+        public static void ShowModelessDialog(IntPtr owner, Form formToShow) => formToShow.Show();
+
         public static bool? ShowModalWindow(global::System.Windows.Window window) => window.ShowDialog();
 
         public static UserConfigurationManager UserConfigurationManager { get; } = new UserConfigurationManager();
@@ -127,6 +130,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static void ShowModelessDialog(Form formToShow) => CoreApplication.ShowModelessDialog(formToShow);
         public static void ShowModelessDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => CoreApplication.ShowModelessDialog(owner, formToShow, persistSizeAndPosition);
         public static void ShowModelessDialog(IWin32Window owner, Form formToShow) => CoreApplication.ShowModelessDialog(owner, formToShow);
+        public static void ShowModelessDialog(IntPtr owner, Form formToShow, bool persistSizeAndPosition) => CoreApplication.ShowModelessDialog(owner, formToShow, persistSizeAndPosition);
+        public static void ShowModelessDialog(IntPtr owner, Form formToShow) => CoreApplication.ShowModelessDialog(owner, formToShow);
         public static bool? ShowModalWindow(global::System.Windows.Window window) => CoreApplication.ShowModalWindow(window);
         public static UserConfigurationManager UserConfigurationManager => CoreApplication.UserConfigurationManager;
         public static Windows.Window MainWindow => CoreApplication.MainWindow;
@@ -137,6 +142,12 @@ namespace Autodesk.AutoCAD.ApplicationServices
         {
             add { CoreApplication.SystemVariableChanged += value; }
             remove { CoreApplication.SystemVariableChanged -= value; }
+        }
+
+        public static event EventHandler Idle
+        {
+            add { CoreApplication.Idle += value; }
+            remove { CoreApplication.Idle -= value; }
         }
     }
 

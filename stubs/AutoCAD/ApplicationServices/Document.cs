@@ -66,12 +66,15 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
         {
-            foreach (string word in command.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries))
+            // Ctrl+C (char 3) cancels a command in progress; queued input starts after the running command, so it has none.
+            foreach (string word in command.Replace("\u0003", "").Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries))
                 PendingInput.Enqueue(word);
         }
 
-        public event EventHandler BeginDocumentClose;
+        public event DocumentBeginCloseEventHandler BeginDocumentClose;
         public event CommandEventHandler CommandWillStart;
+        /// <summary>Raised when the view of the document changes (the stand-in has no views to change).</summary>
+        public event EventHandler ViewChanged;
         public event CommandEventHandler CommandEnded;
         public event CommandEventHandler CommandCancelled;
 
@@ -85,7 +88,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public void CloseAndDiscard()
         {
-            BeginDocumentClose?.Invoke(this, EventArgs.Empty);
+            BeginDocumentClose?.Invoke(this, new DocumentBeginCloseEventArgs());
             Application.DocumentManager.Remove(this);
             IsDisposed = true;
         }

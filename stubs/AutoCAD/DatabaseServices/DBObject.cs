@@ -41,7 +41,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsReadEnabled => m_database == null || m_openMode.HasValue;
         public bool IsModified { get; internal set; }
 
-        public event ObjectEventHandler Modified;
+        public event EventHandler Modified;
         public event ObjectErasedEventHandler Erased;
 
         public void Erase() => Erase(true);
@@ -254,7 +254,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public delegate void ObjectEventHandler(object sender, EventArgs e);
+    public delegate void ObjectEventHandler(object sender, ObjectEventArgs e);
     public delegate void ObjectErasedEventHandler(object sender, ObjectErasedEventArgs e);
 
     public class ObjectEventArgs : EventArgs

@@ -265,9 +265,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void SaveAs(string fileName, DwgVersion version)
         {
+            BeginSave?.Invoke(this, new DatabaseIOEventArgs(fileName));
             DrawingFile.Write(this, fileName);
             Filename = System.IO.Path.GetFullPath(fileName);
             IsModified = false;
+            SaveComplete?.Invoke(this, new DatabaseIOEventArgs(Filename));
         }
 
         public void SaveAs(string fileName, bool bBakAndRename, DwgVersion version, object security) => SaveAs(fileName, version);

@@ -1,5 +1,6 @@
 // Stand-in for the CAD host's copying of objects between drawings (Database.WblockCloneObjects with IdMapping/IdPair):
-// block table records are copied with copies of their entities into the target's block table.
+// block table records are copied with copies of their entities into the target's block table; DeepCloneObjects copies
+// entities into a block.
 using System.Collections.Generic;
 using Autodesk.AutoCAD.Runtime;
 
@@ -82,6 +83,27 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 copy.m_openMode = null;
                 mapping.Add(new IdPair(id, copy.ObjectId, true));
             }
+        }
+
+        /// <summary>
+        /// Copies entities into a block (ownerId) of this drawing: each copy appended to the block; a copy from another
+        /// drawing takes this drawing's current layer.
+        /// </summary>
+        public void DeepCloneObjects(ObjectIdCollection identifiers, ObjectId ownerId, IdMapping mapping, bool deferTranslation)
+        {
+            var owner = (BlockTableRecord)ownerId.Object;
+            OpenMode? mode = owner.m_openMode;
+            owner.m_openMode = OpenMode.ForWrite;
+            foreach (ObjectId id in identifiers)
+            {
+                var entity = (Entity)id.Object;
+                var entityCopy = (Entity)entity.Clone();
+                if (entity.Database != this)
+                    entityCopy.SetLayerId(ObjectId.Null);
+                owner.AppendEntity(entityCopy);
+                mapping.Add(new IdPair(id, entityCopy.ObjectId, true));
+            }
+            owner.m_openMode = mode;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum BooleanOperationType { BoolUnite = 0, BoolIntersect = 1, BoolSubtract = 2 }
 
-    public class Polyline2d : PointListEntity
+    public partial class Polyline2d : PointListEntity
     {
         public Polyline2d() { }
 
@@ -115,6 +115,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public class UIBindings
     {
         public SystemVariables SystemVariables { get; } = new SystemVariables();
+
+        public BlockEditor BlockEditor { get; } = new BlockEditor();
+    }
+
+    /// <summary>The block editor's state: the block being edited (none here: the stand-in has no block editor).</summary>
+    public class BlockEditor
+    {
+        public string BlockName => string.Empty;
     }
 
     public class SystemVariables

@@ -17,6 +17,9 @@ namespace Autodesk.AutoCAD.EditorInput
         public SelectionAddedEventArgs(SelectionSet addedObjects, SelectionFlags flags) { AddedObjects = addedObjects; Flags = flags; }
         public SelectionSet AddedObjects { get; }
         public SelectionFlags Flags { get; }
+
+        /// <summary>Takes the object at the index out of the objects being added.</summary>
+        public void Remove(int index) => AddedObjects.RemoveAt(index);
     }
 
     public class SelectionRemovedEventArgs : EventArgs

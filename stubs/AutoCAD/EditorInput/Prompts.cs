@@ -137,6 +137,7 @@ namespace Autodesk.AutoCAD.EditorInput
         private readonly List<Type> m_allowed = new List<Type>();
 
         public PromptEntityOptions(string message) : base(message) { }
+        public PromptEntityOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords) { SetMessageAndKeywords(messageAndKeywords, globalKeywords); }
         public bool AllowNone { get; set; }
         public bool AllowObjectOnLockedLayer { get; set; }
         internal string RejectMessage { get; private set; } = "Invalid selection.";
@@ -230,6 +231,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public int Count => m_ids.Count;
         public SelectedObject this[int index] => new SelectedObject(m_ids[index]);
         public ObjectId[] GetObjectIds() => m_ids.ToArray();
+        internal void RemoveAt(int index) => m_ids.RemoveAt(index);
         public IEnumerator<SelectedObject> GetEnumerator() => m_ids.Select(id => new SelectedObject(id)).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

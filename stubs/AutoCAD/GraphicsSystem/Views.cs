@@ -12,6 +12,10 @@ namespace Autodesk.AutoCAD.GraphicsSystem
         internal Manager(ApplicationServices.Document document) { Document = document; }
 
         internal ApplicationServices.Document Document { get; }
+
+        /// <summary>The display's size in device-independent units: the primary screen's (none without one).</summary>
+        public System.Drawing.Size DeviceIndependentDisplaySize =>
+            System.Windows.Forms.Screen.PrimaryScreen != null ? System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size : System.Drawing.Size.Empty;
     }
 
     public class Model : IDisposable

@@ -24,6 +24,8 @@ namespace Autodesk.AutoCAD.Runtime
         public string[] GetSubKeyNames() => m_key.GetSubKeyNames();
         public int SubKeyCount => m_key.SubKeyCount;
         public object GetValue(string name) => m_key.GetValue(name);
+        public object GetValue(string name, object defaultValue) => m_key.GetValue(name, defaultValue);
+        public void Close() => m_key.Close();
         public RegistryKey CreateSubKey(string name) => new RegistryKey(m_key.CreateSubKey(name));
         public void SetValue(string name, object value) => m_key.SetValue(name, value);
         public void Dispose() => m_key.Dispose();

@@ -8,5 +8,6 @@ namespace Autodesk.Windows.Palettes
     {
         public Color PaletteTabActiveTopColor => Pick(0xFF, 0x4A);
         public Color TextInputBackgroundColor => Pick(0xFF, 0x2B);
+        public Color ComboBoxTextColor => Pick(0x00, 0xF5);
     }
 }

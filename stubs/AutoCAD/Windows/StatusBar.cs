@@ -6,7 +6,7 @@ namespace Autodesk.AutoCAD.Windows
 {
     public enum IconType { None, Information, Warning, Critical }
 
-    public class TrayItemBubbleWindowClosedEventArgs : EventArgs
+    public partial class TrayItemBubbleWindowClosedEventArgs : EventArgs
     {
         public TrayItemBubbleWindowClosedEventArgs(TrayItemBubbleWindowClosedResult closeResult) { CloseResult = closeResult; }
         public TrayItemBubbleWindowClosedResult CloseResult { get; }
@@ -16,7 +16,7 @@ namespace Autodesk.AutoCAD.Windows
 
     public delegate void TrayItemBubbleWindowClosedEventHandler(object sender, TrayItemBubbleWindowClosedEventArgs e);
 
-    public class TrayItemBubbleWindow
+    public partial class TrayItemBubbleWindow
     {
         public string Title { get; set; }
         public string Text { get; set; }
@@ -28,7 +28,7 @@ namespace Autodesk.AutoCAD.Windows
         public void Close(TrayItemBubbleWindowClosedResult result) => Closed?.Invoke(this, new TrayItemBubbleWindowClosedEventArgs(result));
     }
 
-    public class TrayItem
+    public partial class TrayItem
     {
         private readonly List<TrayItemBubbleWindow> m_bubbles = new List<TrayItemBubbleWindow>();
         public string ToolTipText { get; set; }

@@ -6,10 +6,10 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 
-using PnPProjectManager = Autodesk.ProcessPower.ProjectManager;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.OrthoUpdateUI
 {
+    using PnPProjectManager = Autodesk.ProcessPower.ProjectManager; // inside the namespace: a namespace of this name would hide it at the top
     /// <summary>
     /// Interaction logic for OrthoUpdateStartControl.xaml
     /// </summary>

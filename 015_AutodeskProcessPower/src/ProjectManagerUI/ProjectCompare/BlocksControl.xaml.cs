@@ -8,6 +8,7 @@ using System.Windows.Forms.Integration;
 using System.ComponentModel;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.PnPProjectSetup;
+using Autodesk.ProcessPower.PnIDGUIUtil;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 

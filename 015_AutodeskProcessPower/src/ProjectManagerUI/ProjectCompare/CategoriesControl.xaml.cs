@@ -10,6 +10,7 @@ using Autodesk.ProcessPower.ProjectManager;
 using static Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare.CompareWindow;
 using static Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare.ConflictSource;
 using PropertyMetadata = Autodesk.ProcessPower.ProjectManager.PropertyMetadata;
+using ProjectCategory = Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare.CompareWindow.ProjectCategory;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare
 {

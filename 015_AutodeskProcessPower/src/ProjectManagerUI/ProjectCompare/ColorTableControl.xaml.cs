@@ -8,6 +8,8 @@ using System.Runtime.CompilerServices;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare
 {
+    using DataGrid = System.Windows.Controls.DataGrid;
+
     public partial class ColorTableControl : UserControl, INotifyPropertyChanged
     {
         private ColorSettingsControl ParentControl { get; set; }

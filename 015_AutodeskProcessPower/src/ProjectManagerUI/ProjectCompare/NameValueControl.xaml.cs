@@ -8,6 +8,8 @@ using Autodesk.ProcessPower.ProjectManager;
 using System.Runtime.CompilerServices;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare {
+    using DataGrid = System.Windows.Controls.DataGrid;
+
   /// <summary>
   /// Interaction logic for NameValueControl.xaml
   /// </summary>

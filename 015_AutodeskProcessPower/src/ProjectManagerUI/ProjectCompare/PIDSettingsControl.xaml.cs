@@ -10,6 +10,7 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.ComponentModel;
 using static Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare.CompareWindow;
+using ProjectCategory = Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare.CompareWindow.ProjectCategory;
 using System.Windows.Controls.Primitives;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare

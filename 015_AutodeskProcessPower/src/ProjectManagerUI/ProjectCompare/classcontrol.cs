@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using Autodesk.ProcessPower.PnP3dProjectManager.dialogs;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.DataObjects;
+using ppPropControls = Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.ProcessPower.PnP3dIsoUI;
-using Autodesk.ProcessPower.PnP3dIsoUI.ISOUIUtils;
+using static Autodesk.ProcessPower.PnP3dIsoUI.ISOUIUtils;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 {

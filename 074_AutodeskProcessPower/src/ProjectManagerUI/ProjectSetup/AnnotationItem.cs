@@ -22,35 +22,35 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                     // the same localized text as "EndConnectionsPipe".
                     if (string.Compare(Scheme.Name, "EndConnectionsEquipment", StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                        displayName = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Local_Resources.Isometric_Annotation_Connections_Equipment;
+                        displayName = Autodesk.ProcessPower.ProjectManagerUI.Local_Resources.Isometric_Annotation_Connections_Equipment;
                     }
                     else if (string.Compare(Scheme.Name, "EndConnectionsPipe", StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                        displayName = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Local_Resources.Isometric_Annotation_Connections_Pipe;
+                        displayName = Autodesk.ProcessPower.ProjectManagerUI.Local_Resources.Isometric_Annotation_Connections_Pipe;
                     }
                     else if (string.Compare(Scheme.Name, "EndConnectionsOpen", StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                        displayName = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Local_Resources.Isometric_Annotation_Connections_Open_Ends;
+                        displayName = Autodesk.ProcessPower.ProjectManagerUI.Local_Resources.Isometric_Annotation_Connections_Open_Ends;
                     }
                     else if (string.Compare(Scheme.Name, "EndConnectionsClose", StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                        displayName = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Local_Resources.Isometric_Annotation_Connections_Close_Ends;
+                        displayName = Autodesk.ProcessPower.ProjectManagerUI.Local_Resources.Isometric_Annotation_Connections_Close_Ends;
                     }
                     else if (string.Compare(Scheme.Name, "EndConnectionsVent", StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                        displayName = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Local_Resources.Isometric_Annotation_Connections_Vent;
+                        displayName = Autodesk.ProcessPower.ProjectManagerUI.Local_Resources.Isometric_Annotation_Connections_Vent;
                     }
                     else if (string.Compare(Scheme.Name, "EndConnectionsDrain", StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                        displayName = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Local_Resources.Isometric_Annotation_Connections_Drain;
+                        displayName = Autodesk.ProcessPower.ProjectManagerUI.Local_Resources.Isometric_Annotation_Connections_Drain;
                     }
                     else if (string.Compare(Scheme.Name, "EndConnectionsTo", StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                        displayName = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Local_Resources.Isometric_Annotation_Connections_To;
+                        displayName = Autodesk.ProcessPower.ProjectManagerUI.Local_Resources.Isometric_Annotation_Connections_To;
                     }
                     else if (string.Compare(Scheme.Name, "EndConnectionsFrom", StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                        displayName = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Local_Resources.Isometric_Annotation_Connections_From;
+                        displayName = Autodesk.ProcessPower.ProjectManagerUI.Local_Resources.Isometric_Annotation_Connections_From;
                     }
                     else
                     {

@@ -17,6 +17,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             return attributes.Length > 0 ? attributes[0].Description : string.Empty;
         }
 
+        /// <summary>The value's own description (the settings page shows it as the value of an option).</summary>
+        public static string ToDisplayString(this Enum input) => ToDescriptionString(input);
+
         public static string ToDisplayString<T>(this Enum input) where T : Enum
         {
             // Moves a value to the same-named member of T, so both enums must share member names

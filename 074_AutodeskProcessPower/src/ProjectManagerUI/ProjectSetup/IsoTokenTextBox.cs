@@ -1,4 +1,5 @@
 using System.Linq;
+using ControlType = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.TokenControlType;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 {
@@ -106,8 +107,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 
         public void SetTokenActions(
           System.Action<object, System.Windows.RoutedEventArgs> OnRemoveBtnClicked,
-          System.Action<object, System.Windows.RoutedEventArgs> OnArrowBtnChecked,
-          System.Action<object, System.Windows.RoutedEventArgs> OnArrowBtnUnChecked)
+          System.Action<object, System.Windows.RoutedEventArgs> OnArrowBtnChecked = null,
+          System.Action<object, System.Windows.RoutedEventArgs> OnArrowBtnUnChecked = null)
         {
             this.RemoveBtnClickedAction = OnRemoveBtnClicked;
             this.ArrowBtnCheckedAction = OnArrowBtnChecked;

@@ -1,4 +1,5 @@
 using System;
+using Autodesk.ProcessPower.ProjectManager;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 {

@@ -1,5 +1,4 @@
 using Autodesk.ProcessPower.ProjectManagerUI;
-using Autodesk.ProcessPower.ProjectManagerUI.Common;
 using Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Autodesk.ProcessPower.ProjectManagerUI.Common;
 using System.Collections.Generic;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup

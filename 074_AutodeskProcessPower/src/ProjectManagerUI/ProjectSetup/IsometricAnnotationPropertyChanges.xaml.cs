@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using Waypoint = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 {

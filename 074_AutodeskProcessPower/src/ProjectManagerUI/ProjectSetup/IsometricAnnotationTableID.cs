@@ -17,7 +17,7 @@ using Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using MessageBox = System.Windows.MessageBox;
 using Binding = System.Windows.Data.Binding;
-using Local_Resources = Autodesk.ProcessPower.ProjectManagerUI.Resources.Local_Resources;
+using Local_Resources = Autodesk.ProcessPower.ProjectManagerUI.Local_Resources;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 {

@@ -10,8 +10,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Autodesk.ProcessPower.Iso.Data;
 using System.ComponentModel;
-using LeaderLineStyleEnum = Autodesk.ProcessPower.Iso.Data.LeaderLineStyleEnum;
-using AnnotationStyleEnum = Autodesk.ProcessPower.Iso.Data.AnnotationStyleEnum;
+using LeaderLineStyleEnum = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.LeaderLineStyleEnum;
+using AnnotationStyleEnum = Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.AnnotationStyleEnum;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 {
@@ -597,17 +597,5 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
         }
 
         #endregion Annotation Defaults
-    }
-
-    /// <summary>
-    /// An image entry: its descriptions, the value it stands for and the image uri path
-    /// </summary>
-    public class ImageItem
-    {
-        public string ImageDescription { get; set; }
-        public string SubImageDescription { get; set; }
-        public object Data { get; set; }
-        public string ImagePath { get; set; }
-
     }
 }

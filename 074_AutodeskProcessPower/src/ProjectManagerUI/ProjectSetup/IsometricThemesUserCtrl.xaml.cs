@@ -30,6 +30,8 @@ using Autodesk.ProcessPower.PnPHIGControls;
 using Autodesk.ProcessPower.Representation.Iso.Config;
 using Thickness = System.Windows.Thickness;
 using Dispatcher = System.Windows.Threading.Dispatcher;
+using PropertyMetadata = System.Windows.PropertyMetadata;
+using Exception = System.Exception;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 {

@@ -5,7 +5,6 @@ using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.ProjectManagerUI.PnP3dLogging.Helpers;
 using Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup;
 using Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.LinkedSupport;
-using Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Path;
 using Autodesk.ProcessPower.ProjectManagerUI.Progress;
 using Autodesk.ProcessPower.ProjectManagerUI.SinglePageWindow;
 using Autodesk.ProcessPower.ProjectManagerUI.ValidationDialog;
@@ -901,7 +900,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
         /// </summary>
         /// <param name="tokens"></param>
         /// <returns></returns>
-        public static (string format, Collection<string> fields) BuildFormatAndFieldsFromTokens(List<TokenItem> tokens)
+        public static (string Format, Collection<string> Fields) BuildFormatAndFieldsFromTokens(List<TokenItem> tokens)
         {
             string format = string.Empty;
             Collection<string> fields = new Collection<string>();

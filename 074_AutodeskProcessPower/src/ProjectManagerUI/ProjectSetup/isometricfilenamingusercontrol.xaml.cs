@@ -13,7 +13,6 @@ using Autodesk.ProcessPower.PnP3dIsoUI;
 using Autodesk.ProcessPower.PnPIsoCore;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.PnP3dObjects;
-using Autodesk.ProcessPower.PnP3dInterop;
 using Autodesk.ProcessPower.ProjectManager;
 using System.Xml.Serialization;
 
@@ -24,9 +23,7 @@ using Autodesk.ProcessPower.PnPProjectSetup;
 using Autodesk.ProcessPower.PnPFileExtension;
 
 using Autodesk.ProcessPower.Iso.Config;
-using Autodesk.ProcessPower.PnP3dIsoUI.PnPIsoSettingsAccess;
 using PnPSetting = Autodesk.ProcessPower.ProjectManager.PnPSetting;
-using ProjectUtil = Autodesk.ProcessPower.Util.Project.ProjectUtility;
 
 using Autodesk.ProcessPower.Windows;
 
@@ -35,6 +32,8 @@ using Autodesk.AutoCAD.Windows;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 {
+    using static Autodesk.ProcessPower.PnP3dIsoUI.PnPIsoSettingsAccess;
+
     /// <summary>
     /// Interaction logic for IsometricFileNamingUserControl.xaml
     /// </summary>

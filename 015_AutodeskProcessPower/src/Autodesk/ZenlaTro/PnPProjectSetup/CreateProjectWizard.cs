@@ -5,22 +5,22 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Interop;
-using Autodesk.ZenlaTro.ProjectManager;
-using Autodesk.ZenlaTro.ProjectManager.LogIn;
-using Autodesk.ZenlaTro.ProjectManagerUI;
-using Autodesk.ZenlaTro.ProjectManagerUI.PlantProjectSetup;
-using static Autodesk.ZenlaTro.PnPProjectSetup.CreateProjectWizard;
+using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.ProjectManager.LogIn;
+using Autodesk.ProcessPower.ProjectManagerUI;
+using Autodesk.ProcessPower.ProjectManagerUI.PlantProjectSetup;
+using static Autodesk.ProcessPower.PnPProjectSetup.CreateProjectWizard;
 using Autodesk.Windows;
 using Microsoft.Win32;
-using Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup;
+using Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.ZenlaTro.Helpers.Packaging;
-using Autodesk.ZenlaTro.ProjectHelpers;
-using Autodesk.ZenlaTro.PnIDProject;
-using HelpClass = Autodesk.ZenlaTro.ProjectManagerUI.HelpClass;
+using Autodesk.ProcessPower.Helpers.Packaging;
+using Autodesk.ProcessPower.ProjectHelpers;
+using Autodesk.ProcessPower.PnIDProject;
+using HelpClass = Autodesk.ProcessPower.PnPProjectSetup.HelpClass;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
-namespace Autodesk.ZenlaTro.PnPProjectSetup
+namespace Autodesk.ProcessPower.PnPProjectSetup
 {
   public partial class CreateProjectWizard : System.Windows.Forms.Form
   {

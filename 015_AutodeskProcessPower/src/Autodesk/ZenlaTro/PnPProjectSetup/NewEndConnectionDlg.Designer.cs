@@ -1,4 +1,4 @@
-namespace Autodesk.ZenlaTro.PnPProjectSetup
+namespace Autodesk.ProcessPower.PnPProjectSetup
 {
    partial class NewEndConnectionDlg
    {

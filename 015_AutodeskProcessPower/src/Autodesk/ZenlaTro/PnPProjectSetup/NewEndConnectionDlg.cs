@@ -1,14 +1,16 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.ZenlaTro.HiPPI;
-using Autodesk.ZenlaTro.ProjectManager;
-using Autodesk.ZenlaTro.ProjectManagerUI;
+using Autodesk.ProcessPower.HiPPI;
+using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.ProjectManagerUI;
 using System;
 using System.Collections.Specialized;
 using System.Windows.Forms;
 
-namespace Autodesk.ZenlaTro.PnPProjectSetup
+namespace Autodesk.ProcessPower.PnPProjectSetup
 {
+   using HelpHookup = Autodesk.ProcessPower.ProjectManagerUI.HelpHookup;
+
    public partial class NewEndConnectionDlg : Form
    {
       private StringCollection m_sExistingNames;

@@ -1,4 +1,4 @@
-namespace Autodesk.ZenlaTro.ProjectManagerUI {
+namespace Autodesk.ProcessPower.ProjectManagerUI {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>

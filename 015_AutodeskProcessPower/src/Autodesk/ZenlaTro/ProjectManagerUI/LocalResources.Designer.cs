@@ -1,4 +1,4 @@
-namespace Autodesk.ZenlaTro.ProjectManagerUI {
+namespace Autodesk.ProcessPower.ProjectManagerUI {
     public partial class LocalResources {
         
         public static string IDS_ISOTBATTRIBUTE_DELBUTTONTOOLTIP {

@@ -1,6 +1,6 @@
 #region Windows Form Designer generated code
 
-namespace Autodesk.ZenlaTro.ProjectManagerUI
+namespace Autodesk.ProcessPower.ProjectManagerUI
 {
     using System.Windows.Forms;
 
@@ -13,8 +13,8 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
             if (dsTheme == null)
                 return;
 
-            this.BackColor = Autodesk.ZenlaTro.PnPCommonUIMgdCs.PnPCommonUtilClass.FromMediaColor(dsTheme.PaletteTabBackgroundColor);
-            this.ForeColor = Autodesk.ZenlaTro.PnPCommonUIMgdCs.PnPCommonUtilClass.FromMediaColor(dsTheme.PaletteTextActiveColor);
+            this.BackColor = Autodesk.ProcessPower.PnPCommonUIMgdCs.PnPCommonUtilClass.FromMediaColor(dsTheme.PaletteTabBackgroundColor);
+            this.ForeColor = Autodesk.ProcessPower.PnPCommonUIMgdCs.PnPCommonUtilClass.FromMediaColor(dsTheme.PaletteTextActiveColor);
 
             m_treeView.UpdateCurrentTheme();
 
@@ -28,7 +28,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
 
             UpdateIcons();
 
-            System.Drawing.Color color = Autodesk.ZenlaTro.PnPCommonUIMgdCs.PnPCommonUtilClass.FromMediaColor(dsTheme.RibbonTextBoxBackgroundColor);
+            System.Drawing.Color color = Autodesk.ProcessPower.PnPCommonUIMgdCs.PnPCommonUtilClass.FromMediaColor(dsTheme.RibbonTextBoxBackgroundColor);
 
             System.Drawing.Color foreColor = System.Drawing.ColorTranslator.FromHtml(PrjMgrBaseUsrCtrl.DarkThemeForeColor);
 
@@ -92,7 +92,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
         {
             System.Drawing.Bitmap bitmap;
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_COPYTOPROJECT_16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_COPYTOPROJECT_16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
@@ -102,7 +102,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
                 m_FolderCopyDrawingToProjectToolStripMenuItem.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_PROJECT_SETUP16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_PROJECT_SETUP16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
@@ -110,13 +110,13 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
                 projectPropertiesToolStripMenuItem1.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_PROJECT_COMPARE16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_PROJECT_COMPARE16");
             if (bitmap != null)
             {
                 ProjectNodeCompareToolStripMenuItem.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VAULTCHECKIN16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VAULTCHECKIN16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
@@ -140,7 +140,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
                 SpecFileCheckInToolStripMenuItem.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VAULTCHECKOUT16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VAULTCHECKOUT16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
@@ -158,7 +158,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
             }
 
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VAULTUNDOCHECKOUT16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VAULTUNDOCHECKOUT16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
@@ -181,7 +181,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
 
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VAULTOPTIONS16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VAULTOPTIONS16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
@@ -197,7 +197,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
                 SpecFileOptionMenuItem.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_DATAGRID16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_DATAGRID16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
@@ -208,14 +208,14 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
                 showDataGridToolStripMenuItem1.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_SPEC_VIEWER_16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_SPEC_VIEWER_16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
                 m_showInSpecViewerToolStripMenuItem.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VALIDATE_NEW16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VALIDATE_NEW16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
@@ -226,21 +226,21 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
                 validateToolStripMenuItem1.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VALIDATESUMMARY16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VALIDATESUMMARY16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
                 ProjectNodeValidationSummaryToolStripMenuItem.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VALIDATESETTINGS16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VALIDATESETTINGS16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
                 ProjectNodeValidationSettingsToolStripMenuItem.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_NEW_DRAWING_16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_NEW_DRAWING_16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
@@ -251,7 +251,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
             }
 
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_NEW_FOLDER_16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_NEW_FOLDER_16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
@@ -263,14 +263,14 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
                 m_MiscNewFolderToolStripMenuItem.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_OPEN_16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_OPEN_16");
             if (bitmap != null)
             {
                 bitmap.MakeTransparent(System.Drawing.Color.Magenta);
                 openToolStripMenuItem.Image = bitmap;
             }
 
-            bitmap = Autodesk.ZenlaTro.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VAULTATTACHFROMVAULT_16");
+            bitmap = Autodesk.ProcessPower.HiPPI.HiPPiUtils.GetBitmap("RCDATA_ICO_VAULTATTACHFROMVAULT_16");
             if (bitmap != null)
             {
                 XrefToCurDWGtoolStripMenuItem.Image = bitmap;

@@ -5,9 +5,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using Autodesk.ZenlaTro.ProjectManager;
+using Autodesk.ProcessPower.ProjectManager;
 
-namespace Autodesk.ZenlaTro.ProjectManagerUI
+namespace Autodesk.ProcessPower.ProjectManagerUI
 {
     public class frmVaultGetRevision : System.Windows.Forms.Form
     {
@@ -358,7 +358,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
             // 
             // m_BtnComment
             // 
-            this.m_BtnComment.Image = global::Autodesk.ZenlaTro.ProjectManagerUI.LocalResources.work_history;
+            this.m_BtnComment.Image = global::Autodesk.ProcessPower.ProjectManagerUI.LocalResources.work_history;
             resources.ApplyResources(this.m_BtnComment, "m_BtnComment");
             this.m_BtnComment.Name = "m_BtnComment";
             this.m_BtnComment.UseVisualStyleBackColor = true;

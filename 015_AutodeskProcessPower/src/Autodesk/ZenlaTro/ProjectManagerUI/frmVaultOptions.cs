@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 
-namespace Autodesk.ZenlaTro.ProjectManagerUI
+namespace Autodesk.ProcessPower.ProjectManagerUI
 {
     public class frmVaultOptions : Form
     {

@@ -2,6 +2,7 @@ using System;
 
 using Microsoft.Win32.SafeHandles;
 using System.Windows;
+using Autodesk.ProcessPower.ProjectManager;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.ExternalDatabase
 {

@@ -1,5 +1,6 @@
 using ADODB;
 using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.PnPProjectSetup;
 using System;
 using System.Collections.Generic;

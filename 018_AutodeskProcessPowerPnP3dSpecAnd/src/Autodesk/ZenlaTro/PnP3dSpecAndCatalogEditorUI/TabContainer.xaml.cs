@@ -923,7 +923,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             if (m_CurCatalogFile == null) return;
 
-            if (!HelperUtils.ShowPartsRemoveWarning(m_CurCatalogFile.ToString(), m_SnCManager.MainWindow)) return;
+            if (!Helper.ShowPartsRemoveWarning(m_CurCatalogFile.ToString(), m_SnCManager.MainWindow)) return;
 
             List<Part> objectRemove = m_CatalogComponents.GetSelectedPartsToRemove();
             if (objectRemove == null) return;
@@ -1423,8 +1423,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             // This needs an open spec, because settings are read from m_CurSpecFile without a null
             // check.
             SpecSheetSettings specSheetSettings = m_CurSpecFile.PipePartSpecification.SpecSettings;
-            bool oriAllowMultiRows = specSheetSettings.RangeDelimiter;
-            int oriGrouping = specSheetSettings.SpecSheetGrouping;
+            var oriAllowMultiRows = specSheetSettings.RangeDelimiter;
+            var oriGrouping = specSheetSettings.SpecSheetGrouping;
             var oriUnits = specSheetSettings.SpecSheetUnits;
             var oriPartSizeStyle = specSheetSettings.LongDescPartSizeStyle;
             var oriPartFamilyStyle = specSheetSettings.LongDescPartFamilyStyle;
@@ -1535,6 +1535,13 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         }
 
         #endregion
+
+        // The catalog browser's minimize button: hides the browser, or shows it again.
+        private void Minimize_Btn_Clicked(object sender, RoutedEventArgs e)
+        {
+            m_bShowCatalogBrowser = !m_bShowCatalogBrowser;
+            this.SetCatalogVisibily(m_bShowCatalogBrowser);
+        }
 
         private void SetCatalogVisibily(bool visible)
         {

@@ -587,12 +587,12 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             // Spec and branch table editors create a spec file; the catalog editor creates a
             // catalog; any other type does nothing.
-            if (m_ControlType == Window_SpecAndCatalogV2.SnCTabType.eSpecEditor ||
-                m_ControlType == Window_SpecAndCatalogV2.SnCTabType.eBranchTableEditor)
+            if (m_ControlType == SnCTabType.eSpecEditor ||
+                m_ControlType == SnCTabType.eBranchTableEditor)
             {
                 NewFile(false, false);
             }
-            else if (m_ControlType == Window_SpecAndCatalogV2.SnCTabType.eCatalogEditor)
+            else if (m_ControlType == SnCTabType.eCatalogEditor)
             {
                 NewFile(true, true);
             }
@@ -605,8 +605,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         /// <param name="e"></param>
         private void OpenButton_Click(object sender, RoutedEventArgs e)
         {
-            if (m_ControlType == Window_SpecAndCatalogV2.SnCTabType.eSpecEditor ||
-                m_ControlType == Window_SpecAndCatalogV2.SnCTabType.eBranchTableEditor)
+            if (m_ControlType == SnCTabType.eSpecEditor ||
+                m_ControlType == SnCTabType.eBranchTableEditor)
             {
                 // when in spec and branch table mode, open a spec file
                 OpenFile(Properties.Resources.IDS_FILE_FILTER_SPECPRIORITY);
@@ -625,8 +625,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 		
         private void ExportToExcel_Click(object sender, RoutedEventArgs e)
         {
-            if (m_ControlType == Window_SpecAndCatalogV2.SnCTabType.eSpecEditor ||
-                m_ControlType == Window_SpecAndCatalogV2.SnCTabType.eBranchTableEditor)
+            if (m_ControlType == SnCTabType.eSpecEditor ||
+                m_ControlType == SnCTabType.eBranchTableEditor)
             {
                 HandleExportToExcel(false);
             }

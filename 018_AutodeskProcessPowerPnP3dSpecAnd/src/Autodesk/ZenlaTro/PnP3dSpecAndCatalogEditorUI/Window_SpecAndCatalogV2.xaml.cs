@@ -24,6 +24,7 @@ using System.Windows.Documents;
 using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Shapes;
+using PartFamilyType = Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.PartFamilyMultiSelectType;
 
 namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 {

@@ -787,6 +787,8 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
             SE = 10,
             // a view made beside another one (PLANTORTHOADJACENT)
             Adjacent = 11,
+            // the drawing's current view (the ribbon's "Current" view type)
+            View = 12,
             // the names PlantOrthoCube reads the side views by
             ViewNone = Unknown,
             ViewFront = Front,

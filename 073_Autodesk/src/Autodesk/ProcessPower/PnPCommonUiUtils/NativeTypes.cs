@@ -47,7 +47,7 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
 }
 
 /// <summary>The host's native status codes (Acad::ErrorStatus), those these helpers return.</summary>
-public static class Acad
+internal static class Acad
 {
     public enum ErrorStatus
     {

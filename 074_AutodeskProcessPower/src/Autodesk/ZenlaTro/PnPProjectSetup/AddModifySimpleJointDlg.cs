@@ -8,16 +8,16 @@ using System.Windows.Forms;
 
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 
-using Autodesk.ZenlaTro.HiPPI;
-using Autodesk.ZenlaTro.P3dConnectionManager;
-using Autodesk.ZenlaTro.P3dConnectionManagerUI;
-using Autodesk.ZenlaTro.PartsRepository;
-using Autodesk.ZenlaTro.ProjectManagerUI;
-using Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup;
-using Autodesk.ZenlaTro.DataObjects;
-using Autodesk.ZenlaTro.DataObjects.Expression;
+using Autodesk.ProcessPower.HiPPI;
+using Autodesk.ProcessPower.P3dConnectionManager;
+using Autodesk.ProcessPower.P3dConnectionManagerUI;
+using Autodesk.ProcessPower.PartsRepository;
+using Autodesk.ProcessPower.ProjectManagerUI;
+using Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.DataObjects.Expression;
 
-namespace Autodesk.ZenlaTro.PnPProjectSetup
+namespace Autodesk.ProcessPower.PnPProjectSetup
 {
 #pragma warning disable
   public partial class AddModifySimpleJointDlg : Form

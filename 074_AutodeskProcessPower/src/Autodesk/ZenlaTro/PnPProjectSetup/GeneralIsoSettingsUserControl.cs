@@ -9,16 +9,16 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 
-using Autodesk.ZenlaTro.P3dProjectParts;
-using Autodesk.ZenlaTro.PnIDGUIUtil;
-using Autodesk.ZenlaTro.PlantInstance;
-using Autodesk.ZenlaTro.HiPPI;
-using Autodesk.ZenlaTro.ProjectManagerUI;
-using Autodesk.ZenlaTro.PnP3dIsoUI;
+using Autodesk.ProcessPower.P3dProjectParts;
+using Autodesk.ProcessPower.PnIDGUIUtil;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.HiPPI;
+using Autodesk.ProcessPower.ProjectManagerUI;
+using Autodesk.ProcessPower.PnP3dIsoUI;
 
 using GSG = Autodesk.AutoCAD.GraphicsSystem;
 
-namespace Autodesk.ZenlaTro.PnPProjectSetup
+namespace Autodesk.ProcessPower.PnPProjectSetup
 {
     /// <summary>
     /// Settings page for ISO reference-dimension labels. It keeps one RefDimSettings per reference
@@ -388,10 +388,10 @@ namespace Autodesk.ZenlaTro.PnPProjectSetup
 
             refdimArray[index].m_message = msg;
             refdimArray[index].m_enclosure =
-                    (Autodesk.ZenlaTro.P3dProjectParts.MessageEnclosure)m_comboEnclosure.SelectedIndex;
+                    (Autodesk.ProcessPower.P3dProjectParts.MessageEnclosure)m_comboEnclosure.SelectedIndex;
             refdimArray[index].m_centerline =
-                    (Autodesk.ZenlaTro.P3dProjectParts.RefCenterline)m_comboCenterlineType.SelectedIndex;
-            refdimArray[index].m_category = (Autodesk.ZenlaTro.P3dProjectParts.RefCategory)index;
+                    (Autodesk.ProcessPower.P3dProjectParts.RefCenterline)m_comboCenterlineType.SelectedIndex;
+            refdimArray[index].m_category = (Autodesk.ProcessPower.P3dProjectParts.RefCategory)index;
 
             for (int i = 0; i < (int)RefCategory.Max; i++)
             {
@@ -519,10 +519,10 @@ namespace Autodesk.ZenlaTro.PnPProjectSetup
             refdimArray[m_LastIndex].m_message = ConvertToIsoMsg(
                 m_textMessage.Text);
             refdimArray[m_LastIndex].m_enclosure =
-                (Autodesk.ZenlaTro.P3dProjectParts.MessageEnclosure)m_comboEnclosure.SelectedIndex;
+                (Autodesk.ProcessPower.P3dProjectParts.MessageEnclosure)m_comboEnclosure.SelectedIndex;
             refdimArray[m_LastIndex].m_centerline =
-            (Autodesk.ZenlaTro.P3dProjectParts.RefCenterline)m_comboCenterlineType.SelectedIndex;
-            refdimArray[m_LastIndex].m_category = (Autodesk.ZenlaTro.P3dProjectParts.RefCategory)m_LastIndex;
+            (Autodesk.ProcessPower.P3dProjectParts.RefCenterline)m_comboCenterlineType.SelectedIndex;
+            refdimArray[m_LastIndex].m_category = (Autodesk.ProcessPower.P3dProjectParts.RefCategory)m_LastIndex;
 
             //populate new run time settings - get settings from memory
             m_LastIndex = m_listRefObjectType.SelectedIndex;

@@ -1,12 +1,12 @@
-using Autodesk.ZenlaTro.PnP3dIsoUI;
-using Autodesk.ZenlaTro.PnPCIP;
-using Autodesk.ZenlaTro.PnPCommonMgd;
-using Autodesk.ZenlaTro.PnPCommonUIMgdCs;
-using Autodesk.ZenlaTro.PnPDataObjects;
-using Autodesk.ZenlaTro.PnPProjectManagerMgd;
-using Autodesk.ZenlaTro.PnPProjectManagerUI;
-using Autodesk.ZenlaTro.PnPUtilMgd;
-using Autodesk.ZenlaTro.ProjectManager;
+using Autodesk.ProcessPower.PnP3dIsoUI;
+using Autodesk.ProcessPower.PnPCIP;
+using Autodesk.ProcessPower.PnPCommonMgd;
+using Autodesk.ProcessPower.PnPCommonUIMgdCs;
+using Autodesk.ProcessPower.PnPDataObjects;
+using Autodesk.ProcessPower.PnPProjectManagerMgd;
+using Autodesk.ProcessPower.PnPProjectManagerUI;
+using Autodesk.ProcessPower.PnPUtilMgd;
+using Autodesk.ProcessPower.ProjectManager;
 using Plant;
 using System;
 using System.Collections.ObjectModel;
@@ -15,7 +15,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 
-namespace Autodesk.ZenlaTro.PnPProjectSetup
+namespace Autodesk.ProcessPower.PnPProjectSetup
 {
     public partial class IsometricLabesUserControl : UserControl
     {
@@ -395,7 +395,7 @@ namespace Autodesk.ZenlaTro.PnPProjectSetup
 
         private void linkLabel_AvailPropertyNames_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Autodesk.ZenlaTro.ProjectManagerUI.HelpHookup.InvokeHelp("IsometricPropertyNames");
+            Autodesk.ProcessPower.ProjectManagerUI.HelpHookup.InvokeHelp("IsometricPropertyNames");
         }
 
         /// <summary>

@@ -4,10 +4,10 @@ using System.Drawing;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.ZenlaTro.PnP3dIsoUI;
-using Autodesk.ZenlaTro.ProjectManagerUI;
+using Autodesk.ProcessPower.PnP3dIsoUI;
+using Autodesk.ProcessPower.ProjectManagerUI;
 
-namespace Autodesk.ZenlaTro.PnPProjectSetup
+namespace Autodesk.ProcessPower.PnPProjectSetup
 {
 
     /// <summary>

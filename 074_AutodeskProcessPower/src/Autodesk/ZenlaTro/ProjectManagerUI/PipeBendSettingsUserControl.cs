@@ -6,14 +6,14 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
-using Autodesk.ZenlaTro.P3dConnectionManager;
-using Autodesk.ZenlaTro.PnP3dPipeRouting;
+using Autodesk.ProcessPower.P3dConnectionManager;
+using Autodesk.ProcessPower.PnP3dPipeRouting;
 
 using DistanceUnitFormat = Autodesk.AutoCAD.Runtime.DistanceUnitFormat;
-using PnPUnits = Autodesk.ZenlaTro.PartsRepository.Units;
+using PnPUnits = Autodesk.ProcessPower.PartsRepository.Units;
 using AutoCADConverter = Autodesk.AutoCAD.Runtime.Converter;
 
-namespace Autodesk.ZenlaTro.ProjectManagerUI
+namespace Autodesk.ProcessPower.ProjectManagerUI
 {
     public class PipeBendSettingsUserControl : UserControl
     {

@@ -1,4 +1,4 @@
-namespace Autodesk.ZenlaTro.ProjectManagerUI
+namespace Autodesk.ProcessPower.ProjectManagerUI
 {
     using System;
     using System.IO;
@@ -9,23 +9,25 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
     using Autodesk.AutoCAD.EditorInput;
     using Autodesk.AutoCAD.Plant3D;
     using Autodesk.AutoCAD.Runtime;
-    using Autodesk.ZenlaTro.PnPProjectSetup;
-    using Autodesk.ZenlaTro.ProjectManager;
-    using DataLinksManager = Autodesk.ZenlaTro.DataLinks.DataLinksManager;
-    using Autodesk.ZenlaTro.PlantInstance;
-    using Autodesk.ZenlaTro.P3dProjectParts;
-    using PnPUtil = Autodesk.ZenlaTro.PnIDGUIUtil.PnPUtilClass;
-    using Autodesk.ZenlaTro.P3dUI;
-    using Autodesk.ZenlaTro.PnP3dIsoUI;
+    using Autodesk.ProcessPower.PnPProjectSetup;
+    using Autodesk.ProcessPower.ProjectManager;
+    using DataLinksManager = Autodesk.ProcessPower.DataLinks.DataLinksManager;
+    using Autodesk.ProcessPower.PlantInstance;
+    using Autodesk.ProcessPower.P3dProjectParts;
+    using PnPUtil = Autodesk.ProcessPower.PnIDGUIUtil.PnPUtilClass;
+    using Autodesk.ProcessPower.P3dUI;
+    using Autodesk.ProcessPower.PnP3dIsoUI;
     using Autodesk.AutoCAD.ApplicationServices.Core;
-    using Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup;
+    using Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup;
     using PartsRepository = PartsRepository.PartsRepository;
-    using Autodesk.ZenlaTro.PnP3dOrthoDrawingsUI;
-    using Autodesk.ZenlaTro.PnIDGUIUtil;
-    using Autodesk.ZenlaTro.PnP3dDataLinks;
-    using Autodesk.ZenlaTro.PnP3dCommonUIMgd;
+    using Autodesk.ProcessPower.PnP3dOrthoDrawingsUI;
+    using Autodesk.ProcessPower.PnIDGUIUtil;
+    using Autodesk.ProcessPower.PnP3dDataLinks;
+    using Autodesk.ProcessPower.PnP3dCommonUIMgd;
     using Application = Autodesk.AutoCAD.ApplicationServices.Application;
     using Exception = System.Exception;
+    // PnPProjectSetup.Util takes PnIDGUIUtil.Util's members; both namespaces are imported here.
+    using Util = Autodesk.ProcessPower.PnPProjectSetup.Util;
 
     public class PnP3dCommands : IExtensionApplication
     {
@@ -189,8 +191,8 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
                     m_tbBlockRecordName = "Title Block";
 
                     // Ask the user to insert.
-                    ed.WriteMessage("\n" + Autodesk.ZenlaTro.ProjectManagerUI.LocalResources.IDS_ISO_TB_ATR_CMD_MSG + "\n");
-                    PromptEntityOptions promptEntOpt = new PromptEntityOptions(Autodesk.ZenlaTro.ProjectManagerUI.LocalResources.IDS_ISO_TB_ATR_CMD_PROMPT, "Insert");
+                    ed.WriteMessage("\n" + Autodesk.ProcessPower.ProjectManagerUI.LocalResources.IDS_ISO_TB_ATR_CMD_MSG + "\n");
+                    PromptEntityOptions promptEntOpt = new PromptEntityOptions(Autodesk.ProcessPower.ProjectManagerUI.LocalResources.IDS_ISO_TB_ATR_CMD_PROMPT, "Insert");
                     PromptEntityResult promptEntRes = ed.GetEntity(promptEntOpt);
                     if (promptEntRes.Status == PromptStatus.Cancel)
                     {
@@ -218,7 +220,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
                         string objBlockName = string.Empty;
                         // A picked entity that is not a block reference ends the command with a
                         // message and nothing is queued.
-                        if (ISOUIUtils.IsObjectBlockReference(doc, objId, ref objBlockName) == false)
+                        if (ISOUIUtils.IsObjectBlockReference(doc, objId, out objBlockName) == false)
                         {
                             ISOUIUtils.ShowAccessErrorMessage(doc, "PlantIsoTBTBTitleBlockAttributeSetup", string.Empty);
                             return;
@@ -498,7 +500,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
                     }
 
                     // Also merge Ortho changes
-                    Autodesk.ZenlaTro.ProjectManager.Project OrthoProject = PlantApplication.ProjectPart("Ortho");
+                    Autodesk.ProcessPower.ProjectManager.Project OrthoProject = PlantApplication.ProjectPart("Ortho");
                     if (OrthoProject != null && OrthoProject.ProjectXmlFile != string.Empty)
                     {
                         // Save the Ortho Settings if any
@@ -933,7 +935,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI
                 PnPIsoSettingsAccess.Load(isoStyleItems[isoStyleItemIndex].IsoStyleName);
             }
 
-            Autodesk.ZenlaTro.ProjectManager.Project project = PlantApplication.ProjectPart("Piping");
+            Autodesk.ProcessPower.ProjectManager.Project project = PlantApplication.ProjectPart("Piping");
             // Pages are shown only while the piping project is loaded.
             if(project == null || project.Isloaded() == false)
             {

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 
-using BOMSetupDlg;
+using static Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Ortho.BOMSetupDlg;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Ortho
 {

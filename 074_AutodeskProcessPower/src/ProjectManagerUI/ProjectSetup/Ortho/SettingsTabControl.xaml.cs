@@ -22,7 +22,7 @@ using Autodesk.ProcessPower.PnP3dProjectManagerUI;
 using Autodesk.ProcessPower.PnPHIGControls;
 using Autodesk.ProcessPower.PnPProjectSetup;
 
-using BOMSetupDlg;
+using static Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Ortho.BOMSetupDlg;
 
 using Iso = Autodesk.ProcessPower.Iso;
 

@@ -1,10 +1,10 @@
-using Autodesk.ZenlaTro.Common;
-using Autodesk.ZenlaTro.Iso.Config;
-using Autodesk.ZenlaTro.Iso.Core;
-using Autodesk.ZenlaTro.Iso.Data;
-using Autodesk.ZenlaTro.PnP3dIsoUI;
-using Autodesk.ZenlaTro.PnPHIGControls;
-using Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup;
+using Autodesk.ProcessPower.Common;
+using Autodesk.ProcessPower.Iso.Config;
+using Autodesk.ProcessPower.Iso.Core;
+using Autodesk.ProcessPower.Iso.Data;
+using Autodesk.ProcessPower.PnP3dIsoUI;
+using Autodesk.ProcessPower.PnPHIGControls;
+using Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -14,11 +14,10 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using ZenlaTro.DataObjects.IsometricConfig;
-using Autodesk.ZenlaTro.DataObjects;
+using Autodesk.ProcessPower.DataObjects;
 
 
-namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup
+namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 {
     public partial class IsometricAnnotationStyleUserControl : UserControl, INotifyPropertyChanged
     {
@@ -132,7 +131,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup
 
         public void SetLocalFont()
         {
-            string uiLanguage = Autodesk.ZenlaTro.Common.RegUtils.ProductUILanguage;
+            string uiLanguage = Autodesk.ProcessPower.Common.RegUtils.ProductUILanguage;
             if (uiLanguage.Equals("zh-CN", StringComparison.InvariantCultureIgnoreCase))
             {
                 var fontResource = this.TryFindResource("ChineseFontFamily") as System.Windows.Media.FontFamily;
@@ -474,7 +473,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup
         /// Gets the annotation leader styles.
         /// </summary>
         /// <value>The annotation leader styles.</value>
-        private Collection<Autodesk.ZenlaTro.Iso.Config.IsoAnnoLeaderStyle> AnnotationLeaderStyles
+        private Collection<Autodesk.ProcessPower.Iso.Config.IsoAnnoLeaderStyle> AnnotationLeaderStyles
         {
             get { return PnPIsoSettingsAccess.CurrentIsoTypeSettings?.IsoConfigSettings?.DefaultTheme?.Annotations?.AnnotationLeaderStyles; }
         }
@@ -755,7 +754,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup
         /// <param name="annotationScheme">The annotation scheme.</param>
         /// <param name="leaderStyle">The leaderstyle.</param>
         private void CreateAnnotationOptionGrid(IsoAnnoScheme annotationScheme,
-            Autodesk.ZenlaTro.Iso.Config.IsoAnnoLeaderStyle leaderStyle = null)
+            Autodesk.ProcessPower.Iso.Config.IsoAnnoLeaderStyle leaderStyle = null)
         {
             if (leaderStyle == null)
             {
@@ -764,7 +763,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup
                 if (annotationScheme.LeaderStyle == "new_created")
                 {
                     var setting= DefaultNewAnnotationStyleSetting.GetOrCreateCachedDefaultSetting(PnPIsoSettingsAccess.CurrentIsoTypeSettings.IsoStyleName);
-                    leaderStyle = new Autodesk.ZenlaTro.Iso.Config.IsoAnnoLeaderStyle()
+                    leaderStyle = new Autodesk.ProcessPower.Iso.Config.IsoAnnoLeaderStyle()
                     {
                         LeaderConnectionPoint = setting.LeaderConnectionPoint,
                         LeaderConnectsTo = setting.LeaderConnectionToComponent,
@@ -800,7 +799,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup
                 UpdateAction = newval =>
                 {
                     // The displayed enum is converted to the stored enum by its string form.
-                    leaderStyle.LeaderConnectionPoint = EnumExtensions.ToEnum<LeaderConnectionPointEnum, Autodesk.ZenlaTro.Iso.Data.LeaderConnectionPoint>(newval.ToString());
+                    leaderStyle.LeaderConnectionPoint = EnumExtensions.ToEnum<LeaderConnectionPointEnum, Autodesk.ProcessPower.Iso.Data.LeaderConnectionPoint>(newval.ToString());
                     this.CreateOrGetLeaderStyle(annotationScheme, leaderStyle);
 
                     IsoWayPoint.CreateIsoWayPoint(IsoWayPointType.Annotation, "LEADERCONNECTION").AddIsoAttribute(IsoWayPointOperation.SELECT, newval).LogIsoCIP();
@@ -814,7 +813,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup
                 Source = System.Enum.GetValues(typeof(LeaderConnectToComponentEnum)).Cast<LeaderConnectToComponentEnum>().Select(c => c.ToDescriptionString()).ToList(),
                 UpdateAction = newval =>
                 {
-                    leaderStyle.LeaderConnectsTo = EnumExtensions.ToEnum<LeaderConnectToComponentEnum, Autodesk.ZenlaTro.Iso.Data.LeaderConnectsTo>(newval.ToString());
+                    leaderStyle.LeaderConnectsTo = EnumExtensions.ToEnum<LeaderConnectToComponentEnum, Autodesk.ProcessPower.Iso.Data.LeaderConnectsTo>(newval.ToString());
                     this.CreateOrGetLeaderStyle(annotationScheme, leaderStyle);
 
                     IsoWayPoint.CreateIsoWayPoint(IsoWayPointType.Annotation, "LEADERCONNECTCOMPONENT").AddIsoAttribute(IsoWayPointOperation.SELECT, newval).LogIsoCIP();
@@ -980,7 +979,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup
                     // unchanged, but the change is still logged.
                     if (dict.Key != null)
                     {
-                        annotationScheme.Positioning = (Autodesk.ZenlaTro.Iso.Data.Positioning)Enum.Parse(typeof(Autodesk.ZenlaTro.Iso.Data.Positioning), dict.Key);
+                        annotationScheme.Positioning = (Autodesk.ProcessPower.Iso.Data.Positioning)Enum.Parse(typeof(Autodesk.ProcessPower.Iso.Data.Positioning), dict.Key);
                         annotationScheme.PositioningSpecified = true;
                     }
 
@@ -1494,16 +1493,16 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup
         /// </summary>
         /// <param name="annotationScheme"></param>
         /// <param name="newLeaderStyle"></param>
-        private void CreateOrGetLeaderStyle(IsoAnnoScheme annotationScheme, Autodesk.ZenlaTro.Iso.Config.IsoAnnoLeaderStyle newLeaderStyle = null)
+        private void CreateOrGetLeaderStyle(IsoAnnoScheme annotationScheme, Autodesk.ProcessPower.Iso.Config.IsoAnnoLeaderStyle newLeaderStyle = null)
         {
             if (newLeaderStyle == null)
             {
                 return;
             }
 
-            Autodesk.ZenlaTro.Iso.Config.IsoAnnoLeaderStyle existedLeaderStyle = null;
+            Autodesk.ProcessPower.Iso.Config.IsoAnnoLeaderStyle existedLeaderStyle = null;
 
-            foreach (Autodesk.ZenlaTro.Iso.Config.IsoAnnoLeaderStyle item in AnnotationLeaderStyles)
+            foreach (Autodesk.ProcessPower.Iso.Config.IsoAnnoLeaderStyle item in AnnotationLeaderStyles)
             {
                 // A stored style is reused only when all six fields match. MLeaderStyle is
                 // compared ordinally and case-sensitively, names are ignored, and the first match
@@ -1612,7 +1611,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup
 
             // This scheme is local to the method. The grids built below write their changes to it,
             // not to CurrentScheme.
-            Autodesk.ZenlaTro.Iso.Config.IsoAnnoScheme annotationScheme = new IsoCompAnnoScheme();
+            Autodesk.ProcessPower.Iso.Config.IsoAnnoScheme annotationScheme = new IsoCompAnnoScheme();
             DefaultNewAnnotationStyleSetting defaultAnnoStyle = DefaultNewAnnotationStyleSetting.GetOrCreateCachedDefaultSetting(PnPIsoSettingsAccess.CurrentIsoTypeSettings.IsoStyleName);
             annotationScheme.Alignment = defaultAnnoStyle.Placement;
             annotationScheme.Positioning = defaultAnnoStyle.Positioning;
@@ -1620,7 +1619,7 @@ namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup
             // 1 matches "grouping order on" in the placement grid.
             annotationScheme.GroupingOrder = 1;
 
-            var newLeaderStyle = new Autodesk.ZenlaTro.Iso.Config.IsoAnnoLeaderStyle
+            var newLeaderStyle = new Autodesk.ProcessPower.Iso.Config.IsoAnnoLeaderStyle
             {
                 LeaderConnectionPoint = defaultAnnoStyle.LeaderConnectionPoint,
                 LeaderConnectsTo = defaultAnnoStyle.LeaderConnectionToComponent,

@@ -1,6 +1,6 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
-using Autodesk.ZenlaTro.Iso.Config;
-using Autodesk.ZenlaTro.PnPProjectSetup;
+using Autodesk.ProcessPower.Iso.Config;
+using Autodesk.ProcessPower.PnPProjectSetup;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -10,8 +10,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
-namespace Autodesk.ZenlaTro.ProjectManagerUI.ProjectSetup.Ortho
+namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Ortho
 {
+    // 053's namespace Autodesk.ProcessPower.DataGrid would hide the WPF grid here.
+    using DataGrid = System.Windows.Controls.DataGrid;
+
     /// <summary>
     /// Represents a control for displaying a hierarchical table of rows and columns, supporting customization of column
     /// visibility, alignment, and header display names.

@@ -1,0 +1,180 @@
+using System;
+using System.Windows.Forms;
+using Autodesk.AutoCAD.Windows;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.ProjectManager;
+
+namespace Autodesk.ProcessPower.ProjectManagerUI
+{
+    /// <summary>
+    /// The project manager tab of the palette: the project's P&amp;ID, Plant 3D and related-files parts, and the
+    /// project's opening and closing (the commands and the new tab page call them through Commands.GetProjectManager).
+    /// </summary>
+    public class PrjMgrMainTab : PrjMgrBaseUsrCtrl
+    {
+        public PrjMgrMainTab(PaletteSet ps)
+            : base(ps)
+        {
+        }
+
+        protected override bool IsPartTypeFromTab(string parttype)
+        {
+            return string.Compare(parttype, "PnId", StringComparison.OrdinalIgnoreCase) == 0
+                || string.Compare(parttype, "Piping", StringComparison.OrdinalIgnoreCase) == 0
+                || string.Compare(parttype, "Misc", StringComparison.OrdinalIgnoreCase) == 0;
+        }
+
+        internal static TreeNode MakePnIdRootNode()
+        {
+            return MakeRootNode("PnId", "P&ID Drawings");
+        }
+
+        internal static TreeNode MakePipingRootNode()
+        {
+            return MakeRootNode("Piping", "Plant 3D Drawings");
+        }
+
+        internal static TreeNode MakeRelatedRootNode()
+        {
+            return MakeRootNode("Misc", "Related Files");
+        }
+
+        /// <summary>A part's root node: named by the part, showing its title, a folder.</summary>
+        internal static TreeNode MakeRootNode(string partName, string text)
+        {
+            TreeNode node = new TreeNode(text) { Name = partName };
+            node.ImageKey = node.SelectedImageKey = "folder_closed_node";
+            SetTreeNodeExtendedProperty(node, "type", "$$Folder");
+            SetTreeNodeExtendedProperty(node, "projectPartType", partName);
+            return node;
+        }
+
+        /// <summary>
+        /// Loads the plant project of the file (with its parts) without making it the current project. Null when the
+        /// file is missing or the project can't be read (the error is shown).
+        /// </summary>
+        public static PlantProject LoadProject(string projectXmlFile, PrjMgrBaseUsrCtrl projectManager)
+        {
+            if (string.IsNullOrEmpty(projectXmlFile) || !System.IO.File.Exists(projectXmlFile))
+                return null;
+            try
+            {
+                return PlantProject.LoadProject(projectXmlFile, true);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(projectManager, ex.Message, LocalResources.IDS_ERR_DIALOG_TITLE);
+                return null;
+            }
+        }
+
+        /// <summary>The project file picked from a vault (frmOpenFromVault); null when cancelled.</summary>
+        public static string SelectProjectFromVault(PrjMgrBaseUsrCtrl projectManager, out bool bHasServerSideProject)
+        {
+            return SelectProjectFromServer("Vault", projectManager, out bHasServerSideProject);
+        }
+
+        /// <summary>The project file picked from the cloud service (frmOpenFromVault); null when cancelled.</summary>
+        public static string SelectProjectFromCloud(out bool bHasServerSideProject)
+        {
+            return SelectProjectFromServer(Commands.CloudServiceName, Commands.GetProjectManager(), out bHasServerSideProject);
+        }
+
+        private static string SelectProjectFromServer(string serverType, PrjMgrBaseUsrCtrl projectManager, out bool bHasServerSideProject)
+        {
+            bHasServerSideProject = false;
+            DocLogIn login = Commands.ServiceLogIn(serverType);
+            if (login == null || !login.LoggedIn)
+                return null;
+            using (frmOpenFromVault dlg = new frmOpenFromVault(serverType, login, null, true))
+            {
+                if (Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(projectManager, dlg) != DialogResult.OK || dlg.Project == null)
+                    return null;
+                bHasServerSideProject = true;
+                // The project's local copy, in the workspace folder the dialog names.
+                return System.IO.Path.Combine(dlg.LocalWSPath, "Project.xml");
+            }
+        }
+
+        /// <summary>Closes the current project (the tabs let go of it first). False when there is none to close.</summary>
+        public bool CloseProject()
+        {
+            if (PlantApplication.CurrentProject == null)
+                return true;
+            OnCloseProject();
+            PlantApplication.CloseCurrentProject();
+            m_sPlantPrjXmlFileName = null;
+            SetEmptyProjectState();
+            return PlantApplication.CurrentProject == null;
+        }
+
+        /// <summary>Opens the project file again as the current project and shows it.</summary>
+        public void RestorePreviousProject(string projectXmlFile)
+        {
+            if (string.IsNullOrEmpty(projectXmlFile) || !System.IO.File.Exists(projectXmlFile))
+                return;
+            PlantApplication.OpenProject(projectXmlFile);
+            m_sPlantPrjXmlFileName = projectXmlFile;
+            RefreshProjectManager(true);
+        }
+
+        /// <summary>Closes the current project and opens it again (after its settings changed on the server).</summary>
+        public void ReopenProject()
+        {
+            PlantProject project = PlantApplication.CurrentProject;
+            if (project == null)
+                return;
+            string file = project.FileName;
+            if (CloseProject())
+                RestorePreviousProject(file);
+        }
+    }
+
+    /// <summary>The orthographic drawings tab of the palette (the project's ortho part).</summary>
+    public class PrjMgrOrthoTab : PrjMgrBaseUsrCtrl
+    {
+        public PrjMgrOrthoTab(PaletteSet ps)
+            : base(ps)
+        {
+        }
+
+        protected override bool IsPartTypeFromTab(string parttype)
+        {
+            return string.Compare(parttype, "Ortho", StringComparison.OrdinalIgnoreCase) == 0;
+        }
+
+        internal static TreeNode MakeOrthoRootNode()
+        {
+            return PrjMgrMainTab.MakeRootNode("Ortho", "Orthographic Drawings");
+        }
+    }
+
+    /// <summary>The isometric drawings tab of the palette (the project's iso part).</summary>
+    public class PrjMgrIsoTab : PrjMgrBaseUsrCtrl
+    {
+        public PrjMgrIsoTab(PaletteSet ps)
+            : base(ps)
+        {
+        }
+
+        protected override bool IsPartTypeFromTab(string parttype)
+        {
+            return string.Compare(parttype, "Iso", StringComparison.OrdinalIgnoreCase) == 0;
+        }
+
+        /// <summary>Shows an iso drawing in the tree: under the node of its folder in the iso part's root.</summary>
+        internal static void PopulateTreeNodeInternal(PnPProjectDrawing dwg, TreeView treeView)
+        {
+            if (dwg == null || treeView == null)
+                return;
+            TreeNode[] roots = treeView.Nodes.Find("Iso", false);
+            TreeNode root = roots.Length > 0 ? roots[0] : null;
+            if (root == null)
+            {
+                root = PrjMgrMainTab.MakeRootNode("Iso", "Isometric Drawings");
+                treeView.Nodes.Add(root);
+            }
+            AddProjectItemTreeNode(dwg, root);
+        }
+    }
+}
