@@ -6,8 +6,11 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
 {
     public partial class IsoThemesContext
     {
-        /// <summary>The dimension, table and text styles and the layers of the current drawing, for the theme settings to pick from.</summary>
-        private void GetStylesNames()
+        /// <summary>
+        /// The dimension, table and text styles and the layers of the current drawing, for the theme settings to pick from
+        /// (read anew on each call: 074's themes dialog calls it again).
+        /// </summary>
+        public void GetStylesNames()
         {
             Database db = Application.DocumentManager.MdiActiveDocument?.Database;
             if (db == null)
@@ -24,6 +27,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
 
         private static void AddNames(Transaction tr, ObjectId tableId, StringCollection names)
         {
+            names.Clear();
             if (tableId.IsNull)
                 return;
             foreach (ObjectId id in (SymbolTable)tr.GetObject(tableId, OpenMode.ForRead))
@@ -32,6 +36,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
 
         private static void AddEntries(Transaction tr, ObjectId dictionaryId, StringCollection names)
         {
+            names.Clear();
             if (dictionaryId.IsNull)
                 return;
             foreach (DBDictionaryEntry entry in (DBDictionary)tr.GetObject(dictionaryId, OpenMode.ForRead))

@@ -9,6 +9,8 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         UpperLeft = 0,
         UpperRight = 1,
         LowerLeft = 2,
-        LowerRight = 3
+        LowerRight = 3,
+        // the name 074's iso configurator gives the default (upper left) corner
+        Left = UpperLeft
     }
 }

@@ -407,7 +407,7 @@ public class SpecUpdateSettings
         return identical;
     }
 
-    public void ToXml(string filePath)
+    public void ToXml(string filePath = null)
     {
         // An empty path reuses the last path set. If no path is known, nothing is written.
         if (!string.IsNullOrEmpty(filePath))

@@ -5,7 +5,9 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
     {
         eSpecEditor,
         eProject,
-        Output
+        Output,
+        // the project's settings under the name 074's project setup page reads them by
+        ProjectSetupSetting = eProject
     }
 
     /// <summary>The state the spec update tray icon shows.</summary>

@@ -131,5 +131,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     ERR_UNABLE_DELETE_FILE,
     InvalidParameter,
     LocalFileExists,
+
+    /// <summary>The cloud document service does not answer (the project manager UI's P360 error window links help for it).</summary>
+    DocumentServiceUnavailable,
   }
 }

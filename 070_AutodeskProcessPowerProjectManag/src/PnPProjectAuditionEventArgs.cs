@@ -105,6 +105,9 @@ namespace Autodesk.ProcessPower.ProjectManager
     public string Message { get; private set; }
 
     public Exception Exception { get; private set; }
+
+    /// <summary>The data links error behind the project's error, when it came from the data links manager.</summary>
+    public Autodesk.ProcessPower.DataLinks.ErrorOccurredEventArgs DLMErrorArguments { get; set; }
   }
 
   public delegate void ProjectErrorOccurredEventHandler(object sender, ProjectErrorOccurredEventArgs e);

@@ -67,7 +67,7 @@ namespace Autodesk.ProcessPower.ProjectManager.Acquisition
   }
 
   /// <summary>That a class property (the target) takes its value from another property (the source).</summary>
-  public class PnPAcquisitionDefinition
+  public partial class PnPAcquisitionDefinition
   {
     public PnPAcquisitionDefinition(PnPProperty sourceProperty, PnPObjectProperty targetProperty)
     {

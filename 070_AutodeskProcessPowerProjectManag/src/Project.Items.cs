@@ -59,6 +59,11 @@ namespace Autodesk.ProcessPower.ProjectManager
   /// <summary>A spec file of a part.</summary>
   public class PnPProjectSpecItem : PnPProjectFile
   {
+    /// <summary>The spec's name: its file's name without the extension.</summary>
+    public string SpecName
+    {
+      get { return System.IO.Path.GetFileNameWithoutExtension(Name); }
+    }
   }
 
   /// <summary>

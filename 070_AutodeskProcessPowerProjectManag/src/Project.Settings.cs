@@ -10,6 +10,7 @@ namespace Autodesk.ProcessPower.ProjectManager
   /// <summary>When the user is asked for a work history note.</summary>
   public enum WorkHistoryPromptType
   {
+    Unknown = -1,
     Never,
     OnSave,
     Always,

@@ -48,6 +48,10 @@ namespace Autodesk.ProcessPower.ProjectManager
     MetricM = English_Meter,
     // 074's iso pages: imperial, and imperial sizes with a metric model
     British = Imperial,
-    ImpAndMetric = English_Meter
+    ImpAndMetric = English_Meter,
+    // the names 015's migrations read them by: imperial (inch sizes, feet model), metric with a metre model
+    InchFeet = Imperial,
+    MilimeterMeter = MetricMeter,
+    MetricHcBd = MetricMeter
   }
 }

@@ -13,6 +13,9 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
 
         public P3dJointCollection Joints { get; set; } = new P3dJointCollection();
 
+        /// <summary>Settings of all joints (074's pipe bend page: bends are joined to pipe by welds, as fittings).</summary>
+        public P3dJointsConfiguration JointsConfiguration { get; set; } = new P3dJointsConfiguration();
+
         public static P3dConnectorsConfiguration FromXmlFile(string fileName)
         {
             using (StreamReader reader = new StreamReader(fileName))
@@ -64,6 +67,12 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
         public double SlopeTolerance { get; set; }
 
         public double OffsetTolerance { get; set; }
+    }
+
+    [Serializable]
+    public class P3dJointsConfiguration
+    {
+        public bool ConnectPipeToBendWithWeld { get; set; }
     }
 
     /// <summary>A part a joint places: its part type, the ports it connects in and out, and the filter that picks it.</summary>

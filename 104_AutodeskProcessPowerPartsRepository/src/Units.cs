@@ -32,6 +32,8 @@ namespace Autodesk.ProcessPower.PartsRepository
         // The project length units as PCF import (075) names them.
         eImperial = Imperial,
         eStandard = Metric,
-        eUnknown = Other
+        eUnknown = Other,
+        // imperial as 074's pipe bend settings page names it
+        ENGLISH = Imperial
     }
 }

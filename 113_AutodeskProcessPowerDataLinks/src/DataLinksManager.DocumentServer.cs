@@ -313,7 +313,7 @@ namespace Autodesk.ProcessPower.DataLinks
 
       DrawingEventArgs rowsToCarry = new DrawingEventArgs(DrawingEventType.WriteBlobRowsToDatabase, sourceDwgId);
       source.FireDrawingEvent(rowsToCarry);
-      DrawingBlobMergeEventArgs map = new DrawingBlobMergeEventArgs(ConflictResolver == null ? DrawingBlobMergeType.Default : ConflictResolver.MergeType);
+      DrawingBlobMergeEventArgs map = new DrawingBlobMergeEventArgs(ConflictResolver == null ? DrawingBlobMergeType.Default : ConflictResolver.MergeType) { BlobDatabase = sourceDb };
       BlobMerging?.Invoke(this, map);
 
       Dictionary<string, int> links = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);

@@ -57,6 +57,9 @@ namespace Autodesk.ProcessPower.PnP3dObjects
             return specPart;
         }
 
+        /// <summary>The project's spec of the name, opened once and kept; null when the project has no such spec.</summary>
+        public PartsRepository.PartsRepository GetRepository(string specName) => Open(specName);
+
         private PipePartSpecification Open(string specName)
         {
             PipePartSpecification spec;

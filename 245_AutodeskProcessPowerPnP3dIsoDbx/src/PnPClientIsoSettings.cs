@@ -21,7 +21,8 @@ namespace Autodesk.ProcessPower.PnP3dIsoDbx
         APPEND,
         // the cutback elbow formats of 074's BOM setup: length then angle (prefix), angle then length (suffix)
         Cutback_LengthAngle_Format = PREPEND,
-        Cutback_AngleLength_Format = APPEND
+        Cutback_AngleLength_Format = APPEND,
+        Unknown
     }
 
     /// <summary>Where the bill of materials takes its long descriptions from.</summary>
@@ -53,6 +54,15 @@ namespace Autodesk.ProcessPower.PnP3dIsoDbx
     public class PnPIsoLDSParameters
     {
         public bool UseLDS { get; set; }
+    }
+
+    /// <summary>The line data table (an Excel sheet of line numbers and their title block values) the iso reads.</summary>
+    public class PnPIsoLDTableParameters
+    {
+        public bool UseLDT { get; set; }
+        public string WorksheetName { get; set; }
+        public string HeaderRow { get; set; }
+        public string LineColumn { get; set; }
     }
 
     public class PnPIsoBOMColumns
@@ -139,6 +149,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoDbx
         public bool UseFourDigitYearFormat { get; set; }
         public bool DisplaySupport { get; set; }
         public PnPIsoLDSParameters IsoLDS { get; set; }
+        public PnPIsoLDTableParameters IsoLDTable { get; set; }
         public PnPIsoCutbackElbowsParameters IsoCutbackElbows { get; set; }
         public PnPIsoFixedLengthPipeParameters IsoFixedLengthPipes { get; set; }
         public PnPIsoBOMColumns IsoBOMColumns { get; set; }
@@ -147,6 +158,12 @@ namespace Autodesk.ProcessPower.PnP3dIsoDbx
         public bool CutList { get; set; }
         public List<ConnectionText> ConnectionsTexts { get; set; } = new List<ConnectionText>();
         public List<PnPIsoPath> Paths { get; set; } = new List<PnPIsoPath>();
+
+        /// <summary>Sets the line data table: whether it is used, its sheet, header row and line number column.</summary>
+        public void SetLDT(bool useLDT, string worksheetName, string headerRow, string lineColumn)
+        {
+            IsoLDTable = new PnPIsoLDTableParameters { UseLDT = useLDT, WorksheetName = worksheetName, HeaderRow = headerRow, LineColumn = lineColumn };
+        }
 
         /// <summary>The path stored under name, or null.</summary>
         public string GetPath(string name)

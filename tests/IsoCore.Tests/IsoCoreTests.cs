@@ -94,5 +94,25 @@ namespace IsoCore.Tests
             Assert.Equal(2, model.Components.Count());
             Assert.Throws<ArgumentOutOfRangeException>(() => model.Relate(RelationType.All, a, b));
         }
+
+        [Fact]
+        public void UnitsStyle_FormatsEachUnitFormatAtItsPrecision_UnderBothNamesOfAPrecision()
+        {
+            var style = new IsoUnitsStyle { UnitFormat = UnitFormat.Architectural, Precision = Precision.FractionTo1Over2 };
+            Assert.Equal("2'-3 1/2\"", style.Format(27.5, false));
+            style.Precision = Precision.Sixteenths;
+            Assert.Equal("2'-3 1/2\"", style.Format(27.5, false));
+            style.UnitFormat = UnitFormat.Fractional;
+            style.Precision = Precision.FractionTo1;
+            Assert.Equal("28", style.Format(27.5, false));
+            style.UnitFormat = UnitFormat.Decimal;
+            style.Precision = Precision.SixDecimalDigits;
+            Assert.Equal("27.500000", style.Format(27.5, false));
+            style.UnitFormat = UnitFormat.EngineeringStacked;
+            style.Precision = Precision.TwoDecimalDigits;
+            Assert.Equal("-2'-3.50\"", style.Format(-27.5, false));
+            style.UnitFormat = UnitFormat.Scientific;
+            Assert.Equal("2.75E+001", style.Format(27.5, false));
+        }
     }
 }

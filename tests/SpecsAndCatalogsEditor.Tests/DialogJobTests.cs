@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PartsRepository;
 using Autodesk.ProcessPower.PartsRepository.Catalog;
 using Autodesk.ProcessPower.PartsRepository.Specification;
@@ -14,7 +15,8 @@ using Xunit;
 /// <summary>
 /// The jobs of the editor's dialogs, in the calls their windows make once the user has chosen (the windows
 /// themselves are WPF and do not run under Mono): Add to Spec (the main window adds the catalog parts to each
-/// spec AddPartsToSpec returns), Assign Wall Thickness and Batch Assign Long Description Styles.
+/// spec AddPartsToSpec returns), Assign Wall Thickness, Batch Assign Long Description Styles, and the spec data
+/// rows of the Export to Excel dialog's full spec export.
 /// </summary>
 [Collection("SpecFileCollection")]
 public class DialogJobTests
@@ -164,6 +166,28 @@ public class DialogJobTests
             Assert.Equal(size, pipeSpec.SpecSettings.LongDescPartSizeStyle);
             // Still open: the editor saves it.
             Assert.Equal(2, pipeSpec.SelectParts("Pipe", null).Count());
+        }
+    }
+
+    [Fact]
+    public void FullSpecExportDataHoldsOneRowPerPartPort()
+    {
+        var (catalogFile, specFiles) = EditorFiles.Files();
+        using (PipePartCatalog catalog = PipePartCatalog.OpenCatalog(catalogFile))
+        using (PipePartSpecification spec = PipePartSpecification.OpenSpecification(specFiles[0]))
+        {
+            EditorFiles.CopyToSpec(catalog, spec, "Pipe");
+            // The rows SpecSheetV2.GetSpecDataExportElement hands to the spec data sheet of the eFullSpec export (the
+            // sheet's source itself, through 017's export manager, holds WPF types and does not load under Mono).
+            PnPDataView data = SpecHelper.FetchSpecDataForExport(spec);
+            Assert.NotNull(data);
+            System.Data.DataTable table = data.GetDataTable();
+            Assert.Contains("ShortDescription", table.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
+            Assert.Contains("Schedule", table.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
+            var rows = table.Rows.Cast<System.Data.DataRow>().ToList();
+            Assert.Equal(new[] { "S1", "S1", "S2", "S2" }, rows.Select(r => Convert.ToString(r["PortName"])).OrderBy(n => n).ToArray());
+            Assert.Equal(new[] { 2.0, 2.0, 4.0, 4.0 }, rows.Select(r => Convert.ToDouble(r["NominalDiameter"])).OrderBy(d => d).ToArray());
+            Assert.All(rows, r => Assert.Equal("PIPE", r["ShortDescription"]));
         }
     }
 }

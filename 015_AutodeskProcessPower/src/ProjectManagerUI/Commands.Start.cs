@@ -209,6 +209,10 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         private int m_bForcePrologue;
         internal bool m_bIsProjectSetupCommandInProgress;
 
+        // Whether the project manager comes back from editing an iso or ortho setup (Internal.Utilities reads them; nothing in the first commit sets them).
+        internal static bool m_bReturnedFromIsometricEdit;
+        internal static bool m_bReturnedFromOrthographicEdit;
+
         private static bool IsCurrentProjectP360
         {
             get { return DocumentServerUtils.IsP360Project(PlantApplication.CurrentProject); }
@@ -272,6 +276,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         #endregion
 
         #region IExtensionApplication
+        private ProjectEventHandlers m_projectEventHandlers;
+
         public void Initialize()
         {
             CmdInstances["PnPProjectManagerUI"] = this;
@@ -279,18 +285,17 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             ForcePrologue = true;
             m_sw.Start();
             m_xRefsw.Start();
-            PlantApplication.CurrentProjectOpenedEvent += PlantApplication_CurrentProjectOpened;
-            PlantApplication.CurrentProjectToBeClosedEvent += PlantApplication_CurrentProjectToBeClosed;
-            if (PlantApplication.CurrentProject != null)
-                PlantApplication_CurrentProjectOpened();
+            // The handlers follow the application's current project and call back CurrentProjectOpened/ToBeClosed.
+            m_projectEventHandlers = new ProjectEventHandlers();
         }
 
         public void Terminate()
         {
-            PlantApplication.CurrentProjectOpenedEvent -= PlantApplication_CurrentProjectOpened;
-            PlantApplication.CurrentProjectToBeClosedEvent -= PlantApplication_CurrentProjectToBeClosed;
-            if (PlantApplication.CurrentProject != null)
-                PlantApplication_CurrentProjectToBeClosed();
+            if (m_projectEventHandlers != null)
+            {
+                m_projectEventHandlers.Dispose();
+                m_projectEventHandlers = null;
+            }
             if (s_paletteSet != null)
             {
                 s_paletteSet.Close();
@@ -305,7 +310,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             ForcePrologue = false;
         }
 
-        private void PlantApplication_CurrentProjectOpened()
+        /// <summary>The current project was opened: follow its downloads and start its sync checks afresh.</summary>
+        internal void CurrentProjectOpened()
         {
             PlantProject project = PlantApplication.CurrentProject;
             if (project == null)
@@ -317,7 +323,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             m_xrefs = new PnPProjectFile[0];
         }
 
-        private void PlantApplication_CurrentProjectToBeClosed()
+        /// <summary>The current project is about to close: stop following it and take its trays away.</summary>
+        internal void CurrentProjectToBeClosed()
         {
             PlantProject project = PlantApplication.CurrentProject;
             if (project == null)
@@ -328,7 +335,41 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             RemoveVaultOutOfSyncTray();
             RemoveVaultXrefOutOfSyncTray();
         }
+
+        /// <summary>A project setup (the project's settings dialog) has ended: the sync checks run again.</summary>
+        internal void EndEditProjectSetup()
+        {
+            m_bIsProjectSetupCommandInProgress = false;
+        }
         #endregion
+
+        #region The current project's drawings
+        /// <summary>The current project's drawing that the database is (by its fingerprint guid), or null.</summary>
+        public static PnPProjectDrawing FindProjectDrawingByDatabase(Autodesk.AutoCAD.DatabaseServices.Database db)
+        {
+            PlantProject project = PlantApplication.CurrentProject;
+            if (project == null || db == null)
+                return null;
+            foreach (Project part in project.ProjectParts)
+            {
+                PnPProjectDrawing dwg = part == null ? null : part.GetDwgFile(db.FingerprintGuid);
+                if (dwg != null)
+                    return dwg;
+            }
+            return null;
+        }
+
+        public static PnPProjectDrawing FindProjectDrawingByDocument(Document doc)
+        {
+            return doc == null ? null : FindProjectDrawingByDatabase(doc.Database);
+        }
+
+        public static PnPProjectDrawing FindProjectDrawingByActiveDocument()
+        {
+            return FindProjectDrawingByDocument(Application.DocumentManager.MdiActiveDocument);
+        }
+        #endregion
+
         #region Project node icons (the trays' state shown in the tabs)
         private static void UpdateProjectNodeSyncStateIcons(PlantProject project, bool bOutOfSync)
         {

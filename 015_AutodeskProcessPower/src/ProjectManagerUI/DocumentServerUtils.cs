@@ -106,5 +106,30 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         {
             ds.RemoveProjectItem(item);
         }
+        /// <summary>
+        /// The heading and the instruction to show for an error of the cloud service: the error's message, and what to
+        /// do (the inner errors' messages with bWithInner). bLogged: the error is written to the debug trace too.
+        /// </summary>
+        public static string CalgaryDocumentExceptionMessage(Exception ex, out string instruction, bool bWithInner, bool bLogged)
+        {
+            if (bLogged && ex != null)
+                System.Diagnostics.Trace.WriteLine(ex.ToString());
+            instruction = ex == null || ex.InnerException == null ? string.Empty
+                : DocumentExceptionMessage(ex.InnerException, bWithInner);
+            return ex == null ? string.Empty : ex.Message;
+        }
+
+        /// <summary>The detail view of the same error: its kind as heading, and the whole chain of messages (bWithStack: and where it happened).</summary>
+        public static string CalgaryDocumentExceptionDetailMessage(Exception ex, out string instruction, bool bWithStack)
+        {
+            if (ex == null)
+            {
+                instruction = string.Empty;
+                return string.Empty;
+            }
+            instruction = DocumentExceptionMessage(ex, true) + (bWithStack && ex.StackTrace != null ? Environment.NewLine + ex.StackTrace : string.Empty);
+            DocumentServiceException dse = ex as DocumentServiceException;
+            return dse != null ? dse.Error.ToString() : ex.GetType().Name;
+        }
     }
 }

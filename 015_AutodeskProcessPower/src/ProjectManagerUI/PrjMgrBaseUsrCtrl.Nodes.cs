@@ -21,7 +21,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         private static int minusWidthScaled;
         private static Bitmap m_Plus;
         private static Bitmap m_Minus;
-        private Font m_nodeFont;
+        private static Font m_nodeFont;
         private static Dictionary<string, Bitmap> m_stateImages = new Dictionary<string, Bitmap>();
 
         /// <summary>Cancels the command running in the active drawing (the project manager's own commands act next); the drawing or null.</summary>

@@ -21,6 +21,7 @@ using Autodesk.ProcessPower.Common;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
 using TaskDialog = Autodesk.Windows.TaskDialog;
+using PnPDrawingHintInfo = Autodesk.ProcessPower.Iso.PnPDrawingHintInfo;
 using TaskDialogIcon = Autodesk.Windows.TaskDialogIcon;
 using TaskDialogCommonButtons = Autodesk.Windows.TaskDialogCommonButtons;
 

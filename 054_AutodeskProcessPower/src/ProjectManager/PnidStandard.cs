@@ -54,5 +54,8 @@ namespace Autodesk.ProcessPower.ProjectManager
         // Standards 006 reads that a project here never has (PnidStandard returns only the six above).
         PnId = 100, UScs, CNS,
         pds_BS_7_Imperial, pds_BS_7_Metric, pds_ISO_7_Imperial, pds_ISO_7_Metric, pds_BS_JIS_Metric, pds_ISO_JIS_Metric,
+        // the names 015's 2011 migration reads (its metric standards)
+        GB, KS,
+        JIS = eJIS_Metric,
     }
 }

@@ -452,7 +452,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
                     var localization = prj.OwnerPlantProject.GetStringTableReader();
 
-                    if (localization.FindLocalizedString(AppStringTableReader.StringTableType.Property, m_table.Name, sName, out localizedName))
+                    if (localization.FindLocalizedString(AppStringTableReader.StringTableType.Property, m_table.Name, sName, ref localizedName))
                     {
                         cell.Value = localizedName;
                     }
@@ -566,7 +566,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                         {
                             var sStyleName = m_form.m_treeView.SelectedNode.Name;
                             byte[] bytePreview = null;
-                            if (Autodesk.ProcessPower.PnIDGUIUtil.Util.CreatePreviewImageForStyle(cellValue, out bytePreview, 32))
+                            if (Autodesk.ProcessPower.PnIDGUIUtil.Util.CreatePreviewImageForStyle(cellValue, ref bytePreview, 32))
                             {
                                 m_form.UpdateImageForClassInSubstituteXml(sStyleName, cellValue, bytePreview);
                             }
@@ -1153,7 +1153,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
                         if (localization != null)
                         {
-                            if (!localization.FindLocalizedString(AppStringTableReader.StringTableType.TagFormat, sName, out localizedName))
+                            if (!localization.FindLocalizedString(AppStringTableReader.StringTableType.TagFormat, sName, ref localizedName))
                             {
                                 localizedName = sName;
                             }
@@ -1421,7 +1421,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
                 AppStringTableReader localization = plantProject?.GetStringTableReader();
 
-                localization?.FindLocalizedString(AppStringTableReader.StringTableType.Property, m_table.Name, out localizedName);
+                localization?.FindLocalizedString(AppStringTableReader.StringTableType.Property, m_table.Name, ref localizedName);
 
                 var finalName = !String.IsNullOrEmpty(localizedName) ? localizedName : m_table.Name;
 
@@ -1591,7 +1591,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                     sPropDisplayName = String.Empty;
                     String localizedPropName = String.Empty;
 
-                    if (prj != null && prj.OwnerPlantProject.GetStringTableReader().FindLocalizedString(AppStringTableReader.StringTableType.Property, m_table.Name, sPropName, out localizedPropName))
+                    if (prj != null && prj.OwnerPlantProject.GetStringTableReader().FindLocalizedString(AppStringTableReader.StringTableType.Property, m_table.Name, sPropName, ref localizedPropName))
                     {
                         sPropDisplayName = localizedPropName;
                     }
@@ -1722,7 +1722,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
                         if (sTableAttrName.Equals("DisplayName"))
                         {
-                            if (prj != null && prj.OwnerPlantProject.GetStringTableReader().FindLocalizedString(AppStringTableReader.StringTableType.Property, m_table.Name, out localizedAttrName))
+                            if (prj != null && prj.OwnerPlantProject.GetStringTableReader().FindLocalizedString(AppStringTableReader.StringTableType.Property, m_table.Name, ref localizedAttrName))
                             {
                                 sPropValue = localizedAttrName;
                             }
@@ -1943,7 +1943,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
                 if (prj != null)
                 {
-                    prj.OwnerPlantProject.GetStringTableReader().FindLocalizedString(AppStringTableReader.StringTableType.Property, m_table.Name, colName, out localizedName);
+                    prj.OwnerPlantProject.GetStringTableReader().FindLocalizedString(AppStringTableReader.StringTableType.Property, m_table.Name, colName, ref localizedName);
                 }
                 String displayName = String.Empty;
                 if (!String.IsNullOrEmpty(localizedName))
@@ -2554,7 +2554,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                         if (localization != null)
                         {
                             AppStringTableReader.StringTableType stt = AppStringTableReader.StringTableType.AnnStyleName;
-                            if (!localization.FindLocalizedString(stt, sName, out localizedName))
+                            if (!localization.FindLocalizedString(stt, sName, ref localizedName))
                             {
                                 localizedName = sName;
                             }

@@ -55,6 +55,12 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
         public string SourcePropertyName { get; private set; }
 
+        /// <summary>The property's type column attribute (e.g. PnPPickListType for a pick list property), or null.</summary>
+        public string getSourcePropertyType(PnPDatabase database, string className, string propertyName)
+        {
+            return database?.Tables[className]?.GetColumnAttribute(propertyName, "type");
+        }
+
         private static string SourceOf(PnPProperty property)
         {
             if (property is PnPObjectProperty objectProperty)

@@ -31,6 +31,9 @@ namespace Autodesk.ProcessPower.DataObjects
             {
                 foreach (string name in selectList)
                 {
+                    // A name listed twice (a part and a port property of the same name) is one column.
+                    if (result.Table.Columns.Contains(name))
+                        continue;
                     string columnName;
                     int index = relation.FindColumn(name, out columnName);
                     if (index < 0 && relation.JoinRelated(name))

@@ -92,6 +92,9 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         }
 
         public DrawingBlobMergeType MergeType { get; private set; }
+
+        /// <summary>The database of the drawing blob being merged.</summary>
+        public Autodesk.ProcessPower.DataObjects.PnPDatabase BlobDatabase { get; set; }
     }
 
     public delegate void MergingConflictsEventHandler(object sender, MergeConflictsEventArgs e);

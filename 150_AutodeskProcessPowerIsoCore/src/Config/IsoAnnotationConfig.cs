@@ -80,7 +80,10 @@ namespace Autodesk.ProcessPower.Iso.Config
         Disabled,
         // the names the project setup pages (074) use
         Standard = Disabled,
-        OnlyNeed = When_Necessary
+        OnlyNeed = When_Necessary,
+        AlwaysUsed = Always,
+        UsedWhenNeeded = When_Necessary,
+        None = Disabled
     }
 
     public enum LeaderConnectsTo
@@ -89,7 +92,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         ConnectsToNoBend
     }
 
-    public class IsoAnnoStyle
+    public partial class IsoAnnoStyle
     {
         [XmlAttribute] public string Name { get; set; }
         [XmlAttribute] public string BlockName { get; set; }
@@ -97,7 +100,7 @@ namespace Autodesk.ProcessPower.Iso.Config
         [XmlAttribute] public ResizeBlock ResizeBlock { get; set; }
     }
 
-    public class IsoAnnoLeaderStyle
+    public partial class IsoAnnoLeaderStyle
     {
         public IsoAnnoLeaderStyle() { }
 

@@ -42,6 +42,17 @@ namespace Autodesk.ProcessPower.Iso.Config
         [XmlIgnore] public bool AlignmentSpecified { get; set; } = true;
         [XmlIgnore] public bool GroupingSpecified { get; set; } = true;
         [XmlIgnore] public bool GroupingOrderSpecified { get; set; } = true;
+        [XmlIgnore] public bool PositioningSpecified { get; set; } = true;
+    }
+
+    public partial class IsoAnnoStyle
+    {
+        public IsoAnnoStyle Clone() => (IsoAnnoStyle)MemberwiseClone();
+    }
+
+    public partial class IsoAnnoLeaderStyle
+    {
+        public IsoAnnoLeaderStyle Clone() => (IsoAnnoLeaderStyle)MemberwiseClone();
     }
 
     public partial class IsoFilter

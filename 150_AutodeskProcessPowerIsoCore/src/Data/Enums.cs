@@ -28,7 +28,19 @@ namespace Autodesk.ProcessPower.Iso.Data
         Equipment = 100,
         Nozzles,
         PipePackage,
-        Steel
+        Steel,
+        // the names 074's ortho BOM setup and iso configurator use: the piping BOM, nozzle, steel and spool tables, the
+        // description tables, and a new table of the default kind
+        Description,
+        PipingMaterials = Bom,
+        Pipe = Bom,
+        Piping = Bom,
+        Nozzle = Nozzles,
+        SupportingSteel = Steel,
+        Spools = SpoolList,
+        NewTable = Default,
+        // the bulk material table of 074's ortho table setup
+        BulkMaterial = Description + 1
     }
 
     /// <summary>
@@ -60,7 +72,9 @@ namespace Autodesk.ProcessPower.Iso.Data
         Right,
         Under,
         DOWN = Down,
-        UP = Up
+        UP = Up,
+        // the name 074's iso configurator uses
+        StackUp = Up
     }
 
     /// <summary>
@@ -107,7 +121,10 @@ namespace Autodesk.ProcessPower.Iso.Data
         // the names the project setup pages (074) use
         FlatHorizontal = Global,
         FlatAligned = Parallel,
-        IsoPlane = Iso
+        IsoPlane = Iso,
+        Flat_Horizontal = Global,
+        Flat_Aligned = Parallel,
+        Isomatric_Plane = Iso
     }
 
     /// <summary>
@@ -117,7 +134,10 @@ namespace Autodesk.ProcessPower.Iso.Data
     {
         None,
         Scale,
-        Disabled
+        Disabled,
+        // the names 074's annotation style page uses
+        Allow = Scale,
+        Disallow = Disabled
     }
 
     /// <summary>

@@ -47,6 +47,7 @@ namespace Autodesk.AutoCAD.Geometry
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Point3d operator *(Matrix3d m, Point3d p) => m.Apply(p);
         public static Point3d operator *(Point3d p, double s) => p.MultiplyBy(s);
+        public static Point3d operator *(double s, Point3d p) => p.MultiplyBy(s);
         public static Point3d operator /(Point3d p, double s) => p.DivideBy(s);
         public static bool operator ==(Point3d a, Point3d b) => a.Equals(b);
         public static bool operator !=(Point3d a, Point3d b) => !a.Equals(b);

@@ -77,7 +77,9 @@ namespace Autodesk.Windows
                 form.Controls.Add(panel);
                 form.CancelButton = panel.Controls.Cast<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.Cancel);
                 DialogResult result = form.ShowDialog(owner);
-                return pressed ?? result;
+                DialogResult answer = pressed ?? result;
+                Callback?.Invoke(new ActiveTaskDialog(this), new TaskDialogCallbackArgs { Notification = TaskDialogNotification.ButtonClicked, ButtonId = (int)answer }, CallbackData);
+                return answer;
             }
         }
     }

@@ -3,6 +3,7 @@ using System;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
+using Exception = System.Exception;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI.Internal
 {

@@ -238,7 +238,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             // This renames the shared items themselves, so the Symbols list shows the Tag from
             // then on. Repeated calls leave the same name.
             if (isSymTab)
-                items?.ForEach(p => { if (p.Tag != null && !string.IsNullOrEmpty(p.Tag)) {p.PropertyDisplayName = p.Tag;} });
+                items?.ForEach(p => { if (p.Tag != null && !string.IsNullOrEmpty(p.Tag as string)) {p.PropertyDisplayName = (string)p.Tag;} });
 
             return items;
         }

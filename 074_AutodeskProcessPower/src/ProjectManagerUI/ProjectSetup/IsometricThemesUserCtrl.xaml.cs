@@ -145,6 +145,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             set
             {
                 m_themeData = value;
+                // The theme list shows these entries (its ItemsSource is the content's EnableThemes).
+                if (IsometricThemesDataContent != null)
+                    IsometricThemesDataContent.EnableThemes = new System.Collections.ObjectModel.ObservableCollection<ThemeData>(value.Values);
                 NotifyPropertyChanged();
             }
         }

@@ -198,7 +198,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             return str;
         }
 
-        public static List<TokenItem> ParseTokens(string format, List<string> fields, bool bCheckClientKey = true)
+        public static List<TokenItem> ParseTokens(string format, List<string> fields, bool supportSubItem = true)
         {
             // Blank or whitespace-only formats give null rather than an empty list; callers must
             // handle both.
@@ -302,7 +302,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                                 DisplayName = GetDisplayName(nm),
                                 HasRemoveButton = true,
                                 ControlType = TokenControlType.General,
-                                IsKey = IsClientKey(nm, bCheckClientKey)
+                                IsKey = IsClientKey(nm, supportSubItem)
                             });
                         }
                     }

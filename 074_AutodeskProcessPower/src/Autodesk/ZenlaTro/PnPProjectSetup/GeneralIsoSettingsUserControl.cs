@@ -343,7 +343,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             // For normal static Iso Enclosure types, we get the BlockDefinition (copying from resource when needed), and convert it to iso message enclosure block:
             if (!bCustomEnclosureType)
             {
-                return IsoMessagePreviewUtil.GetConvertedPreviewStaticBlock(m_db, ref m_staticBlockId, blkDefName, PreviewText());
+                return IsoMessagePreviewUtil.GetConvertedPreviewStaticBlock(m_db, out m_staticBlockId, blkDefName, PreviewText());
             }
             else // For custom Iso Enclosure types, Block Definitions and the bock references are in sdf drawing already; just go ahead build references for the Preview; 
             {

@@ -11,6 +11,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
     using Autodesk.AutoCAD.Runtime;
     using Autodesk.ProcessPower.PnPProjectSetup;
     using Autodesk.ProcessPower.ProjectManager;
+    using Autodesk.ProcessPower.DataObjects;
     using DataLinksManager = Autodesk.ProcessPower.DataLinks.DataLinksManager;
     using Autodesk.ProcessPower.PlantInstance;
     using Autodesk.ProcessPower.P3dProjectParts;
