@@ -55,6 +55,12 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             m_Label.Text = text;
         }
 
+        /// <summary>Shows the style being worked on (as SetText).</summary>
+        public void SetCurStyleName(string text)
+        {
+            SetText(text);
+        }
+
         public void End()
         {
             if (RequiresClose)

@@ -21,5 +21,6 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
         Graphical = eGraphical,
         AnnotationStyle = eAnnotation,
         AppAnnoStyle = e3dAnnotation,
+        kForStyle = eGraphical,
     }
 }

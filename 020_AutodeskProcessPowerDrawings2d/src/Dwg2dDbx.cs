@@ -770,10 +770,10 @@ namespace Autodesk.ProcessPower.Drawings2d
         [XmlArray("ClientConfigs"), XmlArrayItem("ClientConfig")]
         public List<PlantOrthoClientConfig> orthoClientDefinitions { get; set; } = new List<PlantOrthoClientConfig>();
 
-        public class PlantOrthoClientConfig
+        /// <summary>The client settings of one ortho BOM table, named as the table: the iso client settings' shape (the BOM setup page edits them as such).</summary>
+        public class PlantOrthoClientConfig : Autodesk.ProcessPower.PnP3dIsoDbx.PnPClientIsoSettings
         {
             [XmlAttribute] public string Name { get; set; }
-            public IsoLDSConfig IsoLDS { get; set; }
         }
 
         public class IsoLDSConfig

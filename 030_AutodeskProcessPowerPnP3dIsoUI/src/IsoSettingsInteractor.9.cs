@@ -24,6 +24,16 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             MetricIncline,
 
             SuppressIndication,
+
+            // the names 074's sloped dimensions page uses (another version of this list, no value of it corresponds):
+            // the interactor neither returns nor stores them
+            NoViewport = 100,
+            MinViewport,
+            TopViewport,
+            SideViewport,
+            ViewportThree,
+            ViewportFour,
+            MaxViewport,
         }
 
         public enum ShowSkewsUI
@@ -114,6 +124,14 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             UseSpoolNumberFromModel,
 
             UsePropertyFromModel,
+
+            // the names 074's iso paths page uses (another version of this list, no value of it corresponds):
+            // the interactor neither returns nor stores them
+            ByPiece = 100,
+            BySpool,
+            BySpoolField,
+            ByPieceField,
+            PipelineWeld,
         }
 
         public enum EnclosurePlusLeaderTypeUI
@@ -138,6 +156,12 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             LineNumber_SheetNumber_Alphabetical,
 
             SpoolNumber,
+
+            // the names 074's iso paths page uses (another version of this list, no value of it corresponds):
+            // the interactor neither returns nor stores them
+            TagNumOnly = 100,
+            PropertyPlusTagNum,
+            PropertyPlusDwgNum,
         }
 
         public enum IsoOrSpoolDwgUI
@@ -261,6 +285,12 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             OnWeight,
 
             OnPropertyChange,
+
+            // the names 074's iso paths page uses: by size is OnSize; by length and by pipeline length have no value
+            // here (the interactor neither returns nor stores them)
+            BySize = OnSize,
+            ByLength = 100,
+            ByPipelineLength,
         }
 
         public enum LeaderLineTypeUI

@@ -17,7 +17,9 @@ namespace Autodesk.ProcessPower.P3dProjectParts
     /// Members take implicit values in order from zero, so inserting or reordering members changes
     /// the stored or passed numbers.
     /// </summary>
-    eSchemeSettingsChanged, eSchemeSettingsSaved, eSchemeRemoved, eSchenmeGlobalSettingsSaved };
+    eSchemeSettingsChanged, eSchemeSettingsSaved, eSchemeRemoved, eSchenmeGlobalSettingsSaved,
+    // the current scheme changed or was renamed; every kind of change (074's layer and colour page)
+    EventOptionSchemeNameUpdated, EventOptionAll };
 
     // Summary:
     //     Reference Lines Prefix Marker

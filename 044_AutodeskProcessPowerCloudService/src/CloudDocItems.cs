@@ -107,6 +107,11 @@ namespace Autodesk.ProcessPower.CloudService
 
         public string ProjectFolderPath => string.Empty;
 
+        /// <summary>The service keeps no checkin of a project as a whole.</summary>
+        public DateTime CheckedInTime => default(DateTime);
+
+        public string CheckedInBy => string.Empty;
+
         public DocFolder ProjectFolder => new CloudDocFolder(new ProjectItemInfo
         {
             Id = CloudDocumentService.ROOTFOLDERID,

@@ -74,12 +74,12 @@ namespace Autodesk.ProcessPower.CloudService
         // misc
         public override string Name => _cds.Name;
         public StringCollection ConnectionParameters => _cds.ConnectionParameters;
-        public bool IsWorkingFolderEnforced => _cds.IsWorkingFolderEnforced;
-        public string RequiredWorkingFolder => _cds.RequiredWorkingFolder;
-        public bool ReadyForUse => _cds.ReadyForUse;
+        public override bool IsWorkingFolderEnforced => _cds.IsWorkingFolderEnforced;
+        public override string RequiredWorkingFolder => _cds.RequiredWorkingFolder;
+        public override bool ReadyForUse => _cds.ReadyForUse;
         public override bool SignedIn => _cds.SignedIn;
         public string SignInUrl => _cds.SignInUrl;
-        public string RootFolderName => _cds.RootFolderName;
+        public override string RootFolderName => _cds.RootFolderName;
         public string ProjectName => _cds.ProjectName;
 
         public string Region
@@ -332,7 +332,7 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         // dispose
-        public void Dispose()
+        public override void Dispose()
         {
             // The service is disposed before the token source. Nothing cancels _cts first, so
             // pending calls are not told to stop.
@@ -465,7 +465,7 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         // get
-        public ProjectFileAssociation[] GetAssociations(PnPProjectFile item, DocVersion ver)
+        public override ProjectFileAssociation[] GetAssociations(PnPProjectFile item, DocVersion ver)
         {
             // This blocks with .Result and does not pump, unlike the NonBlockingWait calls.
             // ConfigureAwait(false) keeps the continuation off the UI context.
@@ -562,7 +562,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.GetDocProject(path,default);
         }
 
-        public DocProject[] GetDocProjects()
+        public override DocProject[] GetDocProjects()
         {
             return Task.Run(async () =>
             {
@@ -596,7 +596,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.GetLatestDocumentVersion(docitem);
         }
 
-        public string[] GetNextFileRevisionNumber(PnPProjectFile pfile, DocRevDef revdef)
+        public override string[] GetNextFileRevisionNumber(PnPProjectFile pfile, DocRevDef revdef)
         {
             return _cds.GetNextFileRevisionNumber(pfile, revdef);
         }
@@ -647,7 +647,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.GetProjectVersion(plantProj,default);
         }
 
-        public DocRevDef[] GetRevisionDefinitions()
+        public override DocRevDef[] GetRevisionDefinitions()
         {
             return _cds.GetRevisionDefinitions();
         }
@@ -667,12 +667,12 @@ namespace Autodesk.ProcessPower.CloudService
                 return await _cds.GetToLocalDiffs(prj, _cts.Token).ConfigureAwait(false);
             }).Result;
         }
-        public bool HasLifeCycleStatePermissionTo(DocItem item, LifeCycleAccessPermission perm)
+        public override bool HasLifeCycleStatePermissionTo(DocItem item, LifeCycleAccessPermission perm)
         {
             return _cds.HasLifeCycleStatePermissionTo(item, perm);
         }
 
-        public bool HasPermissionTo(AccessPermission perm)
+        public override bool HasPermissionTo(AccessPermission perm)
         {
             return _cds.HasPermissionTo(perm);
         }
@@ -693,7 +693,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.HaveHeadRevision(file, fpath);
         }
 
-        public bool HaveHeadRevisionData(PnPProjectFile pfile)
+        public override bool HaveHeadRevisionData(PnPProjectFile pfile)
         {
             return _cds.HaveHeadRevisionData(pfile,default);
         }
@@ -769,7 +769,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.IsLoggedIn();
         }
 
-        public bool IsNewDuplicate(PnPProjectFile pfile)
+        public override bool IsNewDuplicate(PnPProjectFile pfile)
         {
             return _cds.IsNewDuplicate(pfile,default);
         }
@@ -803,7 +803,7 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         // login
-        public DocLogIn LogIn()
+        public override DocLogIn LogIn()
         {
             return _cds.LogIn();
         }
@@ -888,7 +888,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public void ReviseDocFiles(PnPProjectFile[] pfiles, DocRevDef[] revdefs, string[] revnumbers, string comments)
+        public override void ReviseDocFiles(PnPProjectFile[] pfiles, DocRevDef[] revdefs, string[] revnumbers, string comments)
         {
             _cds.ReviseDocFiles(pfiles, revdefs, revnumbers, comments);
         }
@@ -903,7 +903,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.SelectDocFile(caption, flts);
         }
 
-        public DocRevision[] SelectDocumentRevisions(PnPProjectFile item, bool bReleased)
+        public override DocRevision[] SelectDocumentRevisions(PnPProjectFile item, bool bReleased)
         {
             return _cds.SelectDocumentRevisions(item, bReleased,default);
         }
@@ -928,7 +928,7 @@ namespace Autodesk.ProcessPower.CloudService
             _cds.Serialize(fname);
         }
 
-        public void SetAssociations(PnPProjectFile item, ProjectFileAssociation[] assocs, string comments)
+        public override void SetAssociations(PnPProjectFile item, ProjectFileAssociation[] assocs, string comments)
         {
             NonBlockingWait(Task.Run(async () =>
             {
@@ -942,12 +942,12 @@ namespace Autodesk.ProcessPower.CloudService
             _cds.SignIn(url);
         }
 
-        public void SignIn(DocLogIn login, string url)
+        public override void SignIn(DocLogIn login, string url)
         {
             _cds.SignIn(login, url);
         }
 
-        public void SignOut()
+        public override void SignOut()
         {
             _cds.SignOut();
         }
@@ -984,7 +984,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.SupportCapability(capability);
         }
 
-        public void UndoCheckOut(PnPProjectFile projectItem, SyncHandler syncHandler, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts, bool bForce)
+        public override void UndoCheckOut(PnPProjectFile projectItem, SyncHandler syncHandler, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts, bool bForce)
         {
             conflicts = NonBlockingWait(Task.Run(async () =>
             {
@@ -1049,7 +1049,7 @@ namespace Autodesk.ProcessPower.CloudService
             }).Result;
         }
 
-        public bool IsProductVersionOk(string productName, string productVersion)
+        public override bool IsProductVersionOk(string productName, string productVersion)
         {
             return _cds.IsProductVersionOk(productName, productVersion);
         }

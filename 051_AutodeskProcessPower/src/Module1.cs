@@ -46,6 +46,7 @@ internal static unsafe class Module1
         style->ClassName = NewString(new string(source->ClassName));
         style->Description = NewString(new string(source->Description));
         style->SymbolName = NewString(new string(source->SymbolName));
+        style->SymbolPath = NewString(new string(source->SymbolPath));
         return style;
     }
 

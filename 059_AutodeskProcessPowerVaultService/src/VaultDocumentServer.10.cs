@@ -232,7 +232,7 @@ public partial class VaultDocumentServer : Autodesk.ProcessPower.ProjectManager.
     /// </summary>
     /// <param name="pfile">A file in the workspace</param>
     /// <returns>true if the file is the same as the one on server, false otherwise</returns>
-    public bool IsLocalFileTheSame(PnPProjectFile pfile)
+    public override bool IsLocalFileTheSame(PnPProjectFile pfile)
     {
         VaultDocFile serverDocFile = GetDocFile(pfile) as VaultDocFile;
         if (serverDocFile == null)
@@ -305,7 +305,7 @@ public partial class VaultDocumentServer : Autodesk.ProcessPower.ProjectManager.
     /// Returns true if the local cache has the head revision for the specified file.
     /// Returns false otherwise.
     /// </returns>
-    public bool HaveHeadRevisionData(PnPProjectFile pfile)
+    public override bool HaveHeadRevisionData(PnPProjectFile pfile)
     {
         VaultDocVersion srvVer = GetLatestDocumentVersion(pfile) as VaultDocVersion;
 

@@ -622,7 +622,7 @@ namespace Autodesk.ProcessPower.VaultService
         /// <summary>
         /// Checks if the current vault user has the specified permission.
         /// </summary>
-        public bool HasPermissionTo(AccessPermission perm)
+        public override bool HasPermissionTo(AccessPermission perm)
         {
             VaultPermissions? cause = null;
             return HasPermissionTo(GetUserPermissions(), perm, out cause);
@@ -634,7 +634,7 @@ namespace Autodesk.ProcessPower.VaultService
         /// <param name="file"></param>
         /// <param name="perm"></param>
         /// <returns></returns>
-        public bool HasLifeCycleStatePermissionTo(DocItem file, LifeCycleAccessPermission perm)
+        public override bool HasLifeCycleStatePermissionTo(DocItem file, LifeCycleAccessPermission perm)
         {
             // Edit and PartEdit on a file are decided by the lock state of the file iteration
             // alone. The ACL is checked only when that lookup fails or the item is not a
@@ -1223,7 +1223,7 @@ namespace Autodesk.ProcessPower.VaultService
 
         #endregion
 
-        public bool IsProductVersionOk(string productName, string productVersion)
+        public override bool IsProductVersionOk(string productName, string productVersion)
         {
             return true;
         }

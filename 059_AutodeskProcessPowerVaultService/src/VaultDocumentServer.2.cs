@@ -852,7 +852,7 @@ namespace Autodesk.ProcessPower.VaultService
 		/// Create a vault login object
 		/// </summary>
 		/// <returns>Login object</returns>
-		public DocLogIn LogIn()
+		public override DocLogIn LogIn()
 		{
 			InitializeVaultClientFramework();
 			VaultDocLogIn li = new VaultDocLogIn();

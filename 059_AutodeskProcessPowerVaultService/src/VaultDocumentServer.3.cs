@@ -18,7 +18,7 @@ namespace Autodesk.ProcessPower.VaultService
     {
         #region IPnPDocumentServer implementation
 
-        public void SignIn(DocLogIn login, string url)
+        public override void SignIn(DocLogIn login, string url)
         {
             // A second sign-in without a sign-out is refused while m_login is set.
             if (null != m_login) throw new DocumentServiceException(ErrorCode.eAlreadySignedIn);
@@ -169,7 +169,7 @@ namespace Autodesk.ProcessPower.VaultService
             }
         }
 
-        public void SignOut()
+        public override void SignOut()
         {
             // No known Signout method. Dispose of resources for now.
             if (null != m_login)
@@ -251,7 +251,7 @@ namespace Autodesk.ProcessPower.VaultService
             }
         }
 
-        public string RootFolderName
+        public override string RootFolderName
         {
             get
             {
@@ -317,7 +317,7 @@ namespace Autodesk.ProcessPower.VaultService
             return childFolders;
         }
 
-        public DocProject[] GetDocProjects()
+        public override DocProject[] GetDocProjects()
         {
             // The search runs on a pool thread and NonBlockingWait waits for its result.
             return NonBlockingWait(Task.Run(async () => { return await GetDocProjectsImp(); }));

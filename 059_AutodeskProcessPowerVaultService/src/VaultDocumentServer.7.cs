@@ -614,7 +614,7 @@ namespace Autodesk.ProcessPower.VaultService
     /// local data from the master, then cancels the vault checkout and updates client and server
     /// ids.
     /// </summary>
-    public void UndoCheckOut(PnPProjectFile projectFile, SyncHandler syncHandler, out PnPSyncConflicts conflicts, bool bForce)
+    public override void UndoCheckOut(PnPProjectFile projectFile, SyncHandler syncHandler, out PnPSyncConflicts conflicts, bool bForce)
     {
       conflicts = null;
       if (this.m_login == null)
@@ -778,7 +778,7 @@ namespace Autodesk.ProcessPower.VaultService
     /// This is true only when the vault file is checked out by this user on this machine. A
     /// checkout by the same user elsewhere returns false.
     /// </summary>
-    public bool CheckedOutByMe(DocFile docfile)
+    public override bool CheckedOutByMe(DocFile docfile)
     {
       if ((docfile == null) || !(docfile.CheckedOut))
       {
@@ -871,7 +871,7 @@ namespace Autodesk.ProcessPower.VaultService
     /// file at the same folder path or by a master drawing row with the same relative path. If the
     /// folder cannot be resolved, it returns false.
     /// </summary>
-    public bool IsNewDuplicate(PnPProjectFile pfile)
+    public override bool IsNewDuplicate(PnPProjectFile pfile)
     {
       if (pfile == null)
       {

@@ -65,7 +65,7 @@ namespace Autodesk.ProcessPower.VaultService
         /// relations file in the drawing's server folder. The relations file is what
         /// GetAssociations reads back.
         /// </summary>
-        public void SetAssociations(PnPProjectFile item, ProjectFileAssociation[] assocs, string comments)
+        public override void SetAssociations(PnPProjectFile item, ProjectFileAssociation[] assocs, string comments)
         {
             if (item == null || assocs == null) throw new NullReferenceException();
 
@@ -299,7 +299,7 @@ namespace Autodesk.ProcessPower.VaultService
         /// Resolves the item's server file and its part and guid, then returns the associations. On
         /// failure, HandleError runs and an empty array is returned.
         /// </summary>
-        public ProjectFileAssociation[] GetAssociations(PnPProjectFile item, DocVersion ver)
+        public override ProjectFileAssociation[] GetAssociations(PnPProjectFile item, DocVersion ver)
         {
             if (item == null) throw new NullReferenceException();
 

@@ -24,7 +24,7 @@ namespace Autodesk.ProcessPower.VaultService
         /// is the category default is flagged IsDefault. Returns an empty array when no category is
         /// found or no behaviour is assigned.
         /// </summary>
-        public DocRevDef[] GetRevisionDefinitions()
+        public override DocRevDef[] GetRevisionDefinitions()
         {
             if (m_login == null)
             {
@@ -103,7 +103,7 @@ namespace Autodesk.ProcessPower.VaultService
         /// file's master id is read from the project item's stored properties. Without it the item
         /// is not a vault file.
         /// </summary>
-        public string[] GetNextFileRevisionNumber(PnPProjectFile pfile, DocRevDef revdef)
+        public override string[] GetNextFileRevisionNumber(PnPProjectFile pfile, DocRevDef revdef)
         {
             if (m_login == null)
             {
@@ -180,7 +180,7 @@ namespace Autodesk.ProcessPower.VaultService
         /// the new file ids back to the project. revdefs and revnumbers are passed to the vault in
         /// the same order as pfiles.
         /// </summary>
-        public void ReviseDocFiles(PnPProjectFile[] pfiles, 
+        public override void ReviseDocFiles(PnPProjectFile[] pfiles, 
                                    DocRevDef[] revdefs,
                                    string[] revnumbers,
                                    string comments)
@@ -331,7 +331,7 @@ namespace Autodesk.ProcessPower.VaultService
             }
         }
 
-        public DocRevision[] SelectDocumentRevisions(PnPProjectFile item, bool bReleased)
+        public override DocRevision[] SelectDocumentRevisions(PnPProjectFile item, bool bReleased)
         {
             DocVersion[] vers = SelectDocumentVersions(item);
             return CollectRevisions(vers, bReleased);

@@ -220,7 +220,7 @@ namespace Autodesk.ProcessPower.VaultService
             m_vaultLocation = string.Empty;
         }
 
-		public void Dispose()
+		public override void Dispose()
 		{
            // Disposing signs out of the vault.
            this.SignOut();
@@ -249,7 +249,7 @@ namespace Autodesk.ProcessPower.VaultService
 
 
 		[XmlIgnore]
-		public bool IsWorkingFolderEnforced
+		public override bool IsWorkingFolderEnforced
 		{
 			get
 			{
@@ -265,7 +265,7 @@ namespace Autodesk.ProcessPower.VaultService
                 return false;
 			}
 		}
-		public string RequiredWorkingFolder
+		public override string RequiredWorkingFolder
 		{
 			get
 			{
@@ -282,7 +282,7 @@ namespace Autodesk.ProcessPower.VaultService
 			}
 		}
 
-        public bool ReadyForUse
+        public override bool ReadyForUse
         {
             get
             {

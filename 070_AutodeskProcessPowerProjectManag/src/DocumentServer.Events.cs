@@ -81,7 +81,12 @@ namespace Autodesk.ProcessPower.ProjectManager
     EditFileAndFolder,
     EditProjectInfo,
     ManageProjectStructure,
-    ReviseFile
+    ReviseFile,
+    // the names the create-project wizard (015) asks for: creating a project, and setting up the service for the first one
+    Write = CreateProject,
+    Admin = CreateFirstProject,
+    // the name the project manager (015) asks by before making a folder
+    eCreateData = EditFileAndFolder
   }
 
   /// <summary>What a user may do on an item in its life cycle state.</summary>
@@ -126,6 +131,10 @@ namespace Autodesk.ProcessPower.ProjectManager
     SyncFromMasterData,
     UploadSecondaryItem,
     DownloadingMetadata,
-    UploadingMetadata
+    UploadingMetadata,
+    /// <summary>A checkin that merges changes made offline (the merge dialogs (015) show it as a checkin).</summary>
+    OfflineMergeCheckin,
+    // the name the merge dialogs (015) read it by
+    Checkin = CheckIn
   }
 }

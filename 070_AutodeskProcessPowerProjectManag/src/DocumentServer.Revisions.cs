@@ -36,5 +36,10 @@ namespace Autodesk.ProcessPower.ProjectManager
     string Id { get; }
 
     string ProjectFolderUrn { get; }
+
+    /// <summary>When and by whom the project was last checked in (the open-from-service list shows it).</summary>
+    System.DateTime CheckedInTime { get; }
+
+    string CheckedInBy { get; }
   }
 }

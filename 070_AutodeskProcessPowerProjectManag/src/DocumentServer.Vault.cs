@@ -7,6 +7,15 @@ namespace Autodesk.ProcessPower.ProjectManager
   public interface DocLogIn
   {
     bool LoggedIn { get; }
+
+    /// <summary>The service's connection ("Server=..;UserId=.." and the like); empty when signed out.</summary>
+    string ConnectionString { get; }
+
+    /// <summary>The name the service knows the signed-in user by (the one its checkouts carry).</summary>
+    string UserId { get; }
+
+    /// <summary>Whether the signed-in user may do this on the service.</summary>
+    bool HasPermission(AccessPermission perm);
   }
 
   /// <summary>A label a document service puts on the versions of a project's files.</summary>

@@ -12,6 +12,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     Yes = Belongs,
     /// <summary>The same as Belongs (the 3D data manager's name).</summary>
     kCurrentProject = Belongs,
+    /// <summary>The same as Belongs: nothing keeps the drawing from the current project (the project manager's name).</summary>
+    DwgProject_None = Belongs,
     /// <summary>The drawing has never been saved to a file.</summary>
     FileNotSaved,
     /// <summary>No part of the current project holds the drawing.</summary>

@@ -134,5 +134,9 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     /// <summary>The cloud document service does not answer (the project manager UI's P360 error window links help for it).</summary>
     DocumentServiceUnavailable,
+
+    /// <summary>The service refused the user the item (the project manager tree leaves such a folder without status).</summary>
+    AccessDenied,
+    Forbidden,
   }
 }

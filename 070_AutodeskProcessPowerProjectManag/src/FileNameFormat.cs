@@ -8,6 +8,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     PicklistText,
     /// <summary>A running number.</summary>
     Sequence,
+    /// <summary>A property of the project's information, taken whole (no length).</summary>
+    ProjectInfo,
     String = GeneralText,
     Number = NumbersOnly,
     Locatable = PicklistText,

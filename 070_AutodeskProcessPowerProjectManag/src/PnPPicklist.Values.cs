@@ -22,7 +22,7 @@ namespace Autodesk.ProcessPower.ProjectManager
       return this.Any(item => string.Equals(item.Value, value, StringComparison.Ordinal));
     }
 
-    public void Add(string value, string description)
+    public PnPPicklistItem Add(string value, string description)
     {
       if (null != ValuesTable && RowId > 0)
       {
@@ -33,7 +33,9 @@ namespace Autodesk.ProcessPower.ProjectManager
           row["Description"] = description;
         ValuesTable.Rows.Add(row);
       }
-      Add(new PnPPicklistItem { Value = value, Description = description });
+      PnPPicklistItem item = new PnPPicklistItem { Value = value, Description = description, Owner = this };
+      Add(item);
+      return item;
     }
 
     public bool Remove(string value)

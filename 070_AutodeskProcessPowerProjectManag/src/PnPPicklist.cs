@@ -9,6 +9,9 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     public string Description { get; set; }
 
+    /// <summary>The picklist the value belongs to.</summary>
+    public PnPPicklist Owner { get; set; }
+
     public override string ToString()
     {
       return Value;
@@ -30,7 +33,7 @@ namespace Autodesk.ProcessPower.ProjectManager
   }
 
   /// <summary>The picklists of a part by name; an unknown name throws.</summary>
-  public class PnPPicklistCollection : List<PnPPicklist>
+  public partial class PnPPicklistCollection : List<PnPPicklist>
   {
     /// <summary>Whether a picklist has the name.</summary>
     public bool Contains(string name)
@@ -69,6 +72,7 @@ namespace Autodesk.ProcessPower.ProjectManager
       {
         PnPPicklistCollection lists = new PnPPicklistCollection();
         PnPDatabase db = this.CacheDatabase;
+        lists.Database = db;
         if (null == db || !db.Tables.Contains(PICKLISTSTABLE))
         {
           return lists;
@@ -91,6 +95,7 @@ namespace Autodesk.ProcessPower.ProjectManager
             {
               list.Add(new PnPPicklistItem
               {
+                Owner = list,
                 Value = Convert.ToString(v["PicklistValue"]),
                 Description = values.AllColumns.Contains("Description") ? Convert.ToString(v["Description"]) : null
               });

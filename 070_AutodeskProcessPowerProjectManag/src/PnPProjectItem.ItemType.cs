@@ -10,7 +10,13 @@ namespace Autodesk.ProcessPower.ProjectManager
     File,
     // the names the ortho drawings UI (022) reads them by
     PnPProjectDrawing = Drawing,
-    PnPProjectFolder = Folder
+    PnPProjectFolder = Folder,
+    // the names the project manager tree (015) reads them by (a data link file is a misc item)
+    DbLink = Misc,
+    SpecItem = Spec,
+    // the names 015 tests before removing a file's .pspc companion (a P&ID drawing's note cloud, a spec's companion)
+    PidDrawing = Drawing,
+    ProjectWorkWithSPECS = Spec
   }
 
   // The item's kind, as 006 (PnIDGUIUtil) reads it.

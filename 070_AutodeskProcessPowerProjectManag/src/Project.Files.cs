@@ -29,6 +29,7 @@ namespace Autodesk.ProcessPower.ProjectManager
         }
         return m_symbolAndStyleDwg;
       }
+      set { m_symbolAndStyleDwg = value; }
     }
 
     /// <summary>Makes a folder in a local folder (when missing) and gives its path.</summary>
@@ -65,19 +66,12 @@ namespace Autodesk.ProcessPower.ProjectManager
       get { return Path.Combine(this.ProjectFolderPath, ProjectFileName); }
     }
 
-    /// <summary>The cache files of the parts whose data links managers are open.</summary>
-    public List<string> DataLinksManagers
+    private DataLinksManagerCollection m_dataLinksManagers;
+
+    /// <summary>The data links managers of the project by cache file: the parts' open ones and those added.</summary>
+    public DataLinksManagerCollection DataLinksManagers
     {
-      get
-      {
-        List<string> files = new List<string>();
-        foreach (Project part in this.ProjectParts)
-        {
-          if (null != part.DataLinksManager && !string.IsNullOrEmpty(part.DataCacheFile))
-            files.Add(part.DataCacheFile);
-        }
-        return files;
-      }
+      get { return m_dataLinksManagers ?? (m_dataLinksManagers = new DataLinksManagerCollection(this)); }
     }
   }
 }

@@ -12,7 +12,9 @@ namespace Autodesk.ProcessPower.ProjectManager
     PickList,
     PickLists = PickList,
     // a picklist's values, under the name the ortho drawings UI (022) reads them by
-    Values = PickList
+    Values = PickList,
+    // the part's settings (category/name), as the iso title block setup (074) reads them
+    Project = 1
   }
 
   /// <summary>The entries of a category: value and description.</summary>
@@ -34,7 +36,7 @@ namespace Autodesk.ProcessPower.ProjectManager
     public string DisplayName { get; set; }
   }
 
-  public class DrawingProperty
+  public partial class DrawingProperty
   {
     public string Category { get; set; }
     public string Name { get; set; }
@@ -92,11 +94,8 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     private static bool IsPlainValue(XmlElement element) => !element.ChildNodes.OfType<XmlElement>().Any();
 
-    /// <summary>The drawings' properties form one category, "General".</summary>
-    public IEnumerable<DrawingCategory> GetDrawingCategoryMetadata()
-    {
-      yield return new DrawingCategory { Name = GENERALCATEGORY, DisplayName = GENERALCATEGORY };
-    }
+    /// <summary>The drawings' property categories: "General" and the rows of PnPDrawingCategories.</summary>
+    public List<DrawingCategory> GetDrawingCategoryMetadata() => DrawingCategoryMetadata().ToList();
 
     /// <summary>The columns of the drawings table (their DisplayName attribute, else the name).</summary>
     public IEnumerable<DrawingProperty> GetDrawingPropertyMetadata(string category)
@@ -107,8 +106,11 @@ namespace Autodesk.ProcessPower.ProjectManager
       PnPTable table = db.Tables[DRAWINGSTABLE];
       foreach (PnPColumn column in table.Columns)
       {
+        if (!IsInDrawingCategory(table, column.Name, category))
+          continue;
         string displayName = table.GetColumnAttribute(column.Name, "DisplayName");
-        yield return new DrawingProperty { Category = category, Name = column.Name, DisplayName = string.IsNullOrEmpty(displayName) ? column.Name : displayName };
+        yield return new DrawingProperty { Category = category, Name = column.Name, DisplayName = string.IsNullOrEmpty(displayName) ? column.Name : displayName,
+                                           Description = table.GetColumnAttribute(column.Name, DrawingPropertyDescriptionAttribute) ?? string.Empty };
       }
     }
   }

@@ -6,7 +6,7 @@ using PnPDataObj = Autodesk.ProcessPower.DataObjects;
 namespace Autodesk.ProcessPower.ProjectManager
 {
   /// <summary>A folder of a part's project items; its items name it (by guid) as their Folder.</summary>
-  public class PnPProjectFolder : PnPProjectItem
+  public partial class PnPProjectFolder : PnPProjectItem
   {
     /// <summary>The items directly in the folder.</summary>
     public List<PnPProjectItem> Children
@@ -307,7 +307,7 @@ namespace Autodesk.ProcessPower.ProjectManager
         RemoveProjectItem(item.Id);
     }
 
-    private void SetItemRow(int rowId, string folderGuid, string name, string relativePath, bool bCommit)
+    protected void SetItemRow(int rowId, string folderGuid, string name, string relativePath, bool bCommit)
     {
       PnPDataObj.PnPDatabase db = this.CacheDatabase;
       PnPDataObj.PnPTable table = db.Tables[DRAWINGSTABLE];

@@ -95,6 +95,12 @@ namespace Autodesk.ProcessPower.ProjectManager
       return false;
     }
 
+    /// <summary>Removes the tag format of the name; false when the part keeps none of that name.</summary>
+    public virtual bool DeleteTagFormat(string strName, bool bCommit)
+    {
+      return false;
+    }
+
     /// <summary>The row ids of the part's line groups (of one drawing, or all when dwg is null).</summary>
     public virtual PnPRowIdArray GetGroupIds(Database dwg, bool bHasItems)
     {

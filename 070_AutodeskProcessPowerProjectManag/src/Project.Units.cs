@@ -13,6 +13,11 @@ namespace Autodesk.ProcessPower.ProjectManager
         string value = DocumentElement == null ? null : DocumentElement.GetAttribute("Units");
         return Enum.TryParse(value, true, out units) ? units : ProjectUnitsType.Imperial;
       }
+      set
+      {
+        if (DocumentElement != null)
+          DocumentElement.SetAttribute("Units", value.ToString());
+      }
     }
   }
 }

@@ -28,6 +28,9 @@ namespace Autodesk.ProcessPower.PartsRepository
             m_isLAPLike = isLAPLike;
         }
 
+        /// <summary>The end condition's key in mappings: its code (Name).</summary>
+        public string Key => Name;
+
         public string Name
         {
             get { return m_name; }

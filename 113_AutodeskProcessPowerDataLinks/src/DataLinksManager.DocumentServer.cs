@@ -315,6 +315,8 @@ namespace Autodesk.ProcessPower.DataLinks
       source.FireDrawingEvent(rowsToCarry);
       DrawingBlobMergeEventArgs map = new DrawingBlobMergeEventArgs(ConflictResolver == null ? DrawingBlobMergeType.Default : ConflictResolver.MergeType) { BlobDatabase = sourceDb };
       BlobMerging?.Invoke(this, map);
+      if (map.Cancel)
+        return;
 
       Dictionary<string, int> links = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
       foreach (PnPRow link in source.LinkRows().Where(l => LinkDrawing(l) == sourceDwgId && !l.IsNull(RowIdColumn)))

@@ -12,7 +12,7 @@ namespace Autodesk.ProcessPower.PnP3dObjects
     /// The current project's specs (the piping part's Spec Sheets), each opened once while the manager lives: whether a spec
     /// has a part type, and its parts of a type and size as <see cref="SpecPart"/>s.
     /// </summary>
-    public class SpecManager : IDisposable
+    public partial class SpecManager : IDisposable
     {
         private readonly Dictionary<string, PipePartSpecification> m_specs = new Dictionary<string, PipePartSpecification>(StringComparer.OrdinalIgnoreCase);
 

@@ -33,7 +33,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoDbx
         PartSizeLongDesc,
         // the names 074's BOM setup uses
         ByFamilies = PartFamilyLongDesc,
-        BySizes = PartSizeLongDesc
+        BySizes = PartSizeLongDesc,
+        // the names 074's title block table setup uses: it shows them as combo entries 0 and 1 by their values
+        GenericLongDescription = Table,
+        StyleLongDescription = PartFamilyLongDesc
     }
 
     public class PnPIsoCutbackElbowsParameters
@@ -121,7 +124,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoDbx
     /// The client side settings of one iso style (the style folder's client settings XML): output and style folders,
     /// date style, special items' descriptions, connection texts, BOM options and named paths.
     /// </summary>
-    public class PnPClientIsoSettings
+    public partial class PnPClientIsoSettings
     {
         public enum DateStyle
         {

@@ -12,12 +12,33 @@ namespace Autodesk.ProcessPower.PnPCommonArxUtils { internal static class Namesp
 namespace Autodesk.ProcessPower.PnPInternalUtils
 {
     /// <summary>Drawing state helpers the P&amp;ID line list (063) reads.</summary>
-    public static class Utils
+    public static partial class Utils
     {
         /// <summary>The drawing's DBMOD bits: 1 while it has unsaved changes, else 0.</summary>
         public static int GetDbMod(Autodesk.AutoCAD.DatabaseServices.Database db)
         {
             return db != null && db.IsModified ? 1 : 0;
+        }
+
+        /// <summary>Sets the current drawing's DBMOD bits: 1 marks it as having unsaved changes, 0 as saved.</summary>
+        public static void SetDbMod(int value)
+        {
+            Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
+            if (doc != null)
+                Autodesk.AutoCAD.Internal.Utils.SetDbmod(value, doc.Database);
+        }
+    }
+}
+
+namespace Autodesk.ProcessPower.PnPCommonArxUtils
+{
+    /// <summary>Host folder helpers the project setup's end connection page (015) reads.</summary>
+    public static class CommonArxUtils
+    {
+        /// <summary>The host's roamable root folder of the user (where its Support folder lies).</summary>
+        public static string GetRoamingRootFolderPath()
+        {
+            return Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.Current.RoamableRootFolder;
         }
     }
 }

@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Interop.Tests
 {
+    [Collection("CurrentProject")]
     public class InteropTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "interop-" + Guid.NewGuid().ToString("N"));

@@ -46,6 +46,23 @@ namespace PnIDObjects.Tests
         }
 
         [Fact]
+        public void CopiedStyleKeepsItsColorAndSymbolPath()
+        {
+            Database source = Read(Dictionaries +
+                "AcPpAssetStyle handle=51 owner=42 key=Tank name=Tank class=Tank symbol=TANK symbolpath=Symbols.dwg colormethod=195 colorindex=3\n");
+            Database target = Read(Dictionaries);
+
+            ObjectId copyId = ProjectSymbolStyleUtils.CopyStyle("Tank", false, source, target);
+
+            using (Transaction tr = target.TransactionManager.StartTransaction())
+            {
+                var copy = (AssetStyle)tr.GetObject(copyId, OpenMode.ForRead);
+                Assert.Equal("Symbols.dwg", copy.SymbolPath);
+                Assert.Equal(3, copy.Color.ColorIndex);
+            }
+        }
+
+        [Fact]
         public void RenamedStyleIsFiledUnderItsNewName()
         {
             Database db = Read(Dictionaries + "AcPpAssetStyle handle=50 owner=42 key=Tank name=Tank class=Tank\n");

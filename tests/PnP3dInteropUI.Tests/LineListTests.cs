@@ -37,7 +37,7 @@ namespace PnP3dInteropUI.Tests
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "linelist-" + Guid.NewGuid().ToString("N"));
 
         // The plug-in by file: its palette's types name WPF (not in Mono), so the test names none of them.
-        private static readonly string PlugIn = Path.Combine(Path.GetDirectoryName(typeof(LineListTests).Assembly.Location), "Autodesk.ProcessPower.PnP3dInteropUI.dll");
+        private static readonly string PlugIn = Path.Combine(Path.GetDirectoryName(typeof(LineListTests).Assembly.Location), "Autodesk.ProcessPower.ProjectManagerUI.dll");
 
         public void Dispose()
         {

@@ -62,6 +62,13 @@ namespace Autodesk.ProcessPower.Migration
             return db != null && !string.IsNullOrEmpty(tableName) && db.Tables.Contains(tableName) ? db.Tables[tableName] : null;
         }
 
+        /// <summary>The table of that name when the database holds it.</summary>
+        public static bool TryGetTable(out PnPTable table, PnPDatabase db, string tableName)
+        {
+            table = FindTable(db, tableName);
+            return table != null;
+        }
+
         public static bool SafeAddTable(PnPDatabase db, string tableName, string baseTableName, bool isAbstract)
         {
             if (db == null || string.IsNullOrEmpty(tableName) || db.Tables.Contains(tableName))

@@ -20,6 +20,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 	using Autodesk.ProcessPower.ProjectManagerUI;
 	using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 	using Exception = System.Exception;
+	using Utils = Autodesk.ProcessPower.PnPInternalUtils.Utils;
 	public class BaseStyleControl
 	{
 		#region Static Methods

@@ -15,6 +15,7 @@ using Autodesk.ProcessPower.DataLinks;
 
 namespace Autodesk.ProcessPower.PnPProjectSetup
 {
+    using Exception = System.Exception;
     public partial class CreateProjectWizard : Form
     {
         bool m_vaultBasedProject;

@@ -52,7 +52,12 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         /// <summary>Set when a page asked to edit a block; the dialog closes for it.</summary>
         public bool EditBlockRequested { get; private set; }
 
-        private readonly Panel m_userCtrlPanel = new Panel() { Dock = DockStyle.Fill };
+        /// <summary>Set when a page changes the P&amp;ID class hierarchy; pages that copy the class tree rebuild their copy.</summary>
+        public bool m_bPnidClassHierarchyModified;
+
+        // The tree in the left panel, the pages in the right one.
+        private readonly SplitContainer m_splitContainer = new SplitContainer() { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1, SplitterDistance = 260 };
+        private readonly SplitterPanel m_userCtrlPanel;
         private readonly Button m_btnHelp = new Button() { Text = "Help" };
 
         public EditProjectSettingsDlg()
@@ -67,8 +72,10 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             Button cancel = new Button() { Text = "Cancel", DialogResult = DialogResult.Cancel };
             FlowLayoutPanel buttons = new FlowLayoutPanel() { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true };
             buttons.Controls.AddRange(new Control[] { m_btnHelp, cancel, ok });
-            Controls.Add(m_userCtrlPanel);
-            Controls.Add(m_treeView);
+            m_userCtrlPanel = m_splitContainer.Panel2;
+            m_treeView.Dock = DockStyle.Fill;
+            m_splitContainer.Panel1.Controls.Add(m_treeView);
+            Controls.Add(m_splitContainer);
             Controls.Add(buttons);
             AcceptButton = ok;
             CancelButton = cancel;
@@ -83,7 +90,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             get { return m_treeView; }
         }
 
-        public Panel UserCtrlPanel
+        public SplitterPanel UserCtrlPanel
         {
             get { return m_userCtrlPanel; }
         }
@@ -102,8 +109,20 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 TreeNode general = m_treeView.Nodes.Add("General", m_docProject.ProjectName);
                 general.Nodes.Add("FileNameFormat", "File Name Format");
                 general.Nodes.Add("ImportExport", "Import/Export Settings");
+                TreeNode classes = general.Nodes.Add("PnIDClassDefinitions", "P&ID Class Definitions");
+                BaseUserControl.PopulateTreeViewForClass(ref m_treeView, ref classes, true);
             }
             TreeViewPopulated?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>The node of the P&amp;ID class definitions (the P&amp;ID part's classes below it); null without a P&amp;ID part.</summary>
+        public TreeNode PnIDClassDefinitionsNode
+        {
+            get
+            {
+                TreeNode[] found = m_treeView.Nodes.Find("PnIDClassDefinitions", true);
+                return found.Length > 0 ? found[0] : null;
+            }
         }
 
         /// <summary>Makes the import/export settings page once and puts it on the page panel.</summary>

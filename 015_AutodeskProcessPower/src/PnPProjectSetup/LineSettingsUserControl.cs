@@ -161,7 +161,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             StringCollection gapStyles = null;
             StringCollection classNames = new StringCollection();
             classNames.Add("Gap");
-            if (StyleUtil.GetStylesForClassName(ref gapStyles, classNames, StyleType.kForStyle, true))
+            if (StyleUtil.GetStylesForClassName(out gapStyles, classNames, StyleType.kForStyle, true))
             {
                 PlantProject curProject = PlantInstance.PlantApplication.CurrentProject;
                 Common.AppStringTableReader stReader = null;

@@ -10,7 +10,6 @@ using Autodesk.ProcessPower.PnP3dObjects;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.ProjectManagerUI;
 using Autodesk.Windows;
-using PnP3dApplication = Autodesk.ProcessPower.PlantInstance.PlantApplication;
 using TaskDialog = Autodesk.Windows.TaskDialog;
 using TaskDialogButton = Autodesk.Windows.TaskDialogButton;
 using Window = System.Windows.Window;
@@ -23,6 +22,7 @@ using ClosedXML.Excel;
 using System.Linq;
 namespace Autodesk.ProcessPower.PnPProjectSetup
 {
+    using PnP3dApplication = Autodesk.ProcessPower.PlantInstance.PlantApplication;
     /// <summary>
     /// Interaction logic for PickListDlg.xaml
     /// </summary>

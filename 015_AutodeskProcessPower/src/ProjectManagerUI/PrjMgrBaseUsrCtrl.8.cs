@@ -335,7 +335,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 DocumentServer vaultApi;
                 Project projId;
                 PnPProjectFile projectFile;
-                if (IsProjectVaultBased(out vaultApi) && this.TryGetProjectAndProjectFile(node, out projId, out projectFile))
+                if (IsProjectVaultBased(out vaultApi) && TryGetProjectAndProjectFile(node, out projId, out projectFile))
                 {
                     string strRevision = PrjMgrBaseUsrCtrl.GetTreeNodeExtendedProperty(node, "DocFile_RevisionName");
 
@@ -405,7 +405,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 DocumentServer vaultApi;
                 Project projId;
                 PnPProjectFile projectFile;
-                if (IsProjectVaultBased(out vaultApi) && this.TryGetProjectAndProjectFile(node, out projId, out projectFile))
+                if (IsProjectVaultBased(out vaultApi) && TryGetProjectAndProjectFile(node, out projId, out projectFile))
                 {
                     string projectPartType = PrjMgrBaseUsrCtrl.GetTreeNodeExtendedProperty(node, "projectPartType");
                     string strRevCheckOut =

@@ -58,26 +58,50 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             return file != null;
         }
 
-        /// <summary>The root node of a project part in the tree: the part's folder node that has no row of its own.</summary>
+        /// <summary>The root node of a project part in the tree (searched in the top two levels).</summary>
         internal static TreeNode FindDocumentRootNode(TreeView treeView, Project projectPart)
         {
             if (treeView == null || projectPart == null)
                 return null;
-            foreach (TreeNode node in treeView.Nodes.Find(projectPart.PartName, true))
+            foreach (TreeNode top in treeView.Nodes)
             {
-                if (IsDocumentsRoot(node))
-                    return node;
+                foreach (TreeNode node in new[] { top }.Concat(top.Nodes.Cast<TreeNode>()))
+                {
+                    if (IsDocumentsRoot(node) &&
+                        string.Compare(GetTreeNodeExtendedProperty(node, "projectPartType"), projectPart.PartName, StringComparison.OrdinalIgnoreCase) == 0)
+                        return node;
+                }
             }
             return null;
         }
 
-        /// <summary>True for a part's root node (a folder node with the part type and no row id).</summary>
+        // The node types of the parts' root nodes, by part name.
+        private static readonly Dictionary<string, string> s_documentsRootTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "PnId", "$$PnID_Drawings" },
+            { "Piping", "$$Piping_Drawings" },
+            { "Misc", "$$Misc_Files" },
+            { "Ortho", "$$Ortho_Drawings" },
+            { "Iso", "$$ISO_Drawings" }
+        };
+
+        /// <summary>The node type of a part's root node.</summary>
+        internal static string GetDocumentsRootType(string partName)
+        {
+            string type;
+            return s_documentsRootTypes.TryGetValue(partName ?? string.Empty, out type) ? type : "$$Folder";
+        }
+
+        /// <summary>True for a part's root node (the node of the part's drawings or related files).</summary>
         internal static bool IsDocumentsRoot(TreeNode node)
         {
-            return node != null
-                && string.CompareOrdinal(GetTypeFromNode(node), "$$Folder") == 0
-                && !string.IsNullOrEmpty(GetTreeNodeExtendedProperty(node, "projectPartType"))
-                && GetTreeNodeExtendedPropertyAsInt32(node, "rid", -1) <= 0;
+            return node != null && s_documentsRootTypes.ContainsValue(GetTypeFromNode(node) ?? string.Empty);
+        }
+
+        /// <summary>True for a folder node or a part's root node (nodes that hold items).</summary>
+        internal static bool IsFolderOrDocumentsRoot(TreeNode node)
+        {
+            return node != null && (string.CompareOrdinal(GetTypeFromNode(node), "$$Folder") == 0 || IsDocumentsRoot(node));
         }
 
         /// <summary>The items directly under a node: a folder's children, or the part's top items for its root node.</summary>
@@ -242,7 +266,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             string type = GetTypeFromNode(node);
             if (string.CompareOrdinal(type, "$$File") == 0)
                 return 1;
-            if (string.CompareOrdinal(type, "$$Folder") != 0)
+            if (!IsFolderOrDocumentsRoot(node))
                 return 0;
             Project prj = PlantApplication.ProjectPart(GetProjectPartTypeFromNode(node));
             int count = 0;
@@ -257,7 +281,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         /// <summary>True when a folder or part root holds a drawing (at any level).</summary>
         protected bool HasDrawingFile(TreeNode node)
         {
-            if (node == null || string.CompareOrdinal(GetTypeFromNode(node), "$$Folder") != 0)
+            if (!IsFolderOrDocumentsRoot(node))
                 return false;
             Project prj = PlantApplication.ProjectPart(GetProjectPartTypeFromNode(node));
             return HasDrawingFile(GetItemsForNode(prj, node));
@@ -288,13 +312,15 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             return string.Compare(GetProjectPartTypeFromNode(node), "Ortho", StringComparison.OrdinalIgnoreCase) == 0;
         }
 
-        /// <summary>True when the project node (the tree's top node) is among the selected nodes.</summary>
+        /// <summary>True when the project node (type $$ProjectMgr) is among the selected nodes.</summary>
         protected bool Project_RootNode_Selected()
         {
-            if (m_treeView.Nodes.Count == 0)
-                return false;
-            TreeNode root = m_treeView.Nodes[0];
-            return m_treeView.SelectedNodes.Cast<TreeNode>().Any(n => n == root && n.Parent == null && !IsDocumentsRoot(n));
+            return m_treeView.SelectedNodes.Cast<TreeNode>().Any(IsProjectNode);
+        }
+
+        internal static bool IsProjectNode(TreeNode node)
+        {
+            return node != null && string.CompareOrdinal(GetTypeFromNode(node), "$$ProjectMgr") == 0;
         }
 
         /// <summary>The local paths of the drawings under the nodes (file nodes, and all drawings of folders and part roots).</summary>
@@ -447,6 +473,85 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 TreeNode xrefNode = CreateXrefFileNode(xref.OwnerProject, ownerFile ?? file.OwnerProject.GetLocalResolvedFilePath(file), Path.GetFileName(path), path);
                 SetTreeNodeExtendedProperty(xrefNode, "projectPartType", sProjectPartType);
                 oNode.Nodes.Add(xrefNode);
+            }
+        }
+        /// <summary>The node of the project file in this tab's tree (null when it isn't shown).</summary>
+        internal TreeNode FindNodeById(PnPProjectFile file)
+        {
+            return file == null ? null : FindNodeById(m_treeView.Nodes, file.Guid);
+        }
+
+        /// <summary>Reads a file node's state from the server again and redraws it.</summary>
+        internal void UpdateVaultFileStatusAndUpdateFileIconInTreeView(TreeNode node)
+        {
+            if (node == null)
+                return;
+            UpdateFileIconInTreeView(GetTreeNodeExtendedProperty(node, "fileName"), node, true);
+            m_treeView.Invalidate();
+        }
+
+        /// <summary>
+        /// Renames the folder (in the project, its files' paths and on disk). False, with a message, when the name is
+        /// taken by another folder of the same parent or the rename fails.
+        /// </summary>
+        protected bool RenameFolder(PnPProjectFolder folder, string name)
+        {
+            Project prj = folder == null ? null : folder.OwnerProject;
+            if (prj == null || string.IsNullOrEmpty(name))
+                return false;
+            if (string.Compare(folder.Name, name, StringComparison.OrdinalIgnoreCase) != 0 && prj.GetChildFolder(folder.Folder, name) != null)
+            {
+                MessageBox.Show(this, LocalResources.IDS_ERR_RENAME_FOLDER_ALREDY_EXISTS, LocalResources.IDS_ERR_DIALOG_TITLE);
+                return false;
+            }
+            try
+            {
+                return prj.RenameFolder(folder.Id, name, true, true, true);
+            }
+            catch (Exception ex)
+            {
+                Utils.AssertOnException(ex, true, false, false);
+                return false;
+            }
+        }
+        /// <summary>
+        /// Builds the tree of the current project afresh: the project node ($$ProjectMgr) and under it the given root
+        /// nodes of the tab's parts that the project holds, each with its top items (folders load when opened).
+        /// </summary>
+        protected void RebuildProjectTree(params TreeNode[] partRoots)
+        {
+            PlantProject project = PlantApplication.CurrentProject;
+            m_treeView.BeginUpdate();
+            try
+            {
+                m_treeView.Nodes.Clear();
+                m_bProjectHasDrawings = m_bProjectHasPnidDrawings = m_bProjectHasPipingDrawings = false;
+                if (project == null)
+                    return;
+                TreeNode projectNode = new TreeNode(project.Name);
+                SetTreeNodeExtendedProperty(projectNode, "type", "$$ProjectMgr");
+                projectNode.ImageKey = projectNode.SelectedImageKey = "projectMgr_node";
+                m_treeView.Nodes.Add(projectNode);
+                foreach (TreeNode root in partRoots)
+                {
+                    Project part = PlantApplication.ProjectPart(GetProjectPartTypeFromNode(root));
+                    if (part == null)
+                        continue;
+                    projectNode.Nodes.Add(root);
+                    foreach (PnPProjectItem item in GetItemsForNode(part, root))
+                        AddProjectItemTreeNode(item, root);
+                    if (part.GetProjectItems().OfType<PnPProjectDrawing>().Any())
+                    {
+                        m_bProjectHasDrawings = true;
+                        m_bProjectHasPnidDrawings |= string.Compare(part.PartName, "PnId", StringComparison.OrdinalIgnoreCase) == 0;
+                        m_bProjectHasPipingDrawings |= string.Compare(part.PartName, "Piping", StringComparison.OrdinalIgnoreCase) == 0;
+                    }
+                }
+                projectNode.Expand();
+            }
+            finally
+            {
+                m_treeView.EndUpdate();
             }
         }
     }

@@ -385,7 +385,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
   class CloseOpenDocumentHelper : IDisposable
   {
     CloseOpenDocumentHelperBase m_Base;
-    public CloseOpenDocumentHelper(PnPProjectFile pfile, PrjMgrBaseUsrCtrl projManager, bool? bReOpenMode)
+    public CloseOpenDocumentHelper(PnPProjectFile pfile, PrjMgrBaseUsrCtrl projManager, bool? bReOpenMode = null)
     {
       //get document info in case the drawing is open
       string sDocName = pfile.ResolvedFilePath;

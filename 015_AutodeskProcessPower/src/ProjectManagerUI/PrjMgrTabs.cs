@@ -24,6 +24,12 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 || string.Compare(parttype, "Misc", StringComparison.OrdinalIgnoreCase) == 0;
         }
 
+        /// <summary>The tree of the current project: its P&amp;ID, Plant 3D and related-files parts.</summary>
+        public override void RefreshTreeView(bool bForceRefresh)
+        {
+            RebuildProjectTree(MakePnIdRootNode(), MakePipingRootNode(), MakeRelatedRootNode());
+        }
+
         internal static TreeNode MakePnIdRootNode()
         {
             return MakeRootNode("PnId", "P&ID Drawings");
@@ -39,12 +45,12 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             return MakeRootNode("Misc", "Related Files");
         }
 
-        /// <summary>A part's root node: named by the part, showing its title, a folder.</summary>
+        /// <summary>A part's root node: named by the part, showing its title, of the part's root type (IsDocumentsRoot).</summary>
         internal static TreeNode MakeRootNode(string partName, string text)
         {
             TreeNode node = new TreeNode(text) { Name = partName };
             node.ImageKey = node.SelectedImageKey = "folder_closed_node";
-            SetTreeNodeExtendedProperty(node, "type", "$$Folder");
+            SetTreeNodeExtendedProperty(node, "type", GetDocumentsRootType(partName));
             SetTreeNodeExtendedProperty(node, "projectPartType", partName);
             return node;
         }
@@ -143,6 +149,12 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             return string.Compare(parttype, "Ortho", StringComparison.OrdinalIgnoreCase) == 0;
         }
 
+        /// <summary>The tree of the current project's orthographic drawings.</summary>
+        public override void RefreshTreeView(bool bForceRefresh)
+        {
+            RebuildProjectTree(MakeOrthoRootNode());
+        }
+
         internal static TreeNode MakeOrthoRootNode()
         {
             return PrjMgrMainTab.MakeRootNode("Ortho", "Orthographic Drawings");
@@ -162,13 +174,18 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             return string.Compare(parttype, "Iso", StringComparison.OrdinalIgnoreCase) == 0;
         }
 
+        /// <summary>The tree of the current project's isometric drawings.</summary>
+        public override void RefreshTreeView(bool bForceRefresh)
+        {
+            RebuildProjectTree(PrjMgrMainTab.MakeRootNode("Iso", "Isometric Drawings"));
+        }
+
         /// <summary>Shows an iso drawing in the tree: under the node of its folder in the iso part's root.</summary>
         internal static void PopulateTreeNodeInternal(PnPProjectDrawing dwg, TreeView treeView)
         {
             if (dwg == null || treeView == null)
                 return;
-            TreeNode[] roots = treeView.Nodes.Find("Iso", false);
-            TreeNode root = roots.Length > 0 ? roots[0] : null;
+            TreeNode root = FindDocumentRootNode(treeView, dwg.OwnerProject);
             if (root == null)
             {
                 root = PrjMgrMainTab.MakeRootNode("Iso", "Isometric Drawings");

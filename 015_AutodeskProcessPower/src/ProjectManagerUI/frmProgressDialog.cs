@@ -40,6 +40,12 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 m_server.DocProgressEventHandler += Server_DocProgress;
         }
 
+        /// <summary>As ShowAsModeless(IntPtr), the owner's handle given as a number (0: none).</summary>
+        public void ShowAsModeless(int owner)
+        {
+            ShowAsModeless(new IntPtr(owner));
+        }
+
         /// <summary>Shows the window without waiting for it (owner: the window it belongs to, or none).</summary>
         public void ShowAsModeless(IntPtr owner)
         {

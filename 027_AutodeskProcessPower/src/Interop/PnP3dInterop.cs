@@ -4,7 +4,7 @@ namespace Autodesk.ProcessPower.Interop
     /// The interop helpers under the name the line list (063) calls them by, fully qualified too: PnPInterop's
     /// members, and the P&amp;ID size with its end size (a reducer's size is written "large x small").
     /// </summary>
-    public class PnP3dInterop : PnPInterop
+    public partial class PnP3dInterop : PnPInterop
     {
         /// <summary>The P&amp;ID row's size; endSize gets the second size of a reducer ("6\" x 4\""), else stays as it is.</summary>
         public static string GetPIDSize(int rowId, ref string endSize)

@@ -58,12 +58,22 @@ namespace Autodesk.ProcessPower.Interop
             return pair != null && pair.Used;
         }
 
-        /// <summary>The 3D subtypes the P&amp;ID class maps to; null when the pair is not mapped or the 3D class has none.</summary>
+        /// <summary>
+        /// The 3D subtypes the P&amp;ID class maps to (those the mapping is limited to, else all of the 3D class); null when the
+        /// pair is not mapped or the 3D class has none.
+        /// </summary>
         public StringCollection GetMapped3dSubTypes(string pidClass, string class3d)
         {
             if (!IsPIDClassMapped(pidClass, class3d) || !Does3dClassHaveSubTypes(class3d))
                 return null;
             StringCollection subTypes = new StringCollection();
+            StringCollection chosen = m_map.FindClassPropertyMap(pidClass, class3d).SubTypes;
+            if (chosen != null && chosen.Count > 0)
+            {
+                foreach (string subType in chosen)
+                    subTypes.Add(subType);
+                return subTypes;
+            }
             Get3dClassSubTypes(class3d, subTypes, new StringCollection());
             return subTypes;
         }

@@ -43,13 +43,18 @@ namespace Autodesk.ProcessPower.Interop
             return s_mapping;
         }
 
-        /// <summary>Maps the P&amp;ID class to the 3D class (a class map of the P&amp;ID class's name is made when absent).</summary>
+        /// <summary>
+        /// Maps the P&amp;ID class to the 3D class too: its unmapped class map takes the 3D class, else a class map of the
+        /// P&amp;ID class's name is added (a P&amp;ID class may map to several 3D classes).
+        /// </summary>
         public bool MapPIDClassTo3dClass(string pidClass, string class3d)
         {
             if (string.IsNullOrEmpty(pidClass) || string.IsNullOrEmpty(class3d))
                 return false;
+            if (m_map.FindClassPropertyMap(pidClass, class3d) != null)
+                return true;
             PnPClassMap classMap = m_map.ClassPropertyMaps[pidClass];
-            if (classMap == null)
+            if (classMap == null || !string.IsNullOrEmpty(classMap.ExternalObjectName))
             {
                 classMap = new PnPClassMap { Name = pidClass };
                 m_map.ClassPropertyMaps.Add(classMap);

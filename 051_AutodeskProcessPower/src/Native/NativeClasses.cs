@@ -220,6 +220,11 @@ internal abstract unsafe class AcPpStyleClass : NativeClass
             writer.Add("symbol", new string(style->SymbolName));
         writer.Add("tagtype", style->TagType);
         writer.Add("usedatabase", style->UseDatabaseFlags);
+        if (style->SymbolPath != null)
+            writer.Add("symbolpath", new string(style->SymbolPath));
+        writer.Add("colormethod", style->ColorMethod);
+        writer.Add("colorindex", style->ColorIndex);
+        writer.Add("colorrgb", style->ColorRgb);
     }
 
     public override void ReadFields(IntPtr obj, DrawingFileReader reader)
@@ -233,6 +238,10 @@ internal abstract unsafe class AcPpStyleClass : NativeClass
         Module1.SetString(ref style->SymbolName, reader.String("symbol", null));
         style->TagType = (int)reader.Double("tagtype", 0);
         style->UseDatabaseFlags = (int)reader.Double("usedatabase", 0);
+        Module1.SetString(ref style->SymbolPath, reader.String("symbolpath", null));
+        style->ColorMethod = (int)reader.Double("colormethod", 0);
+        style->ColorIndex = (short)reader.Double("colorindex", 0);
+        style->ColorRgb = (int)reader.Double("colorrgb", 0);
     }
 }
 

@@ -310,6 +310,11 @@ internal unsafe struct AcPpStyle
     public char* SymbolName;
     public int TagType;
     public int UseDatabaseFlags;
+    // The symbol's library path and the style's colour (method, index, packed RGB; method 0 = not set, by layer).
+    public char* SymbolPath;
+    public int ColorMethod;
+    public short ColorIndex;
+    public int ColorRgb;
 }
 
 /// <summary>An asset style: how assets join lines, how they are inserted, and the style of the nozzles it adds.</summary>

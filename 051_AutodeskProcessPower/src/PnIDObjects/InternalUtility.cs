@@ -4,7 +4,7 @@ using Autodesk.ProcessPower.Styles;
 namespace Autodesk.ProcessPower.PnIDObjects
 {
     /// <summary>Applying a changed style to the objects drawn with it, and style and tag format lookups by name.</summary>
-    public static class InternalUtility
+    public static partial class InternalUtility
     {
         /// <summary>
         /// A nozzle's tag: its equipment's tag (the asset owning it) with "-N" and the nozzle's place among the

@@ -634,7 +634,9 @@ namespace Autodesk.ProcessPower.DataGrid
             AllReport = 0,
             ListReport = 1,
             TableDrawing = 2,
-            TableProject = 3
+            TableProject = 3,
+            // the name the project manager's "export data to Excel" (015) sets: all reports of the part
+            SpreadSheet = AllReport
         }
 
         public enum ImportType : int

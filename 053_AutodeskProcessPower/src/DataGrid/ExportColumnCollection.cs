@@ -8,7 +8,9 @@ namespace Autodesk.ProcessPower.DataGrid;
 public enum ExportDlgType
 {
     DataManager,
-    SelectionList
+    SelectionList,
+    // the name the project setup's picklist page (015) exports under
+    ePLExport = SelectionList
 }
 
 /// <summary>
@@ -17,5 +19,8 @@ public enum ExportDlgType
 public enum SelectionSetExportType
 {
     SelectedList,
-    All
+    All,
+    // the names the project setup's picklist page (015) reads
+    ePickList = SelectedList,
+    eAllPickList = All
 }

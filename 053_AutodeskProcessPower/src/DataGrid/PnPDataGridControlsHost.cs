@@ -21,7 +21,9 @@ public enum PnPControlType
     DrawingView,
     ProjectView,
     DrawingReportView,
-    CustomView
+    CustomView,
+    // the name the project manager (015) exports the project's data under
+    ePropertyGridType = ProjectView
 }
 
 /// <summary>

@@ -57,5 +57,10 @@ namespace Autodesk.ProcessPower.ProjectManager
         // the names 015's 2011 migration reads (its metric standards)
         GB, KS,
         JIS = eJIS_Metric,
+        // the names the project manager's palette choice (015) reads; Proprietary: a standard of the project's own
+        PIP = ePIP_Imperial,
+        ISO = eISO_Metric,
+        DIN = eDIN_Metric,
+        Proprietary = 200,
     }
 }

@@ -1922,13 +1922,13 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                     foreach (string scheme in proj.GetAllSchemes())
                     {
                         string prop = string.Empty;
-                        proj.GetColorByProp(scheme, out prop);
+                        proj.GetColorByProp(scheme, ref prop);
                         if (string.Equals(colName, prop))
                         {
                             MessageBox.Show(LocalResources.IDS_WRN_DELETE_PROPERTY_INUSE_INSCHEMES, LocalResources.IDS_WRN_DELETE_PROPERTY_TITLE, MessageBoxButtons.OK);
                             return;
                         }
-                        proj.GetLayerByProp(scheme, out prop);
+                        proj.GetLayerByProp(scheme, ref prop);
                         if (string.Equals(colName, prop))
                         {
                             MessageBox.Show(LocalResources.IDS_WRN_DELETE_PROPERTY_INUSE_INSCHEMES, LocalResources.IDS_WRN_DELETE_PROPERTY_TITLE, MessageBoxButtons.OK);

@@ -29,6 +29,7 @@ using static Autodesk.ProcessPower.PnP3dIsoDbx.ConstantStrings;
 using IsoConfig = Autodesk.ProcessPower.Iso.Config;
 using LSTRING = Autodesk.ProcessPower.ProjectManagerUI.LocalResources;
 using OpenFileDialog = Autodesk.AutoCAD.Windows.OpenFileDialog;
+using ConstantStrings = Autodesk.ProcessPower.PnP3dIsoDbx.ConstantStrings;
 
 namespace Autodesk.ProcessPower.PnPProjectSetup;
 #region IsometricPaths

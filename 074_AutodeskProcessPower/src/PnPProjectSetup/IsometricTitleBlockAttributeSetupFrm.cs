@@ -558,7 +558,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                                 break;
                             }
 
-                        case ProjectUnitsType.Inch:
+                        case ProjectUnitsType.MetricImperial:
                             {
                                 strResult = "3.0";
                                 m_defaultTextHeight = 3.0;

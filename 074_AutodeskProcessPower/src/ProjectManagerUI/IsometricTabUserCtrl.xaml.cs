@@ -528,14 +528,14 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             switch (anchor.EndType)
             {
                 case ProjectSetup.IsometricEndTypes.OneEndOnly:
-                    res.Add(new EndPoint(Iso.Data.EndPointType.outer));
+                    res.Add(new EndPoint(Iso.Config.EndPointType.outer));
                     break;
                 case ProjectSetup.IsometricEndTypes.Both:
-                    res.Add(new EndPoint(Iso.Data.EndPointType.inner));
-                    res.Add(new EndPoint(Iso.Data.EndPointType.outer));
+                    res.Add(new EndPoint(Iso.Config.EndPointType.inner));
+                    res.Add(new EndPoint(Iso.Config.EndPointType.outer));
                     break;
                 case ProjectSetup.IsometricEndTypes.Center:
-                    res.Add(new EndPoint(Iso.Data.EndPointType.center));
+                    res.Add(new EndPoint(Iso.Config.EndPointType.center));
                     break;
                 case ProjectSetup.IsometricEndTypes.Off:
                 case ProjectSetup.IsometricEndTypes.None:

@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.PnPCommonDbx
     /// Base of the plant annotations (the P&amp;ID annotation derives from it): an entity over its native annotation.
     /// </summary>
     [Wrapper("AcPpAnnotation")]
-    public class Annotation : Entity
+    public partial class Annotation : Entity
     {
         protected internal Annotation(IntPtr unmanagedPointer, bool autoDelete)
             : base(unmanagedPointer, autoDelete)

@@ -21,7 +21,13 @@ namespace Autodesk.ProcessPower.PnPCommonDbx
         // and the fields of a tag format (each a property of the object or of its line group) that 047 reads from a tag.
         Tag = Class,
         FormatSource_Date = 4,
-        FormatSource_LinerNumber = 5
+        FormatSource_LinerNumber = 5,
+        // and the names the project setup's tag format page (015) reads: the object's class, the P&ID drawing's
+        // properties, the project's general information and typed text.
+        eFormatSourceClass = Class,
+        eFormatSourcePIDDrawingObjectAttributes = Drawing,
+        eFormatSourcePIDDrawingGeneralInformationProperties = Project,
+        eFormatSourceManual = Literal
     }
 
     /// <summary>A part of a value split along its format: its source, the property's category ("TargetObject" for the object's own) and name, and its text.</summary>
@@ -37,6 +43,12 @@ namespace Autodesk.ProcessPower.PnPCommonDbx
         public bool mbAutogen;
         public string msAutogenKey;
         public bool mbAutogenSourceIsProject;
+        /// <summary>Whether the field's value is formatted by msFormatCharacters (an expression).</summary>
+        public bool mbFormat;
+        /// <summary>Whether the field takes part in the tag's uniqueness.</summary>
+        public bool mbContrUnique;
+        /// <summary>Whether a value typed into the tag is written back to the property.</summary>
+        public bool mbAssignBack;
     }
 
     /// <summary>Tag format tools: a format is text with property fields in braces, "{Number}" (the object's own property) or "{Category.Property}".</summary>

@@ -17,7 +17,10 @@ namespace Autodesk.ProcessPower.DataObjects.Expression
         ENode_Le,
         ENode_Like,
         ENode_Literal,
-        ENode_ObjectRef
+        ENode_ObjectRef,
+        // the names the joint dialogs (074) test nodes by
+        eQryAnd = ENode_And,
+        eQryEq = ENode_Eq
     }
 
     /// <summary>Writes a parsed condition back as SQL text.</summary>
@@ -58,8 +61,8 @@ namespace Autodesk.ProcessPower.DataObjects.Expression
             Right = right;
         }
 
-        public PnPQryNode Left { get; }
-        public PnPQryNode Right { get; }
+        public PnPQryNode Left { get; set; }
+        public PnPQryNode Right { get; set; }
 
         public override EQryNodeType Type() { return m_type; }
 
@@ -207,6 +210,8 @@ namespace Autodesk.ProcessPower.DataObjects.Expression
                 EQryNodeType type = op == "=" ? EQryNodeType.ENode_Eq : op == ">" ? EQryNodeType.ENode_Gt
                     : op == "<" ? EQryNodeType.ENode_Lt : op == ">=" ? EQryNodeType.ENode_Ge
                     : op == "<=" ? EQryNodeType.ENode_Le : EQryNodeType.ENode_Ne;
+                if (type == EQryNodeType.ENode_Eq)
+                    return new PnPQryEq(left, ParseConditionOperand());
                 return new PnPQryCompare(type, op == "!=" ? "<>" : op, left, ParseConditionOperand());
             }
             throw new PnPExpressionException("Comparison expected", m_position);

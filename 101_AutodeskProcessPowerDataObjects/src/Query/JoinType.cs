@@ -9,6 +9,7 @@ namespace Autodesk.ProcessPower.DataObjects
         LeftOuterJoin = 1,
         jtInner = InnerJoin,
         jtLeftOuter = LeftOuterJoin,
+        Inner = InnerJoin,
         /// <summary>Every right row; those without a match get empty left values.</summary>
         Right = 2,
     }

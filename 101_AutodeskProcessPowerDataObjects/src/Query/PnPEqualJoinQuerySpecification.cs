@@ -6,12 +6,8 @@ namespace Autodesk.ProcessPower.DataObjects
     /// The left specification's results joined to the right's where each left join column equals the
     /// right join column at the same position (numbers compared by value).
     /// </summary>
-    public partial class PnPEqualJoinQuerySpecification : PnPQuerySpecification
+    public partial class PnPEqualJoinQuerySpecification : PnPJoinQuerySpecification
     {
-        public PnPQuerySpecification LeftQuerySpecification { get; set; }
-
-        public PnPQuerySpecification RightQuerySpecification { get; set; }
-
         public StringCollection LeftJoinColumns { get; set; }
 
         public StringCollection RightJoinColumns { get; set; }

@@ -49,7 +49,20 @@ namespace Autodesk.ProcessPower.DataObjects
             PnPQuerySpecification specification;
             if (element.Name == "Table")
             {
-                specification = new PnPTableQuerySpecification(element.GetAttribute("Name"));
+                PnPTableQuerySpecification table = element.HasAttribute("Database")
+                    ? new PnPTableQuerySpecification(new PnPQualifiedName(element.GetAttribute("Database"), element.GetAttribute("Name")))
+                    : new PnPTableQuerySpecification(element.GetAttribute("Name"));
+                if (element.HasAttribute("Correlation"))
+                    table.CorrelationName = element.GetAttribute("Correlation");
+                specification = table;
+            }
+            else if (element.Name == "Relationship")
+            {
+                XmlElement[] sides = element.ChildNodes.OfType<XmlElement>().ToArray();
+                if (sides.Length != 2)
+                    throw new PnPException(PnPCompletionStatus.PnPES_FAIL, "A relationship needs a first and a second specification.");
+                specification = new PnPRelationshipQuerySpecification(Columns(element.GetAttribute("Types")), NullIfEmpty(element.GetAttribute("FirstRole")),
+                    NullIfEmpty(element.GetAttribute("SecondRole")), ReadSpecification(sides[0]), ReadSpecification(sides[1]));
             }
             else if (element.Name == "EqualJoin")
             {

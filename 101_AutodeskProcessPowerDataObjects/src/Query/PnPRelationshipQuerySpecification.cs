@@ -6,7 +6,7 @@ namespace Autodesk.ProcessPower.DataObjects
     /// The pairs of rows related by a relationship of one of the given types: the first
     /// specification's row plays the first role, the second's the other role.
     /// </summary>
-    public class PnPRelationshipQuerySpecification : PnPQuerySpecification
+    public partial class PnPRelationshipQuerySpecification : PnPJoinQuerySpecification
     {
         public PnPRelationshipQuerySpecification(StringCollection relationshipTypeNames, string firstRoleName, string secondRoleName,
             PnPQuerySpecification firstQuerySpecification, PnPQuerySpecification secondQuerySpecification)
@@ -24,9 +24,17 @@ namespace Autodesk.ProcessPower.DataObjects
 
         public string SecondRoleName { get; private set; }
 
-        public PnPQuerySpecification FirstQuerySpecification { get; private set; }
+        public PnPQuerySpecification FirstQuerySpecification
+        {
+            get { return LeftQuerySpecification; }
+            private set { LeftQuerySpecification = value; }
+        }
 
-        public PnPQuerySpecification SecondQuerySpecification { get; private set; }
+        public PnPQuerySpecification SecondQuerySpecification
+        {
+            get { return RightQuerySpecification; }
+            private set { RightQuerySpecification = value; }
+        }
 
         internal override PnPQueryRelation Evaluate(PnPDatabase database)
         {
@@ -48,12 +56,9 @@ namespace Autodesk.ProcessPower.DataObjects
             joined.Tables.AddRange(second.Tables);
             foreach (PnPRow[] firstTuple in first.Tuples)
             {
-                foreach (string typeName in RelationshipTypeNames)
+                foreach (Tuple<PnPRelationshipType, string, string> link in Links(database))
                 {
-                    PnPRelationshipType type = database.RelationshipTypes[typeName];
-                    if (type == null)
-                        continue;
-                    foreach (int related in type.FindRelatedRows(new KeyValuePair<string, int>(FirstRoleName, firstTuple[0].RowId), SecondRoleName))
+                    foreach (int related in link.Item1.FindRelatedRows(new KeyValuePair<string, int>(link.Item2, firstTuple[0].RowId), link.Item3))
                     {
                         List<PnPRow[]> secondTuples;
                         if (!secondByRowId.TryGetValue(related, out secondTuples))

@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.DataObjects
             TableName = tableName;
         }
 
-        public string TableName { get; private set; }
+        public string TableName { get; set; }
 
         internal override PnPQueryRelation Evaluate(PnPDatabase database)
         {
@@ -16,7 +16,7 @@ namespace Autodesk.ProcessPower.DataObjects
                 database = database.AttachedDatabases[DatabaseName];
             if (!database.Tables.Contains(TableName))
                 throw new PnPException(PnPCompletionStatus.ErrorNoTable, "Table " + TableName + " not found.");
-            return PnPQueryRelation.FromTable(database.Tables[TableName], TableName, string.IsNullOrEmpty(Filter) ? null : Filter);
+            return PnPQueryRelation.FromTable(database.Tables[TableName], CorrelationName ?? TableName, string.IsNullOrEmpty(Filter) ? null : Filter);
         }
     }
 }

@@ -57,6 +57,14 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         /// <summary>on the server only (the client lacks it)</summary>
         NewInsertionSyncConflict = t11,
         // The name the cloud document server (044) reads a row changed on both sides under.
-        COrSVersionsDifferentCDirty = t1
+        COrSVersionsDifferentCDirty = t1,
+        // The names the metadata merge dialog (015) lists the rows a merge of the server's changes brings under:
+        // added, deleted or changed on the server only; a table changed or removed there; no conflict.
+        Unknown = PNP_SYNC_CONFLICT_NOT_CONFLICT,
+        ItemAdded = t11,
+        ItemRemoved = t9,
+        ItemModified = t13,
+        TableSchemaChanged = 100,
+        TableRemoved = 101
     }
 }

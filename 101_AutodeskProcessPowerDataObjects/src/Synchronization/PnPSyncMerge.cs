@@ -95,6 +95,9 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
 
         /// <summary>The database of the drawing blob being merged.</summary>
         public Autodesk.ProcessPower.DataObjects.PnPDatabase BlobDatabase { get; set; }
+
+        /// <summary>Set by a listener to stop the merge of the blob's rows.</summary>
+        public bool Cancel { get; set; }
     }
 
     public delegate void MergingConflictsEventHandler(object sender, MergeConflictsEventArgs e);
@@ -115,6 +118,12 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         S2CValueCDirty = Update_Delete,
         S2CNullCValueCDirty = Delete_Update,
         S2CValueCValueCDirty = Update_Update,
+        // The schema changes a merge brings, as the metadata merge dialog (015) lists them: a class (table) or a
+        // property (column) added or removed.
+        NewColumn = 100,
+        RemoveColumn,
+        NewTable,
+        RemoveTable,
     }
 
     /// <summary>A class or property that the two sides of a synchronization changed differently.</summary>

@@ -9,6 +9,8 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         Item = 0,
         PNP_SYNC_OBJECT_OBJECT = Item,
         Table = Item,
+        // the name the merge dialog (015) reads rows by
+        Items = Item,
         Component = Item,
         Relationship = 1,
         PNP_SYNC_OBJECT_RELATIONSHIP = Relationship,

@@ -35,6 +35,11 @@ namespace Autodesk.ProcessPower.Common
             return this[name] != null;
         }
 
+        public bool Contains(T item)
+        {
+            return m_items.Contains(item);
+        }
+
         public virtual void Add(T item)
         {
             m_items.Add(item);

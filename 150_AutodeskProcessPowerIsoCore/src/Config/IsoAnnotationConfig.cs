@@ -88,7 +88,9 @@ namespace Autodesk.ProcessPower.Iso.Config
 
     public enum LeaderConnectsTo
     {
+        [System.ComponentModel.Description("Middle")]
         ConnectsToCenter,
+        [System.ComponentModel.Description("End")]
         ConnectsToNoBend
     }
 

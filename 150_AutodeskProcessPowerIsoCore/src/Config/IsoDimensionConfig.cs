@@ -124,7 +124,11 @@ namespace Autodesk.ProcessPower.Iso.Config
         OUTLET,
         SOCKETWELD,
         START = Start,
-        END = End
+        END = End,
+        // the names 074's dimension page uses: the near end, the far end and the centre
+        inner = Start,
+        outer = End,
+        center = Center
     }
 
     public class IsoValveOperatorDimensionConfig

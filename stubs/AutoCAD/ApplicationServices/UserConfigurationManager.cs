@@ -8,6 +8,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public IConfigurationSection OpenGlobalSection() => m_global;
 
+        private readonly ConfigurationSection m_profile = new ConfigurationSection();
+
+        /// <summary>The current profile's section (kept in memory for the session, like the global one).</summary>
+        public IConfigurationSection OpenCurrentProfile() => m_profile;
+
         public IConfigurationSection OpenDialogSection(object dialog) => m_global.CreateSubsection(dialog.GetType().FullName);
     }
 }

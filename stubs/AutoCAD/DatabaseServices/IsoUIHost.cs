@@ -97,7 +97,7 @@ namespace Autodesk.AutoCAD.Geometry
 
 namespace Autodesk.AutoCAD.Interop.Common
 {
-    public enum AcSaveAsType { ac2000_dwg = 12, ac2004_dwg = 24, ac2007_dwg = 36, ac2010_dwg = 48, ac2013_dwg = 60, ac2018_dwg = 64 }
+    public enum AcSaveAsType { ac2000_dwg = 12, ac2004_dwg = 24, ac2007_dwg = 36, ac2010_dwg = 48, ac2013_dwg = 60, ac2018_dwg = 64, acNative = ac2018_dwg }
 }
 
 namespace Autodesk.AutoCAD.ApplicationServices

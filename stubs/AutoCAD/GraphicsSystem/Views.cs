@@ -47,6 +47,8 @@ namespace Autodesk.AutoCAD.GraphicsSystem
         public double FieldWidth { get; private set; } = 1;
         public double FieldHeight { get; private set; } = 1;
         public IList<Drawable> Drawables => m_drawables;
+        /// <summary>The visual style the view draws with (an entry of the drawing's ACAD_VISUALSTYLE dictionary).</summary>
+        public ObjectId VisualStyleId { get; set; }
         /// <summary>What the last Update drew, one line per primitive.</summary>
         public IList<string> Drawn { get; private set; } = new List<string>();
 

@@ -9,5 +9,9 @@ namespace Autodesk.AutoCAD.Internal
 
         public static bool IsInternetConnectionAllowed() => InternetConnectionAllowed;
         public static bool IsDownloadOnlyEnabled() => DownloadOnlyEnabled;
+
+        /// <summary>Whether the CAD manager has limited the host to a subset of commands (the project manager then hides cloud features).</summary>
+        public static bool CADManagerSubsetCmds { get; set; }
+        public static bool HasCADManagerSubsetCmds() => CADManagerSubsetCmds;
     }
 }

@@ -15,5 +15,14 @@ namespace Autodesk.AutoCAD.Interop
   public interface AcadDocument
   {
     void SaveAs(string fullFileName, object saveAsType);
+
+    void SaveAs(string fullFileName, object saveAsType, object securityParams);
+
+    /// <summary>Whether the document has no unsaved changes.</summary>
+    bool Saved { get; }
+
+    void Save();
+
+    void Close(object saveChanges, object fileName);
   }
 }

@@ -23,5 +23,10 @@ namespace Autodesk.AutoCAD.Windows
             Color = Color.FromColorIndex(ColorMethod.ByAci, (short)result.Value);
             return true;
         }
+
+        public System.Windows.Forms.DialogResult ShowDialog()
+        {
+            return ShowModal() == true ? System.Windows.Forms.DialogResult.OK : System.Windows.Forms.DialogResult.Cancel;
+        }
     }
 }

@@ -26,6 +26,8 @@ namespace Autodesk.Windows.Forms
         public static void OnScaleControl(this Control control, SizeF factor) { }
         public static void EnableDefaultAutoScale(this ContainerControl control, AutoScaleMode mode) => control.AutoScaleMode = mode;
         public static void EnableDefaultAutoScale(this ContainerControl control, AutoScaleMode mode, bool scaleFonts) => control.AutoScaleMode = mode;
+        public static void EnableDefaultAutoScale(this ContainerControl control) => control.AutoScaleMode = AutoScaleMode.Font;
+        public static void EnableAutoScaleImage(this PictureBox pictureBox, Control owner) { }
     }
 
     /// <summary>Keeps a grid's scroll position across a rebind: taken on creation, put back on Dispose.</summary>

@@ -55,7 +55,7 @@ namespace Autodesk.ProcessPower.ProjectManager.ProjectSetup
             Autodesk.ProcessPower.DataObjects.PnPDatabase pnpDb = null;
             // Only the PnId project part is read; if it is absent, not loaded, or has no database,
             // nothing is listed.
-            Autodesk.ProcessPower.PlantInstance.Project pnidProject = Autodesk.ProcessPower.PlantInstance.PlantApplication.ProjectPart("PnId");
+            Autodesk.ProcessPower.ProjectManager.Project pnidProject = Autodesk.ProcessPower.PlantInstance.PlantApplication.ProjectPart("PnId");
             if (null != pnidProject && pnidProject.Isloaded())
             {
                 Autodesk.ProcessPower.DataLinks.DataLinksManager m_DataLinksManager = pnidProject.DataLinksManager;
@@ -83,7 +83,7 @@ namespace Autodesk.ProcessPower.ProjectManager.ProjectSetup
         /// </summary>
         private void AddNodesIntoTreeView(Autodesk.ProcessPower.DataObjects.PnPDatabase pnpDb)
         {
-            Autodesk.ProcessPower.PlantInstance.Project pnidProject = Autodesk.ProcessPower.PlantInstance.PlantApplication.ProjectPart("PnId");
+            Autodesk.ProcessPower.ProjectManager.Project pnidProject = Autodesk.ProcessPower.PlantInstance.PlantApplication.ProjectPart("PnId");
             if (null == pnidProject)
             {
                 return;

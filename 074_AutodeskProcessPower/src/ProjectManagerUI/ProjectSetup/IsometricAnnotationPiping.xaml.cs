@@ -580,7 +580,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                     }    
                 }
             }
-            var addPropDlg = new IsometricAddProperty(ClassType.Pipe, scheme, areSchemesEnabled: true, dialogShow: true, allowGeneralProperties: true);
+            var addPropDlg = new IsometricAddProperty(ClassType.Pipe, scheme, true, true, true);
             if (insideToken && string.Compare(keyName, "Line", StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // Inside the Line key, the property dialog offers only the P3dLineGroup class.

@@ -25,6 +25,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.ExternalDatabase
         /// Migrated successfully
         /// </summary>
         Migrated,
-        EndMapping
+        EndMapping,
+        /// <summary>The property page's map properties button (the start of a mapping).</summary>
+        IDS_XDB_CIP_OPERATIONTYPE_UPF = StartMapping
     }
 }

@@ -15,7 +15,7 @@ using AutoCADConverter = Autodesk.AutoCAD.Runtime.Converter;
 
 namespace Autodesk.ProcessPower.ProjectManagerUI
 {
-    public class PipeBendSettingsUserControl : UserControl
+    public partial class PipeBendSettingsUserControl : UserControl
     {
         #region File Constants
         private const string JointsConfigXmlFileName = "DefaultConnectorsConfig.xml";

@@ -765,8 +765,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                     var setting= DefaultNewAnnotationStyleSetting.GetOrCreateCachedDefaultSetting(PnPIsoSettingsAccess.CurrentIsoTypeSettings.IsoStyleName);
                     leaderStyle = new Autodesk.ProcessPower.Iso.Config.IsoAnnoLeaderStyle()
                     {
-                        LeaderConnectionPoint = setting.LeaderConnectionPoint,
-                        LeaderConnectsTo = setting.LeaderConnectionToComponent,
+                        LeaderConnectionPoint = (Autodesk.ProcessPower.Iso.Data.LeaderConnectionPoint)setting.LeaderConnectionPoint,
+                        LeaderConnectsTo = (Autodesk.ProcessPower.Iso.Config.LeaderConnectsTo)setting.LeaderConnectionToComponent,
                         MLeaderStyle = setting.MLeader,
                         LandingEnabled = (setting.UseLeaderLanding)
                     };
@@ -813,7 +813,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                 Source = System.Enum.GetValues(typeof(LeaderConnectToComponentEnum)).Cast<LeaderConnectToComponentEnum>().Select(c => c.ToDescriptionString()).ToList(),
                 UpdateAction = newval =>
                 {
-                    leaderStyle.LeaderConnectsTo = EnumExtensions.ToEnum<LeaderConnectToComponentEnum, Autodesk.ProcessPower.Iso.Data.LeaderConnectsTo>(newval.ToString());
+                    leaderStyle.LeaderConnectsTo = EnumExtensions.ToEnum<LeaderConnectToComponentEnum, Autodesk.ProcessPower.Iso.Config.LeaderConnectsTo>(newval.ToString());
                     this.CreateOrGetLeaderStyle(annotationScheme, leaderStyle);
 
                     IsoWayPoint.CreateIsoWayPoint(IsoWayPointType.Annotation, "LEADERCONNECTCOMPONENT").AddIsoAttribute(IsoWayPointOperation.SELECT, newval).LogIsoCIP();
@@ -1621,8 +1621,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 
             var newLeaderStyle = new Autodesk.ProcessPower.Iso.Config.IsoAnnoLeaderStyle
             {
-                LeaderConnectionPoint = defaultAnnoStyle.LeaderConnectionPoint,
-                LeaderConnectsTo = defaultAnnoStyle.LeaderConnectionToComponent,
+                LeaderConnectionPoint = (Autodesk.ProcessPower.Iso.Data.LeaderConnectionPoint)defaultAnnoStyle.LeaderConnectionPoint,
+                LeaderConnectsTo = (Autodesk.ProcessPower.Iso.Config.LeaderConnectsTo)defaultAnnoStyle.LeaderConnectionToComponent,
                 MLeaderStyle = defaultAnnoStyle.MLeader,
                 LandingEnabled = defaultAnnoStyle.UseLeaderLanding
             };
