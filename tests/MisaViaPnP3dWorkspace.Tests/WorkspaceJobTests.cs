@@ -227,25 +227,7 @@ namespace MisaViaPnP3dWorkspace.Tests
         /// <summary>The plant project with its ortho part open as the current project; the ortho drawing's path.</summary>
         private string OrthoProject()
         {
-            new P3dProjectPartsApplication().Initialize();
-            string templateXml = Path.Combine(m_root, "Template", "Ortho.xml");
-            Directory.CreateDirectory(Path.GetDirectoryName(templateXml));
-            File.WriteAllText(templateXml, "<Project />");
-            OrthoProject template = new OrthoProject();
-            template.InitializeNewContent(templateXml);
-            string plantFolder = Path.Combine(m_root, "Plant"), partFolder = Path.Combine(plantFolder, "Ortho");
-            Directory.CreateDirectory(partFolder);
-            File.WriteAllText(Path.Combine(partFolder, "Ortho.xml"), "<Project />");
-            PnPDatabaseLink link = new PnPDatabaseLink();
-            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", Path.Combine(partFolder, "Ortho.dcf"));
-            PlantProject plant = PlantProject.CreateProject(plantFolder, "Plant", "");
-            plant.CreateProjectPart("Ortho", PnPProjectPartFactoryRegistry.GetFactory("Ortho"), new CreateProjectSettings
-            {
-                Name = "Orthos", ProjectFolder = partFolder, DrawingFolder = Path.Combine(partFolder, "Orthos"), Template = template, DatabaseLink = link,
-            });
-            plant.Close();
-            PlantApplication.OpenProject(Path.Combine(plantFolder, PlantProject.ProjectFileName));
+            string partFolder = PnP3dOrthoDrawingsUI.Tests.OrthoPlantProject.Open(m_root);
             string orthoDrawing = Path.Combine(partFolder, "Orthos", "Ortho1.dwg");
             Directory.CreateDirectory(Path.GetDirectoryName(orthoDrawing));
             File.WriteAllText(orthoDrawing, "");

@@ -96,25 +96,7 @@ namespace PnP3dOrthoDrawingsUI.Tests
         public void FrontViewOfAModelBox_IsItsOutlineInTheOrthoDrawing()
         {
             // a plant project with an ortho part, open as the current project
-            new P3dProjectPartsApplication().Initialize();
-            string templateXml = Path.Combine(m_root, "Template", "Ortho.xml");
-            Directory.CreateDirectory(Path.GetDirectoryName(templateXml));
-            File.WriteAllText(templateXml, "<Project />");
-            OrthoProject template = new OrthoProject();
-            template.InitializeNewContent(templateXml);
-            string plantFolder = Path.Combine(m_root, "Plant"), partFolder = Path.Combine(plantFolder, "Ortho");
-            Directory.CreateDirectory(partFolder);
-            File.WriteAllText(Path.Combine(partFolder, "Ortho.xml"), "<Project />");
-            PnPDatabaseLink link = new PnPDatabaseLink();
-            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", Path.Combine(partFolder, "Ortho.dcf"));
-            PlantProject plant = PlantProject.CreateProject(plantFolder, "Plant", "");
-            plant.CreateProjectPart("Ortho", PnPProjectPartFactoryRegistry.GetFactory("Ortho"), new CreateProjectSettings
-            {
-                Name = "Orthos", ProjectFolder = partFolder, DrawingFolder = Path.Combine(partFolder, "Orthos"), Template = template, DatabaseLink = link,
-            });
-            plant.Close();
-            PlantApplication.OpenProject(Path.Combine(plantFolder, PlantProject.ProjectFileName));
+            string partFolder = OrthoPlantProject.Open(m_root);
             // the 3D model: a 10x4x2 box solid at the origin and a line far outside the view
             OrthoViewCommands.ModelFile = Path.Combine(m_root, "Model.txt");
             string vertices = string.Concat(Enumerable.Range(0, 8).Select(i => string.Format(" vertex={0},{1},{2}", (i & 1) == 0 ? 0 : 10, (i & 2) == 0 ? 0 : 4, (i & 4) == 0 ? 0 : 2)));
