@@ -101,14 +101,12 @@ namespace PnIdProject.Tests
 
         /// <summary>
         /// Adds a P&amp;ID part to the plant project in projectFolder through 054's part factory, from a template made in
-        /// templateFolder. The part copies its settings to "PnId\ProcessPower.xml" (a Windows path, read as
-        /// PnId/ProcessPower.xml under Mono), so the template's settings are put at that path too.
+        /// templateFolder, in the part's folder "PnId".
         /// </summary>
         public static Project AddPart(PlantProject plant, string projectFolder, string templateFolder, string name = "Plant P&ID")
         {
             Autodesk.ProcessPower.ProjectManager.PnIdProject template = Make(templateFolder);
             Directory.CreateDirectory(Path.Combine(projectFolder, "PnId"));
-            File.Copy(template.ProjectXmlFile, Path.Combine(projectFolder, "PnId", "ProcessPower.xml"));
             Project part = plant.CreateProjectPart("PnId", Autodesk.ProcessPower.PlantInstance.PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
             {
                 Name = name,

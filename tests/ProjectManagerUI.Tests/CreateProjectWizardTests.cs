@@ -3,7 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnPProjectSetup;
+using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.ProjectManagerUI;
 using Xunit;
 
 namespace ProjectManagerUI.Tests
@@ -15,6 +18,7 @@ namespace ProjectManagerUI.Tests
 
         public void Dispose()
         {
+            PlantApplication.CloseCurrentProject();
             Directory.Delete(m_folder, true);
         }
 
@@ -24,15 +28,19 @@ namespace ProjectManagerUI.Tests
         }
 
         /// <summary>
-        /// Types the name and folder, picks metric units and clicks Finish; a message box it shows is read (Mono's message
-        /// box draws its text, kept in a field, not in a control) and closed, and the wizard is closed after it.
+        /// Shows the wizard (show), types the name and folder, picks metric units (or the template project whose settings
+        /// are copied) and clicks Finish; a message box it shows is read (Mono's message box draws its text, kept in a
+        /// field, not in a control) and closed, and the wizard is closed after it.
         /// </summary>
-        private static DialogResult Fill(CreateProjectWizard wizard, string name, string folder, Action<string> shown)
+        private static DialogResult Fill(Func<DialogResult> show, string name, string folder, Action<string> shown, string template = null)
         {
             Timer timer = new Timer { Interval = 100 };
             bool finished = false;
             timer.Tick += (s, e) =>
             {
+                CreateProjectWizard wizard = Application.OpenForms.OfType<CreateProjectWizard>().FirstOrDefault();
+                if (wizard == null)
+                    return;
                 Form top = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != wizard);
                 if (top != null)
                 {
@@ -48,10 +56,12 @@ namespace ProjectManagerUI.Tests
                 Field<TextBox>(wizard, "m_editName").Text = name;
                 Field<TextBox>(wizard, "m_editProjDir").Text = folder;
                 Field<RadioButton>(wizard, "m_metricRadioBtn").Checked = true;
+                Field<CheckBox>(wizard, "m_checkBoxCopySettings").Checked = template != null;
+                Field<TextBox>(wizard, "m_editTemplateFile").Text = template ?? string.Empty;
                 wizard.BeginInvoke(new Action(() => Field<GenericWizard>(wizard, "m_wizard").FinishButton.PerformClick()));
             };
             timer.Start();
-            DialogResult result = wizard.ShowDialog();
+            DialogResult result = show();
             timer.Dispose();
             return result;
         }
@@ -61,7 +71,7 @@ namespace ProjectManagerUI.Tests
         {
             using (CreateProjectWizard wizard = new CreateProjectWizard())
             {
-                Assert.Equal(DialogResult.OK, Fill(wizard, " Plant One ", m_folder, m => Assert.True(false, m)));
+                Assert.Equal(DialogResult.OK, Fill(wizard.ShowDialog, " Plant One ", m_folder, m => Assert.True(false, m)));
                 Assert.Equal("Plant One", wizard.ProjectName);
                 Assert.Equal(m_folder, wizard.ProjectDirectory);
                 Assert.True(wizard.IsMetric);
@@ -75,7 +85,7 @@ namespace ProjectManagerUI.Tests
             string message = null;
             using (CreateProjectWizard wizard = new CreateProjectWizard())
             {
-                Assert.NotEqual(DialogResult.OK, Fill(wizard, "  ", m_folder, m => message = m));
+                Assert.NotEqual(DialogResult.OK, Fill(wizard.ShowDialog, "  ", m_folder, m => message = m));
                 Assert.Contains("filename must be not empty", message);
             }
         }
@@ -86,9 +96,39 @@ namespace ProjectManagerUI.Tests
             string message = null;
             using (CreateProjectWizard wizard = new CreateProjectWizard())
             {
-                Assert.NotEqual(DialogResult.OK, Fill(wizard, "Plant One", Path.Combine(m_folder, "missing"), m => message = m));
+                Assert.NotEqual(DialogResult.OK, Fill(wizard.ShowDialog, "Plant One", Path.Combine(m_folder, "missing"), m => message = m));
                 Assert.Contains("folder empty", message);
             }
+        }
+
+        /// <summary>
+        /// The project manager's new project: the wizard's project is made in a folder of its name, with the P&amp;ID part
+        /// of the template project it copies, and opened in the project manager, which lists it first among the recent
+        /// projects and shows it at the top of its tree.
+        /// </summary>
+        [Fact]
+        public void NewProjectIsMadeFromTheTemplateAndOpenedInTheProjectManager()
+        {
+            new Autodesk.ProcessPower.PnIdProjectParts.PnIdProjectPartsApplication().Initialize();
+            string templateFolder = Path.Combine(m_folder, "Template plant");
+            PlantProject template = PlantProject.CreateProject(templateFolder, "Template plant", string.Empty);
+            PnIdProject.Tests.PnIdTemplate.AddPart(template, templateFolder, Path.Combine(m_folder, "PnId template"));
+            template.Close();
+            string templateFile = Path.Combine(templateFolder, PlantProject.ProjectFileName);
+
+            Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Plant Two", m_folder, m => Assert.True(false, m), templateFile);
+            // Under Mono the recent-projects box's window, made while the project opens, leaves a message that would end
+            // the next modal loop (the next test's wizard) at once: it is handled here.
+            Application.DoEvents();
+
+            PlantProject project = PlantApplication.CurrentProject;
+            Assert.Equal("Plant Two", project.Name);
+            Assert.Equal(Path.Combine(m_folder, "Plant Two"), Path.GetFullPath(project.ProjectFolderPath).TrimEnd('/'));
+            Assert.NotNull(project.ProjectPart("PnId"));
+            PrjMgrBaseUsrCtrl projectManager = Commands.GetProjectManager();
+            Assert.StartsWith(Path.Combine(m_folder, "Plant Two", PlantProject.ProjectFileName) + "?", (string)projectManager.MRU[0]);
+            TreeView tree = (TreeView)typeof(PrjMgrBaseUsrCtrl).GetField("m_treeView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(projectManager);
+            Assert.Contains("Plant Two", tree.Nodes[0].Text);
         }
     }
 }

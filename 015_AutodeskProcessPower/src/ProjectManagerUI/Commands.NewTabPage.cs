@@ -12,13 +12,13 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
     /// </summary>
     public partial class Commands
     {
-        /// <summary>A new project through the create-project wizard; the project made is opened.</summary>
+        /// <summary>A new project made through the create-project wizard, opened in the project manager.</summary>
         public static void CreateProject()
         {
             using (Autodesk.ProcessPower.PnPProjectSetup.CreateProjectWizard wizard = new Autodesk.ProcessPower.PnPProjectSetup.CreateProjectWizard())
             {
                 if (AcadApp.ShowModalDialog(wizard) == DialogResult.OK)
-                    OpenProjectFileNoPrompt(Path.Combine(wizard.ProjectDirectory, PlantProject.ProjectFileName));
+                    OpenProjectFileNoPrompt(PrjMgrBaseUsrCtrl.CreateProjectFromWizard(wizard));
             }
         }
 

@@ -103,6 +103,37 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             return part != null;
         }
 
+        /// <summary>
+        /// Makes the project the create-project wizard describes, in a folder of its name at its location: the plant
+        /// project and, copied from the template project whose settings it copies, each part of the template that has
+        /// a part factory (the 3D drawings and ortho folders as the wizard names them). Gives the new Project.xml.
+        /// </summary>
+        internal static string CreateProjectFromWizard(Autodesk.ProcessPower.PnPProjectSetup.CreateProjectWizard wizard)
+        {
+            string folder = Path.Combine(wizard.ProjectDirectory, wizard.ProjectName);
+            PlantProject plantPrj = PlantProject.CreateProject(folder, wizard.ProjectName, string.Empty);
+            if (!string.IsNullOrEmpty(wizard.TemplateProjectFile))
+            {
+                PlantProject template = PlantProject.LoadProject(wizard.TemplateProjectFile, true);
+                foreach (Project templatePart in template.ProjectParts)
+                {
+                    string partFolder = Path.Combine(folder, templatePart.PartName);
+                    Directory.CreateDirectory(partFolder);
+                    string dwgFolder = templatePart.PartName == "Piping" ? wizard.Dwg3dDirectory : templatePart.PartName == "Ortho" ? wizard.OrthoDirectory : string.Empty;
+                    plantPrj.CreateProjectPart(templatePart.PartName, PnPProjectPartFactoryRegistry.GetFactory(templatePart.PartName), new CreateProjectSettings
+                    {
+                        Name = wizard.ProjectName,
+                        ProjectFolder = partFolder,
+                        DrawingFolder = string.IsNullOrEmpty(dwgFolder) ? partFolder : dwgFolder,
+                        Template = templatePart
+                    });
+                }
+                template.Close();
+            }
+            plantPrj.Close();
+            return Path.Combine(folder, PlantProject.ProjectFileName);
+        }
+
         private static string GetPartName(ProjectPartType type)
         {
             switch (type)

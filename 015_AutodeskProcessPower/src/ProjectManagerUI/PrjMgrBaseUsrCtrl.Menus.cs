@@ -858,7 +858,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             else if (path == LocalResources.IDS_NewProject)
             {
                 using (Autodesk.ProcessPower.PnPProjectSetup.CreateProjectWizard wizard = new Autodesk.ProcessPower.PnPProjectSetup.CreateProjectWizard())
-                    path = AcadApp.ShowModalDialog(this, wizard) == DialogResult.OK ? Path.Combine(wizard.ProjectDirectory, PlantProject.ProjectFileName) : null;
+                    path = AcadApp.ShowModalDialog(this, wizard) == DialogResult.OK ? CreateProjectFromWizard(wizard) : null;
             }
 
             if (string.IsNullOrEmpty(path) || !File.Exists(path))

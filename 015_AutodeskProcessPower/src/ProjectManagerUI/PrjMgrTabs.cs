@@ -121,6 +121,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 return;
             PlantApplication.OpenProject(projectXmlFile);
             m_sPlantPrjXmlFileName = projectXmlFile;
+            AddToMRU(projectXmlFile, PlantApplication.CurrentProject);
             RefreshProjectManager(true);
         }
 

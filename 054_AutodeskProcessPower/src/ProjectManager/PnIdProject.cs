@@ -97,7 +97,7 @@ namespace Autodesk.ProcessPower.ProjectManager
             string symbolFile = template.SymbolAndStyleCacheFile;
             string projSettingFile = template.ProjectXmlFile;
             string toolCatalog = template.ToolPaletteDirectory + "\\" + "AcPpAssetToolCatalog.atc";
-            string dataCacheFile = string.Format("{0}\\{1}", projFolder, "ProcessPower.dcf");
+            string dataCacheFile = System.IO.Path.Combine(projFolder, "ProcessPower.dcf");
 			string substitutionPaletteFile = template.SubstitutionPalettesFile;
 
 			try
@@ -112,7 +112,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 				}
 
 				string sFile = System.IO.Path.GetFileName(projSettingFile);
-				string projSetting = string.Format("{0}\\{1}", projFolder, sFile);
+				string projSetting = System.IO.Path.Combine(projFolder, sFile);
 				System.IO.File.Copy(projSettingFile, projSetting, true);
 
                 // Keeps the copied settings file's path apart from projSetting, which the next
@@ -123,7 +123,7 @@ namespace Autodesk.ProcessPower.ProjectManager
                 // The symbol and style drawing always takes this fixed name in the new project,
                 // whatever the template's file is called.
                 sFile = "projSymbolStyle.dwg";  //hard code here instead of using the file name in the new style project
-				projSetting = string.Format("{0}\\{1}", projFolder, sFile);
+				projSetting = System.IO.Path.Combine(projFolder, sFile);
 				System.IO.File.Copy(symbolFile, projSetting, true);
                 symbolFile = projSetting;
 

@@ -22,6 +22,11 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["CMDDIA"] = (short)1,
             ["TPSTATE"] = (short)0,
             ["CVPORT"] = (short)2,
+            ["COLORTHEME"] = (short)1,
+            // The plant modules' title block and project style editors (1 while one is open).
+            ["ISOTBEDITOR"] = (short)0,
+            ["ORTHOTBEDITOR"] = (short)0,
+            ["PLANTPSSEDITOR"] = (short)0,
         };
 
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
