@@ -29,14 +29,15 @@ namespace Autodesk.ProcessPower.Migration
         /// <summary>
         /// Opens the project file at path, adds the parts it lacks and migrates its data to this release's minor
         /// format (MissingPartsMigrator), then closes it again. The SQL login and the document service sign-in are
-        /// those the project was open with; a local project needs neither.
+        /// those the project was open with; a local project needs neither. The project manager owns the dialog that
+        /// asks to try again while another user holds the project's lock.
         /// </summary>
         public static void MigrateMinorVersion(PrjMgrMainTab pManagerCmds, string path, string username, string password, DocLogIn currentLogin, string loginuri)
         {
             PlantProject project = PlantProject.LoadProject(path, true);
             try
             {
-                MissingPartsMigrator.Run(new HashSet<ProjectPartType>(), IntPtr.Zero, project);
+                MissingPartsMigrator.Run(new HashSet<ProjectPartType>(), pManagerCmds.Handle, project);
             }
             finally
             {

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.P3dProjectParts;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.ProjectManager;
+using Xunit;
+
+namespace ProjectManagerUI.Tests
+{
+    public class MinorMigrationTests : IDisposable
+    {
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "minormigration-" + Guid.NewGuid().ToString("N"));
+
+        private static readonly string PlugIn = Path.Combine(Path.GetDirectoryName(typeof(MinorMigrationTests).Assembly.Location), "Autodesk.ProcessPower.ProjectManagerUI.dll");
+
+        public void Dispose()
+        {
+            PlantApplication.CloseCurrentProject();
+            Directory.Delete(m_folder, true);
+        }
+
+        private static T Template<T>(string file, string xml) where T : Project, new()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, xml);
+            T template = new T();
+            template.InitializeNewContent(file);
+            return template;
+        }
+
+        /// <summary>
+        /// A project of the older minor layout (its piping part's specs are files in its spec sheets folder, not yet
+        /// project items) is brought to this release's by PlantAdminProjectUpdater and opened again.
+        /// </summary>
+        [Fact]
+        public void PlantAdminProjectUpdaterListsTheSpecsAsProjectItems()
+        {
+            new P3dProjectPartsApplication().Initialize();
+            string plantFolder = Path.Combine(m_folder, "Plant"), orthoFolder = Path.Combine(plantFolder, "Ortho");
+            PlantProject plant = PlantProject.CreateProject(plantFolder, "Plant", string.Empty);
+            PipingProject piping = (PipingProject)plant.CreateProjectPart("Piping", new PipingPartFactory(), new CreateProjectSettings
+            {
+                Name = "P3D", ProjectFolder = Path.Combine(plantFolder, "Piping"), DrawingFolder = Path.Combine(plantFolder, "Piping", "Models"),
+                Template = Template<PipingProject>(Path.Combine(m_folder, "Template", "Piping.xml"), "<Project Units=\"Imperial\" />")
+            });
+            Directory.CreateDirectory(piping.SpecSheetsDirectory);
+            File.WriteAllText(Path.Combine(piping.SpecSheetsDirectory, "CS300.pspx"), string.Empty);
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(orthoFolder).FullName, "Ortho.xml"), "<Project />");
+            PnPDatabaseLink link = new PnPDatabaseLink();
+            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
+            link.Add("Data Source", Path.Combine(orthoFolder, "Ortho.dcf"));
+            plant.CreateProjectPart("Ortho", new OrthoPartFactory(), new CreateProjectSettings
+            {
+                Name = "Orthos", ProjectFolder = orthoFolder, DrawingFolder = orthoFolder, DatabaseLink = link,
+                Template = Template<OrthoProject>(Path.Combine(m_folder, "Template", "Ortho.xml"), "<Project />")
+            });
+            plant.Close();
+            string projectFile = Path.Combine(plantFolder, PlantProject.ProjectFileName);
+            PlantApplication.OpenProject(projectFile);
+            string drawing = Path.Combine(m_folder, "D0.dwg");
+            File.WriteAllText(drawing, string.Empty);
+
+            Assert.Equal(0, HostRunner.Program.Run(new[] { drawing, PlugIn, "PlantAdminProjectUpdater" }, new StringReader(string.Empty), new StringWriter()));
+            // As after the wizard: the recent-projects box's window leaves a message for the next modal loop under Mono.
+            Application.DoEvents();
+
+            Project reopened = PlantApplication.ProjectPart("Piping");
+            Assert.Equal(PnPProjectUtils.PRJ_MINOR_VERSION_10_1, reopened.VersionMinor);
+            Assert.Equal(new[] { "CS300.pspx" }, reopened.GetProjectItemsByType("SPEC").Select(i => i.Name).ToArray());
+            Assert.Equal(projectFile, PlantApplication.CurrentProject.FileName);
+        }
+    }
+}
