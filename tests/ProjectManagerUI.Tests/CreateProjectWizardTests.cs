@@ -60,6 +60,9 @@ namespace ProjectManagerUI.Tests
                 Field<TextBox>(wizard, "m_editTemplateFile").Text = template ?? string.Empty;
                 wizard.BeginInvoke(new Action(() => Field<GenericWizard>(wizard, "m_wizard").FinishButton.PerformClick()));
             };
+            // Under Mono the recent-projects box's window, made when an earlier test opened a project in the project
+            // manager, can leave a message that would end this modal loop at once: it is handled first.
+            Application.DoEvents();
             timer.Start();
             DialogResult result = show();
             timer.Dispose();
@@ -116,10 +119,10 @@ namespace ProjectManagerUI.Tests
             template.Close();
             string templateFile = Path.Combine(templateFolder, PlantProject.ProjectFileName);
 
-            Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Plant Two", m_folder, m => Assert.True(false, m), templateFile);
-            // Under Mono the recent-projects box's window, made while the project opens, leaves a message that would end
-            // the next modal loop (the next test's wizard) at once: it is handled here.
-            Application.DoEvents();
+            string message = null;
+            Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Plant Two", m_folder, m => message = m, templateFile);
+
+            Assert.Null(message);
 
             PlantProject project = PlantApplication.CurrentProject;
             Assert.Equal("Plant Two", project.Name);

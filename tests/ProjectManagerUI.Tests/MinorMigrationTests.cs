@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.P3dProjectParts;
 using Autodesk.ProcessPower.PlantInstance;
@@ -64,8 +63,6 @@ namespace ProjectManagerUI.Tests
             File.WriteAllText(drawing, string.Empty);
 
             Assert.Equal(0, HostRunner.Program.Run(new[] { drawing, PlugIn, "PlantAdminProjectUpdater" }, new StringReader(string.Empty), new StringWriter()));
-            // As after the wizard: the recent-projects box's window leaves a message for the next modal loop under Mono.
-            Application.DoEvents();
 
             Project reopened = PlantApplication.ProjectPart("Piping");
             Assert.Equal(PnPProjectUtils.PRJ_MINOR_VERSION_10_1, reopened.VersionMinor);

@@ -11,6 +11,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
     /// <summary>
     /// Picks a property of a category for a tag format field: a tree of the P&amp;ID part's categories, each with its
     /// properties (node names are the internal names, texts the display names). OK is taken with a property selected.
+    /// The class property pickers use it with another part's classes.
     /// </summary>
     public abstract class SelectCategoryPropertyDlg : Form
     {
@@ -36,6 +37,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                     return;
                 m_selectedCategory = node.Parent.Name;
                 m_selectedProperty = node.Name;
+                SelectedCategoryText = node.Parent.Text;
+                SelectedPropertyText = node.Text;
                 DialogResult = DialogResult.OK;
             };
             Controls.AddRange(new Control[] { m_treeView, ok, cancel });
@@ -43,6 +46,13 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             CancelButton = cancel;
             Load += (sender, e) => FillTree();
         }
+
+        /// <summary>The part whose categories are listed.</summary>
+        protected virtual string PartName { get { return "PnId"; } }
+
+        /// <summary>The display names of the category and property chosen, set on OK.</summary>
+        protected string SelectedCategoryText { get; private set; }
+        protected string SelectedPropertyText { get; private set; }
 
         /// <summary>The part's categories with their properties: (name, display name) each.</summary>
         protected abstract IEnumerable<KeyValuePair<KeyValuePair<string, string>, IEnumerable<KeyValuePair<string, string>>>> Categories(Project part);
@@ -70,7 +80,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         private void FillTree()
         {
             m_treeView.Nodes.Clear();
-            Project part = PlantApplication.ProjectPart("PnId");
+            Project part = PlantApplication.ProjectPart(PartName);
             if (part == null)
                 return;
             foreach (var category in Categories(part))

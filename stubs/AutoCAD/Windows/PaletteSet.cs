@@ -38,6 +38,8 @@ namespace Autodesk.AutoCAD.Windows
         static readonly Dictionary<Guid, ConfigurationSection> s_sections = new Dictionary<Guid, ConfigurationSection>();
         readonly Guid m_id;
         readonly List<Control> m_palettes = new List<Control>();
+        // The palette window the set's palettes sit in (never shown by the stand-in host).
+        readonly Form m_window = new Form { ShowInTaskbar = false };
         bool m_visible;
         bool m_loaded;
 
@@ -63,6 +65,7 @@ namespace Autodesk.AutoCAD.Windows
         {
             control.Name = string.IsNullOrEmpty(control.Name) ? name : control.Name;
             m_palettes.Add(control);
+            m_window.Controls.Add(control);
             return m_palettes.Count - 1;
         }
 
