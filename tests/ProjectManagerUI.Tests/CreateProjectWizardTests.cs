@@ -60,9 +60,6 @@ namespace ProjectManagerUI.Tests
                 Field<TextBox>(wizard, "m_editTemplateFile").Text = template ?? string.Empty;
                 wizard.BeginInvoke(new Action(() => Field<GenericWizard>(wizard, "m_wizard").FinishButton.PerformClick()));
             };
-            // Under Mono the recent-projects box's window, made when an earlier test opened a project in the project
-            // manager, can leave a message that would end this modal loop at once: it is handled first.
-            Application.DoEvents();
             timer.Start();
             DialogResult result = show();
             timer.Dispose();
@@ -74,7 +71,7 @@ namespace ProjectManagerUI.Tests
         {
             using (CreateProjectWizard wizard = new CreateProjectWizard())
             {
-                Assert.Equal(DialogResult.OK, Fill(wizard.ShowDialog, " Plant One ", m_folder, m => Assert.True(false, m)));
+                Assert.Equal(DialogResult.OK, Fill(() => Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(wizard), " Plant One ", m_folder, m => Assert.True(false, m)));
                 Assert.Equal("Plant One", wizard.ProjectName);
                 Assert.Equal(m_folder, wizard.ProjectDirectory);
                 Assert.True(wizard.IsMetric);
@@ -88,7 +85,7 @@ namespace ProjectManagerUI.Tests
             string message = null;
             using (CreateProjectWizard wizard = new CreateProjectWizard())
             {
-                Assert.NotEqual(DialogResult.OK, Fill(wizard.ShowDialog, "  ", m_folder, m => message = m));
+                Assert.NotEqual(DialogResult.OK, Fill(() => Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(wizard), "  ", m_folder, m => message = m));
                 Assert.Contains("filename must be not empty", message);
             }
         }
@@ -99,7 +96,7 @@ namespace ProjectManagerUI.Tests
             string message = null;
             using (CreateProjectWizard wizard = new CreateProjectWizard())
             {
-                Assert.NotEqual(DialogResult.OK, Fill(wizard.ShowDialog, "Plant One", Path.Combine(m_folder, "missing"), m => message = m));
+                Assert.NotEqual(DialogResult.OK, Fill(() => Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(wizard), "Plant One", Path.Combine(m_folder, "missing"), m => message = m));
                 Assert.Contains("folder empty", message);
             }
         }

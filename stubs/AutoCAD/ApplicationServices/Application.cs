@@ -76,13 +76,23 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         public static void ShowAlertDialog(string message) => HostConsole.Out.WriteLine(message);
 
-        public static DialogResult ShowModalDialog(Form formToShow) => formToShow.ShowDialog();
+        public static DialogResult ShowModalDialog(Form formToShow) => ShowModal(null, formToShow);
 
-        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => formToShow.ShowDialog(owner);
+        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow) => ShowModal(owner, formToShow);
 
-        public static DialogResult ShowModalDialog(IntPtr owner, Form formToShow) => formToShow.ShowDialog();
+        public static DialogResult ShowModalDialog(IntPtr owner, Form formToShow) => ShowModal(null, formToShow);
 
-        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => formToShow.ShowDialog(owner);
+        public static DialogResult ShowModalDialog(IWin32Window owner, Form formToShow, bool persistSizeAndPosition) => ShowModal(owner, formToShow);
+
+        /// <summary>
+        /// Handles the messages waiting first: under Mono a window a plug-in filled before (a combo box's list) can
+        /// leave one that would end the dialog's modal loop at once.
+        /// </summary>
+        private static DialogResult ShowModal(IWin32Window owner, Form formToShow)
+        {
+            System.Windows.Forms.Application.DoEvents();
+            return owner == null ? formToShow.ShowDialog() : formToShow.ShowDialog(owner);
+        }
 
         public static void ShowModelessDialog(Form formToShow) => formToShow.Show();
 
