@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PartsRepository;
 using Autodesk.ProcessPower.PartsRepository.Catalog;
 using Autodesk.ProcessPower.PartsRepository.Specification;
@@ -15,75 +14,11 @@ using Xunit;
 /// </summary>
 public class SpecEditorJobTests
 {
-    private static PnPDatabaseLink Link(string fileName)
-    {
-        PnPDatabaseLink link = new PnPDatabaseLink();
-        link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-        link.Add("Data Source", fileName);
-        return link;
-    }
-
-    private static string Schema(string folder)
-    {
-        string fileName = Path.Combine(folder, "Pn3DCatalogSchema.dcfx");
-        using (PnPDatabase db = PnPDatabase.Create(Link(fileName)))
-        {
-            PnPTable descriptor = new PnPTable("RepositoryDescriptor");
-            descriptor.Columns.Add(new PnPColumn("Name", typeof(string), 255));
-            db.Tables.Add(descriptor);
-            PnPTable items = new PnPTable("EngineeringItems");
-            foreach (string name in new[] { "PartFamilyId", "PartCategory", "ShortDescription", "NominalUnit", "Material", "CatalogId" })
-                items.Columns.Add(new PnPColumn(name, typeof(string), 255));
-            items.Columns.Add(new PnPColumn("NominalDiameter", typeof(double), 0));
-            db.Tables.Add(items);
-            foreach (string type in new[] { "Pipe", "Flange", "Valve" })
-                db.Tables.Add(new PnPTable(type, items, false));
-            PnPTable port = new PnPTable("Port");
-            foreach (string name in new[] { "PortName", "EndType" })
-                port.Columns.Add(new PnPColumn(name, typeof(string), 255));
-            db.Tables.Add(port);
-            PnPRelationshipType partPort = new PnPRelationshipType("PartPort");
-            partPort.RoleTypes.Add(new PnPRoleType("Part", "EngineeringItems", RoleCardinality.One));
-            partPort.RoleTypes.Add(new PnPRoleType("Port", "Port", RoleCardinality.Many));
-            db.RelationshipTypes.Add(partPort);
-            db.AcceptChanges();
-        }
-        return fileName;
-    }
-
-    private static void AddPart(PartsRepository catalog, string type, string description, double size, string endType)
-    {
-        Part part = catalog.NewPart(type);
-        part["ShortDescription"] = description;
-        part["NominalDiameter"] = size;
-        part["NominalUnit"] = "in";
-        part["Material"] = "CS";
-        foreach (string portName in new[] { "S1", "S2" })
-        {
-            Port port = part.NewPort(portName);
-            port["EndType"] = endType;
-            part.Ports.Add(port);
-        }
-        catalog.AddPart(part);
-    }
-
-    /// <summary>A catalog (two pipe sizes, a flange, a valve) and an empty spec of the same schema.</summary>
+    /// <summary>The editor tests' catalog (two pipe sizes, a flange, a valve) and an empty spec of the same schema.</summary>
     private static (string catalog, string spec) Files()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "speceditor-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        string schema = Schema(folder);
-        string catalogFile = Path.Combine(folder, "CS150 Catalog.pcat");
-        using (PartsRepository catalog = PipePartCatalog.CreateCatalog("CS150 Catalog", Link(catalogFile), schema))
-        {
-            AddPart(catalog, "Pipe", "PIPE", 2, "PE");
-            AddPart(catalog, "Pipe", "PIPE", 3, "PE");
-            AddPart(catalog, "Flange", "FLANGE WN", 2, "FL");
-            AddPart(catalog, "Valve", "GATE VALVE", 2, "FL");
-        }
-        string specFile = Path.Combine(folder, "CS150.pspx");
-        PnPDatabase.CreateCopy(Link(specFile), Link(schema)).Close();
-        return (catalogFile, specFile);
+        var (catalog, specs) = EditorFiles.Files();
+        return (catalog, specs[0]);
     }
 
     [Fact]
