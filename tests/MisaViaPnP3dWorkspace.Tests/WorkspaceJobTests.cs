@@ -48,32 +48,8 @@ namespace MisaViaPnP3dWorkspace.Tests
         [CommandMethod("TESTORTHOVIEWFROMSETTINGS")]
         public static void OrthoViewFromSettings()
         {
-            Database db = Application.DocumentManager.MdiActiveDocument.Database;
             var settings = new UISettings();
-            string name = settings.OrthoViewName;
-            Assert.True(PnPProjectUtils.cchNewProjectDwgRun("Ortho", false));
-            Assert.True(UIUtils.GetDwgSheetFromOrthoDwg(db, out IDwgSheetDef sheetDef));
-            IDwgSheetDefs sheetDefs = UIUtils.OrthoDwgSheetDefs;
-            UIUtils.GetViewVectors(UIUtils.GetViewTypeFromName(settings.OrthoView), Matrix3d.Identity, out Vector3d viewDir, out Vector3d upDir);
-            Assert.True(UIUtils.CreateDwgViewDef(sheetDef, name, sheetDefs, 4, viewDir, upDir, new Point3d(4, 4, 0), 19, 15, out IDwgViewDef viewDef));
-            Assert.True(UIUtils.CreateDwgQueryByBox(viewDef, sheetDefs, new Point3d(-5, -3, -2), new Point3d(14, 12, 2), out IDwgQueryByBox query));
-            query.ModelFiles = new[] { new ModelFile(ModelFile, Matrix3d.Identity) };
-            sheetDefs.Add(sheetDef);
-            sheetDef.DwgViewDefs.Add(viewDef);
-            ObjectId viewportId;
-            using (Transaction tr = db.TransactionManager.StartTransaction())
-            {
-                var paperSpace = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockPaperSpaceId(db), OpenMode.ForWrite);
-                var viewport = new Viewport { CenterPoint = new Point3d(100, 100, 0), Width = 19, Height = 15, CustomScale = 1, ViewTarget = new Point3d(0, 0, 0) };
-                viewportId = paperSpace.AppendEntity(viewport);
-                tr.AddNewlyCreatedDBObject(viewport, true);
-                tr.Commit();
-            }
-            Assert.True(UIUtils.CreateDwgSheet(db, out IDwgSheet sheet));
-            Assert.True(UIUtils.CreateDwgView(sheet, name, viewportId, out IDwgView view));
-            IDwgSetClipper clipper = Dwg2dGen.NewDwgSetClipper(viewDef, UIUtils.GetClipInlateBy());
-            UIUtils.CreateOrUpdateOrthoView(null, sheetDef, name, UIUtils.OrthoProjectPart, false, false, clipper, 0,
-                new System.Collections.Specialized.StringCollection(), new System.Collections.Specialized.StringCollection(), null, new Vector3d(0, 0, 0), 0, viewDef.ViewDirection, null);
+            PnP3dOrthoDrawingsUI.Tests.OrthoPlantProject.MakeView(ModelFile, settings.OrthoViewName, settings.OrthoView, 4, new Point3d(4, 4, 0), 19, 15, new Point3d(-5, -3, -2), new Point3d(14, 12, 2));
         }
 
         /// <summary>Runs the test's checks inside the host (the settings live in the working drawing).</summary>

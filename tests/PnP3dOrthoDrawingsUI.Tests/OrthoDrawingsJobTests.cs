@@ -29,31 +29,7 @@ namespace PnP3dOrthoDrawingsUI.Tests
         [CommandMethod("TESTORTHOFRONTVIEW")]
         public static void FrontView()
         {
-            Database db = Application.DocumentManager.MdiActiveDocument.Database;
-            // the ortho drawing joins the ortho part (the non-UI "new drawing" of PlantOrthoView)
-            Assert.True(PnPProjectUtils.cchNewProjectDwgRun("Ortho", false));
-            Assert.True(UIUtils.GetDwgSheetFromOrthoDwg(db, out IDwgSheetDef sheetDef));
-            IDwgSheetDefs sheetDefs = UIUtils.OrthoDwgSheetDefs;
-            UIUtils.GetViewVectors(UIUtils.GetViewTypeFromName(UIUtils.s_FrontView), Matrix3d.Identity, out Vector3d viewDir, out Vector3d upDir);
-            Assert.True(UIUtils.CreateDwgViewDef(sheetDef, "Front", sheetDefs, 10, viewDir, upDir, new Point3d(5, 2, 1), 20, 10, out IDwgViewDef viewDef));
-            Assert.True(UIUtils.CreateDwgQueryByBox(viewDef, sheetDefs, new Point3d(-5, -3, -4), new Point3d(15, 7, 6), out IDwgQueryByBox query));
-            query.ModelFiles = new[] { new ModelFile(ModelFile, Matrix3d.Identity) };
-            sheetDefs.Add(sheetDef);
-            sheetDef.DwgViewDefs.Add(viewDef);
-            // the view's paper space viewport (the viewport jig's result) and the view in the ortho drawing
-            ObjectId viewportId;
-            using (Transaction tr = db.TransactionManager.StartTransaction())
-            {
-                var paperSpace = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockPaperSpaceId(db), OpenMode.ForWrite);
-                var viewport = new Viewport { CenterPoint = new Point3d(100, 100, 0), Width = 20, Height = 10, CustomScale = 1, ViewTarget = new Point3d(0, 0, 0) };
-                viewportId = paperSpace.AppendEntity(viewport);
-                tr.AddNewlyCreatedDBObject(viewport, true);
-                tr.Commit();
-            }
-            Assert.True(UIUtils.CreateDwgSheet(db, out IDwgSheet sheet));
-            Assert.True(UIUtils.CreateDwgView(sheet, "Front", viewportId, out IDwgView view));
-            IDwgSetClipper clipper = Dwg2dGen.NewDwgSetClipper(viewDef, UIUtils.GetClipInlateBy());
-            UIUtils.CreateOrUpdateOrthoView(null, sheetDef, "Front", UIUtils.OrthoProjectPart, false, false, clipper, 0, new StringCollection(), new StringCollection(), null, new Vector3d(0, 0, 0), 0, viewDef.ViewDirection, null);
+            OrthoPlantProject.MakeView(ModelFile, "Front", UIUtils.s_FrontView, 10, new Point3d(5, 2, 1), 20, 10, new Point3d(-5, -3, -4), new Point3d(15, 7, 6));
         }
     }
 
