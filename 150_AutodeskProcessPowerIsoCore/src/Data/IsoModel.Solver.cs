@@ -148,8 +148,10 @@ namespace Autodesk.ProcessPower.Iso.Data
 
         /// <summary>
         /// The configured data lists (bill of materials, weld list ...) computed from the model: for each
-        /// group of a list, the components its row filter chooses, one row per distinct set of label
-        /// values (read from the component's attributes, else its material's), with the group's name
+        /// group of a list, the components its row filter chooses (no filter: the PCF's material, the
+        /// pipe run components less the welds, which the "Welds" list with filter Weld numbers, and the
+        /// end flanges drawn on flanged ends), one row per distinct set of label values (read from the
+        /// component's attributes, else its material's; no labels: a row per component), with the group's name
         /// (GroupTitle), the ids of the components (Id), how many they are (Count) and the row's number
         /// (the list's index column).
         /// </summary>
@@ -187,9 +189,9 @@ namespace Autodesk.ProcessPower.Iso.Data
             {
                 string[] labels = group.Labels.Select(l => l.Name).Where(n => !string.IsNullOrEmpty(n)).ToArray();
                 IEnumerable<IsoComponent> chosen = string.IsNullOrWhiteSpace(group.RowFilter?.Filter)
-                    ? Components.Where(c => c.Model is PipeRunComponent)
+                    ? Components.Where(c => c.Model is PipeRunComponent && !c.Model.IsWeld() && !(c.Model is EndFlange))
                     : FilterComponents(group.RowFilter);
-                foreach (var row in chosen.GroupBy(c => string.Join("", labels.Select(l => ValueOf(c, l)))))
+                foreach (var row in chosen.GroupBy(c => labels.Length == 0 ? c.Id.ToString() : string.Join("", labels.Select(l => ValueOf(c, l)))))
                 {
                     DataRow r = table.NewRow();
                     r[DataColumns.GroupTitle.ToString()] = string.IsNullOrEmpty(group.DispName) ? group.Name : group.DispName;
