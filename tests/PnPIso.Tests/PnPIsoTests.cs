@@ -54,15 +54,20 @@ namespace PnPIso.Tests
             Directory.CreateDirectory(Path.Combine(m_folder, "in"));
             File.Copy(Path.Combine(Bin, "TwoLines.pcf"), Path.Combine(m_folder, "in", "TwoLines.pcf"));
 
-            string output = Run("/regroot:Software/PlantIso", "/config:" + Path.Combine(Bin, "IsoConfigMetric.xml"), "in", "out");
+            // No /config: the IsoConfig.xml beside the program; the output folder is made by the run.
+            string output = Run("/regroot:Software/PlantIso", "in", "out/isos");
 
             string[] listed = output.Split('\n').Select(l => l.Trim()).Where(l => l.EndsWith(".dwg")).ToArray();
-            Assert.Equal(new[] { "out/L-100.dwg", "out/L-200.dwg" }, listed);
-            string l200 = File.ReadAllText(Path.Combine(m_folder, "out", "L-200.dwg"));
+            Assert.Equal(new[] { "out/isos/L-100.dwg", "out/isos/L-200.dwg" }, listed);
+            string l200 = File.ReadAllText(Path.Combine(m_folder, "out", "isos", "L-200.dwg"));
             // The valve's and reducer's symbols, and the bill of materials from the PCF's MATERIALS.
             Assert.Contains("block=VBFL", l200);
             Assert.Contains("block=RCBW", l200);
             Assert.Contains("cell=\"GATE VALVE 80\" cell=V80 cell=1", l200);
+            // The PCF's material only: no row for the welds and end flanges the run adds.
+            Assert.Equal(new[] { "1,PIPE SMLS 80,P80,1", "2,FLANGE WN 80,FL80,2", "3,GATE VALVE 80,V80,1", "4,REDUCER CONC 80X50,R80,1", "5,PIPE SMLS 50,P50,1" },
+                File.ReadAllLines(Path.Combine(m_folder, "out", "isos", "L-200.csv")).Skip(2));
+            Assert.True(File.Exists(Path.Combine(m_folder, "out", "isos", "SplitPointMap.xml")));
         }
     }
 }

@@ -159,7 +159,8 @@ namespace Autodesk.ProcessPower.Iso.Runtime
             controller.Filters.Insert(0, new WeldGenerator(controller));
             controller.Filters.Insert(1, new EndFlangeGenerator(controller));
 
-            controller.Config.ConfigFilePath = string.IsNullOrEmpty(configPath) ? Properties.Settings.Default.ConfigFile : configPath;
+            // The default configuration (a setting, relative to the program's folder) ships beside the program.
+            controller.Config.ConfigFilePath = string.IsNullOrEmpty(configPath) ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Properties.Settings.Default.ConfigFile) : configPath;
             // The working directory follows the configuration file's folder, so a default
             // configuration path also fixes where relative resources resolve.
             controller.WorkingDirectory = Path.GetDirectoryName(controller.Config.ConfigFilePath);

@@ -31,6 +31,8 @@ namespace Autodesk.ProcessPower.Iso.IO
         public static void SerializeSplitPointMap(string outputPath)
         {
             var map = new XElement("SplitPointMap", s_splitPointInfos.Distinct().Select(i => new XElement("SplitPoint", i)));
+            // the split runs before the writers make the output folder
+            Directory.CreateDirectory(outputPath);
             map.Save(Path.Combine(outputPath, SplitPointMapFile));
         }
 
