@@ -18,7 +18,11 @@ namespace Autodesk.ProcessPower.Iso.CommonGRPC
     {
         public static void Main(string[] args)
         {
-            // 030's PnPIsoService starts the service as "/port:<n> /language:.. /regroot:.. /timeout:<ms>".
+            // 030's PnPIsoService starts the service as "/port:<n> /language:.. /regroot:.. /timeout:<ms>";
+            // the iso host's language and product root (for items that name none) come from them.
+            var options = new ApplicationArgs(args);
+            PnPIsoHost.LanguageCode = options.CurrentLanguageCode;
+            PnPIsoHost.ProductRegRoot = options.RegRoot;
             args = args.Select(a => a.StartsWith("/port:", StringComparison.OrdinalIgnoreCase) ? "--IsoService:Url=http://localhost:" + a.Substring(6) + "/"
                 : a.StartsWith("/timeout:", StringComparison.OrdinalIgnoreCase) && a.Length > 9 ? "--IsoService:TimeOut=" + a.Substring(9)
                 : a).Where(a => !a.StartsWith("/", StringComparison.Ordinal)).ToArray();

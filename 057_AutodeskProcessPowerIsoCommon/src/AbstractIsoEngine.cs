@@ -58,6 +58,10 @@ namespace Autodesk.ProcessPower.Iso.Common
 
             _controller = new DefaultController();
 
+            // A job's runs add to one run log, which the job service gathers into the job's log
+            // (LogHelper.AggregateLogFiles) and then deletes.
+            _controller.Log.AppendToFile = true;
+
             _input = new PCFReader(_controller);
 
             _controller.Input = _input;

@@ -12,8 +12,8 @@ using Xunit;
 namespace IsoService.Tests
 {
     /// <summary>
-    /// 012's job service (PnPIsoCommonGRPC.exe) started as a program on 127.0.0.1: a PCF job posted
-    /// to it is queued, drained by its hosted worker through the iso engine (057/098), and the
+    /// 012's job service (PnPIsoCommonGRPC.exe) started as 030's PnPIsoService starts it: a PCF job
+    /// posted to it is queued, drained by its hosted worker through the iso engine (057/098), and the
     /// completed job comes back.
     /// </summary>
     public class IsoServiceTests : IDisposable
@@ -38,9 +38,14 @@ namespace IsoService.Tests
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            string url = "http://127.0.0.1:" + port + "/";
+            string url = "http://localhost:" + port + "/";
+            // the style's configuration, as 030 hands it on (its logs are written beside it)
+            string style = Directory.CreateDirectory(Path.Combine(m_folder, "style")).FullName;
+            foreach (string file in new[] { "IsoConfig.xml", "Iso.dwt", "PropertyTranslationMapping.xml" })
+                File.Copy(Path.Combine(bin, file), Path.Combine(style, file));
 
-            m_service = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "PnPIsoCommonGRPC.exe") + "\" --IsoService:Url=" + url)
+            m_service = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "PnPIsoCommonGRPC.exe") + "\" /port:" + port
+                + @" /language:en-US /regroot:Software\Autodesk\PnPIso /timeout:600000")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -52,12 +57,12 @@ namespace IsoService.Tests
             var job = new JObject
             {
                 ["Id"] = "job-1",
-                ["ConfigFilePath"] = Path.Combine(bin, "IsoConfig.xml"),
+                ["ConfigFilePath"] = Path.Combine(style, "IsoConfig.xml"),
                 ["Items"] = new JArray(new JObject
                 {
                     ["InputFilePath"] = Path.Combine(bin, "TwoLines.pcf"),
-                    ["OutputFolderPath"] = m_folder,
-                    ["ProductRegroot"] = @"Software\Autodesk\PnPIso",
+                    // a folder the run makes; no ProductRegroot: the service's /regroot: stands
+                    ["OutputFolderPath"] = Path.Combine(m_folder, "isos"),
                 }),
             };
             string reply;
@@ -71,8 +76,13 @@ namespace IsoService.Tests
             var done = JObject.Parse(reply);
             Assert.Equal("job-1", (string)done["Id"]);
             var files = (JArray)done["Items"][0]["GeneratedFiles"];
-            Assert.Contains(Path.Combine(m_folder, "L-100.dwg"), files.Values<string>());
-            string drawing = File.ReadAllText(Path.Combine(m_folder, "L-100.dwg"));
+            Assert.Contains(Path.Combine(m_folder, "isos", "L-100.dwg"), files.Values<string>());
+            Assert.False((bool)done["Items"][0]["ErrorsEncountered"]);
+            // the job's log: the summary, then the run's messages
+            string log = File.ReadAllText((string)done["LogFilePath"]);
+            Assert.Contains("1 file(s) created without errors:", log);
+            Assert.Contains("The model was not split.", log);
+            string drawing = File.ReadAllText(Path.Combine(m_folder, "isos", "L-100.dwg"));
             Assert.Contains("name=FLWN", drawing);
             Assert.Contains("name=ELBW", drawing);
         }

@@ -23,7 +23,36 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
 
         public string LogFilePath => Controller.Config.Settings.Files.LogFile;
 
-        public string OutputLogFilePath { get; set; }
+        /// <summary>
+        /// The log a caller gathers its runs' logs into (the iso job service: the job's summary and
+        /// each run's log, handed back as the job's log): set, else beside the run's log, named
+        /// after it with ".Output" before its extension (IsoLog.Output.txt).
+        /// </summary>
+        public string OutputLogFilePath
+        {
+            get
+            {
+                string path = RunLogPath;
+                if (m_outputLogFilePath != null || string.IsNullOrEmpty(path))
+                    return m_outputLogFilePath;
+                return Path.ChangeExtension(path, ".Output" + Path.GetExtension(path));
+            }
+            set => m_outputLogFilePath = value;
+        }
+
+        private string m_outputLogFilePath;
+
+        // the log file, taken from the working directory when relative
+        private string RunLogPath
+        {
+            get
+            {
+                string path = LogFilePath;
+                if (!string.IsNullOrEmpty(path) && !Path.IsPathRooted(path) && !string.IsNullOrEmpty(Controller.WorkingDirectory))
+                    path = Path.Combine(Controller.WorkingDirectory, path);
+                return path;
+            }
+        }
 
         public IEnumerable<string> Events => m_events;
 
@@ -39,11 +68,9 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
 
         public void FlushLogEvents()
         {
-            string path = LogFilePath;
+            string path = RunLogPath;
             if (string.IsNullOrEmpty(path))
                 return;
-            if (!Path.IsPathRooted(path) && !string.IsNullOrEmpty(Controller.WorkingDirectory))
-                path = Path.Combine(Controller.WorkingDirectory, path);
             lock (m_events)
             {
                 if (AppendToFile)
