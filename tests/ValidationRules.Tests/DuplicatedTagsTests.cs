@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Autodesk.ProcessPower.Interop;
 using Autodesk.ProcessPower.PlantInstance;
@@ -13,18 +14,22 @@ namespace ValidationRules.Tests
     [Collection("The current plant project")]   // PlantApplication holds one current project: no two tests at once
     public class DuplicatedTagsTests
     {
+        /// <summary>VALIDATE on a project with a P&amp;ID and a piping part, P-101 on two P&amp;ID items: both are listed.</summary>
         [Fact]
-        public void TheSecondItemTaggedP101IsFoundWithTheFirst()
+        public void ValidateListsBothItemsTaggedP101()
         {
-            using (InteropProject project = new InteropProject(false))
+            using (InteropProject project = new InteropProject(true))
             {
                 project.Drawing("D1.dwg", "2A", "2B", "2C");
                 project.Link(project.Row("Equipment", "P-101"), "2A");
                 project.Link(project.Row("Equipment", "P-102"), "2B");
                 project.Link(project.Row("Equipment", "P-101"), "2C");   // the deliberate duplicate
 
-                List<DuplicatedPIDTagsError> errors = Errors(project.Validate(new DuplicatedPIDTagsRule(), DuplicatedPIDTagsRule.ConstGuid(), "D1.dwg"));
+                AcPpValidationManager manager = project.RunValidate(DuplicatedPIDTagsRule.ConstGuid(), project.DrawingFile("D1.dwg"), new StringWriter());
 
+                // The interop module's nine rules came in through its native export.
+                Assert.Equal(9, manager.Rules.Count(rule => rule.GetType().Assembly == typeof(DuplicatedPIDTagsRule).Assembly));
+                List<DuplicatedPIDTagsError> errors = Errors(manager);
                 Assert.Equal(new long[] { 0x2A, 0x2C }, errors.Select(e => e.ObjectId.DwgHandle).OrderBy(h => h).ToArray());
                 Assert.All(errors, e => Assert.Equal("P-101", e.DisplayName));
                 Assert.All(errors, e => Assert.Equal("Equipment", e.ClassName));
@@ -51,7 +56,7 @@ namespace ValidationRules.Tests
                 project.Link(project.Row("Equipment", "E-3?"), "34");                // tags marked invalid are not compared
                 project.Link(project.Row("Equipment", "E-3?"), "35");
 
-                List<DuplicatedPIDTagsError> errors = Errors(project.Validate(new DuplicatedPIDTagsRule(), DuplicatedPIDTagsRule.ConstGuid(), "D1.dwg"));
+                List<DuplicatedPIDTagsError> errors = Errors(project.Validate(DuplicatedPIDTagsRule.ConstGuid(), "D1.dwg"));
 
                 Assert.Equal(new long[] { 0x32, 0x33 }, errors.Select(e => e.ObjectId.DwgHandle).OrderBy(h => h).ToArray());
                 Assert.All(errors, e => Assert.Equal("N2 (E-1)", e.DisplayName));
@@ -68,7 +73,7 @@ namespace ValidationRules.Tests
                 project.Drawing("D2.dwg", "2A");
                 project.Link(project.Row("Equipment", "P-101"), "2A");
 
-                List<DuplicatedPIDTagsError> errors = Errors(project.Validate(new DuplicatedPIDTagsRule(), DuplicatedPIDTagsRule.ConstGuid(), "D2.dwg"));
+                List<DuplicatedPIDTagsError> errors = Errors(project.Validate(DuplicatedPIDTagsRule.ConstGuid(), "D2.dwg"));
 
                 DuplicatedPIDTagsError error = Assert.Single(errors);
                 Project part = PlantApplication.ProjectPart("PnId");

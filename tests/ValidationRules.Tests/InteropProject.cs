@@ -6,6 +6,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.P3dProjectParts;
 using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnIDDwgValidation;
 using Autodesk.ProcessPower.PnIdProjectParts;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.Validation;
@@ -15,8 +16,7 @@ namespace ValidationRules.Tests
     /// <summary>
     /// A plant project made in a temp folder: a P&amp;ID part made from a template by 054's factory and, when asked, a
     /// piping (3D) part made by 031's; in each, equipment owning nozzles (AssetOwnership), drawings of circles, and
-    /// rows linked to those circles. Validate opens it, registers the rules as the interop module registers them and runs
-    /// 079's manager over the opened drawings.
+    /// rows linked to those circles. Validate opens it and runs VALIDATE's manager over the opened drawings.
     /// </summary>
     internal sealed class InteropProject : IDisposable
     {
@@ -86,6 +86,13 @@ namespace ValidationRules.Tests
             m_drawings[name] = db;
             m_part.DataLinksManager.EnlistDrawing(db);
             m_drawingId = m_part.DataLinksManager.GetDrawingId(db);
+            // The file carries the guid the part knows it by, as VALIDATE matches the drawings it opens.
+            File.WriteAllText(file, "# fingerprint " + m_part.DataLinksManager.GetDrawingGuid(m_drawingId) + "\n" + File.ReadAllText(file));
+        }
+
+        public string DrawingFile(string name)
+        {
+            return Path.Combine(m_part.ProjectDwgDirectory, name);
         }
 
         public int Row(string table, string tag)
@@ -147,14 +154,17 @@ namespace ValidationRules.Tests
             m_part.CacheDatabase.AcceptChanges();
         }
 
-        /// <summary>Opens the project and runs the rule, registered and enabled, over the opened drawings.</summary>
-        public AcPpValidationManager Validate(AcPpValidationRule rule, string ruleGuid, params string[] drawings)
+        /// <summary>
+        /// Opens the project and runs the rule, the only one enabled, over the opened drawings with VALIDATE's manager
+        /// (the interop module's export registered 090's rules with it).
+        /// </summary>
+        public AcPpValidationManager Validate(string ruleGuid, params string[] drawings)
         {
             m_plant.Close();
             PlantApplication.OpenProject(ProjectXml);
-            AcPpValidationManager manager = new AcPpValidationManager();
-            if (!manager.Rules.ContainsGuid(ruleGuid))
-                manager.Rules.Add(rule);
+            AcPpValidationManager manager = ValidationSingleton.Manager;
+            manager.Errors.Clear();
+            manager.Settings.EnabledRuleGuids.Clear();
             manager.Settings.EnabledRuleGuids.Add(ruleGuid);
             AcPpValidationAllOpenedDrawingManager opened = new AcPpValidationAllOpenedDrawingManager();
             foreach (string drawing in drawings)
@@ -162,6 +172,22 @@ namespace ValidationRules.Tests
 
             manager.ValidateDrawings(opened);
             return manager;
+        }
+
+        /// <summary>
+        /// Turns the rule on in the piping part (where 090's rules keep it), opens the project and runs VALIDATE through
+        /// the host runner on the drawing, with the validation and the interop module loaded; VALIDATE's manager.
+        /// </summary>
+        public AcPpValidationManager RunValidate(string ruleGuid, string drawing, TextWriter output)
+        {
+            Project piping = m_plant.ProjectPart("Piping");
+            piping.SetReportErrorStateString(ruleGuid, true);
+            piping.Save();
+            m_plant.Close();
+            PlantApplication.OpenProject(ProjectXml);
+            HostRunner.Program.Run(new[] { drawing, typeof(ValidateCommands).Assembly.Location, typeof(Autodesk.ProcessPower.Interop.DuplicatedPIDTagsRule).Assembly.Location, "VALIDATE" },
+                new StringReader(string.Empty), output);
+            return ValidationSingleton.Manager;
         }
 
         private static void AddSchema(PnPDatabase db, string nozzleTable)

@@ -34,7 +34,7 @@ namespace ValidationRules.Tests
                 project.Relate("PipeLineGroupRelationship", "PipeLineGroup", project.Row("PipeLineGroup", "L-2"), "PipeLine", modelLine);
                 project.Relate("LineInlineAsset", "Line", modelLine, "Asset", modelValve);
 
-                AcPpValidationManager manager = project.Validate(new MismatchedLineRule(), MismatchedLineRule.ConstGuid(), "M1.dwg");
+                AcPpValidationManager manager = project.Validate(MismatchedLineRule.ConstGuid(), "M1.dwg");
 
                 MismatchedLineError error = Assert.IsType<MismatchedLineError>(Assert.Single(manager.Errors));
                 Assert.Equal(0x70, error.ObjectId.DwgHandle);

@@ -29,7 +29,7 @@ namespace ValidationRules.Tests
         {
             using (InteropProject project = MakeProject())
             {
-                AcPpValidationManager manager = project.Validate(new ExcessNozzlesRule(), ExcessNozzlesRule.ConstGuid(), "M1.dwg");
+                AcPpValidationManager manager = project.Validate(ExcessNozzlesRule.ConstGuid(), "M1.dwg");
 
                 ExcessNozzlesError error = Assert.IsType<ExcessNozzlesError>(Assert.Single(manager.Errors));
                 Assert.Equal(0x50, error.ObjectId.DwgHandle);
@@ -43,7 +43,7 @@ namespace ValidationRules.Tests
         {
             using (InteropProject project = MakeProject())
             {
-                AcPpValidationManager manager = project.Validate(new MissingNozzlesRule(), MissingNozzlesRule.ConstGuid(), "M1.dwg");
+                AcPpValidationManager manager = project.Validate(MissingNozzlesRule.ConstGuid(), "M1.dwg");
 
                 Assert.Empty(manager.Errors);
             }

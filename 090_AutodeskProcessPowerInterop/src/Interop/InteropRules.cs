@@ -8,7 +8,8 @@ using Autodesk.ProcessPower.Validation;
 namespace Autodesk.ProcessPower.Interop
 {
     // The rules comparing the P&ID part with the 3D part: each asks its query of PnP3dInteropValidate (over the tags
-    // cached by InitAndCacheTags) and reports one error on each object, in the drawings validated, of the items found.
+    // cached when the validation run began, PnP3dInteropValMgrEvents) and reports one error on each object, in the
+    // drawings validated, of the items found.
 
     public partial class UnmatchedPIDInlineRule
     {
@@ -18,7 +19,6 @@ namespace Autodesk.ProcessPower.Interop
 
         public override void SubEvaluate(IAcPpValidationDrawingManager drawings)
         {
-            PnP3dInteropValidate.InitAndCacheTags();
             PnPRowIdArray rowIds = PnP3dInteropValidate.UnmatchedPIDInlines(drawings == null ? null : DuplicatedPIDTagsRule.ProjectDrawingsOf(drawings));
             InteropRuleErrors.Report(this, drawings, PnP3dInterop.GetPIDLinksManager(), rowIds, null, (ruleGuid, dwgGuid, pidRowId) => new UnmatchedPIDInlineError(Name, Description, ruleGuid, dwgGuid));
         }
@@ -32,7 +32,6 @@ namespace Autodesk.ProcessPower.Interop
 
         public override void SubEvaluate(IAcPpValidationDrawingManager drawings)
         {
-            PnP3dInteropValidate.InitAndCacheTags();
             List<int> dwgIds = InteropRuleErrors.Selected3dDrawings(drawings);
             InteropRuleErrors.Report(this, drawings, PnP3dInterop.Get3dLinksManager(), PnP3dInteropValidate.Unmatched3dInlines(dwgIds), dwgIds, (ruleGuid, dwgGuid, pidRowId) => new Unmatched3dInlineError(Name, Description, ruleGuid, dwgGuid));
         }
@@ -46,7 +45,6 @@ namespace Autodesk.ProcessPower.Interop
 
         public override void SubEvaluate(IAcPpValidationDrawingManager drawings)
         {
-            PnP3dInteropValidate.InitAndCacheTags();
             List<int> dwgIds = InteropRuleErrors.Selected3dDrawings(drawings);
             InteropRuleErrors.Report(this, drawings, PnP3dInteropValidate.MismatchedTypes(dwgIds), dwgIds, (ruleGuid, dwgGuid, pidRowId) => new MismatchedTypeError(Name, Description, ruleGuid, dwgGuid) { PidRowId = pidRowId });
         }
@@ -60,7 +58,6 @@ namespace Autodesk.ProcessPower.Interop
 
         public override void SubEvaluate(IAcPpValidationDrawingManager drawings)
         {
-            PnP3dInteropValidate.InitAndCacheTags();
             List<int> dwgIds = InteropRuleErrors.Selected3dDrawings(drawings);
             InteropRuleErrors.Report(this, drawings, PnP3dInteropValidate.MismatchedProperties(dwgIds), dwgIds, (ruleGuid, dwgGuid, pidRowId) => new MismatchedPropsError(Name, Description, ruleGuid, dwgGuid) { PidRowId = pidRowId });
         }
@@ -74,7 +71,6 @@ namespace Autodesk.ProcessPower.Interop
 
         public override void SubEvaluate(IAcPpValidationDrawingManager drawings)
         {
-            PnP3dInteropValidate.InitAndCacheTags();
             List<int> dwgIds = InteropRuleErrors.Selected3dDrawings(drawings);
             InteropRuleErrors.Report(this, drawings, PnP3dInteropValidate.MismatchedLines(dwgIds), dwgIds, (ruleGuid, dwgGuid, pidRowId) => new MismatchedLineError(Name, Description, ruleGuid, dwgGuid) { PidRowId = pidRowId });
         }
@@ -88,7 +84,6 @@ namespace Autodesk.ProcessPower.Interop
 
         public override void SubEvaluate(IAcPpValidationDrawingManager drawings)
         {
-            PnP3dInteropValidate.InitAndCacheTags();
             List<int> dwgIds = InteropRuleErrors.Selected3dDrawings(drawings);
             InteropRuleErrors.Report(this, drawings, PnP3dInterop.Get3dLinksManager(), PnP3dInteropValidate.ExcessNozzles(dwgIds), dwgIds, (ruleGuid, dwgGuid, pidRowId) => new ExcessNozzlesError(Name, Description, ruleGuid, dwgGuid));
         }
@@ -102,7 +97,6 @@ namespace Autodesk.ProcessPower.Interop
 
         public override void SubEvaluate(IAcPpValidationDrawingManager drawings)
         {
-            PnP3dInteropValidate.InitAndCacheTags();
             List<int> dwgIds = InteropRuleErrors.Selected3dDrawings(drawings);
             InteropRuleErrors.Report(this, drawings, PnP3dInterop.Get3dLinksManager(), PnP3dInteropValidate.MissingNozzles(dwgIds), dwgIds, (ruleGuid, dwgGuid, pidRowId) => new MissingNozzlesError(Name, Description, ruleGuid, dwgGuid));
         }

@@ -35,4 +35,10 @@ internal partial class Module1
     {
         return s_resources.GetString(type.ToString());
     }
+
+    /// <summary>The module's string resource of that id (102 the rule group's name, 103 its description).</summary>
+    internal static string ResourceString(uint id)
+    {
+        return s_resources.GetString(id.ToString(System.Globalization.CultureInfo.InvariantCulture));
+    }
 }

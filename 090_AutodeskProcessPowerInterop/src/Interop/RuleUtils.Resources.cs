@@ -12,5 +12,11 @@ namespace Autodesk.ProcessPower.Interop
         {
             return s_resources.GetString(index.ToString());
         }
+
+        /// <summary>The guid of the rule group the interop module registers its P&amp;ID/3D rules in.</summary>
+        public static string ConstRuleGroupGuid()
+        {
+            return "PnP3dInterop.Group.Guid";
+        }
     }
 }

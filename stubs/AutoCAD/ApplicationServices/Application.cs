@@ -52,11 +52,16 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             return value;
         }
 
+        /// <summary>Sets the variable (a new name is registered); a number keeps the variable's number type, as the host's do.</summary>
         public static void SetSystemVariable(string name, object value)
         {
+            if (s_systemVariables.TryGetValue(name, out object current) && IsNumber(current) && IsNumber(value))
+                value = Convert.ChangeType(value, current.GetType(), System.Globalization.CultureInfo.InvariantCulture);
             s_systemVariables[name] = value;
             SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name, true));
         }
+
+        private static bool IsNumber(object value) => value is short || value is int || value is double;
 
         private static readonly Dictionary<string, object> s_startValues = new Dictionary<string, object>(s_systemVariables, StringComparer.OrdinalIgnoreCase);
 

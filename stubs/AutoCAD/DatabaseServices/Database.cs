@@ -311,7 +311,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>The host's environment: the process environment variable of the name.</summary>
         public virtual string GetEnvironmentVariable(string name) => Environment.GetEnvironmentVariable(name);
 
-        /// <summary>The file's full path when it exists as named, else an empty string.</summary>
-        public virtual string FindFile(string fileName, Database database, FindFileHint hint) => File.Exists(fileName) ? Path.GetFullPath(fileName) : string.Empty;
+        /// <summary>
+        /// The file's full path when it exists as named, else in the host's support folders (the host program's folder
+        /// and those it loaded modules from), else an empty string.
+        /// </summary>
+        public virtual string FindFile(string fileName, Database database, FindFileHint hint)
+        {
+            if (File.Exists(fileName))
+                return Path.GetFullPath(fileName);
+            IEnumerable<string> folders = new[] { AppDomain.CurrentDomain.BaseDirectory }.Concat(AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic && !string.IsNullOrEmpty(a.Location)).Select(a => Path.GetDirectoryName(a.Location)));
+            return folders.Select(folder => Path.Combine(folder, fileName)).FirstOrDefault(File.Exists) ?? string.Empty;
+        }
     }
 }
