@@ -51,7 +51,10 @@ namespace Autodesk.ProcessPower.CloudService
 
         public DocLogIn LogIn() => new CloudLogIn(Region, SessionId);
 
-        /// <summary>Signing in is the host sign-in service's: it is asked, and a refusal is reported and raised.</summary>
+        /// <summary>
+        /// Signing in is the host sign-in service's: it is asked, and a refusal is reported and raised. Signed in, the
+        /// service listens on its realtime channel, where its jobs are answered.
+        /// </summary>
         public void SignIn(string url)
         {
             Autodesk.WebServicesMgd.WebServicesManager.Instance.InitiateLogin();
@@ -60,6 +63,7 @@ namespace Autodesk.ProcessPower.CloudService
                 UnableToSignIn?.Invoke(this, new UnableToSignInEventArgs((int)ErrorCode.UnableToSignIn, url, null));
                 throw new DocumentServiceException(ErrorCode.UnableToSignIn);
             }
+            Task.Run(() => SubscribePubnub()).Wait();
         }
 
         public void SignIn(DocLogIn login, string url)

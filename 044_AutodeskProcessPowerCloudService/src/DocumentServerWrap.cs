@@ -442,7 +442,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public DocFolder EnableProject(PlantProject project, string mdburl, string docFolder, object data, Dictionary<PnPProjectFile, List<ProjectFileAssociation>> assoc, CancellationToken ct)
+        public override DocFolder EnableProject(PlantProject project, string mdburl, string docFolder, object data, Dictionary<PnPProjectFile, List<ProjectFileAssociation>> assoc, CancellationToken ct)
         {
             return NonBlockingWait(Task.Run(async () =>
             {
@@ -1091,7 +1091,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public bool IsTagUnique(string partName, string tag)
+        public override bool IsTagUnique(string partName, string tag)
         {
             return NonBlockingWait(Task.Run(async () =>
             {
@@ -1099,7 +1099,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public bool ReserveTag(string partName, string tag)
+        public override bool ReserveTag(string partName, string tag)
         {
             return NonBlockingWait(Task.Run(async () =>
             {

@@ -459,10 +459,10 @@ namespace Autodesk.ProcessPower.VaultService {
 			throw new DocumentServiceException(ErrorCode.NotSupported);
 		}
 
-		public bool IsTagUnique(string partName, string tag) {
+		public override bool IsTagUnique(string partName, string tag) {
 			throw new DocumentServiceException(ErrorCode.NotSupported);
 		}
-		public bool ReserveTag(string partName, string tag) {
+		public override bool ReserveTag(string partName, string tag) {
 			throw new DocumentServiceException(ErrorCode.NotSupported);
 		}
 		public bool UpdateReservedTag(string partName, string tag, string oldTag) {

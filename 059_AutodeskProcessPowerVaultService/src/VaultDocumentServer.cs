@@ -474,7 +474,7 @@ namespace Autodesk.ProcessPower.VaultService
         }
         #endregion
 
-        public DocFolder EnableProject(PlantProject project, string masterdb, string docFolder, object data, Dictionary<PnPProjectFile, List<ProjectFileAssociation>> assoc, CancellationToken ct)
+        public override DocFolder EnableProject(PlantProject project, string masterdb, string docFolder, object data, Dictionary<PnPProjectFile, List<ProjectFileAssociation>> assoc, CancellationToken ct)
         {
             if (m_login == null)
                 throw new DocumentServiceException(ErrorCode.VaultInvalidLogin, null);
@@ -640,6 +640,17 @@ namespace Autodesk.ProcessPower.VaultService
                         // File.Move throws when the target already exists.
                         if (File.Exists(mlkpath))
                             File.Delete(mlkpath);
+                        // A part whose cache file is its SQLite database itself (no link to a server database): that
+                        // database becomes the master, kept beside the master link, and the cache file the link to it.
+                        if (!PnPDatabaseLink.IsLinkFile(cachedb))
+                        {
+                            string masterdbpath = Path.ChangeExtension(mlkpath, ".sqlite");
+                            File.Move(cachedb, masterdbpath);
+                            PnPDatabaseLink sqlitelk = new PnPDatabaseLink() { DatabaseEngine = PnPDatabase.SQLiteEngineClass };
+                            sqlitelk.Add(DataSource, masterdbpath);
+                            sqlitelk.Add(IntegratedSecurity, true);
+                            sqlitelk.ToXmlFile(cachedb);
+                        }
                         // The cache file is moved, not copied, to become the master link; the
                         // catch block in this method moves it back for parts listed in
                         // restoreParts.

@@ -131,6 +131,11 @@ namespace Autodesk.ProcessPower.ProjectManager
           PnPProjectDrawing dwg = GetDwgFile(dlm.GetDrawingGuid(id));
           return dwg == null ? null : dwg.AbsoluteFileName;
         };
+        dlm.ServerTagCheck = tag =>
+        {
+          DocumentServer server = OwnerPlantProject == null ? null : OwnerPlantProject.DocumentService;
+          return server == null || server.IsTagUnique(PartName, tag);
+        };
       }
     }
 

@@ -129,7 +129,7 @@ namespace Autodesk.ProcessPower.DataObjects
         /// <summary>
         /// True when the file is a link file rather than a database file.
         /// </summary>
-        internal static bool IsLinkFile(string fileName)
+        public static bool IsLinkFile(string fileName)
         {
             try
             {

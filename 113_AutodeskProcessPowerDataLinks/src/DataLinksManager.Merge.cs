@@ -27,10 +27,13 @@ namespace Autodesk.ProcessPower.DataLinks
     }
 
     /// <summary>
-    /// Whether the tag is free on the project's server. A local project has no server, so nothing there holds it (the
-    /// local rows are checked by FindRowByTag).
+    /// Whether the tag is free on the project's server, as the part's project asks its document server. A local
+    /// project has no server, so nothing there holds it (the local rows are checked by FindRowByTag).
     /// </summary>
-    public bool IsServerTagUnique(string tag) => true;
+    public bool IsServerTagUnique(string tag) => ServerTagCheck == null || ServerTagCheck(tag);
+
+    /// <summary>Asks the project's document server whether a tag is free there (set by the part that owns this manager).</summary>
+    public Func<string, bool> ServerTagCheck { get; set; }
 
     /// <summary>
     /// Makes a row of the class with the properties (those the class has) and links the drawing object to it; returns

@@ -35,34 +35,37 @@ namespace CloudServer
         public P360Service(CloudServer server)
         {
             _server = server;
-            server.Map("GET", Api + "/ProjectDbItemsInfo/{projectId}", ProjectDbItems);
-            server.Map("POST", Api + "/ProjectData", UploadProject);
-            server.Map("GET", Api + "/ProjectData/{projectId}", ProjectData);
-            server.Map("DELETE", Api + "/ProjectData/{projectId}", DeleteProject);
-            server.Map("POST", Api + "/CheckInProject", request => CheckIn(request, false));
-            server.Map("POST", Api + "/CheckInProjectItems", request => CheckIn(request, true));
-            server.Map("POST", Api + "/CheckOutProject/{projectId}", request => CheckOut(request, false));
-            server.Map("POST", Api + "/CheckOutProjectItems/{projectId}", request => CheckOut(request, true));
-            server.Map("GET", Api + "/ProjectItemDependency/{itemId}", SelectDependency);
-            server.Map("POST", Api + "/ProjectItemDependency/{itemId}", AddDependency);
-            server.Map("DELETE", Api + "/ProjectItemDependency/{itemId}", DeleteDependency);
-            server.Map("GET", Api + "/Storage", StorageIds);
-            server.Map("GET", Api + "/Storage/bucket/{bucket}/object/{objectKey}", DownloadUrl);
-            server.Map("GET", Api + "/Storage/upload", request => UploadUrl(request, null));
-            server.Map("GET", Api + "/Storage/upload/{uploadKey}/bucket/{bucket}/object/{objectKey}", request => UploadUrl(request, request.Route["uploadKey"]));
-            server.Map("POST", Api + "/Projects/{projectId}/Audit/{fix}/{upload}", request => Audit(request, null));
-            server.Map("POST", Api + "/Projects/{projectId}/ProjectPart/{part}/Audit/{fix}", request => Audit(request, request.Route["part"]));
+            // Every request needs an access token.
+            void Map(string method, string template, Func<CloudRequest, CloudResponse> handler) =>
+                server.Map(method, template, request => User(request) == null ? Plant(401, "Unauthorized", "No access token") : handler(request));
+            Map("GET", Api + "/ProjectDbItemsInfo/{projectId}", ProjectDbItems);
+            Map("POST", Api + "/ProjectData", UploadProject);
+            Map("GET", Api + "/ProjectData/{projectId}", ProjectData);
+            Map("DELETE", Api + "/ProjectData/{projectId}", DeleteProject);
+            Map("POST", Api + "/CheckInProject", request => CheckIn(request, false));
+            Map("POST", Api + "/CheckInProjectItems", request => CheckIn(request, true));
+            Map("POST", Api + "/CheckOutProject/{projectId}", request => CheckOut(request, false));
+            Map("POST", Api + "/CheckOutProjectItems/{projectId}", request => CheckOut(request, true));
+            Map("GET", Api + "/ProjectItemDependency/{itemId}", SelectDependency);
+            Map("POST", Api + "/ProjectItemDependency/{itemId}", AddDependency);
+            Map("DELETE", Api + "/ProjectItemDependency/{itemId}", DeleteDependency);
+            Map("GET", Api + "/Storage", StorageIds);
+            Map("GET", Api + "/Storage/bucket/{bucket}/object/{objectKey}", DownloadUrl);
+            Map("GET", Api + "/Storage/upload", request => UploadUrl(request, null));
+            Map("GET", Api + "/Storage/upload/{uploadKey}/bucket/{bucket}/object/{objectKey}", request => UploadUrl(request, request.Route["uploadKey"]));
+            Map("POST", Api + "/Projects/{projectId}/Audit/{fix}/{upload}", request => Audit(request, null));
+            Map("POST", Api + "/Projects/{projectId}/ProjectPart/{part}/Audit/{fix}", request => Audit(request, request.Route["part"]));
             const string Part = Api + "/projects/{projectId}/projectpart/{part}";
-            server.Map("GET", Part + "/autogenValue", request => Autogen(request, false));
-            server.Map("POST", Part + "/nextAutogenValue", request => Autogen(request, true));
-            server.Map("GET", Part + "/tag", request => Tag(request, "check"));
-            server.Map("POST", Part + "/tag", request => Tag(request, "reserve"));
-            server.Map("PUT", Part + "/tag", request => Tag(request, "update"));
-            server.Map("DELETE", Part + "/tag", request => Tag(request, "delete"));
+            Map("GET", Part + "/autogenValue", request => Autogen(request, false));
+            Map("POST", Part + "/nextAutogenValue", request => Autogen(request, true));
+            Map("GET", Part + "/tag", request => Tag(request, "check"));
+            Map("POST", Part + "/tag", request => Tag(request, "reserve"));
+            Map("PUT", Part + "/tag", request => Tag(request, "update"));
+            Map("DELETE", Part + "/tag", request => Tag(request, "delete"));
             // OData paths are Name('key') segments and collection names, one to eight deep.
             for (var depth = 1; depth <= 8; depth++)
             {
-                server.Map("GET", "/p360data/" + string.Join("/", Enumerable.Range(1, depth).Select(i => "{s" + i + "}")), OData);
+                Map("GET", "/p360data/" + string.Join("/", Enumerable.Range(1, depth).Select(i => "{s" + i + "}")), OData);
             }
         }
 
@@ -84,10 +87,12 @@ namespace CloudServer
         private static CloudResponse Plant(int status, string internalError, string message) =>
             CloudResponse.Json(status, new { Message = message, MajorError = ((System.Net.HttpStatusCode)status).ToString(), InternalError = internalError });
 
+        // The user the request's access token names; null without one.
         private static string User(CloudRequest request)
         {
             var authorization = request.Headers["Authorization"];
-            return string.IsNullOrEmpty(authorization) ? "anonymous" : authorization.Split(' ').Last();
+            var token = string.IsNullOrEmpty(authorization) ? null : authorization.Split(' ').Last();
+            return string.IsNullOrEmpty(token) || token == "Bearer" ? null : token;
         }
 
         private JArray Collection(JObject owner, string name)

@@ -1,8 +1,8 @@
 // Stands in for the document-vault client framework (Autodesk.DataManagement.Client.Framework(.Vault, .Forms)): the
 // library start, a connection to a signed-in session, file iterations, the sign-in and file picker dialogs. The
-// sign-in refuses (no connection is made, as when the user cancels); the file picker has no window here and comes back
-// with nothing chosen, as when cancelled. A connection over a session (WebServiceManager) is the state after a
-// sign-in, where tests begin.
+// sign-in dialog has no window here: it signs in with the sign-in it keeps (the setting PLANT_VAULT_SIGNIN,
+// "Server=..;Vault=..;UserId=..;Password=.."); unset, or refused by the server, no connection is made, as when the user
+// cancels. The file picker comes back with nothing chosen, as when cancelled.
 using System;
 using System.Collections.Generic;
 using Autodesk.Connectivity.WebServicesTools;
@@ -147,8 +147,25 @@ namespace Autodesk.DataManagement.Client.Framework.Vault.Forms
 {
     public static class Library
     {
-        // The sign-in dialog: refused here, so no connection.
-        public static Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection Login(Settings.LoginSettings settings) => null;
+        // The sign-in dialog: the kept sign-in, else none.
+        public static Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection Login(Settings.LoginSettings settings)
+        {
+            var kept = Environment.GetEnvironmentVariable("PLANT_VAULT_SIGNIN");
+            if (string.IsNullOrEmpty(kept)) return null;
+            var fields = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = kept };
+            string Field(string name) => fields.TryGetValue(name, out var value) ? Convert.ToString(value) : string.Empty;
+            try
+            {
+                var credentials = new UserPasswordCredentials(new ServerIdentities { FileServer = Field("Server") }, Field("Vault"), Field("UserId"), Field("Password"), LicensingAgent.Server);
+                var manager = new WebServiceManager(credentials);
+                return new Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection(manager, credentials.VaultName, manager.SecurityService.Session.User.Id, Field("Server"), Vault.Currency.Connections.AuthenticationFlags.Standard);
+            }
+            catch (Autodesk.Connectivity.WebServices.VaultServiceErrorException ex)
+            {
+                Console.Error.WriteLine("Vault sign-in refused: " + ex.Message);
+                return null;
+            }
+        }
 
         public static Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection Logout(Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections.Connection connection, Vault.Settings.LogoutSettings logoutSettings, Settings.LoginSettings loginSettings)
         {

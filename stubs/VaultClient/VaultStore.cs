@@ -1,6 +1,8 @@
 // Stands in for the document-vault server itself: the vault kept in a local folder. The latest version of each file
 // lies under its folder's path below the root ("$/A/b.dwg" -> <root>/A/b.dwg); every version's bytes under
 // <root>/.versions/<version id>. Folders, versions, check-outs, associations and property values are kept in memory.
+// The vaults made in this process are the server's; a vault not made here is opened from the folder the setting
+// PLANT_VAULT_SERVER names (<folder>/<vault>, its user and password the words of <folder>/<vault>.user).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,11 +22,15 @@ namespace Autodesk.Connectivity.WebServices
         internal readonly Dictionary<string, byte[]> Tickets = new Dictionary<string, byte[]>();
         internal readonly Dictionary<long, (string EntityClassId, Cat Cat)> Categories = new Dictionary<long, (string, Cat)>();
         internal readonly List<long> Permissions = new List<long>();
+        private static readonly List<VaultStore> Served = new List<VaultStore>();
+        private readonly string _password;
         private long _nextId = 1;
 
-        // The vault named vaultName in the folder root (made when missing), worked in as userName.
-        public VaultStore(string root, string vaultName, string userName)
+        // The vault named vaultName in the folder root (made when missing), its user userName signing in with password.
+        public VaultStore(string root, string vaultName, string userName, string password)
         {
+            _password = password;
+            lock (Served) Served.Add(this);
             Root = Path.GetFullPath(root);
             Name = vaultName;
             User = new User { Id = NextId(), Name = userName };
@@ -33,6 +39,24 @@ namespace Autodesk.Connectivity.WebServices
             Folders[top.Id] = top;
             var checkoutUser = new PropDef { Id = NextId(), SysName = CheckoutUserName, DispName = "Checked Out By", Typ = DataType.String, DfltVal = string.Empty };
             PropDefs[checkoutUser.Id] = new PropDefInfo { PropDef = checkoutUser, EntClassIds = new[] { "FILE" } };
+        }
+
+        // The vault of that name whose user signs in with that password; 303 (invalid login) for any other.
+        internal static VaultStore SignIn(string vaultName, string userName, string password)
+        {
+            VaultStore store;
+            lock (Served) store = Served.LastOrDefault(x => string.Equals(x.Name, vaultName, StringComparison.OrdinalIgnoreCase)) ?? Open(vaultName);
+            if (store == null || !string.Equals(store.User.Name, userName, StringComparison.OrdinalIgnoreCase) || store._password != password) throw Error(303);
+            return store;
+        }
+
+        private static VaultStore Open(string vaultName)
+        {
+            var folder = Environment.GetEnvironmentVariable("PLANT_VAULT_SERVER");
+            var users = string.IsNullOrEmpty(folder) || string.IsNullOrEmpty(vaultName) ? null : Path.Combine(folder, vaultName + ".user");
+            if (users == null || !System.IO.File.Exists(users)) return null;
+            var words = System.IO.File.ReadAllText(users).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            return words.Length == 2 ? new VaultStore(Path.Combine(folder, vaultName), vaultName, words[0], words[1]) : null;
         }
 
         // The system property naming who holds a file checked out (empty when nobody does).

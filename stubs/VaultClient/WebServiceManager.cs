@@ -1,6 +1,6 @@
 // Stands in for the document-vault server's client entry (Autodesk.Connectivity.WebServicesTools): the services of
-// one signed-in session. Signing in with credentials is refused (303, invalid login) as the sign-in stand-in always
-// refuses; a session over a VaultStore is the state after a sign-in, where tests begin.
+// one signed-in session. Signing in checks the user and password against the user of the vault the credentials name
+// (VaultStore.Find: the server is this machine); anything else is refused (303, invalid login).
 using System;
 using Autodesk.Connectivity.WebServices;
 
@@ -22,6 +22,7 @@ namespace Autodesk.Connectivity.WebServicesTools
             ServerIdentities = serverIdentities;
             VaultName = vaultName;
             UserName = userName;
+            Password = password;
         }
 
         public ServerIdentities ServerIdentities { get; }
@@ -29,16 +30,18 @@ namespace Autodesk.Connectivity.WebServicesTools
         public string VaultName { get; }
 
         public string UserName { get; }
+
+        internal string Password { get; }
     }
 
     public class WebServiceManager : IDisposable
     {
         public WebServiceManager(UserPasswordCredentials credentials)
+            : this(VaultStore.SignIn(credentials.VaultName, credentials.UserName, credentials.Password))
         {
-            throw new VaultServiceErrorException(303);
         }
 
-        public WebServiceManager(VaultStore store)
+        private WebServiceManager(VaultStore store)
         {
             Store = store;
             DocumentService = new DocumentService(store);

@@ -160,29 +160,35 @@ namespace CloudService.Tests
             Assert.Equal(1L, ((CloudDocFile)other.GetDocFile(drawing)).ItemInfo.Sequence);
         }
 
-        // The share job past its sign-in check (ShareProject is what EnableProject runs after CheckLogin), its jobs answered on the
-        // channel the service subscribes to; another copy lists the shared project's files.
+        // The share job from the cloud server's own start: the registered server signed in (the sign-in stand-in's
+        // user), its jobs answered on the channel it subscribed to at sign-in; another copy lists the shared project's files.
         [Fact]
-        public async Task APlantProjectSharedIsReadBackWithItsFiles()
+        public void APlantProjectSharedIsReadBackWithItsFiles()
         {
             PnPProjectFile drawing = MakeLocalCopy(false);
-            CloudDocumentService service = new CloudDocumentService { SessionId = "s4" };
-            service.SetChannelName();
-            await service.SubscribePubnub();
+            new CloudServiceApplication().Initialize();
+            PnPDocumentServerFactory factory = PnPDocumentServerFactoryRegistry.GetFactory("P360");
+            DocumentServer server = factory.CreateInstance();
+            server.SignIn(server.LogIn());
             CloudDocA360Project host = new CloudDocA360Project(new ProjectInfo { Name = "Host", ProjectHubId = "b." + Guid.NewGuid(), A360_Link = new ProjectLink { Link = "b." + Guid.NewGuid() } });
 
-            DocFolder folder = await service.ShareProject(m_plant, "urn:adsk.wipprod:fs.folder:co.shared", host, null, System.Threading.CancellationToken.None);
+            DocFolder folder = server.EnableProject(m_plant, null, "urn:adsk.wipprod:fs.folder:co.shared", host, null, System.Threading.CancellationToken.None);
 
             Assert.NotNull(folder);
             Assert.True(new FileInfo(drawing.OwnerProject.GetLocalResolvedFilePath(drawing)).IsReadOnly);
             // Another copy reads the shared project back: its drawing, its content kept in storage.
-            CloudDocumentService other = new CloudDocumentService { ProjectId = service.ProjectId, SessionId = "s5" };
-            await other.ItemsCache.ForceBuildAsync();
-            DocumentServer server = new DocumentServerWrap(other);
-            CloudDocFile readBack = (CloudDocFile)Assert.Single(server.GetDocItems(server.GetProjectFolder()));
+            DocumentServer other = factory.CreateInstance(((DocumentServerWrap)server).ProjectId);
+            other.SignIn(other.LogIn());
+            CloudDocFile readBack = (CloudDocFile)Assert.Single(other.GetDocItems(other.GetProjectFolder()));
             Assert.Equal("PID-001.dwg", readBack.Name);
             Assert.Equal(38L, readBack.ItemInfo.Length);
-            Assert.True(server.IsUnderDocumentControl(drawing));
+            Assert.True(other.IsUnderDocumentControl(drawing));
+            // The shared project's part asks its server whether a tag is free: one the other copy reserved is not.
+            m_plant.DocumentService = server;
+            Assert.True(other.ReserveTag("PnId", "P-101"));
+            Autodesk.ProcessPower.DataLinks.DataLinksManager dlm = m_plant.ProjectPart("PnId").DataLinksManager;
+            Assert.False(dlm.IsServerTagUnique("P-101"));
+            Assert.True(dlm.IsServerTagUnique("P-102"));
         }
     }
 }

@@ -15,7 +15,7 @@ using Xunit;
 namespace CloudService.Tests
 {
     // The cloud document server on a plant project made here (one P&ID part, a drawing and a tag registry).
-    // Sign-in stays refused by its stand-in, so a job begins where the service goes on after signing in.
+    [Collection("cloud")]
     public class CloudServiceTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "cloud-" + Guid.NewGuid().ToString("N"));
@@ -111,19 +111,29 @@ namespace CloudService.Tests
             Assert.Equal(new[] { title, tag }, Enumerable.Range(0, conflicts.MetadataConflictsCount).Select(conflicts.GetMetadataConflict));
         }
 
-        // A check-in of the drawing through the document server while nobody is signed in (the sign-in stand-in
-        // refuses) is refused as NotSignedIn before anything is sent, and the drawing's row is left as it was.
+        // With nobody signed in (PLANT_SIGNIN_USER unset) the server's own sign-in is refused, and a check-in of the
+        // drawing through it is refused as NotSignedIn before anything is sent, the drawing's row left as it was.
         [Fact]
-        public void CheckInWithoutSignInIsRefused()
+        public void SignInAndCheckInWithNobodySignedInAreRefused()
         {
             Project project = MakeProject(out _);
             PnPProjectFile drawing = project.ProjectFiles.Single();
-            DocumentServer server = new DocumentServerWrap(new CloudDocumentService());
-
-            Assert.False(server.SignedIn);
-            AggregateException ex = Assert.Throws<AggregateException>(() => server.CheckIn(drawing, "first", false, null, null, out PnPSyncConflicts _));
-            Assert.Equal(ErrorCode.NotSignedIn, Assert.IsType<DocumentServiceException>(ex.InnerException).Error);
-            Assert.False(server.WasAddedToServer(drawing));
+            new CloudServiceApplication().Initialize();
+            DocumentServer server = PnPDocumentServerFactoryRegistry.GetFactory("P360").CreateInstance();
+            string user = Environment.GetEnvironmentVariable("PLANT_SIGNIN_USER");
+            Environment.SetEnvironmentVariable("PLANT_SIGNIN_USER", null);
+            try
+            {
+                Assert.False(server.LogIn().LoggedIn);
+                Assert.Equal(ErrorCode.UnableToSignIn, Assert.Throws<DocumentServiceException>(() => server.SignIn(server.LogIn())).Error);
+                AggregateException ex = Assert.Throws<AggregateException>(() => server.CheckIn(drawing, "first", false, null, null, out PnPSyncConflicts _));
+                Assert.Equal(ErrorCode.NotSignedIn, Assert.IsType<DocumentServiceException>(ex.InnerException).Error);
+                Assert.False(server.WasAddedToServer(drawing));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PLANT_SIGNIN_USER", user);
+            }
         }
     }
 }

@@ -8,7 +8,8 @@ using Xunit;
 namespace CloudService.Tests
 {
     // One cloud stand-in on 127.0.0.1 for the tests that reach it: the service reads its configuration file
-    // (PnPCloudConfig.json in the product's folder, which the registry names) once per process.
+    // (PnPCloudConfig.json in the product's folder, which the registry names) once per process. The sign-in stand-in
+    // signs in the user PLANT_SIGNIN_USER names.
     public sealed class CloudStandIn : IDisposable
     {
         private const string Root = @"SOFTWARE\CloudServiceTests\R24.3\ACAD-8017:409";
@@ -31,6 +32,7 @@ namespace CloudService.Tests
                 "\"forgedm\": { \"BaseAddress\": \"" + address + "\" }, \"plant-notification\": { \"BaseAddress\": \"" + address + "plant-notification/v1/\", " +
                 "\"Origin\": \"" + Server.BaseAddress.Authority + "\", \"Secure\": false } }");
             Environment.SetEnvironmentVariable("ProductRegRoot", Root);
+            Environment.SetEnvironmentVariable("PLANT_SIGNIN_USER", "designer");
             using (var machine = Registry.LocalMachine.CreateSubKey(Root))
                 machine.CreateSubKey("VerticalEnvPath").SetValue(null, m_config);
         }
@@ -39,6 +41,7 @@ namespace CloudService.Tests
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("PLANT_SIGNIN_USER", null);
             Server.Dispose();
             Directory.Delete(m_config, true);
         }

@@ -18,6 +18,19 @@ namespace VaultService.Tests
             m_setup.Dispose();
         }
 
+        // The vault's sign-in dialog with a wrong password kept, or none: no connection, and the server refuses the sign-in.
+        [Theory]
+        [InlineData("Server=localhost;Vault=Vault;UserId=designer;Password=wrong")]
+        [InlineData(null)]
+        public void SignInWithAWrongPasswordOrNoneIsRefused(string kept)
+        {
+            Environment.SetEnvironmentVariable("PLANT_VAULT_SIGNIN", kept);
+
+            DocumentServiceException refused = Assert.Throws<DocumentServiceException>(() => m_setup.SignIn());
+
+            Assert.Equal(ErrorCode.eInvalidUser, refused.Error);
+        }
+
         [Fact]
         public void ProjectIsSharedToTheVault()
         {

@@ -1,16 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using VaultStore = Autodesk.Connectivity.WebServices.VaultStore;
-using Autodesk.DataManagement.Client.Framework.Vault.Currency.Connections;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.P3dProjectParts;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnIdProjectParts;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.VaultService;
-using WebServiceManager = Autodesk.Connectivity.WebServicesTools.WebServiceManager;
 
 namespace VaultService.Tests
 {
@@ -18,7 +15,7 @@ namespace VaultService.Tests
     /// A plant project with a P&amp;ID part (in its folder) and a piping part (its settings at the project folder, its
     /// drawings below it, as the document server resolves them), whose databases stand on a "server" (each part's cache
     /// file a link to its database in a shared folder, as a project on SQL Server keeps them); and the vault stand-in in
-    /// a folder with one user granted every permission.
+    /// a folder with one user granted every permission, whose sign-in the vault's sign-in dialog keeps.
     /// </summary>
     internal sealed class VaultSetup : IDisposable
     {
@@ -27,10 +24,12 @@ namespace VaultService.Tests
 
         public VaultSetup()
         {
-            Store = new VaultStore(Path.Combine(Folder, "Vault"), "Vault", "designer");
+            Store = new VaultStore(Path.Combine(Folder, "Vault"), "Vault", "designer", "secret");
             Store.Grant(Enumerable.Range(1, 400).Select(i => (long)i).ToArray());
+            Environment.SetEnvironmentVariable("PLANT_VAULT_SIGNIN", "Server=localhost;Vault=Vault;UserId=designer;Password=secret");
             new PnIdProjectPartsApplication().Initialize();
             new P3dProjectPartsApplication().Initialize();
+            new VaultServiceApplication().Initialize();
         }
 
         public string ProjectXml => Path.Combine(Folder, "Plant", PlantProject.ProjectFileName);
@@ -104,15 +103,13 @@ namespace VaultService.Tests
             return part.GetDwgFile(drawingId);
         }
 
-        /// <summary>The vault server signed in (the sign-in itself stands refused: the session begins after it).</summary>
+        /// <summary>The vault server made and signed in as the wizard does: the registered factory's server, the vault's sign-in dialog.</summary>
         public VaultDocumentServer SignIn(string url = "MasterDbConnect=false")
         {
-            Connection connection = new Connection(new WebServiceManager(Store), "Vault", Store.User.Id, "localhost", AuthenticationFlags.Standard);
-            Type loginType = typeof(VaultDocumentServer).Assembly.GetType("Autodesk.ProcessPower.VaultService.VaultDocLogIn");
-            object login = Activator.CreateInstance(loginType, true);
-            loginType.GetField("m_conn", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(login, connection);
-            VaultDocumentServer server = new VaultDocumentServer();
-            server.SignIn((DocLogIn)login, url);
+            PnPDocumentServerFactory factory = PnPDocumentServerFactoryRegistry.GetFactory("Vault");
+            DocLogIn login = factory.CreateInstance().LogIn();
+            VaultDocumentServer server = (VaultDocumentServer)factory.CreateInstance();
+            server.SignIn(login, url);
             return server;
         }
 
@@ -121,6 +118,7 @@ namespace VaultService.Tests
             PlantApplication.CloseCurrentProject();
             foreach (PlantProject open in PlantProject.OpenProjects.ToList())
                 open.Close();
+            Environment.SetEnvironmentVariable("PLANT_VAULT_SIGNIN", null);
             Directory.Delete(Folder, true);
         }
     }

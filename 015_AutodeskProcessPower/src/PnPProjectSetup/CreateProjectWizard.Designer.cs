@@ -73,6 +73,12 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         public string SqlUserName { get { return m_tbUsrName.Enabled ? m_tbUsrName.Text.Trim() : string.Empty; } }
         public string SqlPassword { get { return m_tbPwd.Enabled ? m_tbPwd.Text.Trim() : string.Empty; } }
 
+        /// <summary>The signed-in server (vault or cloud) the new project is shared on, or null for a local project.</summary>
+        public Autodesk.ProcessPower.ProjectManager.DocumentServer DocumentServer { get { return m_vaultBasedProject || m_cloudBasedProject ? m_docsrv : null; } }
+
+        /// <summary>The server's folder the project goes in.</summary>
+        public string ServerFolder { get { return m_vaultDirTB.Text.Trim(); } }
+
         /// <summary>A vault project's folder names the project in the vault; it must start at the vault root ($/).</summary>
         private bool ValidateVaultDirectoryPath()
         {

@@ -18,7 +18,11 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             using (Autodesk.ProcessPower.PnPProjectSetup.CreateProjectWizard wizard = new Autodesk.ProcessPower.PnPProjectSetup.CreateProjectWizard())
             {
                 if (AcadApp.ShowModalDialog(wizard) == DialogResult.OK)
+                {
                     OpenProjectFileNoPrompt(PrjMgrBaseUsrCtrl.CreateProjectFromWizard(wizard));
+                    if (wizard.DocumentServer != null && PlantApplication.CurrentProject != null)
+                        PlantApplication.CurrentProject.DocumentService = wizard.DocumentServer;
+                }
             }
         }
 

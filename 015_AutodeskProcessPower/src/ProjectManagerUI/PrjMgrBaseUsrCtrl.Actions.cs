@@ -130,6 +130,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 }
                 template.Close();
             }
+            // A vault or cloud project goes on its server, in the server folder chosen.
+            if (wizard.DocumentServer != null)
+                wizard.DocumentServer.EnableProject(plantPrj, string.Empty, wizard.ServerFolder, null, null, System.Threading.CancellationToken.None);
             plantPrj.Close();
             return Path.Combine(folder, PlantProject.ProjectFileName);
         }

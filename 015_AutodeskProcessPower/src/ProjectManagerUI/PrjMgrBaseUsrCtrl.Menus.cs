@@ -846,6 +846,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 return;
             string path = row["Path"] as string;
             bool bServerSide;
+            DocumentServer newProjectServer = null;
             if (path == LocalResources.IDS_OpenProject)
             {
                 using (OpenFileDialog dlg = new OpenFileDialog { Filter = "Project.xml|Project.xml" })
@@ -858,7 +859,10 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             else if (path == LocalResources.IDS_NewProject)
             {
                 using (Autodesk.ProcessPower.PnPProjectSetup.CreateProjectWizard wizard = new Autodesk.ProcessPower.PnPProjectSetup.CreateProjectWizard())
+                {
                     path = AcadApp.ShowModalDialog(this, wizard) == DialogResult.OK ? CreateProjectFromWizard(wizard) : null;
+                    newProjectServer = path == null ? null : wizard.DocumentServer;
+                }
             }
 
             if (string.IsNullOrEmpty(path) || !File.Exists(path))
@@ -872,6 +876,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 PlantApplication.CloseCurrentProject();
             }
             PlantApplication.OpenProject(path);
+            if (newProjectServer != null && PlantApplication.CurrentProject != null)
+                PlantApplication.CurrentProject.DocumentService = newProjectServer;
             m_sPlantPrjXmlFileName = path;
             AddToMRU(path, PlantApplication.CurrentProject);
             PopulateComboBox();

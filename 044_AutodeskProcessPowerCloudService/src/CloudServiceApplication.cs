@@ -1,0 +1,42 @@
+using Autodesk.AutoCAD.Runtime;
+using Autodesk.ProcessPower.ProjectManager;
+
+namespace Autodesk.ProcessPower.CloudService
+{
+    /// <summary>
+    /// Registers the cloud document server's factory as "P360" (the project manager's cloud service name) when the
+    /// host loads this assembly.
+    /// </summary>
+    public class CloudServiceApplication : IExtensionApplication
+    {
+        public void Initialize()
+        {
+            PnPDocumentServerFactoryRegistry.RegisterFactory("P360", new CloudDocumentServiceFactory());
+        }
+
+        public void Terminate()
+        {
+        }
+    }
+
+    /// <summary>Makes the cloud document server as the project manager sees it (the service behind its wrapper).</summary>
+    public class CloudDocumentServiceFactory : PnPDocumentServerFactory
+    {
+        public DocumentServer CreateInstance()
+        {
+            return new DocumentServerWrap(new CloudDocumentService());
+        }
+
+        /// <summary>The server of the cloud project with that id.</summary>
+        public DocumentServer CreateInstance(string projectId)
+        {
+            return new DocumentServerWrap(new CloudDocumentService { ProjectId = projectId });
+        }
+
+        /// <summary>A cloud project keeps no settings file of its server.</summary>
+        public DocumentServer Load(string fname)
+        {
+            throw new DocumentServiceException(ErrorCode.NotSupported);
+        }
+    }
+}
