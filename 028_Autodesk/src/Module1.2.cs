@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
-using Autodesk.ZenlaTro.PnP3dPipeSupport;
-using Autodesk.ZenlaTro.PnP3dEquipment;
+using Autodesk.ProcessPower.PnP3dPipeSupport;
+using Autodesk.ProcessPower.PnP3dEquipment;
+using Autodesk.ProcessPower.PnP3dSpecUI;
 
 internal static partial class Module1
 {

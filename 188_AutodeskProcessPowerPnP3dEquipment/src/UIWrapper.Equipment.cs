@@ -28,7 +28,13 @@ namespace Autodesk.ProcessPower.PnP3dEquipment
         public static ObjectId CurrentEquipmentId = ObjectId.Null;
         public static Dictionary<string, string> NozzlePropertyOverwrites;
         public static bool IsEquipmentCommandActive;
-        public static bool IsContextMenuCall;
+
+        /// <summary>Whether the command was started from the shortcut menu (the piping module's m_contextMenuCall).</summary>
+        public static bool IsContextMenuCall
+        {
+            get { return m_contextMenuCall; }
+            set { m_contextMenuCall = value; }
+        }
 
         /// <summary>How near (drawing units) a pipe's end must be to a nozzle to be connected to it.</summary>
         public const double ConnectTolerance = 1e-6;
@@ -140,6 +146,13 @@ namespace Autodesk.ProcessPower.PnP3dEquipment
             PromptPointResult pr = ed.GetPoint(new PromptPointOptions("\nSpecify insertion point"));
             if (pr.Status != PromptStatus.OK)
                 return false;
+            InsertAt(new Point3d(pr.Value.X, pr.Value.Y, m_selectedType.Elevation));
+            return true;
+        }
+
+        /// <summary>Places the selected type at the point (as insertEquipment does once the point is given).</summary>
+        private static void InsertAt(Point3d position)
+        {
             Database db = Application.DocumentManager.MdiActiveDocument.Database;
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
@@ -148,11 +161,10 @@ namespace Autodesk.ProcessPower.PnP3dEquipment
                 ms.AppendEntity(equipment);
                 tr.AddNewlyCreatedDBObject(equipment, true);
                 CurrentEquipmentId = equipment.ObjectId;
-                Write(tr, equipment, new Point3d(pr.Value.X, pr.Value.Y, m_selectedType.Elevation), m_selectedType);
+                Write(tr, equipment, position, m_selectedType);
                 tr.Commit();
             }
-            ed.WriteMessage("\n{0} {1} created.", m_selectedType.DisplayName, CurrentEquipmentId.Handle);
-            return true;
+            Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\n{0} {1} created.", m_selectedType.DisplayName, CurrentEquipmentId.Handle);
         }
 
         /// <summary>Writes the selected type back to the current equipment (its nozzles reconnected); false without one.</summary>

@@ -175,13 +175,18 @@ namespace PnP3dEquipmentUI.Tests
 
         // The create/modify dialogs (EquBaseDlg) don't run under Mono: their theme buttons and colours are the host
         // theme's WPF colours. The jobs run through the command-line equipment commands, which share the dialogs'
-        // calls into UIWrapper (type choice, insert, apply).
+        // calls into UIWrapper (type choice, insert, apply). Creating starts as a user starts it: the piping module's
+        // -PlantEquipmentCreate (028's Module1.createEquipmentCLI), which reaches 011's Commands.eqCreateCLI by name.
         [Fact]
         public void CreateFromTheCommandLinePlacesThePumpAndItsSuctionNozzleTakesThePipeEndingThere()
         {
-            StringWriter output = Open(string.Join("\n", "1.CentrifugalPump", "Create", "20,0,0", "End") + "\n");
+            StringWriter output = new StringWriter();
+            string pipingModule = typeof(Autodesk.ProcessPower.PnP3dSpecUI.PnP3dSpecCheckUpdateUtilMgd).Assembly.Location;
 
-            Commands.eqCreateCLI();
+            int exit = HostRunner.Program.Run(new[] { m_drawing, pipingModule, typeof(Commands).Assembly.Location, "-PlantEquipmentCreate" },
+                new StringReader(string.Join("\n", "1.CentrifugalPump", "Create", "20,0,0", "End") + "\n"), output);
+
+            Assert.Equal(0, exit);
 
             Equipment pump = EquipmentInDrawing().Single();
             Assert.Equal(new[] { "Pump", "CentrifugalPump" }, new[] { pump.PartType, pump.ScriptName });
