@@ -128,6 +128,18 @@ namespace Autodesk.ProcessPower.PnP3dObjects
             return true;
         }
 
+        /// <summary>The box of what it draws: its position and its ports.</summary>
+        public override Extents3d GeometricExtents
+        {
+            get
+            {
+                Extents3d extents = new Extents3d(Position, Position);
+                foreach (Port port in GetPorts())
+                    extents.AddPoint(port.Position);
+                return extents;
+            }
+        }
+
         private TypedValue[] Values(string application)
         {
             ResultBuffer data = GetXDataForApplication(application);

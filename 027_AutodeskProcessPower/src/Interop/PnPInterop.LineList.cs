@@ -1,4 +1,3 @@
-using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.ProcessPower.DataLinks;
@@ -16,7 +15,7 @@ namespace Autodesk.ProcessPower.Interop
     /// <summary>
     /// What the P&amp;ID line list (063) asks of the two parts: the 3D line groups with their parts and connections,
     /// the assets along a P&amp;ID line segment, the 3D specs and sizes, and the dialogs the 3D placement reports through.
-    /// Placing, highlighting and zooming 3D parts is the native piping module's work, which no part has here.
+    /// Placing rows in 3D and zooming to them: PnPInterop.Placing.cs.
     /// </summary>
     public partial class PnPInterop
     {
@@ -279,12 +278,13 @@ namespace Autodesk.ProcessPower.Interop
         /// <summary>Whether the active command is the piping route command (placing a part then continues the route).</summary>
         public static bool IsPipeRoutingActive()
         {
-            return IsCommandActive("PLANTPIPEADD", "PIPE");
+            return PnP3dSpecUI.PnP3dInsertPartsWhileRouting.IsPipeRoutingActive();
         }
 
+        /// <summary>Whether an equipment command is running (the equipment module's flag, which its commands set).</summary>
         public static bool IsEquipmentCommandActive()
         {
-            return IsCommandActive("PLANTEQUIPMENTADD", "EQUIPMENTADD", "PLANTEQUIPMENTMODIFY");
+            return PnP3dEquipment.UIWrapper.IsEquipmentCommandActive;
         }
 
         public static void Highlight3dItemByRowId(int rowId)
@@ -328,72 +328,6 @@ namespace Autodesk.ProcessPower.Interop
                 ZoomTo3dItemByRowId(rowId, bHighlight);
         }
 
-        /// <summary>Zooms the current view to the parts' extents (and highlights them when asked).</summary>
-        public static void ZoomTo3dItemsByRowIds(PnPRowIdArray rowIds, bool bHighlight)
-        {
-            throw new NotSupportedException("Zooming the 3D view is done by the native piping module.");
-        }
-
-        public static bool CanAddNozzle(ObjectId equipment)
-        {
-            throw new NotSupportedException("Nozzles are added by the native piping module.");
-        }
-
-        public static void AddNozzle(ObjectId equipment, PnPInteropPIDDataItem nozzle)
-        {
-            throw new NotSupportedException("Nozzles are added by the native piping module.");
-        }
-
-        public static void EditNozzle(ObjectId equipment, int nozzleIndex, PnPInteropPIDDataItem nozzle)
-        {
-            throw new NotSupportedException("Nozzles are edited by the native piping module.");
-        }
-
-        public static int Find3dNozzleIndexByPortName(ObjectId equipment, string portName)
-        {
-            throw new NotSupportedException("Equipment nozzles are read by the native piping module.");
-        }
-
-        public static bool PlaceEquipment(PnPInteropPIDDataItem equipment)
-        {
-            throw new NotSupportedException("Equipment is placed by the native piping module.");
-        }
-
-        public static void ShowCustomParts(PnPInteropPIDDataItem item)
-        {
-            throw new NotSupportedException("Custom parts are placed by the native piping module.");
-        }
-
-        public static void PlacePipe(int rowId, string size, string spec)
-        {
-            throw new NotSupportedException("Pipes are routed by the native piping module.");
-        }
-
-        public static void PlacePipeWhileRouting(int rowId, string size, string spec)
-        {
-            throw new NotSupportedException("Pipes are routed by the native piping module.");
-        }
-
-        public static void PlacePipeWithGuidWhileRouting(int rowId, string size, string spec, string pipingClassGuid)
-        {
-            throw new NotSupportedException("Pipes are routed by the native piping module.");
-        }
-
-        public static void PlacePart(int rowId, string pipingClass, string subType, string size, string spec, string endSize)
-        {
-            throw new NotSupportedException("Parts are placed by the native piping module.");
-        }
-
-        public static void PlacePartWhileRouting(int rowId, string pipingClass, string subType, string size, string spec, string endSize)
-        {
-            throw new NotSupportedException("Parts are placed by the native piping module.");
-        }
-
-        public static void PlacePartWithGuidWhileRouting(int rowId, string size, string spec, string pipingClassGuid)
-        {
-            throw new NotSupportedException("Parts are placed by the native piping module.");
-        }
-
         /// <summary>The preview image of the 3D class, a file of the piping part's Thumbnails folder; null when there is none.</summary>
         public static string GetThumbnail3dPreviewImage(string className)
         {
@@ -409,15 +343,6 @@ namespace Autodesk.ProcessPower.Interop
         private static void OnRowChanged(object sender, PnPOperationOccurredEventArgs e)
         {
             s_changed = true;
-        }
-
-        private static bool IsCommandActive(params string[] commands)
-        {
-            var doc = Application.DocumentManager.MdiActiveDocument;
-            if (doc == null)
-                return false;
-            string active = Convert.ToString(Application.GetSystemVariable("CMDNAMES"));
-            return active.Split('\'').Any(name => commands.Contains(name, StringComparer.OrdinalIgnoreCase));
         }
 
         private static IEnumerable<ObjectId> ObjectIds(PnPRowIdArray rowIds)

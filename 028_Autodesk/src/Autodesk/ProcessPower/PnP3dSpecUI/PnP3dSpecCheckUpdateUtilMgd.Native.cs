@@ -45,7 +45,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
     /// </summary>
     internal static unsafe class NativeMethods
     {
-        private const string RouteCommand = "PLANTPIPE";
+        private const string RouteCommand = "PLANTPIPEADD";
         private static char[] s_currentSpec = new char[1];
         private static GCHandle s_pinned;
 
