@@ -21,6 +21,19 @@ namespace Autodesk.ProcessPower.ProjectManager
       get { return ElementText("ProjectVersionMinor"); }
     }
 
+    /// <summary>Names the format version and minor version in Project.xml (saved by Save).</summary>
+    public void SetVersion(string version, string versionMinor)
+    {
+      SetElementText("ProjectVersion", version);
+      SetElementText("ProjectVersionMinor", versionMinor);
+    }
+
+    private void SetElementText(string name, string text)
+    {
+      XmlElement element = m_document.DocumentElement[name] ?? (XmlElement)m_document.DocumentElement.AppendChild(m_document.CreateElement(name));
+      element.InnerText = text;
+    }
+
     /// <summary>The SQL login of the parts' server databases (ProjectUser/ProjectPassword in Project.xml).</summary>
     public string Username
     {

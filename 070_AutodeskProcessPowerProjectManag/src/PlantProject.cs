@@ -57,7 +57,7 @@ namespace Autodesk.ProcessPower.ProjectManager
       return m_parts[partName];
     }
 
-    /// <summary>Makes an empty plant project in the folder (its Project.xml, no parts yet).</summary>
+    /// <summary>Makes an empty plant project of this release's format in the folder (its Project.xml, no parts yet).</summary>
     public static PlantProject CreateProject(string projectFolderPath, string name, string description)
     {
       Directory.CreateDirectory(projectFolderPath);
@@ -67,6 +67,7 @@ namespace Autodesk.ProcessPower.ProjectManager
       root.AppendChild(project.m_document.CreateElement("ProjectDescription")).InnerText = description ?? string.Empty;
       root.AppendChild(project.m_document.CreateElement("ProjectParts"));
       project.m_document.AppendChild(root);
+      project.SetVersion(PnPProjectUtils.PRJ_VERSION_CURRENT, PnPProjectUtils.PRJ_MINOR_VERSION_CURRENT);
       project.Save();
       return project;
     }

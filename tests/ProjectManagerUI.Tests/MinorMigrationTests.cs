@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Linq;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.P3dProjectParts;
 using Autodesk.ProcessPower.PlantInstance;
@@ -31,8 +35,9 @@ namespace ProjectManagerUI.Tests
         }
 
         /// <summary>
-        /// A project of the older minor layout (its piping part's specs are files in its spec sheets folder, not yet
-        /// project items) is brought to this release's by PlantAdminProjectUpdater and opened again.
+        /// A project of the older minor layout (no minor version in Project.xml, its piping part's specs files in its
+        /// spec sheets folder, not yet project items) is brought to this release's by PlantAdminProjectUpdater and
+        /// opened again; a second PlantAdminProjectUpdater says it is up to date.
         /// </summary>
         [Fact]
         public void PlantAdminProjectUpdaterListsTheSpecsAsProjectItems()
@@ -58,6 +63,9 @@ namespace ProjectManagerUI.Tests
             });
             plant.Close();
             string projectFile = Path.Combine(plantFolder, PlantProject.ProjectFileName);
+            XDocument older = XDocument.Load(projectFile);
+            older.Root.Element("ProjectVersionMinor").Remove();
+            older.Save(projectFile);
             PlantApplication.OpenProject(projectFile);
             string drawing = Path.Combine(m_folder, "D0.dwg");
             File.WriteAllText(drawing, string.Empty);
@@ -68,6 +76,26 @@ namespace ProjectManagerUI.Tests
             Assert.Equal(PnPProjectUtils.PRJ_MINOR_VERSION_10_1, reopened.VersionMinor);
             Assert.Equal(new[] { "CS300.pspx" }, reopened.GetProjectItemsByType("SPEC").Select(i => i.Name).ToArray());
             Assert.Equal(projectFile, PlantApplication.CurrentProject.FileName);
+            Assert.Equal(PnPProjectUtils.PRJ_MINOR_VERSION_CURRENT, PlantProject.GetProjectVersion(projectFile).Item2);
+
+            List<string> shown = new List<string>();
+            using (Timer closer = new Timer { Interval = 100 })
+            {
+                closer.Tick += (sender, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    {
+                        shown.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+                        box.Close();
+                    }
+                };
+                closer.Start();
+                // The host's message loop runs between two commands (under Mono a combo box list the first one filled
+                // would end the next message box at once).
+                Application.DoEvents();
+                Assert.Equal(0, HostRunner.Program.Run(new[] { drawing, PlugIn, "PlantAdminProjectUpdater" }, new StringReader(string.Empty), new StringWriter()));
+            }
+            Assert.Equal(new[] { "Msg project is up to date" }, shown);
         }
     }
 }

@@ -47,8 +47,7 @@ namespace ReportCreator.Tests
         }
 
         // A plant project made by the project manager (070) whose P&ID part holds the project's properties, a drawing
-        // and three pieces of equipment, one of them on the drawing. The product writes the project version into
-        // Project.xml; 070 does not yet, so it is added here.
+        // and three pieces of equipment, one of them on the drawing.
         private string MakeProject()
         {
             string folder = Path.Combine(m_folder, "Demo");
@@ -81,9 +80,7 @@ namespace ReportCreator.Tests
             AddRow(db, "PnPDataLinks", "DwgId", drawing, "RowId", pump, "DwgHandle", "2A");
             created.Close();
 
-            string projectFile = Path.Combine(folder, "Project.xml");
-            File.WriteAllText(projectFile, File.ReadAllText(projectFile).Replace("<ProjectDescription>", "<ProjectVersion>10</ProjectVersion><ProjectDescription>"));
-            return projectFile;
+            return Path.Combine(folder, "Project.xml");
         }
 
         // The pumps (tags P-...), latest tag first, with their description and drawing, to a CSV file in the project folder.
