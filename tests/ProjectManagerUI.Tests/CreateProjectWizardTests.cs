@@ -102,6 +102,25 @@ namespace ProjectManagerUI.Tests
         }
 
         /// <summary>
+        /// The project list of a fresh project manager palette (no project opened yet) opens with the rows to open a
+        /// project and to make a new one, and no recent projects.
+        /// </summary>
+        [Fact]
+        public void TheProjectListOfAFreshPaletteOpensWithNoRecentProjects()
+        {
+            typeof(Commands).GetField("s_frmProjectManager", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            PrjMgrBaseUsrCtrl projectManager = Commands.GetProjectManager();
+            ComboBox list = (ComboBox)typeof(PrjMgrBaseUsrCtrl).GetField("m_comboPrjFiles", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(projectManager);
+            typeof(ComboBox).GetMethod("OnDropDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { EventArgs.Empty });
+
+            Assert.Equal(new[] { "OpenProject", "Open from a360", "OpenFromVault", "NewProject" },
+                list.Items.Cast<System.Data.DataRowView>().Select(r => (string)r["Display"]).ToArray());
+            Assert.Empty(projectManager.MRU);
+            // The list's own drawing uses the host's (WPF) theme colours, which Mono can't load: its paint is let go here.
+            Application.DoEvents();
+        }
+
+        /// <summary>
         /// The project manager's new project: the wizard's project is made in a folder of its name, with the P&amp;ID part
         /// of the template project it copies, and opened in the project manager, which lists it first among the recent
         /// projects and shows it at the top of its tree.

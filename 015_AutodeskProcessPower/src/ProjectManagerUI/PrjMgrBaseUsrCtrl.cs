@@ -61,7 +61,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         protected internal bool m_bProjectReadOnly;
         protected internal bool m_bSchemaOrPssReadOnly;
 
-        protected internal ArrayList m_arrMRU; // MRU List.
+        protected internal ArrayList m_arrMRU = new ArrayList(); // MRU List.
 
         /// <summary>
         /// Set while the project combo box is being filled, so that selection-change handlers can
