@@ -87,6 +87,36 @@ public class DataObjectsTests : IDisposable
     }
 
     [Fact]
+    public void CancelEditsRollsBackOnlyTheWritesSinceBeginEdits()
+    {
+        using (PnPDatabase db = PnPDatabase.Create(Link("edits.dcf")))
+        {
+            PnPRow pump = AddPlant(db);
+            db.AcceptChanges();
+            PnPRow tank = db.Tables["Equipment"].Select("Tag='T-1'").Single();
+            pump["Tag"] = "P-102";
+            PnPRow pending = pump.Table.NewRow();
+            pump.Table.Rows.Add(pending);
+
+            db.BeginEdits();
+            pump["Tag"] = "P-103";
+            pending["FlowRate"] = 3.0;
+            tank["Tag"] = "T-2";
+            PnPRow added = pump.Table.NewRow();
+            pump.Table.Rows.Add(added);
+            tank.Delete();
+            db.CancelEdits();
+
+            Assert.Equal("P-102", pump["Tag"]);
+            Assert.Null(pending["FlowRate"]);
+            Assert.NotNull(db.GetRow(pending.RowId));
+            Assert.Null(db.GetRow(added.RowId));
+            Assert.Equal("T-1", db.GetRow(tank.RowId)["Tag"]);
+            Assert.Equal(System.Data.DataRowState.Unchanged, tank.RowState);
+        }
+    }
+
+    [Fact]
     public void AcceptedChangesAreSavedAndReopened()
     {
         int pumpId, tankId, pendingId;
