@@ -1,17 +1,19 @@
 // Writes the plain catalog schema (Pn3DCatalogSchema.dcfx) that the catalog builder makes new catalogs from: the
-// repository descriptor, the engineering items with the properties the builder writes, the piping part classes
-// derived from them, the ports and the part-port relationship.
+// repository descriptor, the engineering items with the properties the builder writes and the spec and catalog editor
+// reads (the family ids as GUIDs, as it reads them), the piping part classes derived from them, the ports and the
+// part-port relationship, the wall thickness map and the standard bolt lengths.
 using System;
 using System.IO;
 using Autodesk.ProcessPower.DataObjects;
 
 internal static class Program
 {
-    private static readonly string[] Texts = { "PartFamilyId", "PartCategory", "PartSubType", "ShortDescription", "PartFamilyLongDesc",
+    private static readonly string[] Guids = { "PartFamilyId", "CatalogPartFamilyId" };
+    private static readonly string[] Texts = { "PartCategory", "PartSubType", "ShortDescription", "PartFamilyLongDesc",
         "PartSizeLongDesc", "NominalUnit", "PressureClass", "Schedule", "Facing", "Material", "MaterialCode", "CatalogId",
         "CompatibleStandard", "DesignStd", "LengthUnit", "ContentDomain", "Manufacturer", "WeightUnit", "LinearWeightUnit",
         "ContentGeometryTemplate", "ContentGeometryParamDefinition", "ContentIsoSymbolDefinition", "FlangeStd", "GasketStd",
-        "CatalogPartFamilyId", "BlockInfo" };
+        "BlockInfo", "SizeRecordId", "EndType", "ComponentDesignation", "ItemCode", "Status" };
     private static readonly string[] Numbers = { "NominalDiameter", "MatchingPipeOd", "WallThickness", "Length", "Weight",
         "LinearWeight", "EngagementLength", "DesignPressureFactor" };
     private static readonly string[] Classes = { "Pipe", "Elbow", "Tee", "Reducer", "Cap", "Coupling", "Flange", "Gasket", "Valve" };
@@ -36,6 +38,8 @@ internal static class Program
             db.Tables.Add(descriptor);
 
             PnPTable items = new PnPTable("EngineeringItems");
+            foreach (string name in Guids)
+                items.Columns.Add(new PnPColumn(name, typeof(Guid), 0));
             foreach (string name in Texts)
                 items.Columns.Add(new PnPColumn(name, typeof(string), 255));
             foreach (string name in Numbers)
@@ -56,6 +60,19 @@ internal static class Program
             partPort.RoleTypes.Add(new PnPRoleType("Part", "EngineeringItems", RoleCardinality.One));
             partPort.RoleTypes.Add(new PnPRoleType("Port", "Port", RoleCardinality.Many));
             db.RelationshipTypes.Add(partPort);
+
+            PnPTable map = new PnPTable("WallThicknessMap");
+            foreach (string name in new[] { "NominalUnit", "Schedule", "LengthUnit" })
+                map.Columns.Add(new PnPColumn(name, typeof(string), 255));
+            foreach (string name in new[] { "NominalDiameter", "WallThickness" })
+                map.Columns.Add(new PnPColumn(name, typeof(double), 0));
+            db.Tables.Add(map);
+
+            PnPTable bolts = new PnPTable("StandardBoltLength");
+            foreach (string name in new[] { "BoltCompatibleStd", "BoltSize", "LengthUnit" })
+                bolts.Columns.Add(new PnPColumn(name, typeof(string), 255));
+            bolts.Columns.Add(new PnPColumn("StandardLength", typeof(double), 0));
+            db.Tables.Add(bolts);
             db.AcceptChanges();
         }
         Console.WriteLine(args[0]);

@@ -28,18 +28,19 @@ public class RuleTests
         string folder = CatalogFiles.Folder();
         using (PipePartCatalog catalog = PipePartCatalog.CreateCatalog("Demo.pcat", CatalogFiles.Link(Path.Combine(folder, "Demo.pcat")), CatalogFiles.Schema(folder)))
         {
-            foreach (string family in new[] { "F1", "F1", "F2" })
+            string f1 = Guid.NewGuid().ToString(), f2 = Guid.NewGuid().ToString();
+            foreach (string family in new[] { f1, f1, f2 })
             {
                 Part part = catalog.NewPart("Valve");
                 part["PartFamilyId"] = family;
                 part.Ports.Add(part.NewPort("S1"));
                 catalog.AddPart(part);
             }
-            foreach (Part part in catalog.SelectPartsByFamilyGuid("Valve", "F1").ToList())
+            foreach (Part part in catalog.SelectPartsByFamilyGuid("Valve", f1).ToList())
                 part.Delete();
             catalog.AcceptChanges();
             Part kept = catalog.SelectParts("Valve", null).Single();
-            Assert.Equal("F2", kept.PartFamilyID);
+            Assert.Equal(f2, kept.PartFamilyID);
             Assert.Single(catalog.GetPortTable().Select(null));
             Assert.Equal("S1", kept.Ports["s1"]["PortName"]);
         }

@@ -6,12 +6,16 @@ using Autodesk.ProcessPower.PartsRepository.Catalog;
 using Autodesk.ProcessPower.PartsRepository.Specification;
 
 /// <summary>
-/// A catalog made with 104 (a pipe family in two sizes, 2" and 4", a flange and a valve, ports with schedule and
-/// wall thickness, a wall thickness map for 2" and 3" schedule 40) and empty specs of the same schema.
+/// A catalog made with 104 from the project's catalog schema (024's Pn3DCatalogSchema.dcfx, beside the tests): a pipe
+/// family in two sizes, 2" and 4", a flange, a valve and a 4" x 2" reducing tee, ports with end type and schedule 40,
+/// a wall thickness map for 2" and 3" schedule 40; and empty specs made from the same schema.
 /// </summary>
 internal static class EditorFiles
 {
     public static readonly Guid PipeFamily = Guid.NewGuid();
+
+    /// <summary>The catalog schema 024 ships beside its exe.</summary>
+    public static readonly string Schema = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Pn3DCatalogSchema.dcfx");
 
     public static PnPDatabaseLink Link(string fileName)
     {
@@ -21,58 +25,28 @@ internal static class EditorFiles
         return link;
     }
 
-    private static string Schema(string folder)
+    public static string Folder()
     {
-        string fileName = Path.Combine(folder, "Pn3DCatalogSchema.dcfx");
-        using (PnPDatabase db = PnPDatabase.Create(Link(fileName)))
-        {
-            PnPTable descriptor = new PnPTable("RepositoryDescriptor");
-            descriptor.Columns.Add(new PnPColumn("Name", typeof(string), 255));
-            db.Tables.Add(descriptor);
-            PnPTable items = new PnPTable("EngineeringItems");
-            foreach (string name in new[] { "PartFamilyId", "CatalogPartFamilyId" })
-                items.Columns.Add(new PnPColumn(name, typeof(Guid), 0));
-            foreach (string name in new[] { "PartCategory", "ShortDescription", "NominalUnit", "Material", "CatalogId", "PartFamilyLongDesc", "PartSizeLongDesc" })
-                items.Columns.Add(new PnPColumn(name, typeof(string), 255));
-            items.Columns.Add(new PnPColumn("NominalDiameter", typeof(double), 0));
-            db.Tables.Add(items);
-            foreach (string type in new[] { "Pipe", "Flange", "Valve" })
-                db.Tables.Add(new PnPTable(type, items, false));
-            PnPTable port = new PnPTable("Port");
-            foreach (string name in new[] { "PortName", "EndType", "NominalUnit", "Schedule" })
-                port.Columns.Add(new PnPColumn(name, typeof(string), 255));
-            foreach (string name in new[] { "NominalDiameter", "WallThickness" })
-                port.Columns.Add(new PnPColumn(name, typeof(double), 0));
-            db.Tables.Add(port);
-            PnPRelationshipType partPort = new PnPRelationshipType("PartPort");
-            partPort.RoleTypes.Add(new PnPRoleType("Part", "EngineeringItems", RoleCardinality.One));
-            partPort.RoleTypes.Add(new PnPRoleType("Port", "Port", RoleCardinality.Many));
-            db.RelationshipTypes.Add(partPort);
-            PnPTable map = new PnPTable("WallThicknessMap");
-            foreach (string name in new[] { "NominalUnit", "Schedule", "LengthUnit" })
-                map.Columns.Add(new PnPColumn(name, typeof(string), 255));
-            foreach (string name in new[] { "NominalDiameter", "WallThickness" })
-                map.Columns.Add(new PnPColumn(name, typeof(double), 0));
-            db.Tables.Add(map);
-            db.AcceptChanges();
-        }
-        return fileName;
+        return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sceditor-" + Guid.NewGuid().ToString("N"))).FullName;
     }
 
-    private static void AddPart(PartsRepository catalog, string type, Guid family, string description, double size, string endType)
+    private static void AddPart(PartsRepository catalog, string type, Guid family, string description, string familyDescription, string sizeRecord, string endType, params double[] sizes)
     {
         Part part = catalog.NewPart(type);
         part["PartFamilyId"] = family;
+        part["PartCategory"] = type == "Pipe" ? "Pipe" : type == "Valve" ? "Valves" : "Fittings";
         part["ShortDescription"] = description;
-        part["NominalDiameter"] = size;
+        part["PartFamilyLongDesc"] = familyDescription;
+        part["SizeRecordId"] = sizeRecord;
+        part["NominalDiameter"] = sizes[0];
         part["NominalUnit"] = "in";
         part["Material"] = "CS";
         part["CatalogId"] = "CS150 Catalog";
-        foreach (string portName in new[] { "S1", "S2" })
+        for (int i = 0; i < sizes.Length; i++)
         {
-            Port port = part.NewPort(portName);
+            Port port = part.NewPort("S" + (i + 1));
             port["EndType"] = endType;
-            port["NominalDiameter"] = size;
+            port["NominalDiameter"] = sizes[i];
             port["NominalUnit"] = "in";
             port["Schedule"] = "40";
             part.Ports.Add(port);
@@ -94,16 +68,15 @@ internal static class EditorFiles
     /// <summary>The catalog file and the given number of empty spec files, in a new folder.</summary>
     public static (string catalog, string[] specs) Files(int specCount = 1)
     {
-        string folder = Path.Combine(Path.GetTempPath(), "sceditor-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        string schema = Schema(folder);
+        string folder = Folder();
         string catalogFile = Path.Combine(folder, "CS150 Catalog.pcat");
-        using (PipePartCatalog catalog = PipePartCatalog.CreateCatalog("CS150 Catalog", Link(catalogFile), schema))
+        using (PipePartCatalog catalog = PipePartCatalog.CreateCatalog("CS150 Catalog", Link(catalogFile), Schema))
         {
-            AddPart(catalog, "Pipe", PipeFamily, "PIPE", 2, "PE");
-            AddPart(catalog, "Pipe", PipeFamily, "PIPE", 4, "PE");
-            AddPart(catalog, "Flange", Guid.NewGuid(), "FLANGE WN", 2, "FL");
-            AddPart(catalog, "Valve", Guid.NewGuid(), "GATE VALVE", 2, "FL");
+            AddPart(catalog, "Pipe", PipeFamily, "PIPE", "Pipe, Seamless", "2p", "PE", 2, 2);
+            AddPart(catalog, "Pipe", PipeFamily, "PIPE", "Pipe, Seamless", "4p", "PE", 4, 4);
+            AddPart(catalog, "Flange", Guid.NewGuid(), "FLANGE WN", "Flange, Weld Neck", "2f", "FL", 2, 2);
+            AddPart(catalog, "Valve", Guid.NewGuid(), "GATE VALVE", "Gate Valve", "2v", "FL", 2, 2);
+            AddPart(catalog, "Tee", Guid.NewGuid(), "TEE", "Tee, Reducing", "42t", "BV", 4, 4, 2);
             AddThickness(catalog, 2, 3.91);
             AddThickness(catalog, 3, 5.49);
         }
@@ -111,7 +84,7 @@ internal static class EditorFiles
         for (int i = 0; i < specCount; i++)
         {
             specs[i] = Path.Combine(folder, "CS150-" + i + ".pspx");
-            PnPDatabase.CreateCopy(Link(specs[i]), Link(schema)).Close();
+            PipePartSpecification.CreateSpecificationPackage("CS150-" + i, specs[i], Schema).Close();
         }
         return (catalogFile, specs);
     }

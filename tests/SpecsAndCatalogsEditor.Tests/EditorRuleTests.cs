@@ -19,9 +19,9 @@ public class EditorRuleTests
 {
     private static (PipePartCatalog, SpecFileObject) CatalogAndSpec(params string[] types)
     {
-        string folder = SncFiles.Folder();
-        PipePartCatalog catalog = PipePartCatalog.OpenCatalog(SncFiles.MakeCatalog(folder));
-        string specFile = SncFiles.MakeSpec(folder);
+        var (catalogFile, specFiles) = EditorFiles.Files();
+        PipePartCatalog catalog = PipePartCatalog.OpenCatalog(catalogFile);
+        string specFile = specFiles[0];
         SpecFileObject sfo = new SpecFileObject(PipePartSpecification.OpenSpecification(specFile), specFile);
         sfo.CatalogFileReferences = new EditorCatalogFileReferences();
         ArrayList transfer = new ArrayList();
@@ -86,7 +86,7 @@ public class EditorRuleTests
         catalog.AcceptChanges();
 
         string filter = null;
-        PnPRowIdArray ids = spec.SelectPartIdsByCatalogName("Pipe", "CS150", ref filter);
+        PnPRowIdArray ids = spec.SelectPartIdsByCatalogName("Pipe", "CS150 Catalog", ref filter);
         Assert.Equal(2, ids.Count);
         StringCollection columns = new StringCollection { "Material", "ShortDescription" };
         RepositoryPartsSource specSource = new RepositoryPartsSource(spec, "Pipe", "SizeRecordId", false, columns) { PartIds = ids };
@@ -113,7 +113,7 @@ public class EditorRuleTests
         records.Columns.Add("Material", typeof(string));
         records.Rows.Add(7, "PIPE", "CS");
         records.Rows.Add(9, "PIPE", "CS");
-        string file = Path.Combine(SncFiles.Folder(), "reimport.xlsx");
+        string file = Path.Combine(EditorFiles.Folder(), "reimport.xlsx");
         using (XLWorkbook workbook = new XLWorkbook())
         {
             IXLWorksheet sheet = workbook.AddWorksheet("PIPE");

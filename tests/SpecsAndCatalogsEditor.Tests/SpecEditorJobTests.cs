@@ -49,9 +49,8 @@ public class SpecEditorJobTests
     [Fact]
     public void CatalogPartsAddedToSpec_PropertyChanged_SavedAndReadBack()
     {
-        string folder = SncFiles.Folder();
-        string catalogFile = SncFiles.MakeCatalog(folder);
-        string specFile = SncFiles.MakeSpec(folder);
+        var (catalogFile, specFiles) = EditorFiles.Files();
+        string specFile = specFiles[0];
 
         CatalogFileObject cfo = OpenCatalog(catalogFile);
         SpecFileObject sfo = OpenSpec(specFile);
@@ -67,9 +66,12 @@ public class SpecEditorJobTests
         Assert.True(sfo.SpecModified);
 
         string specPipeFamily = sfo.PartsRepository.SelectParts("Pipe", null).First().PartFamilyID;
-        Assert.NotEqual(SncFiles.PipeFamily.ToString(), specPipeFamily, StringComparer.OrdinalIgnoreCase);
+        Assert.NotEqual(EditorFiles.PipeFamily.ToString(), specPipeFamily, StringComparer.OrdinalIgnoreCase);
         PartFamily family = new PartFamily(sfo, "Pipe", specPipeFamily);
         Assert.Equal(2, family.Parts.Count);
+        // A value the family's property refuses changes no part and keeps the parts added before it.
+        Assert.False(family.UpdatePartRegularPropertyForWholeFamily("NominalDiameter", "abc"));
+        Assert.Equal(4, sfo.PartsRepository.SelectParts("EngineeringItems", null).Count());
         Assert.True(family.UpdatePartRegularPropertyForWholeFamily("ShortDescription", "PIPE SCH40"));
         SaveSpec(sfo);
         SpecFileCollection.Remove(specFile);
@@ -79,12 +81,12 @@ public class SpecEditorJobTests
         Part[] pipes = reopened.PartsRepository.SelectParts("Pipe", null).ToArray();
         Assert.Equal(new[] { 2.0, 4.0 }, pipes.Select(p => p.NominalDiameter.Value).OrderBy(v => v));
         Assert.All(pipes, p => Assert.Equal("PIPE SCH40", p["ShortDescription"]));
-        Assert.All(pipes, p => Assert.Equal(SncFiles.PipeFamily, (Guid)p["CatalogPartFamilyId"]));
+        Assert.All(pipes, p => Assert.Equal(EditorFiles.PipeFamily, (Guid)p["CatalogPartFamilyId"]));
         Part valve = reopened.PartsRepository.SelectParts("Valve", null).Single();
-        Assert.Equal("GATE", valve["ShortDescription"]);
+        Assert.Equal("GATE VALVE", valve["ShortDescription"]);
         Assert.Equal(2, valve.Ports.Count);
-        Assert.Equal("FLG", reopened.PartsRepository.SelectParts("Flange", null).Single()["ShortDescription"]);
-        Assert.Equal(catalogFile, reopened.CatalogFileReferences.GetCatalogFileReference("CS150"));
+        Assert.Equal("FLANGE WN", reopened.PartsRepository.SelectParts("Flange", null).Single()["ShortDescription"]);
+        Assert.Equal(catalogFile, reopened.CatalogFileReferences.GetCatalogFileReference("CS150 Catalog"));
         SpecFileCollection.Remove(specFile);
         reopened.PartsRepository.Close();
         CatalogFileCollection.Remove(catalogFile);
@@ -94,9 +96,8 @@ public class SpecEditorJobTests
     [Fact]
     public void SpecExportedToExcel_SheetsReadBack()
     {
-        string folder = SncFiles.Folder();
-        string catalogFile = SncFiles.MakeCatalog(folder);
-        string specFile = SncFiles.MakeSpec(folder);
+        var (catalogFile, specFiles) = EditorFiles.Files();
+        string specFile = specFiles[0];
         CatalogFileObject cfo = OpenCatalog(catalogFile);
         SpecFileObject sfo = OpenSpec(specFile);
         ArrayList transfer = new ArrayList(cfo.PartsRepository.SelectParts("Pipe", null).Select(p => new PartTransferData(p, true)).ToList());
@@ -111,7 +112,7 @@ public class SpecEditorJobTests
         Assert.True(sheet.IsValidExportSource());
         ArrayList sources = new ArrayList { sheet };
         System.Collections.Specialized.StringCollection names = new System.Collections.Specialized.StringCollection { sheet.SheetName };
-        string excelFile = Path.Combine(folder, "CS150Spec.xlsx");
+        string excelFile = Path.ChangeExtension(specFile, "xlsx");
         new PnPExportManager(null, new PnPExcelMultiSheetExportTarget(excelFile, names), sources).Export(true, null, true);
 
         using (XLWorkbook workbook = new XLWorkbook(excelFile))
@@ -133,13 +134,13 @@ public class SpecEditorJobTests
     public void CsvTablesMigratedIntoANewCatalogThroughTheMap()
     {
         // The catalog schema comes from the product folder (VerticalEnvPath under the product's registry root).
-        string product = SncFiles.Folder();
+        string product = EditorFiles.Folder();
         Environment.SetEnvironmentVariable("ProductRegRoot", @"SOFTWARE\SpecEditorTests\R24.3\ACAD-8017:409");
         using (var machine = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\SpecEditorTests\R24.3\ACAD-8017:409"))
             machine.CreateSubKey("VerticalEnvPath").SetValue(null, product);
-        File.Move(SncFiles.MakeSpec(product), HelperUtils.GetCatalogTemplatePath());
+        File.Copy(EditorFiles.Schema, HelperUtils.GetCatalogTemplatePath());
 
-        string tables = SncFiles.Folder();
+        string tables = EditorFiles.Folder();
         File.WriteAllLines(Path.Combine(tables, "PIPES.csv"), new[] { "Size,Desc,Units", "2,\"PIPE, SMLS\",in", "4,\"PIPE, SMLS\",in" });
         File.WriteAllLines(Path.Combine(tables, "Flange.txt"), new[] { "NominalDiameter\tShortDescription", "2\tFLG WN" });
         File.WriteAllLines(Path.Combine(tables, "Gaskets.csv"), new[] { "Size", "2" });
