@@ -596,7 +596,7 @@ namespace PCFIn
             string logDirectory = Utils.GetPlant3DModelsDirectory();
             if (!string.IsNullOrEmpty(logDirectory) && Directory.Exists(logDirectory))
             {
-                logDirectory = logDirectory + "\\logs\\";
+                logDirectory = Path.Combine(logDirectory, "logs") + Path.DirectorySeparatorChar;
                 if(!Directory.Exists(logDirectory))
                 {
                     try

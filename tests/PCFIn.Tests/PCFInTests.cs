@@ -173,6 +173,10 @@ namespace PCFIn.Tests
             Assert.Equal("S1:Valve.S1 S2:Pipe.S2", Neighbours(flange, parts));
             Assert.Equal("CS150", flange.PartSizeProperties.Spec);
             Assert.Contains("L-100", output.ToString());
+            // The import's log, in the logs folder of the project's drawings folder.
+            string log = Path.Combine(Path.GetDirectoryName(m_drawing), "logs", "PCF to Pipe (L-100).log");
+            Assert.True(File.Exists(log));
+            Assert.Contains(log, output.ToString());
         }
 
         [Fact]
