@@ -14,7 +14,8 @@ using Autodesk.ProcessPower.P360.Data;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
 using Microsoft.Extensions.DependencyInjection;
-using PlantProjectTestParts;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using PnIdProject.Tests;
 using PubnubApi;
 using Xunit;
 
@@ -71,15 +72,11 @@ namespace CloudService.Tests
         private PnPProjectFile MakeLocalCopy(bool shared = true)
         {
             string folder = Path.Combine(m_folder, "copy");
+            new PnIdProjectPartsApplication().Initialize();   // as the host loads the P&ID part's assembly
             PlantProject created = PlantProject.CreateProject(folder, "Plant1", "cloud test plant");
-            PnPDatabaseLink link = new PnPDatabaseLink { DatabaseEngine = PnPDatabase.SQLiteEngineClass };
-            link.Add("Data Source", Path.Combine(folder, "Part", "ProcessPower.dcf"));
-            PnPProjectPartFactoryRegistry.RegisterFactory("PnId", new PlainPartFactory());
-            Project part = created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
-            {
-                Name = "Part1", ProjectFolder = folder, DrawingFolder = Path.Combine(folder, "Drawings"), DatabaseLink = link
-            });
-            File.WriteAllText(Path.Combine(folder, "Drawings", "PID-001.dwg"), "Line handle=2A start=0,0,0 end=10,0,0\n");
+            Project part = PnIdTemplate.AddPart(created, folder, Path.Combine(m_folder, "Template"), "Part1");
+            Directory.CreateDirectory(part.ProjectDwgDirectory);
+            File.WriteAllText(Path.Combine(part.ProjectDwgDirectory, "PID-001.dwg"), "Line handle=2A start=0,0,0 end=10,0,0\n");
             PnPTable drawings = part.CacheDatabase.Tables[Project.DRAWINGSTABLE];
             if (shared)
             {

@@ -9,7 +9,8 @@ using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.P360.Data;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
-using PlantProjectTestParts;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using PnIdProject.Tests;
 using Xunit;
 
 namespace CloudService.Tests
@@ -40,18 +41,11 @@ namespace CloudService.Tests
 
         private Project MakeProject(out int pump)
         {
+            new PnIdProjectPartsApplication().Initialize();   // as the host loads the P&ID part's assembly
             PlantProject created = PlantProject.CreateProject(m_folder, "Plant1", "cloud test plant");
-            PnPDatabaseLink link = new PnPDatabaseLink { DatabaseEngine = PnPDatabase.SQLiteEngineClass };
-            link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
-            PnPProjectPartFactoryRegistry.RegisterFactory("PnId", new PlainPartFactory());
-            Project part = created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
-            {
-                Name = "Part1",
-                ProjectFolder = m_folder,
-                DrawingFolder = Path.Combine(m_folder, "Drawings"),
-                DatabaseLink = link
-            });
-            File.WriteAllText(Path.Combine(m_folder, "Drawings", "PID-001.dwg"), "Line handle=2A start=0,0,0 end=10,0,0\n");
+            Project part = PnIdTemplate.AddPart(created, m_folder, Path.Combine(m_folder, "Template"), "Part1");
+            Directory.CreateDirectory(part.ProjectDwgDirectory);
+            File.WriteAllText(Path.Combine(part.ProjectDwgDirectory, "PID-001.dwg"), "Line handle=2A start=0,0,0 end=10,0,0\n");
             PnPDatabase db = part.CacheDatabase;
             PnPTable equipment = new PnPTable("Equipment", db.Tables[PnPDatabase.PnPBase], false);
             equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));

@@ -10,7 +10,8 @@ using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.P360.Data;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
-using PlantProjectTestParts;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using PnIdProject.Tests;
 using Xunit;
 
 namespace CloudService.Tests
@@ -39,17 +40,9 @@ namespace CloudService.Tests
         private PnPProjectFile MakeLocalCopy()
         {
             string folder = Path.Combine(m_folder, "copy");
+            new PnIdProjectPartsApplication().Initialize();   // as the host loads the P&ID part's assembly
             PlantProject created = PlantProject.CreateProject(folder, "Plant1", "cloud test plant");
-            PnPDatabaseLink link = new PnPDatabaseLink { DatabaseEngine = PnPDatabase.SQLiteEngineClass };
-            link.Add("Data Source", Path.Combine(folder, "Part", "ProcessPower.dcf"));
-            PnPProjectPartFactoryRegistry.RegisterFactory("PnId", new PlainPartFactory());
-            Project part = created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
-            {
-                Name = "Part1",
-                ProjectFolder = folder,
-                DrawingFolder = Path.Combine(folder, "Drawings"),
-                DatabaseLink = link
-            });
+            Project part = PnIdTemplate.AddPart(created, folder, Path.Combine(m_folder, "Template"), "Part1");
             PnPRow row = part.CacheDatabase.Tables[Project.DRAWINGSTABLE].NewRow();
             row[Project.DWGNAMECOLUMN] = "PID-001.dwg";
             row[Project.DWGGUIDPROP] = "g1";

@@ -8,7 +8,8 @@ using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnPUtilMgd;
 using Autodesk.ProcessPower.ProjectManager;
-using PlantProjectTestParts;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using PnIdProject.Tests;
 using Xunit;
 
 namespace PnPUtilMgd.Tests
@@ -53,24 +54,16 @@ namespace PnPUtilMgd.Tests
         // A plant project with a PnId part holding D1.dwg, opened as the current project, D1.dwg open.
         private Project OpenProjectWithDrawing(string folder)
         {
+            new PnIdProjectPartsApplication().Initialize();   // as the host loads the P&ID part's assembly
             PlantProject created = PlantProject.CreateProject(folder, "Plant1", "test plant");
-            PnPDatabaseLink link = new PnPDatabaseLink();
-            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", Path.Combine(folder, "Part", "ProcessPower.dcf"));
-            PnPProjectPartFactoryRegistry.RegisterFactory("PnId", new PlainPartFactory());
-            created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
-            {
-                Name = "Part1",
-                ProjectFolder = folder,
-                DrawingFolder = Path.Combine(folder, "Drawings"),
-                DatabaseLink = link
-            });
-            File.WriteAllText(Path.Combine(folder, "Drawings", "D1.dwg"), "Line handle=2A start=0,0,0 end=10,0,0\n");
+            string drawings = PnIdTemplate.AddPart(created, folder, Path.Combine(folder, "Template"), "Part1").ProjectDwgDirectory;
+            Directory.CreateDirectory(drawings);
+            File.WriteAllText(Path.Combine(drawings, "D1.dwg"), "Line handle=2A start=0,0,0 end=10,0,0\n");
             created.Close();
 
             PlantApplication.OpenProject(Path.Combine(folder, PlantProject.ProjectFileName));
             Project part = PlantApplication.ProjectPart("PnId");
-            Document doc = Application.DocumentManager.Open(Path.Combine(folder, "Drawings", "D1.dwg"));
+            Document doc = Application.DocumentManager.Open(Path.Combine(drawings, "D1.dwg"));
             part.DataLinksManager.EnlistDrawing(doc.Database);
             return part;
         }

@@ -7,7 +7,8 @@ using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnPCommonUiUtils;
 using Autodesk.ProcessPower.ProjectManager;
-using PlantProjectTestParts;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using PnIdProject.Tests;
 using Xunit;
 
 namespace ProjectManager.Tests
@@ -19,6 +20,8 @@ namespace ProjectManager.Tests
         private readonly List<string> m_errors = new List<string>();
 
         private PlantProject m_plant;
+
+        private string Drawings => Path.Combine(m_folder, "PnId", "Drawings");
 
         public void Dispose()
         {
@@ -32,19 +35,11 @@ namespace ProjectManager.Tests
         // from its Project.xml as a user would.
         private Project MakeAndOpenProject(Action<PnPDatabase> fill)
         {
+            new PnIdProjectPartsApplication().Initialize();   // as the host loads the P&ID part's assembly
             PlantProject created = PlantProject.CreateProject(m_folder, "Plant1", "test plant");
-            PnPDatabaseLink link = new PnPDatabaseLink();
-            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
-            PnPProjectPartFactoryRegistry.RegisterFactory("PnId", new PlainPartFactory());
-            Project part = created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
-            {
-                Name = "Part1",
-                ProjectFolder = m_folder,
-                DrawingFolder = Path.Combine(m_folder, "Drawings"),
-                DatabaseLink = link
-            });
-            File.WriteAllText(Path.Combine(m_folder, "Drawings", "D1.dwg"), "Line handle=2A start=0,0,0 end=10,0,0\n");
+            Project part = PnIdTemplate.AddPart(created, m_folder, Path.Combine(m_folder, "Template"), "Part1");
+            Directory.CreateDirectory(Drawings);
+            File.WriteAllText(Path.Combine(Drawings, "D1.dwg"), "Line handle=2A start=0,0,0 end=10,0,0\n");
             fill(part.CacheDatabase);
             created.Close();
 
@@ -115,7 +110,7 @@ namespace ProjectManager.Tests
                 equipment.SetTableAttribute("TAGREGISTRY", "Equipment", "string");
                 db.Tables.Add(equipment);
                 db.AcceptChanges();
-                File.AppendAllText(Path.Combine(m_folder, "Drawings", "D1.dwg"), "Line handle=2C start=0,0,0 end=0,10,0\n");
+                File.AppendAllText(Path.Combine(Drawings, "D1.dwg"), "Line handle=2C start=0,0,0 end=0,10,0\n");
                 int drawing = AddRow(db, Project.DRAWINGSTABLE, Project.DWGNAMECOLUMN, "D1.dwg", Project.DWGGUIDPROP, "g1");
                 first = AddRow(db, "Equipment", "Tag", "P-101");
                 second = AddRow(db, "Equipment", "Tag", "P-101");
@@ -140,7 +135,7 @@ namespace ProjectManager.Tests
             bool exist = false;
             Document again = CommonUIUtils.acppOpenOrActivateDrawing("g1", project, false, ref exist);
 
-            Assert.Equal(Path.Combine(m_folder, "Drawings", "D1.dwg"), doc.Name);
+            Assert.Equal(Path.Combine(Drawings, "D1.dwg"), doc.Name);
             Assert.Same(doc, again);
             Assert.True(exist);
             Assert.True(CommonUIUtils.IsPnIdDrawing(doc));

@@ -4,7 +4,8 @@ using System.IO;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
-using PlantProjectTestParts;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using PnIdProject.Tests;
 using Xunit;
 using ConverterPart = PnPSQLServerConverter.ProjectPart;
 
@@ -19,7 +20,7 @@ namespace ProjectManager.Tests
 
         public ProjectFileTests()
         {
-            PnPProjectPartFactoryRegistry.RegisterFactory("PnId", new PlainPartFactory());
+            new PnIdProjectPartsApplication().Initialize();   // as the host loads the P&ID part's assembly
         }
 
         public void Dispose()
@@ -33,16 +34,7 @@ namespace ProjectManager.Tests
         public void ProjectMadeHereIsReadBy013()
         {
             PlantProject created = PlantProject.CreateProject(m_folder, "Plant1", "test plant");
-            PnPDatabaseLink link = new PnPDatabaseLink();
-            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
-            created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
-            {
-                Name = "Part1",
-                ProjectFolder = m_folder,
-                DrawingFolder = Path.Combine(m_folder, "Drawings"),
-                DatabaseLink = link
-            });
+            PnIdTemplate.AddPart(created, m_folder, Path.Combine(m_folder, "Template"), "Part1");
             created.Close();
 
             string name = null;
@@ -54,8 +46,8 @@ namespace ProjectManager.Tests
             Assert.Equal("Plant1", args[1]);
             ConverterPart part = Assert.Single(parts);
             Assert.Equal("PnId", part.Name);
-            Assert.Equal(Path.Combine(m_folder, "Part", "ProcessPower.xml"), part.ProjectPartFilePath);
-            Assert.Equal(Path.Combine(m_folder, "Part", "ProcessPower.dcf"), part.DataCacheFilePath);
+            Assert.Equal(Path.Combine(m_folder, "PnId", "ProcessPower.xml"), part.ProjectPartFilePath);
+            Assert.Equal(Path.Combine(m_folder, "PnId", "ProcessPower.dcf"), part.DataCacheFilePath);
         }
 
         // The file as the product writes it (Windows paths), with a part whose name has no factory here.
@@ -78,7 +70,7 @@ namespace ProjectManager.Tests
             m_plant = PlantProject.LoadProject(Path.Combine(m_folder, PlantProject.ProjectFileName), true);
 
             Assert.Equal("Demo", m_plant.Name);
-            Project part = Assert.IsType<PlainPart>(Assert.Single(m_plant.ProjectParts));
+            Project part = Assert.IsType<Autodesk.ProcessPower.ProjectManager.PnIdProject>(Assert.Single(m_plant.ProjectParts));
             Assert.Same(part, m_plant.ProjectPart("PnId"));
             Assert.Equal(Path.Combine(partFolder, "ProcessPower.dcf"), part.DataCacheFile);
             Assert.Equal(partFolder, part.ProjectDwgDirectory);

@@ -4,7 +4,8 @@ using System.IO;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.ProjectManager;
 using Microsoft.Win32;
-using PlantProjectTestParts;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using PnIdProject.Tests;
 using Xunit;
 
 namespace ReportCreator.Tests
@@ -52,17 +53,9 @@ namespace ReportCreator.Tests
         private string MakeProject()
         {
             string folder = Path.Combine(m_folder, "Demo");
+            new PnIdProjectPartsApplication().Initialize();   // as the host loads the P&ID part's assembly
             PlantProject created = PlantProject.CreateProject(folder, "Demo", "report test");
-            PnPDatabaseLink link = new PnPDatabaseLink();
-            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", Path.Combine(folder, "Part", "ProcessPower.dcf"));
-            PnPDatabase db = created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
-            {
-                Name = "PnId",
-                ProjectFolder = folder,
-                DrawingFolder = Path.Combine(folder, "Drawings"),
-                DatabaseLink = link
-            }).CacheDatabase;
+            PnPDatabase db = PnIdTemplate.AddPart(created, folder, Path.Combine(m_folder, "Template"), "PnId").CacheDatabase;
             PnPTable equipment = new PnPTable("Equipment", db.Tables[PnPDatabase.PnPBase], false);
             equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
             equipment.Columns.Add(new PnPColumn("Description", typeof(string), 255));

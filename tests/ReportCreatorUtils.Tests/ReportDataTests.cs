@@ -6,7 +6,8 @@ using System.Linq;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.ReportCreatorUtils.Database;
 using Autodesk.ProcessPower.ReportCreatorUtils.Project;
-using PlantProjectTestParts;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using PnIdProject.Tests;
 using Xunit;
 using CreateProjectSettings = Autodesk.ProcessPower.ProjectManager.CreateProjectSettings;
 using ManagedPlantProject = Autodesk.ProcessPower.ProjectManager.PlantProject;
@@ -40,17 +41,9 @@ namespace ReportCreatorUtils.Tests
         // its cache database) whose database holds two drawings, three pumps and the links of two of them.
         private PlantProject MakeProject()
         {
+            new PnIdProjectPartsApplication().Initialize();   // as the host loads the P&ID part's assembly
             ManagedPlantProject created = ManagedPlantProject.CreateProject(m_folder, "Demo", "report test");
-            PnPDatabaseLink link = new PnPDatabaseLink();
-            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
-            PnPDatabase db = created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
-            {
-                Name = "PnId",
-                ProjectFolder = m_folder,
-                DrawingFolder = Path.Combine(m_folder, "Drawings"),
-                DatabaseLink = link
-            }).CacheDatabase;
+            PnPDatabase db = PnIdTemplate.AddPart(created, m_folder, Path.Combine(m_folder, "Template"), "PnId").CacheDatabase;
             PnPTable equipment = new PnPTable("Equipment", db.Tables[PnPDatabase.PnPBase], false);
             equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
             equipment.Columns.Add(new PnPColumn("Description", typeof(string), 255));

@@ -4,7 +4,8 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
-using PlantProjectTestParts;
+using Autodesk.ProcessPower.PnIdProjectParts;
+using PnIdProject.Tests;
 using Autodesk.ProcessPower.Validation;
 using Xunit;
 
@@ -48,16 +49,11 @@ namespace Validation.Tests
         {
             // A plant project whose PnId part holds D1.dwg; D1 and an unsaved drawing are open.
             string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "validation-" + Guid.NewGuid().ToString("N"));
+            new PnIdProjectPartsApplication().Initialize();   // as the host loads the P&ID part's assembly
             PlantProject created = PlantProject.CreateProject(folder, "Plant1", "test plant");
-            PnPDatabaseLink link = new PnPDatabaseLink();
-            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", System.IO.Path.Combine(folder, "Part", "ProcessPower.dcf"));
-            PnPProjectPartFactoryRegistry.RegisterFactory("PnId", new PlainPartFactory());
-            Project part = created.CreateProjectPart("PnId", new PlainPartFactory(), new CreateProjectSettings
-            {
-                Name = "Part1", ProjectFolder = folder, DrawingFolder = System.IO.Path.Combine(folder, "Drawings"), DatabaseLink = link
-            });
-            string file = System.IO.Path.Combine(folder, "Drawings", "D1.dwg");
+            Project part = PnIdTemplate.AddPart(created, folder, System.IO.Path.Combine(folder, "Template"), "Part1");
+            System.IO.Directory.CreateDirectory(part.ProjectDwgDirectory);
+            string file = System.IO.Path.Combine(part.ProjectDwgDirectory, "D1.dwg");
             System.IO.File.WriteAllText(file, "Line handle=2A start=0,0,0 end=10,0,0\n");
             Database opened = new Database(false, true);
             opened.ReadDwgFile(file, System.IO.FileShare.Read, true, null);

@@ -5,11 +5,14 @@ using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
 using XDbReferenceUI;
-using PlantProjectTestParts;
+using Autodesk.ProcessPower.P3dProjectParts;
 using Xunit;
 
 namespace XDbReferenceManagerArx.Tests
 {
+    // 009's manager, the one the project's callers use (061's own copy in this namespace is the older one).
+    using XDbReferencePersistManager = XDbReferenceUI.XDbReferencePersistManager;
+
     public class XDbReferencePersistManagerTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "xdb-" + Guid.NewGuid().ToString("N"));
@@ -17,18 +20,20 @@ namespace XDbReferenceManagerArx.Tests
 
         public XDbReferencePersistManagerTests()
         {
+            new P3dProjectPartsApplication().Initialize();   // as the host loads the piping part's assembly
+            string templateFolder = Path.Combine(m_folder, "Template");
+            Directory.CreateDirectory(templateFolder);
+            File.WriteAllText(Path.Combine(templateFolder, "Piping.xml"), "<Project />");
+            PipingProject template = new PipingProject();
+            template.InitializeNewContent(Path.Combine(templateFolder, "Piping.xml"));
             PlantProject created = PlantProject.CreateProject(m_folder, "Plant1", "test plant");
-            PnPDatabaseLink link = new PnPDatabaseLink();
-            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
-            PnPProjectPartFactoryRegistry.RegisterFactory("Piping", new PlainPartFactory());
-            created.CreateProjectPart("Piping", new PlainPartFactory(), new CreateProjectSettings
+            created.CreateProjectPart("Piping", new PipingPartFactory(), new CreateProjectSettings
             {
-                Name = "Part1", ProjectFolder = m_folder, DrawingFolder = Path.Combine(m_folder, "Drawings"), DatabaseLink = link
+                Name = "Part1", ProjectFolder = Path.Combine(m_folder, "Piping"), DrawingFolder = Path.Combine(m_folder, "Piping", "Models"), Template = template, Owner = created
             });
             created.Close();
             m_projectXml = Path.Combine(m_folder, PlantProject.ProjectFileName);
-            File.WriteAllText(Path.Combine(m_folder, "Part", "Piping.edf"),
+            File.WriteAllText(Path.Combine(m_folder, "Piping", "Piping.edf"),
                 "<XDbReferences><XDbReference Name=\"Vendor\" IsExtension=\"true\"><Referencing TableName=\"PnPDrawings\" /></XDbReference>" +
                 "<XDbReference Name=\"Catalog\" IsExtension=\"false\"><Referencing TableName=\"PnPDrawings\" /></XDbReference></XDbReferences>");
             HostApplicationServices.Current.RoamableRootFolder = Path.Combine(m_folder, "Roaming");

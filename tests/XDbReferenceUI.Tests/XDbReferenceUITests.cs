@@ -11,7 +11,7 @@ using Autodesk.ProcessPower.DataObjects.Expression;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
 using XDbReferenceUI;
-using PlantProjectTestParts;
+using Autodesk.ProcessPower.P3dProjectParts;
 using Xunit;
 
 namespace XDbReferenceUI.Tests
@@ -26,14 +26,16 @@ namespace XDbReferenceUI.Tests
 
         public XDbReferenceUITests()
         {
+            new P3dProjectPartsApplication().Initialize();   // as the host loads the piping part's assembly
+            string templateFolder = Path.Combine(m_folder, "Template");
+            Directory.CreateDirectory(templateFolder);
+            File.WriteAllText(Path.Combine(templateFolder, "Piping.xml"), "<Project />");
+            PipingProject template = new PipingProject();
+            template.InitializeNewContent(Path.Combine(templateFolder, "Piping.xml"));
             PlantProject created = PlantProject.CreateProject(m_folder, "Plant1", "test plant");
-            PnPDatabaseLink link = new PnPDatabaseLink();
-            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
-            PnPProjectPartFactoryRegistry.RegisterFactory("Piping", new PlainPartFactory());
-            created.CreateProjectPart("Piping", new PlainPartFactory(), new CreateProjectSettings
+            created.CreateProjectPart("Piping", new PipingPartFactory(), new CreateProjectSettings
             {
-                Name = "Part1", ProjectFolder = m_folder, DrawingFolder = Path.Combine(m_folder, "Drawings"), DatabaseLink = link
+                Name = "Part1", ProjectFolder = Path.Combine(m_folder, "Piping"), DrawingFolder = Path.Combine(m_folder, "Piping", "Models"), Template = template, Owner = created
             });
             created.Close();
             HostApplicationServices.Current.RoamableRootFolder = Path.Combine(m_folder, "Roaming");
