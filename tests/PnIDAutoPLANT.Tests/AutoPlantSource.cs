@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
@@ -96,6 +99,30 @@ namespace PnIDAutoPLANT.Tests
             if (!mapping.Serialize(file))
                 throw new InvalidOperationException("The mapping was not written.");
             return file;
+        }
+
+        /// <summary>
+        /// PnID_AutoPLANTImport once its InputDialog (WPF, which Mono can't show) is answered with the source folder and
+        /// the mapping file: 047's import, with the project's P&amp;ID drawing current. Gives the import's log.
+        /// </summary>
+        public static string Import(string drawing, string source, string mappingFile)
+        {
+            Application.DocumentManager.Open(drawing);
+            var import = new PnIDImport(PlantApplication.CurrentProject.ProjectParts["PnID"], Path.Combine(source, "PROJDATA\\PROJDATA"),
+                Path.Combine(source, "PROJDATA\\SCHEMA"), Path.Combine(source, "PID_DWG"));
+            import.Mapping = ClassPropertiesMapping.Deserialize(mappingFile);
+            import.CreateValidateSchema();
+            import.ConvertPIDDrawings();
+            import.Finish();
+            return File.ReadAllText(import.LogFileName);
+        }
+
+        /// <summary>Closes the drawings the import left open and the project.</summary>
+        public static void Close()
+        {
+            foreach (Document doc in Application.DocumentManager.Cast<Document>().ToList())
+                doc.CloseAndDiscard();
+            PlantApplication.CloseCurrentProject();
         }
     }
 }

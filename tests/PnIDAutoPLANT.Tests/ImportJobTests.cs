@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
-using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.Runtime;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
@@ -14,41 +11,6 @@ using Xunit;
 
 namespace PnIDAutoPLANT.Tests
 {
-    /// <summary>
-    /// PnID_AutoPLANTImport with the OK of its InputDialog (a WPF window) played: the dialog's folder and mapping file
-    /// are the prompt answers; the rest is the command's own code after the dialog.
-    /// </summary>
-    public class ImportCommands : Commands
-    {
-        [CommandMethod("TESTAUTOPLANTIMPORT", CommandFlags.Session)]
-        public static void Import()
-        {
-            PlantProject plantProject = PlantApplication.CurrentProject;
-            Project projectPart = plantProject.ProjectParts["PnID"];
-            if (!IsPnIDDrawing(projectPart))
-                return;
-            Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
-            string inputFolder = ed.GetString("AutoPLANT project folder: ").StringResult;
-            string mappingFile = ed.GetString("Mapping file: ").StringResult;
-
-            string dataFolder = Path.Combine(inputFolder, "PROJDATA\\PROJDATA");
-            if (!Directory.Exists(dataFolder))
-                return;
-            string schemaFolder = Path.Combine(inputFolder, "PROJDATA\\SCHEMA");
-            string pidFolder = Path.Combine(inputFolder, "PID_DWG");
-            if (!Directory.Exists(pidFolder))
-                return;
-            ClassPropertiesMapping mapping = ClassPropertiesMapping.Deserialize(mappingFile);
-            if (mapping == null)
-                return;
-            PnIDImport pidImport = new PnIDImport(projectPart, dataFolder, schemaFolder, pidFolder);
-            pidImport.Mapping = mapping;
-            pidImport.CreateValidateSchema();
-            pidImport.ConvertPIDDrawings();
-            pidImport.Finish();
-        }
-    }
-
     public class ImportJobTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "autoplant-" + Guid.NewGuid().ToString("N"));
@@ -74,17 +36,8 @@ namespace PnIDAutoPLANT.Tests
         public void Dispose()
         {
             m_messageCloser.Stop();
-            PlantApplication.CloseCurrentProject();
+            AutoPlantSource.Close();
             Directory.Delete(m_folder, true);
-        }
-
-        private string Run(string drawing, string source, string mappingFile)
-        {
-            var output = new StringWriter();
-            int exit = HostRunner.Program.Run(new[] { drawing, typeof(PnIDImport).Assembly.Location, typeof(ImportCommands).Assembly.Location,
-                "TESTAUTOPLANTIMPORT" }, new StringReader(source + "\n" + mappingFile + "\n"), output);
-            Assert.Equal(0, exit);
-            return output.ToString();
         }
 
         [Fact]
@@ -94,7 +47,7 @@ namespace PnIDAutoPLANT.Tests
             string source = AutoPlantSource.MakeSource(m_folder);
             string mapping = AutoPlantSource.MakeMapping(m_folder);
 
-            string output = Run(drawing, source, mapping);
+            string output = AutoPlantSource.Import(drawing, source, mapping);
 
             Assert.True(m_messages.Count == 0, string.Join("\n", m_messages) + "\n" + output);
             Assert.Contains("Created new class Pump", output);

@@ -20,7 +20,7 @@ namespace PnIDAutoPLANT.Tests
 
         public void Dispose()
         {
-            PlantApplication.CloseCurrentProject();
+            AutoPlantSource.Close();
             Directory.Delete(m_folder, true);
         }
 
@@ -28,10 +28,7 @@ namespace PnIDAutoPLANT.Tests
         {
             string source = AutoPlantSource.MakeSource(m_folder);
             string mapping = AutoPlantSource.MakeMapping(m_folder, edit);
-            var output = new StringWriter();
-            Assert.Equal(0, HostRunner.Program.Run(new[] { drawing, typeof(PnIDImport).Assembly.Location, typeof(ImportCommands).Assembly.Location,
-                "TESTAUTOPLANTIMPORT" }, new StringReader(source + "\n" + mapping + "\n"), output));
-            return output.ToString();
+            return AutoPlantSource.Import(drawing, source, mapping);
         }
 
         private static PnPRow[] Rows(string table)
