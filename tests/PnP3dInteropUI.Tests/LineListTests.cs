@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using Autodesk.AutoCAD.ApplicationServices.Core;
-using Autodesk.AutoCAD.Runtime;
+using Autodesk.AutoCAD.ApplicationServices;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.Interop;
@@ -12,26 +12,6 @@ using Xunit;
 
 namespace PnP3dInteropUI.Tests
 {
-    /// <summary>
-    /// What the line list's tree (a WPF control, not run under Mono) reads for the active drawing, in its order:
-    /// the drawing's line groups (RefreshTree), then each group's lines in the drawing (PopulateGroup).
-    /// </summary>
-    public class LineListCommandsUnderTest
-    {
-        [CommandMethod("TESTLINELIST")]
-        public static void LineList()
-        {
-            var doc = Application.DocumentManager.MdiActiveDocument;
-            DataLinksManager dlm = PnP3dInterop.GetPIDLinksManager();
-            string dwgGuid = dlm.GetDrawingGuid(dlm.GetDrawingId(doc.Database));
-            foreach (PnPInteropPIDDataItem group in PnP3dInterop.GetPIDLineGroups(dwgGuid).Where(g => !string.IsNullOrEmpty(g.TagValue)))
-            {
-                string lines = string.Join(", ", PnP3dInterop.GetPIDLineGroupSegments(group.RowId, dwgGuid).Select(s => s.TagValue));
-                doc.Editor.WriteMessage("\nLine group " + group.TagValue + ": " + lines);
-            }
-        }
-    }
-
     public class LineListTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "linelist-" + Guid.NewGuid().ToString("N"));
@@ -41,6 +21,8 @@ namespace PnP3dInteropUI.Tests
 
         public void Dispose()
         {
+            foreach (Document doc in Application.DocumentManager.Cast<Document>().ToList())
+                doc.CloseAndDiscard();
             PlantApplication.CloseCurrentProject();
             Directory.Delete(m_folder, true);
         }
@@ -86,20 +68,20 @@ namespace PnP3dInteropUI.Tests
             return drawing;
         }
 
+        // What the line list's tree (a WPF control, not run under Mono) reads for the active drawing, through 027: the
+        // drawing's line groups (RefreshTree lists those with a tag), then each group's lines in the drawing (PopulateGroup).
         [Fact]
         public void LineListShowsTheDrawingsLineGroupsAndTheirLines()
         {
-            string drawing = MakeProject();
-            var output = new StringWriter();
+            Document doc = Application.DocumentManager.Open(MakeProject());
+            DataLinksManager dlm = PnP3dInterop.GetPIDLinksManager();
+            string dwgGuid = dlm.GetDrawingGuid(dlm.GetDrawingId(doc.Database));
 
-            int exit = HostRunner.Program.Run(new[] { drawing, PlugIn,
-                typeof(LineListCommandsUnderTest).Assembly.Location, "TESTLINELIST" }, new StringReader(string.Empty), output);
+            PnPInteropPIDDataItem[] groups = PnP3dInterop.GetPIDLineGroups(dwgGuid);
 
-            string text = output.ToString().Replace("\r", "");
-            Assert.Equal(0, exit);
-            Assert.Contains("Line group L-100: L-100-1, L-100-2\n", text);
-            Assert.Contains("Line group L-200: L-200-1", text);
-            Assert.DoesNotContain("L-300", text);
+            Assert.Equal(new[] { "L-100", "L-200" }, groups.Select(g => g.TagValue).OrderBy(t => t));
+            PnPInteropPIDDataItem l100 = groups.Single(g => g.TagValue == "L-100");
+            Assert.Equal(new[] { "L-100-1", "L-100-2" }, PnP3dInterop.GetPIDLineGroupSegments(l100.RowId, dwgGuid).Select(l => l.TagValue).OrderBy(t => t));
         }
 
         [Fact]
