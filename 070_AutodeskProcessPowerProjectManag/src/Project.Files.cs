@@ -8,7 +8,7 @@ namespace Autodesk.ProcessPower.ProjectManager
   public abstract partial class Project
   {
     /// <summary>The drawing that holds the part's symbol blocks and styles, beside its settings file.</summary>
-    public const string SYMBOLANDSTYLEDWG = "ProjSymbolStyle.dwg";
+    public const string SYMBOLANDSTYLEDWG = "projSymbolStyle.dwg";
 
     private Database m_symbolAndStyleDwg;
 

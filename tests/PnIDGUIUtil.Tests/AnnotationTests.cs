@@ -1,75 +1,108 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Runtime;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnIDGUIUtil;
+using Autodesk.ProcessPower.PnPCommonUIMgdCs;
 using Xunit;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using PnIdPart = Autodesk.ProcessPower.ProjectManager.PnIdProject;
 
 namespace PnIDGUIUtil.Tests
 {
-    /// <summary>
-    /// Plays the OK of the tag dialog with "place annotation" checked and the annotation style "Tag" chosen
-    /// (PnPUtilClass.acppTaggingEditDlg then calls StyleUtil.placeAnnotation for the object): asks the object.
-    /// </summary>
-    public class AnnotationCommands
-    {
-        [CommandMethod("TESTPLACEANNOTATION")]
-        public static void PlaceAnnotation()
-        {
-            ObjectId id = Application.DocumentManager.MdiActiveDocument.Editor.GetEntity("Select object").ObjectId;
-            StyleUtil.placeAnnotation(id, "Tag", PlantApplication.ProjectPart("PnId").DataLinksManager);
-        }
-    }
-
     public class AnnotationTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "anno-" + Guid.NewGuid().ToString("N"));
+        private readonly Timer m_user = new Timer { Interval = 100 };
+
+        public AnnotationTests()
+        {
+            // The user's side of the tag dialog: "place annotation" checked, style "Tag" picked, Assign.
+            m_user.Tick += (sender, e) =>
+            {
+                foreach (TaggingDlg dialog in System.Windows.Forms.Application.OpenForms.OfType<TaggingDlg>().ToList())
+                {
+                    dialog.annotationCheckBox.Checked = true;
+                    dialog.annotationComboBox.SelectedIndex = dialog.annotationComboBox.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf("Tag");
+                    ((Button)dialog.Controls.Find("m_btnOK", true).Single()).PerformClick();
+                }
+            };
+        }
 
         public void Dispose()
         {
+            m_user.Dispose();
+            HostConsole.In = Console.In;
+            HostConsole.Out = Console.Out;
+            foreach (Document doc in Application.DocumentManager.Cast<Document>().ToList())
+                doc.CloseAndDiscard();
             PlantApplication.CloseCurrentProject();
             Directory.Delete(m_folder, true);
         }
 
         /// <summary>
-        /// A drawing with the annotation style "Tag" (its block shows "{Service}" and "{Size}") and a line (20) linked to a
-        /// PipeLines row (Service Water, no Size).
+        /// A drawing with the annotation style "Tag" (its block shows "{Tag}", "{Service}" and "{Size}") and a line (20)
+        /// linked to a PipeLines row (Service Water, no Size). The project's style drawing gives PipeLines the tag format
+        /// "Line" ("{Service}") and offers it the annotation style "Tag".
         /// </summary>
-        private string MakeDrawing() => PnIdDrawing.Make(m_folder,
-            "DBDictionary handle=40 key=Autodesk_PNP\n" +
-            "DBDictionary handle=41 owner=40 key=PNP_ANNOTATIONSTYLES\n" +
-            "BlockTableRecord handle=100 name=TagAnnotation\n" +
-            "AttributeDefinition owner=100 tag=SERVICE prompt=Service text={Service} position=0,0,0\n" +
-            "AttributeDefinition owner=100 tag=SIZE prompt=Size text={Size} position=0,-3,0\n" +
-            "AcPpAnnotationStyle handle=50 owner=41 key=Tag name=Tag class=Annotation block=#100\n" +
-            "AcPpLineSegment handle=20 vertex=0,0,0 vertex=10,0,0\n",
-            ("20", "Water"));
+        private string MakeDrawing()
+        {
+            string drawing = PnIdDrawing.Make(m_folder,
+                "DBDictionary handle=40 key=Autodesk_PNP\n" +
+                "DBDictionary handle=41 owner=40 key=PNP_ANNOTATIONSTYLES\n" +
+                "BlockTableRecord handle=100 name=TagAnnotation\n" +
+                "AttributeDefinition owner=100 tag=TAG prompt=Tag text={Tag} position=0,3,0\n" +
+                "AttributeDefinition owner=100 tag=SERVICE prompt=Service text={Service} position=0,0,0\n" +
+                "AttributeDefinition owner=100 tag=SIZE prompt=Size text={Size} position=0,-3,0\n" +
+                "AcPpAnnotationStyle handle=50 owner=41 key=Tag name=Tag class=Annotation block=#100\n" +
+                "AcPpLineSegment handle=20 vertex=0,0,0 vertex=10,0,0\n",
+                ("20", "Water"));
+            var part = (PnIdPart)PlantApplication.ProjectPart("PnId");
+            File.WriteAllText(part.SymbolAndStyleCacheFile,
+                "DBDictionary handle=40 key=Autodesk_PNP\n" +
+                "DBDictionary handle=41 owner=40 key=PNP_TAGFORMAT\n" +
+                "AcPpTagFormat owner=41 key=Line class=PipeLines format=\"{Service}\"\n" +
+                "DBDictionary handle=42 owner=40 key=PNP_ANNOTATIONSTYLES\n" +
+                "BlockTableRecord handle=100 name=TagAnnotation\n" +
+                "AcPpAnnotationStyle owner=42 key=Tag name=Tag class=PipeLines block=#100\n");
+            part.CacheDatabase.Tables["PipeLines"].SetTableAttribute("TagFormatName", "Line", "string");
+            part.CacheDatabase.AcceptSchemaChanges();
+            return drawing;
+        }
+
+        /// <summary>The tag dialog on line 20 of the open drawing, answered by the user; the position prompt answered from answers.</summary>
+        private static void TagLine(string drawing, string answers)
+        {
+            Document doc = Application.DocumentManager.Open(drawing);
+            HostConsole.In = new StringReader(answers);
+            HostConsole.Out = new StringWriter();
+            PnPUtilClass.acppTaggingEditDlg(false, doc.Database.GetObjectId(false, new Handle(0x20), 0), false);
+            doc.Database.SaveAs(drawing, DwgVersion.Current);
+        }
 
         [Fact]
-        public void AnnotationIsPlacedForTheObjectAtTheAnsweredPoint()
+        public void TagDialogPlacesTheChosenAnnotationForTheObjectAtTheAnsweredPoint()
         {
             string drawing = MakeDrawing();
-            var output = new StringWriter();
+            m_user.Start();
 
-            int exit = HostRunner.Program.Run(new[] { drawing, typeof(StyleUtil).Assembly.Location, typeof(AnnotationCommands).Assembly.Location,
-                "TESTPLACEANNOTATION", "QSAVE" }, new StringReader("20\n5,3\n"), output);
+            TagLine(drawing, "5,3\n");
 
-            Assert.Equal(0, exit);
-            Assert.Contains("Select annotation position:", output.ToString());
-            string saved = File.ReadAllText(drawing);
-            // The annotation of the style's two format strings for line 20, showing its values (Service Water, no Size).
-            Assert.Matches(@"AcPpPnIDAnnotation handle=\w+ owner=10 .*target=#20 style=#50 position=5,3,0 format=\{Service\} format=\{Size\} x=1001:PnPAnnotationValues x=1000:Water x=1000:\r?\n", saved);
+            Assert.Contains("Select annotation position:", HostConsole.Out.ToString());
+            // The annotation of the style's format strings for line 20, showing its values (Service Water, no Size).
+            Assert.Matches(@"AcPpPnIDAnnotation handle=\w+ owner=10 .*target=#20 style=#50 position=5,3,0 format=\{Tag\} format=\{Service\} format=\{Size\} x=1001:PnPAnnotationValues x=1000:\w* x=1000:Water x=1000:\r?\n", File.ReadAllText(drawing));
         }
 
         [Fact]
         public void CancelledPositionPlacesNoAnnotation()
         {
             string drawing = MakeDrawing();
+            m_user.Start();
 
-            HostRunner.Program.Run(new[] { drawing, typeof(StyleUtil).Assembly.Location, typeof(AnnotationCommands).Assembly.Location,
-                "TESTPLACEANNOTATION", "QSAVE" }, new StringReader("20\n"), new StringWriter());
+            TagLine(drawing, string.Empty);
 
             Assert.DoesNotContain("AcPpPnIDAnnotation", File.ReadAllText(drawing));
         }
