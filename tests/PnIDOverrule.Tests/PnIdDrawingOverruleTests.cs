@@ -1,61 +1,62 @@
+using System;
 using System.IO;
+using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Colors;
-using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.GraphicsSystem;
 using Autodesk.AutoCAD.Runtime;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnIDGUIUtil;
 using Autodesk.ProcessPower.PnIDOverrule;
+using Autodesk.ProcessPower.ProjectManager;
+using PnIDGUIUtil.Tests;
 using Xunit;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using PnIdPart = Autodesk.ProcessPower.ProjectManager.PnIdProject;
 
 namespace PnIDOverrule.Tests
 {
-    /// <summary>Stands in for the XRay painter (006): paints or unpaints the entity whose handle is answered.</summary>
-    public class PaintCommands
+    public class PnIdDrawingOverruleTests : IDisposable
     {
-        private static ObjectId AskEntity()
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "overrule-" + Guid.NewGuid().ToString("N"));
+        private readonly PnIdDrawingOverruleApp m_overrule = new PnIdDrawingOverruleApp();
+
+        public void Dispose()
         {
-            var editor = Application.DocumentManager.MdiActiveDocument.Editor;
-            return editor.GetEntity("Select entity").ObjectId;
+            XRayUtils.DeXRayEntities();
+            m_overrule.Terminate();
+            foreach (Document doc in Application.DocumentManager.Cast<Document>().ToList())
+                doc.CloseAndDiscard();
+            PlantApplication.CloseCurrentProject();
+            Directory.Delete(m_folder, true);
         }
 
-        [CommandMethod("TESTPAINT")]
-        public static void Paint() =>
-            PnIdDrawingOverrule.AddColor(AskEntity(), new PaintColorInfo { PaintColor = Color.FromRgb(255, 0, 0), Transparency = 50 });
+        private static string Draw(Document doc) =>
+            string.Join("\n", DisplayList.Draw(doc.Database, doc.Database.CurrentSpaceId)) + "\n";
 
-        [CommandMethod("TESTUNPAINT")]
-        public static void Unpaint() => PnIdDrawingOverrule.RemoveColor(AskEntity());
-    }
-
-    public class PnIdDrawingOverruleTests
-    {
-        private static string RunHost(string answers, params string[] commands)
-        {
-            string drawing = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".txt");
-            File.WriteAllText(drawing,
-                "Line handle=2A start=0,0,0 end=10,0,0 color=3\n" +
-                "Line handle=2B start=0,5,0 end=10,5,0 color=1\n");
-            var args = new[] { drawing, typeof(PnIdDrawingOverrule).Assembly.Location, typeof(PaintCommands).Assembly.Location };
-            var output = new StringWriter();
-            int exitCode = HostRunner.Program.Run(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(args, commands)), new StringReader(answers), output);
-            Assert.Equal(0, exitCode);
-            return output.ToString();
-        }
-
+        // 006's painter gives each line its style colour through the overrule (the style's "Color by Service": Water 5 at 50 %
+        // transparency, Steam 1); turned off, it takes the colours back and the lines are drawn in their own again.
         [Fact]
-        public void PaintedEntityIsDrawnInItsPaintColourOthersInTheirOwn()
+        public void PaintedLinesAreDrawnInTheirPaintColourAndInTheirOwnOnceThePainterIsOff()
         {
-            string output = RunHost("2B\n", "TESTPAINT", "REGEN");
+            m_overrule.Initialize();   // as the host loads 040
+            string drawing = PnIdDrawing.Make(m_folder,
+                "AcPpLineSegment handle=20 vertex=0,0,0 vertex=10,0,0 color=7\n" +
+                "AcPpLineSegment handle=21 vertex=0,5,0 vertex=10,5,0 color=3\n",
+                ("20", "Water"), ("21", "Steam"));
+            var part = (PnIdPart)PlantApplication.ProjectPart("PnId");
+            part.ModifyColorSetting("Color by Service", new ColorSetting { PropertyValue = "Water", PropertyColor = Color.FromColorIndex(ColorMethod.ByAci, 5), TransparenceyValue = 50 });
+            Document doc = Application.DocumentManager.Open(drawing);
 
-            Assert.Contains("2B Line line (0,5,0)-(10,5,0) color=255,0,0 alpha=128", output);
-            Assert.Contains("2A Line line (0,0,0)-(10,0,0) color=3\n", output.Replace("\r", ""));
-            Assert.False(Overrule.Overruling);
-        }
+            XRayUtils.XRayEntities();
+            string painted = Draw(doc);
+            XRayUtils.DeXRayEntities();
+            string own = Draw(doc);
 
-        [Fact]
-        public void RemovedEntityIsDrawnInItsOwnColourAgain()
-        {
-            string output = RunHost("2B\n2B\n", "TESTPAINT", "TESTUNPAINT", "REGEN");
-
-            Assert.Contains("2B Line line (0,5,0)-(10,5,0) color=1\n", output.Replace("\r", ""));
+            Assert.Contains("20 LineSegment line (0,0,0)-(10,0,0) color=5 alpha=128\n", painted);
+            Assert.Contains("21 LineSegment line (0,5,0)-(10,5,0) color=1\n", painted);
+            Assert.Contains("20 LineSegment line (0,0,0)-(10,0,0) color=7\n", own);
+            Assert.Contains("21 LineSegment line (0,5,0)-(10,5,0) color=3\n", own);
         }
     }
 }
