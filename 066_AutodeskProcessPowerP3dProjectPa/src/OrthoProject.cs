@@ -667,7 +667,7 @@ namespace Autodesk.ProcessPower.P3dProjectParts
 			if (plantPrj == null)
 				return null;
 
-			string path = Path.Combine(Path.GetDirectoryName(plantPrj.FileName), "Orthos\\Styles");
+			string path = Path.Combine(Path.GetDirectoryName(plantPrj.FileName), OrthosFolderName, OrthoSytlesFolderName);
 			if (!Directory.Exists(path))
 				return null;
 

@@ -1,94 +1,113 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Runtime;
+using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.Ortho;
 using Autodesk.ProcessPower.Ortho.Config;
+using Autodesk.ProcessPower.P3dProjectParts;
+using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.ProjectManagerUI;
 using Xunit;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace PnP3dOrthoUtil.Tests
 {
-    /// <summary>Stands in for the ortho drawing commands (022) that read, migrate and save the ortho settings file.</summary>
-    public class OrthoCommands
-    {
-        internal static string ConfigFile;
-
-        [CommandMethod("TESTORTHOMIGRATE")]
-        public static void Migrate()
-        {
-            var definition = Util.Deserialize<OrthoConfigDefinition>(ConfigFile);
-            if (definition.MigrateConfig())
-                Util.Serialize(ConfigFile, definition, true);
-            var editor = Application.DocumentManager.MdiActiveDocument.Editor;
-            Database db = Application.DocumentManager.MdiActiveDocument.Database;
-            using (Transaction tr = db.TransactionManager.StartTransaction())
-            {
-                var layers = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
-                foreach (ObjectId id in layers)
-                {
-                    var layer = (LayerTableRecord)tr.GetObject(id, OpenMode.ForRead);
-                    string linetype = layer.LinetypeObjectId.IsNull ? "-" : ((LinetypeTableRecord)tr.GetObject(layer.LinetypeObjectId, OpenMode.ForRead)).Name;
-                    editor.WriteMessage("\nLAYER " + layer.Name + " " + layer.Color.ColorIndex + " " + linetype);
-                }
-                tr.Commit();
-            }
-        }
-
-        [CommandMethod("TESTORTHOTHEME")]
-        public static void Theme()
-        {
-            var context = new OrthoThemeContext(Util.Deserialize<OrthoConfigDefinition>(ConfigFile));
-            Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage(
-                "\nSTYLES " + string.Join(",", context.DimensionStyles.Cast<string>()) + "|" + string.Join(",", context.TextStyles.Cast<string>()) +
-                "|" + string.Join(",", context.MLeaderStyles.Cast<string>()) + "|" + string.Join(",", context.LayerNames.Cast<string>()) +
-                "\nTHEME " + context.DimensionStyle + " " + context.layerMappingDic["Insulation"] + " " + context.SmallBorePipingSize);
-        }
-    }
-
-    public class OrthoConfigTests
+    public class OrthoConfigTests : IDisposable
     {
         private const string Config =
             "<?xml version=\"1.0\"?>\n<OrthoConfigDefinition Name=\"Default\">\n  <!-- kept comment -->\n  <Themes>\n    <Theme Name=\"Standard\">\n" +
             "      <Symbols><LayerSchemes>\n        <LayerScheme Name=\"Small Bore Piping\" LayerName=\"SMALLBORE\" Size=\"2\" />\n" +
             "      </LayerSchemes></Symbols>\n      <ThemeContext><DimensionStyle>Ortho</DimensionStyle></ThemeContext>\n    </Theme>\n  </Themes>\n</OrthoConfigDefinition>\n";
 
-        private static string RunHost(params string[] commands)
+        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "orthocfg-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(folder);
-            OrthoCommands.ConfigFile = Path.Combine(folder, "OrthoConfig.xml");
-            File.WriteAllText(OrthoCommands.ConfigFile, Config);
-            File.WriteAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "acad.lin"), "*DASHED2,Dashed (.5x) _ _ _\nA,.25,-.125\n");
-            string drawing = Path.Combine(folder, "d.txt");
-            File.WriteAllText(drawing, "Line start=0,0,0 end=10,0,0\n");   // a plain drawing: the host gives it the Standard multileader style
-            var output = new StringWriter();
-            int exitCode = HostRunner.Program.Run(new[] { drawing, typeof(Util).Assembly.Location, typeof(OrthoCommands).Assembly.Location }.Concat(commands).ToArray(), new StringReader(""), output);
-            Assert.Equal(0, exitCode);
-            return output.ToString().Replace("\r", "");
+            foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
+                form.Close();
+            foreach (Document doc in Application.DocumentManager.Cast<Document>().ToList())
+                doc.CloseAndDiscard();
+            PlantApplication.CloseCurrentProject();
+            if (Directory.Exists(m_folder))
+                Directory.Delete(m_folder, true);
         }
 
-        [Fact]
-        public void MigrateAddsTheNewLayerSchemesAndTheirLayersOnceAndKeepsComments()
+        /// <summary>
+        /// A plant project with its ortho part, opened as the current project, whose default ortho style holds the settings file
+        /// above (one layer scheme, an older release's), and the ortho template drawing open (a plain drawing: the host gives it
+        /// the Standard styles). Gives the settings file.
+        /// </summary>
+        private string OpenOrthoTemplate()
         {
-            string output = RunHost("TESTORTHOMIGRATE", "TESTORTHOMIGRATE");
-
-            Assert.Contains("LAYER INSULATION 112 DASHED2", output);
-            Assert.Contains("LAYER FASTENERS 1 -", output);
-            Assert.Contains("LAYER SINGLELINE 5 -", output);
-            var definition = Util.Deserialize<OrthoConfigDefinition>(OrthoCommands.ConfigFile);
-            Assert.Equal(new[] { "Small Bore Piping", "Insulation", "Fasteners", "Single Line Piping" }, definition.DefaultTheme.Symbols.LayerSchemes.Select(s => s.Name));
-            Assert.Contains("<!-- kept comment -->", File.ReadAllText(OrthoCommands.ConfigFile));
+            new P3dProjectPartsApplication().Initialize();   // as the host loads the parts' assembly
+            string templateXml = Path.Combine(m_folder, "Template", "Ortho.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(templateXml));
+            File.WriteAllText(templateXml, "<Project />");
+            OrthoProject template = new OrthoProject();
+            template.InitializeNewContent(templateXml);
+            string plantFolder = Path.Combine(m_folder, "Plant"), partFolder = Path.Combine(plantFolder, "Ortho");
+            Directory.CreateDirectory(partFolder);
+            File.WriteAllText(Path.Combine(partFolder, "Ortho.xml"), "<Project />");
+            PnPDatabaseLink link = new PnPDatabaseLink { DatabaseEngine = PnPDatabase.SQLiteEngineClass };
+            link.Add("Data Source", Path.Combine(partFolder, "Ortho.dcf"));
+            PlantProject plant = PlantProject.CreateProject(plantFolder, "Plant", "");
+            plant.CreateProjectPart("Ortho", PnPProjectPartFactoryRegistry.GetFactory("Ortho"), new CreateProjectSettings
+            {
+                Name = "Orthos", ProjectFolder = partFolder, DrawingFolder = Path.Combine(partFolder, "Orthos"), Template = template, DatabaseLink = link,
+            });
+            plant.Close();
+            string config = Path.Combine(plantFolder, OrthoProject.OrthosFolderName, OrthoProject.OrthoSytlesFolderName, OrthoProject.DefaultStyleName, OrthoProject.ORTHOCONFIGXML);
+            Directory.CreateDirectory(Path.GetDirectoryName(config));
+            File.WriteAllText(config, Config);
+            PlantApplication.OpenProject(Path.Combine(plantFolder, PlantProject.ProjectFileName));
+            // The host's linetype file, which names the migrated Insulation layer's linetype.
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "acad.lin"), "*DASHED2,Dashed (.5x) _ _ _\nA,.25,-.125\n");
+            string drawing = Path.Combine(m_folder, "orthoTemp.dwt");
+            File.WriteAllText(drawing, "Line start=0,0,0 end=10,0,0\n");
+            Application.DocumentManager.Open(drawing);
+            return config;
         }
 
-        [Fact]
-        public void ThemeContextReadsTheDrawingStylesAndTheDefaultThemeMapping()
-        {
-            string output = RunHost("TESTORTHOMIGRATE", "TESTORTHOTHEME");
+        private static T Control<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
 
-            Assert.Contains("STYLES Standard|Standard|Standard|0,INSULATION,FASTENERS,SINGLELINE", output);
-            Assert.Contains("THEME Ortho INSULATION 2", output);
+        // PLANTORTHOTEMPLATESETTINGS shows the ortho settings dialog (its command class holds a WPF host field, which Mono can't
+        // load, so the dialog is shown as the command shows it). Opening it migrates the older settings: the new layer schemes
+        // and their layers in the drawing; its lists are the drawing's styles and layers; OK writes the settings back,
+        // keeping the file's comments.
+        [Fact]
+        public void SettingsDialogMigratesTheSettingsShowsTheDrawingsStylesAndSavesOnOk()
+        {
+            string config = OpenOrthoTemplate();
+
+            OrthoGenerationSettingsDlg dialog = OrthoGenerationSettingsDlg.GetInstance();
+            Autodesk.AutoCAD.ApplicationServices.Application.ShowModelessDialog(dialog);
+
+            Assert.Equal(new object[] { "Standard" }, Control<ComboBox>(dialog, "cmbDimensionStyles").Items.Cast<object>());
+            Assert.Equal(new object[] { "Standard" }, Control<ComboBox>(dialog, "cmbTxtStyles").Items.Cast<object>());
+            DataGridViewRow insulation = Control<DataGridView>(dialog, "dgLayerSetup").Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Tag == "Insulation");
+            Assert.Equal("INSULATION", insulation.Cells[1].Value);
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var layers = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
+                var insulationLayer = (LayerTableRecord)tr.GetObject(layers["INSULATION"], OpenMode.ForRead);
+                Assert.Equal(112, insulationLayer.Color.ColorIndex);
+                Assert.Equal("DASHED2", ((LinetypeTableRecord)tr.GetObject(insulationLayer.LinetypeObjectId, OpenMode.ForRead)).Name);
+                Assert.Equal(1, ((LayerTableRecord)tr.GetObject(layers["FASTENERS"], OpenMode.ForRead)).Color.ColorIndex);
+                Assert.Equal(5, ((LayerTableRecord)tr.GetObject(layers["SINGLELINE"], OpenMode.ForRead)).Color.ColorIndex);
+                tr.Commit();
+            }
+
+            Control<Button>(dialog, "btnOk").PerformClick();
+
+            var saved = Util.Deserialize<OrthoConfigDefinition>(config);
+            Assert.Equal(new[] { "Small Bore Piping", "Insulation", "Fasteners", "Single Line Piping" }, saved.DefaultTheme.Symbols.LayerSchemes.Select(s => s.Name));
+            Assert.Equal("Standard", saved.DefaultTheme.ThemeContext.DimensionStyle);   // "Ortho" is not in the drawing: the first listed is taken
+            Assert.Contains("<!-- kept comment -->", File.ReadAllText(config));
         }
 
         [Fact]
