@@ -4,10 +4,10 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.Ortho;
 using Autodesk.ProcessPower.Ortho.Config;
 using Autodesk.ProcessPower.P3dProjectParts;
+using PnP3dOrthoDrawingsUI.Tests;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.ProjectManagerUI;
@@ -43,27 +43,10 @@ namespace PnP3dOrthoUtil.Tests
         /// </summary>
         private string OpenOrthoTemplate()
         {
-            new P3dProjectPartsApplication().Initialize();   // as the host loads the parts' assembly
-            string templateXml = Path.Combine(m_folder, "Template", "Ortho.xml");
-            Directory.CreateDirectory(Path.GetDirectoryName(templateXml));
-            File.WriteAllText(templateXml, "<Project />");
-            OrthoProject template = new OrthoProject();
-            template.InitializeNewContent(templateXml);
-            string plantFolder = Path.Combine(m_folder, "Plant"), partFolder = Path.Combine(plantFolder, "Ortho");
-            Directory.CreateDirectory(partFolder);
-            File.WriteAllText(Path.Combine(partFolder, "Ortho.xml"), "<Project />");
-            PnPDatabaseLink link = new PnPDatabaseLink { DatabaseEngine = PnPDatabase.SQLiteEngineClass };
-            link.Add("Data Source", Path.Combine(partFolder, "Ortho.dcf"));
-            PlantProject plant = PlantProject.CreateProject(plantFolder, "Plant", "");
-            plant.CreateProjectPart("Ortho", PnPProjectPartFactoryRegistry.GetFactory("Ortho"), new CreateProjectSettings
-            {
-                Name = "Orthos", ProjectFolder = partFolder, DrawingFolder = Path.Combine(partFolder, "Orthos"), Template = template, DatabaseLink = link,
-            });
-            plant.Close();
-            string config = Path.Combine(plantFolder, OrthoProject.OrthosFolderName, OrthoProject.OrthoSytlesFolderName, OrthoProject.DefaultStyleName, OrthoProject.ORTHOCONFIGXML);
+            OrthoPlantProject.Open(m_folder);
+            string config = Path.Combine(m_folder, "Plant", OrthoProject.OrthosFolderName, OrthoProject.OrthoSytlesFolderName, OrthoProject.DefaultStyleName, OrthoProject.ORTHOCONFIGXML);
             Directory.CreateDirectory(Path.GetDirectoryName(config));
             File.WriteAllText(config, Config);
-            PlantApplication.OpenProject(Path.Combine(plantFolder, PlantProject.ProjectFileName));
             // The host's linetype file, which names the migrated Insulation layer's linetype.
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "acad.lin"), "*DASHED2,Dashed (.5x) _ _ _\nA,.25,-.125\n");
             string drawing = Path.Combine(m_folder, "orthoTemp.dwt");

@@ -5,7 +5,6 @@ using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
 using XDbReferenceUI;
-using Autodesk.ProcessPower.P3dProjectParts;
 using Xunit;
 
 namespace XDbReferenceManagerArx.Tests
@@ -20,19 +19,7 @@ namespace XDbReferenceManagerArx.Tests
 
         public XDbReferencePersistManagerTests()
         {
-            new P3dProjectPartsApplication().Initialize();   // as the host loads the piping part's assembly
-            string templateFolder = Path.Combine(m_folder, "Template");
-            Directory.CreateDirectory(templateFolder);
-            File.WriteAllText(Path.Combine(templateFolder, "Piping.xml"), "<Project />");
-            PipingProject template = new PipingProject();
-            template.InitializeNewContent(Path.Combine(templateFolder, "Piping.xml"));
-            PlantProject created = PlantProject.CreateProject(m_folder, "Plant1", "test plant");
-            created.CreateProjectPart("Piping", new PipingPartFactory(), new CreateProjectSettings
-            {
-                Name = "Part1", ProjectFolder = Path.Combine(m_folder, "Piping"), DrawingFolder = Path.Combine(m_folder, "Piping", "Models"), Template = template, Owner = created
-            });
-            created.Close();
-            m_projectXml = Path.Combine(m_folder, PlantProject.ProjectFileName);
+            m_projectXml = XDbReferenceUI.Tests.PipingPlant.Create(m_folder);
             File.WriteAllText(Path.Combine(m_folder, "Piping", "Piping.edf"),
                 "<XDbReferences><XDbReference Name=\"Vendor\" IsExtension=\"true\"><Referencing TableName=\"PnPDrawings\" /></XDbReference>" +
                 "<XDbReference Name=\"Catalog\" IsExtension=\"false\"><Referencing TableName=\"PnPDrawings\" /></XDbReference></XDbReferences>");

@@ -11,7 +11,6 @@ using Autodesk.ProcessPower.DataObjects.Expression;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
 using XDbReferenceUI;
-using Autodesk.ProcessPower.P3dProjectParts;
 using Xunit;
 
 namespace XDbReferenceUI.Tests
@@ -26,20 +25,8 @@ namespace XDbReferenceUI.Tests
 
         public XDbReferenceUITests()
         {
-            new P3dProjectPartsApplication().Initialize();   // as the host loads the piping part's assembly
-            string templateFolder = Path.Combine(m_folder, "Template");
-            Directory.CreateDirectory(templateFolder);
-            File.WriteAllText(Path.Combine(templateFolder, "Piping.xml"), "<Project />");
-            PipingProject template = new PipingProject();
-            template.InitializeNewContent(Path.Combine(templateFolder, "Piping.xml"));
-            PlantProject created = PlantProject.CreateProject(m_folder, "Plant1", "test plant");
-            created.CreateProjectPart("Piping", new PipingPartFactory(), new CreateProjectSettings
-            {
-                Name = "Part1", ProjectFolder = Path.Combine(m_folder, "Piping"), DrawingFolder = Path.Combine(m_folder, "Piping", "Models"), Template = template, Owner = created
-            });
-            created.Close();
             HostApplicationServices.Current.RoamableRootFolder = Path.Combine(m_folder, "Roaming");
-            PlantApplication.OpenProject(Path.Combine(m_folder, PlantProject.ProjectFileName));
+            PlantApplication.OpenProject(PipingPlant.Create(m_folder));
             m_part = PlantApplication.CurrentProject.ProjectParts["Piping"];
             m_db = m_part.DataLinksManager.GetPnPDatabase();
 
