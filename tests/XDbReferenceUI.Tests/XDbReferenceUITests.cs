@@ -11,7 +11,6 @@ using Autodesk.ProcessPower.DataObjects.Expression;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
 using XDbReferenceUI;
-using PlantProjectTestParts;
 using Xunit;
 
 namespace XDbReferenceUI.Tests
@@ -26,18 +25,8 @@ namespace XDbReferenceUI.Tests
 
         public XDbReferenceUITests()
         {
-            PlantProject created = PlantProject.CreateProject(m_folder, "Plant1", "test plant");
-            PnPDatabaseLink link = new PnPDatabaseLink();
-            link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
-            link.Add("Data Source", Path.Combine(m_folder, "Part", "ProcessPower.dcf"));
-            PnPProjectPartFactoryRegistry.RegisterFactory("Piping", new PlainPartFactory());
-            created.CreateProjectPart("Piping", new PlainPartFactory(), new CreateProjectSettings
-            {
-                Name = "Part1", ProjectFolder = m_folder, DrawingFolder = Path.Combine(m_folder, "Drawings"), DatabaseLink = link
-            });
-            created.Close();
             HostApplicationServices.Current.RoamableRootFolder = Path.Combine(m_folder, "Roaming");
-            PlantApplication.OpenProject(Path.Combine(m_folder, PlantProject.ProjectFileName));
+            PlantApplication.OpenProject(PipingPlant.Create(m_folder));
             m_part = PlantApplication.CurrentProject.ProjectParts["Piping"];
             m_db = m_part.DataLinksManager.GetPnPDatabase();
 
