@@ -134,7 +134,15 @@ namespace Autodesk.ProcessPower.ProjectManager
         dlm.ServerTagCheck = tag =>
         {
           DocumentServer server = OwnerPlantProject == null ? null : OwnerPlantProject.DocumentService;
-          return server == null || server.IsTagUnique(PartName, tag);
+          try
+          {
+            return server == null || server.IsTagUnique(PartName, tag);
+          }
+          catch (DocumentServiceException ex) when (ex.Error == ErrorCode.NotSupported)
+          {
+            // A server that keeps no project-wide tags (the vault) holds none.
+            return true;
+          }
         };
       }
     }
@@ -378,15 +386,17 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     /// <summary>
     /// Names a file in an element as the project files do: relativeFileName below the folder (and
-    /// fileName the file's name), else fileName the full path; uncFileName empty.
+    /// fileName the file's name; "." for the folder itself), else fileName the full path; uncFileName empty.
     /// </summary>
     internal static void SetFileAttributes(XmlElement element, string folder, string path)
     {
       string full = Path.GetFullPath(path.Replace('\\', Path.DirectorySeparatorChar));
       string root = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
       bool below = full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
-      element.SetAttribute("fileName", below ? Path.GetFileName(full) : full);
-      element.SetAttribute("relativeFileName", below ? full.Substring(root.Length) : string.Empty);
+      // The folder itself is "." (a copy of the project in another folder finds its own).
+      bool same = string.Equals(full.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, root, StringComparison.OrdinalIgnoreCase);
+      element.SetAttribute("fileName", same ? "." : below ? Path.GetFileName(full) : full);
+      element.SetAttribute("relativeFileName", same ? "." : below ? full.Substring(root.Length) : string.Empty);
       element.SetAttribute("uncFileName", string.Empty);
     }
 
@@ -397,6 +407,8 @@ namespace Autodesk.ProcessPower.ProjectManager
     internal static string ResolveFileAttributes(XmlElement element, string folder)
     {
       string relative = element.GetAttribute("relativeFileName");
+      if (relative == ".")
+        return folder;
       return Path.Combine(folder, string.IsNullOrEmpty(relative) ? element.GetAttribute("fileName") : relative).Replace('\\', Path.DirectorySeparatorChar);
     }
   }

@@ -1,59 +1,53 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnPCommonUIMgdCs;
 using Autodesk.ProcessPower.ProjectManager;
-using PnIDGUIUtil.Tests;
+using VaultService.Tests;
 using Xunit;
 
 namespace ProjectManagerUI.Tests
 {
-    /// <summary>A document service whose copy of the project has a newer version of each drawing named in Updated.</summary>
-    public class ServerWithNewerDrawings : DocumentServer
-    {
-        public List<string> Updated = new List<string>();
-        public override string Name => "Test";
-        public override bool SignedIn => true;
-        public override bool IsUnderDocumentControl(PnPProjectFile file) => true;
-        public override DocFile GetDocFile(PnPProjectFile file) => null;
-        public override bool CheckedOutByMe(PnPProjectFile file) => false;
-        public override void CheckOut(PnPProjectFile file, string comment, bool download, SyncHandler syncHandler, out PnPSyncConflicts unresolvedConflicts) { unresolvedConflicts = null; }
-        public override void CheckIn(PnPProjectItem item, string comment, bool keepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> associations, out PnPSyncConflicts conflicts) { conflicts = null; }
-        public override bool WasAddedToServer(PnPProjectItem item) => true;
-        public override ProjectDifferences GetToLocalDiffs(Project project)
-        {
-            var diffs = new ProjectDifferences();
-            foreach (PnPProjectDrawing dwg in project.GetProjectItemsByType("DWG").OfType<PnPProjectDrawing>().Where(d => Updated.Contains(d.Name)))
-                diffs.UpdatedFiles.Add(new PnPSyncConflict(0, "updated") { Data = dwg });
-            return diffs;
-        }
-    }
-
     public class OutOfSyncCheckTests : IDisposable
     {
-        private readonly string m_folder = Path.Combine(Path.GetTempPath(), "posc-" + Guid.NewGuid().ToString("N"));
+        private readonly VaultSetup m_vault = new VaultSetup();
 
         private static readonly string PlugIn = Path.Combine(Path.GetDirectoryName(typeof(OutOfSyncCheckTests).Assembly.Location), "Autodesk.ProcessPower.ProjectManagerUI.dll");
 
         public void Dispose()
         {
             TrayItemManager.RemoveTrayItem(TrayItemManager.VaultOutOfSyncId);
-            PlantApplication.CloseCurrentProject();
-            Directory.Delete(m_folder, true);
+            m_vault.Dispose();
         }
 
-        /// <summary>POSC (global name PlantOutOfSyncCheck) shows the out-of-sync tray item when the service has a newer drawing.</summary>
+        /// <summary>
+        /// POSC (global name PlantOutOfSyncCheck) on the current project shared on the vault shows the out-of-sync tray
+        /// item after another copy of it checked Area1 out and in and added Area2.
+        /// </summary>
         [Fact]
-        public void PlantOutOfSyncCheckShowsTheTrayWhenTheServiceHasANewerDrawing()
+        public void PlantOutOfSyncCheckShowsTheTrayAfterAnotherCopyCheckedInAndAddedADrawing()
         {
-            string drawing = PnIdDrawing.Make(m_folder, "AcPpLineSegment handle=20 vertex=0,0,0 vertex=10,0,0 color=7\n", ("20", "Water"));
-            PlantApplication.CurrentProject.DocumentService = new ServerWithNewerDrawings { Updated = { "D1.dwg" } };
+            m_vault.MakePlant().Close();
+            PlantProject plant = PlantApplication.OpenProject(m_vault.ProjectXml);
+            var server = m_vault.SignIn();
+            server.EnableProject(plant, string.Empty, "$/Projects", null, null, CancellationToken.None);
+            plant.DocumentService = server;
+            PnPProjectDrawing area1 = m_vault.AddDrawing(plant, Path.Combine("Plant 3D Models", "Area1.dwg"), "L-1");
+            server.AddProjectItem(area1, "added", false, null, null, out PnPSyncConflicts conflicts);
+            var other = m_vault.SignIn("ProjectFolder=$/Projects/Plant1;MasterDbConnect=false");
+            PlantProject copy = other.DownloadProject(other.GetDocProject(plant), Path.Combine(m_vault.Folder, "Copy"));
+            copy.DocumentService = other;
+            PnPProjectDrawing copyArea1 = copy.ProjectPart("Piping").GetPnPDrawingFiles().Single();
+            other.CheckOut(copyArea1, "edit", true, null, out conflicts);
+            File.AppendAllText(copyArea1.AbsoluteFileName, "Line handle=2C start=0,0,0 end=5,0,0\n");
+            other.CheckIn(copyArea1, "line added", false, null, null, out conflicts);
+            other.AddProjectItem(m_vault.AddDrawing(copy, Path.Combine("Plant 3D Models", "Area2.dwg"), "L-2"), "added", false, null, null, out conflicts);
             var output = new StringWriter();
 
-            int exit = HostRunner.Program.Run(new[] { drawing, PlugIn, "PlantOutOfSyncCheck" }, new StringReader(string.Empty), output);
+            int exit = HostRunner.Program.Run(new[] { area1.AbsoluteFileName, PlugIn, "PlantOutOfSyncCheck" }, new StringReader(string.Empty), output);
 
             Assert.Equal(0, exit);
             Assert.Contains("[bubble] ", output.ToString());

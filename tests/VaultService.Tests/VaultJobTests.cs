@@ -42,6 +42,9 @@ namespace VaultService.Tests
             string[] names = server.GetDocItems(folder).Select(i => i.Name).OrderBy(n => n).ToArray();
             Assert.Contains(PlantProject.ProjectFileName, names);
             Assert.Equal("vault plant", server.GetDocProject(plant).Description);
+            // The vault keeps no project-wide tags: a part of the shared project finds every tag free there.
+            plant.DocumentService = server;
+            Assert.True(plant.ProjectPart("Piping").DataLinksManager.IsServerTagUnique("L-1"));
         }
 
         [Fact]
@@ -64,7 +67,9 @@ namespace VaultService.Tests
             var other = m_setup.SignIn("ProjectFolder=$/Projects/Plant1;MasterDbConnect=false");
             PlantProject copy = other.DownloadProject(other.GetDocProject(plant), Path.Combine(m_setup.Folder, "Copy"));
             Project copyPart = copy.ProjectPart("Piping");
+            other.DownloadHeadRevision(copyPart, false, true, null, out conflicts);
             PnPProjectDrawing copyDwg = copyPart.GetPnPDrawingFiles().Single();
+            Assert.StartsWith(Path.Combine(m_setup.Folder, "Copy"), copyDwg.AbsoluteFileName);
             Assert.Contains("handle=2C", File.ReadAllText(copyDwg.AbsoluteFileName));
         }
 

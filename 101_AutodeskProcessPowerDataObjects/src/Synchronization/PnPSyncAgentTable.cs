@@ -124,6 +124,33 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
             base.Synchronize();
         }
 
+        /// <summary>
+        /// The conflicts between the tables the configuration names (as Synchronize finds them). A row both databases
+        /// hold and one side changed carries the other side's row too, as the vault's download reads an update.
+        /// </summary>
+        public override void CollectConflicts()
+        {
+            foreach (PnPSyncProviderTable provider in new[] { m_server, m_client }.OfType<PnPSyncProviderTable>())
+                provider.Configuration = Configuration;
+            base.CollectConflicts();
+            foreach (PnPSyncConflict conflict in Conflicts)
+            {
+                if (conflict.ConflictType == PnPSyncConflictType.t13 && conflict.ClientSyncId == null)
+                    conflict.ClientSyncId = Twin(conflict.ServerSyncId, m_client);
+                else if (conflict.ConflictType == PnPSyncConflictType.t12 && conflict.ServerSyncId == null)
+                    conflict.ServerSyncId = Twin(conflict.ClientSyncId, m_server);
+            }
+        }
+
+        // The id of the row with the same guid in the other side's database; null when it holds none.
+        private static PnPSyncId Twin(PnPSyncId id, IPnPSyncProvider side)
+        {
+            PnPDatabase db = side is PnPSyncProvider ? ((PnPSyncProvider)side).Database : null;
+            PnPRow row = null == id || null == db || !db.Tables.Contains(id.TableName) ? null
+                : db.Tables[id.TableName].Select().FirstOrDefault(r => r.RowGuid == id.RawGuid);
+            return null == row ? null : new PnPSyncDbId(id.TableName, id.ObjectType, id.RawGuid, row.RowId);
+        }
+
         private void CopyColumns(PnPDatabase from, PnPDatabase to)
         {
             foreach (PnPTable table in from.Tables)

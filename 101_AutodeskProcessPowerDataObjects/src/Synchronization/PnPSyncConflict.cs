@@ -41,7 +41,7 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
 
         public PnPSyncConflictType ConflictType { get; private set; }
 
-        public PnPSyncId ClientSyncId { get; private set; }
+        public PnPSyncId ClientSyncId { get; set; }
 
         public PnPSyncId ServerSyncId { get; set; }
 

@@ -46,7 +46,8 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         // The names the vault document server (059) reads the same kinds under.
         /// <summary>no difference between the two rows</summary>
         RowAreEqual = PNP_SYNC_CONFLICT_NOT_CONFLICT,
-        UpdateConcurrencyConflict = t1,
+        /// <summary>a row both hold that the server changed: the vault's download takes the item down</summary>
+        UpdateConcurrencyConflict = t13,
         DeepMergeConflict = t1,
         LOCAL_CHANGED_MASTER_CHANGED_PROPERTY = t1,
         LOCAL_REMOVED_MASTER_CHANGED_CONTENT = t4,
