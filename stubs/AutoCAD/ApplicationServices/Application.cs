@@ -29,6 +29,15 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             ["PLANTPSSEDITOR"] = (short)0,
         };
 
+        /// <summary>
+        /// An exception a window's handler leaves is reported (on standard error) and the windows go on, as in the host;
+        /// without a handler Mono closes every window, which ends an open modal dialog at once.
+        /// </summary>
+        static Application()
+        {
+            System.Windows.Forms.Application.ThreadException += (sender, e) => Console.Error.WriteLine("Unhandled exception in a window: " + e.Exception);
+        }
+
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
 
         public static object GetSystemVariable(string name)
