@@ -668,11 +668,13 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         /// <summary>
-        /// EnableProject past the sign-in check: docFolder is the urn of the folder the project goes in, data names the
-        /// hub project (a CloudDocA360Project) that folder is in.
+        /// EnableProject past the sign-in check: docFolder is the urn of the folder the project goes in (none: the hub
+        /// project's root folder), data names the hub project (a CloudDocA360Project) that folder is in.
         /// </summary>
         internal async Task<DocFolder> ShareProject(PlantProject project, string docFolder, CloudDocA360Project hubProject, Dictionary<PnPProjectFile, List<ProjectFileAssociation>> assoc, CancellationToken ct)
         {
+            if (string.IsNullOrEmpty(docFolder))
+                docFolder = hubProject?.RootFolderUrn;
             string hostProjectId = hubProject?.Id ?? ProjectId;
             CreateProjectMetadataV2 create = new CreateProjectMetadataV2
             {

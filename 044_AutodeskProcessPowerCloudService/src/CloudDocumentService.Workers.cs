@@ -37,6 +37,9 @@ namespace Autodesk.ProcessPower.CloudService
 
         /// <summary>The storage scopes uploads into the project ask for; the projects service names none.</summary>
         public string Scopes { get; set; }
+
+        /// <summary>The urn of the project's root folder ("Project Files"), where a plant project is shared by default.</summary>
+        public string RootFolderUrn { get; set; }
     }
 
     /// <summary>File entries made on the projects service, one request each.</summary>

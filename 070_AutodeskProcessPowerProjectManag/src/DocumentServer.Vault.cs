@@ -16,6 +16,12 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     /// <summary>Whether the signed-in user may do this on the service.</summary>
     bool HasPermission(AccessPermission perm);
+
+    /// <summary>The cloud hubs the signed-in user reaches (none for a service without hubs).</summary>
+    List<DocA360Hub> SelectA360Hubs(string whatever, System.Threading.CancellationToken ct = default(System.Threading.CancellationToken));
+
+    /// <summary>The projects of a cloud hub, the plant projects' hosts.</summary>
+    List<DocA360Project> SelectA360ProjectsFromHub(DocA360Hub hub, System.Threading.CancellationToken ct = default(System.Threading.CancellationToken));
   }
 
   /// <summary>A label a document service puts on the versions of a project's files.</summary>
@@ -26,11 +32,13 @@ namespace Autodesk.ProcessPower.ProjectManager
   /// <summary>A hub of the cloud service that holds projects.</summary>
   public interface DocA360Hub
   {
+    string Name { get; }
   }
 
   /// <summary>A project of a cloud hub.</summary>
   public interface DocA360Project
   {
+    string Name { get; }
   }
 
   /// <summary>What a user may do in a document service folder.</summary>

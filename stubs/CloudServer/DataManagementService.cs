@@ -1,5 +1,6 @@
 // Stands in for the document management API's hub and project routes (/project/v1/hubs/...): a hub's projects (paged)
-// and a project's top folders, answered as JSON:API documents from what was added to it.
+// and a project's top folders, answered as JSON:API documents from what was added to it; the hubs added are the ones
+// the plant projects service lists.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +20,19 @@ namespace CloudServer
             server.Map("GET", Hubs, ListProjects);
             server.Map("GET", Hubs + "/{projectId}", GetProject);
             server.Map("GET", Hubs + "/{projectId}/topFolders", TopFolders);
+        }
+
+        // The hubs added, as the plant projects service lists them for the user (GET /plant-projects/v1/hubs).
+        private readonly List<JObject> _hubs = new List<JObject>();
+
+        internal List<JObject> HubsAdded()
+        {
+            lock (_lock) return _hubs.ToList();
+        }
+
+        public void AddHub(string hubId, string name, string region = "US")
+        {
+            lock (_lock) _hubs.Add(new JObject { ["A360HubId"] = hubId, ["a360-hub-name"] = name, ["a360-hub-edition"] = string.Empty, ["a360-hub-region"] = region, ["a360-hub-is-supported"] = true });
         }
 
         // projectType "BIM360" or "ACC" makes a project of the typed kind; null a plain one.

@@ -27,6 +27,7 @@ namespace CloudServer
             const string Host = Root + "/projects/host/{host}";
             const string Plant = Root + "/projects/{plant}/host/{host}";
             server.Map("POST", Host, CreateProject);
+            server.Map("GET", Root + "/hubs", request => CloudResponse.Json(200, _server.DataManagement.HubsAdded()));
             server.Map("GET", Host + "/folder/{folder}", request => Locked(request, true, (h, user) =>
                 Folder(h, request.Route["folder"]) is JObject folder ? CloudResponse.Json(200, folder) : NoFolder(request.Route["folder"])));
             server.Map("POST", Host + "/permissions", CheckPermissions);

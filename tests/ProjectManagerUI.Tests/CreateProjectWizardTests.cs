@@ -28,12 +28,13 @@ namespace ProjectManagerUI.Tests
         }
 
         /// <summary>
-        /// Shows the wizard (show), checks the server box named (the vault's or the cloud's, which signs in), types the
-        /// name and folder, picks metric units (or the template project whose settings are copied) and clicks Finish; a
+        /// Shows the wizard (show), checks the server box named (the vault's or the cloud's, which signs in) and types
+        /// the server folder (serverFolder), the name and folder, picks metric units (or the template project whose
+        /// settings are copied) and clicks Finish; a
         /// message box it shows is read (Mono's message box draws its text, kept in a field, not in a control) and
         /// closed, and the wizard is closed after it.
         /// </summary>
-        internal static DialogResult Fill(Func<DialogResult> show, string name, string folder, Action<string> shown, string template = null, string serverBox = null)
+        internal static DialogResult Fill(Func<DialogResult> show, string name, string folder, Action<string> shown, string template = null, string serverBox = null, string serverFolder = null)
         {
             Timer timer = new Timer { Interval = 100 };
             bool finished = false;
@@ -56,6 +57,8 @@ namespace ProjectManagerUI.Tests
                 finished = true;
                 if (serverBox != null)
                     Field<CheckBox>(wizard, serverBox).Checked = true;
+                if (serverFolder != null)
+                    Field<TextBox>(wizard, "m_vaultDirTB").Text = serverFolder;
                 Field<TextBox>(wizard, "m_editName").Text = name;
                 Field<TextBox>(wizard, "m_editProjDir").Text = folder;
                 Field<RadioButton>(wizard, "m_metricRadioBtn").Checked = true;

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.ProcessPower.ProjectManagerUI;
 
@@ -76,8 +77,22 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         /// <summary>The signed-in server (vault or cloud) the new project is shared on, or null for a local project.</summary>
         public Autodesk.ProcessPower.ProjectManager.DocumentServer DocumentServer { get { return m_vaultBasedProject || m_cloudBasedProject ? m_docsrv : null; } }
 
-        /// <summary>The server's folder the project goes in.</summary>
+        /// <summary>The server's folder the project goes in (the vault's), or the cloud hub project it goes in (by name).</summary>
         public string ServerFolder { get { return m_vaultDirTB.Text.Trim(); } }
+
+        /// <summary>
+        /// The cloud hub project the server box names, among the signed-in user's hubs (the new project's host); null
+        /// for a vault or local project, or a name no hub holds.
+        /// </summary>
+        public Autodesk.ProcessPower.ProjectManager.DocA360Project HostProject
+        {
+            get
+            {
+                Autodesk.ProcessPower.ProjectManager.DocLogIn login = m_cloudBasedProject ? Commands.CloudLogIn : null;
+                return login == null ? null : login.SelectA360Hubs(null).SelectMany(hub => login.SelectA360ProjectsFromHub(hub))
+                    .FirstOrDefault(p => string.Equals(p.Name, ServerFolder, StringComparison.OrdinalIgnoreCase));
+            }
+        }
 
         /// <summary>A vault project's folder names the project in the vault; it must start at the vault root ($/).</summary>
         private bool ValidateVaultDirectoryPath()

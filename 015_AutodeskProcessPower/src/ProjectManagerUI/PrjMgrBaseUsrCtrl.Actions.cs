@@ -130,9 +130,12 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 }
                 template.Close();
             }
-            // A vault or cloud project goes on its server, in the server folder chosen.
+            // A vault project goes in the vault folder chosen, a cloud project in the root folder of the hub project named.
             if (wizard.DocumentServer != null)
-                wizard.DocumentServer.EnableProject(plantPrj, string.Empty, wizard.ServerFolder, null, null, System.Threading.CancellationToken.None);
+            {
+                DocA360Project host = wizard.HostProject;
+                wizard.DocumentServer.EnableProject(plantPrj, string.Empty, host == null ? wizard.ServerFolder : null, host, null, System.Threading.CancellationToken.None);
+            }
             plantPrj.Close();
             return Path.Combine(folder, PlantProject.ProjectFileName);
         }

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.ProcessPower.CloudService;
+using Autodesk.ProcessPower.DataObjects.Synchronization;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.ProjectManagerUI;
+using CloudService.Tests;
+using Xunit;
+
+namespace ProjectManagerUI.Tests
+{
+    /// <summary>The create-project wizard making a project on the cloud service (its stand-in on 127.0.0.1), shown as the project manager shows it.</summary>
+    [Collection("cloud")]
+    public class CloudProjectWizardTests : IDisposable
+    {
+        private readonly string m_folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cloudproject-" + Guid.NewGuid().ToString("N"))).FullName;
+        private readonly CloudServer.CloudServer m_server;
+
+        public CloudProjectWizardTests(CloudStandIn standIn)
+        {
+            m_server = standIn.Server;
+        }
+
+        public void Dispose()
+        {
+            PlantApplication.CloseCurrentProject();
+            foreach (PlantProject open in PlantProject.OpenProjects.ToList())
+                open.Close();
+            Directory.Delete(m_folder, true);
+        }
+
+        /// <summary>
+        /// A new project with Cloud checked (the sign-in stand-in's user) and the hub project it goes in named: it is
+        /// shared into that project's root folder and opened with the cloud server; a drawing added to it, checked out,
+        /// changed and checked in is read back by another copy of the project.
+        /// </summary>
+        [Fact]
+        public void NewCloudProjectIsSharedInTheHubProjectNamedAndItsDrawingReadBackByAnotherCopy()
+        {
+            new Autodesk.ProcessPower.PnIdProjectParts.PnIdProjectPartsApplication().Initialize();
+            new CloudServiceApplication().Initialize();
+            string hub = "b." + Guid.NewGuid(), host = "b." + Guid.NewGuid(), files = "urn:adsk.wipprod:fs.folder:co." + Guid.NewGuid();
+            m_server.DataManagement.AddHub(hub, "Plant hub");
+            m_server.DataManagement.AddProject(hub, host, "Host project", "ACC", "global");
+            m_server.DataManagement.AddTopFolder(host, files, "Project Files", false, false, "items:autodesk.bim360:File", "folders:autodesk.bim360:Folder");
+            string templateFolder = Path.Combine(m_folder, "Template plant");
+            PlantProject template = PlantProject.CreateProject(templateFolder, "Template plant", string.Empty);
+            PnIdProject.Tests.PnIdTemplate.AddPart(template, templateFolder, Path.Combine(m_folder, "PnId template"));
+            template.Close();
+
+            string message = null;
+            CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Plant Four", m_folder, m => message = m, Path.Combine(templateFolder, PlantProject.ProjectFileName), "m_chkBoxCloudPrj", "Host project");
+
+            Assert.Null(message);
+            PlantProject project = PlantApplication.CurrentProject;
+            DocumentServer server = project.DocumentService;
+            Assert.Equal("Cloud", server.Name);
+            Project part = project.ProjectPart("PnId");
+            string file = Path.Combine(part.ProjectDwgDirectory, "PID-001.dwg");
+            File.WriteAllText(file, "Line handle=2A start=0,0,0 end=10,0,0\n");
+            var db = new Autodesk.AutoCAD.DatabaseServices.Database(false, true);
+            db.ReadDwgFile(file, FileShare.Read, true, null);
+            part.DataLinksManager.EnlistDrawing(db);
+            PnPProjectDrawing drawing = part.GetDwgFile(part.DataLinksManager.GetDrawingId(db));
+            CloudDocFile added = (CloudDocFile)server.AddProjectItem(drawing, "added", false, null, null, out PnPSyncConflicts conflicts);
+            server.CheckOut(drawing, "edit", true, null, out conflicts);
+            Assert.True(server.CheckedOutByMe(drawing));
+            File.AppendAllText(file, "Line handle=2B start=0,0,0 end=5,0,0\n");
+            server.CheckIn(drawing, "line added", false, null, null, out conflicts);
+            Assert.False(server.CheckedOutByMe(drawing));
+
+            DocumentServer other = PnPDocumentServerFactoryRegistry.GetFactory("P360").CreateInstance(added.ItemInfo.ProjectId);
+            other.SignIn(other.LogIn());
+            CloudDocFile readBack = (CloudDocFile)Assert.Single(other.GetDocItems(other.GetProjectFolder()).OfType<CloudDocFile>());
+            Assert.Equal("PID-001.dwg", readBack.Name);
+            Assert.Equal(new object[] { (int)new FileInfo(file).Length, 2L, "line added" }, new object[] { readBack.ItemInfo.Length, readBack.ItemInfo.Sequence, readBack.Version.Comments });
+        }
+    }
+}
