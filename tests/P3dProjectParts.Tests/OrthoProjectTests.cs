@@ -119,75 +119,26 @@ namespace P3dProjectParts.Tests
         [Fact]
         public void EnableDocumentManagement_StoresTheOrthoSymbolDrawings()
         {
-            PlantProject plant = PlantProject.CreateProject(Path.Combine(m_root, "plant"), "Plant", "");
-            string stylesFolder = Path.Combine(plant.ProjectFolderPath, OrthoProject.OrthosFolderName, OrthoProject.OrthoSytlesFolderName);
-            Write(Path.Combine(stylesFolder, "OrthoSymbolStyles.dwg"), "symbols");
-            Write(Path.Combine(stylesFolder, "orthoTemp.dwt"), "template");
-            OrthoProject ortho = new OrthoProject
+            using (VaultService.Tests.VaultSetup vault = new VaultService.Tests.VaultSetup())
             {
-                OwnerPlantProject = plant,
-                PartName = "Ortho",
-                ProjectDirectory = Path.Combine(plant.ProjectFolderPath, "Ortho"),
-            };
-            FolderServer server = new FolderServer();
+                PlantProject plant = vault.MakePlant();
+                var server = vault.SignIn();
+                DocFolder prjfolder = server.EnableProject(plant, string.Empty, "$/Projects", null, null, System.Threading.CancellationToken.None);
+                string stylesFolder = Path.Combine(plant.ProjectFolderPath, OrthoProject.OrthosFolderName, OrthoProject.OrthoSytlesFolderName);
+                Write(Path.Combine(stylesFolder, "OrthoSymbolStyles.dwg"), "symbols");
+                Write(Path.Combine(stylesFolder, "orthoTemp.dwt"), "template");
+                OrthoProject ortho = new OrthoProject
+                {
+                    OwnerPlantProject = plant,
+                    PartName = "Ortho",
+                    ProjectDirectory = Path.Combine(plant.ProjectFolderPath, "Ortho"),
+                };
 
-            ortho.EnableDocumentManagement(server, server.GetProjectFolder());
+                ortho.EnableDocumentManagement(server, prjfolder);
 
-            Assert.Equal(
-                new[] { Path.Combine("Orthos", "Styles", "OrthoSymbolStyles.dwg"), Path.Combine("Orthos", "Styles", "orthoTemp.dwt") },
-                server.Files.Keys.OrderBy(x => x, StringComparer.Ordinal).ToArray());
-        }
-
-        /// <summary>A document service that keeps its folders and files in memory.</summary>
-        private class FolderServer : DocumentServer
-        {
-            private readonly Dictionary<string, DocFolder> m_folders = new Dictionary<string, DocFolder>();
-
-            public Dictionary<string, string> Files { get; } = new Dictionary<string, string>();
-
-            public override string Name => "Folder";
-            public override bool SignedIn => true;
-            public override bool IsUnderDocumentControl(PnPProjectFile file) => false;
-            public override DocFile GetDocFile(PnPProjectFile file) => null;
-            public override bool CheckedOutByMe(PnPProjectFile file) => false;
-            public override void CheckOut(PnPProjectFile file, string comment, bool download, SyncHandler syncHandler, out PnPSyncConflicts unresolvedConflicts) => throw new NotSupportedException();
-            public override void CheckIn(PnPProjectItem item, string comment, bool keepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> associations, out PnPSyncConflicts conflicts) => throw new NotSupportedException();
-            public override bool WasAddedToServer(PnPProjectItem item) => false;
-            public override ProjectDifferences GetToLocalDiffs(Project project) => new ProjectDifferences();
-
-            public override DocFolder GetDocFolder(string relativePath) => m_folders.TryGetValue(relativePath, out DocFolder folder) ? folder : null;
-
-            public override DocFolder[] GetDocFolders(DocFolder parent) => m_folders.Values.Where(f => ((Item)f).Parent == parent).ToArray();
-
-            public override DocFolder CreateFolder(DocFolder parent, string name)
-            {
-                Item folder = new Item { Name = name, Parent = (Item)parent };
-                m_folders[folder.RelativePath] = folder;
-                return folder;
-            }
-
-            public override DocFile AddFile(DocFolder folder, string name, string localPath, string comment)
-            {
-                Item file = new Item { Name = name, Parent = (Item)folder };
-                Files[file.RelativePath] = File.ReadAllText(localPath);
-                return file;
-            }
-
-            /// <summary>A folder or file of the server, under its path below the project folder.</summary>
-            private class Item : DocFolder, DocFile
-            {
-                public string Name { get; set; }
-                public Item Parent { get; set; }
-                public string RelativePath => null == Parent ? Name : System.IO.Path.Combine(Parent.RelativePath, Name);
-                public bool IsCloaked => false;
-                public bool IsLocked => false;
-                public bool CheckedOut => false;
-                public string CheckedOutBy => null;
-                public string CheckOutMachine => null;
-                public DateTime? CheckedOutTime => null;
-                public DateTime CheckedInTime => DateTime.MinValue;
-                public DocVersion Version => null;
-                public string Path => RelativePath;
+                DocFolder orthos = server.GetDocFolders(prjfolder).Single(f => f.Name == OrthoProject.OrthosFolderName);
+                DocFolder styles = server.GetDocFolders(orthos).Single(f => f.Name == OrthoProject.OrthoSytlesFolderName);
+                Assert.Equal(new[] { "OrthoSymbolStyles.dwg", "orthoTemp.dwt" }, server.GetDocItems(styles).Select(i => i.Name).OrderBy(x => x, StringComparer.Ordinal).ToArray());
             }
         }
     }
