@@ -837,7 +837,8 @@ namespace Autodesk.ProcessPower.CloudService
 
         public DocFile SelectDocFile(string caption, List<Tuple<string, string>> filters) => throw NotImplemented();
 
-        public void Serialize(string fname) => throw NotImplemented();
+        /// <summary>The project the service is for, as the factory's Load reads it back (its id, the file's text).</summary>
+        public void Serialize(string fname) => File.WriteAllText(fname, ProjectId ?? string.Empty);
 
         public Task Upgrade(PlantProject prj, CancellationToken ct) => throw NotImplemented();
         #endregion

@@ -33,10 +33,10 @@ namespace Autodesk.ProcessPower.CloudService
             return new DocumentServerWrap(new CloudDocumentService { ProjectId = projectId });
         }
 
-        /// <summary>A cloud project keeps no settings file of its server.</summary>
+        /// <summary>The server of the cloud project whose settings file (written by Serialize) is given.</summary>
         public DocumentServer Load(string fname)
         {
-            throw new DocumentServiceException(ErrorCode.NotSupported);
+            return CreateInstance(System.IO.File.ReadAllText(fname));
         }
     }
 }

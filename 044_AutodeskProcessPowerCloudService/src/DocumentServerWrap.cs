@@ -78,7 +78,7 @@ namespace Autodesk.ProcessPower.CloudService
         public override string RequiredWorkingFolder => _cds.RequiredWorkingFolder;
         public override bool ReadyForUse => _cds.ReadyForUse;
         public override bool SignedIn => _cds.SignedIn;
-        public string SignInUrl => _cds.SignInUrl;
+        public override string SignInUrl => _cds.SignInUrl;
         public override string RootFolderName => _cds.RootFolderName;
         public string ProjectName => _cds.ProjectName;
 
@@ -252,7 +252,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.CheckedOutByMe(pfile);
         }
 
-        public bool CheckedOutByMe(DocFile docfile)
+        public override bool CheckedOutByMe(DocFile docfile)
         {
             return _cds.CheckedOutByMe(docfile);
 
@@ -642,7 +642,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.GetProjectStyleFolderURN(style,default);
         }
 
-        public Tuple<string, string> GetProjectVersion(PlantProject plantProj)
+        public override Tuple<string, string> GetProjectVersion(PlantProject plantProj)
         {
             return _cds.GetProjectVersion(plantProj,default);
         }
@@ -678,7 +678,7 @@ namespace Autodesk.ProcessPower.CloudService
         }
 
         // head revision
-        public bool HaveHeadRevision(PnPProjectFile pfile)
+        public override bool HaveHeadRevision(PnPProjectFile pfile)
         {
             return _cds.HaveHeadRevision(pfile,default);
         }
@@ -698,7 +698,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.HaveHeadRevisionData(pfile,default);
         }
 
-        public void InvalidateCache(bool bDeep)
+        public override void InvalidateCache(bool bDeep)
         {
             _cds.InvalidateCache(bDeep);
         }
@@ -707,7 +707,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.IsCloaked(pitem);
         }
 
-        public bool IsHeadRevisionDeleted(PnPProjectFile pfile)
+        public override bool IsHeadRevisionDeleted(PnPProjectFile pfile)
         {
             return _cds.IsHeadRevisionDeleted(pfile,default);
         }
@@ -722,7 +722,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.IsHeadRevisionDeleted(pfath,default);
         }
 
-        public bool IsLocalFileTheSame(PnPProjectFile pfile)
+        public override bool IsLocalFileTheSame(PnPProjectFile pfile)
         {
             return _cds.IsLocalFileTheSame(pfile,default);
         }
@@ -759,7 +759,7 @@ namespace Autodesk.ProcessPower.CloudService
             }).Result;
         }
 
-        public bool IsLocalProjectTheSame(PlantProject prj, bool bRefresh = false)
+        public override bool IsLocalProjectTheSame(PlantProject prj, bool bRefresh = false)
         {
             return _cds.IsLocalProjectTheSame(prj, bRefresh,default);
         }
@@ -923,7 +923,7 @@ namespace Autodesk.ProcessPower.CloudService
             return _cds.SelectDocumentVersions(docitem);
         }
 
-        public void Serialize(string fname)
+        public override void Serialize(string fname)
         {
             _cds.Serialize(fname);
         }
@@ -979,7 +979,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public bool SupportCapability(Capabilities capability)
+        public override bool SupportCapability(Capabilities capability)
         {
             return _cds.SupportCapability(capability);
         }

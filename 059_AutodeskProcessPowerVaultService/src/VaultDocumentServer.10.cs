@@ -289,7 +289,7 @@ public partial class VaultDocumentServer : Autodesk.ProcessPower.ProjectManager.
     /// Returns true if the local cache has the head revision for the specified file.
     /// Returns false otherwise.
     /// </returns>
-    public bool HaveHeadRevision(PnPProjectFile pfile)
+    public override bool HaveHeadRevision(PnPProjectFile pfile)
     {
         VaultDocVersion srvVer = GetLatestDocumentVersion(pfile) as VaultDocVersion;
         // The && chain short-circuits: HaveHeadRevisionData is reached only when srvVer is
@@ -373,7 +373,7 @@ public partial class VaultDocumentServer : Autodesk.ProcessPower.ProjectManager.
     /// Returns true if the file has been destroyed.
     /// Returns false if the file has not been destroyed.
     /// </returns>
-    public bool IsHeadRevisionDeleted(PnPProjectFile pfile)
+    public override bool IsHeadRevisionDeleted(PnPProjectFile pfile)
     {
         VaultDocVersion srvVer = GetLatestDocumentVersion(pfile) as VaultDocVersion;
         if (srvVer == null)

@@ -304,7 +304,7 @@ namespace Autodesk.ProcessPower.VaultService
 		/// </summary>
 		/// <param name="prj">Project to check</param>
 		/// <returns>True if local project is the same as on the server</returns>
-		public bool IsLocalProjectTheSame( PlantProject prj, bool bRefresh = false )
+		public override bool IsLocalProjectTheSame( PlantProject prj, bool bRefresh = false )
 		{
 			return IsLocalFileTheSame( prj, MetadataAnchor, bRefresh );
 		}
@@ -701,7 +701,7 @@ namespace Autodesk.ProcessPower.VaultService
 		/// </summary>
 		/// <param name="plantProj"></param>
 		/// <returns>Project version</returns>
-		public Tuple<string, string> GetProjectVersion( PlantProject plantProj )
+		public override Tuple<string, string> GetProjectVersion( PlantProject plantProj )
 		{
 			VaultDocFile docF = GetDocFile( "Project.xml" ) as VaultDocFile;
 			System.Xml.XmlDocument projectXml = GetProjectXml( plantProj, docF, false );

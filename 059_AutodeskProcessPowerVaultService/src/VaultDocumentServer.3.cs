@@ -231,7 +231,7 @@ namespace Autodesk.ProcessPower.VaultService
             get { return null != m_login; }
         }
 
-        public string SignInUrl
+        public override string SignInUrl
         {
             get
             {
@@ -474,7 +474,7 @@ namespace Autodesk.ProcessPower.VaultService
             return projects.ToArray();
         }
 
-        public bool SupportCapability(Capabilities capability)
+        public override bool SupportCapability(Capabilities capability)
         {
             // Here the document server tells what optional capabilities it supports:
             switch (capability)
@@ -852,7 +852,7 @@ namespace Autodesk.ProcessPower.VaultService
             return new DocFolder[] { };
         }
 
-        public void InvalidateCache(bool bDeep)
+        public override void InvalidateCache(bool bDeep)
         {
             // Only the project folder is dropped; the file cache is expired only on a deep
             // invalidate.

@@ -376,7 +376,7 @@ namespace Autodesk.ProcessPower.VaultService
 		#endregion
 
         #region Document server serialization/deserialization
-        public void Serialize(string fname)
+        public override void Serialize(string fname)
         {
             ToXmlFile(fname);
         }

@@ -56,6 +56,12 @@ namespace Autodesk.ProcessPower.ProjectManager
     public virtual void Dispose()
     {
     }
+
+    /// <summary>Writes the service's settings (which server, vault and project) to a file its factory's Load reads back.</summary>
+    public virtual void Serialize(string fname)
+    {
+      throw new NotSupportedException(Name);
+    }
   }
 
   /// <summary>The document service factories by kind ("Vault", ...), names compared without case; each service registers its own.</summary>

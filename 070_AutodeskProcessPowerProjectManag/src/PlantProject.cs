@@ -43,8 +43,40 @@ namespace Autodesk.ProcessPower.ProjectManager
       get { return ElementText("ProjectDescription"); }
     }
 
-    /// <summary>The document service the project's files are kept under; null for a project kept only in its folder.</summary>
-    public DocumentServer DocumentService { get; set; }
+    /// <summary>
+    /// The document service the project's files are kept under; null for a project kept only in its folder. A service
+    /// that writes its settings is remembered: Project.xml's DocumentServer element names its kind and its settings file
+    /// (DocumentServer.xml beside Project.xml), which LoadProject gives the kind's factory to read back.
+    /// </summary>
+    public DocumentServer DocumentService
+    {
+      get { return m_documentService; }
+      set
+      {
+        m_documentService = value;
+        if (null == value)
+        {
+          return;
+        }
+        string file = Path.Combine(ProjectFolderPath, DocumentServerFileName);
+        try
+        {
+          value.Serialize(file);
+        }
+        catch (NotSupportedException)
+        {
+          return;
+        }
+        XmlElement element = m_document.DocumentElement["DocumentServer"] ?? (XmlElement)m_document.DocumentElement.AppendChild(m_document.CreateElement("DocumentServer"));
+        element.SetAttribute("Name", value.Name);
+        Project.SetFileAttributes(element, ProjectFolderPath, file);
+        Save();
+      }
+    }
+
+    public const string DocumentServerFileName = "DocumentServer.xml";
+
+    private DocumentServer m_documentService;
 
     public ProjectPartCollection ProjectParts
     {
@@ -124,6 +156,14 @@ namespace Autodesk.ProcessPower.ProjectManager
           throw new InvalidOperationException("The project part " + part.PartName + " could not be opened.");
         }
         project.m_parts[part.PartName] = part;
+      }
+      // The document service the project was kept under, read back (not signed in) by the factory of its kind.
+      XmlElement server = project.m_document.DocumentElement["DocumentServer"];
+      PnPDocumentServerFactory serverFactory = null == server ? null : PnPDocumentServerFactoryRegistry.GetFactory(server.GetAttribute("Name"));
+      string serverFile = null == serverFactory ? null : Project.ResolveFileAttributes(server, folder);
+      if (null != serverFile && File.Exists(serverFile))
+      {
+        project.m_documentService = serverFactory.Load(serverFile);
       }
       s_openProjects.Add(project);
       return project;

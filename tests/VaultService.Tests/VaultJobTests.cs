@@ -94,6 +94,27 @@ namespace VaultService.Tests
             Assert.Equal(new[] { "L-1", "L-2" }, copyPart.CacheDatabase.Tables["Pipe"].Select().Select(r => (string)r["Tag"]).OrderBy(t => t).ToArray());
         }
 
+        // A shared project opened again (a later session) gets its vault server back from its Project.xml, not signed
+        // in; signed in through the vault's own sign-in, its drawing is under document control there.
+        [Fact]
+        public void ASharedProjectOpenedAgainGetsItsVaultBack()
+        {
+            PlantProject plant = m_setup.MakePlant();
+            var server = m_setup.SignIn();
+            server.EnableProject(plant, string.Empty, "$/Projects", null, null, CancellationToken.None);
+            plant.DocumentService = server;
+            PnPSyncConflicts conflicts;
+            server.AddProjectItem(m_setup.AddDrawing(plant, Path.Combine("Plant 3D Models", "Pipe1.dwg"), "L-1"), "added", false, null, null, out conflicts);
+            plant.Close();
+
+            PlantProject reopened = PlantProject.LoadProject(m_setup.ProjectXml, true);
+
+            DocumentServer restored = Assert.IsType<Autodesk.ProcessPower.VaultService.VaultDocumentServer>(reopened.DocumentService);
+            Assert.False(restored.SignedIn);
+            restored.SignIn(restored.LogIn(), "MasterDbConnect=false");
+            Assert.True(restored.IsUnderDocumentControl(reopened.ProjectPart("Piping").GetPnPDrawingFiles().Single()));
+        }
+
         [Fact]
         public void CheckingInADrawingNotCheckedOutIsRefusedAndLeavesTheVaultAsItWas()
         {
