@@ -59,5 +59,23 @@ namespace ProjectManagerUI.Tests
 
             Assert.True(server.IsUnderDocumentControl(drawing));
         }
+
+        /// <summary>
+        /// In a session not signed in to the vault, Vault checked with a wrong password kept by the vault's sign-in dialog
+        /// is refused: the box stays unchecked and the new project is a local one.
+        /// </summary>
+        [Fact]
+        public void VaultCheckedWithAWrongPasswordMakesALocalProject()
+        {
+            Commands.VaultLogIn = null;
+            Environment.SetEnvironmentVariable("PLANT_VAULT_SIGNIN", "Server=localhost;Vault=Vault;UserId=designer;Password=wrong");
+
+            string message = null;
+            CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Plant Five", m_vault.Folder, m => message = m, null, "m_checkBoxVaultPrj");
+
+            Assert.Null(message);
+            Assert.Equal("Plant Five", PlantApplication.CurrentProject.Name);
+            Assert.Null(PlantApplication.CurrentProject.DocumentService);
+        }
     }
 }
