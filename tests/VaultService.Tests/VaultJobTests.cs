@@ -42,6 +42,9 @@ namespace VaultService.Tests
             string[] names = server.GetDocItems(folder).Select(i => i.Name).OrderBy(n => n).ToArray();
             Assert.Contains(PlantProject.ProjectFileName, names);
             Assert.Equal("vault plant", server.GetDocProject(plant).Description);
+            // The vault keeps no project-wide tags: a part of the shared project finds every tag free there.
+            plant.DocumentService = server;
+            Assert.True(plant.ProjectPart("Piping").DataLinksManager.IsServerTagUnique("L-1"));
         }
 
         [Fact]
@@ -64,7 +67,9 @@ namespace VaultService.Tests
             var other = m_setup.SignIn("ProjectFolder=$/Projects/Plant1;MasterDbConnect=false");
             PlantProject copy = other.DownloadProject(other.GetDocProject(plant), Path.Combine(m_setup.Folder, "Copy"));
             Project copyPart = copy.ProjectPart("Piping");
+            other.DownloadHeadRevision(copyPart, false, true, null, out conflicts);
             PnPProjectDrawing copyDwg = copyPart.GetPnPDrawingFiles().Single();
+            Assert.StartsWith(Path.Combine(m_setup.Folder, "Copy"), copyDwg.AbsoluteFileName);
             Assert.Contains("handle=2C", File.ReadAllText(copyDwg.AbsoluteFileName));
         }
 
@@ -87,6 +92,27 @@ namespace VaultService.Tests
             PnPProjectDrawing pipe2 = copyPart.GetPnPDrawingFiles().Single(d => d.Name == "Pipe2.dwg");
             Assert.True(File.Exists(pipe2.AbsoluteFileName));
             Assert.Equal(new[] { "L-1", "L-2" }, copyPart.CacheDatabase.Tables["Pipe"].Select().Select(r => (string)r["Tag"]).OrderBy(t => t).ToArray());
+        }
+
+        // A shared project opened again (a later session) gets its vault server back from its Project.xml, not signed
+        // in; signed in through the vault's own sign-in, its drawing is under document control there.
+        [Fact]
+        public void ASharedProjectOpenedAgainGetsItsVaultBack()
+        {
+            PlantProject plant = m_setup.MakePlant();
+            var server = m_setup.SignIn();
+            server.EnableProject(plant, string.Empty, "$/Projects", null, null, CancellationToken.None);
+            plant.DocumentService = server;
+            PnPSyncConflicts conflicts;
+            server.AddProjectItem(m_setup.AddDrawing(plant, Path.Combine("Plant 3D Models", "Pipe1.dwg"), "L-1"), "added", false, null, null, out conflicts);
+            plant.Close();
+
+            PlantProject reopened = PlantProject.LoadProject(m_setup.ProjectXml, true);
+
+            DocumentServer restored = Assert.IsType<Autodesk.ProcessPower.VaultService.VaultDocumentServer>(reopened.DocumentService);
+            Assert.False(restored.SignedIn);
+            restored.SignIn(restored.LogIn(), "MasterDbConnect=false");
+            Assert.True(restored.IsUnderDocumentControl(reopened.ProjectPart("Piping").GetPnPDrawingFiles().Single()));
         }
 
         [Fact]
