@@ -431,6 +431,36 @@ namespace Autodesk.ProcessPower.CloudService
             return GetDatabaseDataRevision(prj.DataLinksManager.GetPnPDatabase()) < revision;
         }
 
+        /// <summary>
+        /// How the part on the service differs from the local copy. Added: the part's database entries on the service
+        /// (sent by sharing and check-ins) whose cloud id no local item holds, each with its drawing guid and name
+        /// (a Tuple) as Data. Removed: local items added to the service that no entry holds any more. Updated: local
+        /// files behind the service's head version. Removed and updated have the local item as Data.
+        /// </summary>
+        public async Task<ProjectDifferences> GetToLocalDiffs(Project prj, CancellationToken ct)
+        {
+            CheckLogin();
+            IList<ProjectItemDbEntry> entries = await P360Service.GetProjectDbItemsInfo(Region, SessionId, ProjectId, prj.PartName, null, ct).ConfigureAwait(false);
+            await ItemsCache.BuildAsync(ct).ConfigureAwait(false);
+            Dictionary<string, PnPProjectItem> local = prj.GetProjectItems().Where(WasAddedToServer)
+                .ToDictionary(i => GetProjectItemProperty(i, CloudMasterId, null).ToString(), StringComparer.OrdinalIgnoreCase);
+            ProjectDifferences diffs = new ProjectDifferences();
+            foreach (ProjectItemDbEntry entry in entries.Where(e => !local.ContainsKey(e.CloudMasterId.ToString())))
+            {
+                List<PnPSyncConflict> added = entry.PnPType == FOLDERITEM ? diffs.AddedFolders : diffs.AddedFiles;
+                added.Add(new PnPSyncConflict(PnPSyncConflict.SYNC_NOERROR, new Tuple<string, string>(entry.PnPDrawingGuid, entry.Name)));
+            }
+            HashSet<string> held = new HashSet<string>(entries.Select(e => e.CloudMasterId.ToString()), StringComparer.OrdinalIgnoreCase);
+            foreach (KeyValuePair<string, PnPProjectItem> item in local)
+            {
+                if (!held.Contains(item.Key))
+                    (item.Value is PnPProjectFolder ? diffs.RemovedFolders : diffs.RemovedFiles).Add(new PnPSyncConflict(PnPSyncConflict.SYNC_NOERROR, item.Value));
+                else if (item.Value is PnPProjectFile file && !HaveHeadRevision(file, ct))
+                    diffs.UpdatedFiles.Add(new PnPSyncConflict(PnPSyncConflict.SYNC_NOERROR, file));
+            }
+            return diffs;
+        }
+
         public async Task<bool> IsLocalPlantProjectOutOfSync(PlantProject prj, CancellationToken ct)
         {
             foreach (Project part in prj.ProjectParts)
@@ -627,7 +657,8 @@ namespace Autodesk.ProcessPower.CloudService
                 ProjectId = ProjectId,
                 ProjectPartType = prj.PartName,
                 ClientId = WorkspaceId.ToString(),
-                BackupId = BackupId
+                BackupId = BackupId,
+                DbEntries = MakeDbEntries(prj, items.Select(i => new Tuple<string, CheckInOp>(i.Guid, new CheckInOp())).ToList())
             };
             foreach (PnPProjectItem item in items)
             {
@@ -796,8 +827,6 @@ namespace Autodesk.ProcessPower.CloudService
         public Task<PlantProject> DownloadProject(DocProject docprj, string localpath, bool bShallow, CancellationToken ct) => throw NotImplemented();
 
         public Task<PlantProject> DownloadProject(DocProject docprj, string localpath, CancellationToken ct) => throw NotImplemented();
-
-        public Task<ProjectDifferences> GetToLocalDiffs(Project prj, CancellationToken ct) => throw NotImplemented();
 
         public Task<DocProject[]> GetDocProjects(CancellationToken ct) => throw NotImplemented();
 

@@ -19,6 +19,9 @@ namespace Autodesk.ProcessPower.P360.Data
         public string HeliumEventTime { get; set; }
 
         public List<SyncItemInfoV2> Items { get; set; } = new List<SyncItemInfoV2>();
+
+        /// <summary>The database entries of the items checked in, which the service keeps as the part's entries.</summary>
+        public List<ProjectItemDbEntry> DbEntries { get; set; } = new List<ProjectItemDbEntry>();
     }
 
     /// <summary>

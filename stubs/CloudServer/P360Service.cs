@@ -329,6 +329,8 @@ namespace CloudServer
                 var refused = FindDocuments(project, sync, true, out var found);
                 if (refused != null) return refused;
                 var infos = new JArray();
+                if (!_dbEntries.TryGetValue((string)project["Id"], out var entries)) _dbEntries[(string)project["Id"]] = entries = new List<JObject>();
+                var sentEntries = ((sync["DbEntries"] as JArray) ?? new JArray()).OfType<JObject>().ToList();
                 foreach (var (item, existing) in found)
                 {
                     var document = existing;
@@ -358,6 +360,12 @@ namespace CloudServer
                     });
                     SetLock(document, item, (string)sync["ClientId"], user);
                     infos.Add(ItemInfo(document));
+                    // The part's database entry of the item's row (PnPGuid) is the one sent, with the document's id; a deleted item's goes.
+                    bool OfRow(JObject entry) => string.Equals((string)entry["PnPGuid"], (string)item["Id"], StringComparison.OrdinalIgnoreCase);
+                    var sent = sentEntries.FirstOrDefault(OfRow);
+                    if (sent == null && !(bool)document["Deleted"]) continue;
+                    entries.RemoveAll(OfRow);
+                    if (sent != null && !(bool)document["Deleted"]) entries.Add(new JObject(sent) { ["CloudMasterId"] = document["Id"] });
                 }
 
                 if (partItems && sync["ProjectPartType"] != null)

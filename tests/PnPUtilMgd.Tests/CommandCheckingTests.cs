@@ -2,49 +2,41 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.ProcessPower.CloudService;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnPUtilMgd;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.PnIdProjectParts;
+using CloudService.Tests;
 using PnIdProject.Tests;
 using Xunit;
 
 namespace PnPUtilMgd.Tests
 {
-    // A document service whose server side holds the files listed in Added (guid, name).
-    public class FakeServer : DocumentServer
-    {
-        public List<Tuple<string, string>> Added = new List<Tuple<string, string>>();
-        public override string Name => "Test";
-        public override bool SignedIn => true;
-        public override bool IsUnderDocumentControl(PnPProjectFile file) => true;
-        public override DocFile GetDocFile(PnPProjectFile file) => null;
-        public override bool CheckedOutByMe(PnPProjectFile file) => true;
-        public override void CheckOut(PnPProjectFile file, string comment, bool download, SyncHandler syncHandler, out PnPSyncConflicts unresolvedConflicts) { unresolvedConflicts = null; }
-        public override void CheckIn(PnPProjectItem item, string comment, bool keepCheckedOut, SyncHandler syncHandler, List<ProjectFileAssociation> associations, out PnPSyncConflicts conflicts) { conflicts = null; }
-        public override bool WasAddedToServer(PnPProjectItem item) => false;
-        public override ProjectDifferences GetToLocalDiffs(Project project)
-        {
-            var diffs = new ProjectDifferences();
-            foreach (var added in Added)
-                diffs.AddedFiles.Add(new PnPSyncConflict(0, "added") { Data = added });
-            return diffs;
-        }
-    }
-
+    // The cloud tests' stand-in on 127.0.0.1 (CloudStandIn) serves the cloud project's copies.
+    [Collection("cloud")]
     public class CommandCheckingTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "pnputil-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> m_tempFiles = new List<string>();
+        private readonly CloudServer.CloudServer m_cloud;
+        private PlantProject m_secondCopy;
+
+        public CommandCheckingTests(CloudStandIn standIn)
+        {
+            m_cloud = standIn.Server;
+        }
 
         public void Dispose()
         {
             foreach (Document doc in Application.DocumentManager.Cast<Document>().ToList())
                 doc.CloseAndDiscard();
             PlantApplication.CloseCurrentProject();
+            m_secondCopy?.Close();
             foreach (string file in m_tempFiles)
                 File.Delete(file);
             if (Directory.Exists(m_folder))
@@ -148,17 +140,50 @@ namespace PnPUtilMgd.Tests
             Assert.Equal(DwgProject.FileNotSaved, PnPProjectUtils.DoesCurrentDwgBelongtoCurrentProject(out part, out other));
         }
 
+        // A drawing file of the part with its row (a copied drawing keeps its guid).
+        private static PnPProjectFile AddDrawing(Project part, string name, string guid)
+        {
+            File.WriteAllText(Path.Combine(part.ProjectDwgDirectory, name), "Line handle=2A start=0,0,0 end=10,0,0\n");
+            PnPTable drawings = part.CacheDatabase.Tables[Project.DRAWINGSTABLE];
+            PnPRow row = drawings.NewRow();
+            row[Project.DWGNAMECOLUMN] = name;
+            row[Project.DWGGUIDPROP] = guid;
+            row[Project.DWGRELATIVEPATHCOLUMN] = name;
+            drawings.Rows.Add(row);
+            part.CacheDatabase.AcceptChanges();
+            return part.ProjectFiles.Single(f => f.Name == name);
+        }
+
         [Fact]
         public void DuplicateGuidFilesForCloudProjectGetNewGuidsAndNameClashesThrow()
         {
-            Project part = OpenProjectWithDrawing(m_folder);
-            FakeServer server = new FakeServer();
-            part.OwnerPlantProject.DocumentService = server;
+            Project part = OpenProjectWithDrawing(Path.Combine(m_folder, "first"));
             PnPProjectFile d1 = part.GetPnPDrawingFiles().Single();
             string oldGuid = d1.Guid;
 
-            // The server already holds a drawing with D1's guid: D1 is closed and gets a new guid.
-            server.Added.Add(Tuple.Create(oldGuid, "Else.dwg"));
+            // A second copy shares the project with Else.dwg, a copy of D1 (D1's guid), in a hub project the cloud
+            // server's sign-in lists (the stand-in's user); this copy's D1 is not on the service yet.
+            string hub = "b." + Guid.NewGuid(), host = "b." + Guid.NewGuid();
+            m_cloud.DataManagement.AddHub(hub, "Plant hub");
+            m_cloud.DataManagement.AddProject(hub, host, "Host project", "ACC", "global");
+            m_cloud.DataManagement.AddTopFolder(host, "urn:adsk.wipprod:fs.folder:co." + Guid.NewGuid(), "Project Files", false, false, "items:autodesk.bim360:File", "folders:autodesk.bim360:Folder");
+            new CloudServiceApplication().Initialize();
+            PnPDocumentServerFactory factory = PnPDocumentServerFactoryRegistry.GetFactory("P360");
+            DocumentServer second = factory.CreateInstance();
+            DocLogIn login = second.LogIn();
+            second.SignIn(login);
+            string folder = Path.Combine(m_folder, "second");
+            m_secondCopy = PlantProject.CreateProject(folder, "Plant1", "test plant");
+            Project secondPart = PnIdTemplate.AddPart(m_secondCopy, folder, Path.Combine(folder, "Template"), "Part1");
+            Directory.CreateDirectory(secondPart.ProjectDwgDirectory);
+            AddDrawing(secondPart, "Else.dwg", oldGuid);
+            second.EnableProject(m_secondCopy, null, null, login.SelectA360ProjectsFromHub(new CloudDocA360Hub(hub, "Plant hub")).Single(), null, CancellationToken.None);
+            m_secondCopy.DocumentService = second;   // remembered beside Project.xml, as this copy's server reads it back
+            DocumentServer server = factory.Load(Path.Combine(folder, PlantProject.DocumentServerFileName));
+            server.SignIn(server.LogIn());
+            part.OwnerPlantProject.DocumentService = server;
+
+            // This copy's check at check-in: D1 is closed and gets a new guid.
             var files = new List<PnPProjectFile> { d1 };
             CheckDwgInProject.UpdateDuplicateGuidFilesForCloudProject(files);
             Assert.NotEqual(oldGuid, files[0].Guid);
@@ -166,8 +191,8 @@ namespace PnPUtilMgd.Tests
             Assert.Equal(files[0].Guid, part.GetPnPDrawingFiles().Single().Guid);
             Assert.Null(Application.DocumentManager.MdiActiveDocument);
 
-            // The server holds another file named D1.dwg: a naming conflict.
-            server.Added.Add(Tuple.Create("other-guid", "D1.dwg"));
+            // The second copy adds a drawing of its own named D1.dwg: a naming conflict.
+            second.AddProjectItem(AddDrawing(secondPart, "D1.dwg", Guid.NewGuid().ToString()), "added", false, null, null, out PnPSyncConflicts conflicts);
             var error = Assert.Throws<DocumentServiceException>(() => CheckDwgInProject.UpdateDuplicateGuidFilesForCloudProject(new List<PnPProjectFile> { files[0] }));
             Assert.Equal(ErrorCode.ConflictInProject, error.Error);
             Assert.Equal(Tuple.Create("DRAWING_NAME", "D1.dwg"), error.Arguments.Single());
