@@ -136,16 +136,50 @@ namespace Autodesk.ProcessPower.DataObjects
 
     public partial class PnPXDbReference
     {
-        /// <summary>Reads the reference's rows from its outside data source; outside data sources are not read here.</summary>
+        // the outside table's rows that Fill read last
+        private DataTable m_readRows;
+
+        /// <summary>
+        /// Reads the referenced table through its data source and copies each mapped column into the rows of the
+        /// referencing table whose foreign key matches a row's primary key (values compared as text, ignoring case);
+        /// the rows changed are saved.
+        /// </summary>
         public void Fill()
         {
-            throw new NotSupportedException("Outside data source " + Name + " cannot be read here.");
+            PnPDatabase database = Manager.Database;
+            m_readRows = Manager.Datasources[Referenced.DatasourceName].ReadTable(Referenced.TableName);
+            PnPRowIdArray changed = new PnPRowIdArray();
+            foreach (PnPRow row in database.Tables[Referencing.TableName].Select())
+            {
+                DataRow outside = m_readRows.Rows.Cast<DataRow>().FirstOrDefault(candidate =>
+                    Enumerable.Range(0, Referencing.ForeignKey.Count).All(i => !row.IsNull(Referencing.ForeignKey[i])
+                        && string.Equals(Text(row[Referencing.ForeignKey[i]]), Text(candidate[Referenced.PrimaryKey[i]]), StringComparison.OrdinalIgnoreCase)));
+                if (outside == null)
+                    continue;
+                foreach (PnPXDbColumnMapEntry entry in ColumnMap)
+                {
+                    object value = outside[entry.ExternalColumn];
+                    if (Text(row[entry.LocalColumn]) != Text(value))
+                    {
+                        row[entry.LocalColumn] = value == DBNull.Value ? null : value;
+                        if (!changed.Contains(row.RowId))
+                            changed.Add(row.RowId);
+                    }
+                }
+            }
+            if (changed.Count > 0)
+                database.AcceptChanges(changed);
         }
 
-        /// <summary>Drops the rows read from the outside data source; none are kept here, see Fill.</summary>
+        private static string Text(object value)
+        {
+            return Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Drops the rows read from the outside data source (see Fill).</summary>
         public void ResetCache()
         {
-            throw new NotSupportedException("Outside data source " + Name + " cannot be read here.");
+            m_readRows = null;
         }
     }
 }

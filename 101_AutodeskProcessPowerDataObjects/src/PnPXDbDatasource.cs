@@ -1,6 +1,7 @@
 using System.Collections.Specialized;
 using System.Data;
 using System.Data.Common;
+using System.Data.Odbc;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Xml.Serialization;
@@ -9,7 +10,8 @@ namespace Autodesk.ProcessPower.DataObjects
 {
     /// <summary>
     /// An outside database an XDb reference reads from, reached through its OLE DB connection string
-    /// (as the data link dialog writes it): SQL Server's OLE DB providers through SqlClient, others through OLE DB.
+    /// (as the data link dialog writes it): SQL Server's OLE DB providers through SqlClient, the OLE DB provider
+    /// for ODBC drivers (MSDASQL) through Odbc, others through OLE DB.
     /// </summary>
     [XmlType("XDbDatasource")]
     public class PnPXDbDatasource
@@ -76,6 +78,20 @@ namespace Autodesk.ProcessPower.DataObjects
             return columns;
         }
 
+        /// <summary>The rows of a table ("schema.table" or "table") of the data source.</summary>
+        internal DataTable ReadTable(string tableName)
+        {
+            using (DbConnection connection = OpenConnection(string.Empty, string.Empty))
+            using (DbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT * FROM " + QuoteTableName(tableName);
+                DataTable table = new DataTable(tableName);
+                using (DbDataReader reader = command.ExecuteReader())
+                    table.Load(reader);
+                return table;
+            }
+        }
+
         private DbConnection OpenConnection(string userName, string password)
         {
             DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
@@ -94,6 +110,19 @@ namespace Autodesk.ProcessPower.DataObjects
                 if (!string.IsNullOrEmpty(password))
                     sql.Password = password;
                 connection = new SqlConnection(sql.ConnectionString);
+            }
+            else if (provider is string name && name.StartsWith("MSDASQL", StringComparison.OrdinalIgnoreCase))
+            {
+                // the ODBC connection string the provider wraps: its Extended Properties, else the other keys
+                object odbcString;
+                builder.Remove("Provider");
+                OdbcConnectionStringBuilder odbc = new OdbcConnectionStringBuilder(
+                    builder.TryGetValue("Extended Properties", out odbcString) ? (string)odbcString : builder.ConnectionString);
+                if (!string.IsNullOrEmpty(userName))
+                    odbc["UID"] = userName;
+                if (!string.IsNullOrEmpty(password))
+                    odbc["PWD"] = password;
+                connection = new OdbcConnection(odbc.ConnectionString);
             }
             else
             {

@@ -21,6 +21,9 @@ namespace Autodesk.ProcessPower.DataObjects
         [XmlAttribute]
         public string Name { get; set; }
 
+        /// <summary>The manager whose references hold this one (its database and data sources are read by Fill).</summary>
+        internal PnPXDbReferenceManager Manager { get; set; }
+
         [XmlAttribute]
         public bool IsExtension { get; set; }
 

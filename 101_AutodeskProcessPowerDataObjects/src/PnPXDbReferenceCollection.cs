@@ -7,6 +7,26 @@ namespace Autodesk.ProcessPower.DataObjects
     [XmlRoot("XDbReferences")]
     public class PnPXDbReferenceCollection : Collection<PnPXDbReference>
     {
+        private PnPXDbReferenceManager m_manager;
+
+        /// <summary>The manager the references belong to; set on each reference held or added.</summary>
+        internal PnPXDbReferenceManager Manager
+        {
+            get { return m_manager; }
+            set
+            {
+                m_manager = value;
+                foreach (PnPXDbReference reference in this)
+                    reference.Manager = value;
+            }
+        }
+
+        protected override void InsertItem(int index, PnPXDbReference item)
+        {
+            base.InsertItem(index, item);
+            item.Manager = m_manager;
+        }
+
         public PnPXDbReference this[string name]
         {
             get { return this.FirstOrDefault(reference => string.Equals(reference.Name, name, StringComparison.OrdinalIgnoreCase)); }

@@ -16,11 +16,13 @@ namespace Autodesk.ProcessPower.DataObjects
 
         public PnPXDbReferenceManager()
         {
+            Own();
         }
 
         internal PnPXDbReferenceManager(PnPDatabase database)
         {
             Database = database;
+            Own();
         }
 
         /// <summary>A copy of another manager (its references and data sources copied), to restore it later.</summary>
@@ -119,6 +121,13 @@ namespace Autodesk.ProcessPower.DataObjects
                     copy.References.Add((PnPXDbReference)reference.Clone());
                 m_projectReferences.Add(copy);
             }
+            Own();
+        }
+
+        private void Own()
+        {
+            m_references.Manager = this;
+            m_projectReferences.Manager = this;
         }
     }
 }

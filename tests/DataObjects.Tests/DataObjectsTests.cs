@@ -225,4 +225,47 @@ public class DataObjectsTests : IDisposable
         using (PnPDatabase db = PnPDatabase.Open(Path.Combine(m_folder, "shared.dcf")))
             Assert.Equal(3, db.Tables["Pump"].Select().Length);
     }
+
+    // A reference of the project's definition file (XDB.edf) fills the rows whose whole key matches an outside row
+    // (compared as text, ignoring case); only the rows it changed are saved, other edits stay pending.
+    [Fact]
+    public void XDbReferenceFillsTheRowsMatchingItsWholeKey()
+    {
+        string outside = Path.Combine(m_folder, "vendors.db");
+        using (SqliteConnection connection = new SqliteConnection("Data Source=" + outside))
+        {
+            connection.Open();
+            SqliteCommand command = connection.CreateCommand();
+            command.CommandText = "CREATE TABLE Pumps (Tag TEXT, Flow REAL, Maker TEXT); INSERT INTO Pumps VALUES ('P-101 ''A''', 99, 'Wrong'), ('p-101 ''a''', 12.5, 'Acme')";
+            command.ExecuteNonQuery();
+        }
+        string edf = Path.Combine(m_folder, "XDB.edf");
+        File.WriteAllText(edf, "<XDbReferences><XDbDatasource Name=\"Vendors\" ConnectionString=\"Provider=MSDASQL;Driver=SQLite3;Database=" + outside + "\" />" +
+            "<XDbProjectReference ProjectPart=\"Piping\"><XDbReference Name=\"Makers\" IsExtension=\"false\">" +
+            "<Referencing TableName=\"Pump\"><ForeignKey><Column>Tag</Column><Column>FlowRate</Column></ForeignKey></Referencing>" +
+            "<Referenced DatasourceName=\"Vendors\" TableName=\"Pumps\"><PrimaryKey><Column>Tag</Column><Column>Flow</Column></PrimaryKey></Referenced>" +
+            "<ColumnMap LocalColumn=\"Maker\" ExternalColumn=\"Maker\" /></XDbReference></XDbProjectReference></XDbReferences>");
+        int pumpId, pendingId;
+        using (PnPDatabase db = PnPDatabase.Create(Link("xdb.dcf")))
+        {
+            pumpId = AddPlant(db).RowId;
+            db.Tables["Pump"].Columns.Add(new PnPColumn("Maker", typeof(string), PnPDatabase.DefaultStringValueLength));
+            db.AcceptChanges();
+            PnPRow pending = db.Tables["Equipment"].NewRow();
+            db.Tables["Equipment"].Rows.Add(pending);
+            pendingId = pending.RowId;
+            db.XDbReferenceManager.LoadXmlFile(edf);
+            db.XDbReferenceManager.IsNewXDb = true;
+            db.XDbReferenceManager.ProjectPart = "Piping";
+
+            db.XDbReferenceManager.ProjectReference.References["Makers"].Fill();
+            Assert.Equal("Acme", db.GetRow(pumpId)["Maker"]);
+            Assert.True(db.HasChanges());
+        }
+        using (PnPDatabase db = PnPDatabase.Open(Path.Combine(m_folder, "xdb.dcf")))
+        {
+            Assert.Equal("Acme", db.GetRow(pumpId)["Maker"]);
+            Assert.Null(db.GetRow(pendingId));
+        }
+    }
 }

@@ -4,10 +4,14 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.DataGrid;
 using Autodesk.ProcessPower.DataObjects.Expression;
+using Autodesk.ProcessPower.PnPDataManager;
+using Microsoft.Data.Sqlite;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
 using XDbReferenceUI;
@@ -108,6 +112,82 @@ namespace XDbReferenceUI.Tests
             PnPXDbReference read = PnPXDbReferenceManager.FromXmlFile(edf).References[added.Name];
             Assert.Equal("Vendor", read.ColumnMap[0].LocalColumn);
             Assert.Equal("Drawing", read.Referenced.PrimaryKey[0]);
+        }
+
+        [Fact]
+        public void SourceMapping_IsFilledByTheDataManagersRefreshAndReload()
+        {
+            // the outside data: an SQLite file reached through the OLE DB provider for ODBC drivers
+            string outside = Path.Combine(m_folder, "Vendors.db");
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + outside))
+            {
+                connection.Open();
+                SqliteCommand command = connection.CreateCommand();
+                command.CommandText = "CREATE TABLE Drawings (Drawing TEXT, Title TEXT); INSERT INTO Drawings VALUES ('D1', 'Pump skid'), ('D2', 'Tank farm')";
+                command.ExecuteNonQuery();
+            }
+            m_db.XDbReferenceManager.Datasources.Add(new PnPXDbDatasource("Vendors")
+            {
+                ConnectionString = "Provider=MSDASQL.1;Persist Security Info=False;Extended Properties=\"Driver=SQLite3;Database=" + outside + "\""
+            });
+            PnPTable drawings = m_db.Tables["PnPDrawings"];
+            drawings.Columns.Add(new PnPColumn("Title", typeof(string), 64));   // a drawing property of the project
+            foreach (string name in new[] { "D1", "D3" })
+            {
+                PnPRow row = drawings.NewRow();
+                row["Dwg Name"] = name;
+                drawings.Rows.Add(row);
+            }
+            m_db.AcceptChanges();
+
+            using (XDbReferenceDialog form = new XDbReferenceDialog(m_db, false))
+            {
+                XDbReferenceManagerControl manager = Field<XDbReferenceManagerControl>(form, "m_xDbReferenceManagerControl");
+                form.Show();
+                Application.DoEvents();
+                Field<TabControl>(manager, "m_tabCtrlSelection").SelectedTab = Field<TabPage>(manager, "m_tabClasses");
+                XDbClassView classView = Field<XDbClassView>(manager, "m_xDbClassView");
+                Field<ToolStripButton>(classView, "m_tsBtnToggleShowWithExtension").PerformClick();
+                classView.SelectedItem = "PnPDrawings";
+                XDbExtension extension = Field<XDbExtension>(manager, "m_exteditor");
+                Field<Button>(extension, "m_btnCreateSource").PerformClick();   // map onto existing properties
+                XDbReferencing referencing = Field<XDbReferencing>(extension, "m_xDbReferencing");
+                Field<ComboBox>(referencing, "m_comboBoxDataSource").SelectedItem = "Vendors";
+                Field<ComboBox>(referencing, "m_comboBoxReferencedTable").Text = "Drawings";
+                Field<DataTable>(referencing, "m_dtab").Rows.Add("Dwg Name", "Drawing");
+                Field<DataTable>(extension, "m_colmap").Rows.Add("Title", "Title");
+                Field<Button>(extension, "m_btnApply").PerformClick();
+                Application.DoEvents();
+            }
+            PnPXDbReference reference = m_db.XDbReferenceManager.References.Single();
+            Assert.False(reference.IsExtension);
+            m_db.XDbReferenceManager.References.Add(new PnPXDbReference("Vendor") { IsExtension = true, Referencing = { TableName = "PnPDrawings" } });
+
+            // The Data Manager's Refresh (its frame's UpdateXDBReferences: extensions drop their cache, the others fill). The frame's constructor themes it with WPF
+            // colours, which Mono lacks, so the frame is taken unconstructed with its project part set.
+            PnPDataGridMainFrame frame = (PnPDataGridMainFrame)FormatterServices.GetUninitializedObject(typeof(PnPDataGridMainFrame));
+            GC.SuppressFinalize(frame);
+            typeof(PnPDataGridMainFrame).GetField("m_ProjectPart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(frame, m_part);
+            Type dataManagerType = typeof(PnPDataGridMainFrame).Assembly.GetType("Autodesk.ProcessPower.PnPDataManager.InternalPnPDataManager");
+            object dataManager = Activator.CreateInstance(dataManagerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { null }, null);
+            dataManagerType.GetProperty("MainFrame").SetValue(dataManager, frame);
+            typeof(PnPDataGridMainFrame).GetMethod("UpdateXDBReferences", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(frame, new[] { dataManager, "PnPDrawings" });
+
+            Assert.Equal("Pump skid", drawings.Select("[Dwg Name]='D1'").Single()["Title"]);
+            Assert.Null(drawings.Select("[Dwg Name]='D3'").Single()["Title"]);
+            Assert.False(m_db.HasChanges());   // the filled rows are saved
+
+            // the tree's reload of that reference reads the outside table again
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + outside))
+            {
+                connection.Open();
+                SqliteCommand command = connection.CreateCommand();
+                command.CommandText = "UPDATE Drawings SET Title = 'Pump skid B' WHERE Drawing = 'D1'";
+                command.ExecuteNonQuery();
+            }
+            Assert.Equal(new[] { reference.Name }, XDbReferenceLoader.GetReloadRefNames((PnPDataManager)dataManager, "PnPDrawings"));
+            XDbReferenceLoader.ReloadXDbReference((PnPDataManager)dataManager, "PnPDrawings", reference.Name);
+            Assert.Equal("Pump skid B", drawings.Select("[Dwg Name]='D1'").Single()["Title"]);
         }
 
         [Fact]
