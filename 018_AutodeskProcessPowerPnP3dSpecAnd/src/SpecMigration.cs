@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using Autodesk.ProcessPower.Common;
 using Autodesk.ProcessPower.DataObjects;
@@ -169,6 +170,12 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             return count;
         }
 
+        /// <summary>
+        /// Adds a part for each row: part properties on the part; port properties (the end type and the others the port
+        /// table has, also those the part holds too) on its ports S1..Sn, as catalogs are built: "Name_S2" on port S2,
+        /// "Name" or "Name_S-ALL" on every port. n is the row's ConnectionPortCount, else the highest port a column
+        /// names, else 1 when the row has a port value.
+        /// </summary>
         private static int ImportRows(PipePartCatalog catalog, string className, PnPImportSource source)
         {
             StringCollection columns = source.getPropertyNames();
@@ -179,7 +186,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             while (source.Next())
             {
                 Part part = catalog.NewPart(className);
-                Port port = null;
+                // (port number, 0 for every port; property; text)
+                List<Tuple<int, string, string>> portValues = new List<Tuple<int, string, string>>();
                 foreach (string column in columns)
                 {
                     string text = source[column];
@@ -187,14 +195,24 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         continue;
                     if (partTable.AllColumns.Contains(column))
                         part[column] = ToValue(text, partTable.AllColumns[column].ColumnType);
-                    else if (portTable != null && portTable.AllColumns.Contains(column))
-                    {
-                        port = port ?? part.NewPort("S1");
-                        port[column] = ToValue(text, portTable.AllColumns[column].ColumnType);
-                    }
+                    Match suffix = Regex.Match(column, "^(.+)_S([0-9]+|-ALL)$", RegexOptions.IgnoreCase);
+                    string property = suffix.Success ? suffix.Groups[1].Value : column;
+                    if (portTable != null && portTable.AllColumns.Contains(property) && !string.Equals(property, HelperUtils.PortName, StringComparison.OrdinalIgnoreCase))
+                        portValues.Add(Tuple.Create(suffix.Success && suffix.Groups[2].Value != "-ALL" ? int.Parse(suffix.Groups[2].Value, CultureInfo.InvariantCulture) : 0, property, text));
                 }
-                if (port != null)
+                bool hasPortCount = partTable.AllColumns.Contains(HelperUtils.ConnectionPortCount);
+                int portCount = hasPortCount && part[HelperUtils.ConnectionPortCount] != null ? Convert.ToInt32(part[HelperUtils.ConnectionPortCount], CultureInfo.InvariantCulture) : 0;
+                if (portCount == 0 && portValues.Count > 0)
+                    portCount = Math.Max(1, portValues.Max(v => v.Item1));
+                for (int i = 1; i <= portCount; i++)
+                {
+                    Port port = part.NewPort("S" + i.ToString(CultureInfo.InvariantCulture));
+                    foreach (Tuple<int, string, string> value in portValues.Where(v => v.Item1 == 0 || v.Item1 == i).OrderBy(v => v.Item1))
+                        port[value.Item2] = ToValue(value.Item3, portTable.AllColumns[value.Item2].ColumnType);
                     part.Ports.Add(port);
+                }
+                if (hasPortCount && portCount > 0)
+                    part[HelperUtils.ConnectionPortCount] = portCount;
                 catalog.AddPart(part);
                 count++;
             }

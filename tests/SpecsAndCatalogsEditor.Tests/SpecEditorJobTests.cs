@@ -141,14 +141,16 @@ public class SpecEditorJobTests
         File.Copy(EditorFiles.Schema, HelperUtils.GetCatalogTemplatePath());
 
         string tables = EditorFiles.Folder();
-        File.WriteAllLines(Path.Combine(tables, "PIPES.csv"), new[] { "Size,Desc,Units", "2,\"PIPE, SMLS\",in", "4,\"PIPE, SMLS\",in" });
-        File.WriteAllLines(Path.Combine(tables, "Flange.txt"), new[] { "NominalDiameter\tShortDescription", "2\tFLG WN" });
+        File.WriteAllLines(Path.Combine(tables, "PIPES.csv"), new[] { "Size,Desc,Units,Ends,Ports", "2,\"PIPE, SMLS\",in,PL,2", "4,\"PIPE, SMLS\",in,PL,2" });
+        File.WriteAllLines(Path.Combine(tables, "Flange.txt"), new[] { "NominalDiameter\tShortDescription\tEndType_S1\tEndType_S2", "2\tFLG WN\tFL\tBV" });
         File.WriteAllLines(Path.Combine(tables, "Gaskets.csv"), new[] { "Size", "2" });
         PnPMap map = new PnPMap();
         PnPPropertyPairCollection pairs = new PnPPropertyPairCollection();
         pairs.Add(new PnPPropertyPair("NominalDiameter", "Size", true, false, null));
         pairs.Add(new PnPPropertyPair("ShortDescription", "Desc", true, false, null));
         pairs.Add(new PnPPropertyPair("NominalUnit", "Units", true, false, null));
+        pairs.Add(new PnPPropertyPair("EndType", "Ends", true, false, null));
+        pairs.Add(new PnPPropertyPair("ConnectionPortCount", "Ports", true, false, null));
         map.ClassPropertyMaps.Add(new PnPClassMap("Pipe", "PIPES", pairs, null));
 
         string catalogFile = Path.Combine(tables, "Migrated.pcat");
@@ -158,7 +160,12 @@ public class SpecEditorJobTests
             Part[] pipes = catalog.SelectParts("Pipe", null).OrderBy(p => p.NominalDiameter.Value).ToArray();
             Assert.Equal(new[] { 2.0, 4.0 }, pipes.Select(p => p.NominalDiameter.Value));
             Assert.All(pipes, p => Assert.Equal("PIPE, SMLS", p["ShortDescription"]));
-            Assert.Equal("FLG WN", catalog.SelectParts("Flange", null).Single()["ShortDescription"]);
+            // end types go on the ports S1..Sn: a plain column on every port, "_S<i>" on port i
+            Assert.All(pipes, p => Assert.Equal(new[] { "S1:PL:" + p.NominalDiameter.Value, "S2:PL:" + p.NominalDiameter.Value }, p.Ports.Cast<Port>().Select(port => port["PortName"] + ":" + port["EndType"] + ":" + port["NominalDiameter"])));
+            Part flange = catalog.SelectParts("Flange", null).Single();
+            Assert.Equal("FLG WN", flange["ShortDescription"]);
+            Assert.Equal(new[] { "S1:FL", "S2:BV" }, flange.Ports.Cast<Port>().Select(port => port["PortName"] + ":" + port["EndType"]));
+            Assert.Equal(2, flange["ConnectionPortCount"]);
             Assert.Equal("Migrated", catalog.Name);
         }
     }
