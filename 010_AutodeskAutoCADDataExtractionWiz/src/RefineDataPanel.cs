@@ -690,6 +690,8 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 {
                     m_refineData.TableLook.MergeTableRemovePrevious(exDlg.MergeSetting);
                 }
+                // The grid is bound again to the report with the link's columns (it keeps the view it was given).
+                DoDataExchange(false);
                 UpdateLinkColsDisplay();
             }
         }

@@ -1,10 +1,13 @@
 // The refine page's dialogs (InsertFormulaDialog / FilterOptionsDialog / SortColumnsDialog / ExternalLinkDialog /
-// FullDxPreviewDialog): plain forms that ask for a formula, the values to keep, a sort column, or show the table.
+// FullDxPreviewDialog): plain forms that ask for a formula, the values to keep, a sort column, a spreadsheet to link,
+// or show the table.
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using ClosedXML.Excel;
 
 namespace Autodesk.AutoCAD.DataExtractionWizard
 {
@@ -110,16 +113,62 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             : "[" + m_globalNames[m_column.SelectedIndex - 1] + "]" + (m_descending.Checked ? " DESC" : " ASC");
     }
 
-    /// <summary>Linking spreadsheet data is not available in the stand-in: OK keeps no link.</summary>
+    /// <summary>
+    /// Links a spreadsheet: the workbook file (its first sheet, column names in the first row), the report's key column
+    /// and the sheet's. OK without a readable sheet removes the link.
+    /// </summary>
     public class ExternalLinkDialog : SimpleDialog
     {
+        private readonly TextBox m_fileName;
+        private readonly ComboBox m_tableKey;
+        private readonly ComboBox m_sheetKey;
+        private readonly List<string> m_tableKeys = new List<string>();
+        private DataTable m_sheet;
+
         public ExternalLinkDialog(TableLook tableLook) : base("Link External Data")
         {
-            Controls.Add(new Label { Text = "No external data source is available.", Left = 10, Top = 10, Width = 330 });
+            m_fileName = AddRow("Spreadsheet (.xlsx)", new TextBox());
+            m_tableKey = AddRow("Table key column", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
+            m_sheetKey = AddRow("Sheet key column", new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
+            for (int i = 0; i < tableLook.Count; i++)
+                if (!tableLook.IsExternalCol(i) && !tableLook.IsFormulaCol(i))
+                {
+                    m_tableKeys.Add(tableLook[i].GlobalName);
+                    m_tableKey.Items.Add(tableLook[i].DisplayName);
+                }
+            m_fileName.TextChanged += (sender, e) => ReadSheet();
             AddButtons(DialogResult.OK);
         }
 
-        public object MergeSetting => null;
+        /// <summary>Reads the named workbook's first sheet; its columns are the sheet key's choices.</summary>
+        private void ReadSheet()
+        {
+            m_sheet = null;
+            m_sheetKey.Items.Clear();
+            if (!File.Exists(m_fileName.Text))
+                return;
+            try
+            {
+                using (var workbook = new XLWorkbook(m_fileName.Text))
+                {
+                    IXLRange range = workbook.Worksheet(1).RangeUsed();
+                    var sheet = new DataTable("Sheet");
+                    foreach (IXLCell cell in range.FirstRow().Cells())
+                        sheet.Columns.Add(cell.GetFormattedString(), typeof(string));
+                    foreach (IXLRangeRow row in range.Rows().Skip(1))
+                        sheet.Rows.Add(row.Cells(1, sheet.Columns.Count).Select(c => (object)c.GetFormattedString()).ToArray());
+                    m_sheet = sheet;
+                }
+            }
+            catch (Exception)
+            {
+                return;   // not a workbook, an empty sheet or one whose first row names no columns: nothing to link
+            }
+            m_sheetKey.Items.AddRange(m_sheet.Columns.Cast<DataColumn>().Select(c => (object)c.ColumnName).ToArray());
+        }
+
+        public MergeSetting MergeSetting => m_sheet == null || m_tableKey.SelectedIndex < 0 || m_sheetKey.SelectedIndex < 0 ? null
+            : new MergeSetting(m_sheet, m_tableKeys[m_tableKey.SelectedIndex], (string)m_sheetKey.SelectedItem);
     }
 
     public class FullDxPreviewDialog : Form

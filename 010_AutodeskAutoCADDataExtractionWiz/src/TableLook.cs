@@ -1,6 +1,6 @@
 // The refine page's report model (TableLook): the raw report (a Count column, a Name column and one column per
 // chosen property) and how it is shown: column order, hidden columns, display names, combining identical rows,
-// filters, sort, formula columns and total rows.
+// filters, sort, formula columns, total rows, and the columns of a linked spreadsheet.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +21,21 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             Sort = string.Empty;
             Sort = sort;
         }
+    }
+
+    /// <summary>A spreadsheet to link: its rows (columns named by its first row), the report's key column (global name) and the sheet's.</summary>
+    public class MergeSetting
+    {
+        public MergeSetting(DataTable sheet, string tableKey, string sheetKey)
+        {
+            Sheet = sheet;
+            TableKey = tableKey;
+            SheetKey = sheetKey;
+        }
+
+        public DataTable Sheet { get; }
+        public string TableKey { get; }
+        public string SheetKey { get; }
     }
 
     public class TableLook
@@ -178,10 +193,52 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             Rebuild();
         }
 
-        /// <summary>Linking external spreadsheet data is not available here; there is never a previous link.</summary>
-        public void RemovePreviousLink() { }
+        /// <summary>Removes the columns of the linked spreadsheet (and a sort on one of them).</summary>
+        public void RemovePreviousLink()
+        {
+            foreach (DxColumn2 column in m_columns.Where(c => (c.Flags & DxColumnFlags.ExternalCol) != 0).ToList())
+            {
+                m_columns.Remove(column);
+                RawReportData.Columns.Remove(column.GlobalName);
+                if (m_sort.Contains("[" + column.GlobalName + "]"))
+                    m_sort = string.Empty;
+            }
+            Rebuild();
+        }
 
-        public void MergeTableRemovePrevious(object mergeSetting) { }
+        /// <summary>
+        /// Links a spreadsheet in place of the previous one: each sheet column but its key becomes an external column,
+        /// filled on the rows whose key column holds the value of a sheet row's key (the first such sheet row).
+        /// </summary>
+        public void MergeTableRemovePrevious(MergeSetting mergeSetting)
+        {
+            RemovePreviousLink();
+            var external = new Dictionary<string, DataColumn>();
+            foreach (DataColumn column in mergeSetting.Sheet.Columns)
+                if (column.ColumnName != mergeSetting.SheetKey)
+                {
+                    string name = NewColumnName(column.ColumnName);
+                    RawReportData.Columns.Add(name, typeof(string));
+                    m_columns.Add(new DxColumn2(name, name, DxColumnFlags.ExternalCol));
+                    external[name] = column;
+                }
+            Dictionary<string, DataRow> sheetRows = mergeSetting.Sheet.Rows.Cast<DataRow>()
+                .GroupBy(r => Convert.ToString(r[mergeSetting.SheetKey])).ToDictionary(g => g.Key, g => g.First());
+            foreach (DataRow row in RawReportData.Rows)
+                if (sheetRows.TryGetValue(Convert.ToString(row[mergeSetting.TableKey]), out DataRow sheetRow))
+                    foreach (KeyValuePair<string, DataColumn> column in external)
+                        row[column.Key] = sheetRow[column.Value];
+            Rebuild();
+        }
+
+        /// <summary>The name, or the name with the first number after it, that no column has as its global or display name.</summary>
+        private string NewColumnName(string name)
+        {
+            string unique = name;
+            for (int i = 1; m_columns.Any(c => c.GlobalName == unique || c.DisplayName == unique); i++)
+                unique = name + i;
+            return unique;
+        }
 
         /// <summary>Recomputes the shown rows: combine identical rows (adding their counts), formula columns, filters, sort.</summary>
         private void Rebuild()

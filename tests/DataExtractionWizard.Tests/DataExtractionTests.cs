@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -79,6 +80,29 @@ namespace DataExtractionWizard.Tests
 
             Assert.Contains("Some drawings listed in the data extraction file were not found.", output);
             Assert.False(File.Exists(Path.Combine(m_folder, "pumps.csv")));
+        }
+
+        [Fact]
+        public void LinkedColumnsTakeFreeNamesAndUnlinkingDropsTheirSort()
+        {
+            var raw = new DataTable();
+            raw.Columns.Add(TableLook.CountColumn, typeof(int)).Caption = "Count";
+            raw.Columns.Add(TableLook.NameColumn).Caption = "Name";
+            raw.Columns.Add("TAG");
+            raw.Rows.Add(1, "PUMP", "P-101");
+            var sheet = new DataTable();
+            sheet.Columns.Add("Tag");
+            sheet.Columns.Add("Name");   // as the report's Name column is shown
+            sheet.Rows.Add("P-101", "Pump A");
+            var look = new TableLook(raw);
+
+            look.MergeTableRemovePrevious(new MergeSetting(sheet, "TAG", "Tag"));
+            Assert.Equal(new[] { "Count", "Name", "TAG", "Name1" }, look.CreateAcDbTable().Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            look.UpdateSortString("Name1", true);
+            look.RemovePreviousLink();
+
+            Assert.Equal(string.Empty, look.SortSpecification);
+            Assert.Equal(new[] { "Count", "Name", "TAG" }, look.CreateAcDbTable().Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         }
     }
 }

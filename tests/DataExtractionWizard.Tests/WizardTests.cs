@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.DataExtractionWizard;
+using ClosedXML.Excel;
 using Xunit;
 
 namespace DataExtractionWizard.Tests
@@ -34,6 +35,7 @@ namespace DataExtractionWizard.Tests
 
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly List<string> m_pages = new List<string>();
+        private Action<Control> m_refine;   // what the user does on the refine page before Next
 
         private string Drawing => Path.Combine(m_folder, "plant.txt");
 
@@ -69,6 +71,8 @@ namespace DataExtractionWizard.Tests
                     Check(All(page).OfType<DataGridView>().Single(), "Object", "PUMP");
                 if (page is SelectPropertyPanel)
                     Check(All(page).OfType<DataGridView>().Single(), "Property", property ?? "TAG");
+                if (page is RefineDataPanel)
+                    m_refine?.Invoke(page);
                 if (page is ChooseOutputPanel)
                 {
                     All(page).OfType<CheckBox>().First(c => c.Text.StartsWith("Output")).Checked = true;
@@ -138,6 +142,82 @@ namespace DataExtractionWizard.Tests
             Assert.Contains("<Property>Position X</Property>", File.ReadAllText(Path.Combine(m_folder, "pumps.dxe")));
             Assert.Contains("Position X", File.ReadAllLines(Path.Combine(m_folder, "pumps.csv"))[0]);
             Assert.Single(File.ReadAllLines(Drawing), l => l.StartsWith("Table "));   // the edit inserts no second table
+        }
+
+        /// <summary>A workbook in the test folder whose first sheet holds the rows (cells separated by commas).</summary>
+        private string Workbook(string name, params string[] rows)
+        {
+            string file = Path.Combine(m_folder, name);
+            using (var workbook = new XLWorkbook())
+            {
+                IXLWorksheet sheet = workbook.AddWorksheet("Sheet1");
+                for (int r = 0; r < rows.Length; r++)
+                    for (int c = 0; c < rows[r].Split(',').Length; c++)
+                        sheet.Cell(r + 1, c + 1).Value = rows[r].Split(',')[c];
+                workbook.SaveAs(file);
+            }
+            return file;
+        }
+
+        /// <summary>Clicks Link External Data on the refine page and fills its dialog in: the workbook (none: null), the table's key column and the sheet's.</summary>
+        private static void Link(Control page, string workbook, string tableKey, string sheetKey)
+        {
+            EventHandler fill = (sender, e) =>
+            {
+                ExternalLinkDialog dialog = Application.OpenForms.OfType<ExternalLinkDialog>().SingleOrDefault();
+                if (dialog == null || dialog.DialogResult == DialogResult.OK)
+                    return;
+                All(dialog).OfType<TextBox>().First().Text = workbook ?? string.Empty;
+                ComboBox[] keys = All(dialog).OfType<ComboBox>().ToArray();
+                keys[0].SelectedItem = tableKey;
+                keys[1].SelectedItem = sheetKey;
+                ((Button)dialog.AcceptButton).PerformClick();
+            };
+            Application.Idle += fill;
+            try
+            {
+                All(page).OfType<Button>().Single(b => b.Name == "linkButton").PerformClick();
+            }
+            finally
+            {
+                Application.Idle -= fill;
+            }
+        }
+
+        /// <summary>The refine page's grid as shown: the visible column headers, then each row's cells.</summary>
+        private static string Shown(Control page)
+        {
+            DataGridView grid = All(page).OfType<DataGridView>().Single();
+            List<DataGridViewColumn> columns = grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).ToList();
+            return string.Join("|", new[] { string.Join(",", columns.Select(c => c.HeaderText)) }
+                .Concat(grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join(",", columns.Select(c => Convert.ToString(r.Cells[c.Index].Value))))));
+        }
+
+        [Fact]
+        public void ASpreadsheetLinkedOnTheRefinePageFillsTheMatchingRows()
+        {
+            string pumps = Workbook("pumps.xlsx", "Tag,Service,Motor", "P-101,Cooling,M-1", "P-103,Fire,M-3");
+            string weights = Workbook("weights.xlsx", "Weight,Tag", "120,P-102");
+            var shown = new List<string>();
+            m_refine = page =>
+            {
+                Link(page, pumps, "TAG", "Tag");
+                shown.Add(Shown(page));
+                Link(page, weights, "TAG", "Tag");   // replaces the first link
+                shown.Add(Shown(page));
+                Link(page, null, null, null);        // no spreadsheet: unlinked
+                shown.Add(Shown(page));
+                Link(page, pumps, "TAG", "Tag");
+            };
+
+            Assert.Equal(0, Run(new StringReader("50,50\n"), new StringWriter(), null, "DATAEXTRACTION"));
+            Assert.Equal(new[]
+            {
+                "Count,Name,TAG,Service,Motor|1,PUMP,P-101,Cooling,M-1|1,PUMP,P-102,,",
+                "Count,Name,TAG,Weight|1,PUMP,P-101,|1,PUMP,P-102,120",
+                "Count,Name,TAG|1,PUMP,P-101|1,PUMP,P-102",
+            }, shown);
+            Assert.Equal(new[] { "Count,Name,TAG,Service,Motor", "1,PUMP,P-101,Cooling,M-1", "1,PUMP,P-102,," }, File.ReadAllLines(Path.Combine(m_folder, "pumps.csv")));
         }
     }
 }
