@@ -3,10 +3,13 @@ using System.IO;
 using System.Linq;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.Interop;
+using Autodesk.ProcessPower.P3dProjectParts;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnIdProjectParts;
 using Autodesk.ProcessPower.PnIDDwgValidation;
 using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.Validation;
 using PnIdProject.Tests;
 using Xunit;
 using PnIdPart = Autodesk.ProcessPower.ProjectManager.PnIdProject;
@@ -91,6 +94,38 @@ namespace PnIDDwgValidation.Tests
             Assert.Equal("line", error.RuleGuid);
             // The report palette that follows (and its CSV export) themes itself with WPF colours: not under Mono.
             Assert.Contains("PresentationCore", output.ToString());
+        }
+
+        /// <summary>
+        /// VALIDATE started as the README starts it, 034's assembly alone: the interop module beside it adds its nine
+        /// rules, and with a piping part holding the duplicated P&amp;ID tags rule on, both items tagged P-101 are listed.
+        /// </summary>
+        [Fact]
+        public void ValidateFindsTheInteropRulesBesideItAndListsTheDuplicatedTag()
+        {
+            string drawing = MakeProject();
+            new P3dProjectPartsApplication().Initialize();
+            string template = Path.Combine(m_folder, "PipingTemplate");
+            Directory.CreateDirectory(template);
+            File.WriteAllText(Path.Combine(template, "Piping.xml"), "<Project />");
+            PipingProject pipingTemplate = new PipingProject();
+            pipingTemplate.InitializeNewContent(Path.Combine(template, "Piping.xml"));
+            string plantFolder = Path.Combine(m_folder, "Plant");
+            Project piping = PlantApplication.CurrentProject.CreateProjectPart("Piping", new PipingPartFactory(), new CreateProjectSettings
+            {
+                Name = "P3D",
+                ProjectFolder = Path.Combine(plantFolder, "Piping"),
+                DrawingFolder = Path.Combine(plantFolder, "Piping", "Models"),
+                Template = pipingTemplate
+            });
+            piping.SetReportErrorStateString(DuplicatedPIDTagsRule.ConstGuid(), true);
+            piping.Save();
+
+            HostRunner.Program.Run(new[] { drawing, typeof(ValidateCommands).Assembly.Location, "VALIDATE" }, new StringReader(string.Empty), new StringWriter());
+
+            AcPpValidationManager manager = ValidationSingleton.Manager;
+            Assert.Equal(9, manager.Rules.Count(rule => rule.GetType().Assembly == typeof(DuplicatedPIDTagsRule).Assembly));
+            Assert.Equal(new long[] { 0x2B, 0x2C }, manager.Errors.OfType<DuplicatedPIDTagsError>().Select(e => e.ObjectId.DwgHandle).OrderBy(h => h));
         }
 
         [Fact]
