@@ -2,35 +2,37 @@ using System.Collections.Specialized;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.ProcessPower.DataLinks;
+using Autodesk.ProcessPower.PnPUtilMgd;
 using Autodesk.ProcessPower.PnP3dSpecUI;
 
 /// <summary>
 /// The piping module's native side for its equipment work: the commands it registers (by the names 043's command check
-/// lists, and the nozzle commands 063's line list waits for), each handing on to Module1's function, and the
-/// placeholder check Module1.2 calls.
+/// lists, and the nozzle commands 063's line list waits for), each handing on to Module1's function once 043's command
+/// check allows it in the current drawing (a drawing outside the current project is refused), and the placeholder
+/// check Module1.2 calls.
 /// </summary>
 internal static partial class Module1
 {
     [CommandMethod("PlantEquipmentCreate")]
-    public static void PlantEquipmentCreate() { createEquipmentUI(); }
+    public static void PlantEquipmentCreate() { if (CommandChecking.CommandCheckWarning("PlantEquipmentCreate")) createEquipmentUI(); }
 
     [CommandMethod("-PlantEquipmentCreate")]
-    public static void PlantEquipmentCreateCLI() { createEquipmentCLI(); }
+    public static void PlantEquipmentCreateCLI() { if (CommandChecking.CommandCheckWarning("-PlantEquipmentCreate")) createEquipmentCLI(); }
 
     [CommandMethod("PlantEquipmentModify")]
-    public static void PlantEquipmentModify() { modifyEquipmentUI(); }
+    public static void PlantEquipmentModify() { if (CommandChecking.CommandCheckWarning("PlantEquipmentModify")) modifyEquipmentUI(); }
 
     [CommandMethod("-PlantEquipmentModify")]
-    public static void PlantEquipmentModifyCLI() { modifyEquipmentCLI(); }
+    public static void PlantEquipmentModifyCLI() { if (CommandChecking.CommandCheckWarning("-PlantEquipmentModify")) modifyEquipmentCLI(); }
 
     [CommandMethod("PlantEquipmentConvert")]
-    public static void PlantEquipmentConvert() { convertEquipment(); }
+    public static void PlantEquipmentConvert() { if (CommandChecking.CommandCheckWarning("PlantEquipmentConvert")) convertEquipment(); }
 
     [CommandMethod("PlantEquipmentAttach")]
-    public static void PlantEquipmentAttach() { equipmentAttach(); }
+    public static void PlantEquipmentAttach() { if (CommandChecking.CommandCheckWarning("PlantEquipmentAttach")) equipmentAttach(); }
 
     [CommandMethod("PlantEquipmentDetach")]
-    public static void PlantEquipmentDetach() { equipmentDetach(); }
+    public static void PlantEquipmentDetach() { if (CommandChecking.CommandCheckWarning("PlantEquipmentDetach")) equipmentDetach(); }
 
     /// <summary>Adds a nozzle to the current equipment (UIWrapper.CurrentEquipmentId, with UIWrapper.NozzlePropertyOverwrites).</summary>
     [CommandMethod("PLANTNOZZLEADD")]

@@ -37,23 +37,26 @@ namespace Autodesk.ProcessPower.DataLinks
 
     /// <summary>
     /// Makes a row of the class with the properties (those the class has) and links the drawing object to it; returns
-    /// the new row's id.
+    /// the new row's id. An object already linked is linked once: its row takes the properties and is returned.
     /// </summary>
     public int CreateLinkSetProperties(Autodesk.AutoCAD.DatabaseServices.ObjectId id, string className, System.Collections.Specialized.StringCollection names, System.Collections.Specialized.StringCollection values)
     {
-      PnPTable table = m_database.Tables[className];
-      PnPRow row = table.NewRow();
+      PnPRow linked = m_database.GetRow(FindAcPpRowId(id));
+      PnPRow row = linked ?? m_database.Tables[className].NewRow();
       for (int i = 0; i < names.Count; i++)
-        if (table.AllColumns.Contains(names[i]))
+        if (row.Table.AllColumns.Contains(names[i]))
           row[names[i]] = string.IsNullOrEmpty(values[i]) ? (object)DBNull.Value : values[i];
-      table.Rows.Add(row);
-      PnPRow link = m_database.Tables[LinksTable].NewRow();
-      link[DrawingIdColumn] = GetDrawingId(id.Database);
-      link[HandleColumn] = id.Handle.ToString();
-      link[RowIdColumn] = row.RowId;
-      m_database.Tables[LinksTable].Rows.Add(link);
+      if (linked == null)
+      {
+        row.Table.Rows.Add(row);
+        PnPRow link = m_database.Tables[LinksTable].NewRow();
+        link[DrawingIdColumn] = GetDrawingId(id.Database);
+        link[HandleColumn] = id.Handle.ToString();
+        link[RowIdColumn] = row.RowId;
+        m_database.Tables[LinksTable].Rows.Add(link);
+      }
       m_database.AcceptChanges();
-      DataLinkOperationOccurred?.Invoke(this, new DataLinkEventArgs(DataLinkAction.Add, row.RowId));
+      DataLinkOperationOccurred?.Invoke(this, new DataLinkEventArgs(linked != null ? DataLinkAction.Modify : DataLinkAction.Add, row.RowId));
       return row.RowId;
     }
 

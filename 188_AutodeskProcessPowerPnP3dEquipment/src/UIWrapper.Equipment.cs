@@ -1,3 +1,4 @@
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -164,6 +165,7 @@ namespace Autodesk.ProcessPower.PnP3dEquipment
                 Write(tr, equipment, position, m_selectedType);
                 tr.Commit();
             }
+            LinkToRow(CurrentEquipmentId, m_selectedType);
             Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\n{0} {1} created.", m_selectedType.DisplayName, CurrentEquipmentId.Handle);
         }
 
@@ -194,7 +196,19 @@ namespace Autodesk.ProcessPower.PnP3dEquipment
                 Write(tr, equipment, equipment.Position, eqt);
                 tr.Commit();
             }
+            LinkToRow(equipmentId, eqt);
             return true;
+        }
+
+        /// <summary>
+        /// Gives equipment in a drawing of the piping part its row in its class's table, with its tag (113 links it once:
+        /// equipment already linked keeps its row, which takes the tag).
+        /// </summary>
+        private static void LinkToRow(ObjectId equipmentId, EquipmentType eqt)
+        {
+            DataLinksManager dlm = GetDataLinksManager();
+            if (dlm != null && dlm.GetDrawingId(equipmentId.Database) > 0 && dlm.GetPnPDatabase().Tables.Contains(eqt.PartType))
+                dlm.CreateLinkSetProperties(equipmentId, eqt.PartType, new StringCollection { "Tag" }, new StringCollection { eqt.EquipmentTag });
         }
 
         private static void Write(Transaction tr, Equipment equipment, Point3d position, EquipmentType eqt)
@@ -221,10 +235,10 @@ namespace Autodesk.ProcessPower.PnP3dEquipment
         }
 
         /// <summary>
-        /// Connects each nozzle of the equipment (open for write) to the parts with a port at the nozzle that is not
-        /// connected yet; the number of connections made.
+        /// Connects each nozzle of the equipment (open for write; or each port of a part 028 places) to the parts
+        /// with a port at the nozzle that is not connected yet; the number of connections made.
         /// </summary>
-        public static int ConnectNozzlesToPipes(Transaction tr, Equipment equipment)
+        public static int ConnectNozzlesToPipes(Transaction tr, Part equipment)
         {
             int count = 0;
             BlockTableRecord owner = (BlockTableRecord)tr.GetObject(equipment.OwnerId, OpenMode.ForRead);

@@ -7,6 +7,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.ProcessPower.ACPUtils;
+using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.P3dProjectParts;
 using Autodesk.ProcessPower.PlantInstance;
@@ -22,8 +23,8 @@ namespace PnP3dEquipmentUI.Tests
 {
     /// <summary>
     /// The equipment commands (011's Commands, as the equipment module's commands call them) on a piping project whose
-    /// data model has the class Pump under Equipment, with one equipment package: a pump with nozzles N1 (side, 10 from
-    /// the axis at 180 degrees) and N2 (top, 5 up). The drawing holds pipe 100 ending at 10,0,0.
+    /// data model has the class Pump under Equipment (tagged), with one equipment package: a pump tagged P-201 with nozzles
+    /// N1 (side, 10 from the axis at 180 degrees) and N2 (top, 5 up). The part's drawing holds pipe 100 ending at 10,0,0.
     /// </summary>
     public class EquipmentTests : IDisposable
     {
@@ -56,6 +57,7 @@ namespace PnP3dEquipmentUI.Tests
 
             PnPDatabase db = PlantApplication.ProjectPart("Piping").DataLinksManager.GetPnPDatabase();
             PnPTable equipment = new PnPTable("Equipment", db.Tables[PnPDatabase.PnPBase], false);
+            equipment.Columns.Add(new PnPColumn("Tag", typeof(string), PnPDatabase.DefaultStringValueLength));
             db.Tables.Add(equipment);
             db.Tables.Add(new PnPTable("Pump", equipment, false));
             db.AcceptSchemaChanges();
@@ -66,6 +68,9 @@ namespace PnP3dEquipmentUI.Tests
             m_drawing = Path.Combine(plantFolder, "Piping", "Models", "Model1.dwg");
             Directory.CreateDirectory(Path.GetDirectoryName(m_drawing));
             File.WriteAllText(m_drawing, PipingDrawing);
+            Document doc = Application.DocumentManager.Open(m_drawing);
+            PlantApplication.ProjectPart("Piping").DataLinksManager.EnlistDrawing(doc.Database);
+            doc.CloseAndDiscard();
             UIWrapper.m_EquipmentHelper = new EquipmentHelper();
             UIWrapper.m_selectedType = null;
             Commands.createDlg = null;
@@ -82,7 +87,7 @@ namespace PnP3dEquipmentUI.Tests
 
         private static EquipmentType Pump()
         {
-            EquipmentType pump = new EquipmentType { Name = "CentrifugalPump", DisplayName = "Centrifugal Pump", Type = "F", PartType = "Pump", PartSubType = "CentrifugalPump", GUID = "8f1c6a52-1d5e-4c43-9e0b-3b8b1d2f7a10", Orientation = "H" };
+            EquipmentType pump = new EquipmentType { Name = "CentrifugalPump", DisplayName = "Centrifugal Pump", Type = "F", PartType = "Pump", PartSubType = "CentrifugalPump", GUID = "8f1c6a52-1d5e-4c43-9e0b-3b8b1d2f7a10", Orientation = "H", EquipmentTag = "P-201" };
             pump.PartProperties.Add(new PropertyInfo("Elevation", "0"));
             pump.PartProperties.Add(new PropertyInfo("Tag", ""));
             CategoryInfo body = new CategoryInfo { Name = "EQCYLINDER", DisplayName = "Cylinder" };
@@ -198,6 +203,35 @@ namespace PnP3dEquipmentUI.Tests
             Assert.Contains(Get(0x100).GetConnections(), c => c.OtherPartId == pump.ObjectId && c.OtherPort == "N1");
             Assert.Contains("Centrifugal Pump " + pump.Handle + " created.", output.ToString());
             Assert.Equal("Pump", UIWrapper.retrieveFromInstance(pump.ObjectId).PartType);
+            // Its row in the piping part's data: class and tag.
+            DataLinksManager dlm = PlantApplication.ProjectPart("Piping").DataLinksManager;
+            int row = dlm.FindAcPpRowId(pump.ObjectId);
+            Assert.Equal("Pump", dlm.GetObjectClassname(row));
+            Assert.Equal("P-201", dlm.GetProperties(row, new StringCollection { "Tag" }, false)[0]);
+        }
+
+        [Fact]
+        public void CreateInADrawingOutsideAProjectIsRefusedAndEnds()
+        {
+            PlantApplication.CloseCurrentProject();
+            string loose = Path.Combine(m_folder, "Loose", "Model1.dwg");
+            Directory.CreateDirectory(Path.GetDirectoryName(loose));
+            File.WriteAllText(loose, PipingDrawing);
+            StringWriter output = new StringWriter();
+            string asked = null;
+            WhenShown(f =>   // the command check asks to add the drawing to the current project: No
+            {
+                asked = f.Text;
+                f.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == "No").PerformClick();
+            });
+
+            int exit = HostRunner.Program.Run(new[] { loose, typeof(Autodesk.ProcessPower.PnP3dSpecUI.PnP3dSpecCheckUpdateUtilMgd).Assembly.Location,
+                typeof(Commands).Assembly.Location, "-PlantEquipmentCreate" }, new StringReader("1.CentrifugalPump\nCreate\n20,0,0\nEnd\n"), output);
+
+            Assert.Equal(0, exit);
+            Assert.Equal("Checkdwg", asked);
+            Assert.Contains("CHECKDWG command Cancelled.", output.ToString());
+            Assert.Empty(EquipmentInDrawing());
         }
 
         [Fact]
@@ -258,6 +292,8 @@ namespace PnP3dEquipmentUI.Tests
 
             Equipment modified = EquipmentInDrawing().Single();
             Assert.Equal(new[] { "N1:S2", "N2:S2" }, modified.GetConnections().Select(c => c.Port + ":" + c.OtherPort).OrderBy(s => s));
+            // Linked once: the pump keeps the row it got when placed.
+            Assert.Single(PlantApplication.ProjectPart("Piping").DataLinksManager.GetPnPDatabase().Tables["Pump"].Select());
         }
 
         [Fact]

@@ -194,7 +194,7 @@ namespace PnP3dInteropUI.Tests
             {
                 SymbolTable viewports = (SymbolTable)tr.GetObject(db.ViewportTableId, OpenMode.ForRead);
                 ViewportTableRecord active = (ViewportTableRecord)tr.GetObject(viewports[SymbolUtilityServices.ViewportActiveName], OpenMode.ForRead);
-                Assert.Equal(new Point2d(5, 3), active.CenterPoint);
+                Assert.Equal(new Point2d(5.5, 3), active.CenterPoint);   // the valve reaches 1 (its length) along X from 5,3,0
             }
         }
     }

@@ -1,11 +1,16 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Text;
 using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Windows.ToolPalette;
+using Autodesk.ProcessPower.DataLinks;
+using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PartsRepository;
 using Autodesk.ProcessPower.PartsRepository.Specification;
 using Autodesk.ProcessPower.PlantInstance;
@@ -13,14 +18,29 @@ using Autodesk.ProcessPower.PnIDSpecUI;
 using Autodesk.ProcessPower.PnP3dContentMgd;
 using Autodesk.ProcessPower.PnP3dSpecUI;
 using Autodesk.ProcessPower.PnPCommonUiUtils;
+using PartConnection = Autodesk.ProcessPower.PnP3dObjects.PartConnection;
+using PipeInlineAsset = Autodesk.ProcessPower.PnP3dObjects.PipeInlineAsset;
 using SpecUIApp = Autodesk.ProcessPower.PnP3dSpecUI.SpecUIApp;
 using Xunit;
 
 namespace PnP3dSpecUI.Tests
 {
+    /// <summary>The spec viewer's insert (a WPF window, not under Mono) as it inserts the spec's 4" valve V1.</summary>
+    public class InsertCommandsUnderTest
+    {
+        [CommandMethod("TESTINSERTVALVE")]
+        public static void InsertValve()
+        {
+            PnP3dInsertPartsWhileRouting.InsertFittingWhileRouting(SpecProject.Spec, "Valve", "V1", "4\"", null);
+        }
+    }
+
     public class SpecUITests : IDisposable
     {
         private const string Model = "Xrecord key=P3dUISettings data=1:CurrentSpec data=1:" + SpecProject.Spec + "\n";
+
+        private const string Pipe100 = "Autodesk.ProcessPower.PnP3dObjects.Pipe,PnP3dObjectsMgd handle=100 x=1001:AcPp3dPart x=1000:Pipe x=1000:4\" x=1000:P x=1000:L-1 x=1010:0,0,0" +
+            " x=1001:AcPp3dPorts x=1000:S1 x=1010:0,0,0 x=1011:-1,0,0 x=1000:S2 x=1010:10,0,0 x=1011:1,0,0\n";
 
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "spec3d-" + Guid.NewGuid().ToString("N"));
 
@@ -145,6 +165,47 @@ namespace PnP3dSpecUI.Tests
                 Assert.Equal(5.0 * 2.2046, (double)model.FindPart(heavier.RowId)["Weight"], 6);
                 Assert.Equal(22.046, (double)model.FindPart(same.RowId)["Weight"], 6);
                 Assert.Equal(3.0, (double)model.FindPart(heavier.RowId)["Length"]);
+            }
+        }
+
+        /// <summary>
+        /// The spec's valve V1 (1 long) inserted at the end of pipe 100 in a drawing of the piping part: it reaches along
+        /// X, its S1 joins the pipe's S2, and it has its row of the piping part's Valve class with the spec part's data.
+        /// </summary>
+        [Fact]
+        public void AValveInsertedAtAPipeEndHasItsLengthJoinsThePipeAndGetsItsRow()
+        {
+            string drawing = SpecProject.Open(m_folder, Pipe100);
+            using (PipePartSpecification spec = PnP3dSpecCheckUpdateUtilMgd.GetSpec(SpecProject.Spec))
+            {
+                spec.Database.Tables.Add(new PnPTable("Valve", spec.Database.Tables["PipeRunComponent"], false));
+                spec.Database.AcceptSchemaChanges();
+                SpecProject.Add(spec, "Valve", "V1", 4, "FL", 20.0, "KG");
+                spec.AcceptChanges();
+            }
+            DataLinksManager dlm = PlantApplication.ProjectPart("Piping").DataLinksManager;
+            PnPDatabase model = dlm.GetPnPDatabase();
+            PnPTable valves = new PnPTable("Valve", model.Tables[PnPDatabase.PnPBase], false);
+            foreach (string column in new[] { "Size", "Spec", "PartFamilyId" })
+                valves.Columns.Add(new PnPColumn(column, typeof(string), PnPDatabase.DefaultStringValueLength));
+            model.Tables.Add(valves);
+            model.AcceptSchemaChanges();
+
+            StringWriter output = new StringWriter();
+            int exit = HostRunner.Program.Run(new[] { drawing, typeof(InsertCommandsUnderTest).Assembly.Location, "TESTINSERTVALVE" }, new StringReader("10,0,0\n"), output);
+
+            Assert.True(exit == 0, output.ToString());
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartOpenCloseTransaction())
+            {
+                PipeInlineAsset valve = ((BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForRead)).Cast<ObjectId>()
+                    .Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<PipeInlineAsset>().Single();
+                Assert.Equal(new[] { new Point3d(10, 0, 0), new Point3d(11, 0, 0) }, valve.GetPorts().Select(p => p.Position));
+                PartConnection joined = valve.GetConnections().Single();
+                Assert.Equal(new[] { "S1", "100", "S2" }, new[] { joined.Port, joined.OtherPartId.Handle.ToString(), joined.OtherPort });
+                int row = dlm.FindAcPpRowId(valve.ObjectId);
+                Assert.Equal("Valve", dlm.GetObjectClassname(row));
+                Assert.Equal(new[] { "4\"", "CS150", "V1" }, dlm.GetProperties(row, new StringCollection { "Size", "Spec", "PartFamilyId" }, false).Cast<string>());
             }
         }
 

@@ -149,14 +149,18 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
                 InsertInModel(part);
         }
 
-        /// <summary>Places the spec part as an inline part at a point the user picks (ports S1/S2 along X).</summary>
+        /// <summary>
+        /// Places the spec part as an inline part at a point the user picks: port S1 there, S2 the spec part's Length
+        /// along X.
+        /// </summary>
         public static void InsertInModel(Part part)
         {
             Editor ed = CadApp.DocumentManager.MdiActiveDocument.Editor;
             PromptPointResult point = ed.GetPoint("\nSpecify insertion point: ");
             if (point.Status != PromptStatus.OK)
                 return;
-            AddPart(new Autodesk.ProcessPower.PnP3dObjects.PipeInlineAsset(), part, point.Value, point.Value);
+            double length = part.PropertyNames.Contains("Length") ? Convert.ToDouble(part["Length"] ?? 0.0) : 0;
+            AddPart(new Autodesk.ProcessPower.PnP3dObjects.PipeInlineAsset(), part, point.Value, point.Value + Vector3d.XAxis * length);
         }
 
         /// <summary>Routes a pipe of the spec part that the text names: its guid, else its size.</summary>
@@ -203,6 +207,11 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
             AddPart(new Autodesk.ProcessPower.PnP3dObjects.Pipe(), pipe, start.Value, end.Value);
         }
 
+        /// <summary>
+        /// Adds the part between its ports S1 and S2, joins them to the free part ends they meet (as 188 joins equipment
+        /// nozzles) and, in a drawing of the piping part, gives it its row in its class's table with the spec, size and
+        /// part family (113 links it once).
+        /// </summary>
         private static void AddPart(PipePart entity, Part specPart, Point3d start, Point3d end)
         {
             Database db = CadApp.DocumentManager.MdiActiveDocument.Database;
@@ -220,8 +229,13 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
                 BlockTableRecord space = (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
                 space.AppendEntity(entity);
                 tr.AddNewlyCreatedDBObject(entity, true);
+                Autodesk.ProcessPower.PnP3dEquipment.UIWrapper.ConnectNozzlesToPipes(tr, entity);
                 tr.Commit();
             }
+            DataLinksManager dlm = Get3dLinksManager();
+            if (dlm != null && dlm.GetDrawingId(db) > 0 && dlm.GetPnPDatabase().Tables.Contains(specPart.PartType))
+                dlm.CreateLinkSetProperties(entity.ObjectId, specPart.PartType, new StringCollection { "Size", "Spec", "PartFamilyId", "SpecRecordId" },
+                    new StringCollection { entity.Size, specPart.Repository.Name, specPart.PartFamilyID, specPart.RowId.ToString() });
         }
     }
 
