@@ -2,7 +2,9 @@
 //   mono HostRunner.exe <drawing.txt> <plugin.dll>... <COMMAND>... < answers.txt
 // Opens the drawing (the stand-in's text format; a missing file starts an empty drawing of that name), loads each
 // plug-in assembly, calls every IExtensionApplication.Initialize, runs the commands by their [CommandMethod] global
-// names (prompt answers on standard input, messages on standard output), then calls Terminate. Host commands:
+// names (prompt answers on standard input, messages on standard output), then calls Terminate. At the end of the
+// input a prompt is cancelled; a command that asks again after that is ended, as the host's user would cancel it.
+// Host commands:
 // QSAVE/SAVE write the drawing back to its file, REGEN prints what the screen would show (one line per primitive,
 // after the drawable overrules), EDITDATAEXTRACTION is a table cell's "Edit Data Extraction" shortcut-menu item,
 // TOOLPALETTES/TOOLPALETTESCLOSE show and hide the tool palette window (TPSTATE).
@@ -26,26 +28,64 @@ namespace HostRunner
                 output.WriteLine("usage: HostRunner <drawing.txt> <plugin.dll>... <COMMAND>... < answers.txt");
                 return 2;
             }
-            HostConsole.In = input;
+            var answers = new Answers(input, output);
+            HostConsole.In = answers;
             HostConsole.Out = output;
-            var session = new Session(output);
-            return session.Run(args[0], args.Skip(1).Where(IsAssemblyPath).ToList(), args.Skip(1).Where(a => !IsAssemblyPath(a)).ToList());
+            var session = new Session(output, answers);
+            int exit = session.Run(args[0], args.Skip(1).Where(IsAssemblyPath).ToList(), args.Skip(1).Where(a => !IsAssemblyPath(a)).ToList());
+            HostConsole.In = input;
+            return exit;
         }
 
         private static bool IsAssemblyPath(string arg) =>
             arg.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || arg.EndsWith(".exe", StringComparison.OrdinalIgnoreCase);
     }
 
+    /// <summary>The command ended by the runner: its input ended and it asked again.</summary>
+    internal sealed class InputEndedException : System.Exception
+    {
+        public InputEndedException() : base("*Cancel*") { }
+    }
+
+    /// <summary>
+    /// The user's answers: a line each; at their end the first prompt of a command is cancelled (null) and the next one
+    /// ends the command (InputEndedException, which the runner takes as the command cancelled).
+    /// </summary>
+    internal sealed class Answers : TextReader
+    {
+        private readonly TextReader m_input;
+        private readonly TextWriter m_output;
+        private bool m_cancelled;
+
+        public Answers(TextReader input, TextWriter output) { m_input = input; m_output = output; }
+
+        /// <summary>A new command starts: it gets its own cancel at the end of the input.</summary>
+        public void CommandStarts() => m_cancelled = false;
+
+        public override string ReadLine()
+        {
+            string line = m_input.ReadLine();
+            if (line != null || !m_cancelled)
+            {
+                m_cancelled = line == null;
+                return line;
+            }
+            m_output.WriteLine("*Cancel*");
+            throw new InputEndedException();
+        }
+    }
+
     internal sealed class Session
     {
         private readonly TextWriter m_output;
+        private readonly Answers m_answers;
         private readonly Dictionary<string, MethodInfo> m_commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<Type, object> m_commandObjects = new Dictionary<Type, object>();
         private readonly List<IExtensionApplication> m_applications = new List<IExtensionApplication>();
         private readonly List<string> m_searchFolders = new List<string>();
         private bool m_failed;
 
-        public Session(TextWriter output) { m_output = output; }
+        public Session(TextWriter output, Answers answers) { m_output = output; m_answers = answers; }
 
         public int Run(string drawingPath, List<string> plugins, List<string> commands)
         {
@@ -190,6 +230,8 @@ namespace HostRunner
             catch (System.Exception e)
             {
                 System.Exception inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+                if (inner is InputEndedException)
+                    return false;
                 m_output.WriteLine($"\n; error in {what}: {inner.GetType().FullName}: {inner.Message}");
                 m_output.WriteLine(inner.StackTrace);
                 m_failed = true;
@@ -229,6 +271,7 @@ namespace HostRunner
             }
 
             document.CommandInProgress = name.ToUpperInvariant();
+            m_answers.CommandStarts();
             document.OnCommandWillStart(document.CommandInProgress);
             bool ok = Call("command " + name, body);
             if (ok)

@@ -183,7 +183,7 @@ namespace PnP3dEquipmentUI.Tests
             StringWriter output = new StringWriter();
             string pipingModule = typeof(Autodesk.ProcessPower.PnP3dSpecUI.PnP3dSpecCheckUpdateUtilMgd).Assembly.Location;
 
-            int exit = HostRunner.Program.Run(new[] { m_drawing, pipingModule, typeof(Commands).Assembly.Location, "-PlantEquipmentCreate" },
+            int exit = HostRunner.Program.Run(new[] { m_drawing, pipingModule, typeof(Commands).Assembly.Location, "-PlantEquipmentCreate", "QSAVE" },
                 new StringReader(string.Join("\n", "1.CentrifugalPump", "Create", "20,0,0", "End") + "\n"), output);
 
             Assert.Equal(0, exit);
@@ -198,6 +198,30 @@ namespace PnP3dEquipmentUI.Tests
             Assert.Contains(Get(0x100).GetConnections(), c => c.OtherPartId == pump.ObjectId && c.OtherPort == "N1");
             Assert.Contains("Centrifugal Pump " + pump.Handle + " created.", output.ToString());
             Assert.Equal("Pump", UIWrapper.retrieveFromInstance(pump.ObjectId).PartType);
+            // Saved and opened again: the pump keeps its type (XML of several lines) as it was.
+            Application.DocumentManager.Open(m_drawing);
+            Assert.Equal(pump.TypeData, EquipmentInDrawing().Single().TypeData);
+        }
+
+        [Fact]
+        public void CreateWithNoAnswerLeftIsEndedWhenItAsksForATypeAgain()
+        {
+            // Create asks for a type until one is chosen; the input is empty, so the runner cancels the first prompt and
+            // ends the command at the next.
+            StringWriter output = new StringWriter();
+            string pipingModule = typeof(Autodesk.ProcessPower.PnP3dSpecUI.PnP3dSpecCheckUpdateUtilMgd).Assembly.Location;
+            int exit = -1;
+            var run = new System.Threading.Thread(() => exit = HostRunner.Program.Run(new[] { m_drawing, pipingModule, typeof(Commands).Assembly.Location, "-PlantEquipmentCreate" },
+                new StringReader(string.Empty), output));
+            run.Start();
+            bool ended = run.Join(TimeSpan.FromMinutes(1));
+            if (!ended)
+                run.Abort();
+
+            Assert.True(ended);
+            Assert.Equal(0, exit);
+            Assert.Equal(2, output.ToString().Split(new[] { "Select equipment type" }, StringSplitOptions.None).Length - 1);
+            Assert.Empty(EquipmentInDrawing());
         }
 
         [Fact]

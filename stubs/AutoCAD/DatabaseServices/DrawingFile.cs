@@ -1,7 +1,8 @@
 // The stand-in's own drawing file format, read and written in place of DWG. One object a line:
 //   TypeName [handle=HEX] [owner=HEX] [key=NAME] field=value ...
-// Values with spaces are quoted ("..." with \" and \\). Points are x,y,z; colours are bylayer, byblock, an index or
-// r,g,b; typed values (Xrecord data, xdata) are repeated CODE:VALUE fields, an object id written as #HEX. Lines
+// Values with spaces are quoted ("..." with \" and \\, line breaks as \n and \r so that a value stays on its line).
+// Points are x,y,z; colours are bylayer, byblock, an index or r,g,b; typed values (Xrecord data, xdata) are repeated
+// CODE:VALUE fields, an object id written as #HEX. Lines
 // starting with # are comments. Without owner an entity goes to model space, a table record to its table, any other
 // object into the named objects dictionary under its key. A block reference's attributes name it as owner.
 // Example:
@@ -248,8 +249,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     i++;
                     while (i < line.Length && line[i] != '"')
                     {
-                        if (line[i] == '\\' && i + 1 < line.Length) i++;
-                        value.Append(line[i++]);
+                        if (line[i] == '\\' && i + 1 < line.Length)
+                            value.Append(line[++i] == 'n' ? '\n' : line[i] == 'r' ? '\r' : line[i]);
+                        else
+                            value.Append(line[i]);
+                        i++;
                     }
                     i++;
                 }
@@ -307,7 +311,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         private static string Quote(string text) =>
-            text.Length > 0 && !text.Any(c => char.IsWhiteSpace(c) || c == '"' || c == '\\') ? text : "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+            text.Length > 0 && !text.Any(c => char.IsWhiteSpace(c) || c == '"' || c == '\\') ? text : "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r") + "\"";
     }
 
     public sealed class DrawingFileReader
