@@ -208,6 +208,12 @@ namespace PCFIn.Tests
                 Assert.Equal("SpecPartNotFound", centerLines.Layer);
                 Assert.Equal("VALVE_", centerLines.Name);
             }
+            // The import's log lists the valve under the parts not created, by its description.
+            string log = File.ReadAllText(Path.Combine(Path.GetDirectoryName(m_drawing), "logs", "PCF to Pipe (L-100).log"));
+            Assert.Contains("No parts were created for the following components.", log);
+            Assert.Contains("Description: BALL VALVE, FLANGED", log);
+            Assert.Contains("The part was not found in the spec.", log);
+            Assert.DoesNotContain("{0}", log);
         }
     }
 }
