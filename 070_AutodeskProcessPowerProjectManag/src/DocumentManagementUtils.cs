@@ -81,15 +81,19 @@ namespace Autodesk.ProcessPower.ProjectManager
       return null == pfile || null == pfile.OwnerProject || null == pfile.OwnerProject.OwnerPlantProject ? null : pfile.OwnerProject.OwnerPlantProject.DocumentService;
     }
 
-    /// <summary>The project file the link points to (its second side), looked up in the file's plant project.</summary>
+    /// <summary>
+    /// The project file the link points to (its second side), looked up in the file's plant project: in the part the
+    /// link names, else in the other parts (the vault keeps an xref's item guid, not its part).
+    /// </summary>
     private static PnPProjectFile RelatedFile(PnPProjectFile pfile, ProjectFileAssociation assoc)
     {
       if (null != assoc.File)
         return assoc.File;
       PlantProject plant = pfile.OwnerProject.OwnerPlantProject;
-      if (string.IsNullOrEmpty(assoc.ProjectPartName2) || string.IsNullOrEmpty(assoc.ItemGuid2) || !plant.ProjectParts.Contains(assoc.ProjectPartName2))
+      if (string.IsNullOrEmpty(assoc.ItemGuid2))
         return null;
-      return plant.ProjectParts[assoc.ProjectPartName2].GetProjectItem(assoc.ItemGuid2) as PnPProjectFile;
+      return plant.ProjectParts.OrderBy(p => p.PartName == assoc.ProjectPartName2 ? 0 : 1)
+        .Select(p => p.GetProjectItem(assoc.ItemGuid2) as PnPProjectFile).FirstOrDefault(f => null != f);
     }
   }
 }

@@ -298,12 +298,49 @@ namespace Autodesk.ProcessPower.ProjectManager
     }
 
     /// <summary>
-    /// The project files the drawing refers to (its external references), handed on with a
-    /// checkin. Parts that keep references override this; a plain part's drawings refer to none.
+    /// The project files the drawing refers to, handed on with a checkin: each external reference
+    /// of its xref graph whose file is a drawing of a part of the plant project, as an "XREF" link
+    /// from the drawing to that drawing (both paths relative to the plant project's folder).
     /// </summary>
     public virtual List<ProjectFileAssociation> GetAssociations(PnPProjectDrawing dwg, Database db)
     {
-      return new List<ProjectFileAssociation>();
+      List<ProjectFileAssociation> assocs = new List<ProjectFileAssociation>();
+      PlantProject plant = this.OwnerPlantProject;
+      if (null == dwg || null == db || null == plant)
+      {
+        return assocs;
+      }
+      string host = string.IsNullOrEmpty(db.Filename) ? dwg.AbsoluteFileName : db.Filename;
+      XrefGraph graph = db.GetHostDwgXrefGraph(false);
+      using (OpenCloseTransaction tr = db.TransactionManager.StartOpenCloseTransaction())
+      {
+        for (int i = 1; i < graph.NumNodes; i++)
+        {
+          ObjectId id = graph.GetXrefNode(i).BlockTableRecordId;
+          BlockTableRecord xref = id.IsNull ? null : tr.GetObject(id, OpenMode.ForRead, false) as BlockTableRecord;
+          if (null == xref || string.IsNullOrEmpty(xref.PathName))
+          {
+            continue;
+          }
+          string path = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(host), xref.PathName.Replace('\\', Path.DirectorySeparatorChar)));
+          foreach (Project part in plant.ProjectParts)
+          {
+            PnPProjectDrawing target = part.GetPnPDrawingFiles().FirstOrDefault(d => string.Equals(Path.GetFullPath(d.AbsoluteFileName), path, StringComparison.OrdinalIgnoreCase));
+            if (null != target && target.Guid != dwg.Guid)
+            {
+              assocs.Add(new ProjectFileAssociation(this.PartName, dwg.Guid, null, null, part.PartName, target.Guid, null, null, "XREF")
+              {
+                RelativeFileName1 = FileHelper.RelativePathTo(plant.ProjectFolderPath, host),
+                RelativeFileName2 = FileHelper.RelativePathTo(plant.ProjectFolderPath, path),
+                IsXrefAttach = !xref.IsFromOverlayReference,
+                DwgHandle = xref.Handle.Value
+              });
+              break;
+            }
+          }
+        }
+      }
+      return assocs;
     }
 
     protected void FireErrorOccurred(ProjectErrorOccurredEventArgs e)

@@ -232,11 +232,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>An external reference: a block named blockName that stands for the drawing file.</summary>
         public ObjectId AttachXref(string fileName, string blockName)
         {
-            var block = new BlockTableRecord { Name = blockName };
+            var block = new BlockTableRecord { Name = blockName, PathName = fileName };
             var table = (BlockTable)BlockTableId.Object;
             AddDBObject(block, BlockTableId);
             table.AddRecord(block);
-            block.PathName = fileName;
             block.XrefStatus = File.Exists(fileName) ? XrefStatus.Resolved : XrefStatus.FileNotFound;
             return block.ObjectId;
         }

@@ -34,7 +34,8 @@ namespace VaultService.Tests
 
         public string ProjectXml => Path.Combine(Folder, "Plant", PlantProject.ProjectFileName);
 
-        public PlantProject MakePlant()
+        /// <param name="withOrtho">Also an ortho part (in the project's Ortho folder, its drawings there).</param>
+        public PlantProject MakePlant(bool withOrtho = false)
         {
             string projectFolder = Path.Combine(Folder, "Plant");
             PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant1", "vault plant");
@@ -53,6 +54,22 @@ namespace VaultService.Tests
             pipes.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
             piping.CacheDatabase.Tables.Add(pipes);
             piping.CacheDatabase.AcceptSchemaChanges();
+            if (withOrtho)
+            {
+                string orthoFolder = Path.Combine(projectFolder, "Ortho"), orthoTemplate = Path.Combine(Folder, "OrthoTemplate", "Ortho.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(orthoTemplate));
+                Directory.CreateDirectory(orthoFolder);
+                File.WriteAllText(orthoTemplate, "<Project />");
+                File.WriteAllText(Path.Combine(orthoFolder, "Ortho.xml"), "<Project />");
+                OrthoProject template = new OrthoProject();
+                template.InitializeNewContent(orthoTemplate);
+                PnPDatabaseLink orthoLink = new PnPDatabaseLink { DatabaseEngine = PnPDatabase.SQLiteEngineClass };
+                orthoLink.Add("Data Source", Path.Combine(orthoFolder, "Ortho.dcf"));
+                plant.CreateProjectPart("Ortho", new OrthoPartFactory(), new CreateProjectSettings
+                {
+                    Name = "Plant1 Orthos", ProjectFolder = orthoFolder, DrawingFolder = orthoFolder, Template = template, DatabaseLink = orthoLink
+                });
+            }
             foreach (Project part in plant.ProjectParts)
                 MoveToServer(part);
             plant.Close();

@@ -65,6 +65,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             base.WriteFields(writer);
             if (m_origin != Point3d.Origin) writer.Add("origin", m_origin);
             if (!string.IsNullOrEmpty(m_comments)) writer.Add("comments", m_comments);
+            if (!string.IsNullOrEmpty(m_pathName)) writer.Add("path", m_pathName);
         }
 
         internal override void ReadFields(DrawingFileReader reader)
@@ -72,6 +73,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             base.ReadFields(reader);
             m_origin = reader.Point("origin", m_origin);
             m_comments = reader.String("comments", m_comments);
+            // An external reference (AttachXref): its file, found or not.
+            m_pathName = reader.String("path", m_pathName);
+            if (!string.IsNullOrEmpty(m_pathName))
+                XrefStatus = File.Exists(m_pathName) ? XrefStatus.Resolved : XrefStatus.FileNotFound;
         }
     }
 
