@@ -424,13 +424,97 @@ namespace Autodesk.ProcessPower.ProjectManager
       return true;
     }
 
-    /// <summary>The data manager views of the part: the part keeps none of its own here.</summary>
+    /// <summary>
+    /// Lists in diffs.DataViewConflicts (by id) each custom data view of tempPrj that this part lacks (Added) or holds
+    /// otherwise (Modified), as an ObjectConflict of the two views whose children are what differs: "Name", "Scope"
+    /// and each level by its position from "1" (OldOnly for a level only this part's view has); and, unless
+    /// diffs.IgnoreDeleted, each view only this part holds (Deleted).
+    /// </summary>
     public void CompareDataViews(Project tempPrj, ProjectDiffs diffs)
     {
+      List<ProjectDataView> targetViews = this.Views;
+      List<ProjectDataView> sourceViews = tempPrj.Views;
+      foreach (ProjectDataView source in sourceViews)
+      {
+        ProjectDataView target = targetViews.FirstOrDefault(v => string.Equals(v.Id, source.Id, StringComparison.OrdinalIgnoreCase));
+        Dictionary<string, Conflict> children = new Dictionary<string, Conflict>();
+        if (null != target && target.Name != source.Name)
+          children["Name"] = new Conflict { Name = "Name", Type = ConflictType.Modified, Category = ConflictCategory.ProjectSettings };
+        if (null != target && target.Scope != source.Scope)
+          children["Scope"] = new Conflict { Name = "Scope", Type = ConflictType.Modified, Category = ConflictCategory.ProjectSettings };
+        int count = Math.Max(source.Levels.Count, null == target ? 0 : target.Levels.Count);
+        for (int i = 0; i < count; i++)
+        {
+          ProjectDataViewLevel from = i < source.Levels.Count ? source.Levels[i] : null;
+          ProjectDataViewLevel to = null != target && i < target.Levels.Count ? target.Levels[i] : null;
+          if (null != from && null != to && from.Object == to.Object && from.Property == to.Property)
+            continue;
+          string key = (i + 1).ToString();
+          children[key] = new Conflict { Name = key, Type = null == from ? ConflictType.OldOnly : null == to ? ConflictType.Added : ConflictType.Modified, Category = ConflictCategory.ProjectSettings };
+        }
+        if (null == target || children.Count > 0)
+        {
+          diffs.DataViewConflicts[source.Id] = new ObjectConflict { Name = source.Name, Type = null == target ? ConflictType.Added : ConflictType.Modified,
+            Category = ConflictCategory.ProjectSettings, SourceObject = source, TargetObject = target, ChildConflicts = children };
+        }
+      }
+      if (diffs.IgnoreDeleted)
+        return;
+      foreach (ProjectDataView target in targetViews.Where(t => !sourceViews.Any(v => string.Equals(v.Id, t.Id, StringComparison.OrdinalIgnoreCase))))
+      {
+        diffs.DataViewConflicts[target.Id] = new ObjectConflict { Name = target.Name, Type = ConflictType.Deleted, Category = ConflictCategory.ProjectSettings, TargetObject = target };
+      }
     }
 
+    /// <summary>
+    /// Merges the selected data view conflicts: a view only tempPrj has is added, one only this part has removed, and
+    /// a view both hold takes the source's name, scope and levels whose child conflicts are selected (a selected
+    /// OldOnly level is dropped). The settings are saved by CommitMerge.
+    /// </summary>
     public void MergeDataViews(Project tempPrj, ProjectDiffs diffs)
     {
+      if (!SomethingSelected(diffs.DataViewConflicts.Values))
+        return;
+      diffs.WriteToLog(DataViewsSection);
+      foreach (ObjectConflict c in diffs.DataViewConflicts.Values.OfType<ObjectConflict>().Where(x => x.Selected && !x.Fixed))
+      {
+        using (diffs.NewLogger(c))
+        {
+          ProjectDataView source = c.SourceObject as ProjectDataView;
+          ProjectDataView target = c.TargetObject as ProjectDataView;
+          if (null == source)
+          {
+            RemoveDataView(target.Id);
+          }
+          else
+          {
+            ProjectDataView merged = null == target ? new ProjectDataView { Id = source.Id, Name = source.Name, Scope = source.Scope } : (ProjectDataView)target.Clone();
+            Func<string, bool> chosen = key => null != c.ChildConflicts && c.ChildConflicts.ContainsKey(key) && c.ChildConflicts[key].Selected;
+            if (chosen("Name"))
+              merged.Name = source.Name;
+            if (chosen("Scope"))
+              merged.Scope = source.Scope;
+            for (int i = 0; i < source.Levels.Count; i++)
+            {
+              if (!chosen((i + 1).ToString()))
+                continue;
+              ProjectDataViewLevel level = new ProjectDataViewLevel(source.Levels[i].Object, source.Levels[i].Property);
+              if (i < merged.Levels.Count)
+                merged.Levels[i] = level;
+              else
+                merged.Levels.Add(level);
+            }
+            for (int i = merged.Levels.Count - 1; i >= source.Levels.Count; i--)
+            {
+              if (chosen((i + 1).ToString()))
+                merged.Levels.RemoveAt(i);
+            }
+            SetDataView(merged);
+          }
+          c.Fixed = true;
+          diffs.XmlChanged = true;
+        }
+      }
     }
 
     private XmlElement FindReportElement(string name)

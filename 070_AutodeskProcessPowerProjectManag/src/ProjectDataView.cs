@@ -48,8 +48,9 @@ namespace Autodesk.ProcessPower.ProjectManager
     public const string DataViewsSection = "ProjectDataViews";
 
     /// <summary>
-    /// The part's custom data views, read from its settings:
-    /// &lt;ProjectDataViews&gt;&lt;View Id=".." Name=".." Scope="Drawing|Project"&gt;&lt;Level Object=".." Property=".."/&gt;..&lt;/View&gt;..
+    /// The part's custom data views, read from its settings in the layout 014's report creator reads them:
+    /// &lt;ProjectDataViews&gt;&lt;ProjectDataView id=".." name=".." scope="Drawing|Project"&gt;&lt;Levels&gt;&lt;ProjectDataViewLevel
+    /// object=".." property=".."/&gt;..&lt;/Levels&gt;&lt;/ProjectDataView&gt;..
     /// </summary>
     public List<ProjectDataView> Views
     {
@@ -61,18 +62,60 @@ namespace Autodesk.ProcessPower.ProjectManager
         {
           return views;
         }
-        foreach (XmlElement xview in section.SelectNodes("View"))
+        foreach (XmlElement xview in section.SelectNodes("ProjectDataView"))
         {
-          ProjectDataView view = new ProjectDataView { Id = xview.GetAttribute("Id"), Name = xview.GetAttribute("Name") };
-          view.Scope = string.Equals(xview.GetAttribute("Scope"), "Drawing", StringComparison.OrdinalIgnoreCase) ? ProjectDataViewScope.Drawing : ProjectDataViewScope.Project;
-          foreach (XmlElement level in xview.SelectNodes("Level"))
+          ProjectDataView view = new ProjectDataView { Id = xview.GetAttribute("id"), Name = xview.GetAttribute("name") };
+          view.Scope = xview.GetAttribute("scope") == "Drawing" ? ProjectDataViewScope.Drawing : ProjectDataViewScope.Project;
+          foreach (XmlElement level in xview.SelectNodes("Levels/ProjectDataViewLevel"))
           {
-            view.Levels.Add(new ProjectDataViewLevel(level.GetAttribute("Object"), level.GetAttribute("Property")));
+            view.Levels.Add(new ProjectDataViewLevel(level.GetAttribute("object"), level.GetAttribute("property")));
           }
           views.Add(view);
         }
         return views;
       }
+    }
+
+    /// <summary>Writes the view into the settings, in place of the view with its id (appended when there is none).</summary>
+    private void SetDataView(ProjectDataView view)
+    {
+      XmlElement section = GetSectionElement(DataViewsSection);
+      XmlElement xview = CreateElement("ProjectDataView");
+      xview.SetAttribute("id", view.Id);
+      xview.SetAttribute("name", view.Name);
+      xview.SetAttribute("scope", view.Scope.ToString());
+      XmlElement levels = (XmlElement)xview.AppendChild(CreateElement("Levels"));
+      foreach (ProjectDataViewLevel level in view.Levels)
+      {
+        XmlElement xlevel = (XmlElement)levels.AppendChild(CreateElement("ProjectDataViewLevel"));
+        xlevel.SetAttribute("object", level.Object);
+        xlevel.SetAttribute("property", level.Property);
+      }
+      XmlElement old = FindDataViewElement(view.Id);
+      if (old != null)
+      {
+        section.ReplaceChild(xview, old);
+      }
+      else
+      {
+        section.AppendChild(xview);
+      }
+    }
+
+    /// <summary>Removes the view with that id from the settings.</summary>
+    public void RemoveDataView(string id)
+    {
+      XmlElement old = FindDataViewElement(id);
+      if (old != null)
+      {
+        old.ParentNode.RemoveChild(old);
+      }
+    }
+
+    private XmlElement FindDataViewElement(string id)
+    {
+      return GetSectionElement(DataViewsSection).SelectNodes("ProjectDataView").Cast<XmlElement>()
+        .FirstOrDefault(x => string.Equals(x.GetAttribute("id"), id, StringComparison.OrdinalIgnoreCase));
     }
   }
 }

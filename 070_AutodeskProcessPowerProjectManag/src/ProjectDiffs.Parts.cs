@@ -135,6 +135,9 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     public Dictionary<string, Conflict> TableConflicts { get; } = new Dictionary<string, Conflict>(StringComparer.OrdinalIgnoreCase);
 
+    /// <summary>The custom data views that differ, by view id.</summary>
+    public Dictionary<string, Conflict> DataViewConflicts { get; } = new Dictionary<string, Conflict>(StringComparer.OrdinalIgnoreCase);
+
     public void WriteToLog(string message, LogLevel level)
     {
       WriteToLog(message);

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using System.Xml;
 
 using Autodesk.ProcessPower.ProjectManager;
 
@@ -66,11 +65,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         {
             if (m_listViews.SelectedItems.Count == 0 || !EditProjectSettingsDlg.AcquireProjectLock(m_lockProvider))
                 return;
-            string id = (string)m_listViews.SelectedItems[0].Tag;
-            XmlElement section = m_project.DocumentElement?.SelectSingleNode(Project.DataViewsSection) as XmlElement;
-            foreach (XmlElement view in section?.SelectNodes("View").Cast<XmlElement>().ToList() ?? Enumerable.Empty<XmlElement>().ToList())
-                if (view.GetAttribute("Id") == id)
-                    section.RemoveChild(view);
+            m_project.RemoveDataView((string)m_listViews.SelectedItems[0].Tag);
             FillList();
         }
     }

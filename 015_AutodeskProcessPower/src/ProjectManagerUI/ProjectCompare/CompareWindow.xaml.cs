@@ -89,7 +89,11 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare
                     List<Conflict> conflicts = ConflictsOf(prop.GetValue(diffs));
                     if (conflicts.Count == 0)
                         continue;
-                    part.Children.Add(new ProjectCategory() { Name = prop.Name, DisplayName = KindDisplayName(prop.Name), Parent = part, Conflicts = conflicts });
+                    ProjectCategory kind = new ProjectCategory() { Name = prop.Name, DisplayName = KindDisplayName(prop.Name), Parent = part, Conflicts = conflicts };
+                    part.Children.Add(kind);
+                    // each data view has its own page (DataViewTableControl)
+                    if (prop.Name == "DataViewConflicts")
+                        kind.Children.AddRange(conflicts.Select(c => new ProjectCategory() { Name = c.Name, DisplayName = c.Name, Parent = kind, Conflicts = { c } }));
                 }
                 if (part.Children.Count > 0)
                     categories.Add(part);
@@ -148,6 +152,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare
                 case "ReportConflicts": return LocalResources.IDS_PROJECT_COMPARE_CATEGORY_REPORTS;
                 case "SupportFileConflicts": return LocalResources.IDS_PROJECT_COMPARE_CATEGORY_SUPPORTFILES;
                 case "OrthocubeConflicts": return LocalResources.IDS_PROJECT_COMPARE_CATEGORY_ORTHOCUBELIBRARY;
+                case "DataViewConflicts": return LocalResources.IDS_PROJECT_COMPARE_CATEGORY_DATAVIEWS;
                 default: return kind;
             }
         }
@@ -155,6 +160,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare
         /// <summary>The page that lists a kind of differences.</summary>
         private UserControl CreateCategoryControl(ProjectCategory category)
         {
+            if (category.Parent.Name == "DataViewConflicts")
+                return new DataViewTableControl(this, category.Parent.Parent.Name, new ConflictSource(category.Conflicts[0], this));
             switch (category.Name)
             {
                 case "BlockConflicts": return new BlocksControl(this, category, 0);
