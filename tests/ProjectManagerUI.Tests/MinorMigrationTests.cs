@@ -62,15 +62,9 @@ namespace ProjectManagerUI.Tests
                 Template = Template<OrthoProject>(Path.Combine(m_folder, "Template", "Ortho.xml"), "<Project />")
             });
             plant.Close();
-            string projectFile = Path.Combine(plantFolder, PlantProject.ProjectFileName);
-            XDocument older = XDocument.Load(projectFile);
-            older.Root.Element("ProjectVersionMinor").Remove();
-            older.Save(projectFile);
-            PlantApplication.OpenProject(projectFile);
-            string drawing = Path.Combine(m_folder, "D0.dwg");
-            File.WriteAllText(drawing, string.Empty);
+            string drawing = OpenOlderLayout(plantFolder, out string projectFile);
 
-            Assert.Equal(0, HostRunner.Program.Run(new[] { drawing, PlugIn, "PlantAdminProjectUpdater" }, new StringReader(string.Empty), new StringWriter()));
+            Assert.Empty(Update(drawing));
 
             Project reopened = PlantApplication.ProjectPart("Piping");
             Assert.Equal(PnPProjectUtils.PRJ_MINOR_VERSION_10_1, reopened.VersionMinor);
@@ -78,6 +72,48 @@ namespace ProjectManagerUI.Tests
             Assert.Equal(projectFile, PlantApplication.CurrentProject.FileName);
             Assert.Equal(PnPProjectUtils.PRJ_MINOR_VERSION_CURRENT, PlantProject.GetProjectVersion(projectFile).Item2);
 
+            Assert.Equal(new[] { "Msg project is up to date" }, Update(drawing));
+        }
+
+        /// <summary>
+        /// A project without a piping part (a P&amp;ID project of the older minor layout) has no data to migrate: the
+        /// first PlantAdminProjectUpdater names this release's minor version in Project.xml, a second says it is up to date.
+        /// </summary>
+        [Fact]
+        public void PlantAdminProjectUpdaterBringsAProjectWithoutPipingUpToDateOnce()
+        {
+            new Autodesk.ProcessPower.PnIdProjectParts.PnIdProjectPartsApplication().Initialize();
+            string plantFolder = Path.Combine(m_folder, "Plant");
+            PlantProject plant = PlantProject.CreateProject(plantFolder, "Plant", string.Empty);
+            PnIdProject.Tests.PnIdTemplate.AddPart(plant, plantFolder, Path.Combine(m_folder, "Template"));
+            plant.Close();
+            string drawing = OpenOlderLayout(plantFolder, out string projectFile);
+
+            Assert.Empty(Update(drawing));
+
+            Assert.Equal(PnPProjectUtils.PRJ_MINOR_VERSION_CURRENT, PlantProject.GetProjectVersion(projectFile).Item2);
+            Assert.Equal(new[] { "Msg project is up to date" }, Update(drawing));
+        }
+
+        /// <summary>
+        /// Takes the minor version out of the closed project's Project.xml (the older minor layout) and opens it as the
+        /// current project; the drawing the host runner opens.
+        /// </summary>
+        private string OpenOlderLayout(string plantFolder, out string projectFile)
+        {
+            projectFile = Path.Combine(plantFolder, PlantProject.ProjectFileName);
+            XDocument older = XDocument.Load(projectFile);
+            older.Root.Element("ProjectVersionMinor").Remove();
+            older.Save(projectFile);
+            PlantApplication.OpenProject(projectFile);
+            string drawing = Path.Combine(m_folder, "D0.dwg");
+            File.WriteAllText(drawing, string.Empty);
+            return drawing;
+        }
+
+        /// <summary>PlantAdminProjectUpdater on the current project through the host runner; the texts of the message boxes it shows (each closed).</summary>
+        private static List<string> Update(string drawing)
+        {
             List<string> shown = new List<string>();
             using (Timer closer = new Timer { Interval = 100 })
             {
@@ -95,7 +131,7 @@ namespace ProjectManagerUI.Tests
                 Application.DoEvents();
                 Assert.Equal(0, HostRunner.Program.Run(new[] { drawing, PlugIn, "PlantAdminProjectUpdater" }, new StringReader(string.Empty), new StringWriter()));
             }
-            Assert.Equal(new[] { "Msg project is up to date" }, shown);
+            return shown;
         }
     }
 }

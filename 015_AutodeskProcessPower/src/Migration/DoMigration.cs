@@ -28,7 +28,7 @@ namespace Autodesk.ProcessPower.Migration
 
         /// <summary>
         /// Opens the project file at path, adds the parts it lacks and migrates its data to this release's minor
-        /// format (MissingPartsMigrator), names that format in Project.xml once its piping part has it, then closes it again. The SQL login and the document service sign-in are
+        /// format (MissingPartsMigrator), names that format in Project.xml once its piping part has it (or when it has none), then closes it again. The SQL login and the document service sign-in are
         /// those the project was open with; a local project needs neither. The project manager owns the dialog that
         /// asks to try again while another user holds the project's lock.
         /// </summary>
@@ -38,10 +38,11 @@ namespace Autodesk.ProcessPower.Migration
             try
             {
                 MissingPartsMigrator.Run(new HashSet<ProjectPartType>(), pManagerCmds.Handle, project);
+                // A project without a piping part has no data to migrate (MissingPartsMigrator): it is of this format too.
                 Project piping = project.ProjectParts["Piping"];
-                if (piping != null && string.Equals(piping.VersionMinor, PnPProjectUtils.PRJ_MINOR_VERSION_CURRENT, StringComparison.OrdinalIgnoreCase))
+                if (piping == null || string.Equals(piping.VersionMinor, PnPProjectUtils.PRJ_MINOR_VERSION_CURRENT, StringComparison.OrdinalIgnoreCase))
                 {
-                    project.SetVersion(PnPProjectUtils.PRJ_VERSION_CURRENT, piping.VersionMinor);
+                    project.SetVersion(PnPProjectUtils.PRJ_VERSION_CURRENT, PnPProjectUtils.PRJ_MINOR_VERSION_CURRENT);
                     project.Save();
                 }
             }
