@@ -30,10 +30,11 @@ namespace IsoService.Tests
             Directory.Delete(m_folder, true);
         }
 
-        [Fact]
-        public async Task PostedPcfJob_IsProcessedToDrawingsAndReturned()
+        private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+
+        /// <summary>Starts the service as 030 does; its URL, and the style folder with the shipped configuration.</summary>
+        private (string url, string style) StartService()
         {
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -42,9 +43,9 @@ namespace IsoService.Tests
             // the style's configuration, as 030 hands it on (its logs are written beside it)
             string style = Directory.CreateDirectory(Path.Combine(m_folder, "style")).FullName;
             foreach (string file in new[] { "IsoConfig.xml", "Iso.dwt", "PropertyTranslationMapping.xml" })
-                File.Copy(Path.Combine(bin, file), Path.Combine(style, file));
+                File.Copy(Path.Combine(Bin, file), Path.Combine(style, file));
 
-            m_service = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "PnPIsoCommonGRPC.exe") + "\" /port:" + port
+            m_service = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "PnPIsoCommonGRPC.exe") + "\" /port:" + port
                 + @" /language:en-US /regroot:Software\Autodesk\PnPIso /timeout:600000")
             {
                 UseShellExecute = false,
@@ -53,27 +54,36 @@ namespace IsoService.Tests
             });
             string started = m_service.StandardOutput.ReadLine();
             Assert.Contains(url, started);
+            return (url, style);
+        }
 
+        private static async Task<JObject> Post(string url, JObject job)
+        {
+            using (var client = new HttpClient { Timeout = TimeSpan.FromMinutes(5) })
+            {
+                var response = await client.PostAsync(url, new StringContent(job.ToString(), Encoding.UTF8));
+                string reply = await response.Content.ReadAsStringAsync();
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                return JObject.Parse(reply);
+            }
+        }
+
+        [Fact]
+        public async Task PostedPcfJob_IsProcessedToDrawingsAndReturned()
+        {
+            var (url, style) = StartService();
             var job = new JObject
             {
                 ["Id"] = "job-1",
                 ["ConfigFilePath"] = Path.Combine(style, "IsoConfig.xml"),
                 ["Items"] = new JArray(new JObject
                 {
-                    ["InputFilePath"] = Path.Combine(bin, "TwoLines.pcf"),
+                    ["InputFilePath"] = Path.Combine(Bin, "TwoLines.pcf"),
                     // a folder the run makes; no ProductRegroot: the service's /regroot: stands
                     ["OutputFolderPath"] = Path.Combine(m_folder, "isos"),
                 }),
             };
-            string reply;
-            using (var client = new HttpClient { Timeout = TimeSpan.FromMinutes(5) })
-            {
-                var response = await client.PostAsync(url, new StringContent(job.ToString(), Encoding.UTF8));
-                reply = await response.Content.ReadAsStringAsync();
-                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            }
-
-            var done = JObject.Parse(reply);
+            var done = await Post(url, job);
             Assert.Equal("job-1", (string)done["Id"]);
             var files = (JArray)done["Items"][0]["GeneratedFiles"];
             Assert.Contains(Path.Combine(m_folder, "isos", "L-100.dwg"), files.Values<string>());
@@ -85,6 +95,23 @@ namespace IsoService.Tests
             string drawing = File.ReadAllText(Path.Combine(m_folder, "isos", "L-100.dwg"));
             Assert.Contains("name=FLWN", drawing);
             Assert.Contains("name=ELBW", drawing);
+        }
+
+        [Fact]
+        public async Task JobWithAConfigThatIsNoFile_IsStoppedWithTheErrorInItsLog()
+        {
+            var (url, style) = StartService();
+            var job = new JObject
+            {
+                ["Id"] = "job-2",
+                ["ConfigFilePath"] = Path.Combine(style, "NoSuch.xml"),
+                ["Items"] = new JArray(new JObject { ["InputFilePath"] = Path.Combine(Bin, "TwoLines.pcf"), ["OutputFolderPath"] = Path.Combine(m_folder, "isos") }),
+            };
+
+            var done = await Post(url, job);
+
+            Assert.Empty((JArray)done["Items"][0]["GeneratedFiles"]);
+            Assert.Contains("Iso generation will be stopped due to the missing isogen config file name " + Path.Combine(style, "NoSuch.xml"), File.ReadAllText((string)done["LogFilePath"]));
         }
     }
 }

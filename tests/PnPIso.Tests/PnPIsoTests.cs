@@ -69,5 +69,35 @@ namespace PnPIso.Tests
                 File.ReadAllLines(Path.Combine(m_folder, "out", "isos", "L-200.csv")).Skip(2));
             Assert.True(File.Exists(Path.Combine(m_folder, "out", "isos", "SplitPointMap.xml")));
         }
+
+        [Fact]
+        public void ConfigThatIsNoFile_StopsTheRun()
+        {
+            File.Copy(Path.Combine(Bin, "TwoLines.pcf"), Path.Combine(m_folder, "TwoLines.pcf"));
+
+            string output = Run("/regroot:Software/PlantIso", "/config:NoSuch.xml", "TwoLines.pcf", "out");
+
+            Assert.Contains("Error: Iso generation will be stopped due to the missing isogen config file name NoSuch.xml.", output);
+            Assert.False(Directory.Exists(Path.Combine(m_folder, "out")));
+        }
+
+        [Fact]
+        public void RelativeConfig_IsReadForEachPcfOfTheFolder()
+        {
+            Directory.CreateDirectory(Path.Combine(m_folder, "in"));
+            File.Copy(Path.Combine(Bin, "TwoLines.pcf"), Path.Combine(m_folder, "in", "TwoLines.pcf"));
+            File.WriteAllText(Path.Combine(m_folder, "in", "HW-410.pcf"), "UNITS-BORE MM\nUNITS-CO-ORDS MM\nPIPELINE-REFERENCE HW-410\n" +
+                "PIPE\n    END-POINT 0 0 0 150 BW\n    END-POINT 3000 0 0 150 BW\n    ITEM-CODE P150\n");
+            string sub = Directory.CreateDirectory(Path.Combine(m_folder, "sub")).FullName;
+            foreach (string file in new[] { "IsoConfigMetric.xml", "Iso.dwt", "PropertyTranslationMapping.xml" })
+                File.Copy(Path.Combine(Bin, file), Path.Combine(sub, file));
+
+            string output = Run("/regroot:Software/PlantIso", "/config:sub/IsoConfigMetric.xml", "in", "out");
+
+            // Every PCF of the folder drawn, each with the bill of materials the configuration asks for.
+            Assert.Equal(new[] { "out/HW-410.dwg", "out/L-100.dwg", "out/L-200.dwg" }, output.Split('\n').Select(l => l.Trim()).Where(l => l.EndsWith(".dwg")).OrderBy(l => l));
+            Assert.Equal(new[] { "1,,P150,1" }, File.ReadAllLines(Path.Combine(m_folder, "out", "HW-410.csv")).Skip(2));
+            Assert.True(File.Exists(Path.Combine(m_folder, "out", "L-100.csv")));
+        }
     }
 }

@@ -45,8 +45,9 @@ namespace Autodesk.ProcessPower.Iso.Core
 
         public virtual void Init()
         {
-            Config.Init();
+            // The log first: a configuration that can't be read is logged (the engine flushes it).
             Log.Init();
+            Config.Init();
             (Input as IService)?.Init();
             // A step that builds its own inner chain (the geometry solver) takes its source at Init.
             Chain();

@@ -90,7 +90,8 @@ namespace Autodesk.ProcessPower.Iso.Core
 
     /// <summary>
     /// A step that needs all models at once: the first read pulls the whole source through
-    /// ProcessIsoModel, then the models made are handed out one by one.
+    /// ProcessIsoModel, then the models made are handed out one by one; once all are handed out, what
+    /// the source has then (the next input file's models) is pulled the same way.
     /// </summary>
     public abstract class IsoModelPullFilter : ControlledService, IFilter<IsoModel>
     {
@@ -128,10 +129,10 @@ namespace Autodesk.ProcessPower.Iso.Core
 
         private void Pull()
         {
-            if (m_models != null)
-                return;
             if (Source == null)
                 throw new SourceNullException();
+            if (m_models != null && (m_models.Count > 0 || Source.EndOfStream))
+                return;
             var models = new List<IsoModel>();
             while (!Source.EndOfStream)
                 models.Add(Source.Read());

@@ -102,7 +102,8 @@ namespace Autodesk.ProcessPower.Iso.Data
         /// The components a filter chooses. The filter is a row filter expression over the
         /// components' properties (Type: the component's class as read, e.g. ELBOW, or its kind,
         /// e.g. EndConnection, either matching; SymbolName, ClassName, and every
-        /// attribute by name), e.g. "Type LIKE 'Elbow*' OR Type = 'Olet'"; a single word names a type.
+        /// attribute by name), e.g. "Type LIKE 'Elbow*' OR Type = 'Olet'"; a single word names a filter of
+        /// the configuration's Filters (e.g. WeldShopItem), else a type.
         /// An empty filter chooses none.
         /// </summary>
         public IEnumerable<IsoComponent> FilterComponents(IFilterDefinition filter) => FilterComponents(filter?.Filter);
@@ -113,7 +114,11 @@ namespace Autodesk.ProcessPower.Iso.Data
                 return Enumerable.Empty<IsoComponent>();
             string expression = filter.Trim();
             if (expression.All(ch => char.IsLetterOrDigit(ch) || ch == '-' || ch == '_'))
-                expression = "Type = '" + expression + "' OR ClassName = '" + expression + "'";
+            {
+                string word = expression;
+                expression = Controller?.Config?.Settings?.Filters?.FirstOrDefault(f => string.Equals(f.Name, word, StringComparison.OrdinalIgnoreCase))?.Filter
+                    ?? "Type = '" + word + "' OR ClassName = '" + word + "'";
+            }
 
             var table = new DataTable { CaseSensitive = false };
             table.Columns.Add("Type", typeof(string));
@@ -198,6 +203,10 @@ namespace Autodesk.ProcessPower.Iso.Data
                     foreach (string label in labels)
                         r[label] = ValueOf(row.First(), label);
                     r[Core.Service.DataService.Id] = row.Select(c => c.Id).ToList();
+                    // The row's pipe run components are the ones the data solver numbers (a row is no
+                    // component of the model: each counted component is related to itself by Models).
+                    foreach (IsoComponent c in row.Where(c => c.Model is PipeRunComponent && c.Representation is PipeRunComponent && !HasToRelations(RelationType.Models, c)))
+                        AddRelation(new Relation<IsoComponent>(c, c, RelationType.Models));
                     r[Core.Service.DataService.Count] = row.Count();
                     r[indexName] = index++;
                     table.Rows.Add(r);

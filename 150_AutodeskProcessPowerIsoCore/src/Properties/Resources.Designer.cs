@@ -60,6 +60,8 @@ namespace Autodesk.ProcessPower.Iso.Properties
 
         public static string MissingCompTypeInfo => ResourceManager.GetString("MissingCompTypeInfo", Culture);
 
+        public static string MissingConfigName => ResourceManager.GetString("MissingConfigName", Culture);
+
         public static string MissingDataLink => ResourceManager.GetString("MissingDataLink", Culture);
 
         public static string MissingDataList => ResourceManager.GetString("MissingDataList", Culture);

@@ -6,7 +6,9 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
 {
     /// <summary>
     /// The controller's settings: read at Init from ConfigFilePath (relative to the controller's
-    /// working directory, as is the drawing template it names), the job's overrides set over them. With no file the defaults hold.
+    /// working directory, as is the drawing template it names; a path whose folder is the working
+    /// directory already is read as given), the job's overrides set over them. With no path set the
+    /// defaults hold; a path to no file stops the run.
     /// </summary>
     public class ConfigService : ControlledService
     {
@@ -30,7 +32,7 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
             {
                 if (string.IsNullOrEmpty(ConfigFilePath))
                     return null;
-                if (Path.IsPathRooted(ConfigFilePath) || string.IsNullOrEmpty(Controller.WorkingDirectory))
+                if (Path.IsPathRooted(ConfigFilePath) || string.IsNullOrEmpty(Controller.WorkingDirectory) || Path.GetDirectoryName(ConfigFilePath) == Controller.WorkingDirectory)
                     return ConfigFilePath;
                 return Path.Combine(Controller.WorkingDirectory, ConfigFilePath);
             }
@@ -39,7 +41,9 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
         public override void Init()
         {
             string path = FullConfigFilePath;
-            if (path != null && File.Exists(path))
+            if (path != null && !File.Exists(path))
+                throw new FileNotFoundException(string.Format(Properties.Resources.MissingConfigName, path), path);
+            if (path != null)
                 Settings = Load(path);
             string template = Settings.Files?.DrawingTemplate;
             if (!string.IsNullOrEmpty(template) && !Path.IsPathRooted(template) && !string.IsNullOrEmpty(Controller.WorkingDirectory))

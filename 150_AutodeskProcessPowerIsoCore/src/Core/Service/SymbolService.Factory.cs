@@ -9,8 +9,8 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
 {
     /// <summary>
     /// The symbol library: the blocks, dimension styles, text styles and multileader styles of the
-    /// drawing template named by the settings (Files.DrawingTemplate, relative to the controller's
-    /// working directory), read on first use; with no template a default drawing's styles stand.
+    /// drawing template named by the settings (Files.DrawingTemplate, taken from the controller's
+    /// working directory by the configuration), read on first use; with no template a default drawing's styles stand.
     /// Find* look a name up in the library, Clone* copy it into an output drawing and give the copy.
     /// </summary>
     public class SymbolService : ControlledService
@@ -23,18 +23,15 @@ namespace Autodesk.ProcessPower.Iso.Core.Service
         }
 
         /// <summary>
-        /// The drawing template's full path, or null when none is set.
+        /// The drawing template's path (the configuration's Init has taken a relative one from the
+        /// working directory), or null when none is set.
         /// </summary>
         public string TemplatePath
         {
             get
             {
                 string path = Controller.Config.Settings?.Files?.DrawingTemplate;
-                if (string.IsNullOrEmpty(path))
-                    return null;
-                if (Path.IsPathRooted(path) || string.IsNullOrEmpty(Controller.WorkingDirectory))
-                    return path;
-                return Path.Combine(Controller.WorkingDirectory, path);
+                return string.IsNullOrEmpty(path) ? null : path;
             }
         }
 

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Autodesk.ProcessPower.Iso.Config;
+using Autodesk.ProcessPower.Iso.Core;
+using Autodesk.ProcessPower.Iso.Data;
+using Autodesk.ProcessPower.Iso.Generator;
+using Autodesk.ProcessPower.Iso.IO;
+using Autodesk.ProcessPower.PnP3dIsoUI;
+using Xunit;
+
+namespace PnP3dIsoUI.Tests
+{
+    /// <summary>
+    /// The iso style's "welds to number" setting (030) on the shipped metric configuration, as the iso run
+    /// (057) lists the welds of a line with it.
+    /// </summary>
+    public class WeldSettingsTests : IDisposable
+    {
+        // A pipe, a field weld (SKEY WF), an elbow and a pipe, butt welded: the run adds the weld between elbow and pipe.
+        private const string Pcf = "UNITS-BORE MM\nUNITS-CO-ORDS MM\nPIPELINE-REFERENCE CW-220\n" +
+            "PIPE\n    END-POINT 0 0 0 100 BW\n    END-POINT 1200 0 0 100 BW\n    ITEM-CODE P100\n" +
+            "WELD\n    END-POINT 1200 0 0 100 BW\n    END-POINT 1200 0 0 100 BW\n    SKEY WF\n" +
+            "ELBOW\n    END-POINT 1200 0 0 100 BW\n    END-POINT 1350 150 0 100 BW\n    CENTRE-POINT 1350 0 0\n    SKEY ELBW\n    ITEM-CODE E100\n" +
+            "PIPE\n    END-POINT 1350 150 0 100 BW\n    END-POINT 1350 900 0 100 BW\n    ITEM-CODE P100\n";
+
+        private readonly string m_pcf = Path.Combine(Path.GetTempPath(), "welds-" + Guid.NewGuid().ToString("N") + ".pcf");
+
+        public WeldSettingsTests() => File.WriteAllText(m_pcf, Pcf);
+
+        public void Dispose() => File.Delete(m_pcf);
+
+        /// <summary>The welds the configuration's Welds list counts, by their SKEY ("" for a weld the run adds).</summary>
+        private List<string> ListedWelds(IsoConfigDefinition config)
+        {
+            var controller = new Controller();
+            controller.Config.Settings = config;
+            var reader = new PCFReader(controller) { FilePath = m_pcf };
+            reader.Init();
+            IsoModel model = new WeldGenerator(controller).ProcessIsoModel(reader.Read());
+            DataTable welds = model.AggregatedLists.Single(l => l.Key.Name == "Welds").Value;
+            return welds.Rows.Cast<DataRow>().SelectMany(r => (IEnumerable<long>)r["Id"])
+                .Select(id => ((Fitting)model.FindComponentById(id).Model).SymbolName ?? "").ToList();
+        }
+
+        [Fact]
+        public void ShopOrFieldWelds_ListTheWeldsTheRunAddsOrTheFieldWelds()
+        {
+            var style = new PnPIsoTypeSettings("Quick")
+            {
+                IsoConfigSettings = Autodesk.ProcessPower.Iso.Util.Deserialize<IsoConfigDefinition>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IsoConfigMetric.xml"))
+            };
+            var settings = new IsoSettingsInteractor(style);
+            Assert.Equal(new[] { "WF", "" }, ListedWelds(style.IsoConfigSettings));
+
+            settings.WeldsToNumber = IsoSettingsInteractor.WeldsToNumberUI.ShopWelds;
+            Assert.Equal(new[] { "" }, ListedWelds(style.IsoConfigSettings));
+
+            settings.WeldsToNumber = IsoSettingsInteractor.WeldsToNumberUI.FieldWelds;
+            Assert.Equal(new[] { "WF" }, ListedWelds(style.IsoConfigSettings));
+        }
+    }
+}
