@@ -413,7 +413,14 @@ namespace Autodesk.ProcessPower.CloudService
 
         public bool IsLocalFileTheSameVersion(DocVersion ver, string path) => throw NotImplemented();
 
-        public bool IsLocalProjectTheSame(PlantProject prj, bool bRefresh, CancellationToken ct) => throw NotImplemented();
+        /// <summary>The local project is the service's: none of its parts is behind its data set (with bRefresh, listed anew).</summary>
+        public bool IsLocalProjectTheSame(PlantProject prj, bool bRefresh, CancellationToken ct)
+        {
+            if (bRefresh)
+                ItemsCache.ClearCache();
+            return !Task.Run(() => IsLocalPlantProjectOutOfSync(prj, ct)).Result;
+        }
+
 
         /// <summary>A local file never added while the service holds a file under its path.</summary>
         public bool IsNewDuplicate(PnPProjectFile file, CancellationToken ct)
@@ -681,16 +688,19 @@ namespace Autodesk.ProcessPower.CloudService
                     ParentFolderUrn = detail?.ParentFolderUrn
                 });
             }
-            return await ProcessItemsCheckInV2Request(prj, items, syncinfo, ct).ConfigureAwait(false);
+            Tuple<DocItem[], PnPSyncConflicts> result = await ProcessItemsCheckInV2Request(prj, items, syncinfo, ct).ConfigureAwait(false);
+            // The part's database as the check-in leaves it is the one another copy opening the project from the cloud starts from.
+            await StoreProjectFile(prj.OwnerPlantProject, prj.DataCacheFile, ct).ConfigureAwait(false);
+            return result;
         }
         #endregion
 
         #region sharing
         /// <summary>
         /// Shares the plant project in the host project (ProjectId): the service makes the cloud project from the
-        /// parts' drawing entries, every item of every part goes up (folders, then files with their content), and
-        /// each part's database gets the cloud columns and the data revision of its data set. Returns the project's
-        /// folder on the service.
+        /// parts' drawing entries, every item of every part goes up (folders, then files with their content), each
+        /// part's database gets the cloud columns and the data revision of its data set, and the project's own files
+        /// go up. Returns the project's folder on the service.
         /// </summary>
         public async Task<DocFolder> EnableProject(PlantProject project, string mdburl, string docFolder, object data, Dictionary<PnPProjectFile, List<ProjectFileAssociation>> assoc, CancellationToken ct)
         {
@@ -732,6 +742,7 @@ namespace Autodesk.ProcessPower.CloudService
             }
             IEnumerable<DataSetInfo> datasets = await P360Service.GetDataSetsInfo(Region, SessionId, projectId, ct).ConfigureAwait(false);
             AlterWorkspaceDatabases(project, datasets, ct);
+            await StoreProjectFiles(project, ct).ConfigureAwait(false);
             foreach (Project part in project.ProjectParts)
                 SetProjectFilesReadOnly(part, true);
             return GetProjectFolder();
@@ -805,6 +816,239 @@ namespace Autodesk.ProcessPower.CloudService
         }
         #endregion
 
+        #region the projects on the cloud: listing, opening one, its own files, the links between its files
+        /// <summary>
+        /// The plant projects the signed-in user reaches: those the projects service lists in each project of each of
+        /// the user's hubs, as the collaboration service describes them.
+        /// </summary>
+        public async Task<DocProject[]> GetDocProjects(CancellationToken ct)
+        {
+            CheckLogin();
+            CloudLogIn login = new CloudLogIn(Region, SessionId);
+            List<DocProject> projects = new List<DocProject>();
+            foreach (CloudDocA360Hub hub in login.SelectA360Hubs(null, ct))
+            {
+                foreach (CloudDocA360Project host in login.SelectA360ProjectsFromHub(hub, ct))
+                {
+                    foreach (var plant in await ProjectsClient.GetProjectsFromHubHostProjectId(hub.Id, host.Id, ct).ConfigureAwait(false))
+                    {
+                        ProjectInfo info = await P360Service.GetProjectInfo(Region, SessionId, ConvertFromMicroServiceProjectId(plant.PlantProjectId), null, ct).ConfigureAwait(false);
+                        if (info != null)
+                            projects.Add(new CloudDocProject(info));
+                    }
+                }
+            }
+            return projects.ToArray();
+        }
+
+        public Task<PlantProject> DownloadProject(DocProject docprj, string localpath, CancellationToken ct)
+        {
+            return DownloadProject(docprj, localpath, false, ct);
+        }
+
+        /// <summary>
+        /// Makes the cloud project's local copy in a folder that is missing or empty, as the vault's does: the project's
+        /// own files kept on the cloud (its documents that no part's database entry names: Project.xml, the parts'
+        /// settings and databases ...) are fetched and the project opened; each part's files are got at their head
+        /// version (none when bShallow) and their rows take the service's state for this copy, the part's data revision
+        /// the service's. The project is kept under this service.
+        /// </summary>
+        public async Task<PlantProject> DownloadProject(DocProject docprj, string localpath, bool bShallow, CancellationToken ct)
+        {
+            CheckLogin();
+            if (Directory.Exists(localpath) && Directory.EnumerateFileSystemEntries(localpath).Any())
+                throw new DocumentServiceException(ErrorCode.ProjectFolderNotEmpty);
+            CloudDocProject cloudprj = docprj as CloudDocProject ?? throw new DocumentServiceException(ErrorCode.ProjectNotFound);
+            ProjectId = cloudprj.Id;
+            ItemsCache.ClearCache();
+            await ItemsCache.ForceBuildAsync(ProjectId, ct).ConfigureAwait(false);
+            PlantProject project = null;
+            try
+            {
+                HashSet<string> items = new HashSet<string>((await P360Service.GetProjectDbItemsInfo(Region, SessionId, ProjectId, null, null, ct).ConfigureAwait(false))
+                    .Select(e => e.CloudMasterId.ToString()), StringComparer.OrdinalIgnoreCase);
+                foreach (ProjectItemInfo pinfo in ItemsCache.GetItemsInFolder(string.Empty, true, ct).Where(i => i.Type == FILEITEM && !i.Deleted && !items.Contains(i.Id)))
+                    await DownloadDocVersion(MakeCloudDocFile(pinfo), Path.Combine(localpath, pinfo.Name), ct).ConfigureAwait(false);
+                project = PlantProject.LoadProject(Path.Combine(localpath, PlantProject.ProjectFileName), true);
+                IEnumerable<DataSetInfo> datasets = await P360Service.GetDataSetsInfo(Region, SessionId, ProjectId, ct).ConfigureAwait(false);
+                foreach (Project part in project.ProjectParts)
+                {
+                    foreach (PnPProjectItem item in part.GetProjectItems())
+                    {
+                        if (item is PnPProjectFolder folder)
+                            Directory.CreateDirectory(LocalResolvedFolderPath(folder));
+                        if (!(item is PnPProjectFile file))
+                            continue;
+                        ClearLocalCheckOutStatus(file);
+                        if (!(GetDocFile(file, ct) is CloudDocFile doc))
+                            continue;
+                        if (!bShallow)
+                            await DownloadDocVersion(doc, LocalResolvedFilePath(file), ct).ConfigureAwait(false);
+                        Reconcile(file, doc);
+                    }
+                    DataSetInfo dataset = datasets?.FirstOrDefault(d => string.Compare(d.Id, part.PartName, StringComparison.OrdinalIgnoreCase) == 0);
+                    WriteDatabaseDataRevisionDirect(part.DataLinksManager.GetPnPDatabase(), dataset?.ModifiedAt?.Ticks ?? 0L);
+                }
+                project.DocumentService = CurrentDocumentServer;
+                return project;
+            }
+            catch (Exception ex)
+            {
+                project?.Close();
+                HandleError(ex, ErrorCode.DownloadProjectFailed);
+                return null;
+            }
+        }
+
+        /// <summary>The head version of a document written to a local path (its folder made when missing).</summary>
+        private Task DownloadDocVersion(DocFile file, string localpath, CancellationToken ct)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(localpath));
+            return DownloadDocVersion(file, null, localpath, ct);
+        }
+
+        /// <summary>
+        /// Stores a local file in a folder of the cloud project under a name: a new file entry (a new version of the
+        /// one the folder holds) with the file's content, kept by the collaboration service as a document at its path
+        /// below the project folder (the folder too, where it keeps none), as the project's own files and the ortho
+        /// views' query files are kept.
+        /// </summary>
+        public async Task<DocFile> AddFile(DocFolder folder, string docname, string docpath, string comments, CancellationToken ct)
+        {
+            CheckLogin();
+            CloudDocProject cloudprj = GetDocProject((PlantProject)null, ct) as CloudDocProject ?? throw new DocumentServiceException(ErrorCode.ProjectNotFound);
+            string folderPath = folder?.Path ?? string.Empty;
+            CloudDocFolder parent = (folderPath.Length == 0 ? null : GetDocFolder(folderPath, ct) ?? await CreateFolderPath(folderPath, ct).ConfigureAwait(false)) as CloudDocFolder;
+            string parentUrn = parent?.ItemInfo.A360Link ?? cloudprj.ProjectFolderUrn;
+            string path = Path.Combine(folderPath, docname);
+            CloudDocFile existing = GetDocFile(path, ct) as CloudDocFile;
+            ProjectFile entry = new ProjectFile { FileName = docname, FileUrn = existing?.ItemInfo.A360Link, ParentFolderUrn = parentUrn, FileSize = new FileInfo(docpath).Length, FileHidden = true };
+            if (existing != null)
+                s_fileProjects[existing.ItemInfo.A360Link] = new[] { cloudprj.DocProjectId, cloudprj.ProjectId };
+            List<ProjectFileDetail> made = existing == null
+                ? await CreateEntriesForNewFiles(cloudprj, new List<ProjectFile> { entry }, null, ct).ConfigureAwait(false)
+                : await CreateEntriesForExistingFiles(cloudprj, new List<ProjectFile> { entry }, null, ct).ConfigureAwait(false);
+            ProjectFileDetail detail = made?.FirstOrDefault() ?? throw new DocumentServiceException(ErrorCode.ERROR_PROJECT_CHECKIN_FAILED, new Exception(path));
+            detail.VersionComment = comments;
+            detail = await UploadAndNotifyFile(docpath, detail, true, true, ct).ConfigureAwait(false) ?? detail;
+
+            SyncMetadataV2 syncinfo = new SyncMetadataV2 { ProjectId = ProjectId, ClientId = WorkspaceId.ToString(), BackupId = BackupId };
+            if (parent != null && ItemsCache.GetFolderByPath(folderPath, ct) == null)
+                syncinfo.Items.Add(new SyncItemInfoV2 { FullName = folderPath, ItemType = FOLDERITEM, OpType = OP_ADD, ModifiedAt = DateTime.UtcNow, ItemUrn = parentUrn, Sequence = -1 });
+            syncinfo.Items.Add(new SyncItemInfoV2
+            {
+                CloudId = existing?.ItemInfo.Id,
+                FullName = path,
+                ItemType = FILEITEM,
+                OpType = existing == null ? OP_ADD : OP_CHECKIN,
+                ModifiedAt = File.GetLastWriteTimeUtc(docpath),
+                Comments = comments,
+                Sequence = existing?.ItemInfo.Sequence ?? -1L,
+                StorageUrn = detail.FileStorageObject,
+                ItemUrn = detail.FileUrn,
+                VersionUrn = detail.VersionUrn,
+                ParentFolderUrn = parentUrn
+            });
+            CheckInProjectItemsV2Response response = (CheckInProjectItemsV2Response)await P360Service.CheckInProjectItemsV2(Region, SessionId, syncinfo, ct).ConfigureAwait(false);
+            await ItemsCache.Update(syncinfo.Items, response.ProjectItemsInfo).ConfigureAwait(false);
+            return MakeCloudDocFile(response.ProjectItemsInfo.Last());
+        }
+
+        /// <summary>
+        /// Stores the project's own files on the cloud, where DownloadProject fetches them: what the project's folder
+        /// holds besides the parts' items (Project.xml, each part's settings and database, the files they name), but
+        /// the settings of this copy's own document server.
+        /// </summary>
+        private async Task StoreProjectFiles(PlantProject project, CancellationToken ct)
+        {
+            HashSet<string> items = new HashSet<string>(project.ProjectParts.SelectMany(p => p.ProjectFiles).Select(f => Path.GetFullPath(LocalResolvedFilePath(f))), StringComparer.OrdinalIgnoreCase);
+            foreach (string file in Directory.GetFiles(project.ProjectFolderPath, "*", SearchOption.AllDirectories))
+            {
+                if (!items.Contains(Path.GetFullPath(file)) && Path.GetFileName(file) != PlantProject.DocumentServerFileName)
+                    await StoreProjectFile(project, file, ct).ConfigureAwait(false);
+            }
+        }
+
+        /// <summary>Stores a file of the project's folder at its path below it (nothing for a file outside it).</summary>
+        private async Task StoreProjectFile(PlantProject project, string file, CancellationToken ct)
+        {
+            string root = Path.GetFullPath(project.ProjectFolderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string full = string.IsNullOrEmpty(file) ? string.Empty : Path.GetFullPath(file);
+            if (!full.StartsWith(root, StringComparison.OrdinalIgnoreCase) || !File.Exists(full))
+                return;
+            string relative = full.Substring(root.Length);
+            DocFolder folder = MakeCloudDocFolder(new ProjectItemInfo { Name = Path.GetDirectoryName(relative), Type = FOLDERITEM });
+            await AddFile(folder, Path.GetFileName(relative), full, string.Empty, ct).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// The format version and minor version of the project as the cloud holds it: its Project.xml there, read
+        /// (as the vault's).
+        /// </summary>
+        public Tuple<string, string> GetProjectVersion(PlantProject prj, CancellationToken ct)
+        {
+            CheckLogin();
+            DocFile file = GetDocFile(PlantProject.ProjectFileName, ct) ?? throw new DocumentServiceException(ErrorCode.DocSvcFileNotFound);
+            string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                Task.Run(() => DownloadDocVersion(file, null, local, ct)).Wait();
+                return PlantProject.GetProjectVersion(local);
+            }
+            finally
+            {
+                File.Delete(local);
+            }
+        }
+
+        /// <summary>
+        /// The links of the file's head version (the service keeps no other) to other files of the project, as the
+        /// collaboration service keeps them: its dependencies (XREF and the other kinds), each paired with the local
+        /// project file the other side's cloud id is the row of (none when this copy holds no such file).
+        /// </summary>
+        public async Task<ProjectFileAssociation[]> GetAssociations(PnPProjectFile item, DocVersion ver, CancellationToken ct)
+        {
+            CheckLogin();
+            if (!(GetDocFile(item, ct) is CloudDocFile doc))
+                return new ProjectFileAssociation[0];
+            IList<ProjectItemDependencyInfo> dependencies = await P360Service.GetProjectItemDependency(Region, SessionId, doc.ItemInfo.Id, false, ct).ConfigureAwait(false);
+            List<PnPProjectFile> files = item.OwnerProject.OwnerPlantProject.ProjectParts.SelectMany(p => p.ProjectFiles).ToList();
+            return dependencies.Select(dependency =>
+            {
+                PnPProjectFile other = files.FirstOrDefault(f => string.Equals(GetProjectItemProperty(f, CloudMasterId, null)?.ToString(), dependency.DependsOn, StringComparison.OrdinalIgnoreCase));
+                ProjectItemInfo pinfo = ItemsCache.GetFileById(dependency.DependsOn, ct);
+                return new ProjectFileAssociation(item.OwnerProject.PartName, item.Guid, doc, doc.Version, other?.OwnerProject.PartName, other?.Guid,
+                    pinfo == null ? null : MakeCloudDocFile(pinfo), pinfo == null ? null : new CloudDocVersion(pinfo), dependency.DependencyType);
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// Keeps the links on the service as the file's dependencies, in place of those it had: each link's other side
+        /// (the project file it names, else its document) by cloud id. With no link to keep nothing is done, as the
+        /// vault's: the file keeps its links.
+        /// </summary>
+        public async Task SetAssociations(PnPProjectFile item, ProjectFileAssociation[] assocs, string comments, CancellationToken ct)
+        {
+            CheckLogin();
+            CloudDocFile doc = GetDocFile(item, ct) as CloudDocFile ?? throw new DocumentServiceException(ErrorCode.DocSvcFileNotFound);
+            PlantProject plant = item.OwnerProject.OwnerPlantProject;
+            PnPProjectFile Find(string part, string guid) => string.IsNullOrEmpty(part) || !plant.ProjectParts.Contains(part) ? null : plant.ProjectParts[part].GetProjectItem(guid) as PnPProjectFile;
+            List<ProjectItemDependencyInfo> dependencies = new List<ProjectItemDependencyInfo>();
+            foreach (ProjectFileAssociation assoc in assocs)
+            {
+                bool first = string.Equals(assoc.ItemGuid1, item.Guid, StringComparison.OrdinalIgnoreCase);
+                PnPProjectFile other = assoc.File ?? (first ? Find(assoc.ProjectPartName2, assoc.ItemGuid2) : Find(assoc.ProjectPartName1, assoc.ItemGuid1));
+                string otherId = other == null ? ((first ? assoc.Doc2 : assoc.Doc1) as CloudDocItem)?.ItemInfo.Id : GetProjectItemProperty(other, CloudMasterId, null)?.ToString();
+                if (!string.IsNullOrEmpty(otherId) && !string.Equals(otherId, doc.ItemInfo.Id, StringComparison.OrdinalIgnoreCase))
+                    dependencies.Add(new ProjectItemDependencyInfo { ItemId = doc.ItemInfo.Id, DependsOn = otherId, DependencyType = assoc.AssocType });
+            }
+            if (dependencies.Count == 0)
+                return;
+            await P360Service.DeleteProjectItemDependency(Region, SessionId, doc.ItemInfo.Id, ct).ConfigureAwait(false);
+            await P360Service.AddProjectItemDependency(Region, SessionId, doc.ItemInfo.Id, dependencies, ct).ConfigureAwait(false);
+        }
+        #endregion
+
         #region not worked out (no job here reaches them; their calls do not tell what they do on the cloud)
         public Task CheckInProject(PlantProject prj, string comments, MetadataSyncHandler handler, CancellationToken ct) => throw NotImplemented();
 
@@ -824,23 +1068,11 @@ namespace Autodesk.ProcessPower.CloudService
 
         public Task ReconcileProjectDatabase(PlantProject prj, CancellationToken ct) => throw NotImplemented();
 
-        public Task<PlantProject> DownloadProject(DocProject docprj, string localpath, bool bShallow, CancellationToken ct) => throw NotImplemented();
-
-        public Task<PlantProject> DownloadProject(DocProject docprj, string localpath, CancellationToken ct) => throw NotImplemented();
-
-        public Task<DocProject[]> GetDocProjects(CancellationToken ct) => throw NotImplemented();
-
-        public Task<ProjectFileAssociation[]> GetAssociations(PnPProjectFile item, DocVersion ver, CancellationToken ct) => throw NotImplemented();
-
         public Task<ProjectFileAssociation[]> GetAssociations(DocFile file, string partname, string guid, DocVersion ver, CancellationToken ct) => throw NotImplemented();
-
-        public Task SetAssociations(PnPProjectFile item, ProjectFileAssociation[] assocs, string comments, CancellationToken ct) => throw NotImplemented();
 
         public Task RenameProjectItem(PnPProjectItem item, string name, bool bRenameFolderOnDisk, CancellationToken ct) => throw NotImplemented();
 
         public Task UpdateProjectItemParent(PnPProjectItem item, PnPProjectFolder newparent, bool bMoveFolderOnDisk, CancellationToken ct) => throw NotImplemented();
-
-        public Task<DocFile> AddFile(DocFolder folder, string docname, string docpath, string comments, CancellationToken ct) => throw NotImplemented();
 
         public Task AddNonProjectFile(DocFolder folder, string filename, string comments, CancellationToken ct) => throw NotImplemented();
 
@@ -853,8 +1085,6 @@ namespace Autodesk.ProcessPower.CloudService
         public string GetProjectStyleFolderURN(string style, CancellationToken ct) => throw NotImplemented();
 
         public string GetProjectFolderUrl(DocFolder folder, PlantProject prj, CancellationToken ct) => throw NotImplemented();
-
-        public Tuple<string, string> GetProjectVersion(PlantProject prj, CancellationToken ct) => throw NotImplemented();
 
         public Task<object> GetParameter(string parname, CancellationToken ct) => throw NotImplemented();
 

@@ -295,7 +295,7 @@ namespace Autodesk.ProcessPower.CloudService
             return detail;
         }
 
-        /// <summary>The cloud folder at the relative path, its missing folders made one level at a time.</summary>
+        /// <summary>The cloud folder at the relative path, the folders the projects service lacks made one level at a time.</summary>
         private async Task<DocFolder> CreateFolderPath(string relativePath, CancellationToken ct)
         {
             CloudDocProject prj = GetDocProject((PlantProject)null, ct) as CloudDocProject;
@@ -307,8 +307,10 @@ namespace Autodesk.ProcessPower.CloudService
                 ProjectItemInfo pinfo = ItemsCache.GetFolderByPath(path, ct);
                 if (pinfo == null)
                 {
-                    var folders = await CreateEntriesForNewFolders(prj, new List<ProjectFolder> { new ProjectFolder { FolderName = name, ParentFolderUrn = parentUrn } }, ct).ConfigureAwait(false);
-                    ProjectFolderDetail made = folders?.FirstOrDefault();
+                    // A folder the projects service holds already (one that only the project's own files lie in) is taken as it is.
+                    ProjectTreeDetail content = await ProjectsClient.GetFolderContent(prj.DocProjectId, prj.ProjectId, parentUrn, ct).ConfigureAwait(false);
+                    ProjectFolderDetail made = content?.Folders?.Select(f => f.Folder).FirstOrDefault(f => string.Equals(f?.FolderName, name, StringComparison.OrdinalIgnoreCase))
+                        ?? (await CreateEntriesForNewFolders(prj, new List<ProjectFolder> { new ProjectFolder { FolderName = name, ParentFolderUrn = parentUrn } }, ct).ConfigureAwait(false))?.FirstOrDefault();
                     if (made == null)
                         return null;
                     await ItemsCache.ForceBuildAsync(ct).ConfigureAwait(false);

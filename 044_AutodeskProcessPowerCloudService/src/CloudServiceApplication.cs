@@ -4,14 +4,17 @@ using Autodesk.ProcessPower.ProjectManager;
 namespace Autodesk.ProcessPower.CloudService
 {
     /// <summary>
-    /// Registers the cloud document server's factory as "P360" (the project manager's cloud service name) when the
-    /// host loads this assembly.
+    /// Registers the cloud document server's factory as "P360" (the project manager's cloud service name) and under
+    /// its servers' name, "Cloud", when the host loads this assembly.
     /// </summary>
     public class CloudServiceApplication : IExtensionApplication
     {
         public void Initialize()
         {
-            PnPDocumentServerFactoryRegistry.RegisterFactory("P360", new CloudDocumentServiceFactory());
+            CloudDocumentServiceFactory factory = new CloudDocumentServiceFactory();
+            PnPDocumentServerFactoryRegistry.RegisterFactory("P360", factory);
+            // A project's Project.xml names its server by the server's own name ("Cloud"), which LoadProject looks up.
+            PnPDocumentServerFactoryRegistry.RegisterFactory("Cloud", factory);
         }
 
         public void Terminate()

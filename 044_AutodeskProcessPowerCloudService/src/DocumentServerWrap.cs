@@ -426,7 +426,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public PlantProject DownloadProject(DocProject docprj, string localpath, CancellationToken ct)
+        public override PlantProject DownloadProject(DocProject docprj, string localpath, CancellationToken ct)
         {
             return NonBlockingWait(Task.Run(async () =>
             {

@@ -52,6 +52,12 @@ namespace Autodesk.ProcessPower.ProjectManager
       throw new NotSupportedException(Name);
     }
 
+    /// <summary>Fetches the service's project into the local folder (missing or empty) and gives it opened, kept under this service.</summary>
+    public virtual PlantProject DownloadProject(DocProject docprj, string localpath, System.Threading.CancellationToken ct = default(System.Threading.CancellationToken))
+    {
+      throw new NotSupportedException(Name);
+    }
+
     /// <summary>Ends the session.</summary>
     public virtual void Dispose()
     {

@@ -1,6 +1,6 @@
 // Stands in for the document management API's hub and project routes (/project/v1/hubs/...): a hub's projects (paged)
 // and a project's top folders, answered as JSON:API documents from what was added to it; the hubs added are the ones
-// the plant projects service lists.
+// the plant projects service lists to their members.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,17 +22,18 @@ namespace CloudServer
             server.Map("GET", Hubs + "/{projectId}/topFolders", TopFolders);
         }
 
-        // The hubs added, as the plant projects service lists them for the user (GET /plant-projects/v1/hubs).
-        private readonly List<JObject> _hubs = new List<JObject>();
+        // The hubs added with their members, as the plant projects service lists them for a user (GET /plant-projects/v1/hubs).
+        private readonly List<(JObject Hub, string[] Members)> _hubs = new List<(JObject, string[])>();
 
-        internal List<JObject> HubsAdded()
+        internal List<JObject> HubsOf(string user)
         {
-            lock (_lock) return _hubs.ToList();
+            lock (_lock) return _hubs.Where(h => h.Members.Contains(user, StringComparer.OrdinalIgnoreCase)).Select(h => h.Hub).ToList();
         }
 
-        public void AddHub(string hubId, string name, string region = "US")
+        public void AddHub(string hubId, string name, params string[] members)
         {
-            lock (_lock) _hubs.Add(new JObject { ["A360HubId"] = hubId, ["a360-hub-name"] = name, ["a360-hub-edition"] = string.Empty, ["a360-hub-region"] = region, ["a360-hub-is-supported"] = true });
+            var hub = new JObject { ["A360HubId"] = hubId, ["a360-hub-name"] = name, ["a360-hub-edition"] = string.Empty, ["a360-hub-region"] = "US", ["a360-hub-is-supported"] = true };
+            lock (_lock) _hubs.Add((hub, members));
         }
 
         // projectType "BIM360" or "ACC" makes a project of the typed kind; null a plain one.

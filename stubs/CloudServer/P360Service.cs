@@ -87,13 +87,7 @@ namespace CloudServer
         private static CloudResponse Plant(int status, string internalError, string message) =>
             CloudResponse.Json(status, new { Message = message, MajorError = ((System.Net.HttpStatusCode)status).ToString(), InternalError = internalError });
 
-        // The user the request's access token names; null without one.
-        private static string User(CloudRequest request)
-        {
-            var authorization = request.Headers["Authorization"];
-            var token = string.IsNullOrEmpty(authorization) ? null : authorization.Split(' ').Last();
-            return string.IsNullOrEmpty(token) || token == "Bearer" ? null : token;
-        }
+        private static string User(CloudRequest request) => request.User;
 
         private JArray Collection(JObject owner, string name)
         {
@@ -220,7 +214,8 @@ namespace CloudServer
         }
 
         // The project and a data set per part its entries name; the job's data is the new project's id. The projects
-        // service knows it from then on as "plant.<id>" in its host project (A360_Link), its files in the folder it names.
+        // service knows it from then on as "plant.<id>" in its host project (A360_Link), its files in the folder it names
+        // and in its bucket (Bucket).
         private CloudResponse UploadProject(CloudRequest request)
         {
             var body = request.Json<JObject>();
@@ -237,9 +232,10 @@ namespace CloudServer
                 project["DataSets"] = new JArray(entries.Select(entry => (string)entry["PartName"]).Where(part => part != null).Distinct(StringComparer.OrdinalIgnoreCase)
                     .Select(part => new JObject { ["Id"] = part, ["Name"] = part, ["ModifiedAt"] = DateTimeOffset.UtcNow }));
                 project["Documents"] = new JArray();
+                // The bucket the project's files are stored in: the projects service's, for a project shared into a folder.
+                project["Bucket"] = (string)info["ProjectFolderUrn"] == null ? StorageBucket
+                    : _server.PlantProjects.AddSharedProject((string)project["Id"], link, (string)info["Name"], (string)info["ProjectFolderUrn"]);
                 _projects.Add(project);
-                if ((string)info["ProjectFolderUrn"] != null)
-                    _server.PlantProjects.AddSharedProject((string)project["Id"], link, (string)info["Name"], (string)info["ProjectFolderUrn"]);
                 return CloudResponse.Json(200, NewJob(new { ProjectId = project["Id"] }));
             }
         }

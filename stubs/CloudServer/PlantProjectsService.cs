@@ -3,6 +3,7 @@
 // answers with a job id (adding files, checking in, notifying, deleting by job) do their work at once and publish the
 // finished job, its data the answer, to the notification stand-in, where the caller reads it (and, when the request names
 // a ChannelName, on that realtime channel). A project the collaboration service makes is a plant project here too.
+// Every route needs an access token (401 without one); the hubs listed are the signed-in user's.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,37 +27,41 @@ namespace CloudServer
             _server = server;
             const string Host = Root + "/projects/host/{host}";
             const string Plant = Root + "/projects/{plant}/host/{host}";
-            server.Map("POST", Host, CreateProject);
-            server.Map("GET", Root + "/hubs", request => CloudResponse.Json(200, _server.DataManagement.HubsAdded()));
-            server.Map("GET", Host + "/folder/{folder}", request => Locked(request, true, (h, user) =>
+            // Every request needs an access token.
+            void Map(string method, string template, Func<CloudRequest, CloudResponse> handler) =>
+                server.Map(method, template, request => request.User == null ? PlantProjectsService.Plant(401, "Unauthorized", "No access token") : handler(request));
+            Map("POST", Host, CreateProject);
+            Map("GET", Root + "/hubs", request => CloudResponse.Json(200, _server.DataManagement.HubsOf(request.User)));
+            Map("GET", Root + "/hubs/{hub}/hostprojects/{host}/projects", HostProjects);
+            Map("GET", Host + "/folder/{folder}", request => Locked(request, true, (h, user) =>
                 Folder(h, request.Route["folder"]) is JObject folder ? CloudResponse.Json(200, folder) : NoFolder(request.Route["folder"])));
-            server.Map("POST", Host + "/permissions", CheckPermissions);
-            server.Map("GET", Root + "/projects/{plant}/hub/{hub}/host/{host}", request => Locked(request, false, (h, user) => ProjectDetails(request)));
-            server.Map("DELETE", Plant, request => Locked(request, false, (h, user) => DeleteProject(request, h)));
-            server.Map("PATCH", Plant, request => Locked(request, false, (h, user) => Notify(request, h)));
-            server.Map("PATCH", Plant + "/checkin", request => Locked(request, false, (h, user) => CheckIn(request, h, user)));
-            server.Map("PUT", Plant + "/folders", request => Locked(request, false, (h, user) => AddFolders(request, h)));
-            server.Map("PUT", Plant + "/files", request => Locked(request, false, (h, user) => AddFiles(request, h)));
-            server.Map("DELETE", Plant + "/files", request => Locked(request, false, (h, user) => DeleteFiles(request, h)));
-            server.Map("DELETE", Plant + "/folders", request => Locked(request, false, (h, user) => DeleteFolders(request, h)));
-            server.Map("POST", Plant + "/renameFile", request => Locked(request, false, (h, user) => EditFile(request, h, user, false)));
-            server.Map("POST", Plant + "/moveFile", request => Locked(request, false, (h, user) => EditFile(request, h, user, true)));
-            server.Map("POST", Plant + "/renameFolder", request => Locked(request, false, (h, user) => EditFolder(request, h, false)));
-            server.Map("POST", Plant + "/moveFolder", request => Locked(request, false, (h, user) => EditFolder(request, h, true)));
-            server.Map("GET", Plant + "/parentFolder/{folder}/folderName/{name}", request => Locked(request, false, (h, user) =>
+            Map("POST", Host + "/permissions", CheckPermissions);
+            Map("GET", Root + "/projects/{plant}/hub/{hub}/host/{host}", request => Locked(request, false, (h, user) => ProjectDetails(request)));
+            Map("DELETE", Plant, request => Locked(request, false, (h, user) => DeleteProject(request, h)));
+            Map("PATCH", Plant, request => Locked(request, false, (h, user) => Notify(request, h)));
+            Map("PATCH", Plant + "/checkin", request => Locked(request, false, (h, user) => CheckIn(request, h, user)));
+            Map("PUT", Plant + "/folders", request => Locked(request, false, (h, user) => AddFolders(request, h)));
+            Map("PUT", Plant + "/files", request => Locked(request, false, (h, user) => AddFiles(request, h)));
+            Map("DELETE", Plant + "/files", request => Locked(request, false, (h, user) => DeleteFiles(request, h)));
+            Map("DELETE", Plant + "/folders", request => Locked(request, false, (h, user) => DeleteFolders(request, h)));
+            Map("POST", Plant + "/renameFile", request => Locked(request, false, (h, user) => EditFile(request, h, user, false)));
+            Map("POST", Plant + "/moveFile", request => Locked(request, false, (h, user) => EditFile(request, h, user, true)));
+            Map("POST", Plant + "/renameFolder", request => Locked(request, false, (h, user) => EditFolder(request, h, false)));
+            Map("POST", Plant + "/moveFolder", request => Locked(request, false, (h, user) => EditFolder(request, h, true)));
+            Map("GET", Plant + "/parentFolder/{folder}/folderName/{name}", request => Locked(request, false, (h, user) =>
                 _folders[h].Values.FirstOrDefault(f => Is(f["parent-urn"], request.Route["folder"]) && Is(f["folder-name"], request.Route["name"])) is JObject folder
                     ? CloudResponse.Json(200, folder) : NoFolder(request.Route["name"])));
-            server.Map("GET", Plant + "/folder/{folder}", request => Locked(request, false, (h, user) =>
+            Map("GET", Plant + "/folder/{folder}", request => Locked(request, false, (h, user) =>
                 Folder(h, request.Route["folder"]) == null ? NoFolder(request.Route["folder"]) : CloudResponse.Json(200, Tree(h, request.Route["folder"]))));
-            server.Map("GET", Plant + "/folder/{folder}/file/{name}", request => Locked(request, false, (h, user) =>
+            Map("GET", Plant + "/folder/{folder}/file/{name}", request => Locked(request, false, (h, user) =>
                 _files[h].Values.FirstOrDefault(f => Is(f["parent-urn"], request.Route["folder"]) && Is(f["file-name"], request.Route["name"])) is JObject file
                     ? CloudResponse.Json(200, file) : NoFile(request.Route["name"])));
-            server.Map("GET", Plant + "/getFile/{file}", request => Locked(request, false, (h, user) =>
+            Map("GET", Plant + "/getFile/{file}", request => Locked(request, false, (h, user) =>
                 File(h, request.Route["file"]) is JObject file ? CloudResponse.Json(200, file) : NoFile(request.Route["file"])));
-            server.Map("PATCH", Plant + "/lockFile/{file}", request => Locked(request, false, (h, user) => Lock(request, h, user, true)));
-            server.Map("PATCH", Plant + "/unlockFile/{file}", request => Locked(request, false, (h, user) => Lock(request, h, user, false)));
+            Map("PATCH", Plant + "/lockFile/{file}", request => Locked(request, false, (h, user) => Lock(request, h, user, true)));
+            Map("PATCH", Plant + "/unlockFile/{file}", request => Locked(request, false, (h, user) => Lock(request, h, user, false)));
             // The realtime keys jobs are published under: (cipher key, subscribe key); messages go unciphered here.
-            server.Map("GET", Root + "/pubnub/channel/key", request => CloudResponse.Json(200, new { Item1 = "plant-cipher", Item2 = _server.Notification.SubscribeKey }));
+            Map("GET", Root + "/pubnub/channel/key", request => CloudResponse.Json(200, new { Item1 = "plant-cipher", Item2 = _server.Notification.SubscribeKey }));
         }
 
         // A host project's folder that projects are made in (its top folder "Project Files", say).
@@ -66,8 +71,8 @@ namespace CloudServer
         }
 
         // A project shared through the collaboration service: the same project here, as "plant.<its id>", its folder
-        // the one it was shared into (made under the host project when missing).
-        public void AddSharedProject(string projectId, string hostProjectId, string name, string folderUrn)
+        // the one it was shared into (made under the host project when missing). Gives the bucket its files are stored in.
+        public string AddSharedProject(string projectId, string hostProjectId, string name, string folderUrn)
         {
             lock (_lock)
             {
@@ -78,6 +83,19 @@ namespace CloudServer
                     ["PlantProjectId"] = plantProjectId, ["HostProjectId"] = hostProjectId, ["ProjectName"] = name, ["ProjectRootFolderUrn"] = folderUrn,
                     ["ProjectFolderUrn"] = folderUrn, ["BucketKey"] = "plant-" + Guid.NewGuid().ToString("N").Substring(0, 16), ["AcmNamespace"] = "plant",
                 };
+                return (string)_plantProjects[plantProjectId]["BucketKey"];
+            }
+        }
+
+        // The plant projects of a host project.
+        private CloudResponse HostProjects(CloudRequest request)
+        {
+            lock (_lock)
+            {
+                return CloudResponse.Json(200, _plantProjects.Values.Where(p => Is(p["HostProjectId"], request.Route["host"])).Select(p => new JObject
+                {
+                    ["PlantProjectId"] = p["PlantProjectId"], ["host-project-id"] = p["HostProjectId"], ["project-root-folder-urn"] = p["ProjectRootFolderUrn"], ["project-name"] = p["ProjectName"],
+                }));
             }
         }
 
@@ -115,8 +133,7 @@ namespace CloudServer
         private CloudResponse Locked(CloudRequest request, bool hostOnly, Func<string, string, CloudResponse> handler)
         {
             var host = request.Route["host"];
-            var authorization = request.Headers["Authorization"];
-            var user = string.IsNullOrEmpty(authorization) ? "anonymous" : authorization.Split(' ').Last();
+            var user = request.User;
             lock (_lock)
             {
                 Folders(host);

@@ -29,6 +29,16 @@ namespace CloudServer
 
         public byte[] Body { get; set; }
 
+        // The user the request's access token names (the sign-in stand-in's token is the user's name); null without one.
+        public string User
+        {
+            get
+            {
+                var token = (Headers?["Authorization"] ?? string.Empty).Split(' ').Last();
+                return string.IsNullOrEmpty(token) || token == "Bearer" ? null : token;
+            }
+        }
+
         public T Json<T>() => JsonConvert.DeserializeObject<T>(Encoding.UTF8.GetString(Body ?? new byte[0]));
     }
 

@@ -21,9 +21,9 @@ namespace CloudServer
             }
         }
 
-        private void MapSignedWrites(CloudServer server)
+        private void MapSignedWrites(CloudServer server, Action<string, string, Func<CloudRequest, CloudResponse>> map)
         {
-            server.Map("POST", "/buckets/{bucketKey}/objects/{objectKey}/signed", CreateSignedWithAccess);
+            map("POST", "/buckets/{bucketKey}/objects/{objectKey}/signed", CreateSignedWithAccess);
             server.Map("PUT", "/oss/v2/signedresources/{id}", UploadSigned);
         }
 

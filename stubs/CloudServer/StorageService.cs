@@ -1,5 +1,6 @@
 // Stands in for the object storage service (routes under /oss/v2): buckets, objects, resumable uploads in parts,
-// downloads, copies, signed resources and bucket permissions, all kept in memory.
+// downloads, copies, signed resources and bucket permissions, all kept in memory. A request needs an access token (401
+// without one), but for a signed resource's URL.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,23 +24,26 @@ namespace CloudServer
         {
             const string Buckets = "/oss/v2/buckets";
             const string Object = Buckets + "/{bucketKey}/objects/{objectKey}";
-            server.Map("POST", Buckets, CreateBucket);
-            server.Map("GET", Buckets, ListBuckets);
-            server.Map("DELETE", Buckets + "/{bucketKey}", DeleteBucket);
-            server.Map("GET", Buckets + "/{bucketKey}/details", BucketDetails);
-            server.Map("POST", Buckets + "/{bucketKey}/grant", GrantAccess);
-            server.Map("POST", Buckets + "/{bucketKey}/revoke", RevokeAccess);
-            server.Map("GET", Buckets + "/{bucketKey}/objects", ListObjects);
-            server.Map("PUT", Object, Upload);
-            server.Map("PUT", Object + "/resumable", UploadPart);
-            server.Map("GET", Object + "/status/{sessionId}", SessionStatus);
-            server.Map("GET", Object + "/details", ObjectDetails);
-            server.Map("GET", Object, Download);
-            server.Map("DELETE", Object, DeleteObject);
-            server.Map("PUT", Object + "/copyto/{newObjectKey}", Copy);
-            server.Map("POST", Object + "/signed", CreateSigned);
+            // Every request needs an access token, but for a signed resource's URL, which is its own permission.
+            void Map(string method, string template, Func<CloudRequest, CloudResponse> handler) =>
+                server.Map(method, template, request => request.User == null ? CloudResponse.Error(401, "No access token") : handler(request));
+            Map("POST", Buckets, CreateBucket);
+            Map("GET", Buckets, ListBuckets);
+            Map("DELETE", Buckets + "/{bucketKey}", DeleteBucket);
+            Map("GET", Buckets + "/{bucketKey}/details", BucketDetails);
+            Map("POST", Buckets + "/{bucketKey}/grant", GrantAccess);
+            Map("POST", Buckets + "/{bucketKey}/revoke", RevokeAccess);
+            Map("GET", Buckets + "/{bucketKey}/objects", ListObjects);
+            Map("PUT", Object, Upload);
+            Map("PUT", Object + "/resumable", UploadPart);
+            Map("GET", Object + "/status/{sessionId}", SessionStatus);
+            Map("GET", Object + "/details", ObjectDetails);
+            Map("GET", Object, Download);
+            Map("DELETE", Object, DeleteObject);
+            Map("PUT", Object + "/copyto/{newObjectKey}", Copy);
+            Map("POST", Object + "/signed", CreateSigned);
             server.Map("GET", "/oss/v2/signedresources/{id}", DownloadSigned);
-            MapSignedWrites(server);
+            MapSignedWrites(server, Map);
         }
 
         // The bytes stored under a key, for callers that check or change what the service holds.
@@ -80,7 +84,7 @@ namespace CloudServer
                     Key = key,
                     Policy = policy,
                     Region = request.Headers["x-ads-region"] ?? "US",
-                    Owner = Owner(request),
+                    Owner = request.User,
                     Created = DateTimeOffset.UtcNow,
                 };
                 foreach (var permission in (body["allow"] as JArray) ?? new JArray())
@@ -427,11 +431,6 @@ namespace CloudServer
         private static string SessionKey(CloudRequest request, string sessionId) =>
             request.Route["bucketKey"] + "/" + request.Route["objectKey"] + "#" + sessionId;
 
-        private static string Owner(CloudRequest request)
-        {
-            var authorization = request.Headers["Authorization"] ?? string.Empty;
-            return authorization.StartsWith("Bearer ") ? authorization.Substring(7) : "anonymous";
-        }
 
         private static string Sha1(byte[] data)
         {

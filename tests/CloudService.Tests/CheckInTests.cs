@@ -157,32 +157,41 @@ namespace CloudService.Tests
             Assert.Equal(1L, ((CloudDocFile)other.GetDocFile(drawing)).ItemInfo.Sequence);
         }
 
-        // The share job from the cloud server's own start: the registered server signed in (the sign-in stand-in's
-        // user), its jobs answered on the channel it subscribed to at sign-in; another copy lists the shared project's files.
+        // The share job from the cloud server's own start (the registered server signed in as the sign-in stand-in's
+        // user, its jobs answered on the channel it subscribed to), and the project opened from the cloud by another
+        // copy as the project list's "Open from A360" does it: the user's projects listed, the one picked fetched into a
+        // new folder. Either copy opened again has its server back: a tag the other reserved is taken.
         [Fact]
-        public void APlantProjectSharedIsReadBackWithItsFiles()
+        public void APlantProjectSharedIsOpenedFromTheCloudByAnotherCopy()
         {
             PnPProjectFile drawing = MakeLocalCopy(false);
+            string hub = "b." + Guid.NewGuid(), hostId = "b." + Guid.NewGuid();
+            m_server.DataManagement.AddHub(hub, "Plant hub", "designer");
+            m_server.DataManagement.AddProject(hub, hostId, "Host", "ACC", "global");
             new CloudServiceApplication().Initialize();
             PnPDocumentServerFactory factory = PnPDocumentServerFactoryRegistry.GetFactory("P360");
             DocumentServer server = factory.CreateInstance();
             server.SignIn(server.LogIn());
-            CloudDocA360Project host = new CloudDocA360Project(new ProjectInfo { Name = "Host", ProjectHubId = "b." + Guid.NewGuid(), A360_Link = new ProjectLink { Link = "b." + Guid.NewGuid() } });
-
-            DocFolder folder = server.EnableProject(m_plant, null, "urn:adsk.wipprod:fs.folder:co.shared", host, null, System.Threading.CancellationToken.None);
-
-            Assert.NotNull(folder);
-            Assert.True(new FileInfo(drawing.OwnerProject.GetLocalResolvedFilePath(drawing)).IsReadOnly);
-            // Another copy reads the shared project back: its drawing, its content kept in storage.
-            DocumentServer other = factory.CreateInstance(((DocumentServerWrap)server).ProjectId);
-            other.SignIn(other.LogIn());
-            CloudDocFile readBack = (CloudDocFile)Assert.Single(other.GetDocItems(other.GetProjectFolder()));
-            Assert.Equal("PID-001.dwg", readBack.Name);
-            Assert.Equal(38L, readBack.ItemInfo.Length);
-            Assert.True(other.IsUnderDocumentControl(drawing));
-            // The shared project's part asks its server whether a tag is free: one the other copy reserved is not.
+            CloudDocA360Project host = new CloudDocA360Project(new ProjectInfo { Name = "Host", ProjectHubId = hub, A360_Link = new ProjectLink { Link = hostId } });
+            Assert.NotNull(server.EnableProject(m_plant, null, "urn:adsk.wipprod:fs.folder:co." + Guid.NewGuid().ToString("N"), host, null, System.Threading.CancellationToken.None));
             m_plant.DocumentService = server;
-            Assert.True(other.ReserveTag("PnId", "P-101"));
+            m_plant.Close();
+
+            DocumentServer other = factory.CreateInstance();
+            other.SignIn(other.LogIn());
+            DocProject listed = Assert.Single(other.GetDocProjects());
+            string copy = Path.Combine(m_folder, "second");
+            other.DownloadProject(listed, copy).Close();
+
+            m_plant = PlantProject.LoadProject(Path.Combine(copy, PlantProject.ProjectFileName), true);
+            PnPProjectFile copied = m_plant.ProjectPart("PnId").ProjectFiles.Single();
+            Assert.Equal("Line handle=2A start=0,0,0 end=10,0,0\n", File.ReadAllText(copied.ResolvedFilePath));
+            Assert.Equal("Cloud", m_plant.DocumentService.Name);
+            Assert.True(m_plant.DocumentService.IsUnderDocumentControl(copied));
+            Assert.False(m_plant.DocumentService.CheckedOutByMe(copied));
+            Assert.True(m_plant.DocumentService.ReserveTag("PnId", "P-101"));
+            m_plant.Close();
+            m_plant = PlantProject.LoadProject(drawing.OwnerProject.OwnerPlantProject.FileName, true);
             Autodesk.ProcessPower.DataLinks.DataLinksManager dlm = m_plant.ProjectPart("PnId").DataLinksManager;
             Assert.False(dlm.IsServerTagUnique("P-101"));
             Assert.True(dlm.IsServerTagUnique("P-102"));

@@ -34,7 +34,9 @@ namespace IsometricClient.Tests
             Directory.CreateDirectory(_folder);
             var services = new ServiceCollection();
             var configuration = new IsometricConfiguration { IsometricRestOptions = new RestClientOptions { BaseAddress = new Uri(_server.BaseAddress, "plant-iso/v1/") } };
-            services.AddPlantIsometricClient(configuration, new RestClientOptions { BaseAddress = _server.BaseAddress }, new RestClientOptions { BaseAddress = _server.BaseAddress });
+            // Storage is reached with the signed-in user's token, as the program's sign-in gives it.
+            var storage = new RestClientOptions { BaseAddress = _server.BaseAddress, Authorization = new AuthorizationOptions { CustomSigner = new Autodesk.Http.OAuth.Implementation.DesktopRequestSigner(ct => Task.FromResult("designer"), null) } };
+            services.AddPlantIsometricClient(configuration, storage, new RestClientOptions { BaseAddress = _server.BaseAddress });
             _provider = services.BuildServiceProvider();
             _client = _provider.GetRequiredService<IPlantIsometricClient>();
         }

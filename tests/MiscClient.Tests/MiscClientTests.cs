@@ -46,7 +46,12 @@ namespace MiscClient.Tests
                 options.DesktopTokenProvider = ct => Task.FromResult("test-token");
                 options.DesktopTokenInvalidate = () => { };
             });
-            services.Configure<PlantMiscThreeLeggedOptions>(options => options.RestClientOptions = new RestClientOptions { BaseAddress = _server.BaseAddress });
+            // The misc client's requests (its direct storage ones too) are signed with the user's token.
+            services.Configure<PlantMiscThreeLeggedOptions>(options => options.RestClientOptions = new RestClientOptions
+            {
+                BaseAddress = _server.BaseAddress,
+                Authorization = new AuthorizationOptions { CustomSigner = new Autodesk.Http.OAuth.Implementation.DesktopRequestSigner(ct => Task.FromResult("test-token"), null) },
+            });
             services.AddPlantSingedOSSClientThreeLegged();
             _provider = services.BuildServiceProvider();
             _client = _provider.GetRequiredService<IPlantMiscClient>();

@@ -164,7 +164,7 @@ namespace PnPUtilMgd.Tests
             // A second copy shares the project with Else.dwg, a copy of D1 (D1's guid), in a hub project the cloud
             // server's sign-in lists (the stand-in's user); this copy's D1 is not on the service yet.
             string hub = "b." + Guid.NewGuid(), host = "b." + Guid.NewGuid();
-            m_cloud.DataManagement.AddHub(hub, "Plant hub");
+            m_cloud.DataManagement.AddHub(hub, "Plant hub", "designer");
             m_cloud.DataManagement.AddProject(hub, host, "Host project", "ACC", "global");
             m_cloud.DataManagement.AddTopFolder(host, "urn:adsk.wipprod:fs.folder:co." + Guid.NewGuid(), "Project Files", false, false, "items:autodesk.bim360:File", "folders:autodesk.bim360:Folder");
             new CloudServiceApplication().Initialize();

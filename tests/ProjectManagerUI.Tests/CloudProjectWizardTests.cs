@@ -43,7 +43,7 @@ namespace ProjectManagerUI.Tests
             new Autodesk.ProcessPower.PnIdProjectParts.PnIdProjectPartsApplication().Initialize();
             new CloudServiceApplication().Initialize();
             string hub = "b." + Guid.NewGuid(), host = "b." + Guid.NewGuid(), files = "urn:adsk.wipprod:fs.folder:co." + Guid.NewGuid();
-            m_server.DataManagement.AddHub(hub, "Plant hub");
+            m_server.DataManagement.AddHub(hub, "Plant hub", "designer");
             m_server.DataManagement.AddProject(hub, host, "Host project", "ACC", "global");
             m_server.DataManagement.AddTopFolder(host, files, "Project Files", false, false, "items:autodesk.bim360:File", "folders:autodesk.bim360:Folder");
             string templateFolder = Path.Combine(m_folder, "Template plant");
@@ -74,8 +74,7 @@ namespace ProjectManagerUI.Tests
 
             DocumentServer other = PnPDocumentServerFactoryRegistry.GetFactory("P360").CreateInstance(added.ItemInfo.ProjectId);
             other.SignIn(other.LogIn());
-            CloudDocFile readBack = (CloudDocFile)Assert.Single(other.GetDocItems(other.GetProjectFolder()).OfType<CloudDocFile>());
-            Assert.Equal("PID-001.dwg", readBack.Name);
+            CloudDocFile readBack = other.GetDocItems(other.GetProjectFolder()).OfType<CloudDocFile>().Single(f => f.Name == "PID-001.dwg");
             Assert.Equal(new object[] { (int)new FileInfo(file).Length, 2L, "line added" }, new object[] { readBack.ItemInfo.Length, readBack.ItemInfo.Sequence, readBack.Version.Comments });
         }
     }

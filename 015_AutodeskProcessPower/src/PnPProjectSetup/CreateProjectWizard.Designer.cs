@@ -108,7 +108,10 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 DialogResult = DialogResult.Cancel;
         }
 
-        /// <summary>Finish needs a project name and an existing folder; the database page is checked as on leaving it.</summary>
+        /// <summary>
+        /// Finish needs a project name, an existing folder and, for a cloud project, a hub project of that name among the
+        /// signed-in user's hubs; the database page is checked as on leaving it.
+        /// </summary>
         private void OnWizardFinish(object sender, CancelEventArgs e)
         {
             if (string.IsNullOrEmpty(ProjectName))
@@ -121,6 +124,13 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             if (!System.IO.Directory.Exists(ProjectDirectory))
             {
                 MessageBox.Show(this, LocalResources.IDS_ERR_FOLDER_EMPTY, Text);
+                m_wizard.SelectedIndex = 0;
+                e.Cancel = true;
+                return;
+            }
+            if (m_cloudBasedProject && HostProject == null)
+            {
+                MessageBox.Show(this, LocalResources.IDS_ERR_NO_A360PROJECT, Text);
                 m_wizard.SelectedIndex = 0;
                 e.Cancel = true;
                 return;

@@ -80,10 +80,27 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             return SelectProjectFromServer("Vault", projectManager, out bHasServerSideProject);
         }
 
-        /// <summary>The project file picked from the cloud service (frmOpenFromVault); null when cancelled.</summary>
+        /// <summary>
+        /// The project picked from the cloud service (frmOpenFromVault), fetched by the service into the folder the
+        /// dialog names: its Project.xml there; null when cancelled.
+        /// </summary>
         public static string SelectProjectFromCloud(out bool bHasServerSideProject)
         {
-            return SelectProjectFromServer(Commands.CloudServiceName, Commands.GetProjectManager(), out bHasServerSideProject);
+            bHasServerSideProject = false;
+            DocLogIn login = Commands.ServiceLogIn(Commands.CloudServiceName);
+            if (login == null || !login.LoggedIn)
+                return null;
+            using (frmOpenFromVault dlg = new frmOpenFromVault(Commands.CloudServiceName, login, null, true))
+            {
+                if (!dlg.SetProperties(string.Empty, string.Empty, string.Empty, string.Empty, false)
+                    || Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(Commands.GetProjectManager(), dlg) != DialogResult.OK || dlg.Project == null)
+                    return null;
+                bHasServerSideProject = true;
+                DocumentServer server = PnPDocumentServerFactoryRegistry.GetFactory(Commands.CloudServiceName).CreateInstance();
+                server.SignIn(login);
+                server.DownloadProject(dlg.Project, dlg.LocalWSPath).Close();
+                return System.IO.Path.Combine(dlg.LocalWSPath, PlantProject.ProjectFileName);
+            }
         }
 
         private static string SelectProjectFromServer(string serverType, PrjMgrBaseUsrCtrl projectManager, out bool bHasServerSideProject)

@@ -19,6 +19,9 @@ namespace PlantClientsExample
 {
     public static class Program
     {
+        // The signed-in user's token on the requests of the clients that take it from their options (storage needs one).
+        private static AuthorizationOptions UserToken => new AuthorizationOptions { CustomSigner = new Autodesk.Http.OAuth.Implementation.DesktopRequestSigner(ct => Task.FromResult("example-user-token"), null) };
+
         // PlantClientsExample.exe [port] [notification|misc|isometric ...] (all three when none is named)
         public static async Task<int> Main(string[] args)
         {
@@ -64,7 +67,8 @@ namespace PlantClientsExample
                 options.DesktopTokenProvider = ct => Task.FromResult("example-user-token");
                 options.DesktopTokenInvalidate = () => { };
             });
-            services.Configure<PlantMiscThreeLeggedOptions>(options => options.RestClientOptions = new RestClientOptions { BaseAddress = server.BaseAddress });
+            // The misc client's requests (its direct storage ones too) are signed with the user's token.
+            services.Configure<PlantMiscThreeLeggedOptions>(options => options.RestClientOptions = new RestClientOptions { BaseAddress = server.BaseAddress, Authorization = UserToken });
             services.AddPlantSingedOSSClientThreeLegged();
             using var provider = services.BuildServiceProvider();
             var client = provider.GetRequiredService<IPlantMiscClient>();
@@ -102,7 +106,7 @@ namespace PlantClientsExample
             server.Isometric.AddStyle("Final_ANSI-B", "imperial");
             var services = new ServiceCollection();
             var configuration = new IsometricConfiguration { IsometricRestOptions = new RestClientOptions { BaseAddress = new Uri(server.BaseAddress, "plant-iso/v1/") } };
-            services.AddPlantIsometricClient(configuration, new RestClientOptions { BaseAddress = server.BaseAddress }, new RestClientOptions { BaseAddress = server.BaseAddress });
+            services.AddPlantIsometricClient(configuration, new RestClientOptions { BaseAddress = server.BaseAddress, Authorization = UserToken }, new RestClientOptions { BaseAddress = server.BaseAddress });
             using var provider = services.BuildServiceProvider();
             var client = provider.GetRequiredService<IPlantIsometricClient>();
 
