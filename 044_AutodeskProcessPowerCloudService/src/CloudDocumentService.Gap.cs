@@ -84,17 +84,37 @@ namespace Autodesk.ProcessPower.CloudService
 
         private CloudItemsCache m_itemsCache;
 
-        /// <summary>The cloud project's folders and files as the service last listed them.</summary>
-        internal CloudItemsCache ItemsCache => m_itemsCache ?? (m_itemsCache = new CloudItemsCache(this));
+        /// <summary>
+        /// The cloud project's folders and files as the service last listed them; listed when first asked for (a
+        /// project's server read back from its settings lists its project at its first lookup, signed in).
+        /// </summary>
+        internal CloudItemsCache ItemsCache
+        {
+            get
+            {
+                if (m_itemsCache == null)
+                {
+                    m_itemsCache = new CloudItemsCache(this);
+                    if (SignedIn && !string.IsNullOrEmpty(ProjectId))
+                        Task.Run(() => m_itemsCache.ForceBuildAsync()).Wait();
+                }
+                return m_itemsCache;
+            }
+        }
 
         /// <summary>Signed in while the sign-in service hands out an access token.</summary>
         public bool SignedIn => !string.IsNullOrEmpty(Autodesk.WebServicesMgd.WebServicesManager.Instance.GetOAuth2AccessToken(false));
 
-        /// <summary>Every cloud operation needs a signed-in user.</summary>
+        /// <summary>
+        /// Every cloud operation needs a signed-in user; the process's first one (a project's server read back from its
+        /// settings is not signed in through SignIn) listens on the realtime channel the service answers its jobs on.
+        /// </summary>
         private void CheckLogin()
         {
             if (!SignedIn)
                 throw new DocumentServiceException(ErrorCode.NotSignedIn);
+            if (string.IsNullOrEmpty(GetChannelName()))
+                Task.Run(() => SubscribePubnub()).Wait();
         }
 
         /// <summary>An item was added to the server once its row holds the cloud item's id.</summary>

@@ -384,7 +384,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public void DownloadHeadRevision(Project prj, StringCollection guids, bool bCreateFiles, SyncHandler syncHandler, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
+        public override void DownloadHeadRevision(Project prj, StringCollection guids, bool bCreateFiles, SyncHandler syncHandler, ref Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
         {
             conflicts = NonBlockingWait(Task.Run(async () =>
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -195,6 +196,33 @@ namespace CloudService.Tests
             Autodesk.ProcessPower.DataLinks.DataLinksManager dlm = m_plant.ProjectPart("PnId").DataLinksManager;
             Assert.False(dlm.IsServerTagUnique("P-101"));
             Assert.True(dlm.IsServerTagUnique("P-102"));
+        }
+
+        // The hubs the cloud sign-in lists (the wizard's and the open dialog's) are the signed-in user's: another user's
+        // hub is not among them; with nobody signed in the projects service refuses the listing (401).
+        [Fact]
+        public void TheHubsListedAreTheSignedInUsers()
+        {
+            string mine = "Hub " + Guid.NewGuid(), theirs = "Hub " + Guid.NewGuid();
+            m_server.DataManagement.AddHub("b." + Guid.NewGuid(), mine, "designer");
+            m_server.DataManagement.AddHub("b." + Guid.NewGuid(), theirs, "someone-else");
+            new CloudServiceApplication().Initialize();
+            DocLogIn login = PnPDocumentServerFactoryRegistry.GetFactory("P360").CreateInstance().LogIn();
+
+            List<string> listed = login.SelectA360Hubs(null).Select(h => h.Name).ToList();
+            Assert.Contains(mine, listed);
+            Assert.DoesNotContain(theirs, listed);
+            string user = Environment.GetEnvironmentVariable("PLANT_SIGNIN_USER");
+            Environment.SetEnvironmentVariable("PLANT_SIGNIN_USER", null);
+            try
+            {
+                AggregateException refused = Assert.Throws<AggregateException>(() => login.SelectA360Hubs(null));
+                Assert.Equal(HttpStatusCode.Unauthorized, Assert.IsType<Autodesk.Http.Fluent.Implementation.FluentRestException>(refused.InnerException).StatusCode);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PLANT_SIGNIN_USER", user);
+            }
         }
     }
 }

@@ -77,5 +77,19 @@ namespace ProjectManagerUI.Tests
             CloudDocFile readBack = other.GetDocItems(other.GetProjectFolder()).OfType<CloudDocFile>().Single(f => f.Name == "PID-001.dwg");
             Assert.Equal(new object[] { (int)new FileInfo(file).Length, 2L, "line added" }, new object[] { readBack.ItemInfo.Length, readBack.ItemInfo.Sequence, readBack.Version.Comments });
         }
+
+        /// <summary>A cloud project in a hub project that none of the user's hubs holds is refused at Finish, and nothing is made.</summary>
+        [Fact]
+        public void NewCloudProjectInAHubProjectNoHubHoldsIsRefused()
+        {
+            new CloudServiceApplication().Initialize();
+            string message = null;
+
+            CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Plant Five", m_folder, m => message = m, null, "m_chkBoxCloudPrj", "Nowhere");
+
+            Assert.Contains("Err no a360project", message);
+            Assert.Null(PlantApplication.CurrentProject);
+            Assert.False(Directory.Exists(Path.Combine(m_folder, "Plant Five")));
+        }
     }
 }

@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.ProcessPower.CloudService;
+using Autodesk.ProcessPower.DataObjects.Synchronization;
+using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnPCommonUIMgdCs;
+using Autodesk.ProcessPower.ProjectManager;
+using Autodesk.ProcessPower.ProjectManagerUI;
+using CloudService.Tests;
+using Xunit;
+
+namespace ProjectManagerUI.Tests
+{
+    /// <summary>
+    /// A project shared on the cloud service (its stand-in on 127.0.0.1) by one copy and opened from the cloud by a
+    /// second, which the project manager then shows as its current project.
+    /// </summary>
+    [Collection("cloud")]
+    public class CloudProjectManagerTests : IDisposable
+    {
+        private static readonly string PlugIn = Path.Combine(Path.GetDirectoryName(typeof(CloudProjectManagerTests).Assembly.Location), "Autodesk.ProcessPower.ProjectManagerUI.dll");
+        private readonly string m_folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cloudcopies-" + Guid.NewGuid().ToString("N"))).FullName;
+        private readonly CloudServer.CloudServer m_server;
+        private readonly string m_name = "Plant " + Guid.NewGuid().ToString("N");
+
+        public CloudProjectManagerTests(CloudStandIn standIn)
+        {
+            m_server = standIn.Server;
+        }
+
+        public void Dispose()
+        {
+            TrayItemManager.RemoveTrayItem(TrayItemManager.VaultOutOfSyncId);
+            PlantApplication.CloseCurrentProject();
+            foreach (PlantProject open in PlantProject.OpenProjects.ToList())
+                open.Close();
+            foreach (string file in Directory.GetFiles(m_folder, "*", SearchOption.AllDirectories))
+                File.SetAttributes(file, FileAttributes.Normal);
+            Directory.Delete(m_folder, true);
+        }
+
+        /// <summary>
+        /// The first copy: a P&amp;ID project with the drawings, shared through the registered cloud server (signed in as
+        /// the sign-in stand-in's user) into a hub project of the user's.
+        /// </summary>
+        private DocumentServer ShareFirstCopy(out PlantProject plant, params string[] drawings)
+        {
+            new Autodesk.ProcessPower.PnIdProjectParts.PnIdProjectPartsApplication().Initialize();
+            new CloudServiceApplication().Initialize();
+            string hub = "b." + Guid.NewGuid(), host = "b." + Guid.NewGuid();
+            m_server.DataManagement.AddHub(hub, "Plant hub", "designer");
+            m_server.DataManagement.AddProject(hub, host, "Host of " + m_name, "ACC", "global");
+            m_server.DataManagement.AddTopFolder(host, "urn:adsk.wipprod:fs.folder:co." + Guid.NewGuid(), "Project Files", false, false, "items:autodesk.bim360:File", "folders:autodesk.bim360:Folder");
+            string folder = Path.Combine(m_folder, "first");
+            plant = PlantProject.CreateProject(folder, m_name, string.Empty);
+            Project part = PnIdProject.Tests.PnIdTemplate.AddPart(plant, folder, Path.Combine(m_folder, "PnId template"));
+            Directory.CreateDirectory(part.ProjectDwgDirectory);
+            foreach (string name in drawings)
+            {
+                string file = Path.Combine(part.ProjectDwgDirectory, name);
+                File.WriteAllText(file, "Line handle=2A start=0,0,0 end=10,0,0\n");
+                var db = new Autodesk.AutoCAD.DatabaseServices.Database(false, true);
+                db.ReadDwgFile(file, FileShare.Read, true, null);
+                part.DataLinksManager.EnlistDrawing(db);
+                PnPProjectDrawing drawing = part.GetDwgFile(part.DataLinksManager.GetDrawingId(db));
+                drawing.RelativeFileName = name;
+                part.UpdateProjectDrawing(drawing, true);
+            }
+            DocumentServer server = PnPDocumentServerFactoryRegistry.GetFactory("P360").CreateInstance();
+            DocLogIn login = server.LogIn();
+            server.SignIn(login);
+            DocA360Project hostProject = login.SelectA360Hubs(null).SelectMany(h => login.SelectA360ProjectsFromHub(h)).Single(p => p.Name == "Host of " + m_name);
+            server.EnableProject(plant, null, null, hostProject, null, System.Threading.CancellationToken.None);
+            plant.DocumentService = server;
+            return server;
+        }
+
+        /// <summary>The second copy: listed by the cloud server and fetched as "Open from A360" does, then opened in the project manager.</summary>
+        private PlantProject OpenSecondCopy()
+        {
+            DocumentServer server = PnPDocumentServerFactoryRegistry.GetFactory("P360").CreateInstance();
+            server.SignIn(server.LogIn());
+            string folder = Path.Combine(m_folder, "second");
+            server.DownloadProject(server.GetDocProjects().Single(p => p.Name == m_name), folder).Close();
+            Commands.OpenProjectFileNoPrompt(Path.Combine(folder, PlantProject.ProjectFileName));
+            return PlantApplication.CurrentProject;
+        }
+
+        private static void Click(string menuItemHandler)
+        {
+            typeof(PrjMgrBaseUsrCtrl).GetMethod(menuItemHandler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Commands.GetProjectManager(), new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>Selects the file's node in the project manager's tree.</summary>
+        private static void Select(PnPProjectFile file)
+        {
+            TreeView tree = (TreeView)typeof(PrjMgrBaseUsrCtrl).GetField("m_treeView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Commands.GetProjectManager());
+            MethodInfo fileOf = typeof(PrjMgrBaseUsrCtrl).GetMethod("TryGetProjectAndProjectFile", BindingFlags.Static | BindingFlags.NonPublic);
+            bool IsFile(TreeNode node)
+            {
+                object[] args = { node, null, null };
+                try
+                {
+                    return (bool)fileOf.Invoke(null, args) && ((PnPProjectFile)args[2]).Guid == file.Guid;
+                }
+                catch (TargetInvocationException)
+                {
+                    return false;   // a node of no part (the project's)
+                }
+            }
+            TreeNode Find(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().Select(n => IsFile(n) ? n : Find(n.Nodes)).FirstOrDefault(n => n != null);
+            tree.SelectedNode = Find(tree.Nodes);
+            Assert.NotNull(tree.SelectedNode);
+        }
+
+        /// <summary>
+        /// In the project manager of a copy opened from the cloud, Check Out of a drawing linked to another brings the
+        /// other's missing local copy along; Check In (OK in its dialog) keeps the link on the service.
+        /// </summary>
+        [Fact]
+        public void ADrawingCheckedOutAndInFromTheProjectManagerKeepsItsLinks()
+        {
+            DocumentServer first = ShareFirstCopy(out PlantProject plant, "PID-001.dwg", "PID-002.dwg");
+            PnPProjectFile linking = plant.ProjectPart("PnId").ProjectFiles.Single(f => f.Name == "PID-001.dwg");
+            PnPProjectFile linked = plant.ProjectPart("PnId").ProjectFiles.Single(f => f.Name == "PID-002.dwg");
+            first.SetAssociations(linking, new[] { new ProjectFileAssociation("PnId", linking.Guid, null, null, "PnId", linked.Guid, null, null, "XREF") }, "linked");
+            PlantProject copy = OpenSecondCopy();
+            DocumentServer server = copy.DocumentService;
+            PnPProjectFile drawing = copy.ProjectPart("PnId").ProjectFiles.Single(f => f.Name == "PID-001.dwg");
+            string other = copy.ProjectPart("PnId").ProjectFiles.Single(f => f.Name == "PID-002.dwg").ResolvedFilePath;
+            File.SetAttributes(other, FileAttributes.Normal);
+            File.Delete(other);
+
+            // The user: OK in the check-in dialog; a message box shown is read and closed (Mono's keeps its text in a field).
+            List<string> shown = new List<string>();
+            using (Timer user = new Timer { Interval = 100 })
+            {
+                user.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                    {
+                        shown.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+                        box.Close();
+                    }
+                    Application.OpenForms.OfType<frmVaultCheckin>().FirstOrDefault()?.AcceptButton.PerformClick();
+                };
+                user.Start();
+                Select(drawing);
+                Click("checkOutToolStripMenuItem_Click");
+
+                Assert.True(server.CheckedOutByMe(drawing), string.Join("|", shown));
+                Assert.True(File.Exists(other));
+                Select(drawing);
+                Click("CheckInToolStripMenuItem_Click");
+            }
+            Assert.Empty(shown);
+            Assert.False(server.CheckedOutByMe(drawing));
+            Assert.Equal(linked.Guid, Assert.Single(server.GetAssociations(drawing, null)).ItemGuid2);
+        }
+
+        /// <summary>
+        /// PlantOutOfSyncCheck (POSC) on a copy just opened from the cloud finds it in sync; once the first copy checked a
+        /// change of the drawing in, it shows the out-of-sync tray item and bubble.
+        /// </summary>
+        [Fact]
+        public void PlantOutOfSyncCheckShowsTheTrayAfterAnotherCopyCheckedIn()
+        {
+            DocumentServer first = ShareFirstCopy(out PlantProject plant, "PID-001.dwg");
+            PnPProjectFile drawing = OpenSecondCopy().ProjectPart("PnId").ProjectFiles.Single();
+            Assert.Equal(0, HostRunner.Program.Run(new[] { drawing.ResolvedFilePath, PlugIn, "PlantOutOfSyncCheck" }, new StringReader(string.Empty), new StringWriter()));
+            Assert.Null(TrayItemManager.GetTrayItem(TrayItemManager.VaultOutOfSyncId));
+
+            PnPProjectFile changed = plant.ProjectPart("PnId").ProjectFiles.Single();
+            first.CheckOut(changed, "edit", true, null, out PnPSyncConflicts conflicts);
+            File.AppendAllText(changed.ResolvedFilePath, "Line handle=2B start=0,0,0 end=5,0,0\n");
+            first.CheckIn(changed, "line added", false, null, null, out conflicts);
+            var output = new StringWriter();
+
+            Assert.Equal(0, HostRunner.Program.Run(new[] { drawing.ResolvedFilePath, PlugIn, "PlantOutOfSyncCheck" }, new StringReader(string.Empty), output));
+            Assert.Contains("[bubble] ", output.ToString());
+            Assert.NotNull(TrayItemManager.GetTrayItem(TrayItemManager.VaultOutOfSyncId));
+        }
+    }
+}
