@@ -135,17 +135,13 @@ namespace ProjectManagerUI.Tests
             File.SetAttributes(other, FileAttributes.Normal);
             File.Delete(other);
 
-            // The user: OK in the check-in dialog; a message box shown is read and closed (Mono's keeps its text in a field).
+            // The user: OK in the check-in dialog; a message box shown is read and closed.
             List<string> shown = new List<string>();
             using (Timer user = new Timer { Interval = 100 })
             {
                 user.Tick += (s, e) =>
                 {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                    {
-                        shown.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
-                        box.Close();
-                    }
+                    CreateProjectWizardTests.CloseMessageBoxes(shown);
                     Application.OpenForms.OfType<frmVaultCheckin>().FirstOrDefault()?.AcceptButton.PerformClick();
                 };
                 user.Start();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -70,6 +71,16 @@ namespace ProjectManagerUI.Tests
             DialogResult result = show();
             timer.Dispose();
             return result;
+        }
+
+        /// <summary>Reads and closes each message box open (Mono's keeps its text in a field, not in a control).</summary>
+        internal static void CloseMessageBoxes(List<string> shown)
+        {
+            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+            {
+                shown.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+                box.Close();
+            }
         }
 
         [Fact]

@@ -81,14 +81,7 @@ namespace ProjectManagerUI.Tests
             List<string> shown = new List<string>();
             using (Timer closer = new Timer { Interval = 100 })
             {
-                closer.Tick += (sender, e) =>
-                {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                    {
-                        shown.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
-                        box.Close();
-                    }
-                };
+                closer.Tick += (sender, e) => CreateProjectWizardTests.CloseMessageBoxes(shown);
                 closer.Start();
                 // The host's message loop runs between two commands (under Mono a combo box list the first one filled
                 // would end the next message box at once).
