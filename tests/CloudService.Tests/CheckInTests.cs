@@ -188,6 +188,8 @@ namespace CloudService.Tests
             PnPProjectFile copied = m_plant.ProjectPart("PnId").ProjectFiles.Single();
             Assert.Equal("Line handle=2A start=0,0,0 end=10,0,0\n", File.ReadAllText(copied.ResolvedFilePath));
             Assert.Equal("Cloud", m_plant.DocumentService.Name);
+            // The project's version on the cloud (the minor migration's question) is the one it was shared with.
+            Assert.Equal(Tuple.Create(PnPProjectUtils.PRJ_VERSION_CURRENT, PnPProjectUtils.PRJ_MINOR_VERSION_CURRENT), m_plant.DocumentService.GetProjectVersion(m_plant));
             Assert.True(m_plant.DocumentService.IsUnderDocumentControl(copied));
             Assert.False(m_plant.DocumentService.CheckedOutByMe(copied));
             Assert.True(m_plant.DocumentService.ReserveTag("PnId", "P-101"));
