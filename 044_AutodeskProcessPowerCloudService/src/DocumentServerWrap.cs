@@ -384,7 +384,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public void DownloadHeadRevision(Project prj, StringCollection guids, bool bCreateFiles, SyncHandler syncHandler, out Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
+        public override void DownloadHeadRevision(Project prj, StringCollection guids, bool bCreateFiles, SyncHandler syncHandler, ref Autodesk.ProcessPower.DataObjects.Synchronization.PnPSyncConflicts conflicts)
         {
             conflicts = NonBlockingWait(Task.Run(async () =>
             {
@@ -426,7 +426,7 @@ namespace Autodesk.ProcessPower.CloudService
             }));
         }
 
-        public PlantProject DownloadProject(DocProject docprj, string localpath, CancellationToken ct)
+        public override PlantProject DownloadProject(DocProject docprj, string localpath, CancellationToken ct)
         {
             return NonBlockingWait(Task.Run(async () =>
             {
