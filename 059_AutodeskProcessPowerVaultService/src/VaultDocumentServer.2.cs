@@ -63,7 +63,7 @@ namespace Autodesk.ProcessPower.VaultService
 				if( ct.IsCancellationRequested ) throw new OperationCanceledException( "UserCancelled" );
 
 				// 1. Project.XML
-				localprjxmlpath = Path.Combine( localpath, "Project.Xml" );
+				localprjxmlpath = Path.Combine( localpath, PlantProject.ProjectFileName );
 				DownloadLatestDocVersion( "Project.Xml", localprjxmlpath );
 				if( ct.IsCancellationRequested ) throw new OperationCanceledException( "UserCancelled" );
 

@@ -911,7 +911,7 @@ namespace Autodesk.ProcessPower.VaultService
         /// <param name="localpath"></param>
         /// <param name="ct"></param>
         /// <returns></returns>
-        public PlantProject DownloadProject(DocProject docprj, string localpath, CancellationToken ct = default(CancellationToken))
+        public override PlantProject DownloadProject(DocProject docprj, string localpath, CancellationToken ct = default(CancellationToken))
         {
             // This overload passes false for the extra flag of the full DownloadProject.
             return DownloadProject(docprj, localpath, false, ct);

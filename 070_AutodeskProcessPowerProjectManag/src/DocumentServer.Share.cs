@@ -15,6 +15,12 @@ namespace Autodesk.ProcessPower.ProjectManager
       throw new NotSupportedException(Name);
     }
 
+    /// <summary>Fetches the service's project into the local folder (missing or empty); the project comes back with this service.</summary>
+    public virtual PlantProject DownloadProject(DocProject docprj, string localpath, CancellationToken ct = default(CancellationToken))
+    {
+      throw new NotSupportedException(Name);
+    }
+
     /// <summary>Whether no copy of the project holds the tag in the part on the service.</summary>
     public virtual bool IsTagUnique(string partName, string tag)
     {

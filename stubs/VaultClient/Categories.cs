@@ -12,6 +12,7 @@ namespace Autodesk.Connectivity.WebServices
 
     public enum AllowNoBehavior { True, False }
 
+    [Serializable]
     public class Cat
     {
         public long Id { get; set; }
@@ -43,6 +44,7 @@ namespace Autodesk.Connectivity.WebServices
         public BhvCfg[] BhvCfgArray { get; set; }
     }
 
+    [Serializable]
     public class RevDef
     {
         public long Id { get; set; }
@@ -67,13 +69,13 @@ namespace Autodesk.Connectivity.WebServices
 
         public Cat[] GetCategoriesByEntityClassId(string entityClassId, bool activeOnly)
         {
-            lock (_store.Lock) return _store.Categories.Values.Where(x => string.Equals(x.EntityClassId, entityClassId, StringComparison.OrdinalIgnoreCase)).Select(x => x.Cat).ToArray();
+            using (_store.Use()) return _store.Categories.Values.Where(x => string.Equals(x.EntityClassId, entityClassId, StringComparison.OrdinalIgnoreCase)).Select(x => x.Cat).ToArray();
         }
 
         // Refused (1008) when the class has a category of that system name.
         public Cat AddCategory(string entityClassId, string systemName, string name, int color, string description, BehaviorAssignmentType assignmentType)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 if (GetCategoriesByEntityClassId(entityClassId, false).Any(x => x.SysName == systemName)) throw VaultStore.Error(1008);
                 var cat = new Cat { Id = _store.NextId(), SysName = systemName, Name = name, Color = color, Descr = description };
@@ -84,13 +86,13 @@ namespace Autodesk.Connectivity.WebServices
 
         public Cat GetCategoryById(long categoryId)
         {
-            lock (_store.Lock) return _store.Categories.TryGetValue(categoryId, out var cat) ? cat.Cat : throw VaultStore.Error(1021);
+            using (_store.Use()) return _store.Categories.TryGetValue(categoryId, out var cat) ? cat.Cat : throw VaultStore.Error(1021);
         }
 
         public void UpdateCategoryBehaviorAssignmentTypes(long categoryId, string behaviorClassName, AllowNoBehavior allowNoBehavior, long[] behaviorIds,
             BehaviorAssignmentType[] assignmentTypes, bool updateEntities)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var cat = GetCategoryById(categoryId);
                 cat.Behaviors[behaviorClassName] = behaviorIds;
@@ -100,7 +102,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public CatCfg GetCategoryConfigurationById(long categoryId, string[] behaviorClassNames)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var cat = GetCategoryById(categoryId);
                 return new CatCfg
@@ -133,7 +135,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public Folder AddFolderWithCategory(string name, long parentFolderId, bool isLibraryFolder, long categoryId)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var cat = new CategoryService(_store).GetCategoryById(categoryId);
                 var folder = _documents.AddFolder(name, parentFolderId, isLibraryFolder);
@@ -145,7 +147,7 @@ namespace Autodesk.Connectivity.WebServices
         // Each file gets the category as a new version of the same bytes.
         public File[] UpdateFileCategories(long[] masterIds, long[] categoryIds, string comment)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 return masterIds.Select((id, i) =>
                 {
@@ -163,7 +165,7 @@ namespace Autodesk.Connectivity.WebServices
         // while the file is checked out.
         public File[] UpdateRevisionDefinitionAndNumbers(long[] fileIds, long[] revisionDefinitionIds, string[] revisionNumbers, string comment)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 return fileIds.Select((id, i) =>
                 {
@@ -185,7 +187,7 @@ namespace Autodesk.Connectivity.WebServices
         internal RevisionService(VaultStore store)
         {
             _store = store;
-            _standard = new RevDef { Id = store.NextId(), SysName = "Standard Alphabetic Format", DispName = "Standard Alphabetic Format", Descr = "A, B, ... Z, AA, AB ..." };
+            _standard = store.Standard;
         }
 
         public RevDefInfo GetAllRevisionDefinitionInfo() => new RevDefInfo { RevDefArray = new[] { _standard } };
@@ -197,7 +199,7 @@ namespace Autodesk.Connectivity.WebServices
         // The label each file takes next under the scheme: "A" for a file without one, else the following letters.
         public RevNumInfo[] GetNextRevisionNumbersByMasterIds(long[] masterIds, long[] revisionDefinitionIds)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 GetRevisionDefinitionInfoByIds(revisionDefinitionIds);
                 return masterIds.Select(id => new RevNumInfo { MasterId = id, Items = new[] { Next(_store.Latest(id).FileRev?.Label) } }).ToArray();
@@ -235,7 +237,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public Permis[] GetPermissionsByUserId(long userId)
         {
-            lock (_store.Lock) return userId == _store.User.Id ? _store.Permissions.Distinct().Select(id => new Permis { Id = id }).ToArray() : throw VaultStore.Error(1011);
+            using (_store.Use()) return userId == _store.User.Id ? _store.Permissions.Distinct().Select(id => new Permis { Id = id }).ToArray() : throw VaultStore.Error(1011);
         }
 
         public User GetUserByUserId(long userId) => userId == _store.User.Id ? _store.User : throw VaultStore.Error(1011);

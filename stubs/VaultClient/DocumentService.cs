@@ -21,29 +21,29 @@ namespace Autodesk.Connectivity.WebServices
 
         public Folder GetFolderRoot()
         {
-            lock (_store.Lock) return _store.Top;
+            using (_store.Use()) return _store.Top;
         }
 
         public Folder GetFolderById(long folderId)
         {
-            lock (_store.Lock) return _store.FolderById(folderId);
+            using (_store.Use()) return _store.FolderById(folderId);
         }
 
         // Null when there is no folder at the path.
         public Folder GetFolderByPath(string path)
         {
-            lock (_store.Lock) return _store.FolderByPath(path);
+            using (_store.Use()) return _store.FolderByPath(path);
         }
 
         // One entry per path, null where there is no folder.
         public Folder[] FindFoldersByPaths(string[] paths)
         {
-            lock (_store.Lock) return paths.Select(_store.FolderByPath).ToArray();
+            using (_store.Use()) return paths.Select(_store.FolderByPath).ToArray();
         }
 
         public Folder[] GetFoldersByParentId(long parentFolderId, bool recurse)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 _store.FolderById(parentFolderId);
                 var children = _store.Folders.Values.Where(x => x.ParId == parentFolderId).OrderBy(x => x.Name).ToList();
@@ -53,7 +53,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public Folder AddFolder(string name, long parentFolderId, bool isLibraryFolder)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var parent = _store.FolderById(parentFolderId);
                 if (_store.Folders.Values.Any(x => x.ParId == parentFolderId && string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase))) throw VaultStore.Error(1078);
@@ -70,7 +70,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public void UpdateFolderName(long folderId, string newName)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var folder = _store.FolderById(folderId);
                 var parent = _store.FolderById(folder.ParId);
@@ -81,7 +81,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public void MoveFolder(long folderId, long toParentFolderId)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var folder = _store.FolderById(folderId);
                 var parent = _store.FolderById(toParentFolderId);
@@ -93,7 +93,7 @@ namespace Autodesk.Connectivity.WebServices
         // Refused (1028) while a file below it is checked out.
         public void DeleteFolderHierarchy(long folderId)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var ids = new[] { folderId }.Concat(GetFoldersByParentId(folderId, true).Select(x => x.Id)).ToList();
                 if (_store.Versions.Any(x => ids.Contains(x.FolderId) && x.CheckedOut)) throw VaultStore.Error(1028);
@@ -103,7 +103,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public void DeleteFolderHierarchyUnconditional(long folderId)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var folder = _store.FolderById(folderId);
                 var ids = new[] { folderId }.Concat(GetFoldersByParentId(folderId, true).Select(x => x.Id)).ToList();
@@ -116,7 +116,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public File[] GetLatestFilesByFolderId(long folderId, bool includeHidden)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 _store.FolderById(folderId);
                 return _store.Versions.Where(x => x.FolderId == folderId).GroupBy(x => x.MasterId).Select(x => x.OrderBy(v => v.VerNum).Last())
@@ -131,7 +131,7 @@ namespace Autodesk.Connectivity.WebServices
         // One entry per path; a path with no file gives a file of Id -1.
         public File[] FindLatestFilesByPaths(string[] filePaths)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 return filePaths.Select(path =>
                 {
@@ -145,32 +145,32 @@ namespace Autodesk.Connectivity.WebServices
 
         public File[] FindLatestFilesByMasterIds(long[] masterIds)
         {
-            lock (_store.Lock) return masterIds.Select(_store.Latest).ToArray();
+            using (_store.Use()) return masterIds.Select(_store.Latest).ToArray();
         }
 
         public File GetLatestFileByMasterId(long masterId)
         {
-            lock (_store.Lock) return _store.Latest(masterId);
+            using (_store.Use()) return _store.Latest(masterId);
         }
 
         public File GetFileByVersion(long masterId, int version)
         {
-            lock (_store.Lock) return _store.Master(masterId).FirstOrDefault(x => x.VerNum == version) ?? throw VaultStore.Error(1011);
+            using (_store.Use()) return _store.Master(masterId).FirstOrDefault(x => x.VerNum == version) ?? throw VaultStore.Error(1011);
         }
 
         public File[] GetFilesByMasterId(long masterId)
         {
-            lock (_store.Lock) return _store.Master(masterId).ToArray();
+            using (_store.Use()) return _store.Master(masterId).ToArray();
         }
 
         public File GetFileById(long fileId)
         {
-            lock (_store.Lock) return _store.Version(fileId);
+            using (_store.Use()) return _store.Version(fileId);
         }
 
         public File[] GetFilesByIds(long[] fileIds)
         {
-            lock (_store.Lock) return fileIds.Select(_store.Version).ToArray();
+            using (_store.Use()) return fileIds.Select(_store.Version).ToArray();
         }
 
         // Files are worked on in any local folder here.
@@ -182,7 +182,7 @@ namespace Autodesk.Connectivity.WebServices
         public File AddUploadedFile(long folderId, string fileName, string comment, DateTime lastWrite, FileAssocParam[] associations,
             BOM bom, FileClassification fileClassification, bool hidden, ByteArray uploadTicket)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 if (GetLatestFilesByFolderId(folderId, true).Any(x => string.Equals(x.Name, fileName, StringComparison.OrdinalIgnoreCase))) throw VaultStore.Error(1008);
                 return _store.Store(null, folderId, fileName, comment, lastWrite, Uploaded(uploadTicket), fileClassification, hidden, associations);
@@ -192,7 +192,7 @@ namespace Autodesk.Connectivity.WebServices
         // Checks out the file's latest version to the user (refused, 1013, when someone holds it); the ticket downloads it.
         public File CheckoutFile(long fileId, CheckoutFileOptions option, string machine, string localPath, string comment, out ByteArray downloadTicket)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var latest = _store.Latest(_store.Version(fileId).MasterId);
                 if (latest.CheckedOut) throw VaultStore.Error(1013);
@@ -210,7 +210,7 @@ namespace Autodesk.Connectivity.WebServices
         public File CheckinUploadedFile(long masterId, string comment, bool keepCheckedOut, DateTime lastWrite, FileAssocParam[] associations,
             BOM bom, bool copyBom, string newFileName, FileClassification fileClassification, bool hidden, ByteArray uploadTicket)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var latest = _store.Latest(masterId);
                 if (!latest.CheckedOut) throw VaultStore.Error(1028);
@@ -233,7 +233,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public File UndoCheckoutFile(long masterId, out ByteArray downloadTicket)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var latest = _store.Latest(masterId);
                 if (!latest.CheckedOut) throw VaultStore.Error(1028);
@@ -247,12 +247,12 @@ namespace Autodesk.Connectivity.WebServices
 
         public ByteArray[] GetDownloadTicketsByFileIds(long[] fileIds)
         {
-            lock (_store.Lock) return fileIds.Select(id => new ByteArray { Bytes = Encoding.UTF8.GetBytes(_store.Ticket(_store.Bytes(_store.Version(id)))) }).ToArray();
+            using (_store.Use()) return fileIds.Select(id => new ByteArray { Bytes = Encoding.UTF8.GetBytes(_store.Ticket(_store.Bytes(_store.Version(id)))) }).ToArray();
         }
 
         public void MoveFile(long masterId, long fromFolderId, long toFolderId)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var versions = _store.Master(masterId);
                 var latest = versions.Last();
@@ -267,7 +267,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public void DeleteFileFromFolder(long masterId, long folderId)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var latest = _store.Latest(masterId);
                 if (latest.FolderId != folderId) throw VaultStore.Error(1011);
@@ -280,7 +280,7 @@ namespace Autodesk.Connectivity.WebServices
         // The values of the file's latest version; the file must be checked out to the user.
         public void UpdateFileProperties(long[] masterIds, PropInstParamArray[] properties)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 for (var i = 0; i < masterIds.Length; i++)
                 {
@@ -299,19 +299,19 @@ namespace Autodesk.Connectivity.WebServices
         public FileAssocArray[] GetFileAssociationsByIds(long[] fileIds, FileAssociationTypeEnum parentAssociationType, bool parentRecurse,
             FileAssociationTypeEnum childAssociationType, bool childRecurse, bool includeRelatedDocuments, bool includeHidden)
         {
-            lock (_store.Lock) return fileIds.Select(id => new FileAssocArray { FileAssocs = Associations(_store.Version(id), parentAssociationType, parentRecurse, childAssociationType, childRecurse, includeHidden) }).ToArray();
+            using (_store.Use()) return fileIds.Select(id => new FileAssocArray { FileAssocs = Associations(_store.Version(id), parentAssociationType, parentRecurse, childAssociationType, childRecurse, includeHidden) }).ToArray();
         }
 
         // As GetFileAssociationsByIds for each file's latest version.
         public FileAssocArray[] GetLatestFileAssociationsByMasterIds(long[] masterIds, FileAssociationTypeEnum parentAssociationType, bool parentRecurse,
             FileAssociationTypeEnum childAssociationType, bool childRecurse, bool includeRelatedDocuments, bool includeHidden, bool releasedBiased)
         {
-            lock (_store.Lock) return masterIds.Select(id => new FileAssocArray { FileAssocs = Associations(_store.Latest(id), parentAssociationType, parentRecurse, childAssociationType, childRecurse, includeHidden) }).ToArray();
+            using (_store.Use()) return masterIds.Select(id => new FileAssocArray { FileAssocs = Associations(_store.Latest(id), parentAssociationType, parentRecurse, childAssociationType, childRecurse, includeHidden) }).ToArray();
         }
 
         public void AddDesignVisualizationFileAttachment(long fileId, FileAssocParam attachment)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var file = _store.Version(fileId);
                 _store.Associations[fileId].Add(new FileAssoc

@@ -20,6 +20,7 @@ namespace Autodesk.Connectivity.WebServices
     public enum DataType { String, Numeric, DateTime, Bool }
 
     // One version of a file. Id names the version, MasterId the file through all its versions.
+    [Serializable]
     public class File
     {
         public long Id { get; set; }
@@ -55,6 +56,7 @@ namespace Autodesk.Connectivity.WebServices
 
     // A file's revision: its label under its scheme, and the last version (MaxFileId) and last released version
     // (MaxConsumeFileId; no life cycles release anything here, so it stays 0) carrying it.
+    [Serializable]
     public class FileRev
     {
         public long RevId { get; set; }
@@ -77,29 +79,34 @@ namespace Autodesk.Connectivity.WebServices
         public File[] Files { get; set; }
     }
 
+    [Serializable]
     public class FileCat
     {
         public long CatId { get; set; }
         public string CatName { get; set; }
     }
 
+    [Serializable]
     public class FolderCat
     {
         public long CatId { get; set; }
         public string CatName { get; set; }
     }
 
+    [Serializable]
     public class FileLfCyc
     {
         public long LfCycStateId { get; set; }
         public string LfCycStateName { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class FolderLfCyc
     {
         public long LfCycStateId { get; set; }
     }
 
+    [Serializable]
     public class Folder
     {
         public long Id { get; set; }
@@ -134,6 +141,7 @@ namespace Autodesk.Connectivity.WebServices
         public AssociationType Typ { get; set; }
     }
 
+    [Serializable]
     public class FileAssoc
     {
         public File ParFile { get; set; }
@@ -150,6 +158,7 @@ namespace Autodesk.Connectivity.WebServices
         public FileAssoc[] FileAssocs { get; set; }
     }
 
+    [Serializable]
     public class PropDef
     {
         public long Id { get; set; }
@@ -159,6 +168,7 @@ namespace Autodesk.Connectivity.WebServices
         public object DfltVal { get; set; }
     }
 
+    [Serializable]
     public class PropDefInfo
     {
         public PropDef PropDef { get; set; }
@@ -198,6 +208,7 @@ namespace Autodesk.Connectivity.WebServices
     {
     }
 
+    [Serializable]
     public class User
     {
         public long Id { get; set; }

@@ -1,7 +1,7 @@
 // Stands in for the document-vault server's property search (Autodesk.Connectivity.WebServices DocumentService
 // FindFilesBySearchConditions / FindFileFoldersBySearchConditions): the latest files below the given folders whose
 // property values meet every condition (operators: 1 contains, 3 is exactly, 5 is not empty; others: is exactly),
-// all in one page.
+// all in one page (an empty bookmark: no page follows).
 using System;
 using System.Linq;
 
@@ -49,14 +49,14 @@ namespace Autodesk.Connectivity.WebServices
         public FileFolder[] FindFileFoldersBySearchConditions(SrchCond[] conditions, SrchSort[] sortConditions, long[] folderIds, bool recurseFolders,
             bool latestOnly, ref string bookmark, out SrchStatus searchStatus)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 var folders = (folderIds ?? new[] { _store.Top.Id })
                     .SelectMany(id => new[] { _store.FolderById(id) }.Concat(recurseFolders ? GetFoldersByParentId(id, true) : new Folder[0])).Distinct().ToList();
                 var found = folders.SelectMany(folder => GetLatestFilesByFolderId(folder.Id, true).Select(file => new FileFolder { File = file, Folder = folder }))
                     .Where(x => conditions.All(c => Meets(x.File, c))).ToArray();
                 searchStatus = new SrchStatus { TotalHits = found.Length };
-                bookmark = found.Length.ToString();
+                bookmark = string.Empty;
                 return found;
             }
         }

@@ -28,7 +28,7 @@ namespace Autodesk.Connectivity.WebServices
         // Bytes from..to (inclusive) of the ticket's file.
         public Stream DownloadFilePart(byte[] downloadTicket, long firstByte, long lastByte, bool allowNoCompression)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 if (!_store.Tickets.TryGetValue(Encoding.UTF8.GetString(downloadTicket ?? new byte[0]), out var bytes)) throw VaultStore.Error(1011);
                 var last = Math.Min(lastByte, bytes.LongLength - 1);
@@ -42,7 +42,7 @@ namespace Autodesk.Connectivity.WebServices
         public byte[] UploadFilePart(Stream part)
         {
             var header = FileTransferHeaderValue ?? throw new InvalidOperationException("No transfer header");
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 if (!_uploads.TryGetValue(header.Identity, out var upload)) _uploads[header.Identity] = upload = new MemoryStream();
                 part.CopyTo(upload);
@@ -66,7 +66,7 @@ namespace Autodesk.Connectivity.WebServices
         public PropDefInfo AddPropertyDefinition(string systemName, string displayName, DataType dataType, bool active, bool basicSearch,
             object initialValue, string[] entityClassIds, object[] listValues, object mappings, object constraints)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 if (_store.PropDefs.Values.Any(x => x.PropDef.SysName == systemName)) throw VaultStore.Error(1008);
                 var info = new PropDefInfo
@@ -81,7 +81,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public PropDef[] FindPropertyDefinitionsBySystemNames(string entityClassId, string[] systemNames)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 return systemNames.Select(name => _store.PropDefs.Values.FirstOrDefault(x => x.PropDef.SysName == name && x.EntClassIds.Contains(entityClassId))?.PropDef
                     ?? new PropDef { Id = -1, SysName = name }).ToArray();
@@ -90,7 +90,7 @@ namespace Autodesk.Connectivity.WebServices
 
         public PropDefInfo[] GetPropertyDefinitionInfosByEntityClassId(string entityClassId, long[] propertyDefinitionIds)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 return _store.PropDefs.Values.Where(x => x.EntClassIds.Contains(entityClassId) && (propertyDefinitionIds == null || propertyDefinitionIds.Contains(x.PropDef.Id))).ToArray();
             }
@@ -99,7 +99,7 @@ namespace Autodesk.Connectivity.WebServices
         // The values of the given properties of each entity (the default where none was set).
         public PropInst[] GetProperties(string entityClassId, long[] entityIds, long[] propertyDefinitionIds)
         {
-            lock (_store.Lock)
+            using (_store.Use())
             {
                 return (from entity in entityIds
                         from id in propertyDefinitionIds

@@ -1,44 +1,66 @@
 // Stands in for the document-vault server itself: the vault kept in a local folder. The latest version of each file
 // lies under its folder's path below the root ("$/A/b.dwg" -> <root>/A/b.dwg); every version's bytes under
-// <root>/.versions/<version id>. Folders, versions, check-outs, associations and property values are kept in memory.
-// The vaults made in this process are the server's; a vault not made here is opened from the folder the setting
-// PLANT_VAULT_SERVER names (<folder>/<vault>, its user and password the words of <folder>/<vault>.user).
+// <root>/.versions/<version id>; folders, versions, check-outs, associations, categories and property values in
+// <root>/.vault (serialized), read again when another store (another run or process) changed it, with <root>/.vault.lock
+// held while one store works on it. Its user's rights stay with the user and password: given by the one who makes the
+// store (Grant), or read with them from <folder>/<vault>.user. The vaults made in this process are the server's; a
+// vault not made here is opened from the folder the setting PLANT_VAULT_SERVER names (<folder>/<vault>; the words of
+// <folder>/<vault>.user are its user, password and the ids of the user's rights), anew for each sign-in.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Cryptography;
+using System.Threading;
 
 namespace Autodesk.Connectivity.WebServices
 {
     public sealed class VaultStore
     {
-        internal readonly object Lock = new object();
-        internal readonly Dictionary<long, Folder> Folders = new Dictionary<long, Folder>();
-        internal readonly List<File> Versions = new List<File>();
-        internal readonly Dictionary<long, List<FileAssoc>> Associations = new Dictionary<long, List<FileAssoc>>();
-        internal readonly Dictionary<long, PropDefInfo> PropDefs = new Dictionary<long, PropDefInfo>();
-        internal readonly Dictionary<(long Entity, long PropDef), object> Values = new Dictionary<(long, long), object>();
-        internal readonly Dictionary<string, byte[]> Tickets = new Dictionary<string, byte[]>();
-        internal readonly Dictionary<long, (string EntityClassId, Cat Cat)> Categories = new Dictionary<long, (string, Cat)>();
+        internal Dictionary<long, Folder> Folders = new Dictionary<long, Folder>();
+        internal List<File> Versions = new List<File>();
+        internal Dictionary<long, List<FileAssoc>> Associations = new Dictionary<long, List<FileAssoc>>();
+        internal Dictionary<long, PropDefInfo> PropDefs = new Dictionary<long, PropDefInfo>();
+        internal Dictionary<(long Entity, long PropDef), object> Values = new Dictionary<(long, long), object>();
+        internal Dictionary<long, (string EntityClassId, Cat Cat)> Categories = new Dictionary<long, (string, Cat)>();
         internal readonly List<long> Permissions = new List<long>();
         private static readonly List<VaultStore> Served = new List<VaultStore>();
+        // Transfer tickets live as long as the process that asked for them.
+        private static readonly Dictionary<string, byte[]> AllTickets = new Dictionary<string, byte[]>();
+        // One store at a time works on a vault in this process; the lock file keeps other processes out meanwhile.
+        private static readonly object InProcess = new object();
         private readonly string _password;
         private long _nextId = 1;
+        private int _depth;
+        private FileStream _held;
+        private byte[] _seen;
 
-        // The vault named vaultName in the folder root (made when missing), its user userName signing in with password.
+        // The vault named vaultName in the folder root (made when the folder holds none), its user userName signing in with
+        // password.
         public VaultStore(string root, string vaultName, string userName, string password)
+            : this(root, vaultName, userName, password, new long[0])
+        {
+            lock (Served) Served.Add(this);
+        }
+
+        private VaultStore(string root, string vaultName, string userName, string password, IEnumerable<long> rights)
         {
             _password = password;
-            lock (Served) Served.Add(this);
+            Permissions.AddRange(rights);
             Root = Path.GetFullPath(root);
             Name = vaultName;
-            User = new User { Id = NextId(), Name = userName };
             Directory.CreateDirectory(Path.Combine(Root, ".versions"));
-            var top = new Folder { Id = NextId(), ParId = -1, Name = "$", FullName = "$", CreateDate = DateTime.Now, CreateUserName = userName };
-            Folders[top.Id] = top;
-            var checkoutUser = new PropDef { Id = NextId(), SysName = CheckoutUserName, DispName = "Checked Out By", Typ = DataType.String, DfltVal = string.Empty };
-            PropDefs[checkoutUser.Id] = new PropDefInfo { PropDef = checkoutUser, EntClassIds = new[] { "FILE" } };
+            using (Use())
+            {
+                if (User != null) return;
+                User = new User { Id = NextId(), Name = userName };
+                var top = new Folder { Id = NextId(), ParId = -1, Name = "$", FullName = "$", CreateDate = DateTime.Now, CreateUserName = userName };
+                Folders[top.Id] = top;
+                var checkoutUser = new PropDef { Id = NextId(), SysName = CheckoutUserName, DispName = "Checked Out By", Typ = DataType.String, DfltVal = string.Empty };
+                PropDefs[checkoutUser.Id] = new PropDefInfo { PropDef = checkoutUser, EntClassIds = new[] { "FILE" } };
+                Standard = new RevDef { Id = NextId(), SysName = "Standard Alphabetic Format", DispName = "Standard Alphabetic Format", Descr = "A, B, ... Z, AA, AB ..." };
+            }
         }
 
         // The vault of that name whose user signs in with that password; 303 (invalid login) for any other.
@@ -56,7 +78,111 @@ namespace Autodesk.Connectivity.WebServices
             var users = string.IsNullOrEmpty(folder) || string.IsNullOrEmpty(vaultName) ? null : Path.Combine(folder, vaultName + ".user");
             if (users == null || !System.IO.File.Exists(users)) return null;
             var words = System.IO.File.ReadAllText(users).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            return words.Length == 2 ? new VaultStore(Path.Combine(folder, vaultName), vaultName, words[0], words[1]) : null;
+            return words.Length >= 2 ? new VaultStore(Path.Combine(folder, vaultName), vaultName, words[0], words[1], words.Skip(2).Select(long.Parse)) : null;
+        }
+
+        // Works on the vault: the first (outermost) use holds the lock file and reads the vault again when another
+        // store wrote it since; its end writes what changed.
+        internal IDisposable Use()
+        {
+            Monitor.Enter(InProcess);
+            try
+            {
+                if (_depth == 0)
+                {
+                    _held = Hold(Path.Combine(Root, ".vault.lock"));
+                    Load();
+                }
+            }
+            catch
+            {
+                _held?.Dispose();
+                Monitor.Exit(InProcess);
+                throw;
+            }
+
+            _depth++;
+            return new Using(this);
+        }
+
+        private sealed class Using : IDisposable
+        {
+            private VaultStore _store;
+
+            public Using(VaultStore store)
+            {
+                _store = store;
+            }
+
+            public void Dispose()
+            {
+                _store?.Leave();
+                _store = null;
+            }
+        }
+
+        private void Leave()
+        {
+            try
+            {
+                if (--_depth == 0)
+                {
+                    try { Save(); }
+                    finally { _held.Dispose(); }
+                }
+            }
+            finally
+            {
+                Monitor.Exit(InProcess);
+            }
+        }
+
+        private static FileStream Hold(string path)
+        {
+            while (true)
+            {
+                var stream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                try
+                {
+                    stream.Lock(0, 1);
+                    return stream;
+                }
+                catch (IOException)
+                {
+                    stream.Dispose();
+                    Thread.Sleep(10);
+                }
+            }
+        }
+
+        private string StateFile => Path.Combine(Root, ".vault");
+
+        private void Load()
+        {
+            if (!System.IO.File.Exists(StateFile)) return;
+            var bytes = System.IO.File.ReadAllBytes(StateFile);
+            if (_seen != null && bytes.SequenceEqual(_seen)) return;
+            var state = (object[])new BinaryFormatter().Deserialize(new MemoryStream(bytes));
+            _nextId = (long)state[0];
+            User = (User)state[1];
+            Folders = (Dictionary<long, Folder>)state[2];
+            Versions = (List<File>)state[3];
+            Associations = (Dictionary<long, List<FileAssoc>>)state[4];
+            PropDefs = (Dictionary<long, PropDefInfo>)state[5];
+            Values = (Dictionary<(long, long), object>)state[6];
+            Categories = (Dictionary<long, (string, Cat)>)state[7];
+            Standard = (RevDef)state[8];
+            _seen = bytes;
+        }
+
+        private void Save()
+        {
+            var stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, new object[] { _nextId, User, Folders, Versions, Associations, PropDefs, Values, Categories, Standard });
+            var bytes = stream.ToArray();
+            if (_seen != null && bytes.SequenceEqual(_seen)) return;
+            System.IO.File.WriteAllBytes(StateFile, bytes);
+            _seen = bytes;
         }
 
         // The system property naming who holds a file checked out (empty when nobody does).
@@ -74,12 +200,15 @@ namespace Autodesk.Connectivity.WebServices
 
         public string Name { get; }
 
-        public User User { get; }
+        public User User { get; private set; }
+
+        // The vault's one revision scheme.
+        internal RevDef Standard { get; private set; }
 
         // The administrator grants the user permissions by their ids.
         public void Grant(params long[] permissionIds)
         {
-            lock (Lock) Permissions.AddRange(permissionIds);
+            lock (Permissions) Permissions.AddRange(permissionIds);
         }
 
         internal Folder Top => Folders.Values.First(x => x.ParId == -1);
@@ -144,6 +273,8 @@ namespace Autodesk.Connectivity.WebServices
 
             return file;
         }
+
+        internal Dictionary<string, byte[]> Tickets => AllTickets;
 
         internal string Ticket(byte[] bytes)
         {

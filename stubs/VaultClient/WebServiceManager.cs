@@ -1,6 +1,6 @@
 // Stands in for the document-vault server's client entry (Autodesk.Connectivity.WebServicesTools): the services of
 // one signed-in session. Signing in checks the user and password against the user of the vault the credentials name
-// (VaultStore.Find: the server is this machine); anything else is refused (303, invalid login).
+// (VaultStore.SignIn: the server is this machine); anything else is refused (303, invalid login).
 using System;
 using Autodesk.Connectivity.WebServices;
 

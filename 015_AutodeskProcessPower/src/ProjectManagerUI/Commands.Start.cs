@@ -310,12 +310,26 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             ForcePrologue = false;
         }
 
-        /// <summary>The current project was opened: follow its downloads and start its sync checks afresh.</summary>
+        /// <summary>
+        /// The current project was opened: its document service, back signed out, signs in with this session's sign-in
+        /// to that service when there is one (refused, it stays signed out); follow its downloads and start its sync
+        /// checks afresh.
+        /// </summary>
         internal void CurrentProjectOpened()
         {
             PlantProject project = PlantApplication.CurrentProject;
             if (project == null)
                 return;
+            DocumentServer server = project.DocumentService;
+            DocLogIn login = server == null || server.SignedIn ? null : ServiceLogIn(server.Name);
+            try
+            {
+                if (login != null && login.LoggedIn)
+                    server.SignIn(login);
+            }
+            catch (DocumentServiceException)
+            {
+            }
             project.ShowDownloadProgress += CurrentProject_ShowDownloadProgress;
             project.HideDownloadProgress += CurrentProject_HideDownloadProgress;
             project.DocFileDownloading += CurrentProject_DocFileDownloading;

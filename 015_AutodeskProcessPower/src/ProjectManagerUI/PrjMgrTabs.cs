@@ -1,4 +1,6 @@
 using System;
+using System.Data.Common;
+using System.Threading;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.Windows;
 using Autodesk.ProcessPower.PlantInstance;
@@ -74,10 +76,45 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             }
         }
 
-        /// <summary>The project file picked from a vault (frmOpenFromVault); null when cancelled.</summary>
+        /// <summary>
+        /// The project picked from a vault (frmOpenFromVault, signed in first when this session is not), fetched into the
+        /// folder the dialog names; its Project.xml there, or null when cancelled.
+        /// </summary>
         public static string SelectProjectFromVault(PrjMgrBaseUsrCtrl projectManager, out bool bHasServerSideProject)
         {
-            return SelectProjectFromServer("Vault", projectManager, out bHasServerSideProject);
+            bHasServerSideProject = false;
+            if (Commands.VaultLogIn == null || !Commands.VaultLogIn.LoggedIn)
+                Commands.PlantVaultLogIn();
+            DocLogIn login = Commands.VaultLogIn;
+            if (login == null || !login.LoggedIn)
+                return null;
+            DbConnectionStringBuilder vault = new DbConnectionStringBuilder { ConnectionString = login.ConnectionString };
+            using (frmOpenFromVault dlg = new frmOpenFromVault("Vault", login, null, true))
+            {
+                if (!dlg.SetProperties((string)vault["Server"], (string)vault["Vault"], (string)vault["UserId"], string.Empty, false)
+                    || Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(projectManager, dlg) != DialogResult.OK || dlg.Project == null)
+                    return null;
+                bHasServerSideProject = true;
+                return FetchProjectFromVault(login, dlg.Project, dlg.LocalWSPath);
+            }
+        }
+
+        /// <summary>Fetches the vault's project into the local folder (missing or empty); its Project.xml there.</summary>
+        internal static string FetchProjectFromVault(DocLogIn login, DocProject project, string localFolder)
+        {
+            DocumentServer server = PnPDocumentServerFactoryRegistry.GetFactory("Vault").CreateInstance();
+            DbConnectionStringBuilder url = new DbConnectionStringBuilder { { "ProjectFolder", project.ProjectFolder.Path }, { "MasterDbConnect", false } };
+            server.SignIn(login, url.ConnectionString);
+            try
+            {
+                PlantProject fetched = server.DownloadProject(project, localFolder, CancellationToken.None);
+                fetched.Close();
+                return fetched.FileName;
+            }
+            finally
+            {
+                server.SignOut();
+            }
         }
 
         /// <summary>The project file picked from the cloud service (frmOpenFromVault); null when cancelled.</summary>
