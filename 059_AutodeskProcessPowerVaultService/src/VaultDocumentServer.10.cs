@@ -66,13 +66,13 @@ public partial class VaultDocumentServer : Autodesk.ProcessPower.ProjectManager.
     /// 
     /// guids.Add( myFolder.Guid )
     /// 
-    /// dServer.DownloadHeadRevision( (Project) ( ( myFolder.ParentProjectPart.IsMasterProjectPart ) ? ( myFolder.ParentProjectPart.ProjectPart ) : myFolder.ParentProjectPart.OwnerMasterProjectPart.ProjectPart  ) , guids, true, null, out conflicts);
+    /// dServer.DownloadHeadRevision( (Project) ( ( myFolder.ParentProjectPart.IsMasterProjectPart ) ? ( myFolder.ParentProjectPart.ProjectPart ) : myFolder.ParentProjectPart.OwnerMasterProjectPart.ProjectPart  ) , guids, true, null, ref conflicts);
     /// 
     /// // The preceding code searched the files
     /// </code>
     /// </example>
     /// </remarks>
-    public void DownloadHeadRevision( Project prj, StringCollection guids, bool bCreateFiles, SyncHandler syncHandler, out PnPSyncConflicts conflicts)
+    public override void DownloadHeadRevision( Project prj, StringCollection guids, bool bCreateFiles, SyncHandler syncHandler, ref PnPSyncConflicts conflicts)
     {
         conflicts = null;
 
