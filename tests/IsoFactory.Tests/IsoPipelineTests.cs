@@ -56,14 +56,7 @@ namespace IsoFactory.Tests
         public void PlantPCF2XML_PutsTheItemAndWeldNumbersOnTheComponents()
         {
             // HW-410: a weld neck flange, three pipes and two elbows, butt welded.
-            string pcf = Path.Combine(m_folder, "HW-410.pcf");
-            File.WriteAllText(pcf, "UNITS-BORE MM\nUNITS-CO-ORDS MM\nPIPELINE-REFERENCE HW-410\n" +
-                "FLANGE\n    END-POINT 0 0 0 150 FL\n    END-POINT 150 0 0 150 BW\n    SKEY FLWN\n    ITEM-CODE FL150\n" +
-                "PIPE\n    END-POINT 150 0 0 150 BW\n    END-POINT 3000 0 0 150 BW\n    ITEM-CODE P150\n" +
-                "ELBOW\n    END-POINT 3000 0 0 150 BW\n    END-POINT 3229 229 0 150 BW\n    CENTRE-POINT 3229 0 0\n    SKEY ELBW\n    ITEM-CODE E150\n" +
-                "PIPE\n    END-POINT 3229 229 0 150 BW\n    END-POINT 3229 2500 0 150 BW\n    ITEM-CODE P150\n" +
-                "ELBOW\n    END-POINT 3229 2500 0 150 BW\n    END-POINT 3229 2729 229 150 BW\n    CENTRE-POINT 3229 2729 0\n    SKEY ELBW\n    ITEM-CODE E150\n" +
-                "PIPE\n    END-POINT 3229 2729 229 150 BW\n    END-POINT 3229 2729 1800 150 BW\n    ITEM-CODE P150\n");
+            string pcf = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HW-410.pcf");
             string outFolder = Path.Combine(m_folder, "out");
             Directory.CreateDirectory(outFolder);
 
@@ -75,8 +68,8 @@ namespace IsoFactory.Tests
             Assert.Equal(0, exitCode);
             var models = XDocument.Load(Path.Combine(outFolder, "HW-410.xml")).Descendants("IsoComponent").Select(c => c.Element("Model")).ToList();
             string Value(XElement model, string name) => model.Element("Attributes").Elements("Attribute").Where(a => (string)a.Attribute("Name") == name).Select(a => a.Value).SingleOrDefault();
-            // The bill of materials' row numbers (PT NO): the flange 1, the pipes 2, the elbows 3.
-            Assert.Equal(new[] { "1", "2", "3", "2", "3", "2" }, models.Where(m => (string)m.Attribute("ClassName") != "WELD").Select(m => Value(m, "PT NO")));
+            // The bill of materials' row numbers (its index, PartNumber): the flange 1, the pipes 2, the elbows 3.
+            Assert.Equal(new[] { "1", "2", "3", "2", "3", "2" }, models.Where(m => (string)m.Attribute("ClassName") != "WELD").Select(m => Value(m, "PartNumber")));
             // The Welds list's numbers on the five welds the run adds.
             Assert.Equal(new[] { "1", "2", "3", "4", "5" }, models.Where(m => (string)m.Attribute("ClassName") == "WELD").Select(m => Value(m, "WeldNumber")).OrderBy(n => n));
         }

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using Xunit;
 
 namespace PnPIso.Tests
@@ -98,6 +100,31 @@ namespace PnPIso.Tests
             Assert.Equal(new[] { "out/HW-410.dwg", "out/L-100.dwg", "out/L-200.dwg" }, output.Split('\n').Select(l => l.Trim()).Where(l => l.EndsWith(".dwg")).OrderBy(l => l));
             Assert.Equal(new[] { "1,,P150,1" }, File.ReadAllLines(Path.Combine(m_folder, "out", "HW-410.csv")).Skip(2));
             Assert.True(File.Exists(Path.Combine(m_folder, "out", "L-100.csv")));
+        }
+
+        [Fact]
+        public void ComponentAnnotationSchemes_LabelTheItemAndWeldNumbers()
+        {
+            // HW-410: a weld neck flange, three pipes and two elbows, butt welded.
+            File.Copy(Path.Combine(Bin, "HW-410.pcf"), Path.Combine(m_folder, "HW-410.pcf"));
+            foreach (string file in new[] { "Iso.dwt", "PropertyTranslationMapping.xml" })
+                File.Copy(Path.Combine(Bin, file), Path.Combine(m_folder, file));
+            // The shipped configuration with a text style and the component schemes 030's settings name:
+            // the item number on the numbered parts, the weld number on the shop welds.
+            XDocument config = XDocument.Load(Path.Combine(Bin, "IsoConfigMetric.xml"));
+            XElement annotations = config.Descendants("Annotations").Single();
+            annotations.Element("AnnotationStyles").Add(new XElement("AnnotationStyle", new XAttribute("Name", "Text"), new XAttribute("TextStyle", "Standard")));
+            XElement Scheme(string name, string filter, string format, string field) => new XElement("Component", new XAttribute("Name", name),
+                new XAttribute("Filter", filter), new XAttribute("AnnotationStyle", "Text"), new XAttribute("Format", format), new XElement("Fields", new XElement("Field", field)));
+            annotations.Element("AnnotationSchemes").Add(Scheme("PartNumber", "ISNULL(PartNumber, '') <> ''", "{0}", "PartNumber"), Scheme("WeldNumberShop", "WeldShopItem", "W{0}", "WeldNumber"));
+            config.Save(Path.Combine(m_folder, "IsoConfig.xml"));
+
+            string output = Run("/regroot:Software/PlantIso", "/config:IsoConfig.xml", "HW-410.pcf", "out");
+
+            Assert.Contains("out/HW-410.dwg", output);
+            // The bill of materials' numbers (flange 1, pipes 2, elbows 3) and the five welds' numbers drawn as texts.
+            Assert.Equal(new[] { "1", "2", "2", "2", "3", "3", "W1", "W2", "W3", "W4", "W5" }, File.ReadLines(Path.Combine(m_folder, "out", "HW-410.dwg"))
+                .Where(l => l.StartsWith("MText ")).Select(l => Regex.Match(l, "contents=(\\S+)").Groups[1].Value).OrderBy(t => t));
         }
     }
 }

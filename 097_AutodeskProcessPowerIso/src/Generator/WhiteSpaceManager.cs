@@ -40,6 +40,14 @@ namespace Autodesk.ProcessPower.Iso.Generator
             Factory3d = factory3d;
             SuccessFactory = successFactory;
             DimBranchStats = new List<WSBranchStats>();
+            // The factories draw the annotations they measure into a database of their own (as the
+            // dimension generator's does); clones of this manager share them.
+            var scratch = new Database(true, true);
+            foreach (IsoEntityFactory factory in new[] { factory3d, successFactory }.Where(f => f != null))
+            {
+                factory.Init();
+                factory.Database = scratch;
+            }
         }
 
         public IsoEntityFactory Factory3d { get; private set; }

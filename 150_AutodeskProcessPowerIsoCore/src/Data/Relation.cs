@@ -37,7 +37,8 @@ namespace Autodesk.ProcessPower.Iso.Data
         BranchToComponent = BRANCH,
         REFDIM = 1 << 9,
         REFDIM_CONNECTION = 1 << 10,
-        LEADER = 1 << 11,
+        /// <summary>An annotation's leader: it points at the component the annotation is related to.</summary>
+        LEADER = Annotation,
         CHILD = 1 << 12,
         ChildToParent = 1 << 13,
         CONTAINS_REVERSE = BRANCH,
