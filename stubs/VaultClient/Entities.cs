@@ -50,7 +50,7 @@ namespace Autodesk.Connectivity.WebServices
         public FileCat Cat { get; set; }
         // No life cycles are kept here: every file stands in state 0 with no name.
         public FileLfCyc FileLfCyc { get; set; } = new FileLfCyc();
-        // A file gets a revision record once a revision scheme and label are set on it.
+        // Every version carries its file's revision record: no scheme (0) and an empty label until one is set.
         public FileRev FileRev { get; set; }
     }
 

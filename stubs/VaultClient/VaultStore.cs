@@ -252,7 +252,7 @@ namespace Autodesk.Connectivity.WebServices
             };
             if (file.MasterId == 0) file.MasterId = file.Id;
             file.VerName = file.VerNum.ToString();
-            if (previous?.FileRev != null) file.FileRev = new FileRev { RevId = previous.FileRev.RevId, Label = previous.FileRev.Label, RevDefId = previous.FileRev.RevDefId, MaxFileId = file.Id };
+            file.FileRev = new FileRev { RevId = previous?.FileRev?.RevId ?? 0, Label = previous?.FileRev?.Label ?? string.Empty, RevDefId = previous?.FileRev?.RevDefId ?? 0, MaxFileId = file.Id };
             System.IO.File.WriteAllBytes(Path.Combine(Root, ".versions", file.Id.ToString()), bytes);
             Versions.Add(file);
             foreach (var version in Master(file.MasterId)) version.MaxCkInVerNum = file.VerNum;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -27,8 +26,9 @@ namespace ProjectManagerUI.Tests
 
         /// <summary>
         /// The project manager's check-in of an ortho drawing that references a model drawing (an xref, as 022 attaches
-        /// the models to a view), its check-in dialog answered OK, sends the link to the vault; another copy reads it
-        /// back, and the model drawing is what its check-out of the ortho drawing takes along.
+        /// the models to a view), its check-in dialog answered OK, sends the link to the vault; in another copy opened from
+        /// the vault in the project manager, without the model drawing's file, the palette's Check Out of the ortho
+        /// drawing checks it out and fetches the model drawing along.
         /// </summary>
         [Fact]
         public void CheckedInOrthoDrawingCarriesItsModelDrawingsLink()
@@ -83,15 +83,36 @@ namespace ProjectManagerUI.Tests
 
             Assert.Empty(shown);
             Assert.False(server.CheckedOutByMe(ortho));
-            var other = m_vault.SignIn("ProjectFolder=$/Projects/Plant1;MasterDbConnect=false");
-            PlantProject copy = other.DownloadProject(other.GetDocProject(plant), Path.Combine(m_vault.Folder, "Copy"));
-            copy.DocumentService = other;
-            PnPProjectDrawing copyOrtho = copy.ProjectPart("Ortho").GetPnPDrawingFiles().Single();
-            ProjectFileAssociation link = Assert.Single(DocumentManagementUtils.CollectFilesForCheckOut(copyOrtho));
-            Assert.Equal("XREF", link.AssocType);
-            Assert.Equal(model.Guid, link.ItemGuid2);
-            RelatedCheckOutFile along = Assert.Single(DocumentManagementUtils.CollectRelatedFilesNeedDownload(copyOrtho, new List<ProjectFileAssociation> { link }, new StringCollection(), true, false));
-            Assert.Equal(model.Guid, along.File.Guid);
+
+            // A second user, signed in to the vault, opens in the project manager a copy fetched from it into the folder
+            // the open dialog proposes (a working folder and the project's vault path), the model drawing's file missing.
+            Commands commands = new Commands();
+            commands.Initialize();
+            try
+            {
+                Commands.PlantVaultLogIn();
+                string copyXml = (string)typeof(PrjMgrMainTab).GetMethod("FetchProjectFromVault", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { Commands.VaultLogIn, server.GetDocProject(plant), Path.Combine(m_vault.Folder, "Copy", "Projects", "Plant1") });
+                Commands.OpenProjectFileNoPrompt(copyXml);
+                PlantProject copy = PlantApplication.CurrentProject;
+                PnPProjectFile copyOrtho = copy.ProjectPart("Ortho").GetPnPDrawingFiles().Single();
+                string copyModel = copy.ProjectPart("Piping").GetPnPDrawingFiles().Single().AbsoluteFileName;
+                Assert.False(File.Exists(copyModel));
+                using (System.Windows.Forms.Timer user = new System.Windows.Forms.Timer { Interval = 100 })
+                {
+                    user.Tick += (s, e) => CreateProjectWizardTests.CloseMessageBoxes(shown);
+                    user.Start();
+                    CloudProjectManagerTests.Click("checkOutToolStripMenuItem_Click", CloudProjectManagerTests.Select(copyOrtho));
+                }
+
+                Assert.True(copy.DocumentService.CheckedOutByMe(copyOrtho), string.Join("|", shown));
+                Assert.True(File.Exists(copyModel));
+            }
+            finally
+            {
+                commands.Terminate();
+                Commands.VaultLogIn = null;
+            }
         }
     }
 }

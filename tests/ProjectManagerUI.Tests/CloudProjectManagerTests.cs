@@ -90,15 +90,18 @@ namespace ProjectManagerUI.Tests
             return PlantApplication.CurrentProject;
         }
 
-        private static void Click(string menuItemHandler)
+        /// <summary>Clicks the menu item of the palette's tab (the project manager's when none is given).</summary>
+        internal static void Click(string menuItemHandler, PrjMgrBaseUsrCtrl tab = null)
         {
-            typeof(PrjMgrBaseUsrCtrl).GetMethod(menuItemHandler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Commands.GetProjectManager(), new object[] { null, EventArgs.Empty });
+            typeof(PrjMgrBaseUsrCtrl).GetMethod(menuItemHandler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tab ?? Commands.GetProjectManager(), new object[] { null, EventArgs.Empty });
         }
 
-        /// <summary>Selects the file's node in the project manager's tree.</summary>
-        private static void Select(PnPProjectFile file)
+        /// <summary>Selects the file's node in the tree of the palette's tab that shows the file; that tab.</summary>
+        internal static PrjMgrBaseUsrCtrl Select(PnPProjectFile file)
         {
-            TreeView tree = (TreeView)typeof(PrjMgrBaseUsrCtrl).GetField("m_treeView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Commands.GetProjectManager());
+            Commands.GetProjectManager();
+            PrjMgrBaseUsrCtrl tab = Utils.GetTabFrom(file);
+            TreeView tree = (TreeView)typeof(PrjMgrBaseUsrCtrl).GetField("m_treeView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tab);
             MethodInfo fileOf = typeof(PrjMgrBaseUsrCtrl).GetMethod("TryGetProjectAndProjectFile", BindingFlags.Static | BindingFlags.NonPublic);
             bool IsFile(TreeNode node)
             {
@@ -115,6 +118,7 @@ namespace ProjectManagerUI.Tests
             TreeNode Find(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().Select(n => IsFile(n) ? n : Find(n.Nodes)).FirstOrDefault(n => n != null);
             tree.SelectedNode = Find(tree.Nodes);
             Assert.NotNull(tree.SelectedNode);
+            return tab;
         }
 
         /// <summary>

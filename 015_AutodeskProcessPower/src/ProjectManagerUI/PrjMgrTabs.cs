@@ -32,6 +32,14 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             RebuildProjectTree(MakePnIdRootNode(), MakePipingRootNode(), MakeRelatedRootNode());
         }
 
+        /// <summary>Shows the current project in this tab and in the palette's orthographic and isometric tabs.</summary>
+        public override void RefreshProjectManager(bool bForceRefresh)
+        {
+            base.RefreshProjectManager(bForceRefresh);
+            Commands.s_frmOrtho?.RefreshTreeView(bForceRefresh);
+            Commands.s_frmIso?.RefreshTreeView(bForceRefresh);
+        }
+
         internal static TreeNode MakePnIdRootNode()
         {
             return MakeRootNode("PnId", "P&ID Drawings");
