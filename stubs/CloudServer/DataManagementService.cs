@@ -20,6 +20,7 @@ namespace CloudServer
             server.Map("GET", Hubs, ListProjects);
             server.Map("GET", Hubs + "/{projectId}", GetProject);
             server.Map("GET", Hubs + "/{projectId}/topFolders", TopFolders);
+            server.Keep("data-management", this, _lock);
         }
 
         // The hubs added with their members, as the plant projects service lists them for a user (GET /plant-projects/v1/hubs).

@@ -37,6 +37,7 @@ namespace CloudServer
             server.Map("POST", Root + "/cancel/jobs", CancelJobs);
             server.Map("POST", Root + "/cancel/{requestId}", CancelRequest);
             server.Map("GET", Root + "/subscribe", Subscribe);
+            server.Keep("isometric", this, _lock);
         }
 
         // The bucket the service keeps PCF files, manifests and drawings in.
@@ -155,6 +156,8 @@ namespace CloudServer
                     },
                 });
             }
+
+            _server.Save();
         }
 
         // The drawing in text: the PCF's pipeline reference and each component keyword (unindented line after the pipeline

@@ -1,5 +1,5 @@
 // Stands in for the smaller services the plant misc client calls: the account listing (/bim360/admin/v1/accounts,
-// paged) and GDPR callbacks (/gdpr/v1/callback/{id}), kept in memory.
+// paged) and GDPR callbacks (/gdpr/v1/callback/{id}), kept with the server's state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +17,7 @@ namespace CloudServer
         {
             server.Map("GET", "/bim360/admin/v1/accounts", ListAccounts);
             server.Map("POST", "/gdpr/v1/callback/{id}", Callback);
+            server.Keep("misc", this, _accounts, _callbacks);
         }
 
         // The callbacks received: the id in the path and the JSON sent.

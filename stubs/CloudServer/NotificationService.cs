@@ -1,5 +1,5 @@
 // Stands in for the plant notification service (routes under /plant-notification/v1): jobs a client posts, reads,
-// updates and removes, kept in memory as they were sent; with a SubscribeKey set, each job added or changed is also
+// updates and removes, kept with the server's state as they were sent; with a SubscribeKey set, each job added or changed is also
 // published on the realtime channel it names (ChannelName).
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +24,7 @@ namespace CloudServer
             server.Map("PATCH", Root + "/job", UpdateJobs);
             server.Map("GET", Root + "/job/{jobId}", GetJob);
             server.Map("DELETE", Root + "/job/{jobId}", RemoveJob);
+            server.Keep("notification", this, _jobs);
         }
 
         // The jobs held now, by id.

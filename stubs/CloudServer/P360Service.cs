@@ -1,7 +1,7 @@
 // Stands in for the plant project-collaboration service: its project API (routes under /p360/api: projects, check-in and
 // check-out of project items, item dependencies, storage ids and upload URLs, audits, auto-numbers, reserved tags) and
 // its OData API (routes under /p360data: Projects('id') with their DataSets, Tables, Rows, Documents and P&ID data sets),
-// all kept in memory. Each project is one JSON tree: its navigation collections (DataSets, Documents ...) hold the
+// all kept with the server's state. Each project is one JSON tree: its navigation collections (DataSets, Documents ...) hold the
 // entities below it; what the project API is sent is written into that tree and the OData API answers from it.
 using System;
 using System.Collections.Generic;
@@ -67,6 +67,8 @@ namespace CloudServer
             {
                 Map("GET", "/p360data/" + string.Join("/", Enumerable.Range(1, depth).Select(i => "{s" + i + "}")), OData);
             }
+
+            server.Keep("p360", this, _lock);
         }
 
         // OData pages hold this many entities; a longer collection gets an @odata.nextLink.

@@ -1,5 +1,5 @@
 // Stands in for the plant projects service (routes under /plant-projects/v1): plant projects inside host projects, and
-// the host projects' folders and files (names, versions, stored objects, locks), kept in memory. Calls that the service
+// the host projects' folders and files (names, versions, stored objects, locks), kept with the server's state. Calls that the service
 // answers with a job id (adding files, checking in, notifying, deleting by job) do their work at once and publish the
 // finished job, its data the answer, to the notification stand-in, where the caller reads it (and, when the request names
 // a ChannelName, on that realtime channel). A project the collaboration service makes is a plant project here too.
@@ -62,6 +62,7 @@ namespace CloudServer
             Map("PATCH", Plant + "/unlockFile/{file}", request => Locked(request, false, (h, user) => Lock(request, h, user, false)));
             // The realtime keys jobs are published under: (cipher key, subscribe key); messages go unciphered here.
             Map("GET", Root + "/pubnub/channel/key", request => CloudResponse.Json(200, new { Item1 = "plant-cipher", Item2 = _server.Notification.SubscribeKey }));
+            server.Keep("plant-projects", this, _lock);
         }
 
         // A host project's folder that projects are made in (its top folder "Project Files", say).

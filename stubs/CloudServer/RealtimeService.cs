@@ -1,7 +1,7 @@
 // Stands in for the realtime messaging service (PubNub) the notification client subscribes to:
 // GET /v2/subscribe/{subscribeKey}/{channel}/0?tt={timetoken} answers {"t": {"t": timetoken}, "m": [{"d": message}, ...]}
 // with the messages published after the timetoken, waiting up to 5 seconds for one (tt=0: at once, with the current
-// timetoken). Only keys a service registered are accepted (403 else). Messages are kept in memory.
+// timetoken). Only keys a service registered are accepted (403 else). Messages are kept with the server's state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +21,7 @@ namespace CloudServer
         public RealtimeService(CloudServer server)
         {
             server.Map("GET", "/v2/subscribe/{subscribeKey}/{channel}/0", Subscribe);
+            server.Keep("realtime", this, _lock);
         }
 
         public void RegisterKey(string subscribeKey)

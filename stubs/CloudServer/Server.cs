@@ -1,15 +1,20 @@
 // Stands in for the cloud services the client parts call: a loopback HTTP server on 127.0.0.1 at a port the caller picks.
-// Each service adds its routes to the table (Map); what a route is sent is kept in memory and answered from.
+// Each service adds its routes to the table (Map); what a route is sent is kept and answered from: in the data folder the
+// server is given, read back when it starts again there (without one, in memory only).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 
 namespace CloudServer
 {
@@ -66,11 +71,15 @@ namespace CloudServer
         private readonly HttpListener _listener = new HttpListener();
         private readonly List<(string Method, string[] Template, Func<CloudRequest, CloudResponse> Handler)> _routes =
             new List<(string, string[], Func<CloudRequest, CloudResponse>)>();
+        private readonly List<KeptService> _kept = new List<KeptService>();
+        private readonly ConditionalWeakTable<byte[], string> _byteNames = new ConditionalWeakTable<byte[], string>();
+        private bool _stopped;
         private Task _loop;
 
-        public CloudServer(int port)
+        public CloudServer(int port, string dataFolder = null)
         {
             BaseAddress = new Uri($"http://127.0.0.1:{port}/");
+            DataFolder = dataFolder == null ? null : Directory.CreateDirectory(Path.Combine(dataFolder, "objects")).Parent.FullName;
             _listener.Prefixes.Add(BaseAddress.ToString());
             Storage = new StorageService(this);
             SignedS3 = new SignedS3Service(this);
@@ -84,6 +93,9 @@ namespace CloudServer
         }
 
         public Uri BaseAddress { get; }
+
+        // The folder the services keep their state in (null: in memory only).
+        public string DataFolder { get; }
 
         // The object storage service (buckets and objects).
         public StorageService Storage { get; }
@@ -131,6 +143,124 @@ namespace CloudServer
         {
             if (_listener.IsListening) _listener.Stop();
             _listener.Close();
+            Save();
+            lock (_kept) _stopped = true;
+        }
+
+        // A service's state is its own fields (not the server or its locks): read back from <DataFolder>/<name>.json now,
+        // written by Save under the service's locks.
+        internal void Keep(string name, object service, params object[] locks)
+        {
+            var kept = new KeptService { Name = name, Service = service, Locks = locks };
+            _kept.Add(kept);
+            var file = DataFolder == null ? null : Path.Combine(DataFolder, name + ".json");
+            if (file == null || !File.Exists(file)) return;
+            using (var reader = new JsonTextReader(new StringReader(kept.Saved = File.ReadAllText(file))) { DateParseHandling = DateParseHandling.None })
+                JsonSerializer.Create(StateSettings(new HashSet<string>())).Populate(reader, service);
+        }
+
+        // Writes each service's state that changed (after each request and at the end). Byte arrays go into files under
+        // objects/ named by their SHA-1; a file no state names any more is deleted.
+        internal void Save()
+        {
+            if (DataFolder == null) return;
+            lock (_kept)
+            {
+                if (_stopped) return;
+                var names = new HashSet<string>();
+                var settings = StateSettings(names);
+                foreach (var kept in _kept)
+                {
+                    string json;
+                    foreach (var gate in kept.Locks) Monitor.Enter(gate);
+                    try
+                    {
+                        json = JsonConvert.SerializeObject(kept.Service, settings);
+                    }
+                    finally
+                    {
+                        foreach (var gate in kept.Locks) Monitor.Exit(gate);
+                    }
+
+                    if (json != kept.Saved) File.WriteAllText(Path.Combine(DataFolder, kept.Name + ".json"), kept.Saved = json);
+                }
+
+                foreach (var file in Directory.GetFiles(Path.Combine(DataFolder, "objects")).Where(file => !names.Contains(Path.GetFileName(file)))) File.Delete(file);
+            }
+        }
+
+        private JsonSerializerSettings StateSettings(HashSet<string> names) => new JsonSerializerSettings
+        {
+            ContractResolver = new StateResolver(_kept.Select(kept => kept.Service.GetType())),
+            Converters = { new KeptBytes(this, names) },
+            Formatting = Formatting.Indented,
+        };
+
+        private sealed class KeptService
+        {
+            public string Name, Saved;
+            public object Service;
+            public object[] Locks;
+        }
+
+        // A service's fields as its state. The maps a service makes per entry (files and folders by URN, reserved tags)
+        // compare keys ignoring case, as the services make them.
+        private sealed class StateResolver : DefaultContractResolver
+        {
+            private readonly HashSet<Type> _services;
+
+            public StateResolver(IEnumerable<Type> services) => _services = new HashSet<Type>(services);
+
+            protected override JsonContract CreateContract(Type type)
+            {
+                var contract = base.CreateContract(type);
+                if (type == typeof(Dictionary<string, JObject>)) contract.DefaultCreator = () => new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
+                if (type == typeof(HashSet<string>)) contract.DefaultCreator = () => new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                return contract;
+            }
+
+            protected override List<MemberInfo> GetSerializableMembers(Type type) => !_services.Contains(type) ? base.GetSerializableMembers(type)
+                : type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(field => field.FieldType != typeof(CloudServer) && field.FieldType != typeof(object)).Cast<MemberInfo>().ToList();
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                if (!_services.Contains(member.DeclaringType)) return property;
+                property.Readable = property.Writable = true;
+                property.ValueProvider = new ReflectionValueProvider(member);
+                return property;
+            }
+        }
+
+        // A byte array (an object's content, an upload's part) as the name of the file under objects/ that holds it.
+        private sealed class KeptBytes : JsonConverter<byte[]>
+        {
+            private readonly CloudServer _server;
+            private readonly HashSet<string> _names;
+
+            public KeptBytes(CloudServer server, HashSet<string> names)
+            {
+                _server = server;
+                _names = names;
+            }
+
+            public override void WriteJson(JsonWriter writer, byte[] value, JsonSerializer serializer)
+            {
+                var name = _server._byteNames.GetValue(value, StorageService.Sha1);
+                var file = Path.Combine(_server.DataFolder, "objects", name);
+                if (!File.Exists(file)) File.WriteAllBytes(file, value);
+                _names.Add(name);
+                writer.WriteValue(name);
+            }
+
+            public override byte[] ReadJson(JsonReader reader, Type objectType, byte[] existingValue, bool hasExistingValue, JsonSerializer serializer)
+            {
+                if (reader.TokenType == JsonToken.Null) return null;
+                var value = File.ReadAllBytes(Path.Combine(_server.DataFolder, "objects", (string)reader.Value));
+                _server._byteNames.Add(value, (string)reader.Value);
+                return value;
+            }
         }
 
         private async Task ListenAsync()
@@ -161,6 +291,7 @@ namespace CloudServer
             try
             {
                 response = Dispatch(context.Request);
+                Save();
             }
             catch (JsonException ex)
             {
@@ -240,13 +371,16 @@ namespace CloudServer
 
     public static class Program
     {
-        // CloudServer.exe [port]: serves until standard input ends (or Enter is pressed).
+        // CloudServer.exe [port] [data folder]: serves until standard input ends (or Enter is pressed), keeping its state in
+        // the data folder (default: the folder PLANT_CLOUD_SERVER names, else PlantCloudServer in the user's local data).
         public static int Main(string[] args)
         {
             var port = args.Length > 0 ? int.Parse(args[0]) : 5050;
-            using (var server = new CloudServer(port).Start())
+            var folder = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("PLANT_CLOUD_SERVER")
+                ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PlantCloudServer");
+            using (var server = new CloudServer(port, folder).Start())
             {
-                Console.WriteLine("Cloud stand-in listening on " + server.BaseAddress);
+                Console.WriteLine("Cloud stand-in listening on " + server.BaseAddress + ", its state in " + server.DataFolder);
                 Console.ReadLine();
             }
 

@@ -30,6 +30,7 @@ namespace CloudServer
             server.Map("GET", MiscObject + "/signeds3download", CreateDownload);
             server.Map("PUT", "/oss/v2/signeds3/{uploadKey}/{part}", PutPart);
             server.Map("GET", "/oss/v2/signeds3/download/{token}", Download);
+            server.Keep("signeds3", this, _lock);
         }
 
         // Part URLs for a new upload of bucket/objectKey, or fresh ones for the upload uploadKey names (null when there is none).

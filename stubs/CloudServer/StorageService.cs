@@ -1,5 +1,5 @@
 // Stands in for the object storage service (routes under /oss/v2): buckets, objects, resumable uploads in parts,
-// downloads, copies, signed resources and bucket permissions, all kept in memory. A request needs an access token (401
+// downloads, copies, signed resources and bucket permissions, all kept with the server's state. A request needs an access token (401
 // without one), but for a signed resource's URL.
 using System;
 using System.Collections.Generic;
@@ -44,6 +44,7 @@ namespace CloudServer
             Map("POST", Object + "/signed", CreateSigned);
             server.Map("GET", "/oss/v2/signedresources/{id}", DownloadSigned);
             MapSignedWrites(server, Map);
+            server.Keep("storage", this, _lock);
         }
 
         // The bytes stored under a key, for callers that check or change what the service holds.
@@ -432,7 +433,7 @@ namespace CloudServer
             request.Route["bucketKey"] + "/" + request.Route["objectKey"] + "#" + sessionId;
 
 
-        private static string Sha1(byte[] data)
+        internal static string Sha1(byte[] data)
         {
             using (var sha1 = SHA1.Create())
             {

@@ -30,12 +30,14 @@ namespace CloudService.Tests
     {
         private const string StorageUrn = "urn:adsk.objects:os.object:plant-bucket/pid-001";
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "cloudci-" + Guid.NewGuid().ToString("N"));
+        private readonly CloudStandIn m_standIn;
         private readonly CloudServer.CloudServer m_server;
         private PlantProject m_plant;
         private IPlantPubnubClient m_realtime;
 
         public CheckInTests(CloudStandIn standIn)
         {
+            m_standIn = standIn;
             m_server = standIn.Server;
         }
 
@@ -166,17 +168,7 @@ namespace CloudService.Tests
         public void APlantProjectSharedIsOpenedFromTheCloudByAnotherCopy()
         {
             PnPProjectFile drawing = MakeLocalCopy(false);
-            string hub = "b." + Guid.NewGuid(), hostId = "b." + Guid.NewGuid();
-            m_server.DataManagement.AddHub(hub, "Plant hub", "designer");
-            m_server.DataManagement.AddProject(hub, hostId, "Host", "ACC", "global");
-            new CloudServiceApplication().Initialize();
-            PnPDocumentServerFactory factory = PnPDocumentServerFactoryRegistry.GetFactory("P360");
-            DocumentServer server = factory.CreateInstance();
-            server.SignIn(server.LogIn());
-            CloudDocA360Project host = new CloudDocA360Project(new ProjectInfo { Name = "Host", ProjectHubId = hub, A360_Link = new ProjectLink { Link = hostId } });
-            Assert.NotNull(server.EnableProject(m_plant, null, "urn:adsk.wipprod:fs.folder:co." + Guid.NewGuid().ToString("N"), host, null, System.Threading.CancellationToken.None));
-            m_plant.DocumentService = server;
-            m_plant.Close();
+            PnPDocumentServerFactory factory = Share(m_server);
 
             DocumentServer other = factory.CreateInstance();
             other.SignIn(other.LogIn());
@@ -198,6 +190,49 @@ namespace CloudService.Tests
             Autodesk.ProcessPower.DataLinks.DataLinksManager dlm = m_plant.ProjectPart("PnId").DataLinksManager;
             Assert.False(dlm.IsServerTagUnique("P-101"));
             Assert.True(dlm.IsServerTagUnique("P-102"));
+        }
+
+        // The share job from the registered server's sign-in (EnableProject) into a new hub project of the user's; the local copy is closed.
+        private PnPDocumentServerFactory Share(CloudServer.CloudServer cloud)
+        {
+            string hub = "b." + Guid.NewGuid(), hostId = "b." + Guid.NewGuid();
+            cloud.DataManagement.AddHub(hub, "Plant hub", "designer");
+            cloud.DataManagement.AddProject(hub, hostId, "Host", "ACC", "global");
+            new CloudServiceApplication().Initialize();
+            PnPDocumentServerFactory factory = PnPDocumentServerFactoryRegistry.GetFactory("P360");
+            DocumentServer server = factory.CreateInstance();
+            server.SignIn(server.LogIn());
+            CloudDocA360Project host = new CloudDocA360Project(new ProjectInfo { Name = "Host", ProjectHubId = hub, A360_Link = new ProjectLink { Link = hostId } });
+            Assert.NotNull(server.EnableProject(m_plant, null, "urn:adsk.wipprod:fs.folder:co." + Guid.NewGuid().ToString("N"), host, null, System.Threading.CancellationToken.None));
+            m_plant.DocumentService = server;
+            m_plant.Close();
+            return factory;
+        }
+
+        // The cloud server stopped and started again on its data folder still holds what the share sent: another copy
+        // lists the project and opens it, the drawing's content from storage.
+        [Fact]
+        public void ASharedProjectIsOpenedFromTheCloudAfterTheServerIsStartedAgainOnItsFolder()
+        {
+            string data = Path.Combine(m_folder, "cloud");
+            m_standIn.Restart(data);
+            try
+            {
+                MakeLocalCopy(false);
+                PnPDocumentServerFactory factory = Share(m_standIn.Server);
+                m_standIn.Restart(data);
+
+                DocumentServer other = factory.CreateInstance();
+                other.SignIn(other.LogIn());
+                string copy = Path.Combine(m_folder, "second");
+                other.DownloadProject(Assert.Single(other.GetDocProjects()), copy).Close();
+                m_plant = PlantProject.LoadProject(Path.Combine(copy, PlantProject.ProjectFileName), true);
+                Assert.Equal("Line handle=2A start=0,0,0 end=10,0,0\n", File.ReadAllText(m_plant.ProjectPart("PnId").ProjectFiles.Single().ResolvedFilePath));
+            }
+            finally
+            {
+                m_standIn.Restart(null);
+            }
         }
 
         // The hubs the cloud sign-in lists (the wizard's and the open dialog's) are the signed-in user's: another user's
