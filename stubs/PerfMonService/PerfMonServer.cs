@@ -1,7 +1,8 @@
 // Stands in for the two web services PerfMonAgent reports to, on one loopback HTTP listener:
 // the intake site (logger settings at /Xperf/Args, the report form at /Report/Create, the terms
 // at /Home/Terms) and the error-report service (/api/v1/cpr: create a report, get an upload URL
-// per part, take the parts, complete or delete the report). What it is sent stays in memory.
+// per part, take the parts, complete or delete the report). What it is sent is kept in the data folder it is given
+// (PerfMonService.json, written after each change and at stop, read back at start); without one, in memory only.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -15,6 +16,7 @@ using System.Threading;
 
 namespace PerfMonService
 {
+    [JsonObject(MemberSerialization.OptIn)]
     public class PerfMonServer
     {
         public const long PartSize = 5 * 1024 * 1024;
@@ -29,16 +31,29 @@ namespace PerfMonService
 
         readonly HttpListener listener = new HttpListener();
         readonly string prefix;
-        int lastReportId;
+        [JsonProperty] int lastReportId;
 
         /// <summary>The logger settings the intake site hands out, as JSON; PUT /Xperf/Args replaces them.</summary>
-        public string XperfArgs { get; set; }
-        public Dictionary<string, Report> Reports { get; } = new Dictionary<string, Report>();
+        [JsonProperty] public string XperfArgs { get; set; }
+        [JsonProperty] public Dictionary<string, Report> Reports { get; } = new Dictionary<string, Report>();
 
-        public PerfMonServer(int port)
+        /// <summary>The folder the state is kept in (null: in memory only).</summary>
+        public string DataFolder { get; }
+
+        public PerfMonServer(int port, string dataFolder = null)
         {
             prefix = "http://127.0.0.1:" + port + "/";
             listener.Prefixes.Add(prefix);
+            if (dataFolder == null) return;
+            DataFolder = Directory.CreateDirectory(dataFolder).FullName;
+            if (File.Exists(StateFile)) JsonConvert.PopulateObject(File.ReadAllText(StateFile), this);
+        }
+
+        string StateFile => Path.Combine(DataFolder, "PerfMonService.json");
+
+        void Save()
+        {
+            if (DataFolder != null) File.WriteAllText(StateFile, JsonConvert.SerializeObject(this));
         }
 
         public void Start()
@@ -61,6 +76,7 @@ namespace PerfMonService
         public void Stop()
         {
             listener.Close();
+            lock (Reports) Save();
         }
 
         void Answer(HttpListenerContext context)
@@ -191,18 +207,20 @@ namespace PerfMonService
                 return string.Concat(md5.ComputeHash(data).Select(b => b.ToString("x2")));
         }
 
-        static void SendJson(HttpListenerContext context, object value)
+        void SendJson(HttpListenerContext context, object value)
         {
             Send(context, 200, "application/json", JsonConvert.SerializeObject(value));
         }
 
-        static void Send(HttpListenerContext context, int status, string contentType, string text)
+        void Send(HttpListenerContext context, int status, string contentType, string text)
         {
             SendBytes(context, status, contentType, Encoding.UTF8.GetBytes(text));
         }
 
-        static void SendBytes(HttpListenerContext context, int status, string contentType, byte[] data)
+        // What a request changed is kept before it is answered.
+        void SendBytes(HttpListenerContext context, int status, string contentType, byte[] data)
         {
+            if (context.Request.HttpMethod != "GET") lock (Reports) Save();
             Console.WriteLine(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + status);
             context.Response.KeepAlive = false;
             context.Response.StatusCode = status;
