@@ -1,9 +1,13 @@
 // Stands in for the document management API's hub and project routes (/project/v1/hubs/...): a hub's projects (paged)
 // and a project's top folders, answered as JSON:API documents from what was added to it; the hubs added are the ones
-// the plant projects service lists to their members.
+// the plant projects service lists to their members. The hubs an administrator sets up are read from the data folder's
+// hubs.json at each start.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace CloudServer
@@ -21,6 +25,38 @@ namespace CloudServer
             server.Map("GET", Hubs + "/{projectId}", GetProject);
             server.Map("GET", Hubs + "/{projectId}/topFolders", TopFolders);
             server.Keep("data-management", this, _lock);
+            var hubs = server.DataFolder == null ? null : Path.Combine(server.DataFolder, "hubs.json");
+            if (hubs != null && File.Exists(hubs)) SetUp(JArray.Parse(File.ReadAllText(hubs)));
+        }
+
+        // hubs.json: [{"name": "<hub>", "members": ["<user>", ...], "projects": ["<hub project>", ...]}, ...]. Each hub and
+        // hub project takes the place of the one kept under its id (made from its name), each project with its
+        // "Project Files" folder.
+        private void SetUp(JArray hubs)
+        {
+            foreach (var hub in hubs.OfType<JObject>())
+            {
+                string name = (string)hub["name"], hubId = IdOf(name);
+                lock (_lock) _hubs.RemoveAll(h => (string)h.Hub["A360HubId"] == hubId);
+                AddHub(hubId, name, hub["members"].Values<string>().ToArray());
+                foreach (var project in hub["projects"].Values<string>())
+                {
+                    var projectId = IdOf(name + "/" + project);
+                    lock (_lock)
+                    {
+                        _projects.RemoveAll(p => (string)p.Project["id"] == projectId);
+                        _topFolders.Remove(projectId);
+                    }
+
+                    AddProject(hubId, projectId, project, "ACC", "global");
+                    AddTopFolder(projectId, "urn:adsk.wipprod:fs.folder:co." + projectId.Substring(2), "Project Files", false, false, "items:autodesk.bim360:File", "folders:autodesk.bim360:Folder");
+                }
+            }
+        }
+
+        private static string IdOf(string name)
+        {
+            using (var md5 = MD5.Create()) return "b." + new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(name)));
         }
 
         // The hubs added with their members, as the plant projects service lists them for a user (GET /plant-projects/v1/hubs).

@@ -90,6 +90,8 @@ namespace CloudServer
             Misc = new MiscService(this);
             Realtime = new RealtimeService(this);
             Isometric = new IsometricService(this);
+            // A server on a data folder has its realtime key, made at its first start and kept with its state.
+            if (DataFolder != null) Notification.SubscribeKey = Notification.SubscribeKey ?? "sub-" + Guid.NewGuid().ToString("N");
         }
 
         public Uri BaseAddress { get; }

@@ -209,17 +209,26 @@ namespace CloudService.Tests
             return factory;
         }
 
-        // The cloud server stopped and started again on its data folder still holds what the share sent: another copy
-        // lists the project and opens it, the drawing's content from storage.
+        // The cloud server started on a data folder set up as the README tells (the hub, its member and its hub project in
+        // hubs.json) serves the share into that hub project; stopped and started again there it still holds what the
+        // share sent: another copy lists the project and opens it, the drawing's content from storage.
         [Fact]
         public void ASharedProjectIsOpenedFromTheCloudAfterTheServerIsStartedAgainOnItsFolder()
         {
-            string data = Path.Combine(m_folder, "cloud");
+            string data = Directory.CreateDirectory(Path.Combine(m_folder, "cloud")).FullName;
+            File.WriteAllText(Path.Combine(data, "hubs.json"), "[ { \"name\": \"Plant hub\", \"members\": [ \"designer\" ], \"projects\": [ \"Host project\" ] } ]");
             m_standIn.Restart(data);
             try
             {
                 MakeLocalCopy(false);
-                PnPDocumentServerFactory factory = Share(m_standIn.Server);
+                new CloudServiceApplication().Initialize();
+                PnPDocumentServerFactory factory = PnPDocumentServerFactoryRegistry.GetFactory("P360");
+                DocumentServer server = factory.CreateInstance();
+                DocLogIn login = server.LogIn();
+                server.SignIn(login);
+                DocA360Project host = login.SelectA360Hubs(null).SelectMany(h => login.SelectA360ProjectsFromHub(h)).Single(p => p.Name == "Host project");
+                Assert.NotNull(server.EnableProject(m_plant, null, null, host, null, System.Threading.CancellationToken.None));
+                m_plant.Close();
                 m_standIn.Restart(data);
 
                 DocumentServer other = factory.CreateInstance();

@@ -126,12 +126,14 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         }
 
         /// <summary>
-        /// The project picked from the cloud service (frmOpenFromVault), fetched by the service into the folder the
-        /// dialog names: its Project.xml there; null when cancelled.
+        /// The project picked from the cloud service (frmOpenFromVault, signed in first when this session is not), fetched
+        /// by the service into the folder the dialog names: its Project.xml there; null when cancelled.
         /// </summary>
         public static string SelectProjectFromCloud(out bool bHasServerSideProject)
         {
             bHasServerSideProject = false;
+            if (Commands.CloudLogIn == null || !Commands.CloudLogIn.LoggedIn)
+                Commands.PlantCloudLogin();
             DocLogIn login = Commands.ServiceLogIn(Commands.CloudServiceName);
             if (login == null || !login.LoggedIn)
                 return null;
