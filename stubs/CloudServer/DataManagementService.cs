@@ -1,7 +1,7 @@
 // Stands in for the document management API's hub and project routes (/project/v1/hubs/...): a hub's projects (paged)
 // and a project's top folders, answered as JSON:API documents from what was added to it; the hubs added are the ones
 // the plant projects service lists to their members. The hubs an administrator sets up are read from the data folder's
-// hubs.json at each start.
+// hubs.json at each start. Every route needs an access token (401 without one).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,9 +21,9 @@ namespace CloudServer
 
         public DataManagementService(CloudServer server)
         {
-            server.Map("GET", Hubs, ListProjects);
-            server.Map("GET", Hubs + "/{projectId}", GetProject);
-            server.Map("GET", Hubs + "/{projectId}/topFolders", TopFolders);
+            server.MapWithToken("GET", Hubs, ListProjects);
+            server.MapWithToken("GET", Hubs + "/{projectId}", GetProject);
+            server.MapWithToken("GET", Hubs + "/{projectId}/topFolders", TopFolders);
             server.Keep("data-management", this, _lock);
             var hubs = server.DataFolder == null ? null : Path.Combine(server.DataFolder, "hubs.json");
             if (hubs != null && File.Exists(hubs)) SetUp(JArray.Parse(File.ReadAllText(hubs)));

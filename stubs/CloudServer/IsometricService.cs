@@ -2,6 +2,7 @@
 // PCF files in a bucket of its own (in the storage stand-in), styles, processing of uploaded PCF files into isometric
 // drawings (here a text drawing listing the pipeline's components) with a derivative manifest per PCF
 // ("<pcf object key>.json" beside it), progress messages on a realtime channel, downloads of results, cancelling.
+// Every route needs an access token (401 without one).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,14 +30,14 @@ namespace CloudServer
         {
             _server = server;
             Bucket = "plant-iso-" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            server.Map("GET", Root + "/storage/{count}/{ext}", AllocateStorage);
-            server.Map("GET", Root + "/styles", Styles);
-            server.Map("GET", Root + "/projectstyle/{folderUrn}/{unit}", ProjectStyles);
-            server.Map("POST", Root + "/ProcessPCF", Process);
-            server.Map("POST", Root + "/DownloadContent", DownloadContent);
-            server.Map("POST", Root + "/cancel/jobs", CancelJobs);
-            server.Map("POST", Root + "/cancel/{requestId}", CancelRequest);
-            server.Map("GET", Root + "/subscribe", Subscribe);
+            server.MapWithToken("GET", Root + "/storage/{count}/{ext}", AllocateStorage);
+            server.MapWithToken("GET", Root + "/styles", Styles);
+            server.MapWithToken("GET", Root + "/projectstyle/{folderUrn}/{unit}", ProjectStyles);
+            server.MapWithToken("POST", Root + "/ProcessPCF", Process);
+            server.MapWithToken("POST", Root + "/DownloadContent", DownloadContent);
+            server.MapWithToken("POST", Root + "/cancel/jobs", CancelJobs);
+            server.MapWithToken("POST", Root + "/cancel/{requestId}", CancelRequest);
+            server.MapWithToken("GET", Root + "/subscribe", Subscribe);
             server.Keep("isometric", this, _lock);
         }
 

@@ -1,5 +1,5 @@
 // Stands in for the smaller services the plant misc client calls: the account listing (/bim360/admin/v1/accounts,
-// paged) and GDPR callbacks (/gdpr/v1/callback/{id}), kept with the server's state.
+// paged) and GDPR callbacks (/gdpr/v1/callback/{id}), kept with the server's state. Both need an access token (401 without one).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,8 +15,8 @@ namespace CloudServer
 
         public MiscService(CloudServer server)
         {
-            server.Map("GET", "/bim360/admin/v1/accounts", ListAccounts);
-            server.Map("POST", "/gdpr/v1/callback/{id}", Callback);
+            server.MapWithToken("GET", "/bim360/admin/v1/accounts", ListAccounts);
+            server.MapWithToken("POST", "/gdpr/v1/callback/{id}", Callback);
             server.Keep("misc", this, _accounts, _callbacks);
         }
 

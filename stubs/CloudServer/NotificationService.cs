@@ -1,6 +1,6 @@
 // Stands in for the plant notification service (routes under /plant-notification/v1): jobs a client posts, reads,
 // updates and removes, kept with the server's state as they were sent; with a SubscribeKey set, each job added or changed is also
-// published on the realtime channel it names (ChannelName).
+// published on the realtime channel it names (ChannelName). Every route needs an access token (401 without one).
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -20,10 +20,10 @@ namespace CloudServer
         public NotificationService(CloudServer server)
         {
             _server = server;
-            server.Map("POST", Root + "/job", AddJobs);
-            server.Map("PATCH", Root + "/job", UpdateJobs);
-            server.Map("GET", Root + "/job/{jobId}", GetJob);
-            server.Map("DELETE", Root + "/job/{jobId}", RemoveJob);
+            server.MapWithToken("POST", Root + "/job", AddJobs);
+            server.MapWithToken("PATCH", Root + "/job", UpdateJobs);
+            server.MapWithToken("GET", Root + "/job/{jobId}", GetJob);
+            server.MapWithToken("DELETE", Root + "/job/{jobId}", RemoveJob);
             server.Keep("notification", this, _jobs);
         }
 

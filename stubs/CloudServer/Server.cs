@@ -134,6 +134,10 @@ namespace CloudServer
             }
         }
 
+        // A route that needs an access token: 401 without one.
+        public void MapWithToken(string method, string template, Func<CloudRequest, CloudResponse> handler) =>
+            Map(method, template, request => request.User == null ? CloudResponse.Error(401, "No access token") : handler(request));
+
         public CloudServer Start()
         {
             _listener.Start();

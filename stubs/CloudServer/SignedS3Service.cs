@@ -1,6 +1,7 @@
 // Stands in for the object storage service's direct transfers: signed part URLs for a multi-part upload
 // (GET/POST .../signeds3upload), the parts PUT to them (each answered with its ETag), and signed download URLs
-// (GET .../signeds3download). Completed uploads are stored in the storage stand-in (StorageService).
+// (GET .../signeds3download). Completed uploads are stored in the storage stand-in (StorageService). Asking for signed
+// URLs needs an access token (401 without one); the signed URLs themselves need none.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,14 +21,14 @@ namespace CloudServer
         {
             _server = server;
             const string Object = "/oss/v2/buckets/{bucketKey}/objects/{objectKey}";
-            server.Map("GET", Object + "/signeds3upload", CreateUpload);
-            server.Map("POST", Object + "/signeds3upload", CompleteUpload);
-            server.Map("GET", Object + "/signeds3download", CreateDownload);
+            server.MapWithToken("GET", Object + "/signeds3upload", CreateUpload);
+            server.MapWithToken("POST", Object + "/signeds3upload", CompleteUpload);
+            server.MapWithToken("GET", Object + "/signeds3download", CreateDownload);
             // The plant misc and projects clients send these to "buckets/..." under the storage client's address.
             const string MiscObject = "/buckets/{bucketKey}/objects/{objectKey}";
-            server.Map("GET", MiscObject + "/signeds3upload", CreateUpload);
-            server.Map("POST", MiscObject + "/signeds3upload", CompleteUpload);
-            server.Map("GET", MiscObject + "/signeds3download", CreateDownload);
+            server.MapWithToken("GET", MiscObject + "/signeds3upload", CreateUpload);
+            server.MapWithToken("POST", MiscObject + "/signeds3upload", CompleteUpload);
+            server.MapWithToken("GET", MiscObject + "/signeds3download", CreateDownload);
             server.Map("PUT", "/oss/v2/signeds3/{uploadKey}/{part}", PutPart);
             server.Map("GET", "/oss/v2/signeds3/download/{token}", Download);
             server.Keep("signeds3", this, _lock);

@@ -26,7 +26,7 @@ namespace CloudServer
             const string Object = Buckets + "/{bucketKey}/objects/{objectKey}";
             // Every request needs an access token, but for a signed resource's URL, which is its own permission.
             void Map(string method, string template, Func<CloudRequest, CloudResponse> handler) =>
-                server.Map(method, template, request => request.User == null ? CloudResponse.Error(401, "No access token") : handler(request));
+                server.MapWithToken(method, template, handler);
             Map("POST", Buckets, CreateBucket);
             Map("GET", Buckets, ListBuckets);
             Map("DELETE", Buckets + "/{bucketKey}", DeleteBucket);

@@ -33,10 +33,11 @@ namespace IsometricClient.Tests
             _server = new CloudServer.CloudServer(port).Start();
             Directory.CreateDirectory(_folder);
             var services = new ServiceCollection();
-            var configuration = new IsometricConfiguration { IsometricRestOptions = new RestClientOptions { BaseAddress = new Uri(_server.BaseAddress, "plant-iso/v1/") } };
-            // Storage is reached with the signed-in user's token, as the program's sign-in gives it.
-            var storage = new RestClientOptions { BaseAddress = _server.BaseAddress, Authorization = new AuthorizationOptions { CustomSigner = new Autodesk.Http.OAuth.Implementation.DesktopRequestSigner(ct => Task.FromResult("designer"), null) } };
-            services.AddPlantIsometricClient(configuration, storage, new RestClientOptions { BaseAddress = _server.BaseAddress });
+            // Each service is reached with the signed-in user's token, as the program's sign-in gives it.
+            var signedIn = new AuthorizationOptions { CustomSigner = new Autodesk.Http.OAuth.Implementation.DesktopRequestSigner(ct => Task.FromResult("designer"), null) };
+            var configuration = new IsometricConfiguration { IsometricRestOptions = new RestClientOptions { BaseAddress = new Uri(_server.BaseAddress, "plant-iso/v1/"), Authorization = signedIn } };
+            var storage = new RestClientOptions { BaseAddress = _server.BaseAddress, Authorization = signedIn };
+            services.AddPlantIsometricClient(configuration, storage, new RestClientOptions { BaseAddress = _server.BaseAddress, Authorization = signedIn });
             _provider = services.BuildServiceProvider();
             _client = _provider.GetRequiredService<IPlantIsometricClient>();
         }

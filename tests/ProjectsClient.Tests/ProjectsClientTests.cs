@@ -85,6 +85,7 @@ namespace ProjectsClient.Tests
         {
             using (var http = new HttpClient())
             {
+                http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", _user);
                 var job = JObject.Parse(await http.GetStringAsync(new Uri(_server.BaseAddress, "plant-notification/v1/job/" + jobId)))["notification-jobs"][0];
                 Assert.Equal("COMPLETED", (string)job["notification-status"]);
                 return JObject.Parse((string)job["notification-data"]);

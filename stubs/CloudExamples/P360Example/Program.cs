@@ -44,7 +44,7 @@ namespace P360Example
                 });
                 services.AddPlantP360ClientThreeLegged();
                 using (var provider = services.BuildServiceProvider())
-                using (var http = new HttpClient())
+                using (var http = new HttpClient { DefaultRequestHeaders = { Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", "jane") } })
                 {
                     var client = provider.GetRequiredService<IPlantP360Client>();
                     var hostProject = "b." + Guid.NewGuid();

@@ -25,7 +25,7 @@ namespace ProjectsExample
         private static async Task<int> Run(int port)
         {
             using (var server = new CloudServer.CloudServer(port).Start())
-            using (var http = new HttpClient())
+            using (var http = new HttpClient { DefaultRequestHeaders = { Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", "jane") } })
             {
                 Console.WriteLine("cloud stand-in on " + server.BaseAddress);
                 var hubId = "b." + Guid.NewGuid();

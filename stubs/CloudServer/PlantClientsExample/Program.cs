@@ -105,8 +105,8 @@ namespace PlantClientsExample
         {
             server.Isometric.AddStyle("Final_ANSI-B", "imperial");
             var services = new ServiceCollection();
-            var configuration = new IsometricConfiguration { IsometricRestOptions = new RestClientOptions { BaseAddress = new Uri(server.BaseAddress, "plant-iso/v1/") } };
-            services.AddPlantIsometricClient(configuration, new RestClientOptions { BaseAddress = server.BaseAddress, Authorization = UserToken }, new RestClientOptions { BaseAddress = server.BaseAddress });
+            var configuration = new IsometricConfiguration { IsometricRestOptions = new RestClientOptions { BaseAddress = new Uri(server.BaseAddress, "plant-iso/v1/"), Authorization = UserToken } };
+            services.AddPlantIsometricClient(configuration, new RestClientOptions { BaseAddress = server.BaseAddress, Authorization = UserToken }, new RestClientOptions { BaseAddress = server.BaseAddress, Authorization = UserToken });
             using var provider = services.BuildServiceProvider();
             var client = provider.GetRequiredService<IPlantIsometricClient>();
 
