@@ -1,40 +1,23 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnIDGUIUtil;
-using Autodesk.ProcessPower.PnPCommonUIMgdCs;
 using Xunit;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
-using PnIdPart = Autodesk.ProcessPower.ProjectManager.PnIdProject;
 
 namespace PnIDGUIUtil.Tests
 {
     public class AnnotationTests : IDisposable
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "anno-" + Guid.NewGuid().ToString("N"));
-        private readonly Timer m_user = new Timer { Interval = 100 };
-
-        public AnnotationTests()
-        {
-            // The user's side of the tag dialog: "place annotation" checked, style "Tag" picked, Assign.
-            m_user.Tick += (sender, e) =>
-            {
-                foreach (TaggingDlg dialog in System.Windows.Forms.Application.OpenForms.OfType<TaggingDlg>().ToList())
-                {
-                    dialog.annotationCheckBox.Checked = true;
-                    dialog.annotationComboBox.SelectedIndex = dialog.annotationComboBox.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf("Tag");
-                    ((Button)dialog.Controls.Find("m_btnOK", true).Single()).PerformClick();
-                }
-            };
-        }
+        private TaggingUser m_user;
 
         public void Dispose()
         {
-            m_user.Dispose();
+            m_user?.Dispose();
             HostConsole.In = Console.In;
             HostConsole.Out = Console.Out;
             foreach (Document doc in Application.DocumentManager.Cast<Document>().ToList())
@@ -60,22 +43,21 @@ namespace PnIDGUIUtil.Tests
                 "AcPpAnnotationStyle handle=50 owner=41 key=Tag name=Tag class=Annotation block=#100\n" +
                 "AcPpLineSegment handle=20 vertex=0,0,0 vertex=10,0,0\n",
                 ("20", "Water"));
-            var part = (PnIdPart)PlantApplication.ProjectPart("PnId");
-            File.WriteAllText(part.SymbolAndStyleCacheFile,
-                "DBDictionary handle=40 key=Autodesk_PNP\n" +
-                "DBDictionary handle=41 owner=40 key=PNP_TAGFORMAT\n" +
-                "AcPpTagFormat owner=41 key=Line class=PipeLines format=\"{Service}\"\n" +
-                "DBDictionary handle=42 owner=40 key=PNP_ANNOTATIONSTYLES\n" +
-                "BlockTableRecord handle=100 name=TagAnnotation\n" +
-                "AcPpAnnotationStyle owner=42 key=Tag name=Tag class=PipeLines block=#100\n");
-            part.CacheDatabase.Tables["PipeLines"].SetTableAttribute("TagFormatName", "Line", "string");
-            part.CacheDatabase.AcceptSchemaChanges();
+            PnIdDrawing.AddLineTagFormat();
             return drawing;
         }
 
-        /// <summary>The tag dialog on line 20 of the open drawing, answered by the user; the position prompt answered from answers.</summary>
-        private static void TagLine(string drawing, string answers)
+        /// <summary>
+        /// The tag dialog on line 20 of the open drawing, answered by the user ("place annotation" checked, style "Tag"
+        /// picked, Assign); the position prompt answered from answers.
+        /// </summary>
+        private void TagLine(string drawing, string answers)
         {
+            m_user = new TaggingUser(dialog =>
+            {
+                dialog.annotationCheckBox.Checked = true;
+                TaggingUser.Pick(dialog.annotationComboBox, "Tag");
+            });
             Document doc = Application.DocumentManager.Open(drawing);
             HostConsole.In = new StringReader(answers);
             HostConsole.Out = new StringWriter();
@@ -87,7 +69,6 @@ namespace PnIDGUIUtil.Tests
         public void TagDialogPlacesTheChosenAnnotationForTheObjectAtTheAnsweredPoint()
         {
             string drawing = MakeDrawing();
-            m_user.Start();
 
             TagLine(drawing, "5,3\n");
 
@@ -100,7 +81,6 @@ namespace PnIDGUIUtil.Tests
         public void CancelledPositionPlacesNoAnnotation()
         {
             string drawing = MakeDrawing();
-            m_user.Start();
 
             TagLine(drawing, string.Empty);
 

@@ -49,6 +49,25 @@ namespace PnIDGUIUtil.Tests
             return drawing;
         }
 
+        /// <summary>
+        /// PipeLines of the open project get a Tag, the tag format "Line" ("{Service}") and, in the style drawing, the
+        /// annotation style "Tag" (block TagAnnotation).
+        /// </summary>
+        public static void AddLineTagFormat()
+        {
+            var part = (PnIdPart)PlantApplication.ProjectPart("PnId");
+            File.WriteAllText(part.SymbolAndStyleCacheFile,
+                "DBDictionary handle=40 key=Autodesk_PNP\n" +
+                "DBDictionary handle=41 owner=40 key=PNP_TAGFORMAT\n" +
+                "AcPpTagFormat owner=41 key=Line class=PipeLines format=\"{Service}\"\n" +
+                "DBDictionary handle=42 owner=40 key=PNP_ANNOTATIONSTYLES\n" +
+                "BlockTableRecord handle=100 name=TagAnnotation\n" +
+                "AcPpAnnotationStyle owner=42 key=Tag name=Tag class=PipeLines block=#100\n");
+            part.CacheDatabase.Tables["PipeLines"].Columns.Add(new PnPColumn("Tag", typeof(string), 64));
+            part.CacheDatabase.Tables["PipeLines"].SetTableAttribute("TagFormatName", "Line", "string");
+            part.CacheDatabase.AcceptSchemaChanges();
+        }
+
         public static int AddRow(PnPDatabase db, string table, params object[] values)
         {
             PnPRow row = db.Tables[table].NewRow();
