@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.DataObjects;
 
 namespace Autodesk.ProcessPower.DataLinks
@@ -35,7 +36,14 @@ namespace Autodesk.ProcessPower.DataLinks
     /// <summary>Raised after a row's properties were set through the manager.</summary>
     public event DataLinkEventHandler DataLinkOperationOccurred;
 
-    /// <summary>Sets the named properties of the row to the values (in order); an empty value clears it. The change stays pending until accepted.</summary>
+    /// <summary>The open drawings whose saves write the edits of their rows.</summary>
+    private readonly HashSet<Database> m_savedWithDrawings = new HashSet<Database>();
+
+    /// <summary>
+    /// Sets the named properties of the row to the values (in order); an empty value clears it. A tag of a registry
+    /// that commits tags at once (SetImmediateCommitTags, on by default) is written at once with its row; other edits
+    /// are written when a drawing open with an object linked to the row is saved.
+    /// </summary>
     public void SetProperties(int rowId, StringCollection names, StringCollection values)
     {
       PnPRow row = m_database.GetRow(rowId);
@@ -47,7 +55,29 @@ namespace Autodesk.ProcessPower.DataLinks
       {
         row[names[i]] = string.IsNullOrEmpty(values[i]) ? (object)DBNull.Value : values[i];
       }
+      if (TagRegistryNames.Cast<string>().Any(r => (!m_immediateCommitTags.TryGetValue(r, out bool immediate) || immediate)
+        && GetTagEnlistedColumns(r).Any(c => row.Table.IsKindOf(c.Key) && names.Contains(c.Value))))
+      {
+        m_database.AcceptChanges(new PnPRowIdArray(new[] { rowId }));
+      }
+      foreach (Database drawing in FindAcPpObjectIds(rowId).Select(GetDrawing).Where(d => d != null).ToList())
+      {
+        if (m_savedWithDrawings.Add(drawing))
+        {
+          drawing.SaveComplete += DrawingSaved;
+        }
+      }
       DataLinkOperationOccurred?.Invoke(this, new DataLinkEventArgs(DataLinkAction.Modify, rowId));
+    }
+
+    /// <summary>A drawing was saved: the pending edits of the rows linked to its objects are written.</summary>
+    private void DrawingSaved(object sender, DatabaseIOEventArgs e)
+    {
+      int drawingId = GetDrawingId((Database)sender);
+      if (m_database.IsOpen && drawingId > 0)
+      {
+        m_database.AcceptChanges(SelectAcPpRowIds(drawingId));
+      }
     }
 
     /// <summary>Drops every pending change of the cache database.</summary>

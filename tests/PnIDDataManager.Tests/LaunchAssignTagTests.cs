@@ -7,6 +7,7 @@ using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnIDDataManager;
 using Autodesk.ProcessPower.PnIdDataManager;
 using Autodesk.ProcessPower.PnPCommonUIMgdCs;
+using Autodesk.ProcessPower.ProjectManager;
 using PnIDGUIUtil.Tests;
 using Xunit;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
@@ -33,7 +34,8 @@ namespace PnIDDataManager.Tests
 
         /// <summary>
         /// Asset 30 linked to a PipeLines row of Service Water, whose tag format is "{Service}"; the user picks Steam in
-        /// the dialog and assigns. The command runs twice: the second has no edit pending.
+        /// the dialog and assigns. The command runs twice: the second has no edit pending. The drawing is saved (QSAVE),
+        /// and the project closed and opened again reads the row's tag and service back.
         /// </summary>
         [Fact]
         public void TagAssignedInTheDialogIsTheRowsTag()
@@ -46,13 +48,16 @@ namespace PnIDDataManager.Tests
 
             using (var user = new TaggingUser(dialog => TaggingUser.Pick(TaggingUser.Find<TagComboUserControl>(dialog).Single().TypeControl, "Steam")))
             {
-                int exit = HostRunner.Program.Run(new[] { drawing, typeof(PnIDDataManagerApplication).Assembly.Location, "LaunchAssignTag", "LaunchAssignTag" },
+                int exit = HostRunner.Program.Run(new[] { drawing, typeof(PnIDDataManagerApplication).Assembly.Location, "LaunchAssignTag", "LaunchAssignTag", "QSAVE" },
                     new StringReader(string.Empty), new StringWriter());
 
                 Assert.Equal(0, exit);
                 Assert.Equal(1, user.Answered);
             }
-            Assert.Equal("Steam", lines.Select("PnPID=" + rowId).Single()["Tag"]);
+            PlantApplication.OpenProject(Path.Combine(m_folder, "Plant", PlantProject.ProjectFileName));
+            PnPRow row = PlantApplication.ProjectPart("PnId").CacheDatabase.Tables["PipeLines"].Select("PnPID=" + rowId).Single();
+            Assert.Equal("Steam", row["Tag"]);
+            Assert.Equal("Steam", row["Service"]);
         }
     }
 }

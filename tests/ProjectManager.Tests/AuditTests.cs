@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -65,6 +66,16 @@ namespace ProjectManager.Tests
             return row.RowId;
         }
 
+        // An Equipment table whose Tag is enlisted in the tag registry "Equipment".
+        private static void AddEquipmentRegistry(PnPDatabase db)
+        {
+            PnPTable equipment = new PnPTable("Equipment", db.Tables[PnPDatabase.PnPBase], false);
+            equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
+            equipment.SetTableAttribute("TAGREGISTRY", "Equipment", "string");
+            db.Tables.Add(equipment);
+            db.AcceptChanges();
+        }
+
         [Fact]
         public void AuditFixesLinksRegistryAndParents()
         {
@@ -105,11 +116,7 @@ namespace ProjectManager.Tests
             int first = 0, second = 0;
             Project project = MakeAndOpenProject(db =>
             {
-                PnPTable equipment = new PnPTable("Equipment", db.Tables[PnPDatabase.PnPBase], false);
-                equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
-                equipment.SetTableAttribute("TAGREGISTRY", "Equipment", "string");
-                db.Tables.Add(equipment);
-                db.AcceptChanges();
+                AddEquipmentRegistry(db);
                 File.AppendAllText(Path.Combine(Drawings, "D1.dwg"), "Line handle=2C start=0,0,0 end=0,10,0\n");
                 int drawing = AddRow(db, Project.DRAWINGSTABLE, Project.DWGNAMECOLUMN, "D1.dwg", Project.DWGGUIDPROP, "g1");
                 first = AddRow(db, "Equipment", "Tag", "P-101");
@@ -123,6 +130,31 @@ namespace ProjectManager.Tests
             Assert.Equal("P-101", project.CacheDatabase.GetRow(first)["Tag"]);
             Assert.Equal("P-101?", project.CacheDatabase.GetRow(second)["Tag"]);
             Assert.Contains(m_events, e => e.ObjectType == PnPAuditObjectType.eTag && (int)e.CustomObjectValue == second);
+        }
+
+        /// <summary>
+        /// A registry's tag set through the data links manager is written at once; with immediate commit off (as 059's tag
+        /// update helper sets it) it stays pending until the registry's cache is committed.
+        /// </summary>
+        [Fact]
+        public void RegistryTagIsWrittenAtOnceWhileImmediateCommitIsOn()
+        {
+            int pump = 0;
+            Project project = MakeAndOpenProject(db =>
+            {
+                AddEquipmentRegistry(db);
+                pump = AddRow(db, "Equipment", "Tag", "P-101");
+            });
+            var dlm = project.DataLinksManager;
+
+            dlm.SetProperties(pump, new StringCollection { "Tag" }, new StringCollection { "P-102" });
+            Assert.False(project.CacheDatabase.HasChanges());
+
+            Assert.True(dlm.SetImmediateCommitTags("Equipment", false));
+            dlm.SetProperties(pump, new StringCollection { "Tag" }, new StringCollection { "P-103" });
+            Assert.True(project.CacheDatabase.HasChanges());
+            dlm.CommitTagCache("Equipment");
+            Assert.False(project.CacheDatabase.HasChanges());
         }
 
         [Fact]
