@@ -150,22 +150,6 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             }
         }
 
-        private static string SelectProjectFromServer(string serverType, PrjMgrBaseUsrCtrl projectManager, out bool bHasServerSideProject)
-        {
-            bHasServerSideProject = false;
-            DocLogIn login = Commands.ServiceLogIn(serverType);
-            if (login == null || !login.LoggedIn)
-                return null;
-            using (frmOpenFromVault dlg = new frmOpenFromVault(serverType, login, null, true))
-            {
-                if (Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(projectManager, dlg) != DialogResult.OK || dlg.Project == null)
-                    return null;
-                bHasServerSideProject = true;
-                // The project's local copy, in the workspace folder the dialog names.
-                return System.IO.Path.Combine(dlg.LocalWSPath, "Project.xml");
-            }
-        }
-
         /// <summary>Closes the current project (the tabs let go of it first). False when there is none to close.</summary>
         public bool CloseProject()
         {
