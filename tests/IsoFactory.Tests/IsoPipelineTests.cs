@@ -100,8 +100,8 @@ namespace IsoFactory.Tests
                 // Flange, tee and elbow by their PCF SKEY symbols; the four pipes drawn, the one along Z too.
                 Assert.Equal(new[] { "ELBW", "FLWN", "TEBW" }, entities.OfType<BlockReference>().Where(b => !(b is Table)).Select(b => b.Name).OrderBy(n => n));
                 Assert.Equal(4, entities.OfType<Polyline>().Count());
-                // The string dimensions of the legs read the PCF's lengths, not the drawn ones.
-                Assert.Equal(new[] { "150", "2000", "800", "850" }, entities.OfType<RotatedDimension>().Select(d => d.DimensionText).OrderBy(t => t));
+                // The string dimensions of the legs (to the elbow's centre, the branch from the tee's) read the PCF's lengths, not the drawn ones.
+                Assert.Equal(new[] { "1000", "2150", "800" }, entities.OfType<RotatedDimension>().Select(d => d.DimensionText).OrderBy(t => t));
                 // Seen along the view direction (1,1,1), the drawn components lie in the configured drawing area (origin 0,300, 800 x 500).
                 var toView = Autodesk.AutoCAD.Geometry.Matrix3d.WorldToPlane(new Autodesk.AutoCAD.Geometry.Vector3d(1, 1, 1));
                 var drawn = entities.OfType<BlockReference>().Where(b => !(b is Table)).Select(b => b.Position)

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Autodesk.ProcessPower.Iso.Config;
 using Autodesk.ProcessPower.Iso.Core;
 using Autodesk.ProcessPower.Iso.Data;
@@ -30,7 +32,12 @@ namespace PnP3dIsoUI.Tests
 
         public WeldSettingsTests() => File.WriteAllText(m_pcf, Pcf);
 
-        public void Dispose() => File.Delete(m_pcf);
+        public void Dispose()
+        {
+            File.Delete(m_pcf);
+            if (Directory.Exists(Path.ChangeExtension(m_pcf, null)))
+                Directory.Delete(Path.ChangeExtension(m_pcf, null), true);
+        }
 
         /// <summary>The welds the configuration's Welds list counts, by their SKEY ("" for a weld the run adds).</summary>
         private List<string> ListedWelds(IsoConfigDefinition config)
@@ -60,6 +67,37 @@ namespace PnP3dIsoUI.Tests
 
             settings.WeldsToNumber = IsoSettingsInteractor.WeldsToNumberUI.FieldWelds;
             Assert.Equal(new[] { "WF" }, ListedWelds(style.IsoConfigSettings));
+        }
+
+        [Fact]
+        public void ItemAndShopWeldNumbersTurnedOn_AreDrawnByPnPIso()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory, style = Directory.CreateDirectory(Path.ChangeExtension(m_pcf, null)).FullName;
+            var settings = new PnPIsoTypeSettings("Quick")
+            {
+                IsoConfigSettings = Autodesk.ProcessPower.Iso.Util.Deserialize<IsoConfigDefinition>(Path.Combine(bin, "IsoConfigMetric.xml"))
+            };
+            var interactor = new IsoSettingsInteractor(settings);
+            Assert.False(interactor.EnableBOMAnnotations);
+            interactor.EnableBOMAnnotations = true;
+            interactor.WeldsToNumber = IsoSettingsInteractor.WeldsToNumberUI.ShopWelds;
+            Assert.True(interactor.EnableBOMAnnotations);
+            // The style saved as 030 saves it, beside its drawing template; PnPIso.exe run with it.
+            Autodesk.ProcessPower.Iso.Util.Serialize(Path.Combine(style, "IsoConfig.xml"), settings.IsoConfigSettings, true);
+            foreach (string file in new[] { "Iso.dwt", "PropertyTranslationMapping.xml" })
+                File.Copy(Path.Combine(bin, file), Path.Combine(style, file));
+            string name = Path.GetFileName(style);
+            var start = new ProcessStartInfo("mono", $"\"{Path.Combine(bin, "PnPIso.exe")}\" /regroot:Software/PlantIso /config:{name}/IsoConfig.xml {name}.pcf {name}/out")
+            {
+                WorkingDirectory = Path.GetDirectoryName(m_pcf),
+                UseShellExecute = false
+            };
+            using (Process run = Process.Start(start))
+                run.WaitForExit();
+
+            // The BOM's numbers on the pipes (1) and the elbow (2), the shop weld's number; the field weld's none.
+            Assert.Equal(new[] { "1", "1", "2", "W1" }, File.ReadLines(Path.Combine(style, "out", "CW-220.dwg"))
+                .Where(l => l.StartsWith("MText ")).Select(l => Regex.Match(l, "contents=(\\S+)").Groups[1].Value).OrderBy(t => t));
         }
     }
 }

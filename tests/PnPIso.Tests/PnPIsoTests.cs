@@ -2,8 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
-using System.Xml.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using Xunit;
 
 namespace PnPIso.Tests
@@ -103,28 +103,37 @@ namespace PnPIso.Tests
         }
 
         [Fact]
-        public void ComponentAnnotationSchemes_LabelTheItemAndWeldNumbers()
+        public void ShippedConfiguration_DrawsEachLineInItsAreaWithFittingsAtSymbolSize()
         {
-            // HW-410: a weld neck flange, three pipes and two elbows, butt welded.
-            File.Copy(Path.Combine(Bin, "HW-410.pcf"), Path.Combine(m_folder, "HW-410.pcf"));
-            foreach (string file in new[] { "Iso.dwt", "PropertyTranslationMapping.xml" })
-                File.Copy(Path.Combine(Bin, file), Path.Combine(m_folder, file));
-            // The shipped configuration with a text style and the component schemes 030's settings name:
-            // the item number on the numbered parts, the weld number on the shop welds.
-            XDocument config = XDocument.Load(Path.Combine(Bin, "IsoConfigMetric.xml"));
-            XElement annotations = config.Descendants("Annotations").Single();
-            annotations.Element("AnnotationStyles").Add(new XElement("AnnotationStyle", new XAttribute("Name", "Text"), new XAttribute("TextStyle", "Standard")));
-            XElement Scheme(string name, string filter, string format, string field) => new XElement("Component", new XAttribute("Name", name),
-                new XAttribute("Filter", filter), new XAttribute("AnnotationStyle", "Text"), new XAttribute("Format", format), new XElement("Fields", new XElement("Field", field)));
-            annotations.Element("AnnotationSchemes").Add(Scheme("PartNumber", "ISNULL(PartNumber, '') <> ''", "{0}", "PartNumber"), Scheme("WeldNumberShop", "WeldShopItem", "W{0}", "WeldNumber"));
-            config.Save(Path.Combine(m_folder, "IsoConfig.xml"));
+            // CW-200: a 200 NB line (flange, pipe, elbow, pipe, field weld, pipe, elbow, pipe, flange, globe valve);
+            // DR-50: a 2 in line with a rising leg.
+            File.Copy(Path.Combine(Bin, "Lines.pcf"), Path.Combine(m_folder, "Lines.pcf"));
 
-            string output = Run("/regroot:Software/PlantIso", "/config:IsoConfig.xml", "HW-410.pcf", "out");
+            Assert.Contains("out/DR-50.dwg", Run("/regroot:Software/PlantIso", "/config:" + Path.Combine(Bin, "IsoConfigMetric.xml"), "Lines.pcf", "out"));
 
-            Assert.Contains("out/HW-410.dwg", output);
-            // The bill of materials' numbers (flange 1, pipes 2, elbows 3) and the five welds' numbers drawn as texts.
-            Assert.Equal(new[] { "1", "2", "2", "2", "3", "3", "W1", "W2", "W3", "W4", "W5" }, File.ReadLines(Path.Combine(m_folder, "out", "HW-410.dwg"))
-                .Where(l => l.StartsWith("MText ")).Select(l => Regex.Match(l, "contents=(\\S+)").Groups[1].Value).OrderBy(t => t));
+            var toView = Matrix3d.WorldToPlane(new Vector3d(1, 1, 1));
+            foreach (var line in new[] { ("CW-200", new[] { "3500", "4000", "4300" }), ("DR-50", new[] { "1576", "1800", "2076" }) })
+            {
+                var read = new Database(false, true);
+                read.ReadDwgFile(Path.Combine(m_folder, "out", line.Item1 + ".dwg"), FileOpenMode.OpenForReadAndAllShare, true, null);
+                using (Transaction tr = read.TransactionManager.StartTransaction())
+                {
+                    var entities = ((BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(read), OpenMode.ForRead)).Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).ToList();
+                    // The legs dimensioned to the elbows' centres with the PCF's lengths.
+                    var dimensions = entities.OfType<RotatedDimension>().ToList();
+                    Assert.Equal(line.Item2, dimensions.Select(d => d.DimensionText).OrderBy(t => t));
+                    var symbols = entities.OfType<BlockReference>().Where(b => !(b is Table)).ToList();
+                    var pipes = entities.OfType<Polyline>().Select(p => new[] { p.StartPoint, p.EndPoint }).ToList();
+                    // Seen along the view direction, the pipes, the symbols and the run's measured points (its ends
+                    // among them) lie in the drawing area (origin 0,300, 800 x 500).
+                    var points = dimensions.SelectMany(d => new[] { d.XLine1Point, d.XLine2Point }).Concat(symbols.Select(b => b.Position)).Concat(pipes.SelectMany(p => p));
+                    Assert.All(points.Select(p => p.TransformBy(toView)),
+                        p => Assert.True(p.X > -1e-6 && p.X < 800 + 1e-6 && p.Y > 300 - 1e-6 && p.Y < 800 + 1e-6, line.Item1 + " " + p));
+                    // Each elbow at its symbol's size (1 unit at the symbols' scale 1): its pipes end within it; the pipes longer than any symbol (2 units at most).
+                    Assert.All(symbols.Where(b => b.Name == "ELBW"), b => Assert.Equal(2, pipes.SelectMany(p => p).Count(p => p.DistanceTo(b.Position) <= 1)));
+                    Assert.All(pipes, p => Assert.True(p[0].DistanceTo(p[1]) > 3, line.Item1 + " pipe " + p[0].DistanceTo(p[1])));
+                }
+            }
         }
     }
 }

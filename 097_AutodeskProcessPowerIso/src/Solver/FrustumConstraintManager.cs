@@ -68,12 +68,21 @@ namespace Autodesk.ProcessPower.Iso.Solver
         public void ShrinkPipe(IsoComponent pipe, double amount, EndPointType ends) => StretchPipe(pipe, -amount, ends);
 
         /// <summary>
-        /// Makes a fitting longer by deltaW (half at each end, moving what lies beyond) and taller by deltaH.
+        /// Scales a fitting by the factors (its symbol's size over its own): an elbow's or a tee's ends
+        /// moved from its centre, others stretched by (factor - 1) x length, half at each end; what lies
+        /// beyond a moved end moves with it.
         /// </summary>
-        public void ScaleFitting(IsoComponent fitting, double deltaW, double deltaH)
+        public void ScaleFitting(IsoComponent fitting, double factorW, double factorH)
         {
-            StretchPipe(fitting, deltaW, EndPointType.BOTH);
-            fitting[_type].Height += deltaH;
+            Component c = fitting[_type];
+            if (c is Elbow)
+            {
+                foreach (Point3d end in c.GetConnectionPoints().Where(p => !p.IsEqualTo(c.CenterPoint)).ToList())
+                    MoveEnd(fitting, end, (end - c.CenterPoint) * (factorW - 1));
+            }
+            else
+                StretchPipe(fitting, (factorW - 1) * c.Length, EndPointType.BOTH);
+            c.Height *= factorH;
             _changed = true;
         }
 
@@ -173,12 +182,14 @@ namespace Autodesk.ProcessPower.Iso.Solver
 
         /// <summary>
         /// Moves the component's end at the point by the vector, and with it every component joined
-        /// beyond that end (reached through the connections without passing back through this one).
+        /// beyond that end (reached through the connections without passing back through this one)
+        /// and the components related to a moved one axially (its end flanges).
         /// </summary>
         private void MoveEnd(IsoComponent component, Point3d end, Vector3d move)
         {
+            const RelationType joined = RelationType.Connect | RelationType.AxialCollinear;
             var moved = new HashSet<IsoComponent> { component };
-            var queue = new Queue<IsoComponent>(Model.FindRelated(RelationType.Connect, component)
+            var queue = new Queue<IsoComponent>(Model.FindRelated(joined, component)
                 .Where(n => n[_type] != null && n[_type].GetConnectionPoints().Any(p => p.IsEqualTo(end))));
             while (queue.Count > 0)
             {
@@ -186,13 +197,17 @@ namespace Autodesk.ProcessPower.Iso.Solver
                 if (!moved.Add(next))
                     continue;
                 next[_type].TransformBy(Matrix3d.Displacement(move));
-                foreach (IsoComponent n in Model.FindRelated(RelationType.Connect, next))
+                foreach (IsoComponent n in Model.FindRelated(joined, next))
                     if (!moved.Contains(n))
                         queue.Enqueue(n);
             }
             Component c = component[_type];
             if (c.Start.Point.IsEqualTo(end))
                 c.Start.Point = c.Start.Point + move;
+            else if (c is ThreePortFitting tee && tee.Branch1.Point.IsEqualTo(end))
+                tee.Branch1.Point = end + move;
+            else if (c is FourPortFitting cross && cross.Branch2.Point.IsEqualTo(end))
+                cross.Branch2.Point = end + move;
             else
                 c.End.Point = c.End.Point + move;
             if (c is Pipe)

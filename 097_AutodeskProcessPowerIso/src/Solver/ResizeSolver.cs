@@ -771,7 +771,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
             {
                 foreach (KeyValuePair<IsoComponent, double> pair in pipeDesiredLengthCache)
                 {
-                    bool bScaled = ScalePipeWithEvaluation(fcm, pair.Key, pair.Value);
+                    bool bScaled = ScalePipeWithEvaluation(fcm, pair.Key, pair.Value - pair.Key.Representation.Length);
                     m_bChanged |= bScaled;
                 }
             }

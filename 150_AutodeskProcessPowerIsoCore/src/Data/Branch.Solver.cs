@@ -71,8 +71,9 @@ namespace Autodesk.ProcessPower.Iso.Data
         public Point3d GetPointOnBranch(int index, EndPointType type) => GetPointOnBranch(OrderedComponents[index], type);
 
         /// <summary>
-        /// A component's point on the leg: its end nearer the leg's start (Start), the other (End),
-        /// its centre (Origin, for a fitting that turns the run) or the middle between its ends.
+        /// A component's point on the leg: its end nearer the leg's start (Start), the other (End, or
+        /// BOTH: from Start to it the component spans the leg), its centre (Origin, for a fitting that
+        /// turns the run) or the middle between its ends.
         /// </summary>
         public Point3d GetPointOnBranch(PipeRunComponent component, EndPointType type)
         {
@@ -82,6 +83,7 @@ namespace Autodesk.ProcessPower.Iso.Data
                 case EndPointType.Start:
                     return ends.First();
                 case EndPointType.End:
+                case EndPointType.BOTH:
                     return ends.Last();
                 case EndPointType.Origin:
                     return IsOn(component.CenterPoint) && !(component is Pipe) ? component.CenterPoint : Middle(component);
