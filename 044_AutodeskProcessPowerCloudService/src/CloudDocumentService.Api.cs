@@ -659,6 +659,7 @@ namespace Autodesk.ProcessPower.CloudService
                 }
             }
 
+            bool current = !await IsLocalProjectOutOfSync(prj, ct).ConfigureAwait(false);
             SyncMetadataV2 syncinfo = new SyncMetadataV2
             {
                 ProjectId = ProjectId,
@@ -689,6 +690,12 @@ namespace Autodesk.ProcessPower.CloudService
                 });
             }
             Tuple<DocItem[], PnPSyncConflicts> result = await ProcessItemsCheckInV2Request(prj, items, syncinfo, ct).ConfigureAwait(false);
+            // A part at its data set's revision takes the one its own check-in gave the data set; one behind stays behind.
+            if (current)
+            {
+                DataSetInfo dataset = (await P360Service.GetDataSetsInfo(Region, SessionId, ProjectId, ct).ConfigureAwait(false))?.FirstOrDefault(d => string.Compare(d.Id, prj.PartName, StringComparison.OrdinalIgnoreCase) == 0);
+                WriteDatabaseDataRevisionDirect(prj.DataLinksManager.GetPnPDatabase(), dataset?.ModifiedAt?.Ticks ?? 0L);
+            }
             // The part's database as the check-in leaves it is the one another copy opening the project from the cloud starts from.
             await StoreProjectFile(prj.OwnerPlantProject, prj.DataCacheFile, ct).ConfigureAwait(false);
             return result;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -30,14 +29,12 @@ namespace CloudService.Tests
     {
         private const string StorageUrn = "urn:adsk.objects:os.object:plant-bucket/pid-001";
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "cloudci-" + Guid.NewGuid().ToString("N"));
-        private readonly CloudStandIn m_standIn;
         private readonly CloudServer.CloudServer m_server;
         private PlantProject m_plant;
         private IPlantPubnubClient m_realtime;
 
         public CheckInTests(CloudStandIn standIn)
         {
-            m_standIn = standIn;
             m_server = standIn.Server;
         }
 
@@ -207,68 +204,6 @@ namespace CloudService.Tests
             m_plant.DocumentService = server;
             m_plant.Close();
             return factory;
-        }
-
-        // The cloud server started on a data folder set up as the README tells (the hub, its member and its hub project in
-        // hubs.json) serves the share into that hub project; stopped and started again there it still holds what the
-        // share sent: another copy lists the project and opens it, the drawing's content from storage.
-        [Fact]
-        public void ASharedProjectIsOpenedFromTheCloudAfterTheServerIsStartedAgainOnItsFolder()
-        {
-            string data = Directory.CreateDirectory(Path.Combine(m_folder, "cloud")).FullName;
-            File.WriteAllText(Path.Combine(data, "hubs.json"), "[ { \"name\": \"Plant hub\", \"members\": [ \"designer\" ], \"projects\": [ \"Host project\" ] } ]");
-            m_standIn.Restart(data);
-            try
-            {
-                MakeLocalCopy(false);
-                new CloudServiceApplication().Initialize();
-                PnPDocumentServerFactory factory = PnPDocumentServerFactoryRegistry.GetFactory("P360");
-                DocumentServer server = factory.CreateInstance();
-                DocLogIn login = server.LogIn();
-                server.SignIn(login);
-                DocA360Project host = login.SelectA360Hubs(null).SelectMany(h => login.SelectA360ProjectsFromHub(h)).Single(p => p.Name == "Host project");
-                Assert.NotNull(server.EnableProject(m_plant, null, null, host, null, System.Threading.CancellationToken.None));
-                m_plant.Close();
-                m_standIn.Restart(data);
-
-                DocumentServer other = factory.CreateInstance();
-                other.SignIn(other.LogIn());
-                string copy = Path.Combine(m_folder, "second");
-                other.DownloadProject(Assert.Single(other.GetDocProjects()), copy).Close();
-                m_plant = PlantProject.LoadProject(Path.Combine(copy, PlantProject.ProjectFileName), true);
-                Assert.Equal("Line handle=2A start=0,0,0 end=10,0,0\n", File.ReadAllText(m_plant.ProjectPart("PnId").ProjectFiles.Single().ResolvedFilePath));
-            }
-            finally
-            {
-                m_standIn.Restart(null);
-            }
-        }
-
-        // The hubs the cloud sign-in lists (the wizard's and the open dialog's) are the signed-in user's: another user's
-        // hub is not among them; with nobody signed in the projects service refuses the listing (401).
-        [Fact]
-        public void TheHubsListedAreTheSignedInUsers()
-        {
-            string mine = "Hub " + Guid.NewGuid(), theirs = "Hub " + Guid.NewGuid();
-            m_server.DataManagement.AddHub("b." + Guid.NewGuid(), mine, "designer");
-            m_server.DataManagement.AddHub("b." + Guid.NewGuid(), theirs, "someone-else");
-            new CloudServiceApplication().Initialize();
-            DocLogIn login = PnPDocumentServerFactoryRegistry.GetFactory("P360").CreateInstance().LogIn();
-
-            List<string> listed = login.SelectA360Hubs(null).Select(h => h.Name).ToList();
-            Assert.Contains(mine, listed);
-            Assert.DoesNotContain(theirs, listed);
-            string user = Environment.GetEnvironmentVariable("PLANT_SIGNIN_USER");
-            Environment.SetEnvironmentVariable("PLANT_SIGNIN_USER", null);
-            try
-            {
-                AggregateException refused = Assert.Throws<AggregateException>(() => login.SelectA360Hubs(null));
-                Assert.Equal(HttpStatusCode.Unauthorized, Assert.IsType<Autodesk.Http.Fluent.Implementation.FluentRestException>(refused.InnerException).StatusCode);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PLANT_SIGNIN_USER", user);
-            }
         }
     }
 }

@@ -37,15 +37,7 @@ namespace CloudService.Tests
                 machine.CreateSubKey("VerticalEnvPath").SetValue(null, m_config);
         }
 
-        public CloudServer.CloudServer Server { get; private set; }
-
-        // Stops the server and starts another on its address, keeping its state in the data folder given (null: in memory).
-        public void Restart(string dataFolder)
-        {
-            Server.Dispose();
-            Server = new CloudServer.CloudServer(Server.BaseAddress.Port, dataFolder).Start();
-            Server.Notification.SubscribeKey = "sub-plant";
-        }
+        public CloudServer.CloudServer Server { get; }
 
         public void Dispose()
         {

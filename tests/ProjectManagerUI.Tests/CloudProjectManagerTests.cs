@@ -163,21 +163,27 @@ namespace ProjectManagerUI.Tests
         }
 
         /// <summary>
-        /// PlantOutOfSyncCheck (POSC) on a copy just opened from the cloud finds it in sync; once the first copy checked a
-        /// change of the drawing in, it shows the out-of-sync tray item and bubble.
+        /// PlantOutOfSyncCheck (POSC) on a copy opened from the cloud finds it in sync after its own check-in of a change;
+        /// once the first copy checked a change in, it shows the out-of-sync tray item and bubble, the copy's own check-in
+        /// after that one notwithstanding.
         /// </summary>
         [Fact]
         public void PlantOutOfSyncCheckShowsTheTrayAfterAnotherCopyCheckedIn()
         {
             DocumentServer first = ShareFirstCopy(out PlantProject plant, "PID-001.dwg");
             PnPProjectFile drawing = OpenSecondCopy().ProjectPart("PnId").ProjectFiles.Single();
+            void CheckInAChange(DocumentServer server, PnPProjectFile file)
+            {
+                server.CheckOut(file, "edit", true, null, out PnPSyncConflicts conflicts);
+                File.AppendAllText(file.ResolvedFilePath, "Line handle=2B start=0,0,0 end=5,0,0\n");
+                server.CheckIn(file, "line added", false, null, null, out conflicts);
+            }
+            CheckInAChange(drawing.OwnerProject.OwnerPlantProject.DocumentService, drawing);
             Assert.Equal(0, HostRunner.Program.Run(new[] { drawing.ResolvedFilePath, PlugIn, "PlantOutOfSyncCheck" }, new StringReader(string.Empty), new StringWriter()));
             Assert.Null(TrayItemManager.GetTrayItem(TrayItemManager.VaultOutOfSyncId));
 
-            PnPProjectFile changed = plant.ProjectPart("PnId").ProjectFiles.Single();
-            first.CheckOut(changed, "edit", true, null, out PnPSyncConflicts conflicts);
-            File.AppendAllText(changed.ResolvedFilePath, "Line handle=2B start=0,0,0 end=5,0,0\n");
-            first.CheckIn(changed, "line added", false, null, null, out conflicts);
+            CheckInAChange(first, plant.ProjectPart("PnId").ProjectFiles.Single());
+            CheckInAChange(drawing.OwnerProject.OwnerPlantProject.DocumentService, drawing);
             var output = new StringWriter();
 
             Assert.Equal(0, HostRunner.Program.Run(new[] { drawing.ResolvedFilePath, PlugIn, "PlantOutOfSyncCheck" }, new StringReader(string.Empty), output));
