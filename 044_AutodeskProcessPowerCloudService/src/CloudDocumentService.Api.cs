@@ -692,10 +692,7 @@ namespace Autodesk.ProcessPower.CloudService
             Tuple<DocItem[], PnPSyncConflicts> result = await ProcessItemsCheckInV2Request(prj, items, syncinfo, ct).ConfigureAwait(false);
             // A part at its data set's revision takes the one its own check-in gave the data set; one behind stays behind.
             if (current)
-            {
-                DataSetInfo dataset = (await P360Service.GetDataSetsInfo(Region, SessionId, ProjectId, ct).ConfigureAwait(false))?.FirstOrDefault(d => string.Compare(d.Id, prj.PartName, StringComparison.OrdinalIgnoreCase) == 0);
-                WriteDatabaseDataRevisionDirect(prj.DataLinksManager.GetPnPDatabase(), dataset?.ModifiedAt?.Ticks ?? 0L);
-            }
+                WriteDataSetRevision(prj, await P360Service.GetDataSetsInfo(Region, SessionId, ProjectId, ct).ConfigureAwait(false));
             // The part's database as the check-in leaves it is the one another copy opening the project from the cloud starts from.
             await StoreProjectFile(prj.OwnerPlantProject, prj.DataCacheFile, ct).ConfigureAwait(false);
             return result;
@@ -751,7 +748,11 @@ namespace Autodesk.ProcessPower.CloudService
             AlterWorkspaceDatabases(project, datasets, ct);
             await StoreProjectFiles(project, ct).ConfigureAwait(false);
             foreach (Project part in project.ProjectParts)
+            {
+                // Kept in the database (AlterWorkspaceDatabases' revision is not): the copy opened again is at its data set's.
+                WriteDataSetRevision(part, datasets);
                 SetProjectFilesReadOnly(part, true);
+            }
             return GetProjectFolder();
         }
 
@@ -893,8 +894,7 @@ namespace Autodesk.ProcessPower.CloudService
                             await DownloadDocVersion(doc, LocalResolvedFilePath(file), ct).ConfigureAwait(false);
                         Reconcile(file, doc);
                     }
-                    DataSetInfo dataset = datasets?.FirstOrDefault(d => string.Compare(d.Id, part.PartName, StringComparison.OrdinalIgnoreCase) == 0);
-                    WriteDatabaseDataRevisionDirect(part.DataLinksManager.GetPnPDatabase(), dataset?.ModifiedAt?.Ticks ?? 0L);
+                    WriteDataSetRevision(part, datasets);
                 }
                 project.DocumentService = CurrentDocumentServer;
                 return project;
@@ -905,6 +905,13 @@ namespace Autodesk.ProcessPower.CloudService
                 HandleError(ex, ErrorCode.DownloadProjectFailed);
                 return null;
             }
+        }
+
+        /// <summary>The part's database takes the revision of its data set among those listed (0 without one).</summary>
+        private void WriteDataSetRevision(Project part, IEnumerable<DataSetInfo> datasets)
+        {
+            DataSetInfo dataset = datasets?.FirstOrDefault(d => string.Compare(d.Id, part.PartName, StringComparison.OrdinalIgnoreCase) == 0);
+            WriteDatabaseDataRevisionDirect(part.DataLinksManager.GetPnPDatabase(), dataset?.ModifiedAt?.Ticks ?? 0L);
         }
 
         /// <summary>The head version of a document written to a local path (its folder made when missing).</summary>

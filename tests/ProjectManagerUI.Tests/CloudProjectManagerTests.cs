@@ -162,23 +162,41 @@ namespace ProjectManagerUI.Tests
             Assert.Equal(linked.Guid, Assert.Single(server.GetAssociations(drawing, null)).ItemGuid2);
         }
 
+        /// <summary>Check Out of the drawing, a line added to it, Check In.</summary>
+        private static void CheckInAChange(DocumentServer server, PnPProjectFile drawing)
+        {
+            server.CheckOut(drawing, "edit", true, null, out PnPSyncConflicts conflicts);
+            File.AppendAllText(drawing.ResolvedFilePath, "Line handle=2B start=0,0,0 end=5,0,0\n");
+            server.CheckIn(drawing, "line added", false, null, null, out conflicts);
+        }
+
         /// <summary>
-        /// PlantOutOfSyncCheck (POSC) on a copy opened from the cloud finds it in sync after its own check-in of a change;
-        /// once the first copy checked a change in, it shows the out-of-sync tray item and bubble, the copy's own check-in
-        /// after that one notwithstanding.
+        /// The copy that shared the project, opened again (as the wizard's Finish opens it), checks a change of its drawing
+        /// in: PlantOutOfSyncCheck finds it in sync.
+        /// </summary>
+        [Fact]
+        public void PlantOutOfSyncCheckFindsTheSharingCopyInSyncAfterItsOwnCheckIn()
+        {
+            ShareFirstCopy(out PlantProject plant, "PID-001.dwg");
+            plant.Close();
+            Commands.OpenProjectFileNoPrompt(plant.FileName);
+            PnPProjectFile drawing = PlantApplication.CurrentProject.ProjectPart("PnId").ProjectFiles.Single();
+            CheckInAChange(PlantApplication.CurrentProject.DocumentService, drawing);
+
+            Assert.Equal(0, HostRunner.Program.Run(new[] { drawing.ResolvedFilePath, PlugIn, "PlantOutOfSyncCheck" }, new StringReader(string.Empty), new StringWriter()));
+            Assert.Null(TrayItemManager.GetTrayItem(TrayItemManager.VaultOutOfSyncId));
+        }
+
+        /// <summary>
+        /// PlantOutOfSyncCheck (POSC) on a copy just opened from the cloud finds it in sync; once the first copy checked a
+        /// change of the drawing in, it shows the out-of-sync tray item and bubble, the copy's own check-in after that one
+        /// notwithstanding.
         /// </summary>
         [Fact]
         public void PlantOutOfSyncCheckShowsTheTrayAfterAnotherCopyCheckedIn()
         {
             DocumentServer first = ShareFirstCopy(out PlantProject plant, "PID-001.dwg");
             PnPProjectFile drawing = OpenSecondCopy().ProjectPart("PnId").ProjectFiles.Single();
-            void CheckInAChange(DocumentServer server, PnPProjectFile file)
-            {
-                server.CheckOut(file, "edit", true, null, out PnPSyncConflicts conflicts);
-                File.AppendAllText(file.ResolvedFilePath, "Line handle=2B start=0,0,0 end=5,0,0\n");
-                server.CheckIn(file, "line added", false, null, null, out conflicts);
-            }
-            CheckInAChange(drawing.OwnerProject.OwnerPlantProject.DocumentService, drawing);
             Assert.Equal(0, HostRunner.Program.Run(new[] { drawing.ResolvedFilePath, PlugIn, "PlantOutOfSyncCheck" }, new StringReader(string.Empty), new StringWriter()));
             Assert.Null(TrayItemManager.GetTrayItem(TrayItemManager.VaultOutOfSyncId));
 
