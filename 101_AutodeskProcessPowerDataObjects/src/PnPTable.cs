@@ -214,7 +214,7 @@ namespace Autodesk.ProcessPower.DataObjects
             DataRow[] found;
             try
             {
-                found = m_dataTable.Select(filter);
+                found = m_dataTable.Select(DataTableFilter(filter));
             }
             catch (Exception ex) when (ex is EvaluateException || ex is SyntaxErrorException)
             {
@@ -231,6 +231,33 @@ namespace Autodesk.ProcessPower.DataObjects
                 foreach (PnPTable derived in m_derivedTables)
                     derived.SelectInto(rows, filter, keep, true);
             }
+        }
+
+        /// <summary>
+        /// The where form callers write, "quoted" column names and all, as DataTable.Select reads it: the names in
+        /// brackets (a ] or \ in one escaped); 'string literals' kept as they are.
+        /// </summary>
+        internal static string DataTableFilter(string filter)
+        {
+            if (filter == null || filter.IndexOf('"') < 0)
+                return filter;
+            System.Text.StringBuilder text = new System.Text.StringBuilder(filter.Length);
+            bool inLiteral = false, inName = false;
+            foreach (char c in filter)
+            {
+                if (c == '"' && !inLiteral)
+                {
+                    inName = !inName;
+                    text.Append(inName ? '[' : ']');
+                    continue;
+                }
+                if (c == '\'' && !inName)
+                    inLiteral = !inLiteral;
+                else if (inName && (c == ']' || c == '\\'))
+                    text.Append('\\');
+                text.Append(c);
+            }
+            return text.ToString();
         }
 
         /// <summary>

@@ -100,5 +100,21 @@ namespace ReportCreatorUtils.Tests
             Assert.False(db.IsValidFilter("Equipment", "NoSuchColumn = 1"));
             Assert.False(db.IsValidFilter("NoSuchClass", string.Empty));
         }
+
+        /// <summary>A custom view with levels Description then Tag: a node per description, under each its pumps' tags.</summary>
+        [Fact]
+        public void CustomViewGroupsRowsByEachLevelsValues()
+        {
+            PlantProject project = MakeProject();
+            CustomDataView.CustomViewInfo info = new CustomDataView.CustomViewInfo(DataViewScope.Project, "By description");
+            info.AddLevel("Equipment", "Description");
+            info.AddLevel("Equipment", "Tag");
+            CustomDataView view = new CustomDataView(project.PidDatabase, true, info, Autodesk.ProcessPower.ProjectManager.PnPProjectUtils.IsProjectVersion2009OrOlder(project.Version));
+
+            NodeViewCollection descriptions = view.GetRootNode().GetChildNodes();
+            Assert.Equal(new[] { "Description - Feed pump", "Description - Return pump", "Description - Spare pump" }, descriptions.Select(n => n.Name).OrderBy(n => n));
+            NodeView feed = descriptions.Single(n => n.Name == "Description - Feed pump");
+            Assert.Equal(new[] { "Tag - P-101" }, feed.GetChildNodes().Select(n => n.Name));
+        }
     }
 }

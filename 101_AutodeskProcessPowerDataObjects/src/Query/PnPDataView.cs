@@ -74,7 +74,7 @@ namespace Autodesk.ProcessPower.DataObjects
                 if (!string.IsNullOrEmpty(m_baseFilter))
                     parts.Add(m_baseFilter);
                 if (!string.IsNullOrEmpty(m_filter))
-                    parts.Add("(" + m_filter + ")");
+                    parts.Add("(" + PnPTable.DataTableFilter(m_filter) + ")");
                 m_view.RowFilter = string.Join(" AND ", parts);
             }
         }
