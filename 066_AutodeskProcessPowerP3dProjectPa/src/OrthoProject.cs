@@ -48,7 +48,7 @@ namespace Autodesk.ProcessPower.P3dProjectParts
 			OrthoProject template = (OrthoProject)settings.Template;
 			string templateFileName = template.ProjectXmlFile;
 
-			string dataCacheFile = string.Format("{0}\\{1}", projectFolder, "Ortho.dcf");
+			string dataCacheFile = Path.Combine(projectFolder, "Ortho.dcf");
 
 			try
 			{
@@ -59,13 +59,13 @@ namespace Autodesk.ProcessPower.P3dProjectParts
 
 				//First, copy the project xml file from the template folder
 				string fileName = Path.GetFileName(templateFileName);
-				string projectFilePath = string.Format("{0}\\{1}", projectFolder, fileName);
+				string projectFilePath = Path.Combine(projectFolder, fileName);
 				File.Copy(templateFileName, projectFilePath, true);
 
 				//We need to save this as a .dcfx for drawing selection
 				string projectDCFXFilePath = projectFilePath;
 				fileName = "Ortho.dcfx";
-				projectFilePath = string.Format("{0}\\{1}", projectFolder, fileName);
+				projectFilePath = Path.Combine(projectFolder, fileName);
 
 				OrthoProject prj = new OrthoProject();
 				prj.OwnerPlantProject = settings.Owner;

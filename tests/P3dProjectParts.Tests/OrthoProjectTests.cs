@@ -43,9 +43,7 @@ namespace P3dProjectParts.Tests
             template.InitializeNewContent(templateXml);
             string plantFolder = Path.Combine(m_root, "Plant");
             string partFolder = Path.Combine(plantFolder, "Ortho");
-            // The part builds its file paths with '\' (Windows); here its settings are read at "Ortho/Ortho.xml" while
-            // the copy lands at "Ortho\Ortho.xml" beside the folder, so the template's content is put there too.
-            Write(Path.Combine(partFolder, "Ortho.xml"), "<Project />");
+            Directory.CreateDirectory(partFolder);
             PnPDatabaseLink link = new PnPDatabaseLink();
             link.DatabaseEngine = PnPDatabase.SQLiteEngineClass;
             link.Add("Data Source", Path.Combine(partFolder, "Ortho.dcf"));

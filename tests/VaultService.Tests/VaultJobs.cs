@@ -56,18 +56,16 @@ namespace VaultService.Tests
             piping.CacheDatabase.AcceptSchemaChanges();
             if (withOrtho)
             {
+                // Made as the create-project wizard makes it: its folder, the template part, no database link.
                 string orthoFolder = Path.Combine(projectFolder, "Ortho"), orthoTemplate = Path.Combine(Folder, "OrthoTemplate", "Ortho.xml");
                 Directory.CreateDirectory(Path.GetDirectoryName(orthoTemplate));
                 Directory.CreateDirectory(orthoFolder);
                 File.WriteAllText(orthoTemplate, "<Project />");
-                File.WriteAllText(Path.Combine(orthoFolder, "Ortho.xml"), "<Project />");
                 OrthoProject template = new OrthoProject();
                 template.InitializeNewContent(orthoTemplate);
-                PnPDatabaseLink orthoLink = new PnPDatabaseLink { DatabaseEngine = PnPDatabase.SQLiteEngineClass };
-                orthoLink.Add("Data Source", Path.Combine(orthoFolder, "Ortho.dcf"));
                 plant.CreateProjectPart("Ortho", new OrthoPartFactory(), new CreateProjectSettings
                 {
-                    Name = "Plant1 Orthos", ProjectFolder = orthoFolder, DrawingFolder = orthoFolder, Template = template, DatabaseLink = orthoLink
+                    Name = "Plant1 Orthos", ProjectFolder = orthoFolder, DrawingFolder = orthoFolder, Template = template
                 });
             }
             foreach (Project part in plant.ProjectParts)
