@@ -263,8 +263,10 @@ namespace CloudServer
             public override byte[] ReadJson(JsonReader reader, Type objectType, byte[] existingValue, bool hasExistingValue, JsonSerializer serializer)
             {
                 if (reader.TokenType == JsonToken.Null) return null;
-                var value = File.ReadAllBytes(Path.Combine(_server.DataFolder, "objects", (string)reader.Value));
-                _server._byteNames.Add(value, (string)reader.Value);
+                var name = (string)reader.Value;
+                var value = File.ReadAllBytes(Path.Combine(_server.DataFolder, "objects", name));
+                // Every empty file reads as one shared empty array, named once.
+                _server._byteNames.GetValue(value, _ => name);
                 return value;
             }
         }

@@ -40,19 +40,7 @@ namespace ProjectManagerUI.Tests
         [Fact]
         public void NewCloudProjectIsSharedInTheHubProjectNamedAndItsDrawingReadBackByAnotherCopy()
         {
-            new Autodesk.ProcessPower.PnIdProjectParts.PnIdProjectPartsApplication().Initialize();
-            new CloudServiceApplication().Initialize();
-            string hub = "b." + Guid.NewGuid(), host = "b." + Guid.NewGuid(), files = "urn:adsk.wipprod:fs.folder:co." + Guid.NewGuid();
-            m_server.DataManagement.AddHub(hub, "Plant hub", "designer");
-            m_server.DataManagement.AddProject(hub, host, "Host project", "ACC", "global");
-            m_server.DataManagement.AddTopFolder(host, files, "Project Files", false, false, "items:autodesk.bim360:File", "folders:autodesk.bim360:Folder");
-            string templateFolder = Path.Combine(m_folder, "Template plant");
-            PlantProject template = PlantProject.CreateProject(templateFolder, "Template plant", string.Empty);
-            PnIdProject.Tests.PnIdTemplate.AddPart(template, templateFolder, Path.Combine(m_folder, "PnId template"));
-            template.Close();
-
-            string message = null;
-            CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Plant Four", m_folder, m => message = m, Path.Combine(templateFolder, PlantProject.ProjectFileName), "m_chkBoxCloudPrj", "Host project");
+            string message = MakeCloudProject("Plant Four");
 
             Assert.Null(message);
             PlantProject project = PlantApplication.CurrentProject;
@@ -76,6 +64,66 @@ namespace ProjectManagerUI.Tests
             other.SignIn(other.LogIn());
             CloudDocFile readBack = other.GetDocItems(other.GetProjectFolder()).OfType<CloudDocFile>().Single(f => f.Name == "PID-001.dwg");
             Assert.Equal(new object[] { (int)new FileInfo(file).Length, 2L, "line added" }, new object[] { readBack.ItemInfo.Length, readBack.ItemInfo.Sequence, readBack.Version.Comments });
+        }
+
+        /// <summary>
+        /// The wizard makes a project (name) with Cloud checked in the first of the hub projects named (hosts, in a new hub
+        /// of the user's; "Host project" by default), copying the settings of a local P&amp;ID project; the message it
+        /// shows, if any.
+        /// </summary>
+        private string MakeCloudProject(string name, params string[] hosts)
+        {
+            hosts = hosts.Length == 0 ? new[] { "Host project" } : hosts;
+            new Autodesk.ProcessPower.PnIdProjectParts.PnIdProjectPartsApplication().Initialize();
+            new CloudServiceApplication().Initialize();
+            string hub = "b." + Guid.NewGuid();
+            m_server.DataManagement.AddHub(hub, "Plant hub", "designer");
+            foreach (string hostName in hosts)
+            {
+                string id = "b." + Guid.NewGuid();
+                m_server.DataManagement.AddProject(hub, id, hostName, "ACC", "global");
+                m_server.DataManagement.AddTopFolder(id, "urn:adsk.wipprod:fs.folder:co." + Guid.NewGuid(), "Project Files", false, false, "items:autodesk.bim360:File", "folders:autodesk.bim360:Folder");
+            }
+            string templateFolder = Path.Combine(m_folder, "Template plant");
+            PlantProject template = PlantProject.CreateProject(templateFolder, "Template plant", string.Empty);
+            PnIdProject.Tests.PnIdTemplate.AddPart(template, templateFolder, Path.Combine(m_folder, "PnId template"));
+            template.Close();
+            string message = null;
+            CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, name, m_folder, m => message = m, Path.Combine(templateFolder, PlantProject.ProjectFileName), "m_chkBoxCloudPrj", hosts[0]);
+            return message;
+        }
+
+        /// <summary>
+        /// A cloud project copying the settings of a cloud project ("From A360" ticked, its name typed): the project shared
+        /// before is fetched from the cloud and the new one made from it, with its P&amp;ID part; a name no hub project
+        /// holds is refused first, and nothing is made.
+        /// </summary>
+        [Fact]
+        public void NewCloudProjectCopiesTheCloudProjectNamedAsItsTemplate()
+        {
+            string template = "Cloud template " + Guid.NewGuid().ToString("N"), host = "Host " + Guid.NewGuid().ToString("N");
+            Assert.Null(MakeCloudProject(template, "Template host", host));
+            string message = null;
+            CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Plant Six", m_folder, m => message = m, "Nowhere", "m_chkBoxCloudPrj", host, true);
+            Assert.Contains("Err invalid vault template project", message);
+            Assert.False(Directory.Exists(Path.Combine(m_folder, "Plant Six")));
+
+            message = null;
+            try
+            {
+                CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Plant Six", m_folder, m => message = m, template, "m_chkBoxCloudPrj", host, true);
+            }
+            finally
+            {
+                if (Directory.Exists(Path.Combine(Path.GetTempPath(), template)))
+                    Directory.Delete(Path.Combine(Path.GetTempPath(), template), true);
+            }
+
+            Assert.Null(message);
+            PlantProject project = PlantApplication.CurrentProject;
+            Assert.Equal("Plant Six", project.Name);
+            Assert.NotNull(project.ProjectPart("PnId"));
+            Assert.Equal("Cloud", project.DocumentService.Name);
         }
 
         /// <summary>A cloud project in a hub project that none of the user's hubs holds is refused at Finish, and nothing is made.</summary>

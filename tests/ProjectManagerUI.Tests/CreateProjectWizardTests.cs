@@ -31,11 +31,11 @@ namespace ProjectManagerUI.Tests
         /// <summary>
         /// Shows the wizard (show), checks the server box named (the vault's or the cloud's, which signs in) and types
         /// the server folder (serverFolder), the name and folder, picks metric units (or the template project whose
-        /// settings are copied) and clicks Finish; a
+        /// settings are copied, fromServer: "From A360" ticked, a server's project) and clicks Finish; a
         /// message box it shows is read (Mono's message box draws its text, kept in a field, not in a control) and
         /// closed, and the wizard is closed after it.
         /// </summary>
-        internal static DialogResult Fill(Func<DialogResult> show, string name, string folder, Action<string> shown, string template = null, string serverBox = null, string serverFolder = null)
+        internal static DialogResult Fill(Func<DialogResult> show, string name, string folder, Action<string> shown, string template = null, string serverBox = null, string serverFolder = null, bool fromServer = false)
         {
             Timer timer = new Timer { Interval = 100 };
             bool finished = false;
@@ -64,6 +64,7 @@ namespace ProjectManagerUI.Tests
                 Field<TextBox>(wizard, "m_editProjDir").Text = folder;
                 Field<RadioButton>(wizard, "m_metricRadioBtn").Checked = true;
                 Field<CheckBox>(wizard, "m_checkBoxCopySettings").Checked = template != null;
+                Field<CheckBox>(wizard, "m_browseVaultPrjCB").Checked = fromServer;
                 Field<TextBox>(wizard, "m_editTemplateFile").Text = template ?? string.Empty;
                 wizard.BeginInvoke(new Action(() => Field<GenericWizard>(wizard, "m_wizard").FinishButton.PerformClick()));
             };

@@ -55,8 +55,14 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         /// <summary>The folder the project's folder is made in.</summary>
         public string ProjectDirectory { get { return m_editProjDir.Text.Trim(); } }
 
-        /// <summary>The project file whose settings are copied, or empty.</summary>
-        public string TemplateProjectFile { get { return m_checkBoxCopySettings.Checked ? m_editTemplateFile.Text.Trim() : string.Empty; } }
+        /// <summary>The project file whose settings are copied (a cloud template's, its copy fetched at Finish), or empty.</summary>
+        public string TemplateProjectFile
+        {
+            get { return !m_checkBoxCopySettings.Checked ? string.Empty : IsA360Template ? m_sTemplateProjPath : m_editTemplateFile.Text.Trim(); }
+        }
+
+        /// <summary>A cloud project whose settings are copied from a cloud project ("From A360" ticked).</summary>
+        private bool IsA360Template { get { return m_cloudBasedProject && m_checkBoxCopySettings.Checked && m_browseVaultPrjCB.Checked; } }
 
         public bool IsMetric { get { return m_metricRadioBtn.Checked; } }
 
@@ -110,7 +116,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
         /// <summary>
         /// Finish needs a project name, an existing folder and, for a cloud project, a hub project of that name among the
-        /// signed-in user's hubs; the database page is checked as on leaving it.
+        /// signed-in user's hubs; the database page is checked as on leaving it; a cloud template is then fetched.
         /// </summary>
         private void OnWizardFinish(object sender, CancelEventArgs e)
         {
@@ -140,8 +146,65 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 e.Cancel = true;
                 return;
             }
+            if (IsA360Template && !FetchA360TemplateProject())
+            {
+                m_wizard.SelectedIndex = 0;
+                e.Cancel = true;
+                return;
+            }
             DialogResult = DialogResult.OK;
             Close();
+        }
+
+        /// <summary>
+        /// The cloud project named as the template, checked as VerifyA360TemplateProject checks it (a name no hub project
+        /// holds is refused), is fetched from the cloud into the folder it names (an earlier fetch there replaced).
+        /// False, with a message, when it is refused or can't be fetched.
+        /// </summary>
+        private bool FetchA360TemplateProject()
+        {
+            Autodesk.ProcessPower.ProjectManager.DocProject template;
+            if (!VerifyA360TemplateProject(out template))
+                return false;
+            string folder = System.IO.Path.GetDirectoryName(m_sTemplateProjPath);
+            try
+            {
+                if (System.IO.Directory.Exists(folder))
+                    System.IO.Directory.Delete(folder, true);
+                Autodesk.ProcessPower.ProjectManager.DocumentServer server = Autodesk.ProcessPower.ProjectManager.PnPDocumentServerFactoryRegistry.GetFactory(Commands.CloudServiceName).CreateInstance();
+                server.SignIn(Commands.CloudLogIn);
+                Autodesk.ProcessPower.ProjectManager.PlantProject fetched = server.DownloadProject(template, folder);
+                fetched.Close();
+                m_sTemplateProjPath = fetched.FileName;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, LocalResources.IDS_ERR_DIALOG_TITLE);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The template button: with "From A360" ticked, the cloud project picked in the open dialog (its name); without
+        /// a server's project to browse, a project file.
+        /// </summary>
+        private void btnTemplate_Click(object sender, EventArgs e)
+        {
+            string localPath, project;
+            if (IsA360Template)
+            {
+                if (SelectA360TemplateProject(Commands.CloudLogIn, out localPath, out project))
+                    m_editTemplateFile.Text = project;
+                return;
+            }
+            if (m_browseVaultPrjCB.Checked)
+                return;
+            using (OpenFileDialog dlg = new OpenFileDialog() { Filter = "Project.xml|Project.xml" })
+            {
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                    m_editTemplateFile.Text = dlg.FileName;
+            }
         }
 
         private void OnBeforeSwitchPages(object sender, GenericWizard.BeforeSwitchPagesEventArgs e)
@@ -261,6 +324,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             m_chkBoxCloudPrj.CheckedChanged += m_chkBoxCloudPrj_CheckedChanged;
             m_browseVaultPrjCB.CheckedChanged += checboxBrowseFromVault_CheckedChanged;
             m_checkBoxCopySettings.CheckedChanged += checboxCopySettings_CheckedChanged;
+            m_btnTemplate.Click += btnTemplate_Click;
             m_linkHelpChoose.LinkClicked += m_linkHelpChoose_LinkClicked;
             pageWelcome.MouseMove += pageWelcome_MouseMove;
             m_metricRadioBtn.CheckedChanged += metricRadioBtn_CheckedChanged;
