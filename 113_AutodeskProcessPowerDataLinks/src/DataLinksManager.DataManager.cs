@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.DataObjects;
 
@@ -36,13 +37,13 @@ namespace Autodesk.ProcessPower.DataLinks
     /// <summary>Raised after a row's properties were set through the manager.</summary>
     public event DataLinkEventHandler DataLinkOperationOccurred;
 
-    /// <summary>The open drawings whose saves write the edits of their rows.</summary>
+    /// <summary>The drawings whose saves write the edits of their rows.</summary>
     private readonly HashSet<Database> m_savedWithDrawings = new HashSet<Database>();
 
     /// <summary>
     /// Sets the named properties of the row to the values (in order); an empty value clears it. A tag of a registry
     /// that commits tags at once (SetImmediateCommitTags, on by default) is written at once with its row; other edits
-    /// are written when a drawing open with an object linked to the row is saved.
+    /// are written when a drawing with an object linked to the row is saved (DrawingSaved).
     /// </summary>
     public void SetProperties(int rowId, StringCollection names, StringCollection values)
     {
@@ -60,21 +61,46 @@ namespace Autodesk.ProcessPower.DataLinks
       {
         m_database.AcceptChanges(new PnPRowIdArray(new[] { rowId }));
       }
-      foreach (Database drawing in FindAcPpObjectIds(rowId).Select(GetDrawing).Where(d => d != null).ToList())
-      {
-        if (m_savedWithDrawings.Add(drawing))
-        {
-          drawing.SaveComplete += DrawingSaved;
-        }
-      }
       DataLinkOperationOccurred?.Invoke(this, new DataLinkEventArgs(DataLinkAction.Modify, rowId));
     }
 
-    /// <summary>A drawing was saved: the pending edits of the rows linked to its objects are written.</summary>
+    /// <summary>
+    /// Hooks the saves of the open drawings and of those opened later, whatever edits their rows (the Data Manager's
+    /// grid writes its cells into the rows itself).
+    /// </summary>
+    private void HookDrawingSaves()
+    {
+      DocumentCollection documents = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
+      foreach (Document doc in documents)
+      {
+        HookSave(doc.Database);
+      }
+      documents.DocumentCreated += (sender, e) => HookSave(e.Document.Database);
+    }
+
+    private void HookSave(Database drawing)
+    {
+      if (drawing != null && m_savedWithDrawings.Add(drawing))
+      {
+        drawing.SaveComplete += DrawingSaved;
+      }
+    }
+
+    /// <summary>
+    /// A drawing was saved: when it is a project drawing, the pending edits of the rows linked to its objects are
+    /// written. A drawing enlisted side-loaded is saved by its caller, who writes its rows, unless the caller asks for
+    /// the save to complete here (DatabaseToForceSaveComplete).
+    /// </summary>
     private void DrawingSaved(object sender, DatabaseIOEventArgs e)
     {
-      int drawingId = GetDrawingId((Database)sender);
-      if (m_database.IsOpen && drawingId > 0)
+      Database drawing = (Database)sender;
+      bool sideLoaded;
+      if (!m_database.IsOpen || !m_database.HasChanges() || (m_sideLoaded.TryGetValue(drawing, out sideLoaded) && sideLoaded && drawing != DatabaseToForceSaveComplete))
+      {
+        return;
+      }
+      int drawingId = GetDrawingId(drawing);
+      if (drawingId > 0)
       {
         m_database.AcceptChanges(SelectAcPpRowIds(drawingId));
       }

@@ -83,6 +83,7 @@ namespace Autodesk.ProcessPower.DataLinks
       else
         m_enlistedByName[db] = named.RowId;
       m_sideLoaded[db] = bSideLoaded;
+      HookSave(db);
     }
 
     public bool IsDrawingEnlistedAsReadWrite(Database db)

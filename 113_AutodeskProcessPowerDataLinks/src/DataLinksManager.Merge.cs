@@ -37,12 +37,14 @@ namespace Autodesk.ProcessPower.DataLinks
 
     /// <summary>
     /// Makes a row of the class with the properties (those the class has) and links the drawing object to it; returns
-    /// the new row's id. An object already linked is linked once: its row takes the properties and is returned.
+    /// the new row's id. An object already linked is linked once: its row takes the properties and is returned. The
+    /// row and its link are written; other pending edits stay pending.
     /// </summary>
     public int CreateLinkSetProperties(Autodesk.AutoCAD.DatabaseServices.ObjectId id, string className, System.Collections.Specialized.StringCollection names, System.Collections.Specialized.StringCollection values)
     {
       PnPRow linked = m_database.GetRow(FindAcPpRowId(id));
       PnPRow row = linked ?? m_database.Tables[className].NewRow();
+      PnPRowIdArray written = new PnPRowIdArray();
       for (int i = 0; i < names.Count; i++)
         if (row.Table.AllColumns.Contains(names[i]))
           row[names[i]] = string.IsNullOrEmpty(values[i]) ? (object)DBNull.Value : values[i];
@@ -54,8 +56,10 @@ namespace Autodesk.ProcessPower.DataLinks
         link[HandleColumn] = id.Handle.ToString();
         link[RowIdColumn] = row.RowId;
         m_database.Tables[LinksTable].Rows.Add(link);
+        written.AddLast(link.RowId);
       }
-      m_database.AcceptChanges();
+      written.AddLast(row.RowId);
+      m_database.AcceptChanges(written);
       DataLinkOperationOccurred?.Invoke(this, new DataLinkEventArgs(linked != null ? DataLinkAction.Modify : DataLinkAction.Add, row.RowId));
       return row.RowId;
     }

@@ -37,10 +37,15 @@ namespace Autodesk.ProcessPower.DataLinks
       return id;
     }
 
-    /// <summary>Enlists a drawing database read apart from any document (the validation reads drawings so); enlisted as any other.</summary>
+    /// <summary>
+    /// Enlists a drawing database, side-loaded when read apart from any document (the validation reads drawings so);
+    /// the save of a side-loaded one leaves its rows to its caller (see DrawingSaved).
+    /// </summary>
     public void EnlistDrawing(Database db, bool bSideLoaded)
     {
       EnlistDrawing(db);
+      m_sideLoaded[db] = bSideLoaded;
+      HookSave(db);
     }
 
     /// <summary>The values (as text) of the named properties of the row linked to the object, in order.</summary>

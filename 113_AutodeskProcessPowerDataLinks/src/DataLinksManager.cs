@@ -29,6 +29,7 @@ namespace Autodesk.ProcessPower.DataLinks
     public DataLinksManager(PnPDatabase database)
     {
       m_database = database;
+      HookDrawingSaves();
     }
 
     public event AuditionEventHandler AuditionEventOccurred;

@@ -262,9 +262,14 @@ namespace Autodesk.ProcessPower.PnP3dEquipment
             return count;
         }
 
-        /// <summary>The equipment type an equipment was placed with (null for another object).</summary>
+        /// <summary>
+        /// The equipment type an equipment was placed with (null for another object), with the tag its row has now when
+        /// it has a row (the tag may have changed since).
+        /// </summary>
         public static EquipmentType retrieveFromInstance(ObjectId id)
         {
+            DataLinksManager dlm = GetDataLinksManager();
+            int rowId = dlm == null ? -1 : dlm.FindAcPpRowId(id);
             using (Transaction tr = id.Database.TransactionManager.StartOpenCloseTransaction())
             {
                 Equipment equipment = tr.GetObject(id, OpenMode.ForRead) as Equipment;
@@ -274,6 +279,8 @@ namespace Autodesk.ProcessPower.PnP3dEquipment
                 {
                     EquipmentType eqt = (EquipmentType)new XmlSerializer(typeof(EquipmentType)).Deserialize(reader);
                     eqt.Elevation = equipment.Position.Z;
+                    if (rowId > 0 && dlm.HasProperty(rowId, "Tag"))
+                        eqt.EquipmentTag = dlm.GetProperties(rowId, new StringCollection { "Tag" }, false)[0];
                     return eqt;
                 }
             }

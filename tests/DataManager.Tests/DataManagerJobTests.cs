@@ -2,22 +2,22 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.ProcessPower.Common;
 using Autodesk.ProcessPower.DataGrid;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
-using Autodesk.ProcessPower.PnIdProjectParts;
 using Autodesk.ProcessPower.ProjectManager;
-using PnIdProject.Tests;
+using PnIDGUIUtil.Tests;
 using Xunit;
-using PnIdPart = Autodesk.ProcessPower.ProjectManager.PnIdProject;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace DataManager.Tests
 {
     /// <summary>
     /// The Data Manager's job through the logic its frame calls (the frame itself themes itself with WPF
-    /// colours, not under Mono): a P&amp;ID table in the project view, an edit saved, the view exported to
-    /// CSV and the file compared back against the grid.
+    /// colours, not under Mono): a P&amp;ID table in the project view, an edit saved with the drawing, the view
+    /// exported to CSV and the file compared back against the grid.
     /// </summary>
     public class DataManagerJobTests : IDisposable
     {
@@ -25,6 +25,8 @@ namespace DataManager.Tests
 
         public void Dispose()
         {
+            foreach (Document doc in Application.DocumentManager.Cast<Document>().ToList())
+                doc.CloseAndDiscard();
             PlantApplication.CloseCurrentProject();
             Directory.Delete(m_folder, true);
         }
@@ -34,41 +36,34 @@ namespace DataManager.Tests
             return PlantApplication.OpenProject(Path.Combine(m_folder, "Plant", PlantProject.ProjectFileName)).ProjectPart("PnId");
         }
 
-        private Project MakeProject()
+        /// <summary>A P&amp;ID project whose Equipment rows P-101 and P-102 are listed; P-101 is linked to line 2A of D1.dwg.</summary>
+        private string MakeProject()
         {
-            new PnIdProjectPartsApplication().Initialize();
-            string projectFolder = Path.Combine(m_folder, "Plant");
-            PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant", "P&ID plant");
-            PnIdTemplate.AddPart(plant, projectFolder, Path.Combine(m_folder, "Template"));
-            plant.Close();
-
-            Project part = OpenPart();
-            PnPDatabase cache = part.CacheDatabase;
+            string drawing = PnIdDrawing.Make(m_folder, "Line handle=2A start=0,0,0 end=10,0,0\n");
+            PnPDatabase cache = PlantApplication.ProjectPart("PnId").CacheDatabase;
             PnPTable equipment = new PnPTable("Equipment", cache.Tables[PnPDatabase.PnPBase], false);
             equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
             cache.Tables.Add(equipment);
-            foreach (string tag in new[] { "P-101", "P-102" })
-            {
-                PnPRow row = equipment.NewRow();
-                row["Tag"] = tag;
-                equipment.Rows.Add(row);
-            }
+            int pump = PnIdDrawing.AddRow(cache, "Equipment", "Tag", "P-101");
+            PnIdDrawing.AddRow(cache, "Equipment", "Tag", "P-102");
+            PnIdDrawing.AddRow(cache, "PnPDataLinks", "DwgId", cache.Tables["PnPDrawings"].Select().Single().RowId, "RowId", pump, "DwgHandle", "2A");
             cache.AcceptChanges();
-            part.Save();
-            return part;
+            return drawing;
         }
 
         [Fact]
-        public void ProjectViewIsEditedSavedExportedAndImportedBack()
+        public void ProjectViewIsEditedSavedWithTheDrawingExportedAndImportedBack()
         {
-            Project part = MakeProject();
+            string drawing = MakeProject();
+            Project part = PlantApplication.ProjectPart("PnId");
             var data = new ExportObjectDataSet("Equipment", "Equipment", part.DataLinksManager, true, null);
 
             PnPDataView view = data.DataView;
             PnPRowView pump = view.Cast<PnPRowView>().Single(r => (string)r["Tag"] == "P-101");
             Assert.Equal(2, view.Count);
             pump["Tag"] = "P-201";
-            part.CacheDatabase.AcceptChanges();
+            // The grid leaves the edit to the drawing's save; the project closed drops what is still pending.
+            Assert.Equal(0, HostRunner.Program.Run(new[] { drawing, "QSAVE" }, new StringReader(string.Empty), new StringWriter()));
             int pumpId = pump.RowId;
             PlantApplication.CloseCurrentProject();
 

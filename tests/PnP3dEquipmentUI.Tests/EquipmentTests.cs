@@ -320,6 +320,27 @@ namespace PnP3dEquipmentUI.Tests
             Assert.Single(PlantApplication.ProjectPart("Piping").DataLinksManager.GetPnPDatabase().Tables["Pump"].Select());
         }
 
+        /// <summary>
+        /// The pump placed as P-201 (host runner, saved), its tag then changed to P-201A through its row: Modify/Apply from
+        /// -PlantEquipmentModify leaves the row's tag as it now is.
+        /// </summary>
+        [Fact]
+        public void ModifyKeepsTheTagTheRowHasNow()
+        {
+            string[] plugins = { m_drawing, typeof(Autodesk.ProcessPower.PnP3dSpecUI.PnP3dSpecCheckUpdateUtilMgd).Assembly.Location, typeof(Commands).Assembly.Location };
+            Assert.Equal(0, HostRunner.Program.Run(plugins.Concat(new[] { "-PlantEquipmentCreate", "QSAVE" }).ToArray(),
+                new StringReader("1.CentrifugalPump\nCreate\n20,0,0\nEnd\n"), new StringWriter()));
+            Equipment pump = EquipmentInDrawing().Single();
+            DataLinksManager dlm = PlantApplication.ProjectPart("Piping").DataLinksManager;
+            int row = dlm.FindAcPpRowId(pump.ObjectId);
+            dlm.SetProperties(row, new StringCollection { "Tag" }, new StringCollection { "P-201A" });
+
+            Assert.Equal(0, HostRunner.Program.Run(plugins.Concat(new[] { "-PlantEquipmentModify" }).ToArray(),
+                new StringReader(pump.Handle + "\nApply\nEnd\n"), new StringWriter()));
+
+            Assert.Equal("P-201A", dlm.GetProperties(row, new StringCollection { "Tag" }, false)[0]);
+        }
+
         [Fact]
         public void TheCommandLineTypeChoiceTakesTheProjectsEquipmentClassByKeyword()
         {

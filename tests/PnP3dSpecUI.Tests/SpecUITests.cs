@@ -25,22 +25,12 @@ using Xunit;
 
 namespace PnP3dSpecUI.Tests
 {
-    /// <summary>The spec viewer's insert (a WPF window, not under Mono) as it inserts the spec's 4" valve V1.</summary>
-    public class InsertCommandsUnderTest
-    {
-        [CommandMethod("TESTINSERTVALVE")]
-        public static void InsertValve()
-        {
-            PnP3dInsertPartsWhileRouting.InsertFittingWhileRouting(SpecProject.Spec, "Valve", "V1", "4\"", null);
-        }
-    }
-
     public class SpecUITests : IDisposable
     {
         private const string Model = "Xrecord key=P3dUISettings data=1:CurrentSpec data=1:" + SpecProject.Spec + "\n";
 
-        private const string Pipe100 = "Autodesk.ProcessPower.PnP3dObjects.Pipe,PnP3dObjectsMgd handle=100 x=1001:AcPp3dPart x=1000:Pipe x=1000:4\" x=1000:P x=1000:L-1 x=1010:0,0,0" +
-            " x=1001:AcPp3dPorts x=1000:S1 x=1010:0,0,0 x=1011:-1,0,0 x=1000:S2 x=1010:10,0,0 x=1011:1,0,0\n";
+        private const string Pipe100 = "Autodesk.ProcessPower.PnP3dObjects.Pipe,PnP3dObjectsMgd handle=100 x=1001:AcPp3dPart x=1000:Pipe x=1000:4\" x=1000:P x=1000:L-1 x=1010:20,0,0" +
+            " x=1001:AcPp3dPorts x=1000:S1 x=1010:20,0,0 x=1011:0,-1,0 x=1000:S2 x=1010:20,10,0 x=1011:0,1,0\n";
 
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "spec3d-" + Guid.NewGuid().ToString("N"));
 
@@ -169,20 +159,14 @@ namespace PnP3dSpecUI.Tests
         }
 
         /// <summary>
-        /// The spec's valve V1 (1 long) inserted at the end of pipe 100 in a drawing of the piping part: it reaches along
-        /// X, its S1 joins the pipe's S2, and it has its row of the piping part's Valve class with the spec part's data.
+        /// The spec's valve V1 (2.25 long) inserted by INTERNALPLANTINSERTPART, as the spec viewer queues it (a WPF window,
+        /// not under Mono), at the end of pipe 100 (along Y) in a drawing of the piping part: it runs on along the pipe, its
+        /// S1 joins the pipe's S2, and it has its row of the piping part's Valve class with the spec part's data.
         /// </summary>
         [Fact]
-        public void AValveInsertedAtAPipeEndHasItsLengthJoinsThePipeAndGetsItsRow()
+        public void AValveInsertedAtAPipeEndRunsOnAlongThePipeJoinsItAndGetsItsRow()
         {
             string drawing = SpecProject.Open(m_folder, Pipe100);
-            using (PipePartSpecification spec = PnP3dSpecCheckUpdateUtilMgd.GetSpec(SpecProject.Spec))
-            {
-                spec.Database.Tables.Add(new PnPTable("Valve", spec.Database.Tables["PipeRunComponent"], false));
-                spec.Database.AcceptSchemaChanges();
-                SpecProject.Add(spec, "Valve", "V1", 4, "FL", 20.0, "KG");
-                spec.AcceptChanges();
-            }
             DataLinksManager dlm = PlantApplication.ProjectPart("Piping").DataLinksManager;
             PnPDatabase model = dlm.GetPnPDatabase();
             PnPTable valves = new PnPTable("Valve", model.Tables[PnPDatabase.PnPBase], false);
@@ -190,9 +174,23 @@ namespace PnP3dSpecUI.Tests
                 valves.Columns.Add(new PnPColumn(column, typeof(string), PnPDatabase.DefaultStringValueLength));
             model.Tables.Add(valves);
             model.AcceptSchemaChanges();
-
             StringWriter output = new StringWriter();
-            int exit = HostRunner.Program.Run(new[] { drawing, typeof(InsertCommandsUnderTest).Assembly.Location, "TESTINSERTVALVE" }, new StringReader("10,0,0\n"), output);
+            int exit;
+            using (PipePartSpecification spec = PnP3dSpecCheckUpdateUtilMgd.GetSpec(SpecProject.Spec))
+            {
+                spec.Database.Tables.Add(new PnPTable("Valve", spec.Database.Tables["PipeRunComponent"], false));
+                spec.Database.AcceptSchemaChanges();
+                Part v1 = SpecProject.Add(spec, "Valve", "V1", 4, "FL", 20.0, "KG");
+                v1["Length"] = 2.25;
+                spec.AcceptChanges();
+                Type helper = typeof(SpecUIApp).Assembly.GetType("Autodesk.ProcessPower.PnP3dSpecUI.PnP3dSpecUIHelper");
+                object insert = helper.GetField("ParameterForInsert").GetValue(null);
+                insert.GetType().GetField("FileName").SetValue(insert, SpecProject.Spec);
+                insert.GetType().GetField("PartType").SetValue(insert, "Valve");
+                insert.GetType().GetField("SelectedPart").SetValue(insert, v1);
+                helper.GetField("IsInsertCmdInternal").SetValue(null, true);
+                exit = HostRunner.Program.Run(new[] { drawing, typeof(SpecUIApp).Assembly.Location, "INTERNALPLANTINSERTPART" }, new StringReader("20,10,0\n"), output);
+            }
 
             Assert.True(exit == 0, output.ToString());
             Database db = Application.DocumentManager.MdiActiveDocument.Database;
@@ -200,7 +198,7 @@ namespace PnP3dSpecUI.Tests
             {
                 PipeInlineAsset valve = ((BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForRead)).Cast<ObjectId>()
                     .Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<PipeInlineAsset>().Single();
-                Assert.Equal(new[] { new Point3d(10, 0, 0), new Point3d(11, 0, 0) }, valve.GetPorts().Select(p => p.Position));
+                Assert.Equal(new[] { new Point3d(20, 10, 0), new Point3d(20, 12.25, 0) }, valve.GetPorts().Select(p => p.Position));
                 PartConnection joined = valve.GetConnections().Single();
                 Assert.Equal(new[] { "S1", "100", "S2" }, new[] { joined.Port, joined.OtherPartId.Handle.ToString(), joined.OtherPort });
                 int row = dlm.FindAcPpRowId(valve.ObjectId);

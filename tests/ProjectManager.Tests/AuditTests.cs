@@ -157,6 +157,37 @@ namespace ProjectManager.Tests
             Assert.False(project.CacheDatabase.HasChanges());
         }
 
+        /// <summary>
+        /// An edit of a row linked to a drawing enlisted side-loaded (as 059 reads drawings) stays pending while another
+        /// object is linked and when the drawing is saved, and is written when its caller forces the save to complete.
+        /// </summary>
+        [Fact]
+        public void ASideLoadedDrawingsSaveWritesItsRowsOnlyWhenForced()
+        {
+            int pump = 0;
+            Project project = MakeAndOpenProject(db =>
+            {
+                AddEquipmentRegistry(db);
+                File.AppendAllText(Path.Combine(Drawings, "D1.dwg"), "Line handle=2C start=0,0,0 end=0,10,0\n");
+                int drawing = AddRow(db, Project.DRAWINGSTABLE, Project.DWGNAMECOLUMN, "D1.dwg", Project.DWGGUIDPROP, "g1");
+                pump = AddRow(db, "Equipment", "Tag", "P-101");
+                AddRow(db, "PnPDataLinks", "DwgId", drawing, "RowId", pump, "DwgHandle", "2A");
+            });
+            var dwg = new Autodesk.AutoCAD.DatabaseServices.Database(false, true);
+            dwg.ReadDwgFile(Path.Combine(Drawings, "D1.dwg"), FileShare.Read, true, null);
+            project.DataLinksManager.EnlistDrawing(dwg, true);
+            project.CacheDatabase.GetRow(pump)["Tag"] = "P-201";
+            Assert.True(dwg.TryGetObjectId(new Autodesk.AutoCAD.DatabaseServices.Handle(0x2C), out var tank));
+            project.DataLinksManager.CreateLinkSetProperties(tank, "Equipment", new StringCollection { "Tag" }, new StringCollection { "T-1" });
+
+            dwg.SaveAs(dwg.Filename, Autodesk.AutoCAD.DatabaseServices.DwgVersion.Current);
+            Assert.True(project.CacheDatabase.HasChanges());
+            Autodesk.ProcessPower.DataLinks.DataLinksManager.DatabaseToForceSaveComplete = dwg;
+            dwg.SaveAs(dwg.Filename, Autodesk.AutoCAD.DatabaseServices.DwgVersion.Current);
+            Autodesk.ProcessPower.DataLinks.DataLinksManager.DatabaseToForceSaveComplete = null;
+            Assert.False(project.CacheDatabase.HasChanges());
+        }
+
         [Fact]
         public void OpenOrActivateDrawingOpensTheProjectDrawingOnce()
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -15,6 +16,7 @@ using Autodesk.ProcessPower.PartsRepository.Specification;
 using Autodesk.ProcessPower.PlantInstance;
 using CadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using PipePart = Autodesk.ProcessPower.PnP3dObjects.Part;
+using PipePort = Autodesk.ProcessPower.PnP3dObjects.Port;
 
 namespace Autodesk.ProcessPower.PnP3dSpecUI
 {
@@ -151,7 +153,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
 
         /// <summary>
         /// Places the spec part as an inline part at a point the user picks: port S1 there, S2 the spec part's Length
-        /// along X.
+        /// on. At a free port of a part S1 lines up against that port, its direction reversed (RoutingHelper's
+        /// align matrix), so the part runs on from a pipe's end; elsewhere it runs along X.
         /// </summary>
         public static void InsertInModel(Part part)
         {
@@ -160,7 +163,28 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
             if (point.Status != PromptStatus.OK)
                 return;
             double length = part.PropertyNames.Contains("Length") ? Convert.ToDouble(part["Length"] ?? 0.0) : 0;
-            AddPart(new Autodesk.ProcessPower.PnP3dObjects.PipeInlineAsset(), part, point.Value, point.Value + Vector3d.XAxis * length);
+            PipePort meets = FreePortAt(point.Value);
+            Matrix3d align = meets == null ? Matrix3d.Identity : Autodesk.ProcessPower.PnP3dPipeRouting.RoutingHelper.CalculateAlignMatrix(
+                new PipePort("S1", point.Value, Vector3d.XAxis.Negate()), null, meets, null);
+            AddPart(new Autodesk.ProcessPower.PnP3dObjects.PipeInlineAsset(), part, point.Value, (point.Value + Vector3d.XAxis * length).TransformBy(align));
+        }
+
+        /// <summary>A port at the point, of a part in the current space, that is not joined yet; null when there is none.</summary>
+        private static PipePort FreePortAt(Point3d point)
+        {
+            Database db = CadApp.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartOpenCloseTransaction())
+            {
+                foreach (ObjectId id in (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForRead))
+                {
+                    PipePart other = tr.GetObject(id, OpenMode.ForRead) as PipePart;
+                    PipePort port = other == null ? null : other.GetPorts().FirstOrDefault(p => p.Position.DistanceTo(point) <= Autodesk.ProcessPower.PnP3dEquipment.UIWrapper.ConnectTolerance
+                        && !other.GetConnections().Any(c => c.Port == p.Name));
+                    if (port != null)
+                        return port;
+                }
+            }
+            return null;
         }
 
         /// <summary>Routes a pipe of the spec part that the text names: its guid, else its size.</summary>
