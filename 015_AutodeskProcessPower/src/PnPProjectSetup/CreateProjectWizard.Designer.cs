@@ -185,26 +185,12 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             }
         }
 
-        /// <summary>
-        /// The template button: with "From A360" ticked, the cloud project picked in the open dialog (its name); without
-        /// a server's project to browse, a project file.
-        /// </summary>
+        /// <summary>The template button: with "From A360" ticked, the cloud project picked in the open dialog (its name).</summary>
         private void btnTemplate_Click(object sender, EventArgs e)
         {
             string localPath, project;
-            if (IsA360Template)
-            {
-                if (SelectA360TemplateProject(Commands.CloudLogIn, out localPath, out project))
-                    m_editTemplateFile.Text = project;
-                return;
-            }
-            if (m_browseVaultPrjCB.Checked)
-                return;
-            using (OpenFileDialog dlg = new OpenFileDialog() { Filter = "Project.xml|Project.xml" })
-            {
-                if (dlg.ShowDialog(this) == DialogResult.OK)
-                    m_editTemplateFile.Text = dlg.FileName;
-            }
+            if (IsA360Template && SelectA360TemplateProject(Commands.CloudLogIn, out localPath, out project))
+                m_editTemplateFile.Text = project;
         }
 
         private void OnBeforeSwitchPages(object sender, GenericWizard.BeforeSwitchPagesEventArgs e)
