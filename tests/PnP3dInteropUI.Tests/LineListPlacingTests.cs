@@ -150,14 +150,18 @@ namespace PnP3dInteropUI.Tests
             return dlm.GetProperties(rowId, new StringCollection { property }, false)[0];
         }
 
+        /// <summary>
+        /// The line routed from 100,0,0 to 100,60,0, its valve placed at 100,20,0 on it: the valve lies along the pipe, which
+        /// is cut at the valve's ends into two pipes joined to it; the new pipe has its row on the line group too.
+        /// </summary>
         [Fact]
-        public void PlacingTheLineAndItsValveRoutesAPipeAndInsertsTheSpecValveWithTheRowsDataOnLineGroupL100()
+        public void PlacingTheLineAndItsValveOnItCutsThePipeForTheSpecValveWithTheRowsDataOnLineGroupL100()
         {
             string drawing = MakeProject();
             var output = new StringWriter();
 
             int exit = HostRunner.Program.Run(new[] { drawing, Interop, typeof(LinePlacingCommandsUnderTest).Assembly.Location, "TESTPLACELINE", "TESTPLACEVALVE" },
-                new StringReader("0,0,0\n10,0,0\n5,0,0\n"), output);
+                new StringReader("100,0,0\n100,60,0\n100,20,0\n"), output);
 
             string text = output.ToString().Replace("\r", "");
             Assert.True(exit == 0, text);
@@ -170,13 +174,21 @@ namespace PnP3dInteropUI.Tests
             Assert.Equal(new[] { "Valve", "4\"", "CS150", "V1", "Acme" },
                 new[] { dlm.GetObjectClassname(valve), Value(dlm, valve, "Size"), Value(dlm, valve, "Spec"), Value(dlm, valve, "PartFamilyId"), Value(dlm, valve, "Manufacturer") });
             Assert.Equal("Pipe", dlm.GetObjectClassname(pipe));
-            Assert.Equal(new[] { pipe, valve }, PnP3dInterop.Get3dLineGroupPartIds(PnP3dInterop.FindTaggedItemIn3d("L-100")).Cast<int>().OrderBy(id => id));
+            int[] parts = PnP3dInterop.Get3dLineGroupPartIds(PnP3dInterop.FindTaggedItemIn3d("L-100")).Cast<int>().OrderBy(id => id).ToArray();
+            Assert.Equal(3, parts.Length);
+            int rest = parts.Single(id => id != pipe && id != valve);
+            Assert.Equal(new[] { "Pipe", "4\"", "CS150", "P1" }, new[] { dlm.GetObjectClassname(rest), Value(dlm, rest, "Size"), Value(dlm, rest, "Spec"), Value(dlm, rest, "PartFamilyId") });
             using (Transaction tr = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartOpenCloseTransaction())
             {
-                PipeInlineAsset part = (PipeInlineAsset)tr.GetObject(dlm.MakeAcDbObjectId(dlm.FindAcPpObjectIds(valve).First.Value), OpenMode.ForRead);
-                Pipe routed = (Pipe)tr.GetObject(dlm.MakeAcDbObjectId(dlm.FindAcPpObjectIds(pipe).First.Value), OpenMode.ForRead);
-                Assert.Equal(new object[] { "Valve", new Point3d(5, 0, 0), "L-100" }, new object[] { part.PartType, part.Position, part.LineNumberTag });
-                Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(10, 0, 0) }, new[] { routed.StartPoint, routed.EndPoint });
+                Func<int, Part> part = row => (Part)tr.GetObject(dlm.MakeAcDbObjectId(dlm.FindAcPpObjectIds(row).First.Value), OpenMode.ForRead);
+                PipeInlineAsset placed = (PipeInlineAsset)part(valve);
+                Pipe routed = (Pipe)part(pipe), after = (Pipe)part(rest);
+                Assert.Equal(new object[] { "Valve", "L-100" }, new object[] { placed.PartType, placed.LineNumberTag });
+                Assert.Equal(new[] { new Point3d(100, 20, 0), new Point3d(100, 21, 0) }, placed.GetPorts().Select(p => p.Position));
+                Assert.Equal(new[] { new Point3d(100, 0, 0), new Point3d(100, 20, 0), new Point3d(100, 21, 0), new Point3d(100, 60, 0) },
+                    new[] { routed.StartPoint, routed.EndPoint, after.StartPoint, after.EndPoint });
+                Assert.Equal(new[] { "S1 " + routed.Handle + " S2", "S2 " + after.Handle + " S1" },
+                    placed.GetConnections().Select(c => c.Port + " " + c.OtherPartId.Handle + " " + c.OtherPort).OrderBy(c => c));
             }
         }
 

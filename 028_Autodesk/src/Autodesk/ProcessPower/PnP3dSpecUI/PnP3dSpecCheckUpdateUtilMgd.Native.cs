@@ -17,6 +17,7 @@ using Autodesk.ProcessPower.PlantInstance;
 using CadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using PipePart = Autodesk.ProcessPower.PnP3dObjects.Part;
 using PipePort = Autodesk.ProcessPower.PnP3dObjects.Port;
+using PlantPipe = Autodesk.ProcessPower.PnP3dObjects.Pipe;
 
 namespace Autodesk.ProcessPower.PnP3dSpecUI
 {
@@ -154,7 +155,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
         /// <summary>
         /// Places the spec part as an inline part at a point the user picks: port S1 there, S2 the spec part's Length
         /// on. At a free port of a part S1 lines up against that port, its direction reversed (RoutingHelper's
-        /// align matrix), so the part runs on from a pipe's end; elsewhere it runs along X.
+        /// align matrix), so the part runs on from a pipe's end; on a pipe's run it goes into the pipe, along it, the
+        /// pipe cut at the part's ends (CutPipe); elsewhere it runs along X.
         /// </summary>
         public static void InsertInModel(Part part)
         {
@@ -164,10 +166,82 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
                 return;
             double length = part.PropertyNames.Contains("Length") ? Convert.ToDouble(part["Length"] ?? 0.0) : 0;
             PipePort meets = FreePortAt(point.Value);
+            PlantPipe run = meets == null ? PipeRunAt(point.Value, length) : null;
+            if (run != null)
+            {
+                Point3d end = point.Value + (run.EndPoint - run.StartPoint).GetNormal() * length;
+                CutPipe(run, point.Value, end);
+                AddPart(new Autodesk.ProcessPower.PnP3dObjects.PipeInlineAsset(), part, point.Value, end);
+                return;
+            }
             Matrix3d align = meets == null ? Matrix3d.Identity : Autodesk.ProcessPower.PnP3dPipeRouting.RoutingHelper.CalculateAlignMatrix(
                 new PipePort("S1", point.Value, Vector3d.XAxis.Negate()), null, meets, null);
             AddPart(new Autodesk.ProcessPower.PnP3dObjects.PipeInlineAsset(), part, point.Value, (point.Value + Vector3d.XAxis * length).TransformBy(align));
         }
+
+        /// <summary>A pipe of the current space whose run holds the point and the point the length on, short of its ends; null when there is none.</summary>
+        private static PlantPipe PipeRunAt(Point3d point, double length)
+        {
+            const double tolerance = Autodesk.ProcessPower.PnP3dEquipment.UIWrapper.ConnectTolerance;
+            Database db = CadApp.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartOpenCloseTransaction())
+            {
+                foreach (ObjectId id in (BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForRead))
+                {
+                    PlantPipe pipe = tr.GetObject(id, OpenMode.ForRead) as PlantPipe;
+                    if (pipe == null || pipe.StartPoint.DistanceTo(pipe.EndPoint) <= tolerance)
+                        continue;
+                    Point3d end = point + (pipe.EndPoint - pipe.StartPoint).GetNormal() * length;
+                    if (new[] { point, end }.All(p => pipe.GetClosestPointTo(p).DistanceTo(p) <= tolerance
+                        && p.DistanceTo(pipe.StartPoint) > tolerance && p.DistanceTo(pipe.EndPoint) > tolerance))
+                        return pipe;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Cuts the pipe for a part from start to end along it: the pipe ends at start; a copy of it runs from end to its
+        /// end and takes the joints there. The copy gets a row of the pipe's class with its size, spec and spec part, and
+        /// joins the pipe's line groups. It is appended before the part, so the part stays the last part appended.
+        /// </summary>
+        private static void CutPipe(PlantPipe run, Point3d start, Point3d end)
+        {
+            Database db = run.Database;
+            PlantPipe rest;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                PlantPipe pipe = (PlantPipe)tr.GetObject(run.ObjectId, OpenMode.ForWrite);
+                rest = (PlantPipe)pipe.Clone();
+                rest.XData = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataRegAppName, PipePart.ConnectionsApplication));
+                Autodesk.ProcessPower.PnP3dObjects.PortCollection ports = pipe.GetPorts(), restPorts = rest.GetPorts();
+                restPorts[0].Position = end;
+                rest.SetPorts(restPorts);
+                rest.Position = end;
+                string endPort = ports[ports.Count - 1].Name;
+                ports[ports.Count - 1].Position = start;
+                pipe.SetPorts(ports);
+                ((BlockTableRecord)tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(rest);
+                tr.AddNewlyCreatedDBObject(rest, true);
+                foreach (Autodesk.ProcessPower.PnP3dObjects.PartConnection joint in pipe.GetConnections().Where(c => c.Port == endPort))
+                {
+                    PipePart other = (PipePart)tr.GetObject(joint.OtherPartId, OpenMode.ForWrite);
+                    pipe.Disconnect(other);
+                    rest.Connect(endPort, other, joint.OtherPort);
+                }
+                tr.Commit();
+            }
+            DataLinksManager dlm = Get3dLinksManager();
+            int rowId = dlm == null ? -1 : dlm.FindAcPpRowId(run.ObjectId);
+            if (rowId <= 0)
+                return;
+            StringCollection names = new StringCollection { "Size", "Spec", "PartFamilyId", "SpecRecordId" };
+            int restRow = dlm.CreateLinkSetProperties(rest.ObjectId, dlm.GetObjectClassname(rowId), names, dlm.GetProperties(rowId, names, false));
+            foreach (int group in dlm.GetRelatedRowIds(LineGroupPartRelationship, "Part", rowId, "LineGroup"))
+                dlm.Relate(LineGroupPartRelationship, "LineGroup", group, "Part", restRow);
+        }
+
+        private const string LineGroupPartRelationship = "P3dLineGroupPartRelationship";
 
         /// <summary>A port at the point, of a part in the current space, that is not joined yet; null when there is none.</summary>
         private static PipePort FreePortAt(Point3d point)
