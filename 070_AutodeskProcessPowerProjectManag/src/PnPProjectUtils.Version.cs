@@ -5,13 +5,14 @@ namespace Autodesk.ProcessPower.ProjectManager
   public static partial class PnPProjectUtils
   {
     /// <summary>
-    /// Whether a project file's version (its ProjectVersion, the product year, e.g. "2009")
-    /// is 2009 or older; false when the version is not a number.
+    /// Whether a project file's version is 2009 or older: only the older versions carry the
+    /// product year ("2009"), the later ones a year-less format number ("10"); false when the
+    /// version is not a number.
     /// </summary>
     public static bool IsProjectVersion2009OrOlder(string version)
     {
       double number;
-      return double.TryParse(version, NumberStyles.Float, CultureInfo.InvariantCulture, out number) && number <= 2009;
+      return double.TryParse(version, NumberStyles.Float, CultureInfo.InvariantCulture, out number) && number >= 1000 && number <= 2009;
     }
 
     /// <summary>The project format this release writes; its minor versions are migrated in place.</summary>

@@ -221,7 +221,8 @@ namespace Autodesk.ProcessPower.ProjectManager
 
     /// <summary>
     /// What every new part shares: the cache database made where the link points (a copy of the
-    /// template's, else one holding the drawings and links tables) and the data links manager on it.
+    /// template's without its drawings, else one holding the drawings and links tables) and the
+    /// data links manager on it.
     /// </summary>
     public static void CreateCommonProject(string projectFolder, Project project, PnPDataObj.PnPDatabaseLink link, Project template)
     {
@@ -241,6 +242,7 @@ namespace Autodesk.ProcessPower.ProjectManager
       if (null != template && null != template.CacheDatabase)
       {
         db = PnPDataObj.PnPDatabase.CreateCopy(link, template.CacheDatabase);
+        LeaveOutTemplateDrawings(db);
       }
       else
       {
@@ -255,6 +257,10 @@ namespace Autodesk.ProcessPower.ProjectManager
         drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGPARENTGUIDPROP, typeof(string), 255));
         drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGENTRYTYPE, typeof(string), 255));
         drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGRELATIVEPATHCOLUMN, typeof(string), 255));
+        // The absolute path, the title and the UNC path the report creator reads of each row.
+        drawings.Columns.Add(new PnPDataObj.PnPColumn("Path", typeof(string), 255));
+        drawings.Columns.Add(new PnPDataObj.PnPColumn(DWGTITLECOLUMN, typeof(string), 255));
+        drawings.Columns.Add(new PnPDataObj.PnPColumn("PnPUnc", typeof(string), 255));
         // The drawing number, which the Data Manager's project view and the tagging dialog select as "PnID".
         drawings.Columns.Add(new PnPDataObj.PnPColumn("PnID", typeof(string), 255));
         // The stamp of the drawing's last save through the data links (the drawing carries the same one).
@@ -271,6 +277,31 @@ namespace Autodesk.ProcessPower.ProjectManager
       }
       db.AcceptSchemaChanges();
       project.InitializeWithDataLinksManager(new DataLinksManager(db));
+    }
+
+    /// <summary>
+    /// Takes the template's drawings out of the copy of its cache: the drawings table's rows, the rows naming one
+    /// of their guids (a drawing's properties), the links and the rows linked (what the drawings hold).
+    /// </summary>
+    private static void LeaveOutTemplateDrawings(PnPDataObj.PnPDatabase db)
+    {
+      PnPDataObj.PnPRow[] items = db.Tables.Contains(DRAWINGSTABLE) ? db.Tables[DRAWINGSTABLE].Select() : new PnPDataObj.PnPRow[0];
+      HashSet<string> guids = new HashSet<string>(items.Where(r => !r.IsNull(DWGGUIDPROP)).Select(r => Convert.ToString(r[DWGGUIDPROP])));
+      List<PnPDataObj.PnPRow> gone = new List<PnPDataObj.PnPRow>(items);
+      foreach (PnPDataObj.PnPTable table in db.Tables.Where(t => t.Columns.Contains(DWGGUIDPROP)))
+      {
+        gone.AddRange(table.Select().Where(r => !r.IsNull(DWGGUIDPROP) && guids.Contains(Convert.ToString(r[DWGGUIDPROP]))));
+      }
+      if (db.Tables.Contains(DataLinksManager.LinksTable))
+      {
+        foreach (PnPDataObj.PnPRow link in db.Tables[DataLinksManager.LinksTable].Select())
+        {
+          gone.Add(link);
+          gone.Add(db.GetRow(Convert.ToInt32(link[DataLinksManager.RowIdColumn])));
+        }
+      }
+      gone.Where(r => null != r).ToList().ForEach(r => r.Delete());
+      db.AcceptChanges();
     }
 
     /// <summary>The part's drawings, as its drawings table lists them.</summary>

@@ -56,7 +56,7 @@ namespace ProjectManager.Tests
             m_events.Add(e);
         }
 
-        private static int AddRow(PnPDatabase db, string table, params object[] values)
+        internal static int AddRow(PnPDatabase db, string table, params object[] values)
         {
             PnPRow row = db.Tables[table].NewRow();
             for (int i = 0; i < values.Length; i += 2)

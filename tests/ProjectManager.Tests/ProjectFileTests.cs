@@ -76,5 +76,48 @@ namespace ProjectManager.Tests
             Assert.Equal(partFolder, part.ProjectDwgDirectory);
             Assert.True(part.CacheDatabase.IsOpen);
         }
+
+        // A project made from a template project whose P&ID part holds drawing TF-1 with pump P-101 on it, as the
+        // create-project wizard makes it (each part through its factory from the template's part): the template's
+        // classes and project variables come along, its drawings (whose files stay with the template) and what they
+        // hold do not.
+        [Fact]
+        public void ProjectMadeFromATemplateTakesNoneOfItsDrawings()
+        {
+            string templateFolder = Path.Combine(m_folder, "Tank Farm B");
+            PlantProject made = PlantProject.CreateProject(templateFolder, "Tank Farm B", "template");
+            Project templatePart = PnIdTemplate.AddPart(made, templateFolder, Path.Combine(m_folder, "Template"));
+            PnPDatabase db = templatePart.CacheDatabase;
+            PnPTable equipment = new PnPTable("Equipment", db.Tables[PnPDatabase.PnPBase], false);
+            equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
+            db.Tables.Add(equipment);
+            db.AcceptSchemaChanges();
+            Directory.CreateDirectory(templatePart.ProjectDwgDirectory);
+            File.WriteAllText(Path.Combine(templatePart.ProjectDwgDirectory, "TF-1.dwg"), "Line handle=2A start=0,0,0 end=10,0,0\n");
+            bool existing, added;
+            templatePart.AddPnPDrawingFile(Path.Combine(templatePart.ProjectDwgDirectory, "TF-1.dwg"), string.Empty, "TF-1", out existing, out added);
+            int pump = AuditTests.AddRow(db, "Equipment", "Tag", "P-101");
+            AuditTests.AddRow(db, "PnPDataLinks", "DwgId", templatePart.GetPnPDrawingFiles()[0].Id, "RowId", pump, "DwgHandle", "2A");
+            AuditTests.AddRow(db, "PnPProjectVariables", "Name", "Client", "Value", "ACME");
+            made.Close();
+
+            PlantProject template = PlantProject.LoadProject(Path.Combine(templateFolder, PlantProject.ProjectFileName), true);
+            m_plant = PlantProject.CreateProject(Path.Combine(m_folder, "New"), "New", string.Empty);
+            Project part = m_plant.CreateProjectPart("PnId", PnPProjectPartFactoryRegistry.GetFactory("PnId"), new CreateProjectSettings
+            {
+                Name = "New",
+                ProjectFolder = Directory.CreateDirectory(Path.Combine(m_folder, "New", "PnId")).FullName,
+                DrawingFolder = Path.Combine(m_folder, "New", "PnId"),
+                Template = template.ProjectPart("PnId")
+            });
+            template.Close();
+
+            Assert.Empty(part.GetPnPDrawingFiles());
+            Assert.Empty(part.CacheDatabase.Tables["Equipment"].Select());
+            Assert.Empty(part.CacheDatabase.Tables["PnPDataLinks"].Select());
+            string client = null;
+            Assert.True(part.GetProjectVariable("Client", ref client));
+            Assert.Equal("ACME", client);
+        }
     }
 }

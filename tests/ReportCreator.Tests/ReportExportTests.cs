@@ -1,12 +1,15 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.ProjectManager;
 using Microsoft.Win32;
 using Autodesk.ProcessPower.PnIdProjectParts;
 using PnIdProject.Tests;
 using Xunit;
+using DrawingFileProjectItem = Autodesk.ProcessPower.ReportCreatorUtils.Project.DrawingFileProjectItem;
+using ReportProject = Autodesk.ProcessPower.ReportCreatorUtils.Project.PlantProject;
 
 namespace ReportCreator.Tests
 {
@@ -48,13 +51,15 @@ namespace ReportCreator.Tests
         }
 
         // A plant project made by the project manager (070) whose P&ID part holds the project's properties, a drawing
-        // and three pieces of equipment, one of them on the drawing.
+        // (added as the project manager adds one, titled Feed, drawing number P-101) and three pieces of equipment, one
+        // of them on the drawing.
         private string MakeProject()
         {
             string folder = Path.Combine(m_folder, "Demo");
             new PnIdProjectPartsApplication().Initialize();   // as the host loads the P&ID part's assembly
             PlantProject created = PlantProject.CreateProject(folder, "Demo", "report test");
-            PnPDatabase db = PnIdTemplate.AddPart(created, folder, Path.Combine(m_folder, "Template"), "PnId").CacheDatabase;
+            Project part = PnIdTemplate.AddPart(created, folder, Path.Combine(m_folder, "Template"), "PnId");
+            PnPDatabase db = part.CacheDatabase;
             PnPTable equipment = new PnPTable("Equipment", db.Tables[PnPDatabase.PnPBase], false);
             equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
             equipment.Columns.Add(new PnPColumn("Description", typeof(string), 255));
@@ -66,7 +71,12 @@ namespace ReportCreator.Tests
             project.SetColumnAttribute("Project_Name", "PROJECTPROPERTY", "Name");
             db.AcceptSchemaChanges();
             AddRow(db, "PnPProject", "Project_Name", "Demo");
-            int drawing = AddRow(db, "PnPDrawings", "Dwg Name", "D1.dwg", "PnPDrawingGuid", "g1");
+            Directory.CreateDirectory(part.ProjectDwgDirectory);
+            File.WriteAllText(Path.Combine(part.ProjectDwgDirectory, "D1.dwg"), "Line handle=2A start=0,0,0 end=10,0,0\n");
+            bool existing, added;
+            part.AddPnPDrawingFile(Path.Combine(part.ProjectDwgDirectory, "D1.dwg"), string.Empty, "Feed", out existing, out added);
+            int drawing = part.GetPnPDrawingFiles()[0].Id;
+            part.SetDrawingPropertyValue(part.GetPnPDrawingFiles()[0].Guid, "General", "PnID", "P-101");
             int pump = AddRow(db, "Equipment", "Tag", "P-101", "Description", "Feed pump, \"main\"");
             AddRow(db, "Equipment", "Tag", "P-102", "Description", "Return pump");
             AddRow(db, "Equipment", "Tag", "T-201", "Description", "Buffer tank");
@@ -77,7 +87,7 @@ namespace ReportCreator.Tests
         }
 
         // The pumps (tags P-...), latest tag first, with their description and drawing, to a CSV file in the project folder.
-        private void WriteReportConfiguration()
+        private void WriteReportConfiguration(string output = "OneReportPerProject", string exportPath = "[PP][PN]_[RCFX]")
         {
             File.WriteAllText(Path.Combine(m_folder, "ReportFiles", "Pumps.rcfx"),
 @"<ReportConfiguration>
@@ -86,9 +96,9 @@ namespace ReportCreator.Tests
   </ColumnInfos></QueryDefinitionItem></Items></Query>
   <ReportLayoutVerion>xml</ReportLayoutVerion>
   <ReportLayout>&lt;XtraReport Name=""Pumps""&gt;&lt;Field Name=""Equipment_Tag"" /&gt;&lt;Field Name=""Equipment_Description"" /&gt;&lt;Field Name=""PnPDrawings.Dwg Name"" /&gt;&lt;/XtraReport&gt;</ReportLayout>
-  <OutputType>OneReportPerProject</OutputType>
+  <OutputType>" + output + @"</OutputType>
   <TargetType>Csv</TargetType>
-  <ExportFilePath>[PP][PN]_[RCFX]</ExportFilePath>
+  <ExportFilePath>" + exportPath + @"</ExportFilePath>
   <ExportFileOverwrite>true</ExportFileOverwrite>
   <ShowPrintOptions>false</ShowPrintOptions>
 </ReportConfiguration>");
@@ -126,6 +136,27 @@ namespace ReportCreator.Tests
                 "P-102,Return pump,",
                 "P-101,\"Feed pump, \"\"main\"\"\",D1.dwg"
             }, lines);
+        }
+
+        // One report per drawing: 046 lists the P&ID part's drawings through 014 (each row's Path, Title, PnPUnc), a file
+        // in the drawing's folder named by its title; the report creator's tree names the drawing "<PnID>-<Title>", as
+        // for every project since 2009 (this release's version, 10, carries no year).
+        [Fact]
+        public void ExportsOneReportPerDrawingNamedByItsTitle()
+        {
+            string projectFile = MakeProject();
+            WriteReportConfiguration("OneReportPerDrawing", "[DP][DT]_[RCFX]");
+
+            Assert.Equal(0, RunReportCreator("/PROJECT", projectFile, "/CONFIG", "Pumps", "/HIDDEN", "/QUIET"));
+
+            string drawings = Path.Combine(m_folder, "Demo", "PnId", "Drawings");
+            Assert.Equal(new[] { "P-101,\"Feed pump, \"\"main\"\"\",D1.dwg" }, File.ReadAllLines(Path.Combine(drawings, "Feed_Pumps.csv")).Skip(1));
+            using (ReportProject project = new ReportProject(projectFile, (out string user, out string password, string name) => { user = password = null; return false; }))
+            {
+                DrawingFileProjectItem drawing = Assert.Single(project.GetDrawingsCol("PnId"));
+                Assert.Equal(Path.Combine(drawings, "D1.dwg"), drawing.ResolvedFileName);
+                Assert.Equal("P-101-Feed", project.GetDrawingDisplayName(drawing));
+            }
         }
 
         [Fact]

@@ -130,8 +130,7 @@ namespace XDbReferenceUI.Tests
             {
                 ConnectionString = "Provider=MSDASQL.1;Persist Security Info=False;Extended Properties=\"Driver=SQLite3;Database=" + outside + "\""
             });
-            PnPTable drawings = m_db.Tables["PnPDrawings"];
-            drawings.Columns.Add(new PnPColumn("Title", typeof(string), 64));   // a drawing property of the project
+            PnPTable drawings = m_db.Tables["PnPDrawings"];   // Title: a drawing property of the project
             foreach (string name in new[] { "D1", "D3" })
             {
                 PnPRow row = drawings.NewRow();
@@ -221,7 +220,7 @@ namespace XDbReferenceUI.Tests
             {
                 ExpressionBuilderControl builder = new ExpressionBuilderControl();
                 form.Controls.Add(builder);
-                builder.Initalize(m_db, "PnPDrawings", "Title");
+                builder.Initalize(m_db, "PnPDrawings", "Label");
                 form.Show();
                 Application.DoEvents();
 
@@ -233,7 +232,7 @@ namespace XDbReferenceUI.Tests
                 expression.Text = "ToUpper(\"Dwg Name\") || ' rev ' || ToString(2 * (1 + 3))";
                 Field<Button>(builder, "m_btnAppy").PerformClick();
                 Application.DoEvents();
-                PnPColumn title = m_db.Tables["PnPDrawings"].Columns["Title"];
+                PnPColumn title = m_db.Tables["PnPDrawings"].Columns["Label"];
                 Assert.True(title.IsExpression);
                 Assert.Equal(typeof(string), title.ColumnType);
 
