@@ -52,12 +52,6 @@ namespace Autodesk.ProcessPower.ProjectManager
       int drawingId = dlm.GetDrawingId(db);
       bIsPIDDrawing = drawingId > 0;
       DataObjects.PnPRow row = bIsPIDDrawing ? dlm.GetPnPDatabase().GetRow(drawingId) : null;
-      if (null != row && row.Table.AllColumns.Contains("Path"))
-      {
-        // The file's full path, where the report creator finds the drawing.
-        row["Path"] = Path.GetFullPath(dwgPath);
-        dlm.GetPnPDatabase().AcceptChanges();
-      }
       if (null != row && !string.IsNullOrEmpty(title) && row.Table.AllColumns.Contains(DWGTITLECOLUMN))
       {
         row[DWGTITLECOLUMN] = title;

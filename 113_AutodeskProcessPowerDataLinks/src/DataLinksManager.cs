@@ -109,6 +109,11 @@ namespace Autodesk.ProcessPower.DataLinks
       {
         row["PnPType"] = "DWG";
       }
+      // its full path, where the report creator finds the drawing
+      if (row.Table.AllColumns.Contains("Path"))
+      {
+        row["Path"] = System.IO.Path.GetFullPath(db.Filename);
+      }
       m_database.Tables[DrawingsTable].Rows.Add(row);
       m_database.AcceptChanges(new PnPRowIdArray(new[] { row.RowId }));
     }
