@@ -48,6 +48,42 @@ namespace ProjectManagerUI.Tests
         }
 
         /// <summary>
+        /// A vault project copying the settings of the vault project an earlier wizard run shared (Coker in $/Units: its
+        /// folder $/Units/Coker typed, the vault template box ticked): the project is fetched from the vault and the new
+        /// one made from it, with its ortho part; a folder no project holds is refused first, and nothing is made.
+        /// </summary>
+        [Fact]
+        public void NewVaultProjectCopiesTheVaultProjectNamedAsItsTemplate()
+        {
+            string message = null, templateFolder = Path.Combine(m_vault.Folder, "Template plant");
+            PlantProject local = PlantProject.CreateProject(templateFolder, "Template plant", string.Empty);
+            m_vault.AddOrthoPart(local, templateFolder, "Orthos");
+            local.Close();
+            CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Coker", m_vault.Folder, m => message = m, local.FileName, "m_checkBoxVaultPrj", "$/Units");
+            Assert.Null(message);
+            CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Plant Seven", m_vault.Folder, m => message = m, "$/Units/Nowhere", "m_checkBoxVaultPrj", "$/Units", true);
+            Assert.Contains("Err invalid vault template project", message);
+            Assert.False(Directory.Exists(Path.Combine(m_vault.Folder, "Plant Seven")));
+
+            message = null;
+            try
+            {
+                CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Plant Seven", m_vault.Folder, m => message = m, "$/Units/Coker", "m_checkBoxVaultPrj", "$/Units", true);
+            }
+            finally
+            {
+                if (Directory.Exists(Path.Combine(Path.GetTempPath(), "Coker")))
+                    Directory.Delete(Path.Combine(Path.GetTempPath(), "Coker"), true);
+            }
+
+            Assert.Null(message);
+            PlantProject project = PlantApplication.CurrentProject;
+            Assert.Equal("Plant Seven", project.Name);
+            Assert.NotNull(project.ProjectPart("Ortho"));
+            Assert.IsType<Autodesk.ProcessPower.VaultService.VaultDocumentServer>(project.DocumentService);
+        }
+
+        /// <summary>
         /// In a session not signed in to the vault, Vault checked with a wrong password kept by the vault's sign-in dialog
         /// is refused: the box stays unchecked and the new project is a local one.
         /// </summary>

@@ -55,23 +55,27 @@ namespace VaultService.Tests
             piping.CacheDatabase.Tables.Add(pipes);
             piping.CacheDatabase.AcceptSchemaChanges();
             if (withOrtho)
-            {
-                // Made as the create-project wizard makes it: its folder, the template part, no database link.
-                string orthoFolder = Path.Combine(projectFolder, "Ortho"), orthoTemplate = Path.Combine(Folder, "OrthoTemplate", "Ortho.xml");
-                Directory.CreateDirectory(Path.GetDirectoryName(orthoTemplate));
-                Directory.CreateDirectory(orthoFolder);
-                File.WriteAllText(orthoTemplate, "<Project />");
-                OrthoProject template = new OrthoProject();
-                template.InitializeNewContent(orthoTemplate);
-                plant.CreateProjectPart("Ortho", new OrthoPartFactory(), new CreateProjectSettings
-                {
-                    Name = "Plant1 Orthos", ProjectFolder = orthoFolder, DrawingFolder = orthoFolder, Template = template
-                });
-            }
+                AddOrthoPart(plant, projectFolder, "Plant1 Orthos");
             foreach (Project part in plant.ProjectParts)
                 MoveToServer(part);
             plant.Close();
             return PlantProject.LoadProject(ProjectXml, true);
+        }
+
+        /// <summary>An ortho part (name) in the project's Ortho folder, its drawings there.</summary>
+        public void AddOrthoPart(PlantProject plant, string projectFolder, string name)
+        {
+            // Made as the create-project wizard makes it: its folder, the template part, no database link.
+            string orthoFolder = Path.Combine(projectFolder, "Ortho"), orthoTemplate = Path.Combine(Folder, "OrthoTemplate", "Ortho.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(orthoTemplate));
+            Directory.CreateDirectory(orthoFolder);
+            File.WriteAllText(orthoTemplate, "<Project />");
+            OrthoProject template = new OrthoProject();
+            template.InitializeNewContent(orthoTemplate);
+            plant.CreateProjectPart("Ortho", new OrthoPartFactory(), new CreateProjectSettings
+            {
+                Name = name, ProjectFolder = orthoFolder, DrawingFolder = orthoFolder, Template = template
+            });
         }
 
         // The part's database goes to the server folder; its cache file becomes the link to it.

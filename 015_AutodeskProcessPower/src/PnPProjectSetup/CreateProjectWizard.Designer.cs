@@ -55,14 +55,17 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         /// <summary>The folder the project's folder is made in.</summary>
         public string ProjectDirectory { get { return m_editProjDir.Text.Trim(); } }
 
-        /// <summary>The project file whose settings are copied (a cloud template's, its copy fetched at Finish), or empty.</summary>
+        /// <summary>The project file whose settings are copied (a cloud or vault template's, its copy fetched at Finish), or empty.</summary>
         public string TemplateProjectFile
         {
-            get { return !m_checkBoxCopySettings.Checked ? string.Empty : IsA360Template ? m_sTemplateProjPath : m_editTemplateFile.Text.Trim(); }
+            get { return !m_checkBoxCopySettings.Checked ? string.Empty : IsA360Template || IsVaultTemplate ? m_sTemplateProjPath : m_editTemplateFile.Text.Trim(); }
         }
 
         /// <summary>A cloud project whose settings are copied from a cloud project ("From A360" ticked).</summary>
         private bool IsA360Template { get { return m_cloudBasedProject && m_checkBoxCopySettings.Checked && m_browseVaultPrjCB.Checked; } }
+
+        /// <summary>A vault project whose settings are copied from a vault project (its box ticked).</summary>
+        private bool IsVaultTemplate { get { return m_vaultBasedProject && m_checkBoxCopySettings.Checked && m_browseVaultPrjCB.Checked; } }
 
         public bool IsMetric { get { return m_metricRadioBtn.Checked; } }
 
@@ -116,7 +119,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
         /// <summary>
         /// Finish needs a project name, an existing folder and, for a cloud project, a hub project of that name among the
-        /// signed-in user's hubs; the database page is checked as on leaving it; a cloud template is then fetched.
+        /// signed-in user's hubs; the database page is checked as on leaving it; a cloud or vault template is then fetched.
         /// </summary>
         private void OnWizardFinish(object sender, CancelEventArgs e)
         {
@@ -146,7 +149,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 e.Cancel = true;
                 return;
             }
-            if (IsA360Template && !FetchA360TemplateProject())
+            if ((IsA360Template || IsVaultTemplate) && !FetchTemplateProject())
             {
                 m_wizard.SelectedIndex = 0;
                 e.Cancel = true;
@@ -158,21 +161,23 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
         /// <summary>
         /// The cloud project named as the template, checked as VerifyA360TemplateProject checks it (a name no hub project
-        /// holds is refused), is fetched from the cloud into the folder it names (an earlier fetch there replaced).
+        /// holds is refused), or the vault project, checked by VerifyVaultTemplateProject (an empty path, one outside the
+        /// vault root or a folder no project holds is refused), is fetched into the folder it names (an earlier fetch
+        /// there replaced); the vault's through the template connection, whose project folder the vault fetches.
         /// False, with a message, when it is refused or can't be fetched.
         /// </summary>
-        private bool FetchA360TemplateProject()
+        private bool FetchTemplateProject()
         {
-            Autodesk.ProcessPower.ProjectManager.DocProject template;
-            if (!VerifyA360TemplateProject(out template))
+            Autodesk.ProcessPower.ProjectManager.DocProject template = null;
+            if (IsA360Template ? !VerifyA360TemplateProject(out template) : !VerifyVaultTemplateProject())
                 return false;
             string folder = System.IO.Path.GetDirectoryName(m_sTemplateProjPath);
             try
             {
                 if (System.IO.Directory.Exists(folder))
                     System.IO.Directory.Delete(folder, true);
-                Autodesk.ProcessPower.ProjectManager.DocumentServer server = Autodesk.ProcessPower.ProjectManager.PnPDocumentServerFactoryRegistry.GetFactory(Commands.CloudServiceName).CreateInstance();
-                server.SignIn(Commands.CloudLogIn);
+                Autodesk.ProcessPower.ProjectManager.DocumentServer server = Autodesk.ProcessPower.ProjectManager.PnPDocumentServerFactoryRegistry.GetFactory(IsA360Template ? Commands.CloudServiceName : "Vault").CreateInstance();
+                server.SignIn(IsA360Template ? Commands.CloudLogIn : Commands.VaultLogIn, IsA360Template ? null : m_templateVaultProj_bld.ConnectionString);
                 Autodesk.ProcessPower.ProjectManager.PlantProject fetched = server.DownloadProject(template, folder);
                 fetched.Close();
                 m_sTemplateProjPath = fetched.FileName;
@@ -185,11 +190,14 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             }
         }
 
-        /// <summary>The template button: with "From A360" ticked, the cloud project picked in the open dialog (its name).</summary>
+        /// <summary>
+        /// The template button: with "From A360" ticked, the cloud project picked in the open dialog (its name); with the
+        /// vault template box ticked, the vault project picked there (its folder).
+        /// </summary>
         private void btnTemplate_Click(object sender, EventArgs e)
         {
             string localPath, project;
-            if (IsA360Template && SelectA360TemplateProject(Commands.CloudLogIn, out localPath, out project))
+            if (IsA360Template ? SelectA360TemplateProject(Commands.CloudLogIn, out localPath, out project) : IsVaultTemplate && SelectVaultTemplateProject(Commands.VaultLogIn, out localPath, out project))
                 m_editTemplateFile.Text = project;
         }
 
