@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Xml;
 
 namespace Autodesk.ProcessPower.ProjectManager
 {
   /// <summary>
-  /// A part's files on the plant project's document service: the part keeps its settings file in a folder named
-  /// like its folder below the plant project folder; parts with more files add them in their overrides.
+  /// A part's files on the plant project's document service: the part keeps its settings file and the files its
+  /// settings name in its folder in a folder named like its folder below the plant project folder; parts with more
+  /// files add them in their overrides.
   /// </summary>
   public abstract partial class Project
   {
@@ -37,38 +39,56 @@ namespace Autodesk.ProcessPower.ProjectManager
     }
 
     /// <summary>
-    /// Puts the part under the document service: its folder is made in the project folder and its settings file stored;
-    /// parts store their other files in their overrides.
+    /// The part's settings file and the files in its folder its settings name (ProjectFiles: the symbol and style
+    /// drawing, the substitution palettes ...), but its cache database, which the service keeps by the master database
+    /// link; with bExisting only the files there.
+    /// </summary>
+    private List<string> PartFolderFiles(bool bExisting)
+    {
+      List<string> files = new List<string> { this.ProjectXmlFile };
+      XmlElement section = null == this.DocumentElement ? null : this.DocumentElement["ProjectFiles"];
+      string dir = Path.GetFullPath(this.ProjectDirectory).TrimEnd(Path.DirectorySeparatorChar);
+      foreach (XmlElement element in null == section ? new XmlElement[0] : section.ChildNodes.OfType<XmlElement>())
+      {
+        string file = GetSectionFile("ProjectFiles/" + element.Name);
+        if (element.Name != "DataCacheFile" && string.Equals(Path.GetDirectoryName(Path.GetFullPath(file)), dir, StringComparison.OrdinalIgnoreCase))
+          files.Add(file);
+      }
+      return files.Where(f => !string.IsNullOrEmpty(f) && (!bExisting || File.Exists(f))).ToList();
+    }
+
+    /// <summary>
+    /// Puts the part under the document service: its folder is made in the project folder and its settings file and
+    /// the files its settings name stored; parts store their other files in their overrides.
     /// </summary>
     public virtual void EnableDocumentManagement(DocumentServer srv, DocFolder prjfolder)
     {
       DocFolder partFolder = PartRelativeFolder.Length == 0 ? prjfolder : CreateFolderCheck(srv, prjfolder, PartRelativeFolder);
-      if (!string.IsNullOrEmpty(this.ProjectXmlFile) && File.Exists(this.ProjectXmlFile))
-        srv.AddFile(partFolder, Path.GetFileName(this.ProjectXmlFile), this.ProjectXmlFile, string.Empty);
+      foreach (string file in PartFolderFiles(true))
+        srv.AddFile(partFolder, Path.GetFileName(file), file, string.Empty);
     }
 
     /// <summary>The part's local files to store on the document service (full paths).</summary>
     public virtual List<string> CollectProjectFilesForDocUpload()
     {
-      List<string> files = new List<string>();
-      if (!string.IsNullOrEmpty(this.ProjectXmlFile) && File.Exists(this.ProjectXmlFile))
-        files.Add(this.ProjectXmlFile);
-      return files;
+      return PartFolderFiles(true);
     }
 
-    /// <summary>Fetches the part's files from the document service into its folder (when bDownloadFiles).</summary>
+    /// <summary>
+    /// Fetches the part's files from the document service into its folder: its settings file and the files its
+    /// settings name, every file of its server folder when bDownloadFiles.
+    /// </summary>
     public virtual void DownloadFromDocumentServer(DocumentServer srv, bool bDownloadFiles)
     {
-      if (!bDownloadFiles)
-        return;
       DocFolder partFolder = PartDocFolder(srv);
       if (null == partFolder)
         return;
+      List<string> names = PartFolderFiles(false).Select(Path.GetFileName).ToList();
       Directory.CreateDirectory(this.ProjectDirectory);
       foreach (DocItem item in srv.GetDocItems(partFolder))
       {
         DocFile docFile = item as DocFile;
-        if (null != docFile)
+        if (null != docFile && (bDownloadFiles || names.Contains(docFile.Name, StringComparer.OrdinalIgnoreCase)))
           srv.DownloadDocVersion(docFile, srv.GetLatestDocumentVersion(docFile), Path.Combine(this.ProjectDirectory, docFile.Name));
       }
     }
@@ -95,8 +115,8 @@ namespace Autodesk.ProcessPower.ProjectManager
         }
       }
       StringCollection localFiles = new StringCollection();
-      if (File.Exists(this.ProjectXmlFile))
-        localFiles.Add(Path.GetFileName(this.ProjectXmlFile));
+      foreach (string file in PartFolderFiles(true))
+        localFiles.Add(Path.GetFileName(file));
       this.OwnerPlantProject.CollectChangedFiles(partFolder, docFiles.ToArray(), PartRelativeFolder, localFiles, changes);
     }
   }

@@ -50,7 +50,7 @@ namespace ProjectManagerUI.Tests
         /// <summary>
         /// A vault project copying the settings of the vault project an earlier wizard run shared (Coker in $/Units: its
         /// folder $/Units/Coker typed, the vault template box ticked): the project is fetched from the vault and the new
-        /// one made from it, with its ortho part; a folder no project holds is refused first, and nothing is made.
+        /// one made from it, with its P&amp;ID and ortho parts; a folder no project holds is refused first, and nothing is made.
         /// </summary>
         [Fact]
         public void NewVaultProjectCopiesTheVaultProjectNamedAsItsTemplate()
@@ -58,6 +58,7 @@ namespace ProjectManagerUI.Tests
             string message = null, templateFolder = Path.Combine(m_vault.Folder, "Template plant");
             PlantProject local = PlantProject.CreateProject(templateFolder, "Template plant", string.Empty);
             m_vault.AddOrthoPart(local, templateFolder, "Orthos");
+            m_vault.AddPnIdPart(local, templateFolder, "P&ID");
             local.Close();
             CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, "Coker", m_vault.Folder, m => message = m, local.FileName, "m_checkBoxVaultPrj", "$/Units");
             Assert.Null(message);
@@ -80,6 +81,7 @@ namespace ProjectManagerUI.Tests
             PlantProject project = PlantApplication.CurrentProject;
             Assert.Equal("Plant Seven", project.Name);
             Assert.NotNull(project.ProjectPart("Ortho"));
+            Assert.NotNull(project.ProjectPart("PnId"));
             Assert.IsType<Autodesk.ProcessPower.VaultService.VaultDocumentServer>(project.DocumentService);
         }
 
@@ -185,7 +187,7 @@ namespace ProjectManagerUI.Tests
         {
             string templateFolder = Path.Combine(m_vault.Folder, "Template plant");
             PlantProject template = PlantProject.CreateProject(templateFolder, "Template plant", string.Empty);
-            PnIdProject.Tests.PnIdTemplate.AddPart(template, templateFolder, Path.Combine(m_vault.Folder, "PnId template"));
+            m_vault.AddPnIdPart(template, templateFolder, "Plant P&ID");
             template.Close();
             return Path.Combine(templateFolder, PlantProject.ProjectFileName);
         }

@@ -39,7 +39,7 @@ namespace VaultService.Tests
         {
             string projectFolder = Path.Combine(Folder, "Plant");
             PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant1", "vault plant");
-            global::PnIdProject.Tests.PnIdTemplate.AddPart(plant, projectFolder, Path.Combine(Folder, "PnIdTemplate"), "Plant1 P&ID");
+            AddPnIdPart(plant, projectFolder, "Plant1 P&ID");
             string pipingTemplateFolder = Path.Combine(Folder, "PipingTemplate");
             Directory.CreateDirectory(pipingTemplateFolder);
             File.WriteAllText(Path.Combine(pipingTemplateFolder, "Piping.xml"), "<Project Units=\"Imperial\" />");
@@ -60,6 +60,14 @@ namespace VaultService.Tests
                 MoveToServer(part);
             plant.Close();
             return PlantProject.LoadProject(ProjectXml, true);
+        }
+
+        /// <summary>A P&amp;ID part (name) in the project's PnId folder, its symbol and style drawing not empty (as no drawing is).</summary>
+        public Project AddPnIdPart(PlantProject plant, string projectFolder, string name)
+        {
+            Project part = global::PnIdProject.Tests.PnIdTemplate.AddPart(plant, projectFolder, Path.Combine(Folder, "PnIdTemplate"), name);
+            File.WriteAllText(part.SymbolAndStyleCacheFile, "# symbol and style drawing\n");
+            return part;
         }
 
         /// <summary>An ortho part (name) in the project's Ortho folder, its drawings there.</summary>
