@@ -39,7 +39,7 @@ namespace VaultService.Tests
         {
             string projectFolder = Path.Combine(Folder, "Plant");
             PlantProject plant = PlantProject.CreateProject(projectFolder, "Plant1", "vault plant");
-            global::PnIdProject.Tests.PnIdTemplate.AddPart(plant, projectFolder, Path.Combine(Folder, "PnIdTemplate"), "Plant1 P&ID");
+            AddPnIdPart(plant, projectFolder, "Plant1 P&ID");
             string pipingTemplateFolder = Path.Combine(Folder, "PipingTemplate");
             Directory.CreateDirectory(pipingTemplateFolder);
             File.WriteAllText(Path.Combine(pipingTemplateFolder, "Piping.xml"), "<Project Units=\"Imperial\" />");
@@ -55,23 +55,35 @@ namespace VaultService.Tests
             piping.CacheDatabase.Tables.Add(pipes);
             piping.CacheDatabase.AcceptSchemaChanges();
             if (withOrtho)
-            {
-                // Made as the create-project wizard makes it: its folder, the template part, no database link.
-                string orthoFolder = Path.Combine(projectFolder, "Ortho"), orthoTemplate = Path.Combine(Folder, "OrthoTemplate", "Ortho.xml");
-                Directory.CreateDirectory(Path.GetDirectoryName(orthoTemplate));
-                Directory.CreateDirectory(orthoFolder);
-                File.WriteAllText(orthoTemplate, "<Project />");
-                OrthoProject template = new OrthoProject();
-                template.InitializeNewContent(orthoTemplate);
-                plant.CreateProjectPart("Ortho", new OrthoPartFactory(), new CreateProjectSettings
-                {
-                    Name = "Plant1 Orthos", ProjectFolder = orthoFolder, DrawingFolder = orthoFolder, Template = template
-                });
-            }
+                AddOrthoPart(plant, projectFolder, "Plant1 Orthos");
             foreach (Project part in plant.ProjectParts)
                 MoveToServer(part);
             plant.Close();
             return PlantProject.LoadProject(ProjectXml, true);
+        }
+
+        /// <summary>A P&amp;ID part (name) in the project's PnId folder, its symbol and style drawing not empty (as no drawing is).</summary>
+        public Project AddPnIdPart(PlantProject plant, string projectFolder, string name)
+        {
+            Project part = global::PnIdProject.Tests.PnIdTemplate.AddPart(plant, projectFolder, Path.Combine(Folder, "PnIdTemplate"), name);
+            File.WriteAllText(part.SymbolAndStyleCacheFile, "# symbol and style drawing\n");
+            return part;
+        }
+
+        /// <summary>An ortho part (name) in the project's Ortho folder, its drawings there.</summary>
+        public void AddOrthoPart(PlantProject plant, string projectFolder, string name)
+        {
+            // Made as the create-project wizard makes it: its folder, the template part, no database link.
+            string orthoFolder = Path.Combine(projectFolder, "Ortho"), orthoTemplate = Path.Combine(Folder, "OrthoTemplate", "Ortho.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(orthoTemplate));
+            Directory.CreateDirectory(orthoFolder);
+            File.WriteAllText(orthoTemplate, "<Project />");
+            OrthoProject template = new OrthoProject();
+            template.InitializeNewContent(orthoTemplate);
+            plant.CreateProjectPart("Ortho", new OrthoPartFactory(), new CreateProjectSettings
+            {
+                Name = name, ProjectFolder = orthoFolder, DrawingFolder = orthoFolder, Template = template
+            });
         }
 
         // The part's database goes to the server folder; its cache file becomes the link to it.
