@@ -5,6 +5,8 @@
 // entities below it; what the project API is sent is written into that tree and the OData API answers from it.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -31,6 +33,8 @@ namespace CloudServer
         private readonly Dictionary<string, JObject> _jobs = new Dictionary<string, JObject>();
         private readonly Dictionary<string, int> _autogen = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, HashSet<string>> _tags = new Dictionary<string, HashSet<string>>(StringComparer.OrdinalIgnoreCase);
+        // The revision of each part's data set each client last got ("<project>/<part>/<client>").
+        private readonly Dictionary<string, DateTimeOffset> _taken = new Dictionary<string, DateTimeOffset>(StringComparer.OrdinalIgnoreCase);
 
         public P360Service(CloudServer server)
         {
@@ -234,9 +238,11 @@ namespace CloudServer
                 project["DataSets"] = new JArray(entries.Select(entry => (string)entry["PartName"]).Where(part => part != null).Distinct(StringComparer.OrdinalIgnoreCase)
                     .Select(part => new JObject { ["Id"] = part, ["Name"] = part, ["ModifiedAt"] = DateTimeOffset.UtcNow }));
                 project["Documents"] = new JArray();
-                // The bucket the project's files are stored in: the projects service's, for a project shared into a folder.
-                project["Bucket"] = (string)info["ProjectFolderUrn"] == null ? StorageBucket
+                // The bucket the project's files are stored in and its folder: the projects service's, for a project shared into a folder.
+                var shared = (string)info["ProjectFolderUrn"] == null ? null
                     : _server.PlantProjects.AddSharedProject((string)project["Id"], link, (string)info["Name"], (string)info["ProjectFolderUrn"]);
+                project["Bucket"] = (string)shared?["BucketKey"] ?? StorageBucket;
+                if (shared != null) project["ProjectFolderUrn"] = shared["ProjectFolderUrn"];
                 _projects.Add(project);
                 return CloudResponse.Json(200, NewJob(new { ProjectId = project["Id"] }));
             }
@@ -289,7 +295,22 @@ namespace CloudServer
 
         private static bool IsSet(string cloudId) => !string.IsNullOrWhiteSpace(cloudId) && Guid.TryParse(cloudId, out var id) && id != Guid.Empty;
 
-        // Finds each sent item's document (an item without a cloud id is new); refuses the lot when one is missing or locked by another client.
+        private static bool Keeps(JObject item) => (bool?)item["KeepCheckedOut"] == true;
+
+        private static bool Is(JObject item, params string[] ops) => ops.Contains(((string)item["OpType"])?.ToUpperInvariant());
+
+        private byte[] Stored(JToken storageUrn)
+        {
+            var urn = storageUrn?.Type == JTokenType.String ? (string)storageUrn : null;
+            var slash = urn?.LastIndexOf('/') ?? -1;
+            return slash < 0 ? null : _server.Storage[urn.Substring(0, slash).Split(':').Last(), urn.Substring(slash + 1)];
+        }
+
+        private static JObject DataSet(JObject project, JObject sync) => ((project["DataSets"] as JArray) ?? new JArray()).OfType<JObject>()
+            .FirstOrDefault(d => string.Equals((string)d["Id"], (string)sync["ProjectPartType"], StringComparison.OrdinalIgnoreCase));
+
+        // Finds each sent item's document (an item without a cloud id is new); refuses the lot when one is missing, or
+        // locked by another client unless the item is only got (a get or an undone check-out, keeping it checked in).
         private CloudResponse FindDocuments(JObject project, JObject sync, bool newAllowed, out List<(JObject Item, JObject Document)> found)
         {
             found = new List<(JObject, JObject)>();
@@ -302,7 +323,7 @@ namespace CloudServer
                     : null;
                 if (document == null && (IsSet(cloudId) || !newAllowed)) return Plant(404, "DocumentNotExists", "No document " + cloudId);
                 var lockClient = (string)document?.SelectToken("Lock.Client");
-                if (lockClient != null && lockClient != clientId) return Plant(409, "CheckedOutByOther", (string)document["Name"] + " is checked out by " + document.SelectToken("Lock.User.Name"));
+                if (lockClient != null && lockClient != clientId && (Keeps(item) || !Is(item, "GET", "UNDO"))) return Plant(409, "CheckedOutByOther", (string)document["Name"] + " is checked out by " + document.SelectToken("Lock.User.Name"));
                 found.Add((item, document));
             }
 
@@ -347,9 +368,7 @@ namespace CloudServer
                         if (item[from] != null && item[from].Type != JTokenType.Null) document[to] = item[from];
                     }
 
-                    var storageUrn = (string)document["StorageUrn"];
-                    var slash = storageUrn?.LastIndexOf('/') ?? -1;
-                    var bytes = slash < 0 ? null : _server.Storage[storageUrn.Substring(0, slash).Split(':').Last(), storageUrn.Substring(slash + 1)];
+                    var bytes = Stored(document["StorageUrn"]);
                     if (bytes != null) document["Length"] = (long)bytes.Length;
                     ((JArray)document["Revisions"]).Add(new JObject
                     {
@@ -366,11 +385,7 @@ namespace CloudServer
                     if (sent != null && !(bool)document["Deleted"]) entries.Add(new JObject(sent) { ["CloudMasterId"] = document["Id"] });
                 }
 
-                if (partItems && sync["ProjectPartType"] != null)
-                {
-                    var dataSet = Collection(project, "DataSets").OfType<JObject>().FirstOrDefault(d => string.Equals((string)d["Id"], (string)sync["ProjectPartType"], StringComparison.OrdinalIgnoreCase));
-                    if (dataSet != null) dataSet["ModifiedAt"] = DateTimeOffset.UtcNow;
-                }
+                if (partItems && DataSet(project, sync) is JObject dataSet) dataSet["ModifiedAt"] = DateTimeOffset.UtcNow;
 
                 var result = new { ItemsInfo = infos, ConflictsInfo = new JArray() };
                 var job = NewJob(result);
@@ -379,7 +394,8 @@ namespace CloudServer
             }
         }
 
-        // The project's documents (CheckOutProject) or the sent ones (CheckOutProjectItems), each locked when its item asks to keep it.
+        // The project's documents (CheckOutProject) or the sent ones (CheckOutProjectItems), each locked when its item asks
+        // to keep it, the client's own lock released when it gives the item back; a get leaves the locks as they are.
         private CloudResponse CheckOut(CloudRequest request, bool onlySent)
         {
             var sync = request.Json<JObject>();
@@ -390,10 +406,43 @@ namespace CloudServer
                 if (project == null) return Plant(404, "ProjectNotExists", "No project " + request.Route["projectId"]);
                 var refused = FindDocuments(project, sync, !onlySent, out var found);
                 if (refused != null) return refused;
-                foreach (var (item, document) in found.Where(pair => pair.Document != null)) SetLock(document, item, (string)sync["ClientId"], user);
+                foreach (var (item, document) in found.Where(pair => pair.Document != null))
+                {
+                    if (Keeps(item) || !Is(item, "GET") && (string)document.SelectToken("Lock.Client") == (string)sync["ClientId"]) SetLock(document, item, (string)sync["ClientId"], user);
+                }
+
                 var documents = onlySent ? found.Select(pair => pair.Document) : Collection(project, "Documents").OfType<JObject>().Where(d => !(bool)d["Deleted"]);
-                return CloudResponse.Json(200, new { Id = string.Empty, Items = documents.Select(ItemInfo) });
+                return CloudResponse.Json(200, new { Id = (string)DatabaseJob(request, project, sync)?["Id"] ?? string.Empty, Items = documents.Select(ItemInfo) });
             }
+        }
+
+        // A client whose last get was not of the part's data set at its current revision gets a job naming the part's stored
+        // database (its document "<schema>.dcf"), to merge with its own; its data: the project's id and where to read a zip
+        // holding that database as "<project id>.dcf". Null for a client at the current revision.
+        private JObject DatabaseJob(CloudRequest request, JObject project, JObject sync)
+        {
+            var part = (string)sync["ProjectPartType"];
+            var name = (string.Equals(part, "PnId", StringComparison.OrdinalIgnoreCase) ? "ProcessPower" : part) + ".dcf";
+            var database = Collection(project, "Documents").OfType<JObject>()
+                .LastOrDefault(d => !(bool)d["Deleted"] && string.Equals(((string)d["Name"])?.Split('\\', '/').Last(), name, StringComparison.OrdinalIgnoreCase));
+            var bytes = Stored(database?["StorageUrn"]);
+            var dataSet = DataSet(project, sync);
+            var key = $"{project["Id"]}/{part}/{sync["ClientId"]}";
+            if (bytes == null || dataSet == null || _taken.TryGetValue(key, out var taken) && taken == (DateTimeOffset)dataSet["ModifiedAt"]) return null;
+            _taken[key] = (DateTimeOffset)dataSet["ModifiedAt"];
+            var objectKey = $"{project["Id"]}.{part}.zip";
+            using (var zip = new MemoryStream())
+            {
+                using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+                using (var entry = archive.CreateEntry(project["Id"] + ".dcf").Open())
+                    entry.Write(bytes, 0, bytes.Length);
+                _server.Storage.Put(StorageBucket, objectKey, zip.ToArray());
+            }
+
+            var url = new JObject { ["bucket"] = StorageBucket, ["objectKey"] = objectKey, ["url"] = _server.SignedS3.DownloadUrl(request.BaseAddress, StorageBucket, objectKey) };
+            var job = NewJob(new Dictionary<string, string> { [(string)project["Id"]] = url.ToString(Formatting.None) });
+            Announce(request, job, "CheckOutProjectItems");
+            return job;
         }
 
         // dependsOn=false: what the item depends on; true: the items that depend on it.
@@ -477,12 +526,7 @@ namespace CloudServer
                 var documents = Collection(project, "Documents").OfType<JObject>().ToList();
                 if (part == null)
                 {
-                    var missing = documents.Where(d => !(bool)d["Deleted"] && d["StorageUrn"] != null && d["StorageUrn"].Type == JTokenType.String).Where(d =>
-                    {
-                        var urn = (string)d["StorageUrn"];
-                        var slash = urn.LastIndexOf('/');
-                        return slash < 0 || _server.Storage[urn.Substring(0, slash).Split(':').Last(), urn.Substring(slash + 1)] == null;
-                    }).ToList();
+                    var missing = documents.Where(d => !(bool)d["Deleted"] && d["StorageUrn"] != null && d["StorageUrn"].Type == JTokenType.String).Where(d => Stored(d["StorageUrn"]) == null).ToList();
                     if (fix) missing.ForEach(d => d["Deleted"] = true);
                     return CloudResponse.Json(200, NewJob(missing.Select(d => (string)d["Name"])));
                 }

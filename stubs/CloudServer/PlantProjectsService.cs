@@ -71,20 +71,14 @@ namespace CloudServer
             lock (_lock) Folders(hostProjectId)[folderUrn] = NewFolder(folderUrn, name, null, false);
         }
 
-        // A project shared through the collaboration service: the same project here, as "plant.<its id>", its folder
-        // the one it was shared into (made under the host project when missing). Gives the bucket its files are stored in.
-        public string AddSharedProject(string projectId, string hostProjectId, string name, string folderUrn)
+        // A project shared through the collaboration service: the same project here, as "plant.<its id>", made in the
+        // folder it was shared into as CreateProject makes one. Gives the project (its bucket, its folder).
+        public JObject AddSharedProject(string projectId, string hostProjectId, string name, string folderUrn)
         {
             lock (_lock)
             {
-                if (Folder(hostProjectId, folderUrn) == null) AddHostFolder(hostProjectId, folderUrn, name);
-                var plantProjectId = "plant." + projectId;
-                _plantProjects[plantProjectId] = new JObject
-                {
-                    ["PlantProjectId"] = plantProjectId, ["HostProjectId"] = hostProjectId, ["ProjectName"] = name, ["ProjectRootFolderUrn"] = folderUrn,
-                    ["ProjectFolderUrn"] = folderUrn, ["BucketKey"] = "plant-" + Guid.NewGuid().ToString("N").Substring(0, 16), ["AcmNamespace"] = "plant",
-                };
-                return (string)_plantProjects[plantProjectId]["BucketKey"];
+                return _plantProjects["plant." + projectId] = NewProject("plant." + projectId, hostProjectId, name, folderUrn)
+                    ?? throw new InvalidOperationException($"Folder {name} already exists");
             }
         }
 
@@ -202,25 +196,29 @@ namespace CloudServer
             ["folders"] = new JArray(Folders(host).Values.Where(f => Is(f["parent-urn"], folderUrn)).Select(f => Tree(host, (string)f["folder-urn"]))),
         };
 
-        // A plant project is a folder named after it under the host project's root folder (made when missing).
+        // A plant project is a folder named after it under the host project's root folder (made when missing); null when
+        // the root folder holds one of that name.
+        private JObject NewProject(string plantProjectId, string host, string name, string rootUrn)
+        {
+            if (Folder(host, rootUrn) == null) AddHostFolder(host, rootUrn, "Project Files");
+            if (Folders(host).Values.Any(f => Is(f["parent-urn"], rootUrn) && Is(f["folder-name"], name))) return null;
+            return new JObject
+            {
+                ["PlantProjectId"] = plantProjectId, ["HostProjectId"] = host, ["ProjectName"] = name, ["ProjectRootFolderUrn"] = rootUrn,
+                ["ProjectFolderUrn"] = AddFolder(host, name, rootUrn, false)["folder-urn"], ["BucketKey"] = "plant-" + Guid.NewGuid().ToString("N").Substring(0, 16), ["AcmNamespace"] = "plant",
+            };
+        }
+
         private CloudResponse CreateProject(CloudRequest request)
         {
             var body = request.Json<JObject>();
             var host = request.Route["host"];
-            var rootUrn = (string)body["project-root-folder-urn"];
             var name = (string)body["project-name"];
             lock (_lock)
             {
-                if (Folder(host, rootUrn) == null) AddHostFolder(host, rootUrn, "Project Files");
-                if (Folders(host).Values.Any(f => Is(f["parent-urn"], rootUrn) && Is(f["folder-name"], name)))
-                    return Plant(409, "ProjectAlreadyExists", $"Project {name} already exists in {host}");
-                var projectFolder = AddFolder(host, name, rootUrn, false);
-                var folderUrn = (string)projectFolder["folder-urn"];
-                var project = new JObject
-                {
-                    ["PlantProjectId"] = "plant." + Guid.NewGuid(), ["HostProjectId"] = host, ["ProjectName"] = name, ["ProjectRootFolderUrn"] = rootUrn,
-                    ["ProjectFolderUrn"] = folderUrn, ["BucketKey"] = "plant-" + Guid.NewGuid().ToString("N").Substring(0, 16), ["AcmNamespace"] = "plant",
-                };
+                var project = NewProject("plant." + Guid.NewGuid(), host, name, (string)body["project-root-folder-urn"]);
+                if (project == null) return Plant(409, "ProjectAlreadyExists", $"Project {name} already exists in {host}");
+                var folderUrn = (string)project["ProjectFolderUrn"];
                 foreach (var tree in ((body["folders"] as JArray) ?? new JArray()).OfType<JObject>()) AddTree(host, tree, folderUrn, (string)project["BucketKey"]);
                 foreach (var file in ((body["files"] as JArray) ?? new JArray()).OfType<JObject>()) AddFile(host, file, folderUrn, (string)project["BucketKey"]);
                 _plantProjects[(string)project["PlantProjectId"]] = project;

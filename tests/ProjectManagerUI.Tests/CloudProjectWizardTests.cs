@@ -126,6 +126,31 @@ namespace ProjectManagerUI.Tests
             Assert.Equal("Cloud", project.DocumentService.Name);
         }
 
+        /// <summary>
+        /// Two projects made with Cloud checked in one hub project keep their files apart: another copy lists both and opens
+        /// each, with its own settings.
+        /// </summary>
+        [Fact]
+        public void TwoCloudProjectsInOneHubProjectAreOpenedByAnotherCopy()
+        {
+            string host = "Host " + Guid.NewGuid().ToString("N"), first = "Plant " + Guid.NewGuid().ToString("N"), second = "Plant " + Guid.NewGuid().ToString("N");
+            Assert.Null(MakeCloudProject(first, host));
+            string message = null;
+            CreateProjectWizardTests.Fill(() => { Commands.CreateProject(); return DialogResult.None; }, second, m_folder, m => message = m, Path.Combine(m_folder, "Template plant", PlantProject.ProjectFileName), "m_chkBoxCloudPrj", host);
+            Assert.Null(message);
+            PlantApplication.CloseCurrentProject();
+
+            DocumentServer other = PnPDocumentServerFactoryRegistry.GetFactory("P360").CreateInstance();
+            other.SignIn(other.LogIn());
+            foreach (string name in new[] { first, second })
+            {
+                PlantProject copy = other.DownloadProject(other.GetDocProjects().Single(p => p.Name == name), Path.Combine(m_folder, "copy of " + name));
+                Assert.Equal(name, copy.Name);
+                Assert.NotNull(copy.ProjectPart("PnId"));
+                copy.Close();
+            }
+        }
+
         /// <summary>A cloud project in a hub project that none of the user's hubs holds is refused at Finish, and nothing is made.</summary>
         [Fact]
         public void NewCloudProjectInAHubProjectNoHubHoldsIsRefused()
