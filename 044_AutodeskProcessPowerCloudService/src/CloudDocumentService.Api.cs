@@ -1110,8 +1110,18 @@ namespace Autodesk.ProcessPower.CloudService
 
         public DocFile SelectDocFile(string caption, List<Tuple<string, string>> filters) => throw NotImplemented();
 
-        /// <summary>The project the service is for, as the factory's Load reads it back (its id, the file's text).</summary>
-        public void Serialize(string fname) => File.WriteAllText(fname, ProjectId ?? string.Empty);
+        /// <summary>The service's settings (its project, this copy's workspace id ...), as the factory's Load reads them back (Deserialize).</summary>
+        public void Serialize(string fname)
+        {
+            using (StreamWriter writer = File.CreateText(fname))
+                s_serializer.Serialize(writer, this);
+        }
+
+        internal static CloudDocumentService Deserialize(string fname)
+        {
+            using (StreamReader reader = File.OpenText(fname))
+                return (CloudDocumentService)s_serializer.Deserialize(reader);
+        }
 
         public Task Upgrade(PlantProject prj, CancellationToken ct) => throw NotImplemented();
         #endregion

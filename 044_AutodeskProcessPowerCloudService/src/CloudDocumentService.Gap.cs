@@ -50,13 +50,17 @@ namespace Autodesk.ProcessPower.CloudService
 
         public string A360BimProjectType { get; set; }
 
-        /// <summary>This workspace (local copy) of the project: the client id the service keeps its check-outs under.</summary>
+        /// <summary>
+        /// This workspace (local copy) of the project: the client id the service keeps its check-outs under, kept with the
+        /// copy's settings (Serialize) and read back with them.
+        /// </summary>
         public Guid WorkspaceId { get; set; } = Guid.NewGuid();
 
         /// <summary>The backup the local copy was made from, if any.</summary>
         public string BackupId { get; set; }
 
         /// <summary>The document server the project manager sees this service through.</summary>
+        [System.Xml.Serialization.XmlIgnore]
         public DocumentServer CurrentDocumentServer { get; set; }
 
         /// <summary>The realtime channel the services publish this client's job results on.</summary>

@@ -39,7 +39,7 @@ namespace Autodesk.ProcessPower.CloudService
         /// <summary>The server of the cloud project whose settings file (written by Serialize) is given.</summary>
         public DocumentServer Load(string fname)
         {
-            return CreateInstance(System.IO.File.ReadAllText(fname));
+            return new DocumentServerWrap(CloudDocumentService.Deserialize(fname));
         }
     }
 }

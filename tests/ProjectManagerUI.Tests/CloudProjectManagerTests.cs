@@ -139,7 +139,17 @@ namespace ProjectManagerUI.Tests
             File.SetAttributes(other, FileAttributes.Normal);
             File.Delete(other);
 
-            // The user: OK in the check-in dialog; a message box shown is read and closed.
+            Assert.Empty(AsUser(() => Click("checkOutToolStripMenuItem_Click", Select(drawing))));
+            Assert.True(server.CheckedOutByMe(drawing));
+            Assert.True(File.Exists(other));
+            Assert.Empty(AsUser(() => Click("CheckInToolStripMenuItem_Click", Select(drawing))));
+            Assert.False(server.CheckedOutByMe(drawing));
+            Assert.Equal(linked.Guid, Assert.Single(server.GetAssociations(drawing, null)).ItemGuid2);
+        }
+
+        /// <summary>The user's clicks, with OK in the check-in dialog; the message boxes shown (read and closed).</summary>
+        private static List<string> AsUser(Action clicks)
+        {
             List<string> shown = new List<string>();
             using (Timer user = new Timer { Interval = 100 })
             {
@@ -149,17 +159,61 @@ namespace ProjectManagerUI.Tests
                     Application.OpenForms.OfType<frmVaultCheckin>().FirstOrDefault()?.AcceptButton.PerformClick();
                 };
                 user.Start();
-                Select(drawing);
-                Click("checkOutToolStripMenuItem_Click");
-
-                Assert.True(server.CheckedOutByMe(drawing), string.Join("|", shown));
-                Assert.True(File.Exists(other));
-                Select(drawing);
-                Click("CheckInToolStripMenuItem_Click");
+                clicks();
             }
-            Assert.Empty(shown);
-            Assert.False(server.CheckedOutByMe(drawing));
-            Assert.Equal(linked.Guid, Assert.Single(server.GetAssociations(drawing, null)).ItemGuid2);
+            return shown;
+        }
+
+        /// <summary>The project node's Get Latest in the project manager; the message boxes it shows.</summary>
+        private static List<string> GetLatest() => AsUser(() =>
+        {
+            var tree = (MultiSelectTreeView.MultiSelectTreeview)typeof(PrjMgrBaseUsrCtrl).GetField("m_treeView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Commands.GetProjectManager());
+            tree.SelectNode(tree.Nodes[0], false);
+            Click("getLatestFilesToolStripMenuItem_Click");
+            tree.ClearSelectedNodes();
+        });
+
+        /// <summary>
+        /// Get Latest leaves the locks as they are: while the first copy holds PID-302 the second takes its check-in of
+        /// PID-301; the second copy's own check-out of PID-302 stays, so the first copy's is refused.
+        /// </summary>
+        [Fact]
+        public void GetLatestLeavesTheDrawingsCheckedOutAsTheyAre()
+        {
+            DocumentServer first = ShareFirstCopy(out PlantProject plant, "PID-301.dwg", "PID-302.dwg");
+            PlantProject copy = OpenSecondCopy();
+            PnPProjectFile[] mine = plant.ProjectPart("PnId").ProjectFiles.OrderBy(f => f.Name).ToArray();
+            PnPProjectFile[] theirs = copy.ProjectPart("PnId").ProjectFiles.OrderBy(f => f.Name).ToArray();
+            CheckInAChange(first, mine[0]);
+            first.CheckOut(mine[1], "held", true, null, out PnPSyncConflicts conflicts);
+
+            Assert.Empty(GetLatest());
+            Assert.Equal(File.ReadAllText(mine[0].ResolvedFilePath), File.ReadAllText(theirs[0].ResolvedFilePath));
+            first.UndoCheckOut(mine[1], null, out conflicts, false);
+            copy.DocumentService.CheckOut(theirs[1], "mine", true, null, out conflicts);
+            Assert.Empty(GetLatest());
+            Assert.ThrowsAny<Exception>(() => first.CheckOut(mine[1], "held", true, null, out conflicts));
+            Assert.True(copy.DocumentService.CheckedOutByMe(theirs[1]));
+        }
+
+        /// <summary>
+        /// A drawing checked out from the project manager, the project closed and opened again (its server read back from
+        /// its settings): Check In gives it back to the service.
+        /// </summary>
+        [Fact]
+        public void ADrawingCheckedOutInOneSessionIsCheckedInFromTheNext()
+        {
+            ShareFirstCopy(out PlantProject plant, "PID-001.dwg");
+            plant.Close();
+            Commands.OpenProjectFileNoPrompt(plant.FileName);
+            Assert.Empty(AsUser(() => Click("checkOutToolStripMenuItem_Click", Select(PlantApplication.CurrentProject.ProjectPart("PnId").ProjectFiles.Single()))));
+            PlantApplication.CloseCurrentProject();
+            Commands.OpenProjectFileNoPrompt(plant.FileName);
+            PnPProjectFile drawing = PlantApplication.CurrentProject.ProjectPart("PnId").ProjectFiles.Single();
+            File.AppendAllText(drawing.ResolvedFilePath, "Line handle=2B start=0,0,0 end=5,0,0\n");
+
+            Assert.Empty(AsUser(() => Click("CheckInToolStripMenuItem_Click", Select(drawing))));
+            Assert.False(PlantApplication.CurrentProject.DocumentService.GetDocFile(drawing).CheckedOut);
         }
 
         /// <summary>Check Out of the drawing, a line added to it, Check In.</summary>
