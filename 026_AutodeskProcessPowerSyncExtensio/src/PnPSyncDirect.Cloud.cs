@@ -5,7 +5,10 @@ namespace Autodesk.ProcessPower.SyncExtension
     // The settings the cloud document service (044) gives a direct sync (see its UpdateLocalWorkspace).
     public partial class PnPSyncDirectAgentFilter
     {
-        /// <summary>The client's own unsent changes in the synced set give way to the server's.</summary>
+        /// <summary>
+        /// The client takes the server's changes: the differences of the synced set are collected and resolved whatever
+        /// the direction (044's ClientToServer merge of a downloaded server database into the local one).
+        /// </summary>
         public bool RollbackClient { get; set; }
 
         /// <summary>Whether the tables' schema (metadata) is synchronized too.</summary>

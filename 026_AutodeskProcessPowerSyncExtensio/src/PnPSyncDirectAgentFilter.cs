@@ -33,9 +33,9 @@ namespace Autodesk.ProcessPower.SyncExtension {
 			m_server.BeginSession();
 			m_client.BeginSession();
 
-			// Only a merge collects and resolves differences; other directions go straight to
-			// commit.
-			if (base.Direction == PnPSyncDirection.PNP_SYNC_DIR_MERGE) ToServer();
+			// Only a merge, or a sync that rolls the client back to the server, collects and
+			// resolves differences; other directions go straight to commit.
+			if (base.Direction == PnPSyncDirection.PNP_SYNC_DIR_MERGE || RollbackClient) ToServer();
 
 			NotifyProgress("Commiting changes");
 

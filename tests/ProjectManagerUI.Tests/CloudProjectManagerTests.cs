@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.ProcessPower.CloudService;
+using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnPCommonUIMgdCs;
@@ -222,6 +224,40 @@ namespace ProjectManagerUI.Tests
             server.CheckOut(drawing, "edit", true, null, out PnPSyncConflicts conflicts);
             File.AppendAllText(drawing.ResolvedFilePath, "Line handle=2B start=0,0,0 end=5,0,0\n");
             server.CheckIn(drawing, "line added", false, null, null, out conflicts);
+        }
+
+        /// <summary>
+        /// The first copy changes the Equipment row linked to a line of PID-301 (P-301 to P-301A) and checks PID-301 in:
+        /// the second copy's Get Latest brings P-301A into its database, and PlantOutOfSyncCheck then finds it in sync.
+        /// </summary>
+        [Fact]
+        public void GetLatestBringsInARowAnotherCopyChangedOnTheDrawingItCheckedIn()
+        {
+            DocumentServer first = ShareFirstCopy(out PlantProject plant, "PID-301.dwg");
+            Project part = plant.ProjectPart("PnId");
+            PnPProjectFile drawing = part.ProjectFiles.Single();
+            PnPTable equipment = new PnPTable("Equipment", part.CacheDatabase.Tables[PnPDatabase.PnPBase], false);
+            equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
+            part.CacheDatabase.Tables.Add(equipment);
+            part.CacheDatabase.AcceptChanges();
+            var dwg = new Autodesk.AutoCAD.DatabaseServices.Database(false, true);
+            dwg.ReadDwgFile(drawing.ResolvedFilePath, FileShare.Read, true, null);
+            Assert.True(dwg.TryGetObjectId(new Autodesk.AutoCAD.DatabaseServices.Handle(0x2A), out var line));
+            void CheckInTag(string tag)
+            {
+                first.CheckOut(drawing, "edit", true, null, out PnPSyncConflicts conflicts);
+                part.DataLinksManager.CreateLinkSetProperties(line, "Equipment", new StringCollection { "Tag" }, new StringCollection { tag });
+                first.CheckIn(drawing, tag, false, null, null, out conflicts);
+            }
+            CheckInTag("P-301");
+            PlantProject copy = OpenSecondCopy();
+            CheckInTag("P-301A");
+
+            Assert.Empty(GetLatest());
+            Assert.Equal("P-301A", copy.ProjectPart("PnId").CacheDatabase.Tables["Equipment"].Select().Single()["Tag"]);
+            string theirs = copy.ProjectPart("PnId").ProjectFiles.Single().ResolvedFilePath;
+            Assert.Equal(0, HostRunner.Program.Run(new[] { theirs, PlugIn, "PlantOutOfSyncCheck" }, new StringReader(string.Empty), new StringWriter()));
+            Assert.Null(TrayItemManager.GetTrayItem(TrayItemManager.VaultOutOfSyncId));
         }
 
         /// <summary>

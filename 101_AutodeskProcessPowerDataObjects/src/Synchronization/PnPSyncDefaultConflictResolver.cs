@@ -13,14 +13,15 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         {
         }
 
+        // A relay (eRelayChangesForEachRow) carries each row from the side it changed on, whatever the direction.
         protected bool ToClient
         {
-            get { return Direction != PnPSyncDirection.ClientToServer; }
+            get { return Direction != PnPSyncDirection.ClientToServer || Resolution == PnPSyncConflictResolution.eRelayChangesForEachRow; }
         }
 
         protected bool ToServer
         {
-            get { return Direction != PnPSyncDirection.ServerToClient; }
+            get { return Direction != PnPSyncDirection.ServerToClient || Resolution == PnPSyncConflictResolution.eRelayChangesForEachRow; }
         }
 
         protected bool ClientWins
