@@ -10,6 +10,7 @@ using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnPCommonUIMgdCs;
+using Autodesk.ProcessPower.PnPProjectSetup;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.ProjectManagerUI;
 using CloudService.Tests;
@@ -227,37 +228,69 @@ namespace ProjectManagerUI.Tests
         }
 
         /// <summary>
+        /// The first copy, sharing PID-301 and the class Equipment (Tag); the check-in returned sets a property of the
+        /// Equipment row linked to PID-301's line between a check-out and a check-in of the drawing.
+        /// </summary>
+        private Action<string, string> ShareWithEquipment(out Project part)
+        {
+            DocumentServer first = ShareFirstCopy(out PlantProject plant, "PID-301.dwg");
+            Project shared = part = plant.ProjectPart("PnId");
+            PnPProjectFile drawing = shared.ProjectFiles.Single();
+            PnPTable equipment = new PnPTable("Equipment", shared.CacheDatabase.Tables[PnPDatabase.PnPBase], false);
+            equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
+            shared.CacheDatabase.Tables.Add(equipment);
+            shared.CacheDatabase.AcceptChanges();
+            var dwg = new Autodesk.AutoCAD.DatabaseServices.Database(false, true);
+            dwg.ReadDwgFile(drawing.ResolvedFilePath, FileShare.Read, true, null);
+            Assert.True(dwg.TryGetObjectId(new Autodesk.AutoCAD.DatabaseServices.Handle(0x2A), out var line));
+            return (column, value) =>
+            {
+                first.CheckOut(drawing, "edit", true, null, out PnPSyncConflicts conflicts);
+                shared.DataLinksManager.CreateLinkSetProperties(line, "Equipment", new StringCollection { column }, new StringCollection { value });
+                first.CheckIn(drawing, value, false, null, null, out conflicts);
+            };
+        }
+
+        /// <summary>
         /// The first copy changes the Equipment row linked to a line of PID-301 (P-301 to P-301A) and checks PID-301 in:
         /// the second copy's Get Latest brings P-301A into its database, and PlantOutOfSyncCheck then finds it in sync.
         /// </summary>
         [Fact]
         public void GetLatestBringsInARowAnotherCopyChangedOnTheDrawingItCheckedIn()
         {
-            DocumentServer first = ShareFirstCopy(out PlantProject plant, "PID-301.dwg");
-            Project part = plant.ProjectPart("PnId");
-            PnPProjectFile drawing = part.ProjectFiles.Single();
-            PnPTable equipment = new PnPTable("Equipment", part.CacheDatabase.Tables[PnPDatabase.PnPBase], false);
-            equipment.Columns.Add(new PnPColumn("Tag", typeof(string), 64));
-            part.CacheDatabase.Tables.Add(equipment);
-            part.CacheDatabase.AcceptChanges();
-            var dwg = new Autodesk.AutoCAD.DatabaseServices.Database(false, true);
-            dwg.ReadDwgFile(drawing.ResolvedFilePath, FileShare.Read, true, null);
-            Assert.True(dwg.TryGetObjectId(new Autodesk.AutoCAD.DatabaseServices.Handle(0x2A), out var line));
-            void CheckInTag(string tag)
-            {
-                first.CheckOut(drawing, "edit", true, null, out PnPSyncConflicts conflicts);
-                part.DataLinksManager.CreateLinkSetProperties(line, "Equipment", new StringCollection { "Tag" }, new StringCollection { tag });
-                first.CheckIn(drawing, tag, false, null, null, out conflicts);
-            }
-            CheckInTag("P-301");
+            Action<string, string> checkIn = ShareWithEquipment(out _);
+            checkIn("Tag", "P-301");
             PlantProject copy = OpenSecondCopy();
-            CheckInTag("P-301A");
+            checkIn("Tag", "P-301A");
 
             Assert.Empty(GetLatest());
             Assert.Equal("P-301A", copy.ProjectPart("PnId").CacheDatabase.Tables["Equipment"].Select().Single()["Tag"]);
             string theirs = copy.ProjectPart("PnId").ProjectFiles.Single().ResolvedFilePath;
             Assert.Equal(0, HostRunner.Program.Run(new[] { theirs, PlugIn, "PlantOutOfSyncCheck" }, new StringReader(string.Empty), new StringWriter()));
             Assert.Null(TrayItemManager.GetTrayItem(TrayItemManager.VaultOutOfSyncId));
+        }
+
+        /// <summary>
+        /// The first copy adds a text property Vendor to class Equipment as project setup does, sets P-301's to Flowserve
+        /// and checks PID-301 in: the second copy's Get Latest brings the property (with its display name) and the value,
+        /// and keeps them when it is opened again.
+        /// </summary>
+        [Fact]
+        public void GetLatestBringsInAPropertyAnotherCopyAddedToAClass()
+        {
+            Action<string, string> checkIn = ShareWithEquipment(out Project part);
+            checkIn("Tag", "P-301");
+            PlantProject copy = OpenSecondCopy();
+            new StringAddingClass().DefineProperties(part.CacheDatabase.Tables["Equipment"], "Vendor", "Vendor Name", null, null, false);
+            part.DataLinksManager.AcceptMetadataChanges();
+            checkIn("Vendor", "Flowserve");
+
+            Assert.Empty(GetLatest());
+            copy.Close();
+            Commands.OpenProjectFileNoPrompt(copy.FileName);
+            PnPTable theirs = PlantApplication.CurrentProject.ProjectPart("PnId").CacheDatabase.Tables["Equipment"];
+            Assert.Equal("Vendor Name", theirs.GetColumnAttribute("Vendor", PnPDatabase.DisplayNameAttribute));
+            Assert.Equal("Flowserve", theirs.Select().Single()["Vendor"]);
         }
 
         /// <summary>

@@ -99,4 +99,43 @@ public class SynchronizationTests : IDisposable
             Assert.Empty(Tags(client));
         }
     }
+
+    /// <summary>
+    /// A metadata sync, ServerToClient with the providers named as its callers name them, carries the client side's new
+    /// class, new property (with its attributes) and rows of the configured tables into the server side, and nothing back.
+    /// </summary>
+    [Fact]
+    public void MetadataSyncCarriesTheClientSidesClassesPropertiesAndRowsIntoTheServerSide()
+    {
+        PnPDatabase server, client;
+        MakePair(out server, out client);
+        using (server)
+        using (client)
+        {
+            PnPTable valve = new PnPTable("Valve", client.Tables[PnPDatabase.PnPBase], false);
+            client.Tables.Add(valve);
+            valve.Columns.Add(new PnPColumn("Size", typeof(double), 0));
+            client.Tables["Pump"].Columns.Add(new PnPColumn("Vendor", typeof(string), 64));
+            client.Tables["Pump"].SetColumnAttribute("Vendor", PnPDatabase.DisplayNameAttribute, "Vendor Name");
+            foreach (PnPDatabase db in new[] { client, server })
+            {
+                PnPRow row = db.Tables["Pump"].NewRow();
+                row["Tag"] = db == client ? "P-2" : "P-3";
+                db.Tables["Pump"].Rows.Add(row);
+            }
+            PnPSyncConfigurationTable configuration = new PnPSyncConfigurationTable();
+            configuration.Tables.Add(new PnPSyncTable("Pump"));
+
+            new PnPSyncAgentTable(PnPSyncDirection.ServerToClient, PnPSyncConflictResolution.ServerWins)
+            {
+                ClientProvider = new PnPSyncProviderTable(client), ServerProvider = new PnPSyncProviderTable(server), Configuration = configuration, SynchronizeMetadata = true,
+            }.Synchronize();
+            server.AcceptChanges();
+
+            Assert.True(server.Tables["Valve"].Columns.Contains("Size"));
+            Assert.Equal("Vendor Name", server.Tables["Pump"].GetColumnAttribute("Vendor", PnPDatabase.DisplayNameAttribute));
+            Assert.Equal(new[] { "P-1", "P-2", "P-3" }, Tags(server));
+            Assert.Equal(new[] { "P-1", "P-2" }, Tags(client));
+        }
+    }
 }

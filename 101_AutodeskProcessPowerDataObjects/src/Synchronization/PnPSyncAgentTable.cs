@@ -96,8 +96,10 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
     }
 
     /// <summary>
-    /// Synchronizes the tables its configuration names between two databases; with SynchronizeMetadata
-    /// the server's columns of those tables that the client lacks are added to the client first.
+    /// Synchronizes the tables its configuration names between two databases. A metadata sync (SynchronizeMetadata)
+    /// carries the settings of the side named ClientProvider into the other, as its callers name the providers
+    /// (ServerToClient writes the client's rows into the server's tables): the two sides change places for it, and
+    /// the classes and properties (with their attributes) the source holds and the target lacks are added first.
     /// </summary>
     public class PnPSyncAgentTable : PnPSyncAgent
     {
@@ -119,9 +121,25 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
         {
             foreach (PnPSyncProviderTable provider in new[] { m_server, m_client }.OfType<PnPSyncProviderTable>())
                 provider.Configuration = Configuration;
-            if (SynchronizeMetadata && m_server is PnPSyncProvider && m_client is PnPSyncProvider)
-                CopyColumns(((PnPSyncProvider)m_server).Database, ((PnPSyncProvider)m_client).Database);
-            base.Synchronize();
+            if (!SynchronizeMetadata)
+            {
+                base.Synchronize();
+                return;
+            }
+            IPnPSyncProvider server = m_server;
+            m_server = m_client;
+            m_client = server;
+            try
+            {
+                if (m_server is PnPSyncProvider && m_client is PnPSyncProvider)
+                    CopyMetadata(((PnPSyncProvider)m_server).Database, ((PnPSyncProvider)m_client).Database);
+                base.Synchronize();
+            }
+            finally
+            {
+                m_client = m_server;
+                m_server = server;
+            }
         }
 
         /// <summary>
@@ -151,19 +169,40 @@ namespace Autodesk.ProcessPower.DataObjects.Synchronization
             return null == row ? null : new PnPSyncDbId(id.TableName, id.ObjectType, id.RawGuid, row.RowId);
         }
 
-        private void CopyColumns(PnPDatabase from, PnPDatabase to)
+        // Adds the tables (base tables first) and the columns of from that to lacks, with their attributes.
+        private static void CopyMetadata(PnPDatabase from, PnPDatabase to)
         {
             foreach (PnPTable table in from.Tables)
+                CopyTable(table, to);
+        }
+
+        private static PnPTable CopyTable(PnPTable table, PnPDatabase to)
+        {
+            PnPTable target = to.Tables[table.Name];
+            bool isNew = null == target;
+            if (isNew)
             {
-                if (null != Configuration && !Configuration.Covers(table.Name) || !to.Tables.Contains(table.Name))
-                    continue;
-                PnPTable target = to.Tables[table.Name];
-                foreach (PnPColumn column in table.Columns)
+                target = null == table.BaseTable ? new PnPTable(table.Name) : new PnPTable(table.Name, CopyTable(table.BaseTable, to), table.IsAbstract);
+                target.PhysicalName = table.PhysicalName;
+                foreach (KeyValuePair<string, KeyValuePair<string, string>> attribute in table.LocalTableAttributes)
+                    target.SetTableAttribute(attribute.Key, attribute.Value.Key, attribute.Value.Value);
+                to.Tables.Add(target);
+            }
+            HashSet<string> added = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            foreach (PnPColumn column in table.Columns.Where(c => !c.IsSystem && !target.AllColumns.Contains(c.Name)))
+            {
+                target.Columns.Add(column.Clone());
+                added.Add(column.Name);
+            }
+            foreach (KeyValuePair<string, Dictionary<string, string>> column in table.LocalColumnAttributes)
+            {
+                foreach (KeyValuePair<string, string> attribute in column.Value)
                 {
-                    if (!target.Columns.Contains(column.Name))
-                        target.Columns.Add(new PnPColumn(column.Name, column.ColumnType, column.Size));
+                    if (isNew || added.Contains(column.Key))
+                        target.SetColumnAttribute(column.Key, attribute.Key, attribute.Value);
                 }
             }
+            return target;
         }
     }
 }
