@@ -59,7 +59,7 @@ namespace AcDasLocalLauncherLib
         {
             var port = config.PreferredPort;
             var processList = getDasLocalInstances();
-            var dasLocalProc = processList.FirstOrDefault(i => i.Port == port);
+            var dasLocalProc = findDasLocal(processList, port);
             if (dasLocalProc != null && dasLocalProc.Port != -1)
             {
                 mApiKey = dasLocalProc.ApiKey;
@@ -71,10 +71,9 @@ namespace AcDasLocalLauncherLib
             // lock and create new process with mutex
             using (var m = new GlobalMutex(8000))
             {
-                // Scan again inside the lock: another process may have started a server on this
-                // port after the first scan, and starting a second one here would collide on the
-                // port.
-                dasLocalProc = getDasLocalInstances().FirstOrDefault(i => i.Port == port);
+                // Scan again inside the lock: another process may have started a server after the
+                // first scan, and starting a second one here would collide on the port.
+                dasLocalProc = findDasLocal(getDasLocalInstances(), port);
                 if (dasLocalProc != null && dasLocalProc.Port != -1)
                 {
                     mApiKey = dasLocalProc.ApiKey;
@@ -145,6 +144,14 @@ namespace AcDasLocalLauncherLib
             }
 
             return true;
+        }
+
+        // The server for a preferred port is on that port or, when it was taken at launch, on a
+        // later port of the taken run that starts there (where a new server would not go).
+        private static DasLocalProcessInfo? findDasLocal(List<DasLocalProcessInfo> processList, int port)
+        {
+            var freePort = WebSocketPort.getAvailablePort(port);
+            return processList.Where(i => i.Port >= port && i.Port < freePort).OrderBy(i => i.Port).FirstOrDefault();
         }
 
         private List<DasLocalProcessInfo> getDasLocalInstances()
