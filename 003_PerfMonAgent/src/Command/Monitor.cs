@@ -221,8 +221,8 @@ namespace PerfMonAgent.Command
                 request.ContentType = "application/json";
                 request.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + authorizationToken);
 
-                var encoding = new ASCIIEncoding();
-                // ASCII encoding turns non-ASCII characters in the JSON into '?'.
+                var encoding = new UTF8Encoding(false);
+                // UTF-8 encoding keeps non-ASCII characters in the JSON intact.
                 var postData = encoding.GetBytes(parameters);
                 request.ContentLength = postData.Length;
                 Stream dataStream = request.GetRequestStream();
@@ -276,13 +276,15 @@ namespace PerfMonAgent.Command
                 dataStream.Write(buffer, 0, length);
                 dataStream.Close();
 
-                var response = (HttpWebResponse)request.GetResponse();
-                // An empty string signals failure to the caller; the ETag header value is passed
-                // on exactly as received.
-                if(response.StatusCode != HttpStatusCode.OK)
-                    return "";
+                using (var response = (HttpWebResponse)request.GetResponse())
+                {
+                    // An empty string signals failure to the caller; the ETag header value is passed
+                    // on exactly as received.
+                    if(response.StatusCode != HttpStatusCode.OK)
+                        return "";
 
-                return response.GetResponseHeader("ETag");
+                    return response.GetResponseHeader("ETag");
+                }
             }
             catch (Exception e)
             {
@@ -503,7 +505,12 @@ namespace PerfMonAgent.Command
             // parsing must wait here.
             etlProcessingThread.Join();
 
-            if (!config.DoNotSend)
+            if (!config.DoNotSend && !sendData)
+            {
+                // The user did not choose to send, so nothing is uploaded.
+                waitDlg.Close();
+            }
+            else if (!config.DoNotSend)
             {
                 try
                 {
