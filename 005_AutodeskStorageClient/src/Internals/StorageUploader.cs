@@ -214,6 +214,11 @@ namespace Autodesk.Storage.Client.Internals
                 {
                     // this one is already uploaded; advance and go on
                     currentStream.Position = currentStream.Length;
+                    if (!hasMore)
+                    {
+                        // last one is already there; the final functor still completes the earlier parts
+                        await finalPartFunctor(() => Task.FromResult(default(Maybe<JsonResponse<CreatedPartDetails>>))).ConfigureAwait(false);
+                    }
                 }
                 else if (!hasMore)
                 {
