@@ -122,7 +122,8 @@ public class SubStream : ReadOnlyStream
                     throw new ArgumentException("Cannot seek to before the stream start", nameof(offset));
                 }
 
-                realOffset = offset - _offset;
+                realOffset = Length + offset + _offset;
+                origin = SeekOrigin.Begin;
                 break;
             default:
                 throw new NotSupportedException($"Missing enumeration {origin}");
@@ -170,7 +171,9 @@ public class SubStream : ReadOnlyStream
         if (!ClampCount(ref count))
         {
             // No base read is started. EndRead recognises this type and returns 0.
-            return new FinishedAsyncResult(state);
+            var finished = new FinishedAsyncResult(state);
+            callback?.Invoke(finished);
+            return finished;
         }
 
         return base.BeginRead(buffer, offset, count, callback, state);
@@ -213,10 +216,10 @@ public class SubStream : ReadOnlyStream
         public bool IsCompleted => true;
 
         /// <summary>
-        /// The operation finished before the result was handed out, so there is nothing to wait on;
+        /// The operation finished before the result was handed out, so the handle is already signalled;
         /// IsCompleted is already true.
         /// </summary>
-        public WaitHandle AsyncWaitHandle => throw new NotSupportedException("Should not wait on already completed synchronous result");
+        public WaitHandle AsyncWaitHandle { get; } = new ManualResetEvent(true);
 
         public object AsyncState { get; }
 
