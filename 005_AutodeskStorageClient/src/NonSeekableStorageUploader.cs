@@ -132,18 +132,20 @@ namespace Autodesk.Storage.Client
                 // If we read part size we know we want to purge up to this point.
                 if (fill.Length > _partSize)
                 {
-                    // The chunk that overflowed is cut off again, so exactly the earlier bytes go
-                    // up as one part. Example with 5 MiB parts: 4 MiB buffered plus a 2 MiB chunk
-                    // gives 6 MiB; 4 MiB is uploaded and the 2 MiB chunk starts the next buffer.
-                    fill.SetLength(fill.Length - part.Length);
+                    // The bytes past one part are set aside, so exactly one full part goes up.
+                    // Example with 5 MiB parts: 4 MiB buffered plus a 2 MiB chunk gives 6 MiB;
+                    // 5 MiB is uploaded and the remaining 1 MiB starts the next buffer.
+                    byte[] rest = new byte[fill.Length - _partSize];
+                    fill.Position = _partSize;
+                    fill.Read(rest, 0, rest.Length);
+                    fill.SetLength(_partSize);
                     await UploadRemainingAndSetChecksumAsync(request, fill, nextPartNumber, uploadState, ct)
                         .ConfigureAwait(false);
                     nextPartNumber++;
-                    // Buffer is emptied and the overflowing chunk re-read from its start, so no
-                    // bytes are lost between parts.
+                    // Buffer is emptied and the set-aside bytes written back, so no bytes are
+                    // lost between parts.
                     fill.SetLength(0);
-                    part.Position = 0;
-                    await part.CopyCancellableAsync(fill, ct: ct).ConfigureAwait(false);
+                    fill.Write(rest, 0, rest.Length);
                 }
 
                 // Notify progress - we don't have accurate progress information though so we just say what we've uploaded.
