@@ -311,7 +311,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 						if (!string.IsNullOrEmpty(strDelimiter) && m_FormatValue.Contains(strDelimiter) &&
 							((m_FormatValue.LastIndexOf(strDelimiter, StringComparison.Ordinal) + strDelimiter.Length) == m_FormatValue.Length))
 						{
-							m_FormatValue = m_FormatValue.Replace(strDelimiter, "");
+							m_FormatValue = m_FormatValue.Substring(0, m_FormatValue.Length - strDelimiter.Length);
 						}
 
 						// Tokenize
@@ -1934,7 +1934,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                 using (Autodesk.AutoCAD.DatabaseServices.Transaction tr =
                     HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
                 {
-					BlockReference br = tr.GetObject(m_annotationID, OpenMode.ForRead, false) as BlockReference;
+					BlockReference br = tr.GetObject(m_annotationID, OpenMode.ForWrite, false) as BlockReference;
 					if (br == null)
 						return;
 
