@@ -301,7 +301,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                 else if (strCategory == LINECATEGORY)
                     model = dataRow.LineModel;
                 else if (strCategory == LINEGROUPCATEGORY)
-                    model = dataRow.LineModel.LineGroupModel;
+                    model = dataRow.LineModel != null ? dataRow.LineModel.LineGroupModel : null;
                 else if (strCategory == DRAWINGCATEGORY)
                     model = dataRow.DrawingModel;
 
