@@ -68,6 +68,9 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             // cannot be made in the constructor.
             this.SourceInitialized += new EventHandler(ControlValveBrowserDlg_SourceInitialized);
 
+            // The cache database and its drawing file are released when the dialog closes.
+            this.Closed += (s, e) => { m_db?.Dispose(); m_db = null; };
+
             m_bIsSubstitutionMode = bIsSubstitutionMode;
 
             m_data = new ControlValveBrowserViewModel();
