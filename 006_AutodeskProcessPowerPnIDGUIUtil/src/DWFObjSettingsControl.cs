@@ -263,9 +263,6 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             m_table = tag.m_pnpTable;
             m_currentXMLTreeNode = tag.m_XMLTreeNode;
 
-            if (m_table == null || m_currentXMLTreeNode == null)
-                return;
-
             // Reset before the early returns so that painting and the button state don't use the
             // offset from the previously shown class.
             m_derivedAttrbNum = 0; //users can not interact with derived base attributes
@@ -273,6 +270,9 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             // Now fill the properties datagrid views
             m_detailedPropsDataGridView.Rows.Clear();
             m_detailedPropsDataGridView.Show();
+
+            if (m_table == null || m_currentXMLTreeNode == null)
+                return;
             int nCountProp = m_table.AllColumns.Count;
             int nCountAttrb = m_table.GetTableAttributeNames().Length;
 
@@ -597,7 +597,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                 // Find Prop name
                 string PropName = (string)m_detailedPropsDataGridView[1, e.RowIndex].Tag;
                 // update value in XML file
-                if (m_table != null && !string.IsNullOrEmpty(PropName))
+                if (m_table != null && m_currentXMLTreeNode != null && !string.IsNullOrEmpty(PropName))
                 {
                     // bool.ToString gives "True" or "False", which Boolean.TryParse reads back
                     // when the grid is rebuilt.
