@@ -113,7 +113,8 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
       this.DialogResult = DialogResult.OK;
 
       //update the property setintgs to XML on close
-            DWFXMLUtils.writeToXML(m_xmlRootNode, m_bDefaultSettings, m_sProjectPart);
+            if (m_xmlRootNode != null)
+                DWFXMLUtils.writeToXML(m_xmlRootNode, m_bDefaultSettings, m_sProjectPart);
       this.Close();
     }
 
@@ -136,8 +137,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
         if (m_xmlRootNode == null)
         {
           // The tree is loaded once and cached, so the tabs share the same edits and OK or Save
-          // writes them all. If loading throws, this empty root stays cached and later calls
-          // return it without retrying.
+          // writes them all. If loading throws, the cache is cleared so later calls retry.
           m_xmlRootNode = new XMLRootNode();
                     DWFXMLUtils.loadXml(ref m_xmlRootNode, m_bDefaultSettings, m_sProjectPart);
         }
@@ -145,6 +145,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
       }
       catch
       {
+        m_xmlRootNode = null;
         xmlRootNode = null;
       }
       return;
@@ -168,7 +169,8 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             this.DialogResult = DialogResult.OK;
 
             //update the property setintgs to XML on close
-            DWFXMLUtils.writeToXML(m_xmlRootNode, m_bDefaultSettings, m_sProjectPart);
+            if (m_xmlRootNode != null)
+                DWFXMLUtils.writeToXML(m_xmlRootNode, m_bDefaultSettings, m_sProjectPart);
             this.Close();
         }
 
