@@ -110,7 +110,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                 foreach (DrawingCategory ai in pProject.GetDrawingCategoryMetadata())
                 {
                     // If missing or blank get the category name
-                    string sDisplayName = ai.DisplayName.Trim();
+                    string sDisplayName = (ai.DisplayName ?? string.Empty).Trim();
                     if (string.IsNullOrEmpty(sDisplayName))
                     {
                         sDisplayName = ai.Name;
