@@ -734,14 +734,14 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             {
                 return retType;
             }
-            if (pnidProj.PnidStandard == PnidStandard.pds_BS_JIS_Metric || pnidProj.PnidStandard == PnidStandard.pds_ISO_JIS_Metric)
-            {
-                retType = ProjectUnitsType.pum_Imperial;
-            }
-            else if (pnidProj.PnidStandard == PnidStandard.pds_BS_7_Imperial || pnidProj.PnidStandard == PnidStandard.pds_ISO_7_Imperial
+            if (pnidProj.PnidStandard == PnidStandard.pds_BS_JIS_Metric || pnidProj.PnidStandard == PnidStandard.pds_ISO_JIS_Metric
                     || pnidProj.PnidStandard == PnidStandard.pds_BS_7_Metric || pnidProj.PnidStandard == PnidStandard.pds_ISO_7_Metric)
             {
                 retType = ProjectUnitsType.pum_Metric;
+            }
+            else if (pnidProj.PnidStandard == PnidStandard.pds_BS_7_Imperial || pnidProj.PnidStandard == PnidStandard.pds_ISO_7_Imperial)
+            {
+                retType = ProjectUnitsType.pum_Imperial;
             }
             return retType;
         }
