@@ -225,6 +225,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                     BlockTableRecord blTableRec = null;
 
                     Extents3d bounds = new Extents3d();
+                    bool hasBounds = false;
 
                     if (bBlock)
                     {
@@ -274,7 +275,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                                                     attRef.Tag = attDef.Tag;
                                                     attRef.TextString = attDef.Tag;
 
-                                                    bounds.AddExtents(attRef.GeometricExtents);
+                                                    AddBounds(ref bounds, ref hasBounds, attRef.GeometricExtents);
                                                 }
                                                 catch
                                                 {
@@ -311,7 +312,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                                 {
                                     // An entity whose extents throw is left out rather than
                                     // failing the preview.
-                                    bounds.AddExtents((ent).GeometricExtents);
+                                    AddBounds(ref bounds, ref hasBounds, (ent).GeometricExtents);
                                 }
                                 catch
                                 {
@@ -326,7 +327,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                         // Extents errors for a single entity are not caught here. They go to the
                         // outer handler.
                         entity = (Entity)trans.GetObject(objId, OpenMode.ForRead);
-                        bounds.AddExtents(entity.GeometricExtents);
+                        AddBounds(ref bounds, ref hasBounds, entity.GeometricExtents);
                     }
 
                     //set points
@@ -421,6 +422,21 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             }
 
             return bGoodView;
+        }
+
+        //===========================================================================
+        // Grow the bounds, taking the first extents as they are
+        private static void AddBounds(ref Extents3d bounds, ref bool hasBounds, Extents3d ext)
+        {
+            if (hasBounds)
+            {
+                bounds.AddExtents(ext);
+            }
+            else
+            {
+                bounds = ext;
+                hasBounds = true;
+            }
         }
     }
 }
