@@ -280,8 +280,8 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 
                                 // Spec part values are updated only after the user confirms with
                                 // OK.
-                                SpecUtils.UpdateSpecPartValue(idLine); // Update Spec Part Values
-                                SpecUtils.UpdateAssetSpecPartValues(idLine); // Update Spec Part Values for Asset instance (we need to udatae the asset specpart when tag update due to asset field change.) 
+                                SpecUtils.UpdateSpecPartValue(idobj); // Update Spec Part Values
+                                SpecUtils.UpdateAssetSpecPartValues(idobj); // Update Spec Part Values for Asset instance (we need to udatae the asset specpart when tag update due to asset field change.) 
                             }
                         }
                     }

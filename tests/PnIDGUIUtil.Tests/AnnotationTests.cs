@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.PnIDGUIUtil;
+using Autodesk.ProcessPower.ProjectManager;
 using Xunit;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
@@ -85,6 +88,30 @@ namespace PnIDGUIUtil.Tests
             TagLine(drawing, string.Empty);
 
             Assert.DoesNotContain("AcPpPnIDAnnotation", File.ReadAllText(drawing));
+        }
+
+        [Fact]
+        public void TagDialogFromTheMenuUpdatesTheSpecPartOfTheSelectedLine()
+        {
+            // Line 20 has a spec part but no spec; the dialog is opened with no id, on the line under the cursor.
+            string drawing = PnIdDrawing.Make(m_folder, "AcPpLineSegment handle=20 vertex=0,0,0 vertex=10,0,0\n", ("20", "Water"));
+            PnIdDrawing.AddLineTagFormat();
+            Project part = PlantApplication.ProjectPart("PnId");
+            part.CacheDatabase.Tables["PipeLines"].Columns.Add(new PnPColumn("Spec", typeof(string), 64));
+            part.CacheDatabase.Tables["PipeLines"].Columns.Add(new PnPColumn("SpecPartGuid", typeof(string), 64));
+            part.CacheDatabase.AcceptSchemaChanges();
+            Document doc = Application.DocumentManager.Open(drawing);
+            ObjectId line = doc.Database.GetObjectId(false, new Handle(0x20), 0);
+            int row = part.DataLinksManager.FindAcPpRowId(line);
+            part.DataLinksManager.SetProperties(row, new StringCollection { "SpecPartGuid" }, new StringCollection { "G1" });
+            m_user = new TaggingUser(dialog => { });
+            doc.Editor.SetImpliedSelection(new[] { line });
+
+            PnPUtilClass.acppTaggingEditDlg(false, ObjectId.Null, false);
+
+            Assert.Equal(1, m_user.Answered);
+            // A line without a spec has no spec part.
+            Assert.True(string.IsNullOrEmpty(part.CacheDatabase.GetRow(row)["SpecPartGuid"] as string));
         }
     }
 }
