@@ -65,7 +65,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
         {
             if (RequiresClose)
             {
-                this.Close();
+                Invoke(new MethodInvoker(DoEnd));
             }
         }
 
