@@ -303,7 +303,6 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 				// is never opened.
 				if (!objId.IsNull)
 				{
-					dbUsed2.Dispose();
 					return objId;
 				}
 				// else look in the project and insert into drawing and return its id
@@ -363,8 +362,6 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 			{
 				objId = ObjectId.Null;
 			}
-			if(dbUsed2 != null)
-				dbUsed2.Dispose();
 			return objId;
 		}
 		
