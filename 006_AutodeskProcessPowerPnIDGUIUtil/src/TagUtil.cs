@@ -532,7 +532,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             else if (project != null && project.OwnerPlantProject.GetStringTableReader().FindLocalizedString(Autodesk.ProcessPower.Common.AppStringTableReader.StringTableType.TableAlias, baseClassDef.Name, ref localName))
                 dispName = localName;
             else
-                dispName = classDef.GetTableAttributeValue("DisplayName");
+                dispName = baseClassDef.GetTableAttributeValue("DisplayName");
 
             return dispName;
         }
@@ -1390,8 +1390,8 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                     //Merge
                     lineGroupManager.Merge(dwgId, matchingRow, currentRowId);
 
-                    // bGroupMerged is never set on this path, so it stays false even after a
-                    // successful merge.
+                    // bGroupMerged reports the successful merge to the caller.
+                    bGroupMerged = true;
                     return true;
 
                 }
