@@ -914,9 +914,9 @@ public class Util
             }
             using (Database db = DocDB)
             {
+                Database pPrevDb = null;
                 try
                 {
-                    Database pPrevDb = null;
                     if (!bIsOpen)
                     {
                         // The cache file is read only when it is not already open in the editor;
@@ -988,6 +988,18 @@ public class Util
                             String sEx = e.ToString();
                             ed.WriteMessage(sEx);
                         }
+                    }
+                }
+                finally
+                {
+                    if (pPrevDb != null)
+                    {
+                        HostApplicationServices.WorkingDatabase = pPrevDb;
+                    }
+                    if (w != null && w.WriteState != WriteState.Closed)
+                    {
+                        w.Close();
+                        File.Delete(strFilename);
                     }
                 }
                 if (g_processDlg != null)
@@ -1196,9 +1208,9 @@ public class Util
             while (btrEnumerator.MoveNext())
             {
                 ObjectId entId = btrEnumerator.Current;
-                // Opened for write although only read; a locked or erased entity throws and the
-                // catch returns the info with defaults.
-                Entity entity = pTransaction.GetObject(entId, OpenMode.ForWrite) as Entity;
+                // Opened for read only; an erased entity throws and the catch returns the info
+                // with defaults.
+                Entity entity = pTransaction.GetObject(entId, OpenMode.ForRead) as Entity;
                 if (null != entity)
                 {
                     // Colour index 0 is ByBlock; any entity with another colour or with
