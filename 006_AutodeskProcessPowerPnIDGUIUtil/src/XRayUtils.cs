@@ -946,6 +946,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                     if (prj != null)
                     {
                         prj.CurrentPainterStyleChanged += new CurrentPainterStyleChangedEventHandler(Prj_CurrentPainterStyleChanged);
+                        prj.PipeSpecsModified += new PipeSpecsModifiedEventHandler(Prj_PipeSpecsModified);
 
                         // A newly opened project with no painter styles gets the default ones so
                         // the painter mode has a style to use.
@@ -969,6 +970,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                 if (prj != null)
                 {
                     prj.CurrentPainterStyleChanged -= new CurrentPainterStyleChangedEventHandler(Prj_CurrentPainterStyleChanged);
+                    prj.PipeSpecsModified -= new PipeSpecsModifiedEventHandler(Prj_PipeSpecsModified);
                 }
                 m_prjEventAdded = false;
             }
