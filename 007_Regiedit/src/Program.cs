@@ -219,20 +219,27 @@ namespace Regiedit
         // Get RegistryHive for keys.
         private static Microsoft.Win32.RegistryHive GetRegRoot(string root)
         {
-            // Any root other than the three full hive names, including abbreviations such as
-            // "HKLM", falls back to LocalMachine.
+            // Any root other than the recognised hive names and abbreviations falls back to
+            // LocalMachine.
             Microsoft.Win32.RegistryHive reg = Microsoft.Win32.RegistryHive.LocalMachine;
 
             switch (root)
             {
                 case (@"HKEY_CLASSES_ROOT"):
+                case (@"HKCR"):
                     reg = Microsoft.Win32.RegistryHive.ClassesRoot;
                     break;
                 case (@"HKEY_CURRENT_USER"):
+                case (@"HKCU"):
                     reg = Microsoft.Win32.RegistryHive.CurrentUser;
                     break;
                 case (@"HKEY_LOCAL_MACHINE"):
+                case (@"HKLM"):
                     reg = Microsoft.Win32.RegistryHive.LocalMachine;
+                    break;
+                case (@"HKEY_USERS"):
+                case (@"HKU"):
+                    reg = Microsoft.Win32.RegistryHive.Users;
                     break;
                 default: break;
             }
@@ -241,9 +248,9 @@ namespace Regiedit
         //CopyKey
         private static bool CopyKey(RegistryKey parentKey, string keyNameToCopy, string subKeyName)
         {
-            // CreateSubKey opens the key if it already exists, so a second backup merges into the
-            // old "_backup" key: same-named values are overwritten and extra values or subkeys are
-            // kept.
+            // Any existing destination key is removed first, so the copy never merges into an
+            // older "_backup" key.
+            parentKey.DeleteSubKeyTree(subKeyName, false);
             RegistryKey destinationKey = parentKey.CreateSubKey(subKeyName);
             RegistryKey sourceKey = parentKey.OpenSubKey(keyNameToCopy, true);
             RecurseCopyKey(sourceKey, destinationKey);

@@ -40,6 +40,38 @@ namespace Regiedit.Tests
         }
 
         [Fact]
+        public void ASecondBackupDropsWhatTheKeyNoLongerHolds()
+        {
+            string parent = @"Software\RegieditTest" + Guid.NewGuid().ToString("N");
+            using (var key = Registry.CurrentUser.CreateSubKey(parent + @"\Target"))
+                key.SetValue("Old", "stale");
+            Run("backup", @"HKEY_CURRENT_USER\" + parent + @"\Target");
+            using (var key = Registry.CurrentUser.OpenSubKey(parent + @"\Target", true))
+                key.DeleteValue("Old");
+
+            Run("backup", @"HKEY_CURRENT_USER\" + parent + @"\Target");
+            Run("restore", @"HKEY_CURRENT_USER\" + parent + @"\Target");
+
+            using (var restored = Registry.CurrentUser.OpenSubKey(parent + @"\Target"))
+                Assert.Null(restored.GetValue("Old"));
+            Registry.CurrentUser.DeleteSubKeyTree(parent);
+        }
+
+        [Fact]
+        public void AnAbbreviatedRootNamesItsHive()
+        {
+            string parent = @"Software\RegieditTest" + Guid.NewGuid().ToString("N");
+            using (var key = Registry.CurrentUser.CreateSubKey(parent + @"\Target"))
+                key.SetValue("Name", "value one");
+
+            Run("backup", @"HKCU\" + parent + @"\Target");
+
+            using (var backup = Registry.CurrentUser.OpenSubKey(parent + @"\Target_backup"))
+                Assert.Equal("value one", backup?.GetValue("Name"));
+            Registry.CurrentUser.DeleteSubKeyTree(parent);
+        }
+
+        [Fact]
         public void TooFewArgumentsLogsAnError()
         {
             File.Delete(Log);
