@@ -454,6 +454,15 @@ namespace XDbReferenceUI
             InitializePropertyNamesCombo();
             // Puts the name passed to Initalize into the editable part of the combo.
             m_cmbPropName.SelectedText = this.ColumnName;
+            foreach (PnPColumn col in m_cmbPropName.Items)
+            {
+                if (PnPDatabase.CompareIdentifiers(col.Name, ColumnName) == 0)
+                {
+                    m_cmbPropName.SelectedItem = col;
+                    return;
+                }
+            }
+            InitializeControls();
         }
 
         /// <summary>

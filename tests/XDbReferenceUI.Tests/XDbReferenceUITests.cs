@@ -245,6 +245,23 @@ namespace XDbReferenceUI.Tests
         }
 
         [Fact]
+        public void ExpressionBuilder_OpensAnExistingComputedPropertyWithItsFormula()
+        {
+            m_db.Tables["PnPDrawings"].Columns.Add(new PnPColumn("Label", typeof(string), 255, "ToUpper(\"Dwg Name\")"));
+            using (Form form = new Form())
+            {
+                ExpressionBuilderControl builder = new ExpressionBuilderControl();
+                form.Controls.Add(builder);
+                builder.Initalize(m_db, "PnPDrawings", "Label");
+                form.Show();
+                Application.DoEvents();
+
+                Assert.Equal("ToUpper(\"Dwg Name\")", Field<TextBox>(builder, "m_expressionText").Text);
+                Assert.Equal("Label", (Field<ComboBox>(builder, "m_cmbPropName").SelectedItem as PnPColumn)?.Name);
+            }
+        }
+
+        [Fact]
         public void QueryParser_ReportsWhereAnExpressionBreaks()
         {
             PnPQryParser parser = new PnPQryParser();
