@@ -117,7 +117,8 @@ namespace XDbReferenceUI
         }
         protected void FireDataSourceChangesApplied( string dsname, bool bNew )
         {
-            m_dsaevent(this, new DataSourceChangesAppliedEventArgs( dsname, bNew ));
+            if ( m_dsaevent != null )
+                m_dsaevent(this, new DataSourceChangesAppliedEventArgs( dsname, bNew ));
         }
         #endregion
 
@@ -173,13 +174,16 @@ namespace XDbReferenceUI
         }
 
         /// <summary>
-        /// A new source is added as is and its name locked. An existing one receives only the
+        /// A new source is added under the current name and its name locked. An existing one receives only the
         /// connection string.
         /// </summary>
         private void m_btnApply_Click(object sender, System.EventArgs e)
         {
             if ( m_bNew )
             {
+                string connstr = m_ds.ConnectionString;
+                m_ds = new PnPXDbDatasource( m_edtName.Text );
+                m_ds.ConnectionString = connstr;
                 m_db.XDbReferenceManager.Datasources.Add( m_ds );
                 m_bNew = false;
                 m_edtName.Enabled = false;
