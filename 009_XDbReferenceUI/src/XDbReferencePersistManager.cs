@@ -280,7 +280,10 @@ namespace XDbReferenceUI
             foreach (XDbRefUseStatusPersist prst in m_useStatusPersists)
             {
                 // get the corresponding part
-                PnPDatabase db = XDbUtils.GetProjectPartByName(prst.PartName).DataLinksManager.GetPnPDatabase();
+                Project prjPart = XDbUtils.GetProjectPartByName(prst.PartName);
+                if (prjPart == null)
+                    continue;
+                PnPDatabase db = prjPart.DataLinksManager.GetPnPDatabase();
                 PnPXDbReferenceCollection refs = db.XDbReferenceManager.References;
                 if (refs == null || refs.Count == 0)
                     continue;
@@ -330,7 +333,10 @@ namespace XDbReferenceUI
             foreach (XDbRefUseStatusPersist prst in m_useStatusPersists)
             {
                 // get the corresponding part
-                PnPDatabase db = XDbUtils.GetProjectPartByName(prst.PartName).DataLinksManager.GetPnPDatabase();
+                Project prjPart = XDbUtils.GetProjectPartByName(prst.PartName);
+                if (prjPart == null)
+                    continue;
+                PnPDatabase db = prjPart.DataLinksManager.GetPnPDatabase();
                 PnPXDbReferenceCollection refs = db.XDbReferenceManager.References;
                 if (refs == null || refs.Count == 0)
                     continue;
