@@ -54,7 +54,7 @@ namespace XDbReferenceUI
             StringCollection keys = new StringCollection( );
             foreach (DataRow row in m_dtab.Rows)
             {
-                keys.Add((string)row[XDbReferencing.CLASSKEYCOLUMN]);
+                keys.Add(Convert.ToString(row[XDbReferencing.CLASSKEYCOLUMN]));
             }
 
             // The class table name is read from the label, not from the reference.
@@ -69,7 +69,7 @@ namespace XDbReferenceUI
             StringCollection keys = new StringCollection( );
             foreach (DataRow row in m_dtab.Rows)
             {
-                keys.Add((string)row[XDbReferencing.TABLEKEYCOLUMN]);
+                keys.Add(Convert.ToString(row[XDbReferencing.TABLEKEYCOLUMN]));
             }
 
             // Data source and table names are read from the combo texts, so typed text that
@@ -197,11 +197,11 @@ namespace XDbReferenceUI
             foreignKey = XDbReference.Referencing.ForeignKey;
             primaryKey = XDbReference.Referenced.PrimaryKey;
 
-            // Pairs line up by index: foreign key i maps to primary key i. A pair is kept only
-            // when its local key still names a column of the referencing class.
+            // Pairs line up by index: foreign key i maps to primary key i. A pair that has a local
+            // key is kept only when that key still names a column of the referencing class.
             for (int i = 0; i < Math.Max(foreignKey.Count, primaryKey.Count); i++)
             {
-                if (!foreignTable.AllColumns.Contains(foreignKey[i]))
+                if (i < foreignKey.Count && !foreignTable.AllColumns.Contains(foreignKey[i]))
                     continue;
 
                 DataRow row = dt.NewRow( );
@@ -453,6 +453,11 @@ namespace XDbReferenceUI
             m_xref.Referenced.TableName = m_comboBoxReferencedTable.Text;
             if (!m_bInitalizing)
             {
+                if (m_dtab != null)
+                {
+                    m_xref.Referencing = GetReferencingKey();
+                    m_xref.Referenced = GetReferencedKey();
+                }
                 PnPXDbReference existingRef = null;
                 // The stored reference matching this class, data source and table, compared
                 // case-insensitively, supplies the key pairs; when several match, the last one
