@@ -336,9 +336,6 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                     {
                         // Apply the modifications
                         wizardManager.DataExtractionManager.Finish(false);
-                        // Asks for a selection after Finish, before the table is reopened for
-                        // write.
-                        ed.GetSelection();
 
                         // Update the table from the wizard settings.
                         Autodesk.AutoCAD.DatabaseServices.TransactionManager tm = db.TransactionManager;
