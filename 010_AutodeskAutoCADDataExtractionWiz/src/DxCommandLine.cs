@@ -217,8 +217,9 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                 }
                 dxMan.Finish(true);
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                _editor.WriteMessage("\n" + ex.Message);
             }
             finally
             {
