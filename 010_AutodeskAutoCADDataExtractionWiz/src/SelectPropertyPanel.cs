@@ -699,7 +699,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 				dataGridView.DataSource = bindingSource;
                 if (dataGridView.Rows.Count > 0)
                 {
-                    wizardManager.WizardBase.NavigateNext.Enabled = true;
+                    EnableDisableNextButton();
                 }
                 else
                 {
@@ -891,7 +891,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 						if (row.Index < iEnd)
 							iEnd = row.Index;
 					}
-					for (int i = iEnd; i < dataGridView.Rows.Count; i++)
+					for (int i = Math.Max(iEnd, 0); i < dataGridView.Rows.Count; i++)
 					{
 						dataGridView.Rows[i].Selected = true;
 					}
