@@ -134,6 +134,7 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
                 }
                 if (!currentType.Equals(SelectedType))
                 {
+                    ClearOverwrites();
                     // Imported equipment types are dropped from the list when the user leaves
                     // them.
                     if (SelectedType != null && SelectedType.IsImportedEquipment())
@@ -148,6 +149,7 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
                     // Uses the stored selected type instead of the combo item so scaling and
                     // overwrites act on the current list entry.
                     currentType = SelectedType; // reset from updated list
+                    ClearOverwrites();
                     currentType.ScaleToProject();
                     if (currentType != null)
                     {
