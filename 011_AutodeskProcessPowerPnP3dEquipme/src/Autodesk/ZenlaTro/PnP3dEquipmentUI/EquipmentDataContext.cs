@@ -117,6 +117,9 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 		{
 			//The current nozzle should be preserved, so the user is working on the same nozzle before and after resorting.
 			NozzleDataContext current = CurrentNozzle;
+			// Raised before sorting while the current nozzle is still reachable, so handlers can store its edits.
+			if (current != null)
+				NotifyNozzleIndexChanging();
 
 			//Create a new list so the resorted list will be a different instance, so the list control can notice to refresh.
 			m_nozzles = new List<NozzleDataContext>(m_nozzles);
@@ -129,9 +132,8 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 			{
 				if (ndc == current)
 				{
-					// The changing event is raised only when the previous nozzle is found again.
+					// The changing event was raised before sorting when a previous nozzle existed.
 					// Otherwise the index stays -1 without an event.
-					NotifyNozzleIndexChanging();
 					m_nozzleIndex = i;
 					break;
 				}
