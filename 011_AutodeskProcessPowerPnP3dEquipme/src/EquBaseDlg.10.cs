@@ -702,13 +702,13 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
                                         }
                                         modifiedType.Categories[t].Parameters[PNP3D_EQ_PARAMETER_D2].Value = (prop as PropertyInfo).Value;
                                     }
-                                    if (belowCatName.Equals( PNP3D_EQ_SHAPE_EQROUNDRECT) && modifiedType.Categories[t].Parameters[0].Value.Equals("1"))
+                                    if ((belowCatName.Equals( PNP3D_EQ_SHAPE_EQPYRAMID) || belowCatName.Equals( PNP3D_EQ_SHAPE_EQROUNDRECT)) && modifiedType.Categories[t].Parameters[0].Value.Equals("0"))
                                     {
-                                        if (!modifiedType.Categories[t].Parameters[PNP3D_EQ_PARAMETER_D2].valueMode.Equals( true))
+                                        if (!modifiedType.Categories[t].Parameters[PNP3D_EQ_PARAMETER_D1].valueMode.Equals( true))
                                         {
                                             break;
                                         }
-                                        modifiedType.Categories[t].Parameters[PNP3D_EQ_PARAMETER_D2].Value = (prop as PropertyInfo).Value;
+                                        modifiedType.Categories[t].Parameters[PNP3D_EQ_PARAMETER_D1].Value = (prop as PropertyInfo).Value;
                                     }
 
                                     updateAccessoryParameters(t, modifiedType.Categories[t]);
