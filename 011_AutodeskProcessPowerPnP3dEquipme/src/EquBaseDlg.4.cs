@@ -211,7 +211,7 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
                         // In this situation, the row must be considered to be error free!
                         if ((testInfo != null)  && p.Name.Equals("LOC") && (string.IsNullOrEmpty(((PropertyInfo)p).Value)))
                         {
-                            row.Tag = string.Empty;
+                            row.Tag = null;
                         }
                         // NeedsCheckError hides errors on rows the accessory's current type or
                         // orientation makes invisible, so the warning never points at something
