@@ -572,11 +572,11 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
                     CategoryInfo modifyCategory = etc.Categories[idx];
                     int afterIndex = -1;
                     List<CategoryInfo> modifyCategories = this.GetListToMove(idx);
-                    // Finds the start of the last shape. When a block with accessories is moved,
-                    // the search starts above the block's size from the end.
+                    // Finds the start of the last shape. The search always starts from the last
+                    // item, whether or not the moved block has accessories.
                     int afterAccessory = etc.Categories.Count-1;
                     if (modifyCategories.Count > 1)
-                        afterAccessory = etc.Categories.Count - modifyCategories.Count;
+                        afterAccessory = etc.Categories.Count - 1;
                     while (afterAccessory >= 0)
                     {
                        if (this.CurrentPrimitiveListMark[afterAccessory] == false)
