@@ -503,7 +503,7 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 
             if (!string.IsNullOrEmpty(E))
             {
-                if (double.TryParse(E, out thickness))
+                if (double.TryParse(E, out thickness) && shapeHeight != 0)
                     curCat.Parameters["E"].Value = Convert.ToString((thickness * secHeight) / shapeHeight, System.Globalization.CultureInfo.InvariantCulture);
             }
 
