@@ -208,7 +208,7 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 
         /// <summary>
         /// Repeats until CommonPart reports End or cancel; with no type selected it first asks for
-        /// one and then tries again.
+        /// one and then tries again, or ends when none is chosen.
         /// </summary>
         public void Create()
         {
@@ -218,6 +218,10 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
                 if (eqt == null)
                 {
                     SelectType();
+                    if (UIWrapper.m_selectedType == null)
+                    {
+                        break;
+                    }
                     continue;
                 }
                 PromptKeywordOptions    opts = new PromptKeywordOptions(string.Format("\nAdd {0}", eqt.DisplayName));

@@ -238,10 +238,9 @@ namespace PnP3dEquipmentUI.Tests
         }
 
         [Fact]
-        public void CreateWithNoAnswerLeftIsEndedWhenItAsksForATypeAgain()
+        public void CreateIsEndedWhenTheTypePromptIsCancelled()
         {
-            // Create asks for a type until one is chosen; the input is empty, so the runner cancels the first prompt and
-            // ends the command at the next.
+            // The input is empty, so the runner cancels the type prompt; Create ends there instead of asking again.
             StringWriter output = new StringWriter();
             string pipingModule = typeof(Autodesk.ProcessPower.PnP3dSpecUI.PnP3dSpecCheckUpdateUtilMgd).Assembly.Location;
             int exit = -1;
@@ -254,7 +253,7 @@ namespace PnP3dEquipmentUI.Tests
 
             Assert.True(ended);
             Assert.Equal(0, exit);
-            Assert.Equal(2, output.ToString().Split(new[] { "Select equipment type" }, StringSplitOptions.None).Length - 1);
+            Assert.Equal(1, output.ToString().Split(new[] { "Select equipment type" }, StringSplitOptions.None).Length - 1);
             Assert.Empty(EquipmentInDrawing());
         }
 
