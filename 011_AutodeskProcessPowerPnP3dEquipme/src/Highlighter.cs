@@ -35,7 +35,7 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
                 // The face index is the port index plus one, so port 0 highlights face 1.
                 IntPtr indexPtr = new IntPtr(UIWrapper.m_currentPortIndex + 1);
                 SubentityId faceId = new SubentityId(subType, indexPtr);
-                ObjectId[] path = new ObjectId[0];
+                ObjectId[] path = new ObjectId[] { UIWrapper.CurrentEquipmentId };
                 FullSubentityPath subPath = new FullSubentityPath(path, faceId);
                 if (bHighlight)
                     entity.Highlight(subPath, false);
