@@ -241,7 +241,7 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 
 					// The catalog part is applied to the nozzle info before the parent check
 					// below, because that check reads PartSubType, which the new part may change.
-					object srid = m_selectedRow.Row["SizeRecordId"];
+					object srid = (m_selectedRow != null) ? m_selectedRow.Row["SizeRecordId"] : null;
 					if (srid != null)
 					{
                         UIWrapper.m_EquipmentHelper.SetNozzlePart(m_equipment.EquipmentType, m_nozzleInfo,
@@ -981,6 +981,7 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 						// from the stream's current position.
 						MemoryStream ms = new MemoryStream();
 						nozzPic.Save(ms, ImageFormat.Png);
+						ms.Position = 0;
 						iret = (ImageSource)new ImageSourceConverter().ConvertFrom(ms);
 					}
 				}
@@ -1069,6 +1070,7 @@ namespace Autodesk.ProcessPower.PnP3dEquipmentUI
 					{
 						MemoryStream ms = new MemoryStream();
 						nozzPic.Save(ms, ImageFormat.Png);
+						ms.Position = 0;
 						iret = (ImageSource)new ImageSourceConverter().ConvertFrom(ms);
 					}
 				}
