@@ -100,8 +100,8 @@ namespace Autodesk.ProcessPower.Iso.CommonGRPC.Services
             isoEngine.Init();
 
             var opResult = isoEngine.SetConfig(configPath, overrides);
-            string loggerPath = opResult.LogFilePath;
-            string outputLoggerPath = opResult.OutputLogFilePath;
+            string loggerPath = opResult?.LogFilePath;
+            string outputLoggerPath = opResult?.OutputLogFilePath;
 
             // If SetConfig fails, the method returns before the try block, so this engine is never
             // terminated and the item's ErrorsEncountered flag is left unchanged.
