@@ -496,15 +496,15 @@ namespace Autodesk.ProcessPower.ReportCreatorUtils.Database
                         string convertedValue;
                         if (null == value || value == DBNull.Value)
                         {
-                            convertedValue = string.Format("{0} IS NULL", primaryKey);
+                            convertedValue = string.Format("[{0}] IS NULL", primaryKey);
                         }
                         else if (IsNumeric(value.GetType()))
                         {
-                            convertedValue = string.Format("{0}={1}", primaryKey, srcRow[primaryKey]);
+                            convertedValue = string.Format("[{0}]={1}", primaryKey, srcRow[primaryKey]);
                         }
                         else
                         {
-                            convertedValue = string.Format("{0}='{1}'", primaryKey, srcRow[primaryKey]);
+                            convertedValue = string.Format("[{0}]='{1}'", primaryKey, srcRow[primaryKey]);
                         }
 
                         criteria = string.IsNullOrEmpty(criteria) ? convertedValue : string.Format("({0}) and ({1})", criteria, convertedValue);
