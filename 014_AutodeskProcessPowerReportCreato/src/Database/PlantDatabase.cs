@@ -905,9 +905,9 @@ namespace Autodesk.ProcessPower.ReportCreatorUtils.Database
         {
             this.m_tagColumnsDict = null;
             this.m_pickListDict = null;
-            // This records the local time of the reset, which GetLastWriteTime later compares
-            // against the file's write time.
-            this.m_lastDbSyncTime = System.DateTime.Now;
+            // This records the UTC time of the reset, which GetLastWriteTime later compares
+            // against the file's UTC write time.
+            this.m_lastDbSyncTime = System.DateTime.UtcNow;
         }
 
         private void LoadTagColumnsInfo()
