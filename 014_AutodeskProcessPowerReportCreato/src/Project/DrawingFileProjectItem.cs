@@ -116,6 +116,10 @@ namespace Autodesk.ProcessPower.ReportCreatorUtils.Project
 				{
 					return 0;
 				}
+				catch (ArgumentException)
+				{
+					return 0;
+				}
 
 			}
 		}
