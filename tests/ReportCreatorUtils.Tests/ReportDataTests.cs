@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.ReportCreatorUtils.Database;
 using Autodesk.ProcessPower.ReportCreatorUtils.Project;
@@ -38,8 +39,9 @@ namespace ReportCreatorUtils.Tests
         }
 
         // A plant project made by the project manager (070: Project.xml naming its PnId part, the part's settings naming
-        // its cache database) whose database holds two drawings, three pumps and the links of two of them.
-        private PlantProject MakeProject()
+        // its cache database) whose database holds two drawings, three pumps and the links of two of them; more adds to
+        // the database before the project is closed.
+        private PlantProject MakeProject(Action<PnPDatabase> more = null)
         {
             new PnIdProjectPartsApplication().Initialize();   // as the host loads the P&ID part's assembly
             ManagedPlantProject created = ManagedPlantProject.CreateProject(m_folder, "Demo", "report test");
@@ -56,6 +58,8 @@ namespace ReportCreatorUtils.Tests
             AddRow(db, "Equipment", "Tag", "P-103", "Description", "Spare pump");
             AddRow(db, "PnPDataLinks", "DwgId", d1, "RowId", p1, "DwgHandle", "2A");
             AddRow(db, "PnPDataLinks", "DwgId", d2, "RowId", p2, "DwgHandle", "2B");
+            if (more != null)
+                more(db);
             created.Close();
 
             m_project = new PlantProject(Path.Combine(m_folder, "Project.xml"), (out string user, out string password, string name) =>
@@ -81,6 +85,38 @@ namespace ReportCreatorUtils.Tests
             chosen.AddDrawing("g2");
             table = chosen.GetDataTable();
             Assert.Equal(new[] { "P-102" }, table.Rows.Cast<DataRow>().Select(r => (string)r["Equipment_Tag"]));
+        }
+
+        [Fact]
+        public void APartWhoseRelativeFileNameIsAnAbsolutePathOpens()
+        {
+            MakeProject().Dispose();
+            m_project = null;
+            string projectXml = Path.Combine(m_folder, "Project.xml");
+            XmlDocument doc = new XmlDocument();
+            doc.Load(projectXml);
+            XmlElement part = (XmlElement)doc.SelectSingleNode("/Project/ProjectParts/ProjectPart[@name='PnId']");
+            part.SetAttribute("relativeFileName", Path.Combine(m_folder, part.GetAttribute("relativeFileName").Replace('\\', Path.DirectorySeparatorChar)));
+            doc.Save(projectXml);
+
+            m_project = new PlantProject(projectXml, (out string user, out string password, string name) =>
+            {
+                user = password = null;
+                return false;
+            });
+            MultiClassDataView view = new MultiClassDataView(m_project.PidDatabase, true, true);
+            view.AddClassDefinition("Equipment");
+            Assert.Equal(3, view.GetDataTable().Rows.Count);
+        }
+
+        [Fact]
+        public void ADrawingRowWithoutPathsIsListedWithNoSize()
+        {
+            PlantProject project = MakeProject(db => AddRow(db, "PnPDrawings", "Dwg Name", "D3.dwg", "PnPDrawingGuid", "g3", "PnPType", "DWG", "Title", "D3"));
+
+            DrawingFileProjectItem d3 = project.GetDrawingsCol(PlantProject.PnId).Single();
+            Assert.Equal("D3", d3.DrawingName);
+            Assert.Equal(0, d3.Size);
         }
 
         [Fact]

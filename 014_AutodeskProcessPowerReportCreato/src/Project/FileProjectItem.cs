@@ -130,6 +130,11 @@ namespace Autodesk.ProcessPower.ReportCreatorUtils.Project
 							m_resolvedFileName = unrootedPath;
 						}
 					}
+					else
+					{
+						m_resolvedFileName = string.IsNullOrEmpty(Path.GetExtension(m_relativeFileName))
+							? Path.Combine(m_relativeFileName, m_fileName) : m_relativeFileName;
+					}
 				}
 				catch (ArgumentException)
 				{
@@ -137,7 +142,7 @@ namespace Autodesk.ProcessPower.ReportCreatorUtils.Project
 			}
 			else if (Path.IsPathRooted(m_fileName))
 				m_resolvedFileName = m_fileName;
-			else
+			else if (m_fileName != null)
 				m_resolvedFileName = Path.Combine(m_parentFileDirectory, m_fileName);
 
 			// Normalises ".." segments; skipped when empty because GetFullPath throws on an empty
