@@ -184,7 +184,7 @@ namespace Autodesk.ProcessPower.ReportCreatorUtils.Project
 			m_parentFileDirectory = Path.GetDirectoryName(parentFilePath);
 			m_id = id;
 			m_name = folderName;
-			m_folderName = folderName;
+			m_folderName = path;
 			m_relativeFolderName = relativePath;
             m_uncFolderName = uncPath;
         }
