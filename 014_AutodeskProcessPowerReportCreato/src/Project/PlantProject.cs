@@ -127,18 +127,18 @@ namespace Autodesk.ProcessPower.ReportCreatorUtils.Project
                 throw new ReportCreatorUtilsException(ErrorCode.InvalidXPathExpression, emsg, xpatex);
             }
 
-            // Parts after the first are passed as attached child databases, so the first part in
-            // the file is taken as the main one. Parts with no database file are left out, and
+            // Parts other than PnId are passed as attached child databases, and the PnId part is
+            // taken as the main one. Parts with no database file are left out, and
             // childDbFiles stays null when there is only one part.
             List<KeyValuePair<string, string>> childDbFiles = null;
             if (m_projectParts.Count > 1)
             {
                 childDbFiles = new List<KeyValuePair<string, string>>();
-                for (int i = 1; i < m_projectParts.Count; i++)
+                for (int i = 0; i < m_projectParts.Count; i++)
                 {
                     ProjectPart p = m_projectParts[i];
                     string f = p.GetDatabaseFile();
-                    if (!string.IsNullOrEmpty(f))
+                    if (!string.IsNullOrEmpty(f) && !p.Name.Equals(PnId, StringComparison.InvariantCultureIgnoreCase))
                     {
                         KeyValuePair<string, string> childPair = new KeyValuePair<string, string>(p.Name, f);
                         childDbFiles.Add(childPair);
