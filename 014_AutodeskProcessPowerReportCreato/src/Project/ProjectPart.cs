@@ -47,11 +47,13 @@ namespace Autodesk.ProcessPower.ReportCreatorUtils.Project
 			{
 				// Load the xml dom
 				m_xmlDoc = new XmlDocument();
-				XmlTextReader xReader = new XmlTextReader(m_filePath);
-				// Disabling the resolver keeps external DTDs and entities from being fetched while
-				// loading.
-				xReader.XmlResolver = null;
-				m_xmlDoc.Load(xReader);			
+				using (XmlTextReader xReader = new XmlTextReader(m_filePath))
+				{
+					// Disabling the resolver keeps external DTDs and entities from being fetched while
+					// loading.
+					xReader.XmlResolver = null;
+					m_xmlDoc.Load(xReader);
+				}
 
 			}
 			catch (IOException ex)
