@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.ProcessPower.CloudService;
 using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.PlantInstance;
+using Autodesk.ProcessPower.PnPProjectSetup;
 using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.ProjectManagerUI;
 using CloudService.Tests;
@@ -64,6 +66,26 @@ namespace ProjectManagerUI.Tests
             other.SignIn(other.LogIn());
             CloudDocFile readBack = other.GetDocItems(other.GetProjectFolder()).OfType<CloudDocFile>().Single(f => f.Name == "PID-001.dwg");
             Assert.Equal(new object[] { (int)new FileInfo(file).Length, 2L, "line added" }, new object[] { readBack.ItemInfo.Length, readBack.ItemInfo.Sequence, readBack.Version.Comments });
+        }
+
+        /// <summary>
+        /// Cloud checked (the sign-in stand-in's user) and unchecked again: the wizard's project is a local one again,
+        /// with no document server.
+        /// </summary>
+        [Fact]
+        public void CloudCheckedAndUncheckedAgainMakesALocalProject()
+        {
+            new CloudServiceApplication().Initialize();
+            using (CreateProjectWizard wizard = new CreateProjectWizard())
+            {
+                CheckBox cloud = (CheckBox)typeof(CreateProjectWizard).GetField("m_chkBoxCloudPrj", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wizard);
+                cloud.Checked = true;
+                Assert.NotNull(wizard.DocumentServer);
+
+                cloud.Checked = false;
+
+                Assert.Null(wizard.DocumentServer);
+            }
         }
 
         /// <summary>

@@ -662,6 +662,12 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
     /// <param name="e"></param>
     private void m_chkBoxCloudPrj_CheckedChanged(object sender, EventArgs e)
     {
+      CheckBox cloudCheckBox = sender as CheckBox;
+      if (cloudCheckBox != null && !cloudCheckBox.Checked)
+      {
+        m_cloudBasedProject = false;
+        return;
+      }
       // A login is attempted when there is no session. Login can fail or be cancelled, so the
       // session is checked again before anything is changed. Without a session the wizard stays as
       // it was.
