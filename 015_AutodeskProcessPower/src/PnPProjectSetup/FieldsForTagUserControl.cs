@@ -336,7 +336,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 if (CurrentProperties == null || !CurrentProperties.Isloaded())
                 {
                     MessageBox.Show(this, String.Format(LocalResources.IDS_PS_FAILED_TO_LOAD_PROJECT
-                        , CurrentProperties.ProjectXmlFile), LocalResources.IDS_PS_DLG_CAPTION_ERROR, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        , CurrentProperties == null ? string.Empty : CurrentProperties.ProjectXmlFile), LocalResources.IDS_PS_DLG_CAPTION_ERROR, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 else
                 {
@@ -623,7 +623,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
                         if (CurrentProperties == null || !CurrentProperties.Isloaded())
                         {
-                            MessageBox.Show(this, String.Format(Autodesk.ProcessPower.ProjectManagerUI.LocalResources.IDS_PS_FAILED_TO_LOAD_PROJECT_0, CurrentProperties.ProjectXmlFile), Autodesk.ProcessPower.ProjectManagerUI.LocalResources.IDS_PS_DLG_CAPTION_ERROR, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show(this, String.Format(Autodesk.ProcessPower.ProjectManagerUI.LocalResources.IDS_PS_FAILED_TO_LOAD_PROJECT_0, CurrentProperties == null ? string.Empty : CurrentProperties.ProjectXmlFile), Autodesk.ProcessPower.ProjectManagerUI.LocalResources.IDS_PS_DLG_CAPTION_ERROR, MessageBoxButtons.OK, MessageBoxIcon.Error);
                             // This exits after the error with the expression fields already
                             // updated. Only the label is left unchanged.
                             return;
