@@ -265,7 +265,17 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             {
                 this.m_tb_name.Text = this.m_property.Name;
                 // The type is set before the length because a type change clears the length box.
-                this.m_cb_type.Text = this.m_property.Type.ToString();
+                string typeKey = this.m_property.Type.ToString();
+                this.m_cb_type.Text = typeKey;
+                foreach (object obj in this.m_cb_type.Items)
+                {
+                    TypeItem ti = obj as TypeItem;
+                    if (ti != null && string.Compare(ti.TypeName, typeKey, StringComparison.Ordinal) == 0)
+                    {
+                        this.m_cb_type.SelectedItem = ti;
+                        break;
+                    }
+                }
 
                 if (this.m_property.Length > 0)
                 {
