@@ -1321,6 +1321,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             int nDotIndex = strValue.IndexOf('.');
             string strTableName = string.Empty;
             string strColumnName = string.Empty;
+            int nRowsBefore = m_dataGridView.Rows.Count;
             if (nDotIndex == -1) // drag the top node
             {
                 m_treeView.Nodes[0].Nodes[strValue].Checked = true;
@@ -1330,9 +1331,14 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 string sTable = strValue.Remove(nDotIndex);
                 string sCol = strValue.Substring(nDotIndex + 1);
 
-                // The dragged string is the parent key plus the node key, so this addresses a root
-                // and one of its direct children: a drawing column or a whole object table.
-                m_treeView.Nodes[sTable].Nodes[sCol].Checked = true;
+                // The dragged string is the parent key plus the node key: a root with a drawing
+                // column or whole object table, or an object table with one of its columns.
+                TreeNode tableNode = m_treeView.Nodes[sTable];
+                if (tableNode == null)
+                {
+                    tableNode = m_treeView.Nodes[PNID_OBJECT_PROPERTIES].Nodes[sTable];
+                }
+                tableNode.Nodes[sCol].Checked = true;
                 Project prj = PlantApplication.ProjectPart("PnId");
                 AppStringTableReader.StringTableType stringTableType = (isLocalize == 1) ?
                 AppStringTableReader.StringTableType.ModifyReportPnIdProperties :
@@ -1382,10 +1388,11 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             System.Drawing.Point gridP = m_dataGridView.PointToClient(new Point(e.X, e.Y));
             System.Windows.Forms.DataGridView.HitTestInfo hitTest =
                 m_dataGridView.HitTest(gridP.X, gridP.Y);
-            if (hitTest.RowIndex >= 0 &&
+            if (m_dataGridView.Rows.Count > nRowsBefore &&
+                hitTest.RowIndex >= 0 &&
                 hitTest.RowIndex < m_dataGridView.Rows.Count)
             {
-                // Checking the node has already appended its row at the end through AfterCheck.
+                // Checking a new node has already appended its row at the end through AfterCheck.
                 // When the drop lands on a row, that last row is taken out and an entry is
                 // inserted at the hit index; a drop below the rows leaves it at the end.
                 m_dataGridView.Rows.RemoveAt(m_dataGridView.Rows.Count - 1);
