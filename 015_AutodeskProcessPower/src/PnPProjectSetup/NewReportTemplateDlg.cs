@@ -420,7 +420,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             }
             else
             {
-                m_btnContinue.Enabled = true;
+                m_btnContinue.Enabled = m_bValidReport;
             }
             // Anything other than the generated name turns automatic naming off. Nothing shown
             // turns it back on. Assigning the generated name also raises this event, but it
