@@ -269,6 +269,10 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                         {
                             picklist = null;
                         }
+                        if (picklist == null)
+                        {
+                            continue;
+                        }
                         StringCollection graphicalStyleNames = null;
                         PnPPropertyUtil.GetGraphicalStyles(table, out graphicalStyleNames);
                         foreach (PnPSymbolPicklistItem item in picklist)
