@@ -428,9 +428,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 this.m_selectedPLValueItem = value;
                 NotifyPropertyChanged("SelectedPickListValueItem"); // This will update the TextBox in the template
                 // Every change of value selection, including ones made by the grid binding,
-                // re-enables Delete Row and OK from this setter alone. It does not consult the
-                // read-only state.
-                DeleteRowBtn.IsEnabled = this.m_selectedPLValueItem != null ? true : false;
+                // re-enables OK from this setter, and Delete Row unless the list is read-only.
+                DeleteRowBtn.IsEnabled = this.m_selectedPLValueItem != null && !CheckForReadOnlyPickList() ? true : false;
                 OKBtn.IsEnabled = this.m_selectedPLValueItem != null ? true : false;
             }
         }
@@ -815,8 +814,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         private void PickListListBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             // UpdateDataGrid must run first. Its selection of a value goes through the setter,
-            // which enables Delete Row. UpdateButtonStatus then disables it again on a read-only
-            // list.
+            // which enables Delete Row unless the list is read-only. UpdateButtonStatus then sets
+            // the other buttons for the list.
             UpdateDataGrid();
             UpdateButtonStatus();
         }
