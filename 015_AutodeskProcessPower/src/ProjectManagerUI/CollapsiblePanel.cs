@@ -144,6 +144,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
 
         protected override void OnLeave(System.EventArgs e)
         {
+            base.OnLeave(e);
+
             if (mHighlighted)
             {
                 mHighlighted = false;
@@ -232,8 +234,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
 
             // The toggle zone stops left of the icons and the chevron, which OnMouseDown already
             // handles. For example, with Width 200, two icons, an icon length of 14 and a chevron
-            // length of 12, x must be below 200 - 34 - 16 = 150. There is no vertical check here.
-            if (e.X < Width - iconCount * (m_iconLength + 3) - (m_chevronLength + 4))
+            // length of 12, x must be below 200 - 34 - 16 = 150. y must lie in the same fixed
+            // 32-pixel header zone as OnMouseDown, and the panel must be collapsible.
+            if (mCollapsible && e.Y <= 32 && e.X < Width - iconCount * (m_iconLength + 3) - (m_chevronLength + 4))
             {
                 Expanded = !Expanded;
                 Refresh();
@@ -566,8 +569,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         {
             if (!mExpanded)
             {
-                // mHeight starts at 0 and is filled only here, so restoring the height relies on a
-                // collapse having run first.
+                // mHeight starts at 0 and is filled only here, so an expand before any collapse
+                // keeps the height.
                 mHeight = Height;
                 // OnResize raises this to MinimumHeight when the minimum is greater than 40.
                 Height = 40;
@@ -575,7 +578,10 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             }
             else
             {
-                Height = mHeight;
+                if (mHeight > 0)
+                {
+                    Height = mHeight;
+                }
                 ShowChildControls();
             }
 
@@ -592,7 +598,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 control = tempLoopVarControl;
                 // Hashtable.Add throws on a duplicate key, so child controls need distinct names.
                 mControlState.Add(control.Name, control.Visible);
-                control.Visible = true;
+                control.Visible = false;
             }
         }
 
