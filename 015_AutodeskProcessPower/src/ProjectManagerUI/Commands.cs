@@ -347,8 +347,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
         [CommandMethod("PnPProjectManagerUI", "PIDPAINTER", "PIDPAINTER", CommandFlags.Session | CommandFlags.NoBlockEditor, "PIDPAINTER")]
         public static void PIDPainter()
         {
-            // No null check is done on the active document here before reading its editor.
-            Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+            // Without an active document there is no editor, and the command does nothing.
+            Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument != null ? Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor : null;
             if (ed == null)
                 return;
 
@@ -567,14 +567,20 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                     return;
                 }
 
-                Migration.DoMigration.MigrateMinorVersion(pManagerCmds, path, username, password, currentLogin, loginuri);
-
-                // The same project file is reopened after migration.
-                pManagerCmds.RestorePreviousProject(path);
+                try
+                {
+                    Migration.DoMigration.MigrateMinorVersion(pManagerCmds, path, username, password, currentLogin, loginuri);
+                }
+                finally
+                {
+                    // The same project file is reopened after migration.
+                    pManagerCmds.RestorePreviousProject(path);
+                }
                 return;
             }
-            catch
+            catch (Exception ex)
             {
+                Utils.AssertOnException(ex, false, true, false);
             }
         }
 
