@@ -171,7 +171,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                     return false;
                 }
 
-                if( IsFileNameTaken || IsFileNameTooLong || IsFileNameInvalid )
+                if( IsFileNameInvalid || IsFileNameTooLong || IsFileNameTaken )
                 {
                     return false;
                 }
