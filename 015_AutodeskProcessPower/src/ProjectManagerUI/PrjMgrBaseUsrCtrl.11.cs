@@ -500,7 +500,11 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             cs.ConnectionString = args.Url;
             if (!cs.ContainsKey("Integrated Security"))
                 return;
-            if (Convert.ToBoolean(cs["Integrated Security"]))
+            string integratedSecurity = Convert.ToString(cs["Integrated Security"]).Trim();
+            bool bIntegrated;
+            if (string.Equals(integratedSecurity, "SSPI", StringComparison.OrdinalIgnoreCase)
+                || string.Equals(integratedSecurity, "yes", StringComparison.OrdinalIgnoreCase)
+                || (bool.TryParse(integratedSecurity, out bIntegrated) && bIntegrated))
                 return;
 
             using (frmSQLServerLogin frm = new frmSQLServerLogin())
