@@ -150,6 +150,53 @@ namespace ProjectManagerUI.Tests
             Assert.Equal(linked.Guid, Assert.Single(server.GetAssociations(drawing, null)).ItemGuid2);
         }
 
+        /// <summary>
+        /// With check-outs undone when a drawing is closed (PLANTP360AUTOCHECKIN 1), closing a checked-out drawing that is
+        /// not the active one undoes its own check-out; the active drawing stays checked out.
+        /// </summary>
+        [Fact]
+        public void ClosingADrawingThatIsNotActiveUndoesItsOwnCheckOut()
+        {
+            ShareFirstCopy(out PlantProject plant, "PID-401.dwg", "PID-402.dwg");
+            PlantProject copy = OpenSecondCopy();
+            DocumentServer server = copy.DocumentService;
+            PnPProjectFile[] files = copy.ProjectPart("PnId").ProjectFiles.OrderBy(f => f.Name).ToArray();
+            foreach (PnPProjectFile file in files)
+            {
+                server.CheckOut(file, "edit", true, null, out PnPSyncConflicts conflicts);
+                // The drawing names its guid (the stand-in's drawing text), so the opened document is found as it.
+                File.WriteAllText(file.ResolvedFilePath, "# fingerprint " + file.Guid + "\n" + File.ReadAllText(file.ResolvedFilePath));
+            }
+            Commands.GetProjectManager();
+            var documents = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
+            var closed = documents.Open(files[0].ResolvedFilePath);
+            var active = documents.Open(files[1].ResolvedFilePath);
+            Commands.P360AutoCheckInMode = 1;
+            try
+            {
+                AsUser(() =>
+                {
+                    closed.CloseAndDiscard();
+                    // Idle time: a dialog's message loop for half a second.
+                    using (Form idle = new Form())
+                    using (Timer later = new Timer { Interval = 500 })
+                    {
+                        later.Tick += (s, e) => idle.Close();
+                        later.Start();
+                        idle.ShowDialog();
+                    }
+                });
+            }
+            finally
+            {
+                Commands.P360AutoCheckInMode = 0;
+                active.CloseAndDiscard();
+            }
+
+            Assert.False(server.CheckedOutByMe(files[0]));
+            Assert.True(server.CheckedOutByMe(files[1]));
+        }
+
         /// <summary>The user's clicks, with OK in the check-in dialog; the message boxes shown (read and closed).</summary>
         private static List<string> AsUser(Action clicks)
         {

@@ -222,8 +222,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 }
 
                 // Mode 2 queues a silent check-in and mode 1 queues an undo of the checkout; other
-                // modes queue nothing. Note that the file is looked up from the active document,
-                // not from the one being destroyed.
+                // modes queue nothing. The file is looked up from the document being destroyed.
                 if (Commands.P360AutoCheckInMode == 2 || Commands.P360AutoCheckInMode == 1)
                 {
                     if (m_DocDestroyedCheckinEnabled)
@@ -231,7 +230,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                         PlantProject P360Proj = PlantApplication.CurrentProject;
                         if (P360Proj != null && DocumentServerUtils.IsP360Project(P360Proj))
                         {
-                            PnPProjectFile pfile = Commands.FindProjectDrawingByActiveDocument();
+                            PnPProjectFile pfile = Commands.FindProjectDrawingByDocument(doc);
                             if (pfile != null && 
                                 P360Proj.DocumentService != null &&
                                 P360Proj.DocumentService.CheckedOutByMe(pfile))
