@@ -748,6 +748,11 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                             {
                                 Utils.AssertOnException(exception, true, true, true);
                             }
+                            finally
+                            {
+                                removeDialog.Close();
+                                removeDialog.Dispose();
+                            }
                         }
                     }
                 }
