@@ -562,6 +562,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             // which needs write access to the drawing.
             if (bDownloadAndCheckOut || migrate)
             {
+                pnpSyncConflicts = null;
                 if (!docServer.CheckedOutByMe(pfile))
                 {
                     DocumentServerUtils.CheckOutWithCIP(docServer, pfile, Comment, false, CheckOutFileHandler,
@@ -692,6 +693,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
 
             if (migrate)
             {
+                pnpSyncConflicts = null;
                 if (!docServer.CheckedOutByMe(pfile))
                 {
                     DocumentServerUtils.CheckOutWithCIP(docServer, pfile, Comment, false, CheckOutFileHandler,
