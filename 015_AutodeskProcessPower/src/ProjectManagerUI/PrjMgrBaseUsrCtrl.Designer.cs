@@ -1939,6 +1939,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI {
             this.SpecFileCheckOutToolStripMenuItem.Image = global::Autodesk.ProcessPower.ProjectManagerUI.LocalResources.PM_VaultCheckOut_16;
             this.SpecFileCheckOutToolStripMenuItem.Name = "SpecFileCheckOutToolStripMenuItem";
             resources.ApplyResources(this.SpecFileCheckOutToolStripMenuItem, "SpecFileCheckOutToolStripMenuItem");
+            this.SpecFileCheckOutToolStripMenuItem.Click += new System.EventHandler(this.checkOutToolStripMenuItem_Click);
             // 
             // SpecFileUndoCheckOutToolStripMenuItem
             // 
