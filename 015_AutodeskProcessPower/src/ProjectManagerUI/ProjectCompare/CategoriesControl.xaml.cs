@@ -230,7 +230,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare
 
             var row = items[0] as ConflictSource;
             CurrentCategory = row;
-            CurrentItems = row._conflict.ChildConflicts.Select(x => new RowConflict(x.Value)).ToList();
+            CurrentItems = row._conflict.ChildConflicts?.Select(x => new RowConflict(x.Value)).ToList();
             // A fresh Selection keeps the previous category's picked rows from carrying over.
             CurrentSelection = new Selection();
             OnPropertyChanged(nameof(CurrentCategory));
