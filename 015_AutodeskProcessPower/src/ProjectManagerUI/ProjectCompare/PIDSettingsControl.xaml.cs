@@ -155,8 +155,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare
         public Selection CurrentSelection { get; set; }
 
         /// <summary>
-        /// True when every conflict of the category is selected and every child conflict reads as
-        /// accepted. A category with no conflicts reads as accepted. Children are wrapped in new
+        /// True when every conflict of the category other than MissingInBoth ones is selected and
+        /// every child conflict of those reads as accepted. A category with no conflicts reads as
+        /// accepted. Children are wrapped in new
         /// RowConflict objects on every read.
         /// </summary>
         public bool ListAccepted
@@ -165,6 +166,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare
             {
                 foreach (var item in Category.Conflicts)
                 {
+                    if (item.Type == ConflictType.MissingInBoth)
+                        continue;
                     if (item.Selected == false)
                         return false;
                     if (item.ChildConflicts != null)
