@@ -302,9 +302,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare
         private void UpdateCurrentListDetails()
         {
             Tuple<PickListItemsControl, PickListSettingsControl> cts = this.Conflicts[CurrentPicklist];
-            // A pair missing either control is rebuilt from the conflict and stored before it is
+            // A pair missing both controls is rebuilt from the conflict and stored before it is
             // shown.
-            if (cts.Item1 == null || cts.Item2 == null)
+            if (cts.Item1 == null && cts.Item2 == null)
             {
                 cts = CreateChildControls(CurrentPicklist);
                 this.Conflicts[CurrentPicklist] = cts;
