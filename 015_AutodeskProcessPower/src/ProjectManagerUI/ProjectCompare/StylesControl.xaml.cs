@@ -265,7 +265,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectCompare
             CurrentStyle = conflict;
 
             // Each child conflict is wrapped with the same owner window as its parent style.
-            CurrentFiles = (from x in conflict._conflict.ChildConflicts
+            CurrentFiles = conflict._conflict.ChildConflicts == null ? new List<ConflictSource>() :
+                          (from x in conflict._conflict.ChildConflicts
                           select new ConflictSource(x.Value, conflict._parent)).ToList();
 
             // File-level state is reset so the details and diff button do not carry over from the
