@@ -661,6 +661,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 if (m_bCorruptOccurred)
                 {
                     // Start of graceful shutdown of the project on next idle cycle
+                    System.Windows.Forms.Application.Idle -= new EventHandler(ShutDownOnIdle);
                     System.Windows.Forms.Application.Idle += new EventHandler(ShutDownOnIdle);
                 }
             }
@@ -689,6 +690,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             DocumentCollection dm = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
             if (dm.MdiActiveDocument != null)
             {
+                System.Windows.Forms.Application.Idle -= new EventHandler(ShutDownOnIdle);
                 var plantShutdownCommand = "\x3\x3_.PLANTSHUTDOWN\r";
 
                 //Stop all AutoCAD actions 
