@@ -205,7 +205,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.ExternalDatabase
             // The match ignores case, so every manager entry whose name differs only by case is
             // removed too. ToList takes a snapshot, so the collection is not modified while it is
             // being enumerated.
-            var dss = m_defManager.Datasources.Where(ds => string.Compare(ds.Name, m_source.CurrentDataSource.Name, StringComparison.OrdinalIgnoreCase) == 0);
+            var dss = m_defManager?.Datasources.Where(ds => string.Compare(ds.Name, m_source.CurrentDataSource.Name, StringComparison.OrdinalIgnoreCase) == 0);
             if (dss != null)
             {
                 //remove datasource
@@ -213,7 +213,10 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.ExternalDatabase
             }
 
             //remove the relative database mapping.
-            XDBUtils.RemoveMappings(m_source.CurrentDataSource.Name, m_defManager);
+            if (m_defManager != null)
+            {
+                XDBUtils.RemoveMappings(m_source.CurrentDataSource.Name, m_defManager);
+            }
 
             // Removed from the list last, because the steps above still read
             // CurrentDataSource.Name.
@@ -357,7 +360,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.ExternalDatabase
                 m_defManager?.Datasources?.Clear();
                 m_source.DataSources?.ForEach(ds =>
                 {
-                    m_defManager.Datasources.Add(new PnPXDbDatasource()
+                    m_defManager?.Datasources?.Add(new PnPXDbDatasource()
                     {
                         Name = ds.Name,
                         ConnectionString = ds.ConnectionString
