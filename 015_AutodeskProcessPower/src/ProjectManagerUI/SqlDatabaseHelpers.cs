@@ -71,7 +71,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
 		/// </summary>
 		public static PnPDatabaseLink AdjustCachePartsCreationParameters(PnPDatabaseLink dblink, string sProjDir, string sPartName)
 		{
-            PnPDatabaseLink dbp = dblink.Clone() as PnPDatabaseLink;
+            PnPDatabaseLink dbp = dblink?.Clone() as PnPDatabaseLink;
             if (dbp == null)
             {
                 return null;
