@@ -385,6 +385,25 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             }
 
 
+            string sTemplate = this.tbDWGTemplate.Text.Trim();
+            // This must run before Documents.Add so that the new drawing is built from the latest
+            // revision of the template.
+            this.GetHeadTemplateRevision(sTemplate);
+
+            // The drawing is created from the template before any existing file is deleted.
+            AcadDocument acadDoc;
+            try
+            {
+                acadDoc = acadApp.Documents.Add(sTemplate);
+            }
+            catch
+            {
+                MessageBox.Show(this, string.Format(LocalResources.IDS_ERR_CREATE_DWG, strPath), LocalResources.IDS_ERR_DIALOG_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                this.tbDWGTemplate.SelectAll();
+                this.tbDWGTemplate.Focus();
+                return;
+            }
+
             if (shouldDeleteTheExisting)
             {
                 string sHeaderText = LocalResources.IDS_2D_PRODUCT_NAME;
@@ -401,6 +420,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                     string sMessage;
                     sMessage = String.Format(LocalResources.IDS_FILE_IN_USE, strPath);
                     MessageBox.Show(this, sMessage, sHeaderText, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    acadDoc.Close(false, "x");
                     this.m_tb_filename.SelectAll();
                     this.m_tb_filename.Focus();
                     return;
@@ -410,6 +430,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                     string sMessage;
                     sMessage = String.Format(LocalResources.IDS_FILE_READ_ONLY, strPath);
                     MessageBox.Show(this, sMessage, sHeaderText, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    acadDoc.Close(false, "x");
                     this.m_tb_filename.SelectAll();
                     this.m_tb_filename.Focus();
                     return;
@@ -417,6 +438,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 catch(System.Exception ex)
                 {
                     MessageBox.Show(this, ex.Message, LocalResources.IDS_ERR_DIALOG_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    acadDoc.Close(false, "x");
                     this.m_tb_filename.SelectAll();
                     this.m_tb_filename.Focus();
                     return;
@@ -424,14 +446,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             }
 
 
-            string sTemplate = this.tbDWGTemplate.Text.Trim();
-            // This must run before Documents.Add so that the new drawing is built from the latest
-            // revision of the template.
-            this.GetHeadTemplateRevision(sTemplate);
-
-            // Create and save the new drawing
-            AcadDocument acadDoc = acadApp.Documents.Add(sTemplate);
-
+            // Save the new drawing
             try
             {
                 acadDoc.SaveAs(strPath, AcSaveAsType.acNative, null);
