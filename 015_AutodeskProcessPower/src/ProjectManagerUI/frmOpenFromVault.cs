@@ -315,6 +315,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             }
             else
             {
+                m_btnOpen.Enabled = true;
                 // Selecting the first item raises SelectedIndexChanged, which proposes the local
                 // folder for that project.
                 m_listViewProjects.Items[0].Selected = true;
