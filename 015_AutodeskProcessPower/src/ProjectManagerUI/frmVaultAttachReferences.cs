@@ -210,7 +210,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
 
     private void UpdateControlSizes()
     {
-      if (groupBox2.Visible == false)
+      if (m_bP360Proj)
       {
         // groupBox1 grows into the space of the hidden group. This runs once from the constructor;
         // a second call would grow it again.
