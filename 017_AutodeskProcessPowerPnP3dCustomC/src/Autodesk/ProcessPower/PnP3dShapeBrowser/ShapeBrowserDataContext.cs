@@ -405,7 +405,7 @@ namespace Autodesk.ProcessPower.PnP3dShapeBrowser
                 // empty one, stops this fallback.
                 if (null == m_displayName)
                 {
-                    m_displayName = Script.ShortTip;
+                    m_displayName = Script?.ShortTip;
 
                 }
                 return m_displayName;
