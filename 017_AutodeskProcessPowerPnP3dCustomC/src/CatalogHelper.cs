@@ -326,11 +326,11 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                 else
                 {
                     PnPQueryDefinition queryDef = new PnPQueryDefinition(
-                        propNames, spec, new List<PnPDerivedProperty>(), null, new StringCollection(), new List<PnPSortItem>());
+                        propNames, spec, new List<PnPDerivedProperty>(), filters, new StringCollection(), new List<PnPSortItem>());
                     PnPQuery query = new PnPQuery(db, queryDef);
                     query.Prepare();
-                    // The plain query path uses no filters; it only narrows by RowIds when any are
-                    // given.
+                    // The plain query path applies the part filters; it only narrows by RowIds when
+                    // any are given.
                     if (RowIds.Count < 1)
                         dataView = new PnPDataView(query);
                     else
@@ -646,7 +646,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                     }
                     if (dontuse)
                     {
-                        break;
+                        continue;
                     }
                     Autodesk.ProcessPower.PartsRepository.Part partInfo = null;
                     string sizeString = string.Empty;
