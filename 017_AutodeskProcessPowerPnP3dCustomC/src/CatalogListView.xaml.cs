@@ -541,6 +541,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
             var height = Height - (pagesetting.TopMargin + pagesetting.BottomMargin);
             double DOCCUPIEDHEIGHT = 0;
             Grid SpecTableGrid = null;
+            bool bPartRowOnPage = false;
             while (iLoc < items.Count)
             {
                 if (CreateNewTable)
@@ -557,6 +558,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                     }
                     CreateNewTable = false;
                     DOCCUPIEDHEIGHT = 0;
+                    bPartRowOnPage = false;
                 }
                 var CPR = items[iLoc] as CatalogPartRow;
                 if (CPR != null)
@@ -568,15 +570,27 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                         // This would mean that we just switched to create a new page, in Specsheets it means that we need the column headers on that new page
                         if (!AddHeaderPrintRow(DisplayNameCol, ColumnWidths, ref SpecTableGrid, ref width, ref height, ref DOCCUPIEDHEIGHT))
                         {
+                            // The header is always placed on an empty page, so a header taller than the page is placed anyway.
+                            DOCCUPIEDHEIGHT = 0;
+                            double dHeaderNoLimit = double.PositiveInfinity;
+                            AddHeaderPrintRow(DisplayNameCol, ColumnWidths, ref SpecTableGrid, ref width, ref dHeaderNoLimit, ref DOCCUPIEDHEIGHT);
+                        }
+                    }
+                    double dOccupiedBefore = DOCCUPIEDHEIGHT;
+                    if (!AddPartPrintRow(CPR, HeaderCols, ColumnWidths, ref SpecTableGrid, ref width, ref height, ref DOCCUPIEDHEIGHT, iLoc))
+                    {
+                        // A new page only helps when it would start with less on it than this one.
+                        if (bPartRowOnPage || (dOccupiedBefore > 0 && iLoc > 0 && !bPrintColumnHeaders))
+                        {
                             CreateNewTable = true;
                             continue;
                         }
+                        // The row cannot fit on any page, so it is placed on this one anyway.
+                        DOCCUPIEDHEIGHT = dOccupiedBefore;
+                        double dRowNoLimit = double.PositiveInfinity;
+                        AddPartPrintRow(CPR, HeaderCols, ColumnWidths, ref SpecTableGrid, ref width, ref dRowNoLimit, ref DOCCUPIEDHEIGHT, iLoc);
                     }
-                    if (!AddPartPrintRow(CPR, HeaderCols, ColumnWidths, ref SpecTableGrid, ref width, ref height, ref DOCCUPIEDHEIGHT, iLoc))
-                    {
-                        CreateNewTable = true;
-                        continue;
-                    }
+                    bPartRowOnPage = true;
                     iLoc++;
                 }
             }
@@ -975,15 +989,22 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                 return;
             }
             CatalogPartRowGeneralCompare cmp = new CatalogPartRowGeneralCompare();
+            List<CatalogPartRow> sorted;
             if (firstItem is CatalogPartRowGeneral)
             {
-                var tosort = source.Select(c => new CatalogPartRowCmpObject(c as CatalogPartRowGeneral, HelperUtils.PartFamilyLongDesc)).ToList();
-                tosort.Sort(cmp);
+                sorted = source.OrderBy(c => new CatalogPartRowCmpObject(c as CatalogPartRowGeneral, HelperUtils.PartFamilyLongDesc), cmp).ToList();
             }
             else
             {
-                var tosort = source.Select(c => new CatalogPartRowCmpObject(c as CatalogPartRowPorts, HelperUtils.NominalDiameter)).ToList();
-                tosort.Sort(cmp);
+                sorted = source.OrderBy(c => new CatalogPartRowCmpObject(c as CatalogPartRowPorts, HelperUtils.NominalDiameter), cmp).ToList();
+            }
+            if (source is ICollection<CatalogPartRow> collection)
+            {
+                collection.Clear();
+                foreach (var row in sorted)
+                {
+                    collection.Add(row);
+                }
             }
         }
 
@@ -2658,7 +2679,8 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
             RowDef.Height = new GridLength(RowGrid.DesiredSize.Height, GridUnitType.Pixel);
             dOccupiedHeight = dOccupiedHeight + RowGrid.DesiredSize.Height;
             // A row that would overflow the page is taken back out and false is returned; the
-            // caller then starts a new page and retries the same row.
+            // caller then starts a new page and retries the same row, or places a row that no page
+            // can hold with no height limit.
             if (dOccupiedHeight > dAllowedHeight)
             {
                 SpecTableGrid.RowDefinitions.Remove(RowDef);
