@@ -28,7 +28,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                 // "All" wins before any other test, so the two later "All" checks can never be
                 // reached.
                 if (x == Resources.IDS_ALL)
-                    return -1;
+                    return y == Resources.IDS_ALL ? 0 : -1;
                 if (y == Resources.IDS_ALL)
                     return 1;
                 if (x == Resources.IDS_ALL && y == Resources.IDS_EMPTY)
@@ -36,7 +36,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                 if (x == Resources.IDS_EMPTY && y == Resources.IDS_ALL)
                     return 1;
                 if (x == Resources.IDS_EMPTY)
-                    return -1;
+                    return y == Resources.IDS_EMPTY ? 0 : -1;
                 if (y == Resources.IDS_EMPTY)
                     return 1;
 
