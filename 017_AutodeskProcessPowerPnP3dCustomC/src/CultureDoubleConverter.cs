@@ -52,9 +52,8 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
 
             try
             {
-                // Parsing uses the binding culture when one is given, so it can differ from the
-                // culture used in Convert.
-                NumberFormatInfo ni = (culture != null) ? culture.NumberFormat : GlobalizationService.NumberDisplayCultrulInfo.NumberFormat;
+                // Parsing uses the app's display culture, the same culture used in Convert.
+                NumberFormatInfo ni = GlobalizationService.NumberDisplayCultrulInfo.NumberFormat;
                 string decimalSep = ni.NumberDecimalSeparator;
                 // Text that is still being typed, such as "12.", is returned unparsed so the
                 // cursor position and separator stay as typed.
