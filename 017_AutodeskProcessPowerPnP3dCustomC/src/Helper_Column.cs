@@ -87,9 +87,9 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
             pattern = pattern.Replace("#", "d");
             if (string.IsNullOrEmpty(pattern))
             {
-                // An input of only "*" leaves no pieces, so it falls back to matching the empty
-                // string, not everything.
-                pattern = "^$";
+                // An input of only "*" leaves no pieces, so it matches everything; any other empty
+                // result falls back to matching the empty string.
+                pattern = searchText.Contains("*") ? ".*" : "^$";
             }
             return new Regex(pattern, RegexOptions.IgnoreCase);
         }

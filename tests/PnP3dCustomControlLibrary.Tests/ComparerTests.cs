@@ -32,6 +32,14 @@ public class ComparerTests
     }
 
     [Fact]
+    public void SearchTextOfOnlyTheWildcardMatchesEveryValue()
+    {
+        SearchRegex search = new SearchRegex(HelperUtils.PartFamilyLongDesc, "*");
+        Assert.True(search.IsMatch("Elbow 90 LR"));
+        Assert.True(search.IsMatch(""));
+    }
+
+    [Fact]
     public void UnreadableBlockInfoGivesNone()
     {
         string file = Path.GetTempFileName();
