@@ -35,7 +35,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
             }
 
             // The result reads "min - max", with each side's parts joined back together.
-            return string.Format("{0} - {1}", string.Join(NominalDiameter.Separators.ToString(), minDiameters), string.Join(NominalDiameter.Separators.ToString(), maxDiameters));
+            return string.Format("{0} - {1}", string.Join(NominalDiameter.Separators[0].ToString(), minDiameters), string.Join(NominalDiameter.Separators[0].ToString(), maxDiameters));
 
         }
 
