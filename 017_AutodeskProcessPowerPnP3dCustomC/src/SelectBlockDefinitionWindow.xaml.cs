@@ -147,6 +147,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
 
         private void OK_Click(object sender, RoutedEventArgs e)
         {
+            TestPort();
             this.DialogResult = true;         
         }
 
