@@ -90,9 +90,9 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
             foreach (SettingsProperty property in collection)
             {
                 SettingsPropertyValue value = new SettingsPropertyValue(property);
-                // A property without a matching line gets an empty serialized value, not its
-                // default.
-                value.SerializedValue = "";
+                // A property without a matching line gets its declared default as its
+                // serialized value.
+                value.SerializedValue = property.DefaultValue;
 
                 foreach (string line in lines)
                 {
