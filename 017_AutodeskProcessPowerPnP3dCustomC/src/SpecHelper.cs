@@ -412,6 +412,23 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                                 DisplayedCategories.Clear();
                             }
                         }
+                        else if (bGroup)
+                        {
+                            foreach (CategoryGrouping c in CategoryCollection)
+                            {
+                                if (c.m_sCategoryName == CategoryName && c.m_ALClassGrouping != RowCollection)
+                                {
+                                    RowCollection = c.m_ALClassGrouping;
+                                    DisplayedCategories.Clear();
+                                    foreach (ClassGrouping cl in c.m_ALClassGrouping)
+                                    {
+                                        DisplayedCategories.Add(cl.m_sClassName);
+                                    }
+                                    tmpSSR = new ArrayList();
+                                    break;
+                                }
+                            }
+                        }
                         // First row of a class within the current grouping: build its separator
                         // and notes rows, and register the class before any of its part rows are
                         // added.

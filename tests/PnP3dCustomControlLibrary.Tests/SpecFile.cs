@@ -5,7 +5,7 @@ using Autodesk.ProcessPower.PnP3dCustomControlLibrary;
 
 /// <summary>
 /// Makes a spec file for the tests: engineering items with the columns the spec sheet reads, the part types
-/// Pipe (category Pipe) and Elbow (category Fittings), and parts given as (type, family id, long description,
+/// Pipe (category Pipe), Elbow and Tee (category Fittings), and parts given as (type, family id, long description,
 /// size in inches).
 /// </summary>
 internal static class SpecFile
@@ -36,6 +36,7 @@ internal static class SpecFile
             db.Tables.Add(items);
             db.Tables.Add(new PnPTable("Pipe", items, false));
             db.Tables.Add(new PnPTable("Elbow", items, false));
+            db.Tables.Add(new PnPTable("Tee", items, false));
             for (int i = 0; i < parts.Length; i += 4)
             {
                 string type = (string)parts[i];

@@ -34,6 +34,18 @@ public class SpecSheetTests
     }
 
     [Fact]
+    public void CategoryResumedAfterAnotherTypeKeepsItsClasses()
+    {
+        // Types are read in name order: Elbow (Fittings), Pipe (Pipe), then Tee (Fittings again).
+        string file = SpecFile.Make("Elbow", "B", "Elbow 90 LR", 2, "Pipe", "A", "Pipe, Seamless", 2, "Tee", "T", "Tee Straight", 2);
+        using (PipePartSpecification spec = PipePartSpecification.OpenSpecification(file))
+        {
+            Assert.Equal("eHeader:|eTypeSeperator:Fittings|eClassSeperator:Elbow|Elbow 90 LR 2\" eNoConflict|eClassSeperator:Tee|Tee Straight 2\" eNoConflict"
+                + "|eTypeSeperator:Pipe|eClassSeperator:Pipe|Pipe, Seamless 2\" eNoConflict", Describe(SpecHelper.FetchSpecRows(file, spec)));
+        }
+    }
+
+    [Fact]
     public void SavedClassOrderPutsItsCategoryFirst()
     {
         string file = SpecFile.Make(Parts);
