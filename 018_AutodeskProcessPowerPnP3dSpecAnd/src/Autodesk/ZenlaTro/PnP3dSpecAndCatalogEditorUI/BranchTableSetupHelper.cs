@@ -731,6 +731,11 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     BranchSymbolRow bsrReducer = branchSymbolRows[i + 1] as BranchSymbolRow;
                     if (bsrReducer != null && bsrReducer.IsSpecialSymbolRow)
                     {
+                        if (bsrReducer.SpecPart.Equals(SpecPartItem.GetPreferredItem()))
+                        {
+                            bsrReducer.SpecPart.PartFamilyId = string.Empty;
+                            bsrReducer.SpecPart.PartFamilyName = string.Empty;
+                        }
                         BranchPartReference bsrReducerPartRef = new BranchPartReference(
                                                 new SpecPartReference(
                                                      bsrReducer.PartType,
