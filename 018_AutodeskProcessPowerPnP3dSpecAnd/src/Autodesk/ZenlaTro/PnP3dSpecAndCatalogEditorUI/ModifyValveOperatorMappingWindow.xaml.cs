@@ -286,6 +286,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             }
             
             ModifyDataTable(m_ValveActuatorRecordTable);
+            BeCurrentSpecSaved = false;
             UpdatePreview(SizeRecordGridView);
         }
         /// <summary>
@@ -392,14 +393,13 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 
                     if (m_FamilyMappingdic.ContainsKey(CurrentPartFamilyGuid))
                     {
-                        // In family mode the cache entry holds the working table itself, not a
-                        // copy.
-                        m_FamilyMappingdic[CurrentPartFamilyGuid].SizeMappingTable = m_ValveActuatorRecordTable;
+                        // In family mode the cache entry holds a copy of the working table.
+                        m_FamilyMappingdic[CurrentPartFamilyGuid].SizeMappingTable = m_ValveActuatorRecordTable.Copy();
                     }
                     else
                     {
                         VavleFamilyMappingInfo content = new VavleFamilyMappingInfo(CurrentPartFamilyGuid);
-                        content.SizeMappingTable = m_ValveActuatorRecordTable;
+                        content.SizeMappingTable = m_ValveActuatorRecordTable.Copy();
                         m_FamilyMappingdic.Add(CurrentPartFamilyGuid, content);
                     }
                 }
@@ -1211,8 +1211,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             double val = 0;
             try
             {
-                // Input is parsed in the display culture. The value stored in the geometry uses
-                // val.ToString() in the current culture.
+                // Input is parsed in the display culture. The value stored in the geometry is
+                // written in neutral format.
                 val = GlobalizationService.Parse(TBx.Text, GlobalizationService.NumberDisplayCultrulInfo.NumberFormat); 
             }
             catch
@@ -1300,7 +1300,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                             {
                                 continue;
                             }
-                            actuatorGeometry[i] = string.Format("{0}={1}", k, val);
+                            actuatorGeometry[i] = string.Format("{0}={1}", k, val.ToString(GlobalizationService.NumericNeutralInfo.NumberFormat));
                             break;
                         }
                     }
@@ -1561,18 +1561,18 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                                     // new
                                     IEnumerable<Part> resSizeList = sizeList.Except(new List<Part> { valve }, new PartNominalDiameterComparer());
                                     // The below-size and above-size maps are built from the other
-                                    // valve sizes, yet they are given the new actuator passed in
-                                    // as well.
+                                    // valve sizes and keep the old actuator of the old map row.
+                                    Part oldActuator = writeRepository.FindPart(Convert.ToString(oldParameters["ActuatorPartSizeId"])) ?? actuator;
                                     IEnumerable<Part> beforeSizeList = resSizeList.Where(c => (c.NominalDiameter.Value >= fromSize && c.NominalDiameter.Value < valve.NominalDiameter.Value));
                                     if (beforeSizeList.Count() > 0)
                                     {
-                                        AddValveActuatorMap(writeRepository, actuator, valve, beforeSizeList);
+                                        AddValveActuatorMap(writeRepository, oldActuator, valve, beforeSizeList);
                                     }
 
                                     IEnumerable<Part>  afterSizeList = resSizeList.Where(c => (c.NominalDiameter.Value <= toSize && c.NominalDiameter.Value > valve.NominalDiameter.Value));
                                     if (afterSizeList.Count() > 0)
                                     {
-                                        AddValveActuatorMap(writeRepository, actuator, valve, afterSizeList);
+                                        AddValveActuatorMap(writeRepository, oldActuator, valve, afterSizeList);
                                     }
 
                                     // save new to db
