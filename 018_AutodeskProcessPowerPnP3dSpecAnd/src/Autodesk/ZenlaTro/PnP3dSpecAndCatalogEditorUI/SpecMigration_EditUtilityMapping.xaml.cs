@@ -438,6 +438,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         PnPClassMapWrapper current_pnpClassMapW = ClassNamesListBox.SelectedValue as PnPClassMapWrapper;
                         if ( current_pnpClassMapW == null ) return;
 
+                        SavePropertyPairs( current_pnpClassMapW );
+
                         foreach ( PnPPropertyPair pair in arr )
                         {
                             if ( !current_pnpClassMapW.PropertyPairCollection.Contains( pair.Name ) )
