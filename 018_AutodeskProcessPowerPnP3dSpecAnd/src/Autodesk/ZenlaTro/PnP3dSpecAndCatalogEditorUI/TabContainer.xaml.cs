@@ -1600,7 +1600,10 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                             m_CurCatalogFile.PartsRepository.AutoAccept = autoAccept;
                             return true;
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            HelperUtils.PrintException(ex, true);
+                        }
                     }
                 }
             }
