@@ -163,10 +163,10 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 Part actuatorPart = null;
                 while ((actuatorPart = actuatorParts.NextPart()) != null)
                 {
-                    // Family info is copied when the current actuator is kept, or when the valve
-                    // had none before. A valve whose actuator was swapped for another keeps its
-                    // old ActuatorFamilyId.
-                    bool includeFamilyInfo = !needFamilySettings || currentActuatorId == Guid.Empty;
+                    // Family info is copied when the current actuator is kept, when the valve
+                    // had none before, and when its actuator was swapped for another, so the
+                    // ActuatorFamilyId always matches the applied actuator.
+                    bool includeFamilyInfo = true;
                     ApplyActuatorPropertiesToValvePart(valvePart, actuatorPart, includeFamilyInfo);
                 }
                 // Disposed after every matched actuator has been applied; with more than one match
