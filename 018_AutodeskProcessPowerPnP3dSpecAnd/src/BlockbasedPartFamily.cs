@@ -134,7 +134,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             if (File.Exists(m_path))
             {
-                m_dwg.Save();
+                // Reading everything in releases the shared file handle so the file can be written.
+                m_dwg.CloseInput(true);
+                m_dwg.SaveAs(m_path, m_dwg.OriginalFileVersion);
             }
             else
             {
