@@ -131,7 +131,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             if (m_parent.CurrentSpecFile != null)
             {
-                e.CanExecute = m_parent.CurrentSpecFile.UndoRecorder.IsUndoStackEmpty;
+                e.CanExecute = !m_parent.CurrentSpecFile.UndoRecorder.IsUndoStackEmpty;
             }
             else
             {
@@ -152,7 +152,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             if (m_parent.CurrentSpecFile != null)
             {
-                e.CanExecute = m_parent.CurrentSpecFile.UndoRecorder.IsRedoStackEmpty;
+                e.CanExecute = !m_parent.CurrentSpecFile.UndoRecorder.IsRedoStackEmpty;
             }
             else
             {
@@ -302,6 +302,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                                 if (isFit == false)
                                     break;
                             }
+                            if (isFit == false)
+                                break;
                             
                         }
                     }
