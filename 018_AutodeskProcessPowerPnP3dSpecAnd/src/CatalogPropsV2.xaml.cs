@@ -724,7 +724,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             if (m_CurCatalogFileObject == null) return false;
 
-            return m_CurCatalogFileObject.UndoRecorder.IsUndoStackEmpty;
+            return !m_CurCatalogFileObject.UndoRecorder.IsUndoStackEmpty;
         }
 
         public void Redo()
@@ -738,7 +738,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             if (m_CurCatalogFileObject == null) return false;
 
-            return m_CurCatalogFileObject.UndoRecorder.IsRedoStackEmpty;
+            return !m_CurCatalogFileObject.UndoRecorder.IsRedoStackEmpty;
         }
 
         /// <summary>
