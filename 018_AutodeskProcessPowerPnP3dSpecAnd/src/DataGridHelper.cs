@@ -115,7 +115,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 {
                     // The cells presenter is looked up in the visual tree, so the row must already
                     // be laid out. The cast to DataGridCell yields null instead of throwing.
-                    cell = GetVisualChild<DataGridCellsPresenter>(rowContainer).ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridCell;
+                    DataGridCellsPresenter presenter = GetVisualChild<DataGridCellsPresenter>(rowContainer);
+                    if (presenter != null)
+                        cell = presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as DataGridCell;
                 }
             }
 

@@ -1030,6 +1030,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 			if (rowContainer != null)
 			{
 				DataGridCellsPresenter presenter = DataGridHelper.GetVisualChild<DataGridCellsPresenter>(rowContainer);
+				if (presenter == null)
+					return null;
 				// try to get the cell but it may possibly be virtualized
 				DataGridCell cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex);
 				if (cell == null)
