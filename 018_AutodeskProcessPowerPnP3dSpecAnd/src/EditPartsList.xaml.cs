@@ -2013,8 +2013,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         /// Copies part properties, then port properties into ports with the same name. Catalog
         /// family id, category and the actuator fields are skipped: the actuator fields are only
         /// shown in the grid. Failing properties are skipped one by one so one bad value does not
-        /// stop the rest. Properties are copied only when newprops is non-null and does not list
-        /// them.
+        /// stop the rest. Properties listed in newprops are not copied.
         /// </summary>
         private void AssignPartProps(Part srcPart, Part targetPart, List<string> newprops)
         {
@@ -2038,12 +2037,12 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                             continue;
                         }
                         // An empty ComponentDesignation is stored as DBNull. The copy below still
-                        // applies whenever newprops is non-null and does not contain the name.
+                        // applies whenever newprops does not contain the name.
                         if (propname == HelperUtils.ComponentDesignation && srcPart[propname].Equals(string.Empty))
                         {
                             targetPart[propname] = DBNull.Value;
                         }
-                        if (newprops != null && !newprops.Contains(propname))//those properties are generated new not in original Part_First, value has been null, copy will cause error
+                        if (newprops == null || !newprops.Contains(propname))//those properties are generated new not in original Part_First, value has been null, copy will cause error
                         {
                             targetPart[propname] = srcPart[propname];
                         }
@@ -2294,7 +2293,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     // TryToFindGridCell can return null when the current cell is not realized.
                     DataGridCell cell = DataGridHelper.TryToFindGridCell(dataGrid, dataGrid.CurrentCell);
                     PastOrDeleteValue(Clipboard.GetText());
-                    cell.Focus();
+                    cell?.Focus();
                     KeyEnterEvent();
                 }
                 e.Handled = true;
@@ -2307,12 +2306,12 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     DataGridCell cell = DataGridHelper.TryToFindGridCell(dataGrid, dataGrid.CurrentCell);
                     // A single selected cell whose DataGridCell is not focused is left alone, so
                     // Delete can act inside a focused editor as usual.
-                    if (!cell.IsFocused && dataGrid.SelectedCells.Count == 1)
+                    if ((cell == null || !cell.IsFocused) && dataGrid.SelectedCells.Count == 1)
                     {
                         return;
                     }
                     PastOrDeleteValue(string.Empty, true);
-                    cell.Focus();
+                    cell?.Focus();
                     KeyEnterEvent();
 
                 }
