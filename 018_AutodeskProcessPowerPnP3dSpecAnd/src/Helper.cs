@@ -481,15 +481,15 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             {
                 if ((FilterDict[FilterType.BeginSize] != Resources.IDS_ALL) && (!String.IsNullOrEmpty(FilterDict[FilterType.BeginSize])))
                 {
-                    // "AND " is appended before the size is parsed. A size that fails to parse
-                    // therefore leaves a trailing "AND ".
-                    if (sbFilter.Length > 0)
-                    {
-                        sbFilter.Append("AND ");
-                    }
+                    // "AND " is appended only after the size parses, so a size that fails to
+                    // parse adds nothing.
                     double sLValue = ConvertToDouble(FilterDict[FilterType.BeginSize]);
                     if (!double.IsNaN(sLValue))
                     {
+                        if (sbFilter.Length > 0)
+                        {
+                            sbFilter.Append("AND ");
+                        }
                         sbFilter.Append(string.Format("{0} >= {1} ", HelperUtils.NominalDiameter, Convert.ToString(sLValue, CultureInfo.InvariantCulture)));
                     }
                 }
@@ -499,13 +499,13 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             {
                 if ((FilterDict[FilterType.EndSize] != Resources.IDS_ALL) && (!String.IsNullOrEmpty(FilterDict[FilterType.EndSize])))
                 {
-                    if (sbFilter.Length > 0)
-                    {
-                        sbFilter.Append("AND ");
-                    }
                     double sLValue = ConvertToDouble(FilterDict[FilterType.EndSize]);
                     if (!double.IsNaN(sLValue))
                     {
+                        if (sbFilter.Length > 0)
+                        {
+                            sbFilter.Append("AND ");
+                        }
                         sbFilter.Append(string.Format("{0} <= {1} ", HelperUtils.NominalDiameter, Convert.ToString(sLValue, CultureInfo.InvariantCulture)));
                     }
                 }
@@ -1293,7 +1293,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         // that family instead.
                         if (string.IsNullOrEmpty(CurrentPartFamilyGuid))
                         {
-                            specPart["PartFamilyId"] = newguid;
+                            if (newguid != Guid.Empty)
+                                specPart["PartFamilyId"] = newguid;
                         }
                         else
                         {
@@ -3487,10 +3488,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     {
                         var catPart = prObjs.NextPart();
                         if (catPart == null) break;
-                        // A Valve row is written as a ValveBody when its ActuatorFamilyId is not
-                        // null. A DBNull value is not null, so the test is on the returned object,
-                        // not on database nullness.
-                        bool isValveBody = type == HelperUtils.Valve && catPart[HelperUtils.ActuatorFamilyId] != null;
+                        // A Valve row is written as a ValveBody when its ActuatorFamilyId is
+                        // neither null nor DBNull.
+                        bool isValveBody = type == HelperUtils.Valve && catPart[HelperUtils.ActuatorFamilyId] != null && !Convert.IsDBNull(catPart[HelperUtils.ActuatorFamilyId]);
                         var catBody = isValveBody ? catalog.NewPart(HelperUtils.ValveBody) : catalog.NewPart(type);
                         StringCollection classProps = isValveBody ? valvebodyprops : pprops;
                         String sizeRecId = string.Empty;
