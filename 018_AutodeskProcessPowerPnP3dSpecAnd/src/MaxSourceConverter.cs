@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Windows;
 using System.Windows.Data;
 
 
@@ -19,9 +20,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             if (sender == null)
                 return null;
 
-            // Both casts throw unless the bindings deliver doubles.
-            var array = (IEnumerable<double>)sender[0];
-            var min_val = (double)sender[1];
+            if (!(sender[0] is IEnumerable<double> array) || !(sender[1] is double min_val))
+                return DependencyProperty.UnsetValue;
 
             return array.Where(s => s >= min_val);
         }

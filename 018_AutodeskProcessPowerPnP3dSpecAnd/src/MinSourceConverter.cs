@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Windows;
 using System.Windows.Data;
 
 
@@ -18,8 +19,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             if (sender == null)
                 return null;
 
-            var array = (IEnumerable<double>)sender[0];
-            var max_val = (double)sender[1];
+            if (!(sender[0] is IEnumerable<double> array) || !(sender[1] is double max_val))
+                return DependencyProperty.UnsetValue;
             // Where is lazy, so the filter runs each time the result is enumerated.
             return array.Where(s => s <= max_val);
         }
