@@ -163,8 +163,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             if(ppp is null)
                 return null;
             if (!string.IsNullOrEmpty(ppp.PortName))
-                return this.Part.Ports[ppp.PortName][ppp.Name].GetType();
-            return this.Part[ppp.Name].GetType();
+                return this.Part.Ports[ppp.PortName][ppp.Name]?.GetType();
+            return this.Part[ppp.Name]?.GetType();
         }
 
     }
@@ -240,20 +240,20 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             }
             else
             {
-                string type = xRow.GetPPPType(this.m_sortByPPP).ToString();
+                string type = (xRow.GetPPPType(this.m_sortByPPP) ?? yRow.GetPPPType(this.m_sortByPPP))?.ToString();
                 // Matched against full type names such as "System.Double".
                 switch (type)
                 {
-                    case "Systen.Int":
-                        int xIntValue = (int)xRow.GetPropValueFromPPP(this.m_sortByPPP);
-                        int yIntValue = (int)yRow.GetPropValueFromPPP(this.m_sortByPPP);
+                    case "System.Int32":
+                        int? xIntValue = (int?)xRow.GetPropValueFromPPP(this.m_sortByPPP);
+                        int? yIntValue = (int?)yRow.GetPropValueFromPPP(this.m_sortByPPP);
                         if (this.SortDirection == System.ComponentModel.ListSortDirection.Ascending)
                         {
-                            return xIntValue.CompareTo(yIntValue);
+                            return System.Nullable.Compare(xIntValue, yIntValue);
                         }
                         else
                         {
-                            return yIntValue.CompareTo(xIntValue);
+                            return System.Nullable.Compare(yIntValue, xIntValue);
                         }
                     case "System.Double":
                         object xValueObj = xRow.GetPropValueFromPPP(this.m_sortByPPP);
@@ -282,8 +282,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                             return yValueToDouble.CompareTo(xValueToDouble);
                         }
                     default:
-                        string xValueStr = xRow.GetPropValueFromPPP(this.m_sortByPPP).ToString();
-                        string yValueStr = yRow.GetPropValueFromPPP(this.m_sortByPPP).ToString();
+                        string xValueStr = xRow.GetPropValueFromPPP(this.m_sortByPPP)?.ToString();
+                        string yValueStr = yRow.GetPropValueFromPPP(this.m_sortByPPP)?.ToString();
                         if (this.SortDirection == System.ComponentModel.ListSortDirection.Ascending)
                         {
                             // Ordinal comparison is case-sensitive, so "B" sorts before "a".
