@@ -1109,6 +1109,10 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         newPart[HelperUtils.PartFamilyId] = this.PartFamily.PartFamilyGUID;
                         newPart[HelperUtils.PartCategory] = PartCategory;
                         newPart[HelperUtils.ContentDomain] = "BLK";
+                        if (!string.IsNullOrEmpty(PnPPartSubType))
+                        {
+                            newPart[HelperUtils.PartSubType] = PnPPartSubType;
+                        }
                         newPart[HelperUtils.ShortDescription] = propsOfNewComponent[HelperUtils.ShortDescription];
 
                         int portCount = propsOfNewComponent.PortCount;
