@@ -593,7 +593,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         private void GenerateAllProperties(Part Part_First)
         {            
             AddAllPartProperties(Part_First);            
-            if (Part_First.PartType == HelperUtils.Valve && m_bIsSpecCase && !string.IsNullOrEmpty(Part_First[HelperUtils.ValveBodyFamilyId].ToString()))
+            if (Part_First.PartType == HelperUtils.Valve && m_bIsSpecCase && !string.IsNullOrEmpty(Convert.ToString(Part_First[HelperUtils.ValveBodyFamilyId])))
             {
                 if (m_columns.ContainsKey(HelperUtils.ActuatorFamilyName))
                     m_columns.Remove(HelperUtils.ActuatorFamilyName);

@@ -564,7 +564,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             // results.
             if (part.PartType == HelperUtils.Valve)
             {
-              string valvebodyfamilyid = part[HelperUtils.ValveBodyFamilyId].ToString();
+              string valvebodyfamilyid = Convert.ToString(part[HelperUtils.ValveBodyFamilyId]);
                 if (!string.IsNullOrEmpty(valvebodyfamilyid))
                 {
                     catalogfamilyid = valvebodyfamilyid;
@@ -581,7 +581,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             if(part.PartType == PnP3dCustomControlLibrary.HelperUtils.Valve)
             {
-              string valvebodyfamilyid = part[PnP3dCustomControlLibrary.HelperUtils.ValveBodyFamilyId].ToString();
+              string valvebodyfamilyid = Convert.ToString(part[PnP3dCustomControlLibrary.HelperUtils.ValveBodyFamilyId]);
                 if (!string.IsNullOrEmpty(valvebodyfamilyid))
                 {
                     return PnP3dCustomControlLibrary.HelperUtils.ValveBody;
