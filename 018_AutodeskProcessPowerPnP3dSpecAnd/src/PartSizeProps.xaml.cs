@@ -984,7 +984,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         PartFamilyWrapper wrapper = m_CurrentPartFamilyWrapperDic[partSizeProps.Part.PartFamilyID];
 
                         // Only update geometry param if the propName is in the Geometries Collection
-                        if (partSizeProps.Keys != null && partSizeProps.Geometries.Keys.Contains(propName))
+                        if (partSizeProps.Geometries != null && partSizeProps.Geometries.Keys.Contains(propName))
                         {
                             wrapper.IsModified = true;
                             partSizeProps.UpdateGeometryParam(propName, propNewValue);
