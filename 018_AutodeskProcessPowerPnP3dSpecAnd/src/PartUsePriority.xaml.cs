@@ -422,12 +422,13 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             // and the same part families defined.
             //
             bool? isResolved = null;
+            bool resolvedMixed = false;
             bool isPartOrderSame = true;
             ArrayList specParts1 = null;
             // The part list is shown only when every selected size has the same set of part
             // families. The resolved box shows a value only when all selected sizes agree on it,
-            // and null otherwise. Breaking on a resolved mismatch also stops the part-list
-            // comparison for the sizes not yet visited.
+            // and null otherwise. A resolved mismatch does not stop the part-list comparison for
+            // the sizes not yet visited.
             foreach (SizeListViewRow selectedSize in SizeListView.SelectedItems)
             {
                 if (selectedSize == null)
@@ -452,12 +453,12 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     }
                 }
                 
-                if (isResolved == null)
+                if (isResolved == null && resolvedMixed == false)
                     isResolved = bIsResolved;
                 else if (isResolved != bIsResolved)
                 {
                     isResolved = null;
-                    break;
+                    resolvedMixed = true;
                 }
             }
 
@@ -740,6 +741,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             // Since "redo" will still be automatically performed in the background by the system when ending the command buy pressing Esc key,
             // ignore all exceptions thrown by the "redoing" to make sure "undo" is still can be performed in the system
             //
+            if (m_CurSpecFile == null)
+                return;
             bool OriginalRedoSetting = m_CurSpecFile.UndoRecorder.EnableRedoRecording(false);
             try
             {
