@@ -228,7 +228,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 bool allowEmpty;
                 if(Params != null && Params.Data != null && bool.TryParse(Params.Data.ToString(), out allowEmpty))
                 {
-                    if(!allowEmpty && (value == null || string.IsNullOrWhiteSpace(stringValue)))
+                    if(allowEmpty && (value == null || string.IsNullOrWhiteSpace(stringValue)))
                     {
                         return new System.Windows.Controls.ValidationResult(true, null);
                     }
