@@ -99,7 +99,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             foreach (AddedProperty compareProp in this.m_PartProperties)
             {
-                if (string.Compare(compareProp.PartProperty.Name, FieldName, StringComparison.Ordinal) == 0 || string.Compare(compareProp.PartProperty.DisplayName, DisplayName, StringComparison.Ordinal) == 0)
+                if (string.Compare(compareProp.PartProperty.Name, FieldName, StringComparison.Ordinal) == 0 || string.Compare(compareProp.DisplayName, DisplayName, StringComparison.Ordinal) == 0)
                     return true;
             }
             return false;
