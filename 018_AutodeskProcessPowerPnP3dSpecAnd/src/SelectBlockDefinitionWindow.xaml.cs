@@ -156,8 +156,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     Part = part
                 };
                 // This assumes currentBlockInfoDic is not null, although SetComboxOptions allows
-                // null. A part with no entry keeps a null BlockInfo, which BindInfo and OK_Click
-                // then dereference.
+                // null. A part with no entry keeps a null BlockInfo, which BindInfo then
+                // dereferences; OK_Click skips such rows.
                 if (currentBlockInfoDic.ContainsKey(part.PartGuid))
                 {
                     // The row gets a copy, so edits made in the dialog reach currentBlockInfoDic
@@ -232,6 +232,10 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             {
                 // The key comes from the row's BlockInfo, not from item.Part, so only rows whose
                 // copied BlockInfo carries a PartGuid already in the dictionary are written back.
+                if (item.BlockInfo == null)
+                {
+                    continue;
+                }
                 string partId = item.BlockInfo.PartGuid;
                 if (currentBlockInfoDic.Keys.Contains(partId))
                 {
