@@ -159,6 +159,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     item.IsChecked = true;
             }
 
+            HandleIgnoreListAfterCBSelectionChanged();
+
             IgnoreSizesListBox.DataContext = m_SizesToIgnore;
 
         }
