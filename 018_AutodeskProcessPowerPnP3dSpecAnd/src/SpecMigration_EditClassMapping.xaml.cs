@@ -256,14 +256,14 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     }
                 }
 
-                // Rows edited in the grid that were not loaded from the map. Names already added
+                // Rows still in the grid, edited there, that were not loaded from the map. Names already added
                 // above are skipped, and any row added here always gets sync turned on.
                 if (this.m_PropertyPairChanged != null)
                 {
                     for (int i = 0; i < this.m_PropertyPairChanged.Count; i++)
                     {
                         GridPropertyPair gridpair = this.m_PropertyPairChanged[i];
-                        if (!gridpair.Existing)
+                        if (!gridpair.Existing && temp.Contains(gridpair))
                         {
                             PnPPropertyPair addpair = new PnPPropertyPair();
                             addpair.Name = gridpair.Value1;

@@ -407,13 +407,13 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 // for new property name existing before, we need to add it back.
                 if (m_PropertyPairChanged != null)
                 {
-                    // Edited rows that were not loaded from the script are added again when no
+                    // Edited rows still in the grid that were not loaded from the script are added again when no
                     // pair with that name exists yet. This keeps new rows whose name is already
                     // present from being added twice.
                     for (int ii = 0; ii < m_PropertyPairChanged.Count; ii++)
                     {
                         GridPropertyPair item = m_PropertyPairChanged[ii];
-                        if (!item.Existing)
+                        if (!item.Existing && bindingList.Contains(item))
                         {
                             P3dGeomPropertyPair item1 = new P3dGeomPropertyPair();
 

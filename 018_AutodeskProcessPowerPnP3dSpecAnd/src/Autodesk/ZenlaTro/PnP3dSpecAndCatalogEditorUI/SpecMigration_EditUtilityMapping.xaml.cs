@@ -293,7 +293,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 // dropped from the map as well.
                 pnpClassMapW.PropertyPairCollection.Clear();
 
-                foreach ( GridPropertyPair pair in PropertyDataGrid.DataContext as BindingList<GridPropertyPair> )
+                BindingList<GridPropertyPair> gridPairs = PropertyDataGrid.DataContext as BindingList<GridPropertyPair>;
+                foreach ( GridPropertyPair pair in gridPairs )
                 {
                     // A row is kept only when both values are set. If two rows share the same
                     // Name, the first one wins.
@@ -309,14 +310,14 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                             pnpClassMapW.PropertyPairCollection.Add( newPair );
                     }
                 }
-                // Edited rows that were not loaded from the map are added again here. The Contains
+                // Edited rows still in the grid that were not loaded from the map are added again here. The Contains
                 // check keeps this from duplicating a Name that the loop above already added.
                 if (m_PropertyPairChanged != null)
                 {
                     for ( int x = 0; x < m_PropertyPairChanged.Count; x++ )
                     {
                         GridPropertyPair pair = m_PropertyPairChanged[x];
-                        if ( !pair.Existing )
+                        if ( !pair.Existing && gridPairs.Contains( pair ) )
                         {
                             PnPPropertyPair newPair = new PnPPropertyPair();
                             newPair.Name = pair.Value1;
