@@ -364,7 +364,10 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     OpenPartUsePriorityDialog(pssrRow);
                     break;
                 case SnCEventType.ePartsRepositoryModified:
-                    SpecPartFamilyProps.SetComboxItemSources(m_PartsRepository.Database, true);
+                    if (m_PartsRepository != null)
+                    {
+                        SpecPartFamilyProps.SetComboxItemSources(m_PartsRepository.Database, true);
+                    }
                     RefreshSpecList(null);
                     break;
                 case SnCEventType.ePropertyEditorKeyDown:
@@ -575,6 +578,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             dlg.GroupNameText = groupNameText;
             dlg.Notes = notes;
             dlg.ShowDialog();
+            m_CurrentSpecObj.PartsRepository.AutoAccept = bAccept;
             // Notes are written only when the dialog result is true.
             if (dlg.DialogResult == Convert.ToBoolean(true))
             {
@@ -982,7 +986,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 domain = FamilyType.eBlockBased;
             }
             // Counts every selected row, not only part rows.
-            if (selectedRows.Count > 1)
+            if (selectedRows.Count > 1 && parts.Count > 0)
             {
                 m_PartFamilyMultiSelectType = GetPartFamilyMultiSelectType(parts);
             }
@@ -1156,6 +1160,10 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 {
                     foreach (SpecSheetEditorRow row in selectedrows)
                     {
+                        if (!filterRowTypes.Contains(row.SpecialRow))
+                        {
+                            continue;
+                        }
                         bool isClassSeperator = false;
                         if (row.SpecialRow == SpecialRowType.eClassSeparatorNotControlled)
                         {
@@ -1392,10 +1400,21 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             double heightOccupied = 0;
 
             Grid SpecTableGrid = null;
+            // Index of the row that opened the current page. A row that does not fit even on an
+            // empty page is placed on a page of its own without the height limit.
+            int pageStartIdx = -1;
+            bool bOversizedRow = false;
+            double pageHeight = allowedHeight;
             while (idx < specRows.Count)
             {
                 if (bCreate)
                 {
+                    if (idx == pageStartIdx)
+                    {
+                        elements.Remove(SpecTableGrid);
+                        bOversizedRow = true;
+                    }
+                    pageStartIdx = idx;
                     SpecTableGrid = new Grid();                    
                     SpecTableGrid.Width = allowedWidth;
                     SpecTableGrid.Height = allowedHeight;
@@ -1410,6 +1429,10 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     }
                     bCreate = false;
                     heightOccupied = 0;
+                    if (bOversizedRow)
+                    {
+                        allowedHeight = double.PositiveInfinity;
+                    }
                 }
 
                 SpecSheetEditorRow SSER = specRows[idx] as SpecSheetEditorRow;
@@ -1482,6 +1505,12 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     }
 
                     idx++;
+                    if (bOversizedRow)
+                    {
+                        allowedHeight = pageHeight;
+                        bOversizedRow = false;
+                        bCreate = true;
+                    }
                 }                
             }
             return elements;
@@ -1746,7 +1775,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             if (this.m_CurrentSpecObj != null)
             {
-                return this.m_CurrentSpecObj.UndoRecorder.IsUndoStackEmpty;
+                return !this.m_CurrentSpecObj.UndoRecorder.IsUndoStackEmpty;
             }
             return false;
         }
@@ -1763,7 +1792,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             if (this.m_CurrentSpecObj != null)
             {
-                return this.m_CurrentSpecObj.UndoRecorder.IsRedoStackEmpty;
+                return !this.m_CurrentSpecObj.UndoRecorder.IsRedoStackEmpty;
             }
             return false;
         }
