@@ -259,8 +259,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
 
         private void SwitchEnableState() {
 
-            // When the name or unit is missing, neither the grid nor Apply is changed here. Their
-            // disabled start state comes from ExtraInitializeComponent.
+            // When the name or unit is missing, Apply is disabled and the grid is not changed here.
+            // Their disabled start state comes from ExtraInitializeComponent.
             if (m_cbUnitIdx > -1 && !String.IsNullOrEmpty(m_boltStdName)) {
 
                 dgBoltLengthIncl.IsEnabled = true;
@@ -287,6 +287,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
                 } else {
                     btApply.IsEnabled = false;
                 }
+            } else {
+                btApply.IsEnabled = false;
             }
         }
 
