@@ -129,6 +129,10 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 {
                     partsRep.AcceptChanges();
                 }
+                else
+                {
+                    partsRep.RejectChanges();
+                }
             }
 
             if(snCManager != null)
@@ -175,7 +179,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     {
                         Part newpart = partsRep.NewPart("ValveActuatorMap");
                         // A null Actuator throws here and returns false, possibly after rows were
-                        // already removed or added; those changes stay unaccepted.
+                        // already removed or added; SaveToCatalog then rejects those changes.
                         newpart["ActuatorPartSizeId"] = new Guid(item.Actuator.PartGuid);
                         newpart["ValvePartFamilyId"] = new Guid(strValvePartFamilyId);
                         // The unit comes from the item's first body, and Min and Max are stored as
