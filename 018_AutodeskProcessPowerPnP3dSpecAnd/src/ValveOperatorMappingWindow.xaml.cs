@@ -88,14 +88,14 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 {
                     if (string.Compare(item.Key, selectedPart.PartFamilyID, StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                        // The selection is set while the window is still being built. The handler
-                        // ignores it until the window is active, so the grid is built only once,
-                        // by the constructor.
+                        // The selection is set while the window is still being built, before the
+                        // handler is attached below, so the grid is built only once, by the
+                        // constructor.
                         PartFamilyList.SelectedItem = curItem;
-                        PartFamilyList.SelectionChanged += new SelectionChangedEventHandler(PartFamilyList_SelectionChanged);
                     }
                 }
             }
+            PartFamilyList.SelectionChanged += new SelectionChangedEventHandler(PartFamilyList_SelectionChanged);
 
             // The family list is displayed and sorted by description, not by id.
             PartFamilyList.DisplayMemberPath = "FamilyDesc";
@@ -183,7 +183,6 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             if (curFamily != null)
             {
                 allActuators = GetAllActuatorDesc();
-                m_allActuatorDescs = GetAllActuatorDescs();
                 //step 1: get all valvebody familyid records in eValveBody table
                 PartQueryResults pqr = GetValveQueryResults(curFamily.FamilyId);
                 //step 2: get valveacuatormap in same property with valve body
@@ -196,6 +195,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     throw new Exception("ValveBodyFamilyId is empty.");
                 }
                 domain = Helper.GetPartFamilyType(fileName);
+                m_allActuatorDescs = GetAllActuatorDescs();
                 // new Guid throws if the stored family id is not in GUID format.
                 actRes = GetPartsRepository().SelectValveActuatorMapEntries(new Guid(valveBodyId)).ToList();
                 
@@ -688,7 +688,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             var curVOMRItem = row.VFItem;
             if (curVOMRItem != null)
             {
-                if (curVOMRItem.ValveBodies.Count > 0)
+                if (curVOMRItem.ValveBodies.Count > 0 && curVOMRItem.Actuator != null)
                 {
                     // Update the preview image
                     string bodyTmp = curVOMRItem.ValveBodies[0][HelperUtils.ContentGeometryTemplate].ToString();
