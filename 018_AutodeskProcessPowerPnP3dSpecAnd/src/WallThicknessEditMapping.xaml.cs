@@ -66,7 +66,7 @@ public class WallThicknessEditMapping : Window, IComponentConnector, IStyleConne
   {
     if (sender is ComboBox comboBox)
     {
-      var text = comboBox.SelectedItem.ToString();
+      var text = comboBox.SelectedItem?.ToString();
       if (comboBox.StaysOpenOnEdit || string.IsNullOrEmpty(text)) return;
       HandleColumnFilterChanged();
     }
@@ -404,8 +404,8 @@ public class WallThicknessEditMapping : Window, IComponentConnector, IStyleConne
     else
     {
       var progressDialog = new ProgressDialog(ref m_SnCManager);
-      if (WallMapping_GridView.Items.Count == 0 || WallMapping_GridView.Items == null) return;
-      progressDialog.ProgressIncrement = 100.0 / WallMapping_GridView.Items.Count;
+      if (m_MappingDataContext.Count == 0) return;
+      progressDialog.ProgressIncrement = 100.0 / m_MappingDataContext.Count;
       progressDialog.SetMainOperationText(Properties.Resources.IDS_WTEMD_PROGRESS_FILTER);
       progressDialog.Show();
       var arrayList = new ArrayList();
@@ -474,8 +474,8 @@ public class WallThicknessEditMapping : Window, IComponentConnector, IStyleConne
   private void SaveChanges()
   {
     var progressDialog = new ProgressDialog(ref m_SnCManager);
-    if (WallMapping_GridView.Items == null || WallMapping_GridView.Items.Count == 0) return;
-    progressDialog.ProgressIncrement = 100.0 / WallMapping_GridView.Items.Count;
+    if (m_MappingDataContext.Count == 0) return;
+    progressDialog.ProgressIncrement = 100.0 / m_MappingDataContext.Count;
     progressDialog.SetMainOperationText(Properties.Resources.IDS_WTEMD_PROGRESS_SAVE);
     progressDialog.Show();
     try
