@@ -190,6 +190,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             // The write time is recorded or refreshed on every open, so the reload timer sees this
             // version as already loaded and does not reload it straight away.
+            lock (m_openedCatalogsAndModifiedTime)
             if(m_openedCatalogsAndModifiedTime.ContainsKey(FileName))
             {
                 m_openedCatalogsAndModifiedTime[FileName] = File.GetLastWriteTime(FileName);
@@ -853,16 +854,21 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 var modifiedTime = File.GetLastWriteTime(filePath); 
                 var isReadOnly = Helper.IsFileReadOnly(filePath);
                 // Only a read-only catalog is reloaded, and only when its last write time differs
-                // from the stored one. The lookup needs an entry for the path, which
-                // AddCatalog(string) adds each time it opens a catalog.
-                if(isReadOnly && File.GetLastWriteTime(filePath) != m_openedCatalogsAndModifiedTime[filePath])
+                // from the stored one. A path with no entry, such as a catalog opened through
+                // AddCatalog(string, bool), is skipped.
+                bool bChanged;
+                lock (m_openedCatalogsAndModifiedTime)
+                {
+                    bChanged = m_openedCatalogsAndModifiedTime.TryGetValue(filePath, out var storedTime) && modifiedTime != storedTime;
+                }
+                if(isReadOnly && bChanged)
                 {
                     // The timer is stopped so no second Elapsed event starts a reload while this
                     // one runs. Invoke blocks until ReopenFileFromPath returns, and the stored
                     // time is refreshed before the timer is restarted.
                     m_timer.Stop();
                     System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new DeleLoadFile(ReopenFileFromPath), filePath);
-                    m_openedCatalogsAndModifiedTime[filePath] = File.GetLastWriteTime(filePath);
+                    lock (m_openedCatalogsAndModifiedTime) m_openedCatalogsAndModifiedTime[filePath] = File.GetLastWriteTime(filePath);
                     m_timer.Start();
                 }
             }
