@@ -84,8 +84,17 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         progressDialog.ProgressIncrement = 100.0 / (partTypes.Count + 4);
                         progressDialog.SetMainOperationText(Properties.Resources.IDS_IMPORT_FROM_EXCEL_CHECK_EXCEL);
                         progressDialog.Show();
-                        wb = ExcelUtils.GetWorkbook(openFileDialog.FileName, false);
-                        List<string> sheetnames = ExcelUtils.GetSheets(wb);
+                        List<string> sheetnames;
+                        try
+                        {
+                            wb = ExcelUtils.GetWorkbook(openFileDialog.FileName, false);
+                            sheetnames = ExcelUtils.GetSheets(wb);
+                        }
+                        catch
+                        {
+                            progressDialog.Close();
+                            throw;
+                        }
                         // Either the flag sheet or the data sheet marks a workbook as importable
                         // spec data.
                         bool hasSpecsData = ExcelUtils.HasSheet(sheetnames, PnP3dExportManager.SpecDataFlag) || ExcelUtils.HasSheet(sheetnames, PnP3dExportManager.SpecData);
@@ -160,8 +169,17 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         progressDialog.SetMainOperationText(Properties.Resources.IDS_IMPORT_FROM_EXCEL_CHECK_EXCEL);
                         progressDialog.Show();
 
-                        wb = ExcelUtils.GetWorkbook(openFileDialog.FileName, false);
-                        List<string> sheetnames = ExcelUtils.GetSheets(wb);
+                        List<string> sheetnames;
+                        try
+                        {
+                            wb = ExcelUtils.GetWorkbook(openFileDialog.FileName, false);
+                            sheetnames = ExcelUtils.GetSheets(wb);
+                        }
+                        catch
+                        {
+                            progressDialog.Close();
+                            throw;
+                        }
                         bool hasCatalogData =
                             ExcelUtils.HasSheet(sheetnames, PnP3dExportManager.CatalogDataFlag) ||
                             ExcelUtils.HasSheet(sheetnames, PnP3dExportManager.CatalogData);
@@ -205,8 +223,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             }
             catch (Exception)
             {
-                // Any failure ends the import without a message. The finally block still disposes
+                // Any failure ends the import with an error message. The finally block still disposes
                 // the workbook.
+                MessageBox.Show(Properties.Resources.IDS_IMPORT_FAILD_MESSAGE, Properties.Resources.IDS_IMPORT_FAILD, MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
             finally
@@ -519,7 +538,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             }
             catch (Exception)
             {
-                return;
+                throw;
             }
         }
 
