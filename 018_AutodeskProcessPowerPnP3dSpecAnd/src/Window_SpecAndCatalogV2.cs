@@ -448,6 +448,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             ArrayList UpdateIndexes = new ArrayList();
 
             List<CatalogFileObject> CatalogList = new List<CatalogFileObject>();
+            List<CatalogFileObject> OpenedCatalogs = new List<CatalogFileObject>();
             foreach (string referencedCatalog in RefCatalogs)
             {
                 // Get reference from spec file because could not use spec filters
@@ -478,6 +479,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                                    MessageBoxButton.OK,
                                    MessageBoxImage.Warning);
                         }
+                        CloseOpenedCatalogs(OpenedCatalogs);
                         return Updated;
                     }
                 }
@@ -633,7 +635,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 }
                 if (!CatalogFileCollection.Contains(CFO.FileName))
                 {
-                    CFO.PartsRepository.Close();
+                    OpenedCatalogs.Add(CFO);
                 }
             }
 
@@ -650,6 +652,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     SpecPage.Owner = this;
                     SpecPage.ShowDialog();
                 }
+                CloseOpenedCatalogs(OpenedCatalogs);
                 return Updated;
             }
             else
@@ -709,7 +712,16 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 }
 
             }
+            CloseOpenedCatalogs(OpenedCatalogs);
             return Updated;
+        }
+
+        private void CloseOpenedCatalogs(List<CatalogFileObject> cfos)
+        {
+            foreach (CatalogFileObject cfo in cfos)
+            {
+                cfo.PartsRepository.Close();
+            }
         }
 
         private void UpdateValveActuatorAndMapping(SpecFileObject SFO, List<CatalogFileObject> cfos)
