@@ -407,6 +407,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         catch (Exception ex)
                         {
                             logger.Error = ex;
+                            return FileSaveStatus.eCancel;
                         }
 
                         RootEventArgsData data = new RootEventArgsData();
@@ -512,7 +513,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 // An unmodified catalog is not written. If this is an explicit save of the current
                 // catalog and IsPropsValid(false) fails, eCancel is returned.
                 if ((bCloseAction == false) &&
-                    (CFO.FileName == GetCurrentCatalogFileObject().FileName) &&
+                    (CFO.FileName == GetCurrentCatalogFileObject()?.FileName) &&
                     (m_TabContainer.IsPropsValid(false) == false))
                 {
                     return FileSaveStatus.eCancel;
