@@ -126,7 +126,15 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 }
                 bool bAutoAccepted = actSpec.PipePartSpecification.AutoAccept;
                 actSpec.PipePartSpecification.AutoAccept = false;// Need to always reject descriptions and retain
-                bool? status = SynchorizeSpecWithCatalogs(actSpec, true, g_ProgressDialog);
+                bool? status;
+                try
+                {
+                    status = SynchorizeSpecWithCatalogs(actSpec, true, g_ProgressDialog);
+                }
+                finally
+                {
+                    actSpec.PipePartSpecification.AutoAccept = bAutoAccepted;
+                }
                 // The status is nullable. Only an explicit true refreshes the view; false or null
                 // leaves the view as it is.
                 if (status == true)
