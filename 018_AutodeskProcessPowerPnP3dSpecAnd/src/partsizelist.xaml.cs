@@ -258,7 +258,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
                     }
                 }
 
-                if (m_PartFamilyMultiSelectType == PartFamilyMultiSelectType.eSameClassSameGeoName) {
+                if (m_PartFamilyMultiSelectType != PartFamilyMultiSelectType.eSameClassDiffGeoName
+                    && m_PartFamilyMultiSelectType != PartFamilyMultiSelectType.eDiffClassDiffGeoName) {
                     SizeRemoveBtn.IsEnabled = true;
                     if (bar != null) {
                         foreach (var item in bar.Items) {
