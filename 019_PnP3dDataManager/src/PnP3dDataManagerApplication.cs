@@ -1255,7 +1255,7 @@ namespace PnP3dDataManager
                         lGRRowId = nodeData.RowId;
                     }
                 }
-                else
+                if (lGRRowId == -1)
                 {
                     PnPRowIdArray ids = dlm.GetRelatedRowIds(P3dLineGroupPartRelationship, PartRole, rowId, LineGroupRole);
                     if (ids != null && ids.Count == 1)
