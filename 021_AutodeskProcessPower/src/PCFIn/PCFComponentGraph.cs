@@ -23,6 +23,7 @@ namespace Autodesk.ProcessPower.PCFIn
 		private const string SourcePointName = "SourcePointName";
 		private const string TargetPointName = "TargetPointName";
 		private static XmlSerializer _vertexSerializer = new XmlSerializer(typeof(PCFComponent));
+		private static readonly Dictionary<Tuple<Type, string>, XmlSerializer> _writeSerializers = new Dictionary<Tuple<Type, string>, XmlSerializer>();
 		[XmlIgnore]
 		public RelationType RelationsToSerialize { get; set; }
 		public PCFComponentGraph()
@@ -175,7 +176,16 @@ namespace Autodesk.ProcessPower.PCFIn
 			// The empty prefix mapping stops the serializer from adding xsi and xsd namespace
 			// declarations to each component.
 			ns.Add(string.Empty, string.Empty);
-			XmlSerializer serializer = new XmlSerializer(obj.GetType(), att);
+			XmlSerializer serializer;
+			var key = Tuple.Create(obj.GetType(), elementName ?? string.Empty);
+			lock (_writeSerializers)
+			{
+				if (!_writeSerializers.TryGetValue(key, out serializer))
+				{
+					serializer = new XmlSerializer(obj.GetType(), att);
+					_writeSerializers[key] = serializer;
+				}
+			}
 			serializer.Serialize(writer, obj, ns);
 		}
 
