@@ -119,5 +119,24 @@ namespace IsoPCF.Tests
             Component pipe = reader.ParsedModels.SelectMany(m => m.Components).Select(c => c.Model).First(c => c is Pipe);
             Assert.Equal(100 / 25.4, pipe.Start.Point.X, 6);
         }
+
+        [Fact]
+        public void PCFInReader_ScalesPointsUnderACommaDecimalCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var reader = new PCFInReader(Units.Imperial);
+                Assert.Equal(ReadPCFFileResult.OK, reader.Read(Sample));
+
+                Component pipe = reader.ParsedModels.SelectMany(m => m.Components).Select(c => c.Model).First(c => c is Pipe);
+                Assert.Equal(100 / 25.4, pipe.Start.Point.X, 6);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }

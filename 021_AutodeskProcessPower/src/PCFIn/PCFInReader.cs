@@ -149,7 +149,7 @@ namespace Autodesk.ProcessPower.PCFIn
                             double dPoint = default(double);
                             Util.TryParseInvariant(strItems[j], ref dPoint);
                             double dNewPoint = dPoint * dScale;
-                            strItems[j] = dNewPoint.ToString();
+                            strItems[j] = dNewPoint.ToString(System.Globalization.CultureInfo.InvariantCulture);
                         }
 
                         string strNew = string.Join("  ", strItems);
@@ -580,7 +580,7 @@ namespace Autodesk.ProcessPower.PCFIn
                 {
                     //back up ANGLE and convert it from hundredths of a degree to decimal degrees.
                     cpt.Attributes["ANGLE-CDEG"] = strAngle;
-                    string newAngle = (dAngle / 100.0).ToString();
+                    string newAngle = (dAngle / 100.0).ToString(System.Globalization.CultureInfo.InvariantCulture);
                     cpt.Attributes["ANGLE"] = newAngle;
                 }
             }
@@ -599,9 +599,9 @@ namespace Autodesk.ProcessPower.PCFIn
                 dAngle = dAngle / Math.PI * 180.0;
                 // ANGLE-CDEG is kept in hundredths of a degree, so that it matches the parsed
                 // case.
-                pcfElbow.Model.Attributes["ANGLE-CDEG"] = (dAngle * 100.0).ToString();
+                pcfElbow.Model.Attributes["ANGLE-CDEG"] = (dAngle * 100.0).ToString(System.Globalization.CultureInfo.InvariantCulture);
                 //convert to string
-                pcfElbow.Model.Attributes["ANGLE"] = dAngle.ToString();
+                pcfElbow.Model.Attributes["ANGLE"] = dAngle.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
