@@ -125,10 +125,10 @@ namespace Autodesk.ProcessPower.PCFIn
                 else if (cList.Count >= 3 && endConnections.Count() == 2)
                 {
                     var tFitList = cList
-                        .Select(pcfc => new { pcfc, flange = pcfc.Model as Autodesk.ProcessPower.Iso.Data.FourPortFitting })
-                        .Where(a => a.flange is IFlange)
+                        .Select(pcfc => new { pcfc, flange = pcfc.Model as ThreePortFitting })
+                        .Where(a => a.flange != null)
                         .Select(a => a.flange);
-                    if (tFitList.Any(f => ((ThreePortFitting)f).Branch1.Equals(keypt) || f.Branch2.Equals(keypt)))
+                    if (tFitList.Any(f => f.Branch1.IsEqualTo(keypt) || (f is FourPortFitting fourPort && fourPort.Branch2.IsEqualTo(keypt))))
                     {
                         ptKey = keypt;
                         foundKey = true;
