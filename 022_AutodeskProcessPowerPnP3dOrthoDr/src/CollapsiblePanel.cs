@@ -141,6 +141,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 		/// <param name="e"></param>
 		protected override void OnLeave(EventArgs e)
 		{
+			base.OnLeave (e);
 			if (mHighlighted)
 			{
 				mHighlighted=false;
@@ -207,8 +208,8 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 
 			if (e.Button != MouseButtons.Left) return;
 			// Toggles only to the left of all buttons and the chevron. With Width 200 and two
-			// icons, x must be below 150.
-			if (e.X < (Width - (m_icons!= null? m_icons.Count * 17 : 0) - 16))
+			// icons, x must be below 150, within the 32 px header, and the panel must be collapsible.
+			if (mCollapsible && e.Y <= 32 && e.X < (Width - (m_icons!= null? m_icons.Count * 17 : 0) - 16))
 			{	   
 				Expanded=!Expanded; 
 				Refresh();
@@ -509,7 +510,10 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 			}
 			else
 			{
-				Height=mHeight;
+				if (mHeight > 0)
+				{
+					Height=mHeight;
+				}
 				ShowChildControls();
 			}
 			FireCollapsedEvent();
@@ -525,7 +529,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 			foreach (Control c in Controls)
 			{
 				mControlState.Add(c.Name,c.Visible);
-				c.Visible=true;
+				c.Visible=false;
 			}
 		}
 
