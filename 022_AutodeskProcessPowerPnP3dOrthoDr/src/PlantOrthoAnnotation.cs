@@ -224,7 +224,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 
                     // A style passed in applies only to the first entity. After that the user is
                     // prompted, with the last style used offered as the default.
-                    if (!String.IsNullOrEmpty(selectedAnnoFormat))
+                    if (!String.IsNullOrEmpty(selectedAnnoFormat) && bRepeatCommandWithSameEntity)
                     {
                         if (sColl.Contains(selectedAnnoFormat))
                         {
@@ -796,10 +796,11 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 
                      // Shifts this annotation to the right of the previous one by the previous
                      // one's unrotated width, along the previous one's rotation direction. For
-                     // example, a previous tag 10 units wide at rotation 0 moves the new one by
-                     // (10, 0, 0). At rotation π/2 the move is (0, 10, 0).
-                     Matrix3d displacement = Matrix3d.Displacement((ext.MaxPoint.X - ext.MinPoint.X) * new Vector3d(Math.Cos(srcRotation), Math.Sin(srcRotation), 0));
+                     // example, a previous tag 10 units wide at rotation 0 places the new one
+                     // (10, 0, 0) from the previous one. At rotation π/2 the offset is (0, 10, 0).
+                     Point3d prevPosition = br.Position;
                      br = (BlockReference)xAct.GetObject(annoId, OpenMode.ForWrite);
+                     Matrix3d displacement = Matrix3d.Displacement((prevPosition - br.Position) + (ext.MaxPoint.X - ext.MinPoint.X) * new Vector3d(Math.Cos(srcRotation), Math.Sin(srcRotation), 0));
                      br.TransformBy(displacement);
                   }
                }
@@ -935,6 +936,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
                         jig.Skip = true;
                         return false;
                     }
+                    break;
                 } //End of using AnnotationPointJig and AnnotationAngleJig
             } // End of while loop
 
