@@ -663,7 +663,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
         /// </summary>
         public static ObjectId CreateBOMTableStyle(string tableStyleName)
         {
-            // These defaults apply to metric projects. A project whose piping part is not metric
+            // These defaults apply to imperial projects. A project whose piping part is metric
             // uses text height 3 and margins of 1.5 instead.
             double textHeight = 0.10;
             double hrMarg = 0.0591;
@@ -673,7 +673,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
             if (plantProject != null)
             {
                 Autodesk.ProcessPower.P3dProjectParts.PipingProject refPipingPrj = plantProject.ProjectParts["Piping"] as Autodesk.ProcessPower.P3dProjectParts.PipingProject;
-                if (refPipingPrj != null && refPipingPrj.ProjectUnitsType != Autodesk.ProcessPower.ProjectManager.ProjectUnitsType.Metric)
+                if (refPipingPrj != null && refPipingPrj.ProjectUnitsType == Autodesk.ProcessPower.ProjectManager.ProjectUnitsType.Metric)
                 {
                     textHeight = 3;
                     hrMarg = 1.5;

@@ -31,6 +31,17 @@ namespace PnP3dOrthoDrawingsUI.Tests
         {
             OrthoPlantProject.MakeView(ModelFile, "Front", UIUtils.s_FrontView, 10, new Point3d(5, 2, 1), 20, 10, new Point3d(-5, -3, -4), new Point3d(15, 7, 6));
         }
+
+        internal static double BomTextHeight;
+
+        [CommandMethod("TESTORTHOBOMSTYLE")]
+        public static void BomStyle()
+        {
+            Database db = Application.DocumentManager.MdiActiveDocument.Database;
+            ObjectId styleId = PlantOrthoBOM.CreateBOMTableStyle("Ortho BOM");
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+                BomTextHeight = ((TableStyle)tr.GetObject(styleId, OpenMode.ForRead)).TextHeight(RowType.DataRow);
+        }
     }
 
     public class OrthoDrawingsJobTests : IDisposable
@@ -66,6 +77,30 @@ namespace PnP3dOrthoDrawingsUI.Tests
             OrthoConfigDefinition written = Util.Deserialize<OrthoConfigDefinition>(file);
             Assert.Contains(written.DefaultTheme.Symbols.LayerSchemes, s => s.Name == "Centerlines" && s.LayerName == "CENTER");
             Assert.True(File.Exists(Path.Combine(m_root, "OrthoConfigMetric.xml")));
+        }
+
+        [Fact]
+        public void BomTableStyleOfAMetricProject_HasMillimetreText()
+        {
+            // a plant project whose piping part is metric, open as the current project
+            string templateXml = Path.Combine(m_root, "Template", "Piping.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(templateXml));
+            File.WriteAllText(templateXml, "<Project Units=\"Metric\" />");
+            PipingProject template = new PipingProject();
+            template.InitializeNewContent(templateXml);
+            string plantFolder = Path.Combine(m_root, "Plant");
+            PlantProject plant = PlantProject.CreateProject(plantFolder, "Plant", "");
+            plant.CreateProjectPart("Piping", new PipingPartFactory(), new CreateProjectSettings
+            {
+                Name = "P3D", ProjectFolder = Path.Combine(plantFolder, "Piping"), DrawingFolder = Path.Combine(plantFolder, "Piping", "Models"), Template = template,
+            });
+            plant.Close();
+            new P3dProjectPartsApplication().Initialize();
+            PlantApplication.OpenProject(Path.Combine(plantFolder, PlantProject.ProjectFileName));
+
+            RunHost(Path.Combine(m_root, "d.txt"), "", "TESTORTHOBOMSTYLE");
+
+            Assert.Equal(3, OrthoViewCommands.BomTextHeight);
         }
 
         [Fact]
