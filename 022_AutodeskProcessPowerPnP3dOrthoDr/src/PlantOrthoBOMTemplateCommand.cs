@@ -161,8 +161,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
                     OrthoConfigFilePath = PlantOrthoBOM.GetProjectConfigFile();
                     if (OrthoBOMConfig == null || OrthoBOMConfig.orthoConfigDefinition == null)
                     {
-                        // This is a plain System.Exception, so RunImp swallows it without printing
-                        // a message.
+                        // This is a plain System.Exception, which RunImp reports by its message.
                         throw new System.Exception("Unable to read config file.");
                     }
 
@@ -355,12 +354,14 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
             }
             catch (CommandTools.Exception x)
             {
-                // Only CommandTools.Exception messages reach the command line; any other exception
-                // is swallowed silently.
+                // CommandTools.Exception messages reach the command line; any other exception
+                // message is reported below.
                 CommandTools.WriteMessage(doc, x.Message);
             }
-            catch
+            catch (System.Exception x)
             {
+                if (doc != null)
+                    CommandTools.WriteMessage(doc, x.Message);
             }
         }
     } // class PlantOrthoBOMTemplateCommand
