@@ -1131,7 +1131,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 			if (selSet.Count == 1)
 			{
 				SelectedSubObject[] selSubObjs = selSet[0].GetSubentities();
-				if (selSubObjs.Length == 1)
+				if (selSubObjs != null && selSubObjs.Length == 1)
 				{
 					PickPointSelectedSubObject selPPObj = selSubObjs[0] as PickPointSelectedSubObject;
 					if (selPPObj != null)
