@@ -275,7 +275,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
                         bool done = false;
                         while (!done)
                         {
-                            done = !SelectOrthoDwg(ref currentDoc, isUI);
+                            done = SelectOrthoDwg(ref currentDoc, isUI);
                         }
 
                         if (!m_bSuccess)
