@@ -117,7 +117,9 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI {
 					if (m_existingViewConfigs.Contains(selectedItem)) {
 						m_existingViewConfigs.Remove(selectedItem);
 					}
-					m_viewIndexPair.Remove(selectedItem);
+					m_viewIndexPair.Clear();
+					for (int index = 0; index < m_existingViewConfigs.Count; index++)
+						m_viewIndexPair[m_existingViewConfigs[index]] = index;
 
 					//selectedIndexChanged event wont be fired since no items will be present
 					m_viewListBox.Items.Remove(selectedItem);
