@@ -79,8 +79,8 @@ internal class CsvLineParser
                     {
                         break;
                     }
-                    // An empty quoted field ("") leaves s null, and Parse takes null as the end of
-                    // the line, so fields after it are lost.
+                    // An empty quoted field ("") leaves s null here; it is turned into an empty
+                    // string after the loop, since Parse takes null as the end of the line.
                     if (s is null)
                     {
                         s = "\"";
@@ -105,6 +105,8 @@ internal class CsvLineParser
                     }
                 }
             }
+
+            s ??= string.Empty;
 
             // Only spaces are skipped. Any other text between the closing quote and the delimiter
             // starts the next field.
@@ -153,10 +155,9 @@ public class CsvReader
     private StringCollection m_currentLine;
 
     /// <summary>
-    /// Static, so every reader shares the parser made by the most recent constructor, and with it
-    /// that reader's delimiter.
+    /// Each reader keeps its own parser, and with it its own delimiter.
     /// </summary>
-    private static CsvLineParser s_parser;
+    private CsvLineParser s_parser;
 
     public CsvReader(string fname, Encoding encoding, char delimiter)
     {

@@ -93,9 +93,9 @@ namespace Autodesk.ProcessPower.PnP3dCWtoCSVConverter
                         }
                         else
                         {
-                            // strField stays null until a character is added, so the quoted field
-                            // "" comes back as null. Parse then stops at that field and drops
-                            // every field after it.
+                            // strField stays null until a character is added; the quoted field
+                            // "" is turned into an empty string after the loop, since Parse takes
+                            // null as the end of the line.
                             if (strField == null)
                             {
                                 strField = "\"";
@@ -124,6 +124,8 @@ namespace Autodesk.ProcessPower.PnP3dCWtoCSVConverter
 
                     curChar = NextChar();
                 }
+
+                strField ??= string.Empty;
 
                 // Spaces between a closing quote and the delimiter are skipped. Any other text
                 // there is read as the start of the next field.
@@ -174,8 +176,7 @@ namespace Autodesk.ProcessPower.PnP3dCWtoCSVConverter
             m_reader = null;
             m_fieldNames = null;
             m_encoding = encoding;
-            // s_parser is static, so a reader constructed later replaces the delimiter for every
-            // existing reader as well.
+            // Each reader keeps its own parser, and with it its own delimiter.
             s_parser = new CsvLineParser(delimiter);
         }
 
@@ -296,7 +297,7 @@ namespace Autodesk.ProcessPower.PnP3dCWtoCSVConverter
         private Dictionary<string, int> m_fieldNameToIndex;
         private StringCollection m_currentLine;
 
-        private static CsvLineParser s_parser;
+        private CsvLineParser s_parser;
     }
 
     /// <summary>
