@@ -433,6 +433,8 @@ internal class Program
             }
             catch (Exception)
             {
+                writer.Close();
+                throw new Exception(Resources.IDS_ERROR_CONVERSIONFAILED);
             }
         }
         writer.Close();
