@@ -432,7 +432,8 @@ namespace CatalogBuilderUI
                             else
                             {
                                 // A part without ports still gets its own GUID.
-                                curPart.PartGuid = Guid.NewGuid().ToString();
+                                if (string.IsNullOrEmpty(curPart.PartGuid))
+                                    curPart.PartGuid = Guid.NewGuid().ToString();
 
                                 //for actuator, we need to create an unused port to hold the guid in DB
                                 if (string.Compare(sClass, "ValveActuator", StringComparison.OrdinalIgnoreCase) == 0)
@@ -1121,10 +1122,9 @@ namespace CatalogBuilderUI
                         }
 
                         int nPortNum = -1;
-                        int.TryParse(excelImportSource[HelperUtils.ConnectionPortCount].ToString(), out nPortNum);
-                        // Only a cell that fails to parse as an integer still leaves -1 here? No:
-                        // TryParse writes 0 on failure, so this stays -1 only if the call is never
-                        // reached.
+                        if (!int.TryParse(excelImportSource[HelperUtils.ConnectionPortCount].ToString(), out nPortNum))
+                            nPortNum = -1;
+                        // A cell that fails to parse as an integer leaves -1 here.
                         if (-1 == nPortNum)
                         {
                             Issue EmptyPortCount = new Issue(Resources.IDS_VALIDATION_INVALID_PORT_CNT);
