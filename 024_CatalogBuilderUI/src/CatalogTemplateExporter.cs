@@ -391,11 +391,10 @@ namespace CatalogBuilderUI
                                 sizeRow[HelperUtils.PressureClass + portSuffix] = familyTemplate.OptionalProperties.PortProps[portIndex - 1].PressureClass;
                                 sizeRow[HelperUtils.Schedule + portSuffix] = familyTemplate.OptionalProperties.PortProps[portIndex - 1].Schedule;
                                 Aop.Units units = CatalogTem.Settings.Unit.Equals(Aop.NominalDiameter.Imperial) ? Aop.Units.Imperial : Aop.Units.Metric;
-                                // Engagement length, wall thickness and OD are computed from the
-                                // first port's end type, class and schedule, not from the current
-                                // port's.
-                                sizeRow[HelperUtils.EngagementLength + portSuffix] = StaticGlobalSetting.GetEngagementLen(units, nd, familyTemplate.OptionalProperties.PortProps[0].EndType, familyTemplate.OptionalProperties.PortProps[0].PressureClass);
-                                sizeRow[HelperUtils.WallThickness + portSuffix] = StaticGlobalSetting.GetWallThickness(units, nd, familyTemplate.OptionalProperties.PortProps[0].EndType, familyTemplate.OptionalProperties.PortProps[0].Schedule);
+                                // Engagement length and wall thickness are computed from the
+                                // current port's end type, class and schedule.
+                                sizeRow[HelperUtils.EngagementLength + portSuffix] = StaticGlobalSetting.GetEngagementLen(units, nd, familyTemplate.OptionalProperties.PortProps[portIndex - 1].EndType, familyTemplate.OptionalProperties.PortProps[portIndex - 1].PressureClass);
+                                sizeRow[HelperUtils.WallThickness + portSuffix] = StaticGlobalSetting.GetWallThickness(units, nd, familyTemplate.OptionalProperties.PortProps[portIndex - 1].EndType, familyTemplate.OptionalProperties.PortProps[portIndex - 1].Schedule);
                                 sizeRow[HelperUtils.OuterDiameter + portSuffix] = StaticGlobalSetting.GetDefaultODByND(units, nd);
                             }
                             // Adding a column is a no-op after the first size row, because
