@@ -106,13 +106,27 @@ namespace CatalogBuilderUI
         }
 
         /// <summary>
-        /// Returns true whenever the file exists, and false only when it does not. TemplateInfo is
-        /// reset and pointed at the file before loading begins.
+        /// Returns true when the file exists and loads, and false otherwise. TemplateInfo is
+        /// reset and pointed at the file only after loading succeeds.
         /// </summary>
         public static bool OpenTemplateCmd(string filePath)
         {
             if (File.Exists(filePath))
             {
+                CatalogTemplate newTemplate;
+                bool isImperial;
+                try
+                {
+                    newTemplate = CatalogTemplate.LoadFromXml(filePath);
+                    // The template counts as imperial only when its unit equals HelperUtils.Inch.
+                    // Every other unit counts as metric.
+                    isImperial = newTemplate.Settings.Unit.Equals(HelperUtils.Inch);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                    return false;
+                }
                 var templateFileDir = Path.GetDirectoryName(filePath);
                 var templateFileName = Path.GetFileName(filePath);
 
@@ -124,10 +138,7 @@ namespace CatalogBuilderUI
 
                 try
                 {
-                    var newTemplate = CatalogTemplate.LoadFromXml(filePath);
-                    // The template counts as imperial only when its unit equals HelperUtils.Inch.
-                    // Every other unit counts as metric.
-                    TemplateInfo.IsImperial = newTemplate.Settings.Unit.Equals(HelperUtils.Inch) ? true : false;
+                    TemplateInfo.IsImperial = isImperial;
 
                     Template.CopyInfo(newTemplate);
 
@@ -382,9 +393,9 @@ namespace CatalogBuilderUI
                 }
                 CurrentCatalogTemplate.Template.Save(fullpath);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                MessageBox.Show(ex.Message);
             }
         }
     }
@@ -408,6 +419,8 @@ namespace CatalogBuilderUI
 
             //Create default filename
             string oldfullname = TemplateInfo.TemplateFullName;
+            string oldpathdir = TemplateInfo.TemplatePathDir;
+            var oldIsNew = TemplateInfo.IsNew;
             // The default name drops the five-character extension and appends "-copy", e.g.
             // "Valves.ctpl" becomes "Valves-copy".
             string defaultfilename = TemplateInfo.TemplateFullName.Substring(0, oldfullname.Length - 5) + "-copy";
@@ -422,8 +435,8 @@ namespace CatalogBuilderUI
                     string filepath = Path.GetDirectoryName(fullfilename);
                     string filename = Path.GetFileName(fullfilename);
                     // TemplateInfo is switched to the new path before saving, so SaveBeforeCutover
-                    // and the title see the new name. If the save then fails, TemplateInfo still
-                    // names the new file.
+                    // and the title see the new name. If the save then fails, TemplateInfo is
+                    // restored to the previous file.
                     TemplateInfo.IsNew = false;
                     TemplateInfo.TemplatePathDir = filepath;
                     TemplateInfo.TemplateFullName = filename;
@@ -433,9 +446,12 @@ namespace CatalogBuilderUI
                     CurrentCatalogTemplate.Template.Save(saveDlg.FileName);
                     CurrentCatalogTemplate.mainWin.UpdateTitle();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    
+                    TemplateInfo.IsNew = oldIsNew;
+                    TemplateInfo.TemplatePathDir = oldpathdir;
+                    TemplateInfo.TemplateFullName = oldfullname;
+                    MessageBox.Show(ex.Message);
                 }
             }
         }
