@@ -924,6 +924,7 @@ namespace CatalogBuilderUI
             }
             catch (Autodesk.AutoCAD.Runtime.Exception)
             {
+                destDb.Dispose();
                 return false;
             }
 
@@ -939,6 +940,8 @@ namespace CatalogBuilderUI
                 }
                 else
                 {
+                    trans.Dispose();
+                    destDb.Dispose();
                     return false;
                 }
                 trans.Commit();
@@ -1012,6 +1015,7 @@ namespace CatalogBuilderUI
             }
 
             familyDwg.Dispose();
+            destDb.Dispose();
 
             // Forces a collection and waits for finalizers before returning, after the family
             // database is disposed.
@@ -1071,6 +1075,7 @@ namespace CatalogBuilderUI
                     lcid = cInfo.LCID;
 
                 RuntimeSystem.Initialize(host, lcid);
+                S_ACADRuntimeInited = true;
             }
         }
          //***********************************************************************
@@ -1082,7 +1087,10 @@ namespace CatalogBuilderUI
         static public void TerminateACADRuntime()
         {
             if (S_ACADRuntimeInited)
-                RuntimeSystem.Terminate(); 
+            {
+                RuntimeSystem.Terminate();
+                S_ACADRuntimeInited = false;
+            }
         }
         //***********************************************************************
         //GetOriginalDefaultODByND
@@ -1110,9 +1118,9 @@ namespace CatalogBuilderUI
                 }
 
                 // Example path: unit "in", value 2 gives
-                // /NDToODMapping/Items[@Unit='in']/Item[@ND='2']. The value is formatted in the
-                // current culture, so it must match the file's text exactly.
-                string keyName = @"/NDToODMapping/Items[@Unit='" + ND.Units + "']/Item[@ND='" + ND.Value.ToString() + "']";
+                // /NDToODMapping/Items[@Unit='in']/Item[@ND='2']. The value is formatted in
+                // en-US, so it must match the file's text exactly.
+                string keyName = @"/NDToODMapping/Items[@Unit='" + ND.Units + "']/Item[@ND='" + ND.Value.ToString(new System.Globalization.CultureInfo("en-US")) + "']";
                 XmlNode xmlNode = S_NDToODXmlDoc.SelectSingleNode(keyName);
                 if (xmlNode != null)
                 {
