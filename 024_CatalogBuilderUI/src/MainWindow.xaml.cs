@@ -1681,7 +1681,8 @@ namespace CatalogBuilderUI
             }
 
             // read preview png and block name list section from dwg xml configuration file.
-            int portNum = int.Parse(((PortNumCombo.SelectedItem as ComboBoxItem).Content).ToString());
+            int portNum;
+            int.TryParse(PortNumCombo.Text, out portNum);
             m_blockNames = new List<string>();
             m_blockPreviewImagePath = null;
 
@@ -3120,11 +3121,13 @@ namespace CatalogBuilderUI
 
 			    try
 			    {
-				    // Save errors are swallowed and eSave is still returned.
+				    // Save errors are shown and eCancel is returned so the window stays open.
 				    CurrentCatalogTemplate.Template.Save(folderPath);
 			    }
-			    catch (Exception)
+			    catch (Exception ex)
 			    {
+				    MessageBox.Show(ex.Message, Autodesk.ProcessPower.PnPAcExeBrandRes.Helper.GetCatalogBuilderName(), MessageBoxButton.OK, MessageBoxImage.Error);
+				    return FileSaveStatus.eCancel;
 			    }
 		    }
 
