@@ -78,6 +78,18 @@ public class RuleTests
     }
 
     [Fact]
+    public void AnUnchangedFamilyWithoutGraphicsIsPutBackWithoutMarkingTheTemplateModified()
+    {
+        CatalogTemplate template = new CatalogTemplate();
+        FamilyTemplate boltSet = new FamilyTemplate { Category = "Fasteners", ClassName = "BoltSet", ShortDescription = "BOLT SET", OptionalProperties = new FamilyOptionalProperties() };
+        template.FamilyTemplates.Add(boltSet);
+        FamilyTemplate edited = new FamilyTemplate();
+        edited.TotalCopy(boltSet);
+        Assert.True(template.ReplaceFamily(edited));
+        Assert.False(template.IsModified);
+    }
+
+    [Fact]
     public void AFamilyWhoseSizesRunBackwardsIsNotValidAndHasNoSizes()
     {
         FamilySizeRange backwards = new FamilySizeRange("in", "4\"", "2\"", false);

@@ -172,7 +172,12 @@ namespace CatalogBuilderUI.Models
 			if (BSetAllPortSame != other.BSetAllPortSame)
 				return false;
 			// compare port properties
-			if (GraphicMode.PortNum == other.GraphicMode.PortNum)
+			if (GraphicMode == null || other.GraphicMode == null)
+			{
+				if (GraphicMode != other.GraphicMode)
+					return false;
+			}
+			else if (GraphicMode.PortNum == other.GraphicMode.PortNum)
 			{
 				int iPortNum = GraphicMode.PortNum;
 				if (iPortNum > 0)
