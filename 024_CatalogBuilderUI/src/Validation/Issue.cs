@@ -48,9 +48,9 @@ namespace CatalogBuilderUI.Validation
 
         public override int GetHashCode()
         {
-            // The hash is per instance, so issues that are Equal can still land in different hash
-            // buckets.
-            return base.GetHashCode();
+            // The hash comes from the same text as Equals, so issues that are Equal share a hash
+            // bucket.
+            return this.ToString().GetHashCode();
         }
     }
 
