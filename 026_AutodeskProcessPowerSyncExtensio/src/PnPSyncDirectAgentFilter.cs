@@ -11,7 +11,7 @@ namespace Autodesk.ProcessPower.SyncExtension {
 			m_client = null;
 			m_server = null;
 			base.ClosedSet = false;
-			base.ConflictResolver = new PnPSyncFilteredConflictResolver(dir, res);
+			base.ConflictResolver = new PnPSyncDirectFilteredConflictResolver(dir, res);
 
 			// Progress starts as a no-op so callers may leave it unset. NotifyProgress still
 			// checks for null because the setter accepts null.
