@@ -83,6 +83,7 @@ namespace Autodesk.ProcessPower.SyncExtension
             base.BeginSession();
 
             m_guidindex = null;//null forces populating this dictionary
+            m_guidrowidindex = null;//null forces populating this dictionary
             m_tables.Clear();
             m_deleteRowids = new List<int>();
             m_deleteRelids = new List<int>();
@@ -899,6 +900,9 @@ namespace Autodesk.ProcessPower.SyncExtension
             } while (tab != null);
 
             m_commitedTags.Add(tag);
+            m_tagbyvalue[tag] = new Tuple<int, int>(rowid, newid);
+            m_tagbyrowid[rowid] = new Tuple<string, int>(tag, newid);
+            m_tagbytagrowid[newid] = new Tuple<string, int>(tag, rowid);
         }
 
         /// <summary>

@@ -82,4 +82,31 @@ public class DirectProviderFilterTests : IDisposable
         using (PnPDatabase reopened = PnPDatabase.Open(Path.Combine(m_folder, "project.dcf")))
             Assert.Equal(new[] { "X", "X?" }, reopened.Tables["Equipment"].Select().Select(r => (string)r["Tag"]).OrderBy(t => t).ToArray());
     }
+
+    // The copy adds two rows with one new tag: only one keeps it, the other is marked "Z?".
+    [Fact]
+    public void TwoNewRowsWithTheSameTagLeaveOneMarked()
+    {
+        using (PnPDatabase server = PnPDatabase.Create(Link("project.dcf")))
+        {
+            AddTable(server, "Equipment", "Tag");
+            AddTable(server, "PnPTagRegistry", "Tag", "RowId");
+            AddTable(server, "PnPTagEnlistedColumns", "TableName", "ColumnName");
+            Add(server, "PnPTagEnlistedColumns", "TableName", "Equipment", "ColumnName", "Tag");
+            server.AcceptChanges();
+
+            using (PnPDatabase client = PnPDatabase.CreateCopy(Link("local.dcf"), server))
+            {
+                Add(client, "Equipment", "Tag", "Z");
+                Add(client, "Equipment", "Tag", "Z");
+
+                PnPSyncDirectAgentFilter agent = new PnPSyncDirectAgentFilter(PnPSyncDirection.PNP_SYNC_DIR_MERGE, PnPSyncConflictResolution.ServerWins);
+                agent.ServerProvider = new PnPSyncDirectProviderFilter(server, null, null, false);
+                agent.ClientProvider = new PnPSyncDirectProviderFilter(client, null, null, false);
+                agent.Synchronize();
+
+                Assert.Equal(new[] { "Z", "Z?" }, server.Tables["Equipment"].Select().Select(r => (string)r["Tag"]).OrderBy(t => t).ToArray());
+            }
+        }
+    }
 }
