@@ -187,14 +187,14 @@ namespace MisaVia.PnP3dWorkspace
 
             if (!CheckItemExisted(item, mComboItems))
             {
-                double dString = System.Convert.ToDouble(item);
+                double dString = Converter.StringToAngle(item, AngularUnitFormat.Current);
 
                 // Keeps the list ascending: the new item goes before the first larger entry.
                 // Example: inserting 40 into 15, 30, 45 gives 15, 30, 40, 45.
                 foreach (string sItem in mComboItems)
                 {
                     // orderly create items by ascending order.
-                    if (dString < System.Convert.ToDouble(sItem))
+                    if (dString < Converter.StringToAngle(sItem, AngularUnitFormat.Current))
                     {
                         int index = mComboItems.IndexOf(sItem);
 
