@@ -80,14 +80,17 @@ namespace MisaVia.PnP3dWorkspace
         }
 
         /// <summary>
-        /// MdiActiveDocument is null when no drawing is open, and this call then throws. The
+        /// MdiActiveDocument is null when no drawing is open, and the click then does nothing. The
         /// trailing return ends the command, and the leading "_." keeps the English command name
         /// under any language.
         /// </summary>
         private void MyHyperLink_Click(object sender, RoutedEventArgs e)
         {
             // execute the line list command.
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.SendStringToExecute("_.PLANTPIDLINELIST\r", true, false, false);
+            var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            if (doc == null)
+                return;
+            doc.SendStringToExecute("_.PLANTPIDLINELIST\r", true, false, false);
         }
     }
 }
