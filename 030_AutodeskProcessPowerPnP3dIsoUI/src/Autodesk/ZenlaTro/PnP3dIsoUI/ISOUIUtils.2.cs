@@ -162,7 +162,7 @@ public partial class ISOUIUtils
 				{
 					// Every model space entity is opened for write, because hatches may get a new
 					// layer and tables or hatches may get extension dictionaries.
-					Entity? temp = (Entity?)trans.GetObject(btrEnum.Current, OpenMode.ForWrite);
+					Entity? temp = (Entity?)trans.GetObject(btrEnum.Current, OpenMode.ForWrite, false, true);
 					if(temp == null)
 						continue;
 
@@ -415,25 +415,26 @@ public partial class ISOUIUtils
 
 		bool regMatch = false;
 		bool xdataMatch = false;
+		string typeName = string.Empty;
 
 		foreach(TypedValue value in data)
 		{
 			if(value.TypeCode == 1001)
 			{
-				regMatch = true;
+				regMatch = string.Equals(value.Value as string, TableTemplateRegAppName, StringComparison.OrdinalIgnoreCase);
 			}
-			else if(regMatch && value.TypeCode == 1000)
+			else if(regMatch && !xdataMatch && value.TypeCode == 1000 && Enum.TryParse(value.Value.ToString(), true, out TableType parsed))
 			{
+				typeName = value.Value.ToString();
 				xdataMatch = true;
 			}
 		}
 
 		if(xdataMatch)
 		{
-			// The type is parsed from data[1], so this assumes the layout [1001 app name, 1000
-			// type]; a match found further along still parses only the second entry, and an
-			// unknown name throws out to the caller's catch.
-			type = (TableType)Enum.Parse(typeof(TableType), data[1].Value.ToString(), true);
+			// The type is parsed from the first valid type string found under the table template
+			// app entry.
+			type = (TableType)Enum.Parse(typeof(TableType), typeName, true);
 		}
 
 		return xdataMatch;
@@ -452,6 +453,7 @@ public partial class ISOUIUtils
 			return false;
 
 		bool regMatch = false;
+		bool appFound = false;
 		tableTypes = new List<TableType>();
 
 		try
@@ -460,7 +462,8 @@ public partial class ISOUIUtils
 			{
 				if(value.TypeCode == 1001)
 				{
-					regMatch = true;
+					regMatch = string.Equals(value.Value as string, TableTemplateRegAppName, StringComparison.OrdinalIgnoreCase);
+					appFound |= regMatch;
 				}
 				else if(regMatch && value.TypeCode == 1000)
 				{
@@ -476,9 +479,9 @@ public partial class ISOUIUtils
 		{
 		}
 
-		// The result reflects only whether a 1001 entry exists, not whether any table type was
-		// read, so an area with no types still counts as a table area.
-		return regMatch;
+		// The result reflects only whether the table template 1001 entry exists, not whether any
+		// table type was read, so an area with no types still counts as a table area.
+		return appFound;
 	}
 
 	private static Controller? CurrentController
