@@ -204,10 +204,9 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             {
                 return null;
             }
-            // RowsUsed skips blank rows, so headRow counts used rows only and can differ from the
-            // sheet row number once blank rows come before the header. A number past the last used
-            // row makes ElementAt throw.
-            var headerRow = allRows.ElementAt(headrowNumber - 1);
+            // headRow is the sheet row number, so blank rows above the header do not shift it.
+            // A number past the last used row gives a row with no used cells.
+            var headerRow = LDTSheet.Row(headrowNumber);
 
             if (headerRow == null)
             {
