@@ -231,8 +231,11 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         private void Button_Options_Click(object sender, RoutedEventArgs e)
         {
             // Passed by ref so the options dialog edits the same settings object this panel later
-            // fills and returns. Assumes a style is selected; with none, SelectedItem is null and
-            // this throws.
+            // fills and returns. With no style selected, nothing is opened.
+            if (null == ComboBox_IsoType.SelectedItem)
+            {
+                return;
+            }
             QuickIsoOptions quickIsoOptions = new QuickIsoOptions(ref m_ContextualIsoUserSettings, ComboBox_IsoType.SelectedItem.ToString());
             Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(new System.Windows.Interop.WindowInteropHelper(m_parentWindow).Handle, quickIsoOptions);
         }

@@ -428,6 +428,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         {
             // The options dialog gets the shared settings object, so any edits it makes go into
             // the settings Create uses.
+            if (null == comboBox_IsoType.SelectedItem)
+            {
+                return;
+            }
             QuickIsoOptions quickIsoOptions = new QuickIsoOptions(ref m_ContextualIsoUserSettings, comboBox_IsoType.SelectedItem.ToString());
             Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(new WindowInteropHelper(this).Handle, quickIsoOptions);
         }
