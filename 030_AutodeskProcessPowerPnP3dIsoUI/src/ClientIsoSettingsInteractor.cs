@@ -480,8 +480,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                     oConnText.PropertyFields = fields;
                     oConnText.Format = format;
                     oConnText.Modified = true;
-                    // Throws if ConnectionsTexts is null; the catch below absorbs it and the
-                    // method returns true.
+                    // With no ConnectionsTexts list there is nowhere to store the entry, so
+                    // nothing changes and false is returned.
+                    if (m_isoClientSettings.ConnectionsTexts == null)
+                        return false;
                     m_isoClientSettings.ConnectionsTexts.Add(oConnText);
                 }
                 else
