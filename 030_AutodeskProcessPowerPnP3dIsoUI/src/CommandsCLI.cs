@@ -643,10 +643,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                                     matchedLineNumbers = new List<string>();
                                 }
                                 matchedLineNumbers.Clear();
-                                // The list is refilled with the raw filter terms, not the matched
+                                // The list is refilled with the trimmed filter terms, not the matched
                                 // line numbers. addStartPoints then runs each term through
                                 // checkFilter again against its own cached list.
-                                matchedLineNumbers.AddRange(FilterArray);
+                                matchedLineNumbers.AddRange(Array.ConvertAll(FilterArray, s => s.Trim()));
 
 
                                 addStartPoints(matchedLineNumbers);
