@@ -546,6 +546,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                             // the transaction without committing it.
                             if (tableIndex == -1)
                             {
+                                db.DisableUndoRecording(false);
                                 return;
                             }
                             AreaData areaData = refTableArea.TableAreaData;
