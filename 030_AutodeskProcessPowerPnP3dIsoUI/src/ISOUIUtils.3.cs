@@ -389,9 +389,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             // Sanity check: No TableAreas at all.
             if (null == areas)
             {
-                // This local list is never stored, so the Add below still goes through
+                // The new list is stored as the shared list, so the Add below goes through
                 // Commands.TableAreas.
                 areas = new List<TableArea>();
+                Commands.TableAreas = areas;
             }
 
             TableArea result = new TableArea();
@@ -490,13 +491,12 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                                             });
                                         }
 
-                                        // For DownRight only the size of the change counts, so
-                                        // shrinking a group still moves the later groups as if it
-                                        // had grown. Example: an old height of 30 and a new height
-                                        // of 20 adds +10 here but -10 in the DownLeft branch.
+                                        // Both directions carry the signed change, so shrinking a
+                                        // group moves the later groups back. Example: an old height
+                                        // of 30 and a new height of 20 adds -10.
                                         if (TableDirection.DownRight == upperLeftTableData.Direction)
                                         {
-                                            heightDelta += Math.Abs(newHeight - height);
+                                            heightDelta += newHeight - height;
                                         }
                                         else
                                         {
