@@ -238,15 +238,14 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                             // The draw-area region is rebuilt for every area because the boolean
                             // step below changes it in place.
                             Region noDrawRegion = CreateRegion(Commands.DrawArea.m_AreaRec);
-                            // A failed region returns out of the whole loop without committing, so
-                            // areas already appended in this pass are discarded and undo recording
-                            // stays off.
+                            // A failed region skips only this area; areas already appended in this
+                            // pass are kept and committed.
                             if (noDrawRegion == null)
-                                return;
+                                continue;
 
                             Region currentDrawRegion = CreateRegion(area.m_AreaRec.LowerLeft, area.m_AreaRec.UpperRight);
                             if (currentDrawRegion == null)
-                                return;
+                                continue;
 
                             // keep only the part of the area that lies inside the draw area
                             noDrawRegion.BooleanOperation(BooleanOperationType.BoolIntersect, currentDrawRegion);
