@@ -97,8 +97,16 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             if (copyresult == true)
             {
                 // After the copy, the lookup runs again to fill blkDefId.
-                IsoMessagePreviewUtil.GetPreviewBlkDef(db, ref blkDefId, blkDefName);
-                return true;
+                using (var trans = db.TransactionManager.StartTransaction())
+                {
+                    var blkTbl = trans.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
+                    if (blkTbl.Has(blkDefName))
+                    {
+                        blkDefId = blkTbl[blkDefName];
+                        trans.Commit();
+                        return true;
+                    }
+                }
             }
             return false;
         }
@@ -125,6 +133,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             }
             catch (Exception)
             {
+                symbolDB.Dispose();
                 return false;
             }
 
@@ -165,6 +174,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
 
                 trans.Commit();
             }
+            symbolDB.Dispose();
             return true;
         }
 
@@ -358,7 +368,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 return false;
             }
             StringBuilder newSbMsg = new StringBuilder();
-            newSbMsg.Append(newMsg);
+            newSbMsg.Append(newMsg.Replace("@", " "));
             // A message shorter than 2 characters gets a space on each side. Example: "A" becomes
             // " A ".
             if (newMsg.Length < 2)
