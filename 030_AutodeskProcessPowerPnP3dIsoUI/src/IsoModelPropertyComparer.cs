@@ -35,10 +35,9 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 return 0;
             }
 
-            // string.GetHashCode is case-sensitive while Equals ignores case, so "A" and "a" are
-            // equal but can hash differently, and hash-based lookups may keep both.
-            int namehash = property.Name == null ? 0 : property.Name.GetHashCode();
-            int delimHash = property.Delimiter == null ? 0 : property.Delimiter.GetHashCode();
+            // Hashes ignore case, matching Equals, so "A" and "a" hash the same.
+            int namehash = property.Name == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(property.Name);
+            int delimHash = property.Delimiter == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(property.Delimiter);
             return namehash ^ delimHash;
         }
     }
