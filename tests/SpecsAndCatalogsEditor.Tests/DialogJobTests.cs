@@ -16,7 +16,7 @@ using Xunit;
 /// The jobs of the editor's dialogs, in the calls their windows make once the user has chosen (the windows
 /// themselves are WPF and do not run under Mono): Add to Spec (the main window adds the catalog parts to each
 /// spec AddPartsToSpec returns), Assign Wall Thickness, Batch Assign Long Description Styles, and the spec data
-/// rows of the Export to Excel dialog's full spec export.
+/// rows of the Export to Excel dialog's full spec export, and the valve operator mapping's save.
 /// </summary>
 [Collection("SpecFileCollection")]
 public class DialogJobTests
@@ -188,6 +188,36 @@ public class DialogJobTests
             Assert.Equal(new[] { "S1", "S1", "S2", "S2" }, rows.Select(r => Convert.ToString(r["PortName"])).OrderBy(n => n).ToArray());
             Assert.Equal(new[] { 2.0, 2.0, 4.0, 4.0 }, rows.Select(r => Convert.ToDouble(r["NominalDiameter"])).OrderBy(d => d).ToArray());
             Assert.All(rows, r => Assert.Equal("PIPE", r["ShortDescription"]));
+        }
+    }
+
+    [Fact]
+    public void ValveOperatorMappingSaveThatFailsKeepsTheFamilysMapRows()
+    {
+        var (catalogFile, _) = EditorFiles.Files();
+        using (PipePartCatalog catalog = PipePartCatalog.OpenCatalog(catalogFile))
+        {
+            PnPTable map = new PnPTable("ValveActuatorMap");
+            map.Columns.Add(new PnPColumn("NominalUnit", typeof(string), 255));
+            foreach (string name in new[] { "ValvePartFamilyId", "ActuatorPartSizeId" })
+                map.Columns.Add(new PnPColumn(name, typeof(Guid), 0));
+            foreach (string name in new[] { "ValveNominalDiameterFrom", "ValveNominalDiameterTo" })
+                map.Columns.Add(new PnPColumn(name, typeof(double), 0));
+            catalog.Database.Tables.Add(map);
+            Part valve = catalog.SelectParts("Valve", null).Single();
+            Part entry = catalog.NewPart("ValveActuatorMap");
+            entry["ValvePartFamilyId"] = new Guid(valve.PartFamilyID);
+            entry["ActuatorPartSizeId"] = Guid.NewGuid();
+            catalog.AddPart(entry);
+            catalog.AcceptChanges();
+
+            // A row without an actuator fails the save after the family's old rows were taken out;
+            // the next accepted edit must not write that half-done save.
+            var items = new List<ValveFamilyItem> { new ValveFamilyItem { ValveBodies = new List<Part> { valve }, Min = 2, Max = 2 } };
+            new ValveOperatorMappingMgd(catalog, items, new List<double> { 2 }, valve.PartFamilyID, null).SaveToCatalog();
+            catalog.AcceptChanges();
+
+            Assert.Single(map.Select(null));
         }
     }
 }

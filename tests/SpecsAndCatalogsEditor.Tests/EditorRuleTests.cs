@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
 using System.IO;
@@ -14,7 +15,7 @@ using Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI;
 using ClosedXML.Excel;
 using Xunit;
 
-/// <summary>The rules the editor's jobs rest on: branch table cells, bolt lengths, spec update from the catalog, Excel reimport.</summary>
+/// <summary>The rules the editor's jobs rest on: branch table cells, bolt lengths, spec update from the catalog, Excel reimport, the parts list's sort.</summary>
 public class EditorRuleTests
 {
     private static (PipePartCatalog, SpecFileObject) CatalogAndSpec(params string[] types)
@@ -134,5 +135,37 @@ public class EditorRuleTests
         Assert.Equal("CS", material.cellOldValue);
         Assert.Equal("SS316", material.cellNewValue);
         Assert.Equal("PIPE SMLS", ((MapCellValue)diff.HashTable[new MapCellKey { id = 9, colName = "ShortDescription" }]).cellNewValue);
+    }
+
+    // The parts list sorted by a column header (EditPartsList's PropertyRowCustomComparer) on the catalog's parts.
+    private static List<object> SortedValues(string property, System.Type type, params object[] values)
+    {
+        var (catalogFile, _) = EditorFiles.Files();
+        using (PipePartCatalog catalog = PipePartCatalog.OpenCatalog(catalogFile))
+        {
+            List<Part> parts = catalog.SelectParts("Pipe", null).Concat(catalog.SelectParts("Flange", null)).Take(values.Length).ToList();
+            List<PropertyTableRow> rows = new List<PropertyTableRow>();
+            for (int i = 0; i < values.Length; i++)
+            {
+                parts[i][property] = values[i];
+                rows.Add(new PropertyTableRow { Part = parts[i] });
+            }
+            PropertyRowCustomComparer comparer = new PropertyRowCustomComparer();
+            comparer.SortByPPP = new PartPortProperty(property, type, false, false, false, property, string.Empty);
+            rows.Sort(comparer.Compare);
+            return rows.Select(r => r.GetPropValueFromPPP(comparer.SortByPPP)).ToList();
+        }
+    }
+
+    [Fact]
+    public void AnIntegerColumnSortsByNumberWithUnsetValuesFirst()
+    {
+        Assert.Equal(new object[] { null, 9, 10 }, SortedValues("ConnectionPortCount", typeof(int), 10, null, 9));
+    }
+
+    [Fact]
+    public void ATextColumnWithAnUnsetValueSorts()
+    {
+        Assert.Equal(new object[] { null, "A", "B" }, SortedValues("Manufacturer", typeof(string), "B", null, "A"));
     }
 }
