@@ -479,6 +479,12 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 if (IsoDimensionsConfig.Dimensions == null)
                     IsoDimensionsConfig.Dimensions = new IsoDimensionConfig();
 
+                if (IsoDimensionsConfig.Dimensions.DimensionTypes == null)
+                {
+                    IsoDimensionsConfig.Dimensions.DimensionTypes = new System.Collections.ObjectModel.Collection<IsoDimensionType>();
+                    IsoDimensionsConfig.Dimensions.DimensionTypesSpecified = true;
+                }
+
                 IsoDimensionType dimensionType = null;
 
                 foreach (IsoDimensionType oDimensionType in IsoDimensionsConfig.Dimensions.DimensionTypes)
