@@ -275,14 +275,14 @@ public partial class IsoSettingsInteractor
 			{
 				foreach (IsoDataListConfig aggregatedList in IsoConfigDef.Data.AggregatedLists)
 				{
-					// Any list without an index is given a WeldNumber index here, before its name
-					// is checked. This means lists not named Welds can be changed too.
-					if (aggregatedList.Index == null)
+					// A Welds list without an index is given a WeldNumber index here. Other lists
+					// without an index are skipped.
+					if (aggregatedList.Index == null && string.Compare(aggregatedList.Name, "Welds", StringComparison.OrdinalIgnoreCase) == 0)
 					{
 						aggregatedList.Index = new IsoIndexConfig();
 						aggregatedList.Index.Name = "WeldNumber";
 					}
-					if (string.Compare(aggregatedList.Index.Name, "WeldNumber", StringComparison.OrdinalIgnoreCase) != 0 || string.Compare(aggregatedList.Name, "Welds", StringComparison.OrdinalIgnoreCase) != 0)
+					if (aggregatedList.Index == null || string.Compare(aggregatedList.Index.Name, "WeldNumber", StringComparison.OrdinalIgnoreCase) != 0 || string.Compare(aggregatedList.Name, "Welds", StringComparison.OrdinalIgnoreCase) != 0)
 					{
 						continue;
 					}
