@@ -112,8 +112,9 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 case DimensionComponentsUI.InlineBranches:
                     strFilter = IsoSettingsInteractor.Filter_InlineBranches;
                     break;
-                // This maps InlineInstruments to Filter_Instruments, while the reverse conversion
-                // returns Instruments for the same string.
+                // Instruments and InlineInstruments both map to Filter_Instruments; the reverse
+                // conversion returns Instruments for that string.
+                case DimensionComponentsUI.Instruments:
                 case DimensionComponentsUI.InlineInstruments:
                     strFilter = IsoSettingsInteractor.Filter_Instruments;
                     break;
@@ -385,6 +386,8 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 else if (DrawingAreas.Count > 0)
                     DrawingAreas.Clear();
             }
+            AreasDef.DrawingAreas = DrawingAreas;
+            viewDef.TitleBlockArea = AreasDef;
 
             //Set drawn noViewArea to ISO Project setting
             AreaData NoViewArea = Commands.DrawArea;
@@ -433,7 +436,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             // TitleBlockArea is used here without a null check, unlike in WriteDrawAreas.
             Collection<IsoTitleBlockArea> TableDrawn = viewDef.TitleBlockArea.TableAreas;
             if (TableDrawn == null)
+            {
                 TableDrawn = new Collection<IsoTitleBlockArea>();
+                viewDef.TitleBlockArea.TableAreas = TableDrawn;
+            }
             else if (TableDrawn.Count > 0)
                 TableDrawn.Clear();
 
