@@ -355,7 +355,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                         StringComparison.OrdinalIgnoreCase) != 0) continue;
 
                 var groups = config.Groups;
-                groups ??= new Collection<IsoGeneralDataListConfig>();
+                groups ??= config.Groups = new Collection<IsoGeneralDataListConfig>();
 
                 if (!groups.Select(c => c.Name).Contains(groupConfig.Name))
                     groups.Add(groupConfig);
@@ -425,7 +425,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             if (isoTableTemplate == null) return;
 
             var columnSchemas = isoTableTemplate.ColumnSchemes; // This the cache containing all
-            columnSchemas ??= new Collection<IsoColumnScheme>();
+            columnSchemas ??= isoTableTemplate.ColumnSchemes = new Collection<IsoColumnScheme>();
             
             // The template's schemes are cleared before rebuilding, so each call replaces the
             // layout rather than merging into it.
@@ -588,7 +588,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             if (tableSchema == null) return;
 
             var columnMappings = tableSchema.ColumnMappings;
-            columnMappings ??= new Collection<IsoColumnMapping>();
+            columnMappings ??= tableSchema.ColumnMappings = new Collection<IsoColumnMapping>();
             
             IsoColumnMapping mappingCache = null;
             foreach (var schemaData in datas)
@@ -746,7 +746,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             if (titleBlockConfig == null) return;
 
             var attributes = titleBlockConfig.Attributes;
-            attributes ??= new Collection<IsoTitleBlockAttribute>();
+            attributes ??= titleBlockConfig.Attributes = new Collection<IsoTitleBlockAttribute>();
             
             var userDefinedAttributes = GetUserDefinedATRs(attributes);
             if ( userDefinedAttributes is { Count: > 0 })
