@@ -277,12 +277,13 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                     break;
                 }
             }
-            // A scheme created here is never added to Theme.Annotations.AnnotationSchemes, so the
-            // Enabled value set below is not kept in the theme.
+            // A scheme created here is added to Theme.Annotations.AnnotationSchemes, so the
+            // Enabled value set below is kept in the theme.
             if (AnnoScheme == null && bCreateIfMissing)
             {
                 AnnoScheme = new IsoCompAnnoScheme();
                 AnnoScheme.Name = AnnotationSchemeName;
+                Theme.Annotations.AnnotationSchemes.Add(AnnoScheme);
             }
             if (AnnoScheme != null)
             {

@@ -99,5 +99,20 @@ namespace PnP3dIsoUI.Tests
             Assert.Equal(new[] { "1", "1", "2", "W1" }, File.ReadLines(Path.Combine(style, "out", "CW-220.dwg"))
                 .Where(l => l.StartsWith("MText ")).Select(l => Regex.Match(l, "contents=(\\S+)").Groups[1].Value).OrderBy(t => t));
         }
+
+        [Fact]
+        public void CoordinatesTurnedOnForAnEndTheThemeHasNoSchemeFor_AreKept()
+        {
+            var style = new PnPIsoTypeSettings("Quick")
+            {
+                IsoConfigSettings = Autodesk.ProcessPower.Iso.Util.Deserialize<IsoConfigDefinition>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IsoConfigMetric.xml"))
+            };
+            style.IsoConfigSettings.Themes.Add(new IsoConfig { Name = IsoSettingsInteractor.Theme_Continuation, Annotations = new IsoAnnotationConfig() });
+            var settings = new IsoSettingsInteractor(style);
+
+            settings.ShowCoordinatesFor = new List<IsoSettingsInteractor.ShowCoordinatesUI> { IsoSettingsInteractor.ShowCoordinatesUI.IsoSheetFrom };
+
+            Assert.Equal(IsoSettingsInteractor.ShowCoordinatesUI.IsoSheetFrom, Assert.Single(settings.ShowCoordinatesFor));
+        }
     }
 }
