@@ -766,18 +766,20 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             if (fileNameFormat == null)
             {
                 fileNameFormat = new IsoFileNameFormatConfig();
+                IsoConfigDef.FileNameFormat = fileNameFormat;
                 modified = true;
             }
             var properties = fileNameFormat.PrefixModelProperties;
 
             // Compares two sequences and returns a value indicating whether they are equal.
-            if ((newProperties == null) || (!newProperties.SequenceEqual(properties, new IsoModelPropertyComparer())))
+            if ((newProperties == null) || (properties == null) || (!newProperties.SequenceEqual(properties, new IsoModelPropertyComparer())))
             {
                 modified = true;
 
                 if (properties == null)
                 {
                     properties = new Collection<IsoModelPropertyInName>();
+                    fileNameFormat.PrefixModelProperties = properties;
                 }
                 else
                 {
@@ -813,7 +815,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 if (fileNameFormat == null)
                 {
                     fileNameFormat = new IsoFileNameFormatConfig();
+                    IsoConfigDef.FileNameFormat = fileNameFormat;
                 }
+                if (fileNameFormat.PrefixModelProperties == null)
+                    fileNameFormat.PrefixModelProperties = new Collection<IsoModelPropertyInName>();
                 properties = fileNameFormat.PrefixModelProperties;
                 SetModelProperties(properties, strProperties, strDelimiter);
             }
@@ -823,7 +828,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 // exists; none is created here.
                 if (IsoConfigDef.Split.Spool.SpoolNameFormat != null)
                 {
-                    properties = IsoConfigDef.Split.Spool.SpoolNameFormat.PrefixModelProperties;
+                    properties = IsoConfigDef.Split.Spool.SpoolNameFormat.PrefixModelProperties ??= new Collection<IsoModelPropertyInName>();
                     SetModelProperties(properties, strProperties, strDelimiter);
                 }
             }
