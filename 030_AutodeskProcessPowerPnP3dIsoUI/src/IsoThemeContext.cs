@@ -140,6 +140,10 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             LayerTypeAndName.Clear();
 
             LayerSchemesSpecified = symbolConfig.LayerSchemesSpecified;
+            if (schemes == null)
+            {
+                return;
+            }
 
             foreach (IsoSymbolLayerScheme scheme in schemes)
             {
