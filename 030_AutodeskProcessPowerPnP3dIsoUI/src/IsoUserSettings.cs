@@ -170,12 +170,12 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         }
 
         /// <summary>
-        /// The setter ignores the value passed and always stores true.
+        /// The setter stores the value passed.
         /// </summary>
         public static bool CreatePCF
         {
             get { return m_ContextDependentIsoSettings.CreatePCF; }
-            set { m_ContextDependentIsoSettings.CreatePCF = true; }
+            set { m_ContextDependentIsoSettings.CreatePCF = value; }
         }
 
 
