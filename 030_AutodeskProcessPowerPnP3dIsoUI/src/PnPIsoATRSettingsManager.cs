@@ -94,11 +94,12 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         public string IsoType { get { return m_isoType; } }
 
         /// <summary>
-        /// Reloading appends to the existing tables rather than replacing them, so entries are
-        /// duplicated.
+        /// Clears the tables and reloads them from the file, replacing any unsaved entries.
         /// </summary>
         public void DropUnSavedChanges()
         {
+            ATRTable.Clear();
+            BomAttributesTable.Clear();
             LoadATRSettings();
         }
 
