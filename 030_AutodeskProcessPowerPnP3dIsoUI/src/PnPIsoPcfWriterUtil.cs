@@ -774,7 +774,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         /// </summary>
         public static double GetSmallBorePipingSize()
         {
-            if (double.TryParse(m_currentSetting.IsoConfigSettings.Filters.Where(c => c.Name == "SmallBorePiping").OfType<IsoFieldFilter>().FirstOrDefault()?.Fields.FirstOrDefault(), out double pipeSizeThreshold))
+            if (double.TryParse(m_currentSetting?.IsoConfigSettings?.Filters?.Where(c => c.Name == "SmallBorePiping").OfType<IsoFieldFilter>().FirstOrDefault()?.Fields.FirstOrDefault(), out double pipeSizeThreshold))
                 return pipeSizeThreshold;
             else
                 return 0;//default threshold size
@@ -802,9 +802,9 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 if (theme != null)
                 {
                     int numPipe = parts.Count(c => string.Compare(c.PartType, "Pipe", StringComparison.OrdinalIgnoreCase) == 0);
-                    // Only parts whose type is P3dConnector are counted as components; the other
-                    // comparisons cannot exclude a part whose type is P3dConnector.
-                    int numComp = parts.Count(c => string.Compare(c.PartType, "P3dConnector", StringComparison.OrdinalIgnoreCase) == 0 &&
+                    // Parts whose type is not P3dConnector, EndConnection, Pipe, Bolt or Gasket
+                    // are counted as components.
+                    int numComp = parts.Count(c => string.Compare(c.PartType, "P3dConnector", StringComparison.OrdinalIgnoreCase) != 0 &&
                                                     string.Compare(c.PartType, "EndConnection", StringComparison.OrdinalIgnoreCase) != 0 &&
                                                     string.Compare(c.PartType, "Pipe", StringComparison.OrdinalIgnoreCase) != 0 &&
                                                     string.Compare(c.PartType, "Bolt", StringComparison.OrdinalIgnoreCase) != 0 &&
