@@ -60,9 +60,9 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         /// </summary>
         public static async void Start(string jobdata)
         {
-            CheckIsoService();
             try
             {
+                CheckIsoService();
                 await RecieveResponse(jobdata);
             }
             catch (RpcException ex) when (ex.StatusCode == StatusCode.Unavailable)
@@ -296,6 +296,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 finally
                 {
                     _gRpcServiceProcess = null;
+                    _client = null;
                 }
 
             }
