@@ -104,14 +104,14 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             {
                 if (string.Compare(isoConfigSetting.Key, currentisoStyle, System.StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    czSamplePcfPath = isoConfigSetting.Value.IsoClientSettings.IsoSamplePcfPath;
+                    czSamplePcfPath = isoConfigSetting.Value.IsoClientSettings?.IsoSamplePcfPath;
                     break;
                 }
             }
 
             foreach (var isoConfigSetting in m_IsoSettings)
             {
-                if (!string.IsNullOrEmpty(czSamplePcfPath))
+                if (!string.IsNullOrEmpty(czSamplePcfPath) && isoConfigSetting.Value.IsoClientSettings != null)
                 {
                     isoConfigSetting.Value.IsoClientSettings.IsoSamplePcfPath = czSamplePcfPath;
                 }
