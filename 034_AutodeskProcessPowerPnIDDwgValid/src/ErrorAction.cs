@@ -38,9 +38,8 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
             {
                 if (GetItemText(Items[c]).Equals(itemText))
                 {
-                    // Select(c, 1) selects a range of edit text starting at c and does not set
-                    // SelectedIndex; without a match nothing changes.
-                    Select(c, 1);
+                    // Selects the matching item; without a match nothing changes.
+                    SelectedIndex = c;
                     break;
                 }
             }
@@ -59,7 +58,8 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                     case Keys.Up:
                         if (this.SelectedIndex > 0)
                             this.SelectedIndex--;
-                        break;
+                        bInDropList = false;
+                        return true;
                     case Keys.Enter:
                         // Parent.Parent is checked because the grid hosts this control inside an
                         // editing panel; any other host ignores Enter.
@@ -71,12 +71,13 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                     case Keys.Down:
                         if (this.SelectedIndex < maxIndex)
                             this.SelectedIndex++;
-                        break;
+                        bInDropList = false;
+                        return true;
                 }
             }
             bInDropList = false;
 
-            // The base call still runs after Up or Down, so the key gets its usual handling too.
+            // Keys other than Up or Down still get their usual base handling.
             return base.ProcessCmdKey(ref msg, keyData);
         }
 
