@@ -673,11 +673,11 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                     // Start and end must use the same command name and text, and they enclose all
                     // the action calls.
                     CommonUIUtils.startModelessOperation("PNP_VALCMD", "P&ID Validation Action");
-                    BaseValidationError lastCalledValError = null;
+                    List<BaseValidationError> calledValErrors = new List<BaseValidationError>();
                     foreach (string guid in m_validationErrorGuids)
                     {
                         BaseValidationError error = errors[guid] as BaseValidationError;
-                        lastCalledValError = error;
+                        calledValErrors.Add(error);
                         DataLinksManager dlMgr = null;
                         //disable DWG level errors
                         DrawingError drawingError = error as DrawingError;
@@ -707,15 +707,16 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                     CommonUIUtils.endModelessOperation("PNP_VALCMD", "P&ID Validation Action");
                     myDocLock.Dispose();
 
-                    // Only the drawing of the last processed error is saved, whether or not its
+                    // The drawing of every processed error is saved once, whether or not its
                     // action succeeded. The lock is already released at this point.
-                    if (lastCalledValError != null)
+                    HashSet<object> savedDrawingGuids = new HashSet<object>();
+                    foreach (BaseValidationError lastCalledValError in calledValErrors)
                     {
                         DrawingError drawingError = lastCalledValError as DrawingError;
                         if (drawingError != null)
                         {
                             PnPProjectDrawing prjDrawing = ValidationUtils.GetProjectDrawingFromDrawingGuid(drawingError.DrawingGuid);
-                            if (prjDrawing != null)
+                            if (prjDrawing != null && savedDrawingGuids.Add(prjDrawing.Guid))
                             {
                                 AcPpValidationErrorCollection validErrorsForCurrDwg = errors.GetDrawingErrors(prjDrawing.Guid);
                                 // All errors for that drawing are copied into a fresh manager and
@@ -809,6 +810,8 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
 
         private void m_errorDetailsGridView_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
         {
+            if (e.RowIndex < 0 || e.ColumnIndex < 0)
+                return;
             // check if this is the lower cell
             DataGridViewRow row = this.m_errorDetailsGridView.Rows[e.RowIndex];
             if (row != null)
