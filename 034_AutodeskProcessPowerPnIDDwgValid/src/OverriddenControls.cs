@@ -292,7 +292,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
 			TreeNode node = (TreeNode) mSelectedNodes[0];
 			// If the first node has left the tree, no node is repainted; every other entry is
 			// assumed to have left with it.
-			if (node == null || node.TreeView == null)
+			if (node != null && node.TreeView == null)
 			{
 				return;
 			}
@@ -313,7 +313,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
 		{
 			// Nodes that are already out of a tree have no TreeView to take colors from and are
 			// left unchanged.
-			if (node.TreeView == null)
+			if (node == null || node.TreeView == null)
 			{
 				return;
 			}
@@ -536,7 +536,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                 TreeNode secondNode = treeNode;
                 // The range is built only between siblings; otherwise SelectNodes just redraws the
                 // current selection.
-                if (firstNode.Parent == secondNode.Parent)
+                if (firstNode != null && firstNode.Parent == secondNode.Parent)
                 {
                     int firstIndex = firstNode.Index;
                     int secondIndex = secondNode.Index;
