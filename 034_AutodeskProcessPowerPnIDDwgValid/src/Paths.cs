@@ -53,6 +53,8 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
             float high = rect.Height;
             float margfloat = margin;
             float rad = cornerradius;
+            if (rad == 0)
+                roundedcorners = Corner.None;
             p.StartFigure();
             //Top Left Corner
             if ((roundedcorners & Corner.TopLeft) == Corner.TopLeft)
