@@ -211,7 +211,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
 
                     PnIDAnnotation Annotation = new PnIDAnnotation(ent.ObjectId);
 
-                    if (Annotation.FreeStanding)
+                    if (Annotation.FreeStanding && (Annotation.TargetId.IsNull || ValidationUtils.IsValidEntity(Annotation.TargetId)))
                         continue;
 
                     ObjectId targetId = Annotation.TargetId;
@@ -501,7 +501,8 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                 // is taken as the end.
                 foreach (LineObject lnobject in lnobjCollection)
                 {
-                    nEndLine++;
+                    if (lnobject is EndlineObject)
+                        nEndLine++;
                     if (nEndLine == 1 && lnobject is EndlineObject)
                         startLineObject = lnobject as EndlineObject;
                     else if (lnobject is EndlineObject)
@@ -728,7 +729,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                     {
                         LineSegment line = ent as LineSegment;
 
-                        List<PointData> pdInformation = GetAttachmentPointsFromAsset(ppOPCId, true);
+                        List<PointData> pdInformation = GetAttachmentPointsFromAsset(ppOPCId, false);
                         if (pdInformation.Count > 0)
                         {
                             foreach (PointData pd in pdInformation)

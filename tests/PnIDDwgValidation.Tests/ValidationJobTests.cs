@@ -96,6 +96,17 @@ namespace PnIDDwgValidation.Tests
             Assert.Contains("PresentationCore", output.ToString());
         }
 
+        [Fact]
+        public void ValidateDoesNotReportAFreeStandingAnnotationAsOrphaned()
+        {
+            string drawing = MakeProject("orphanedAnnotation");
+            File.AppendAllText(drawing, "AcPpPnIDAnnotation handle=2D freestanding=true position=40,0,0\n");
+
+            HostRunner.Program.Run(new[] { drawing, typeof(ValidateCommands).Assembly.Location, "VALIDATE" }, new StringReader(string.Empty), new StringWriter());
+
+            Assert.Empty(ValidationSingleton.Manager.Errors.Cast<object>());
+        }
+
         /// <summary>
         /// VALIDATE started as the README starts it, 034's assembly alone: the interop module beside it adds its nine
         /// rules, and with a piping part holding the duplicated P&amp;ID tags rule on, both items tagged P-101 are listed.
