@@ -765,8 +765,10 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                     {
                         // PAS Does not have extents defined like pipeins, they can be 
                         // at a particular point defined by the PnPObject
-                        maxPt = de.Point.ScaleBy(FACTOR, de.Point);
-                        minPt = de.Point.ScaleBy(-FACTOR, de.Point);
+                        double convertedScale = ValidationUtils.getConvertedScale();
+                        Vector3d scale2 = new Vector3d(convertedScale, convertedScale, 0);
+                        maxPt = de.Point.Add(scale2);
+                        minPt = de.Point.Add(scale2.Negate());
                     }
                     else
                     {
