@@ -67,12 +67,12 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
         private static readonly short WM_KEYDOWN = 0x100;
         /// <summary>
         /// Byte offsets into the message structure that lParam points to: window handle, then
-        /// message id, then wParam. They hold only where a pointer is 4 bytes wide; with 8-byte
-        /// pointers the message id starts at 8 and wParam at 16.
+        /// message id, then wParam. They follow the pointer width: 4 and 8 with 4-byte pointers,
+        /// 8 and 16 with 8-byte pointers.
         /// </summary>
         private static readonly int WINDOWHANDLEOFFSET = 0;
-        private static readonly int MESSAGEOFFSET = 4;
-        private static readonly int CHARCODEOFFSET = 8;
+        private static readonly int MESSAGEOFFSET = IntPtr.Size;
+        private static readonly int CHARCODEOFFSET = IntPtr.Size * 2;
         /// <summary>
         /// Non-zero while the hook is installed; SetHook and UnHook use it to avoid hooking twice.
         /// </summary>
