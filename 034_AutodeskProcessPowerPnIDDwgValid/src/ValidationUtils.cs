@@ -78,18 +78,18 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                 }
                 m_locks.Clear();
 
-                // In OFF mode, documents opened here stay open and side databases stay enlisted
-                // and undisposed. Only the locks are released.
-                if (m_mode == DemandCloseMode.OFF)
-                    return;
-
-                foreach (KeyValuePair<Int32, Document> entry in m_opened)
+                // In OFF mode, documents opened here stay open. Side databases are still
+                // unenlisted and disposed.
+                if (m_mode != DemandCloseMode.OFF)
                 {
-                    Document doc = entry.Value;
-                    if (doc != null)
-                        CloseDocumentWorker(doc);
+                    foreach (KeyValuePair<Int32, Document> entry in m_opened)
+                    {
+                        Document doc = entry.Value;
+                        if (doc != null)
+                            CloseDocumentWorker(doc);
+                    }
+                    m_opened.Clear();
                 }
-                m_opened.Clear();
 
                 foreach (KeyValuePair<Int32, Database> entry in m_loaded)
                 {
@@ -1071,10 +1071,10 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
             ruleSet.AddDrawingRulePairs(drawings, manager.Settings.EnabledRuleGuids);
 
             //validate drawings
-            doValidate(manager, drawings, ruleSet, isValidatingProject);
+            bool bValidated = doValidate(manager, drawings, ruleSet, isValidatingProject);
 
             AcPpValidationErrorCollection errors = manager.Errors;
-            if (errors.Count == 0)
+            if (bValidated && errors.Count == 0)
                 ShowNoValidationErrorsDialog(drawings.Count);
 
             //if there are errors, include the error summary
