@@ -125,6 +125,8 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
 			// split, and the margin insets the bar by 1 pixel.
 			path = Paths.RoundedRect(grabBarRectangle,5,1,Paths.Corner.None);  
 			e.Graphics.FillPath(headerBrush ,path);
+			headerBrush.Dispose();
+			path.Dispose();
 
 			// Leaves 8 pixels on the left and 16 on the right so the title does not run under the
 			// arrow.
@@ -146,9 +148,13 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
 			bool mouseOverLabel = false;
 
 			System.Drawing.Font tahoma = new Font("Tahoma", 8, FontStyle.Bold);
-			e.Graphics.DrawString(m_title, tahoma,
-									(mouseOverLabel) ? new SolidBrush(System.Drawing.Color.FromArgb(66,142,255)) : 
-									new SolidBrush(System.Drawing.SystemColors.ControlText),theRectangle,format);
+			SolidBrush titleBrush = (mouseOverLabel) ? new SolidBrush(System.Drawing.Color.FromArgb(66,142,255)) : 
+									new SolidBrush(System.Drawing.SystemColors.ControlText);
+			e.Graphics.DrawString(m_title, tahoma, titleBrush,theRectangle,format);
+			format.Dispose();
+			titleBrush.Dispose();
+			tahoma.Dispose();
+			imgarrow.Dispose();
 		}
 
 		protected override void OnGotFocus(EventArgs e)
