@@ -30,6 +30,15 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
             }
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.SystemVariableChanged -= new SystemVariableChangedEventHandler(acadApp_SystemVariableChanged);
+            }
+            base.Dispose(disposing);
+        }
+
         public void SetThemeColor()
         {
             PaletteTheme theme = Autodesk.Windows.Themes.ThemeManager.PaletteSettings.CurrentTheme;
