@@ -24,6 +24,15 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
             SetThemeColor();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.SystemVariableChanged -= new SystemVariableChangedEventHandler(acadApp_SystemVariableChanged);
+            }
+            base.Dispose(disposing);
+        }
+
         public void SetThemeColor()
         {
             PaletteTheme theme = Autodesk.Windows.Themes.ThemeManager.PaletteSettings.CurrentTheme;
