@@ -30,7 +30,7 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
 
         /// <summary>
         /// Static, so it holds the last file requested by any control; the worker's completion
-        /// handler shows the image for this path, not for the file it fetched.
+        /// handler shows the image for the file it fetched.
         /// </summary>
         private static string selecteNodeFile = string.Empty;
 
@@ -62,12 +62,16 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
             if (pfile == null || prj == null)
             {
                 m_preview.Image = null;
+                m_preview.Tag = null;
                 return;
             }
 
             // This path is both the file to open locally and the cache key for the server
             // thumbnail.
             selecteNodeFile = prj.GetLocalResolvedFilePath(pfile);
+            // The picture box keeps the path last asked of it, so a worker that ends later only
+            // shows its image while that is still the file asked for.
+            m_preview.Tag = selecteNodeFile;
 
             // Open the local file
             if (!string.IsNullOrEmpty(selecteNodeFile) &&
@@ -158,6 +162,7 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
             private System.Windows.Forms.PictureBox m_pb = null;
             private Project m_prj = null;
             private PnPProjectFile m_pfile = null;
+            private string m_key = null;
 
             readonly BackgroundWorker previewSyncWorker = new BackgroundWorker();
             /// <summary>
@@ -188,13 +193,18 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
                 object sender,
                 RunWorkerCompletedEventArgs e)
             {
-                // Reads the shared selecteNodeFile, so a worker that ends after a newer selection
-                // shows that file's cached image, or none.
-                if (!string.IsNullOrEmpty(selecteNodeFile) && 
-                    m_thumbnailCache.ContainsKey(selecteNodeFile) && 
-                    m_thumbnailCache[selecteNodeFile] != null)
+                // A newer request for this picture box keeps its own image.
+                if (!string.Equals(m_pb.Tag as string, m_key))
                 {
-                    m_pb.Image = m_thumbnailCache[selecteNodeFile].Item2;
+                    return;
+                }
+
+                // Reads the key of the file this worker fetched and shows its cached image, or none.
+                if (!string.IsNullOrEmpty(m_key) && 
+                    m_thumbnailCache.ContainsKey(m_key) && 
+                    m_thumbnailCache[m_key] != null)
+                {
+                    m_pb.Image = m_thumbnailCache[m_key].Item2;
                 }
                 else
                 {
@@ -220,6 +230,7 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
 
                 // Same key that GetPreviewBitmap uses for its cache lookup.
                 var key = m_prj.GetLocalResolvedFilePath(m_pfile);
+                m_key = key;
 
                 // add to thumbnail cache
                 if (!m_thumbnailCache.ContainsKey(key))
@@ -242,11 +253,12 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
                         if (docSrvr != null && docSrvr.SignedIn)
                         {
                             using (var strm = docSrvr.GetThumbnail(m_pfile as PnPProjectDrawing))
+                            using (var img = new Bitmap(strm))
                             {
                                 // The check-in time is stored with the bitmap so a later lookup
                                 // can tell whether it is out of date.
                                 val = new Tuple<DateTime, Bitmap>(
-                                    docSrvr.GetDocFile(m_pfile).CheckedInTime, new Bitmap(strm));
+                                    docSrvr.GetDocFile(m_pfile).CheckedInTime, new Bitmap(img));
                                 m_thumbnailCache[key] = val;
                             }
                         }
