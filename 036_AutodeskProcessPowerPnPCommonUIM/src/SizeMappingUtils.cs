@@ -356,7 +356,11 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
             if (string.IsNullOrEmpty(strSize))
                 return;
 
-            PnPMap currentMap = PnPInteropMapping.GetInteropMapping().GetCurrentMap();
+            PnPInteropMapping mapping = PnPInteropMapping.GetInteropMapping();
+            if (null == mapping)
+                return;
+
+            PnPMap currentMap = mapping.GetCurrentMap();
             if (null == currentMap)
                 return;
 
