@@ -656,11 +656,11 @@ public class SpecUpdateSettings
         Dictionary<string, bool> fullDict = null;
         try
         {
-            fullDict = getPartClassSettingDictionary(className);
+            fullDict = getPartClassSettingDictionary(className) ?? new Dictionary<string, bool>();
             PnPTable table = repos.Database.Tables[className];
             // Derived-class rows win over ancestor rows, because a key is added only when it is
-            // absent. Any exception, including a null table or a null fullDict, is swallowed and
-            // leaves whatever was merged so far.
+            // absent. Any exception, including a null table, is swallowed and leaves whatever was
+            // merged so far.
             while (string.Compare(table.Name, HelperStringUtils.EngineeringItems, StringComparison.Ordinal) != 0 && table.BaseTable != null)
             {
                 table = table.BaseTable;
@@ -690,8 +690,8 @@ public class SpecUpdateSettings
         {
             return null;
         }
-        // May be null when the class has no settings table or the lookup threw. The foreach below
-        // then throws.
+        // Empty when the class has no settings table of its own. It is null only if reading that
+        // table threw, and the foreach below then throws.
         Dictionary<string, bool> dictionary = getPartClassFullSettingDictionary(className, repos);
         var properties = new StringCollection();
         foreach (KeyValuePair<string, bool> pair in dictionary)
