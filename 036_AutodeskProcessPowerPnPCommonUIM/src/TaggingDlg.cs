@@ -1586,7 +1586,7 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
             {
                 if (myFileLock == null)
                 {
-                    this.DialogResult = System.Windows.Forms.DialogResult.OK;
+                    this.DialogResult = System.Windows.Forms.DialogResult.None;
                     return;
                 }
 
