@@ -32,10 +32,10 @@ namespace Autodesk.ProcessPower.PnP3dCWtoCSVConverter
         public static string AP_Prop_Catalog = "CATALOG";
         public static string AP_Prop_ShortDesc = "SHORT_DESC";
         /// <summary>
-        /// AP_Prop_Schedule and AP_Prop_Facing hold the same key, so a lookup by either returns the
-        /// same value.
+        /// AP_Prop_Schedule and AP_Prop_Facing hold separate keys, so each lookup returns its own
+        /// value.
         /// </summary>
-        public static string AP_Prop_Schedule = "FACING";
+        public static string AP_Prop_Schedule = "SCHEDULE";
         public static string AP_Prop_Rating = "RATING";
         public static string AP_Prop_Facing = "FACING";
         public static string AP_Prop_EndCond1 = "END_COND_1";
