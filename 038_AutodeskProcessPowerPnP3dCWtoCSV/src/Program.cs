@@ -267,7 +267,7 @@ namespace Autodesk.ProcessPower.PnP3dCWtoCSVConverter
             {
                 var dataFilePairs = dataFileTlbParser.FetchSectionPairs(dataFileType);
                 // The number of numeric columns written for each part equals the number of keys in
-                // this section, DESC included. Column j of the data file is assumed to match the
+                // this section, DESC excluded. Column j of the data file is assumed to match the
                 // j-th property.
                 ppCount = dataFilePairs.Count;
 
@@ -277,6 +277,7 @@ namespace Autodesk.ProcessPower.PnP3dCWtoCSVConverter
                     propertyNames.Add(CWX_DESC);
                     haveCommonDesc = true;
                     commonDesc = dataFilePairs[CWX_DESC];
+                    --ppCount;
                 }
 
                 foreach (KeyValuePair<string, string> pair in dataFilePairs)

@@ -27,7 +27,7 @@ namespace SpecConverters.Tests
             Assert.Equal(new[] { "CLASS_NAME_DEF", "LIBRARYSUBDIRECTORY", "DATAFILESUBDIRECTORY", "DATAFILENAME", "STARTSIZE", "ENDSIZE", "DESC", "WIDTH", "HEIGHT" },
                 table[0].TrimStart('\uFEFF').Split('\t'));
             Assert.Equal(3, table.Length);
-            Assert.Equal("VLV150\tLIB\tVLV\tGATE\t1\t4\tGATE° VALVE\t3\t15.5\t25", table[2]);
+            Assert.Equal("VLV150\tLIB\tVLV\tGATE\t1\t4\tGATE° VALVE\t3\t15.5", table[2]);
             Assert.Single(Directory.GetFiles(Path.Combine(output, "test", "DataTables")));
         }
     }
