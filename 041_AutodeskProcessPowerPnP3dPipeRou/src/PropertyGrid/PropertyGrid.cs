@@ -105,7 +105,7 @@ namespace Autodesk.ProcessPower.PnP3dPipeRoutingUI.PropertyGrid
 
             // Each property in the replaced collection is disposed here, so it must not be reused
             // once a new Source or Properties value is set.
-            foreach (Property property in e.OldValue as PropertyCollection)
+            foreach (Property property in (e.OldValue as PropertyCollection) ?? new PropertyCollection())
             {
                 property.Dispose();
             }
