@@ -52,11 +52,14 @@ namespace Autodesk.ProcessPower.PnP3dPipeRoutingUI.PropertyGrid
             int row = 0;
 
             // Iterate over the view's Elements collection and add a new row to our 
-            // root Grid for each element in the source.
+            // root Grid for every two elements in the source.
             foreach (UIElement element in this.Elements)
             {
-                // Add a new row to the grid.
-                grid.RowDefinitions.Add(new RowDefinition());
+                // Add a new row to the grid when this element starts one.
+                if (column == 0)
+                {
+                    grid.RowDefinitions.Add(new RowDefinition());
+                }
 
                 // Set the element's position in the grid.
                 element.SetValue(Grid.RowProperty, row);
