@@ -131,7 +131,7 @@ namespace Autodesk.ProcessPower.PnPUtilMgd
                 {
                     // Strips the parent path and its separator, e.g. parent "C:\P" and folder
                     // "C:\P\Docs" give "Docs".
-                    string folderName = folder.Substring(parent.Length + 1);
+                    string folderName = IO.Path.GetFileName(folder);
 
                     TreeViewItem item = CreateTreeViewItem(folderName, folder, Properties.Resources.Folder_Open);
                     // One shared menu serves every subfolder; GetTreeViewItem uses PlacementTarget
@@ -423,7 +423,7 @@ namespace Autodesk.ProcessPower.PnPUtilMgd
                 {
                     // On failure the label falls back to the old name, e.g. oldPath "C:\P\A" with
                     // parentPath "C:\P" gives "A".
-                    folder = oldPath.Substring(parentPath.Length + 1);
+                    folder = IO.Path.GetFileName(oldPath);
                     if (!string.IsNullOrEmpty(ex.Message))
                         System.Windows.Forms.MessageBox.Show(this, ex.Message);
                 }
