@@ -88,7 +88,7 @@ namespace Autodesk.ProcessPower.PnPUtilMgd
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return name == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(name);
         }
 
         public string Name
