@@ -43,7 +43,7 @@ namespace Autodesk.WebServicesMgd
             // place in the HTML
             if (m_user != null && m_password != null)
             {
-                if (m_browser.Source.AbsoluteUri.IndexOf("https://accounts") > -1)
+                if (m_browser.Source.AbsoluteUri.StartsWith("https://accounts", System.StringComparison.Ordinal))
                 {
                     HTMLDocument htmldoc = m_browser.Document as HTMLDocument;
 
