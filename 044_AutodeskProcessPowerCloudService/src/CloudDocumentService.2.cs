@@ -220,7 +220,7 @@ namespace Autodesk.ProcessPower.CloudService
                                 },
                                 (info) => {
                                     //new
-                                    lock (iteminfo)
+                                    lock (existiteminfo)
                                     {
                                         iteminfo[info.Name] = info;
                                         localdwgids.Add(LocalRowId(prj, info));
@@ -271,7 +271,7 @@ namespace Autodesk.ProcessPower.CloudService
                 bool bCheckedout = CheckedOutByMe(pinfo);
                 // Items checked out by this user stay writable locally only when they were sent
                 // and the caller asked to keep them checked out; everything else ends read-only.
-                bool bLocalWritable = !bCheckedout;
+                bool bLocalWritable = false;
                 if (bCheckedout && bExisting)
                 {
                     if(syncinfo.KeepCheckedOut)
