@@ -71,6 +71,8 @@ namespace Autodesk.ProcessPower.CloudService
                     {
                         lock (this)
                         {
+                            if (_count >= _maxRetry)
+                                return false;
                             _count++;
                             // Backoff grows by 500 ms per retry: count 1 waits 500 ms, count 10
                             // waits 5000 ms, and count 100 reaches the 50000 ms cap.
