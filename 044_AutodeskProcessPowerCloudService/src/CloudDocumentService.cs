@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
@@ -52,6 +53,7 @@ namespace Autodesk.ProcessPower.CloudService
     /// </summary>
     private void AlterWorkspaceDatabases(PlantProject project, IEnumerable<DataSetInfo> dsinfos, CancellationToken ct = default)
     {
+      ConcurrentQueue<Exception> errors = new ConcurrentQueue<Exception>();
       ((IEnumerable<Project>)project.ProjectParts).AsParallel().ForAll(prj =>
       {
         EnsureDatabaseConnection(prj);
@@ -67,8 +69,9 @@ namespace Autodesk.ProcessPower.CloudService
             dataSetInfo = dsinfos.FirstOrDefault(p => string.Compare(p.Id, prj.PartName, StringComparison.OrdinalIgnoreCase) == 0);
           }
 
-          // Any failure in one part is swallowed so the other parts, which run in parallel, still
-          // get altered; the failed part is left partly prepared.
+          // Any failure in one part is collected so the other parts, which run in parallel, still
+          // get altered; the failed part is left partly prepared and the failures are thrown
+          // together once all parts have run.
           try
           {
             // A missing data set or one without a modification time stamps revision 0; otherwise
@@ -79,11 +82,16 @@ namespace Autodesk.ProcessPower.CloudService
             AlterWorkspaceDb(database, default(CancellationToken));
             EnlistTablesToTombstoneManagement(prj);
           }
-          catch
+          catch (Exception ex)
           {
+            errors.Enqueue(ex);
           }
         }
       });
+      if (!errors.IsEmpty)
+      {
+        throw new AggregateException(errors);
+      }
     }
 
     /// <summary>
