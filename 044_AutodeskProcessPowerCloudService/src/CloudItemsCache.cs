@@ -173,14 +173,15 @@ namespace Autodesk.ProcessPower.CloudService
         internal ProjectItemInfo[] GetItemsInFolder(string fpath, bool bRecursive, CancellationToken ct = default(CancellationToken))
         {
             List<ProjectItemInfo> files = new List<ProjectItemInfo>();
+            string prefix = fpath.Length == 0 ? fpath : fpath + "\\";
             foreach (var path in m_cacheData.foldersByPath)
             {
                 // The folder itself is excluded from its own listing. Files are not checked for
                 // this.
-                if (path.Key.StartsWith(fpath, StringComparison.Ordinal)
+                if (path.Key.StartsWith(prefix, StringComparison.Ordinal)
                         && string.Compare(path.Key, fpath, StringComparison.Ordinal) != 0)
                 {
-                    if (bRecursive || path.Key.Substring(fpath.Length + 1).IndexOf("\\", StringComparison.Ordinal) < 0)
+                    if (bRecursive || path.Key.Substring(prefix.Length).IndexOf("\\", StringComparison.Ordinal) < 0)
                     {
                         files.Add(path.Value);
                     }
@@ -188,9 +189,9 @@ namespace Autodesk.ProcessPower.CloudService
             }
             foreach (var path in m_cacheData.filesByPath)
             {
-                if (path.Key.StartsWith(fpath, StringComparison.Ordinal))
+                if (path.Key.StartsWith(prefix, StringComparison.Ordinal))
                 {
-                    if (bRecursive || path.Key.Substring(fpath.Length + 1).IndexOf("\\", StringComparison.Ordinal) < 0)
+                    if (bRecursive || path.Key.Substring(prefix.Length).IndexOf("\\", StringComparison.Ordinal) < 0)
                     {
                         files.Add(path.Value);
                     }
@@ -312,8 +313,9 @@ namespace Autodesk.ProcessPower.CloudService
             {
                 forceGetAll = BuildPath.All;
             }
-            // This copy shares the same dictionary instances as the current cache; it does not
-            // clone them. It starts as Successed and only a caught exception downgrades it.
+            // This copy starts with the same dictionary instances as the current cache; an item
+            // fetch below replaces them with new ones before filling. It starts as Successed and
+            // only a caught exception downgrades it.
             CacheData internalCache = new CacheData(m_cacheData){buildStatus=BuildStatus.Successed};
             try
             {
@@ -321,6 +323,10 @@ namespace Autodesk.ProcessPower.CloudService
                 // full build is requested. The OnlyProjectInfo path skips this block.
                 if ((impact & PlantNotificationJob.DBImpact.FilesTable) == PlantNotificationJob.DBImpact.FilesTable || (forceGetAll == BuildPath.All))
                 {
+                    internalCache.foldersById = new Dictionary<string, ProjectItemInfo>();
+                    internalCache.filesById = new Dictionary<string, ProjectItemInfo>();
+                    internalCache.foldersByPath = new Dictionary<string, ProjectItemInfo>();
+                    internalCache.filesByPath = new Dictionary<string, ProjectItemInfo>();
                     try
                     {
                         foreach(var item in (await P360Service.GetProjectItemsInfo(m_service.Region, null, projectId, null, null, ct).ConfigureAwait(false)))
@@ -349,7 +355,7 @@ namespace Autodesk.ProcessPower.CloudService
                 {
                     try
                     {
-                        var hubProjectr = await P360Service.GetProjectInfo(m_service.Region, null, m_service.ProjectId,m_service.A360BimProjectType, ct).ConfigureAwait(false);
+                        var hubProjectr = await P360Service.GetProjectInfo(m_service.Region, null, projectId,m_service.A360BimProjectType, ct).ConfigureAwait(false);
                         // A null reply keeps the previously cached project details.
                         if (hubProjectr != null)
                         {
@@ -368,6 +374,20 @@ namespace Autodesk.ProcessPower.CloudService
                 {
                     Interlocked.Exchange(ref m_cacheData, internalCache);
                 }
+            }
+            catch (Exception)
+            {
+                bool bLocked = false;
+                try
+                {
+                    m_spinLock.Enter(ref bLocked);
+                    m_Status |= (int)impact;
+                }
+                finally
+                {
+                    if (bLocked) m_spinLock.Exit(false);
+                }
+                throw;
             }
             finally
             {

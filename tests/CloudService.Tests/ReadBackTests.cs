@@ -97,5 +97,34 @@ namespace CloudService.Tests
             // Not under this copy's document control until its row takes the service's id.
             Assert.False(server.IsUnderDocumentControl(drawing));
         }
+
+        // A folder another copy added lists its own items, not a sibling whose name begins with the folder's.
+        [Fact]
+        public async Task AFolderListsNoSiblingSharingItsNamesStart()
+        {
+            ProjectServiceJob created = await P360Service.UploadProjectV2(null, "s1", new CreateProjectMetadataV2
+            {
+                ProjectInfo = new ProjectInfo { Name = "Plant1", ProjectHubId = "b." + Guid.NewGuid(), ProjectFolderUrn = "urn:adsk.wipprod:fs.folder:co.plant1", A360_Link = new ProjectLink { Link = "b." + Guid.NewGuid() } }
+            });
+            string projectId = (string)Newtonsoft.Json.Linq.JObject.Parse(created.Data)["ProjectId"];
+            await P360Service.CheckInProjectItemsV2(null, "s1", new SyncMetadataV2
+            {
+                ProjectId = projectId,
+                ProjectPartType = "PnId",
+                ClientId = Guid.NewGuid().ToString(),
+                Items =
+                {
+                    new SyncItemInfoV2 { FullName = "Area1", ItemType = "FOLDER", OpType = "ADD", ModifiedAt = DateTime.UtcNow },
+                    new SyncItemInfoV2 { FullName = "Area10", ItemType = "FOLDER", OpType = "ADD", ModifiedAt = DateTime.UtcNow }
+                }
+            });
+            CloudDocumentService service = new CloudDocumentService { ProjectId = projectId, SessionId = "s1" };
+            DocumentServer server = new DocumentServerWrap(service);
+            await service.ItemsCache.ForceBuildAsync();
+
+            DocFolder area1 = server.GetDocFolders(server.GetProjectFolder()).Single(f => f.Name == "Area1");
+            Assert.Empty(server.GetDocItems(area1));
+        }
+
     }
 }
