@@ -32,16 +32,15 @@ namespace Autodesk.ProcessPower.CloudService
     {
 		CloudDocumentService _cds;
         /// <summary>
-        /// One token source is shared by every call made through this wrapper. After Cancel is
-        /// called, every later call that passes _cts.Token also sees cancellation, because the
-        /// source is never replaced.
+        /// One token source is shared by every call made through this wrapper. Cancel replaces
+        /// the source with a fresh one, so calls started after Cancel are not cancelled.
         /// </summary>
-        readonly CancellationTokenSource _cts = new();
+        CancellationTokenSource _cts = new();
         /// <summary>
         /// Cancel reaches work that was given _cts.Token. Overloads that receive a non-default
         /// caller token use that token instead, so this Cancel does not affect them.
         /// </summary>
-        public void Cancel() { _cts.Cancel(); }
+        public void Cancel() { Interlocked.Exchange(ref _cts, new CancellationTokenSource()).Cancel(); }
         public DocumentServerWrap(CloudDocumentService cds)
         {
             _cds = cds;

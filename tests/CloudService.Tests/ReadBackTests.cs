@@ -126,5 +126,22 @@ namespace CloudService.Tests
             Assert.Empty(server.GetDocItems(area1));
         }
 
+        // An operation the user cancelled leaves the document server serving the next one.
+        [Fact]
+        public async Task ACancelLeavesLaterCallsRunning()
+        {
+            ProjectServiceJob created = await P360Service.UploadProjectV2(null, "s1", new CreateProjectMetadataV2
+            {
+                ProjectInfo = new ProjectInfo { Name = "Plant1", ProjectHubId = "b." + Guid.NewGuid(), ProjectFolderUrn = "urn:adsk.wipprod:fs.folder:co.plant1", A360_Link = new ProjectLink { Link = "b." + Guid.NewGuid() } }
+            });
+            CloudDocumentService service = new CloudDocumentService { ProjectId = (string)Newtonsoft.Json.Linq.JObject.Parse(created.Data)["ProjectId"], SessionId = "s1" };
+            service.SetChannelName();
+            DocumentServerWrap server = new DocumentServerWrap(service);
+            await service.ItemsCache.ForceBuildAsync();
+
+            server.Cancel();
+
+            Assert.Equal(0L, server.GetProjectSize(null));
+        }
     }
 }
