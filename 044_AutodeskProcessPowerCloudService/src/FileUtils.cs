@@ -8,13 +8,12 @@ namespace Autodesk.ProcessPower.CloudService
         /// <summary>
         /// Returns 0 when the file is missing or unreadable.
         /// </summary>
-        public static Int32 GetFileSize(string fname)
+        public static Int64 GetFileSize(string fname)
         {
             try
             {
                 FileInfo fi = new FileInfo(fname);
-                // The cast overflows for files of 2 GB or more.
-                return (Int32)fi.Length;
+                return fi.Length;
             }
             catch
             {
