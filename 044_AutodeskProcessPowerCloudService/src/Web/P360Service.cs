@@ -35,10 +35,12 @@ namespace Autodesk.ProcessPower.CloudService.Web
         private MultiKeyDictionary<string, string, IPlantP360Client> m_p360Clients = new MultiKeyDictionary<string, string, IPlantP360Client>();
 
         /// <summary>
-        /// Created lazily by Instance. The null check there is not locked, so two threads arriving
-        /// together can each build and initialize their own instance.
+        /// Created lazily by Instance. Creation is locked, and the instance is published only after
+        /// it has been initialized.
         /// </summary>
-        private static P360Service s_service;
+        private static volatile P360Service s_service;
+
+        private static readonly object s_instanceLocker = new object();
 
         private Autodesk.Http.RestClientOptions m_p360Options;
         private Autodesk.Http.RestClientOptions m_p360ODataOptions;
@@ -53,8 +55,15 @@ namespace Autodesk.ProcessPower.CloudService.Web
             {
                 if (s_service == null)
                 {
-                    s_service = new P360Service();
-                    s_service.Initialize();
+                    lock (s_instanceLocker)
+                    {
+                        if (s_service == null)
+                        {
+                            P360Service service = new P360Service();
+                            service.Initialize();
+                            s_service = service;
+                        }
+                    }
                 }
 
                 return s_service;
@@ -72,7 +81,7 @@ namespace Autodesk.ProcessPower.CloudService.Web
         /// <summary>
         /// Reads PnPCloudConfig.json from the vertical's path and builds the two option templates
         /// that GetClient copies for each client. A missing or unreadable file makes this throw,
-        /// and Instance then stays unusable on later calls because s_service is already assigned.
+        /// and Instance then tries again on the next call because s_service is not yet assigned.
         /// </summary>
         internal void Initialize()
         {

@@ -32,7 +32,9 @@ namespace Autodesk.ProcessPower.CloudService.Web
     {
         private static int UploadPartSize = 5 * 1024 * 1024; //5Mb - default
 
-        private static ProjectsService s_service;
+        private static volatile ProjectsService s_service;
+
+        private static readonly object s_instanceLocker = new();
 
         private IConfigurationRoot m_config;
 
@@ -313,8 +315,15 @@ namespace Autodesk.ProcessPower.CloudService.Web
             {
                 if (s_service == null)
                 {
-                    s_service = new ProjectsService();
-                    s_service.Initialize();
+                    lock (s_instanceLocker)
+                    {
+                        if (s_service == null)
+                        {
+                            ProjectsService service = new ProjectsService();
+                            service.Initialize();
+                            s_service = service;
+                        }
+                    }
                 }
                 return s_service;
             }
