@@ -97,6 +97,7 @@ namespace Autodesk.ProcessPower.CloudService.Web
             
 
             var rr = JsonConvert.DeserializeObject<OSSDirectS3DownloadResource>(url);
+            long startPosition = outStream.CanSeek ? outStream.Position : 0;
             using (var client = new HttpClient())
             {
                 int nRetries = 0;
@@ -105,6 +106,11 @@ namespace Autodesk.ProcessPower.CloudService.Web
                 {
                     if (nRetries > 0)
                     {
+                        if (outStream.CanSeek)
+                        {
+                            outStream.Position = startPosition;
+                            outStream.SetLength(startPosition);
+                        }
                         url = await P360Service.RecreateDownloadStorageId(rr.bucket,  rr.objectKey,region,sessionId).ConfigureAwait(false);
                         rr = JsonConvert.DeserializeObject<OSSDirectS3DownloadResource>(url);
                     }
