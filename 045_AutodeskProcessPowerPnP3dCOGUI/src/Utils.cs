@@ -91,7 +91,7 @@ namespace Autodesk.ProcessPower.PnP3dCOGUI
 
         public static void UpdateCOGIdsInNOD(Database db, ObjectIdCollection cogIds)
         {
-            if (null == db || null == cogIds || cogIds.Count <= 0)
+            if (null == db || null == cogIds)
                 return;
 
             using (Transaction tr = db.TransactionManager.StartTransaction())
@@ -234,8 +234,8 @@ namespace Autodesk.ProcessPower.PnP3dCOGUI
                 Commands.SnapshotCoGIds.Remove(cogId);
             }
 
-            // When the last id is removed the count is zero and UpdateCOGIdsInNOD returns early,
-            // so the Xrecord keeps the last stored ids.
+            // When the last id is removed the count is zero and UpdateCOGIdsInNOD clears the
+            // stored ids in the Xrecord.
             UpdateCOGIdsInNOD(db, Commands.SnapshotCoGIds);
         }
 

@@ -161,6 +161,16 @@ namespace PnP3dCOGUI.Tests
         }
 
         [Fact]
+        public void RemovingTheLastSnapshotIdClearsTheIdsStoredInTheDrawing()
+        {
+            Assert.Equal(0, Run("PLANTSNAPSHOTCOG", "102 100\n", new StringWriter()));
+            Document doc = Application.DocumentManager.MdiActiveDocument;
+            Utils.UpdateCOGId(Assert.Single(Snapshots()).ObjectId, false, doc.Database);
+
+            Assert.Empty(Utils.GetExistingSnapshotIds(doc) ?? new ObjectIdCollection());
+        }
+
+        [Fact]
         public void NoSnapshotForAnEmptySelectionOrPartsWithoutWeight()
         {
             var output = new StringWriter();
