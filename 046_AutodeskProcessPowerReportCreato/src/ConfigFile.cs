@@ -46,9 +46,9 @@ namespace Autodesk.ProcessPower.ReportCreator
 
         private void GetOutputFile()
         {
-            // The extension check is case-sensitive, so a name ending in ".RCF" leaves
-            // m_outputFile unset and the later save has no target.
-            if (m_file.EndsWith(Legacy_FileExtension))
+            // The extension check ignores case, so a name ending in ".RCF" also gets
+            // an output file beside it.
+            if (m_file.EndsWith(Legacy_FileExtension, StringComparison.OrdinalIgnoreCase))
             {
                 string output_file = Path.GetFileNameWithoutExtension(m_file) + New_FileExtension;
                 string folder = Path.GetDirectoryName(m_file);
