@@ -1300,7 +1300,14 @@ namespace Autodesk.ProcessPower.ReportCreator
             m_settings.FirstStart = false;
 
             // Save settings  
-            m_settings.ToXmlFile(m_settings.FileName);
+            try
+            {
+                m_settings.ToXmlFile(m_settings.FileName);
+            }
+            catch
+            {
+                // Saving may fail when installed into a protected folder; continue without it.
+            }
         }
         #endregion
 
