@@ -350,11 +350,13 @@ namespace Autodesk.ProcessPower.ReportCreator
 
                         // A counted level is tested against the folders resolved so far. The loop
                         // moves on only when that directory does not yet exist.
-                        if (counterActive && Directory.Exists(Path.Combine(AssemblePathFromComponents(output), resolvedString)))
+                        if (counterActive && Directory.Exists(output.Count == 0 ? resolvedString : Path.Combine(AssemblePathFromComponents(output), resolvedString)))
                         {
                             input.Clear();
                             unresolvedString = pathComponent;
                             currentCounter++;
+                            if (appendWithSeparator)
+                                projectVariableDefined = false;
                         }
                         else
                             break;

@@ -159,6 +159,20 @@ namespace ReportCreator.Tests
             }
         }
 
+        // A counted folder right after the project path: each run exports into the next folder not yet there.
+        [Fact]
+        public void ExportsIntoTheNextFreeCountedFolderOfTheProject()
+        {
+            string projectFile = MakeProject();
+            WriteReportConfiguration(exportPath: "[PP]Run[C]/[PN]_[RCFX]");
+
+            Assert.Equal(0, RunReportCreator("/PROJECT", projectFile, "/CONFIG", "Pumps", "/HIDDEN", "/QUIET"));
+            Assert.Equal(0, RunReportCreator("/PROJECT", projectFile, "/CONFIG", "Pumps", "/HIDDEN", "/QUIET"));
+
+            Assert.True(File.Exists(Path.Combine(m_folder, "Demo", "Run1", "Demo_Pumps.csv")));
+            Assert.True(File.Exists(Path.Combine(m_folder, "Demo", "Run2", "Demo_Pumps.csv")));
+        }
+
         [Fact]
         public void MissingProjectEndsWithItsExitCodeAndExportsNothing()
         {
