@@ -1036,7 +1036,7 @@ namespace Autodesk.ProcessPower.ReportCreator
             {
                 m_propertiesGridView.BeginEdit(false);
             }
-            else if (e.ColumnIndex == 2)
+            else if (e.ColumnIndex == 2 && e.RowIndex >= 0)
             {
                 var dt = (DataTable)m_propertiesGridView.DataSource;
                 SortOrderType currentSortOrder = SortOrderType.None;
