@@ -659,7 +659,7 @@ namespace Autodesk.ProcessPower.ReportCreator
         {
             string name1 = name;
 
-            if (!name.EndsWith(Resources.ReportCreator.ReportConfigFileLegacyExtension, StringComparison.OrdinalIgnoreCase) || !name.EndsWith(Resources.ReportCreator.ReportConfigFileExtension, StringComparison.OrdinalIgnoreCase))
+            if (!name.EndsWith(Resources.ReportCreator.ReportConfigFileLegacyExtension, StringComparison.OrdinalIgnoreCase) && !name.EndsWith(Resources.ReportCreator.ReportConfigFileExtension, StringComparison.OrdinalIgnoreCase))
                 name1 = name1 + Resources.ReportCreator.ReportConfigFileLegacyExtension;
 
             return Path.Combine(path, name1);
