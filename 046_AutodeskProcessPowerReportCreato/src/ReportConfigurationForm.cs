@@ -178,7 +178,9 @@ namespace Autodesk.ProcessPower.ReportCreator
                 {
                     //Show the RCF Migrator warning and disable all the function of currently selected RCF
                     this.ShowMigratorWarning(true);
+                    m_currentReportConfig = null;
                     this.DisableAllFuntions();
+                    UpdateSaveDeleteOkBtnState();
                 }
                 else
                 {
