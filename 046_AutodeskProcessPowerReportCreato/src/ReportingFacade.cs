@@ -453,6 +453,7 @@ namespace Autodesk.ProcessPower.ReportCreator
 
             if (m_reportLayoutStream != null)
             {
+                m_reportLayoutStream.Position = 0;
                 cloneReport.LoadLayout(m_reportLayoutStream);
             }
             else if (!string.IsNullOrEmpty(m_repConfig.ReportLayout))
