@@ -304,10 +304,8 @@ namespace Autodesk.ProcessPower.ReportCreator
 
             if (dlg.ShowDialog() == DialogResult.OK)
             {
-                // The chosen folder goes into the shared settings at once and raises its change
-                // event. Cancel does not revert it, though the file is written only on OK.
-                settings.ReportFilesCustomPath = dlg.SelectedPath;
-                m_customPathTxtBox.Text = settings.ReportFilesCustomPath;
+                // The chosen folder is only shown in the text box; the settings take it on OK.
+                m_customPathTxtBox.Text = dlg.SelectedPath;
             }
         }
 
