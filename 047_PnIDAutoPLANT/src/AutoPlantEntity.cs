@@ -215,6 +215,7 @@ namespace PnID_AutoPLANT
             // which was copied above only when empty.
             foreach (KeyValuePair<string, string> kvp in src.Properties)
             {   // overwrites with more recent property value
+                if (kvp.Key == "KEYTAG") continue;
                 Properties[kvp.Key] = kvp.Value;
             }
         }
