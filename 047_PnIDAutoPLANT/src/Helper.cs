@@ -349,7 +349,7 @@ namespace PnID_AutoPLANT
 
                         //disclude closed polylines
                         if (abutLineEndPt[0].IsEqualTo(abutLineEndPt[1], m_Tol))
-                            break;
+                            continue;
 
                         for (int k = 0; k < 2; k++)
                         {
@@ -518,7 +518,7 @@ namespace PnID_AutoPLANT
 
                             //disclude closed polylines
                             if (abutLineEndPtC[0].IsEqualTo(abutLineEndPtC[1], m_Tol))
-                                break;
+                                continue;
 
                             //get the abutsline direction line for linear intersection tests
                             abutLineDirectionC[0] = abutLineEndPtC[0] - abutSline[1];
