@@ -428,7 +428,10 @@ namespace PnID_AutoPLANT
         {
             var res = false;
             Dictionary<string, KeyTag> tagMap = null;
-            m_KeyTagMap.TryGetValue(tblName, out tagMap);
+            if (m_KeyTagMap != null)
+            {
+                m_KeyTagMap.TryGetValue(tblName, out tagMap);
+            }
             
             try
             {
@@ -513,8 +516,11 @@ namespace PnID_AutoPLANT
                                 else
                                 {
                                     newBarkingLine = true;
-                                    --sublineCount;
-                                    lineId = sublineCount.ToString();
+                                    do
+                                    {
+                                        --sublineCount;
+                                        lineId = sublineCount.ToString();
+                                    } while (lineList.ContainsKey(lineId));
                                 }
 
                                 if (newBarkingLine)
@@ -672,7 +678,7 @@ namespace PnID_AutoPLANT
         {
             Dictionary<string, KeyTag> tagMap = null;
             // Tables without a tag map are left unchanged.
-            if (!m_KeyTagMap.TryGetValue(tblName, out tagMap))
+            if (m_KeyTagMap == null || !m_KeyTagMap.TryGetValue(tblName, out tagMap))
             {
                 return;
             }
