@@ -658,8 +658,6 @@ namespace PnID_AutoPLANT
 
 							leader.Annotation = annoId;
 
-							annoRef.Close();
-
 							break;
 						}
 					}
