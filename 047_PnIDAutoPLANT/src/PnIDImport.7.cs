@@ -319,9 +319,9 @@ namespace PnID_AutoPLANT
 
                         Polyline newPolyline = new Polyline();
                         newPolyline.AddVertexAt(0, new Point2d(autocadLine.StartPoint.X, autocadLine.StartPoint.Y), 0, 0, 0);
-                        // Inserting at index 0 twice stores the end point first and the start
-                        // point second, so a converted Line runs end to start.
-                        newPolyline.AddVertexAt(0, new Point2d(autocadLine.EndPoint.X, autocadLine.EndPoint.Y), 0, 0, 0);
+                        // The start point is stored first and the end point second, so a
+                        // converted Line runs start to end.
+                        newPolyline.AddVertexAt(1, new Point2d(autocadLine.EndPoint.X, autocadLine.EndPoint.Y), 0, 0, 0);
                         polylineList.Add(newPolyline);
                     }
                     else if (dbObj != null && dbObj is Polyline)
