@@ -83,7 +83,10 @@ namespace PnID_AutoPLANT
                             }
                         }
 
-                        moduleExtents.AddExtents(polyExtents);
+                        if (bLeaderFound)
+                            moduleExtents.AddExtents(polyExtents);
+                        else
+                            moduleExtents = polyExtents;
                         bLeaderFound = true;
                     }
                     catch
@@ -567,8 +570,9 @@ namespace PnID_AutoPLANT
                         continue;
 
                     bool bConnected = false;
-                    // LinePpIds is not checked for null here, unlike in the nozzle code; the call
-                    // assumes matched lines hold segments.
+                    // A matched line without segments cannot be connected and is logged as an
+                    // error below.
+                    if (pipe.LinePpIds != null)
                     foreach (PpObjectId linePpId in pipe.LinePpIds)
                     {
                         try
