@@ -54,8 +54,9 @@ namespace PnID_AutoPLANT
                     PSSModified = false;
                     m_PSS = null;
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    WriteLog(string.Format("Error: failed to save {0}: {1}", m_PSS.Filename, ex.Message), 1);
                 }
             }
         }
@@ -164,10 +165,10 @@ namespace PnID_AutoPLANT
 
         public void Finish()
         {
-            // The log is closed before the style drawing is saved, so any failure during that save
-            // goes unlogged.
-            m_Log.CloseLog();
+            // The style drawing is saved before the log is closed, so any failure during that save
+            // is logged.
             SavePSS();
+            m_Log.CloseLog();
         }
 
         public void WriteLog(string msg, int messageLevel = -1)
@@ -207,7 +208,7 @@ namespace PnID_AutoPLANT
             FileStream fs = null;
             try
             {
-                fs = new FileStream(Path.Combine(ProjDataDir, name), FileMode.Open);
+                fs = new FileStream(Path.Combine(ProjDataDir, name), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 DataSet ds = new DataSet();
                 ds.ReadXml(fs);
                 // DataSet.ReadXml names a table after its repeating element, so only files whose

@@ -71,6 +71,20 @@ namespace PnIDAutoPLANT.Tests
             Assert.DoesNotContain("BlockReference handle=2B", text);
         }
 
+        [Fact]
+        public void ImportReadsTheDataFilesAnotherProgramHoldsOpenForReading()
+        {
+            string drawing = AutoPlantSource.MakeProject(m_folder);
+            string source = AutoPlantSource.MakeSource(m_folder);
+            string mapping = AutoPlantSource.MakeMapping(m_folder);
+
+            using (new FileStream(Path.Combine(source, "PROJDATA\\PROJDATA", "equip.xml"), FileMode.Open, FileAccess.Read, FileShare.Read))
+                AutoPlantSource.Import(drawing, source, mapping);
+
+            PnPRow pump = Assert.Single(PlantApplication.ProjectPart("PnId").CacheDatabase.Tables["Pump"].Select());
+            Assert.Equal("Feed pump", pump["Description"]);
+        }
+
         private static string DrawingGuid(Project part, string name)
         {
             PnPRow row = part.CacheDatabase.Tables["PnPDrawings"].Select().First(r => string.Equals(Convert.ToString(r["Dwg Name"]), name, StringComparison.OrdinalIgnoreCase));
