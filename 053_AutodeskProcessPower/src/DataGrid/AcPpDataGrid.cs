@@ -55,8 +55,8 @@ namespace Autodesk.ProcessPower.DataGrid
         private static readonly int ESCCHARCODE = 27;
         private static readonly short WM_KEYDOWN = 256;
         private static readonly int WINDOWHANDLEOFFSET = 0x0;
-        private static readonly int MESSAGEOFFSET = 0x04;
-        private static readonly int CHARCODEOFFSET = 0x8;
+        private static readonly int MESSAGEOFFSET = IntPtr.Size;
+        private static readonly int CHARCODEOFFSET = IntPtr.Size * 2;
 
         /// <summary>
         /// TickCount of the last connection-lost message. 0 means none has been shown yet.
@@ -1706,9 +1706,9 @@ namespace Autodesk.ProcessPower.DataGrid
 
         /// <summary>
         /// Runs for every message retrieved on the AutoCAD main thread. lparam points to a MSG
-        /// structure, read by fixed offsets: window handle at 0x0, message at 0x04, wParam at 0x8.
-        /// These offsets match the 32-bit MSG layout; with 8-byte handles the fields sit at
-        /// different offsets. CallNextHookEx must always be reached so other hooks in the chain
+        /// structure, read by offsets scaled to the pointer size: window handle at 0, message at
+        /// one pointer size, wParam at two pointer sizes, matching the MSG layout of the running
+        /// process. CallNextHookEx must always be reached so other hooks in the chain
         /// still see the message.
         /// </summary>
         private static IntPtr GetMsgProc(int code, IntPtr wparam, IntPtr lparam)
