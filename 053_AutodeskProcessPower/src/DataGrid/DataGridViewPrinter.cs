@@ -129,9 +129,9 @@ namespace Autodesk.ProcessPower.DataGrid
                     DataGridViewColumn c = (DataGridViewColumn)m_visibleColumns[m_iCompletedColumns];
                     string text = c.Name;
                     current = new RectangleF(fLeft, m_iTopMargin, c.Width, m_iRowHeight);
-                    // A column is placed only if it fits wholly inside the right margin. Otherwise
-                    // it starts the next page and the header reports more to print.
-                    if (fLeft + c.Width <= m_iPageWidth - m_iRightMargin)
+                    // A column is placed if it is the first on the page or fits wholly inside the
+                    // right margin. Otherwise it starts the next page and the header reports more to print.
+                    if (m_iPageColumns == 0 || fLeft + c.Width <= m_iPageWidth - m_iRightMargin)
                     {
                         g.FillRectangle(bBackgound, current);
                         g.DrawString(text, m_DataGridView.Font, bForeground, current, sFormat);
