@@ -503,9 +503,9 @@ namespace Autodesk.ProcessPower.DataGrid
                     change = import.FindDifferances();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message, Resources.IDS_EXCEL_ImportErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             
             return change != null ? change.HashTable : null;
