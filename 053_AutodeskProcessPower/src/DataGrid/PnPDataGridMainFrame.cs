@@ -910,7 +910,7 @@ namespace Autodesk.ProcessPower.DataGrid
             }
         }
 
-        internal void UnRegisterRowAddedEventHandler()
+        internal void UnRegisterRowAddedEventHandler(bool bClearState)
         {
             try
             {
@@ -920,7 +920,8 @@ namespace Autodesk.ProcessPower.DataGrid
                     pnpDatabase.Tables[PnPDatabase.PnPBase].RowDeleted -=
                         new PnPRowChangeEventHandler(PnPDataGridMainFrame_RowDeleted);
                 }
-                m_gridView.ClearDataGridViewPersistentState();
+                if (bClearState)
+                    m_gridView.ClearDataGridViewPersistentState();
             }
             catch (System.Exception ex)
             {
@@ -2182,11 +2183,11 @@ namespace Autodesk.ProcessPower.DataGrid
                         DataManager.FireProjectPartChanging(this, e1);
                     }
 
-                    // Row handlers are unhooked only when clearing to null. Otherwise
-                    // RegisterRowAddedEventHandler runs without a prior unhook.
-                    if (value == null)
+                    // The old part's row handlers are unhooked before the new part's handlers
+                    // are hooked. The saved grid states are cleared only when clearing to null.
+                    if (m_ProjectPart != null)
                     {
-                        UnRegisterRowAddedEventHandler();
+                        UnRegisterRowAddedEventHandler(value == null);
                     }
 
                     if (handled)
@@ -2370,28 +2371,34 @@ namespace Autodesk.ProcessPower.DataGrid
         public void ExportClick()
         {
             // Each flag blocks the other action, so import and export cannot overlap. The export
-            // flag is not reset when ExportExcel throws.
+            // flag is reset even when ExportExcel throws.
             if (!m_exportClicked && !m_importClicked)
             {
                 m_exportClicked = true;
-                string nodeName = null;
-                if (ControlType != PnPControlType.CustomView)
+                try
                 {
-                    TreeNode selected = m_treeView.GetSelectedNode();
-                    if (selected != null)
+                    string nodeName = null;
+                    if (ControlType != PnPControlType.CustomView)
                     {
-                        nodeName = selected.Name;
+                        TreeNode selected = m_treeView.GetSelectedNode();
+                        if (selected != null)
+                        {
+                            nodeName = selected.Name;
+                        }
                     }
-                }
-                else
-                {
-                    PnPTagInfo taginfo = DataManager.DMTreeView.CurrentNodeTag;
-                    if (taginfo != null)
-                        nodeName = taginfo.Text;
-                }
+                    else
+                    {
+                        PnPTagInfo taginfo = DataManager.DMTreeView.CurrentNodeTag;
+                        if (taginfo != null)
+                            nodeName = taginfo.Text;
+                    }
 
-                m_gridView.ExportExcel(nodeName);
-                m_exportClicked = false;
+                    m_gridView.ExportExcel(nodeName);
+                }
+                finally
+                {
+                    m_exportClicked = false;
+                }
             }
         }
 
@@ -2465,6 +2472,7 @@ namespace Autodesk.ProcessPower.DataGrid
             }
             catch (System.Exception ex)
             {
+                m_importClicked = false;
                 AcPpDataGrid.HandleException(ex);
             }
         }
@@ -2657,7 +2665,7 @@ namespace Autodesk.ProcessPower.DataGrid
             try
             {
                 // This flag mutes DataLinkOperationOccurred while the tree is rebuilt. It is reset
-                // only on the success path.
+                // on success and on failure.
                 m_isInDatabaseSetupProcess = true;
 
                 TreeNode node = null;
@@ -2762,6 +2770,7 @@ namespace Autodesk.ProcessPower.DataGrid
             }
             catch (System.Exception ex)
             {
+                m_isInDatabaseSetupProcess = false;
                 AcPpDataGrid.HandleException(ex);
             }
         }
@@ -3721,8 +3730,13 @@ namespace Autodesk.ProcessPower.DataGrid
         /// A '*' splits the text into literal parts. The first part is anchored at the start and
         /// the last part at the end, with lazy gaps between parts. '#' becomes a digit class.
         /// Examples: "P*01" gives "^P(.*?)01$", "A#" gives "^A\d$", and "*x" gives "(.*?)x$". The
-        /// parts are not escaped, so other regex characters in the text act as pattern syntax.
+        /// parts are escaped, so other regex characters in the text are matched literally.
         /// </summary>
+        private static string EscapeSearchPart(string part)
+        {
+            // '#' is kept unescaped so the digit replacement below still applies.
+            return Regex.Escape(part).Replace("\\#", "#");
+        }
         private string GeneratePattern(string searchText)
         {
             StringBuilder sb = new StringBuilder();
@@ -3740,15 +3754,15 @@ namespace Autodesk.ProcessPower.DataGrid
                         // pattern has no start anchor.
                         if (i == 0)
                         {
-                            sb.Append(string.Format("^{0}", parts[i]));
+                            sb.Append(string.Format("^{0}", EscapeSearchPart(parts[i])));
                         }
                         else if (i == parts.Length - 1)
                         {
-                            sb.Append(string.Format("(.*?){0}$", parts[i]));
+                            sb.Append(string.Format("(.*?){0}$", EscapeSearchPart(parts[i])));
                         }
                         else
                         {
-                            sb.Append(string.Format("(.*?){0}", parts[i]));
+                            sb.Append(string.Format("(.*?){0}", EscapeSearchPart(parts[i])));
                         }
                     }
                 }
@@ -3757,7 +3771,7 @@ namespace Autodesk.ProcessPower.DataGrid
             {
                 // Without '*', the whole cell must match, case-insensitively through the caller's
                 // options.
-                sb.Append(string.Format("^{0}$", searchText));
+                sb.Append(string.Format("^{0}$", EscapeSearchPart(searchText)));
             }
             // '#' is replaced after the anchors are built, so it applies to every part.
             return sb.ToString().Replace("#", "\\d");
