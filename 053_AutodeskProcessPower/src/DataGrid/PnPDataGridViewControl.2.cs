@@ -209,7 +209,7 @@ namespace Autodesk.ProcessPower.DataGrid
       // not in the project list are.
       if (this.m_projectSpecList == null || this.m_projectSpecList.Count <= 0)
       {
-        foreach (string staticSpec in this.m_staticSpecList)
+        foreach (string staticSpec in this.m_staticSpecList ?? new System.Collections.Specialized.StringCollection())
         {
           if (!string.IsNullOrEmpty(staticSpec))
             offSpecList.Add(staticSpec);
@@ -217,7 +217,7 @@ namespace Autodesk.ProcessPower.DataGrid
       }
       else
       {
-        foreach (string staticSpec in this.m_staticSpecList)
+        foreach (string staticSpec in this.m_staticSpecList ?? new System.Collections.Specialized.StringCollection())
         {
           if (!string.IsNullOrEmpty(staticSpec) && !this.m_projectSpecList.Contains(staticSpec))
             offSpecList.Add(staticSpec);
@@ -586,12 +586,12 @@ namespace Autodesk.ProcessPower.DataGrid
       // empty.
       if (this.m_allSizesInSpec == null || this.m_allSizesInSpec.Count <= 0)
       {
-        foreach (string staticSize in this.m_staticSizeList)
+        foreach (string staticSize in this.m_staticSizeList ?? new System.Collections.Specialized.StringCollection())
           offSpecSizes.Add(staticSize);
       }
       else
       {
-        foreach (string staticSize in this.m_staticSizeList)
+        foreach (string staticSize in this.m_staticSizeList ?? new System.Collections.Specialized.StringCollection())
         {
           bool flag = false;
           // A static size counts as in-spec only when its mapped spec size is found in
