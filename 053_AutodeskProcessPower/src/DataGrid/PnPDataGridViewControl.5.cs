@@ -383,11 +383,11 @@ namespace Autodesk.ProcessPower.DataGrid
 
 							// The offset is clamped to Maximum - LargeChange, the highest value a
 							// user can reach on a WinForms scrollbar. For example, Maximum 1000
-							// and LargeChange 300 give a ceiling of 700. The hidden width of the
-							// first partly shown column is then added so the thumb tracks the
+							// and LargeChange 300 give a ceiling of 700. The offset already holds
+							// the hidden width of the first partly shown column, so the thumb tracks the
 							// exact pixel position.
 							m_dataGridViewHScroll.Value = (m_pnIDDataGridView.HorizontalScrollingOffset > copyOfLetValue ? copyOfLetValue :
-								m_pnIDDataGridView.HorizontalScrollingOffset) + m_pnIDDataGridView.FirstDisplayedScrollingColumnHiddenWidth;
+								m_pnIDDataGridView.HorizontalScrollingOffset);
 						}
 					}
 
@@ -407,10 +407,10 @@ namespace Autodesk.ProcessPower.DataGrid
 		{
 			try
 			{
-				// While AutoCAD is busy, the method returns without setting e.Cancel, so the edit
-				// is not blocked.
+				// While AutoCAD is busy, the edit is cancelled.
 				if (AcPpDataGrid.IsAcadBusy(true, this))
 				{
+					e.Cancel = true;
 					return;
 				}
 
