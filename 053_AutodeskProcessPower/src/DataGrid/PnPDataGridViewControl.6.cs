@@ -643,6 +643,8 @@ namespace Autodesk.ProcessPower.DataGrid
                     // BeginEdit and EndEdit bracket all accepted cells of one row, so the row is
                     // committed once and not once per cell.
                     row.BeginEdit();
+                    try
+                    {
                     List<MapCellKey> careOldMapKeys = pair.Value;
                     foreach (MapCellKey oldMapKey in careOldMapKeys)
                     {
@@ -729,10 +731,16 @@ namespace Autodesk.ProcessPower.DataGrid
                         if (sw != null)
                             WriteLogFile(sw, dgvRow.Cells[oldMapKey.colName], value, true);
                     }
+                    }
+                    catch
+                    {
+                        row.CancelEdit();
+                        throw;
+                    }
 
-                    // EndEdit still runs for a row when a cell was skipped or cancelled; it does
-                    // not run when an exception leaves the row loop, because control jumps
-                    // straight to the catch.
+                    // EndEdit still runs for a row when a cell was skipped or cancelled; when an
+                    // exception leaves the row loop, the row's edit is cancelled instead and the
+                    // exception goes on to the catch.
                     try 
                     { 
                         ParentControl.IsEditInProgress = true;
