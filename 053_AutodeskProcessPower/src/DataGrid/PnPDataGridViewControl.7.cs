@@ -192,7 +192,7 @@ namespace Autodesk.ProcessPower.DataGrid
 				// A plain <> drops rows whose value is null, so "or is null" keeps them in the
 				// result. DoFilter ANDs this whole condition onto any existing filter, so operator
 				// precedence over that combined text matters.
-				filterCondition = $"{colName}<>{MakeCellValueForFilter(m_currentClickedCell)} or {colName} is null";
+				filterCondition = $"({colName}<>{MakeCellValueForFilter(m_currentClickedCell)} or {colName} is null)";
 			}
 			DoFilter(filterCondition);
 			if (ParentControl != null)
@@ -221,7 +221,7 @@ namespace Autodesk.ProcessPower.DataGrid
 				{
 					// Mirrors the exclude case: selecting a null or empty text cell matches both
 					// NULL and the empty literal.
-					filterCondition = $"{colName} IS NULL or {colName}={Autodesk.ProcessPower.DataObjects.PnPDatabase.ToSQLLiteral(string.Empty)}";
+					filterCondition = $"({colName} IS NULL or {colName}={Autodesk.ProcessPower.DataObjects.PnPDatabase.ToSQLLiteral(string.Empty)})";
 				}
 				else
 				{
@@ -685,8 +685,8 @@ namespace Autodesk.ProcessPower.DataGrid
 								break;
 							}
 						}
-						// Reached only when m_selectedItemsList is non-empty.
-						if (m_selectedItemsList.ContainsKey(num3))
+						// A null m_selectedItemsList is treated as empty.
+						if (m_selectedItemsList != null && m_selectedItemsList.ContainsKey(num3))
 						{
 							if (dataGridViewRow.Index == -1)
 							{
