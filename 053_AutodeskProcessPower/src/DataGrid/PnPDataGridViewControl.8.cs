@@ -26,10 +26,10 @@ public partial class PnPDataGridViewControl : UserControl
     private void PerformPaste() {
         if (!Clipboard.ContainsText()) return;
 
+        bool StartedModelessOp = false;
         try {
             if (!VerifyCellPaste()) return;
 
-            bool StartedModelessOp = false;
             string TextToPaste = Clipboard.GetText();
             Document ActiveDoc = AcApplication.DocumentManager.MdiActiveDocument;
 
@@ -76,15 +76,17 @@ public partial class PnPDataGridViewControl : UserControl
 
             }
 
-            if (StartedModelessOp == true) {
-                EndModelessOperation();
-            }
         }
         catch (ExternalException error) {
             AcPpDataGrid.HandleException(error);
         }
         catch (Exception error) {
             AcPpDataGrid.HandleException(error);
+        }
+        finally {
+            if (StartedModelessOp == true) {
+                EndModelessOperation();
+            }
         }
     }
 
@@ -524,8 +526,8 @@ public partial class PnPDataGridViewControl : UserControl
         // Document reports show drawing paths resolved from the project item with the row's PnPID.
         // Column 0 and header rows are excluded, and any failure falls back to the value as
         // stored.
-        if (m_bDocumentReport == true && PnPDatabase.CompareIdentifiers(this.m_pnIDDataGridView.Columns[e.ColumnIndex].Name, "Path") == 0
-            && e.Value != null && e.ColumnIndex > 0 && e.RowIndex >= 0) {
+        if (m_bDocumentReport == true && e.ColumnIndex > 0 && PnPDatabase.CompareIdentifiers(this.m_pnIDDataGridView.Columns[e.ColumnIndex].Name, "Path") == 0
+            && e.Value != null && e.RowIndex >= 0) {
             try {
                 DataGridViewCell idCell = this.m_pnIDDataGridView.Rows[e.RowIndex].Cells[PnPDatabase.PnPID];
                 int id = -1;
