@@ -188,11 +188,10 @@ namespace Autodesk.ProcessPower.DataGrid
                 {
                     break;
                 }
-                // Assumes every entry is a description item; another type would leave compItem
-                // null.
+                // Entries of another type leave compItem null and are skipped.
                 compItem = obj as PnPDataGridViewDescriptionComboBoxItem;
 
-                if (compItem.Value.Trim() == Value.ToString().Trim())
+                if (compItem != null && compItem.Value.Trim() == Value.ToString().Trim())
                 {
                     index = Items.IndexOf(compItem);
                     break;
@@ -214,12 +213,12 @@ namespace Autodesk.ProcessPower.DataGrid
             }
             else
             {                
-                // In editable mode the text is taken from compItem, the last item the search
-                // examined, or is cleared when there are no items or the value is null.
-                if (compItem != null)
+                // In editable mode the text is taken from the matching item, otherwise from the
+                // cell value, or is cleared when the value is null.
+                if (index != -1)
                     detailsView.Text = compItem.Value;
                 else
-                    detailsView.Text = string.Empty;
+                    detailsView.Text = Value == null ? string.Empty : Value.ToString();
             }
             
         }
@@ -395,11 +394,14 @@ namespace Autodesk.ProcessPower.DataGrid
                     PnPDataGridViewPropertyComboBoxCell cell = EditingControlDataGridView.CurrentCell as PnPDataGridViewPropertyComboBoxCell;
                     if (cell != null)
                     {
-                        if (!cell.ContainsItem(this.Text))
+                        string cellText = this.Text;
+                        if (this.DropDownStyle == ComboBoxStyle.DropDownList && this.SelectedItem is PnPDataGridViewDescriptionComboBoxItem)
+                            cellText = ((PnPDataGridViewDescriptionComboBoxItem)this.SelectedItem).Value;
+                        if (!cell.ContainsItem(cellText))
                         {
-                            cell.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(this.Text, ""));
+                            cell.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(cellText, ""));
                         }
-                        EditingControlDataGridView.CurrentCell.Value = this.Text;
+                        EditingControlDataGridView.CurrentCell.Value = cellText;
                         EditingControlDataGridView.EndEdit();
                         return true;
                     }
