@@ -680,9 +680,9 @@ namespace Autodesk.ProcessPower.DataGrid
                     System.Collections.Specialized.StringCollection nodeNames = AcPpDataGrid.ReportNodeNames(prj, ref listNameToRrListNode);
 
                     System.IO.FileInfo fileInfo = new System.IO.FileInfo(fileName);
-                    // The extension check is case-sensitive, so a name like "DATA.XLSX" is
-                    // rejected.
-                    if ((String.Compare(fileInfo.Extension, ".xls", StringComparison.Ordinal) != 0) && (String.Compare(fileInfo.Extension, ".xlsx", StringComparison.Ordinal) != 0) && (String.Compare(fileInfo.Extension, ".csv", StringComparison.Ordinal) != 0))
+                    // The extension check ignores case, so a name like "DATA.XLSX" is
+                    // accepted.
+                    if ((String.Compare(fileInfo.Extension, ".xls", StringComparison.OrdinalIgnoreCase) != 0) && (String.Compare(fileInfo.Extension, ".xlsx", StringComparison.OrdinalIgnoreCase) != 0) && (String.Compare(fileInfo.Extension, ".csv", StringComparison.OrdinalIgnoreCase) != 0))
                     {
                         System.Windows.Forms.MessageBox.Show(PnPDataGrid.Properties.Resources.IDS_ImportFileInvalid_Text, PnPDataGrid.Properties.Resources.IDS_ImportFileInvalid_Title
                             , MessageBoxButtons.OK, MessageBoxIcon.Stop);

@@ -47,10 +47,10 @@ namespace Autodesk.ProcessPower.DataGrid
             try
             {
                 FileInfo fileInfo = new FileInfo(file);
-                // The comparison is ordinal and case-sensitive, so "report" becomes "report.xlsx"
-                // and "data.CSV" becomes "data.CSV.xlsx".
-                if (String.Compare(fileInfo.Extension, ".csv", StringComparison.Ordinal) != 0 &&
-                    String.Compare(fileInfo.Extension, ".xlsx", StringComparison.Ordinal) != 0)
+                // The comparison is ordinal and ignores case, so "report" becomes "report.xlsx"
+                // and "data.CSV" is kept as it is.
+                if (String.Compare(fileInfo.Extension, ".csv", StringComparison.OrdinalIgnoreCase) != 0 &&
+                    String.Compare(fileInfo.Extension, ".xlsx", StringComparison.OrdinalIgnoreCase) != 0)
                 {
                     file += ".xlsx";
                 }
