@@ -92,8 +92,8 @@ namespace Autodesk.ProcessPower.DataGrid
                 // entry and the list is disabled. The list is sorted, so entries do not keep this
                 // order.
                 m_comboBoxSettings.Items.Add(Resources.IDS_DISPLAYED_DATA);
-                Project project = ParentControl.ProjectPart;
-                if (PnPControlType.CustomView != ParentControl.ControlType)
+                Project project = null != ParentControl ? ParentControl.ProjectPart : null;
+                if (null != ParentControl && PnPControlType.CustomView != ParentControl.ControlType)
                 {
                     if (null != project && null != project.ImportExportMaps)
                     {
@@ -104,7 +104,7 @@ namespace Autodesk.ProcessPower.DataGrid
                     }
                 }
 
-                if (PnPControlType.CustomView == ParentControl.ControlType)
+                if (null != ParentControl && PnPControlType.CustomView == ParentControl.ControlType)
                 {
                     this.m_comboBoxSettings.Enabled = false;
                 }
