@@ -1160,7 +1160,7 @@ namespace Autodesk.ProcessPower.DataGrid
             if ((e.State & TreeNodeStates.Selected) == TreeNodeStates.Selected)
             {
                 // Null only until UpdateCurrentTheme first runs. In the themed branch, Focused is
-                // read from this control, not from the tree. When it is false, a selected node
+                // read from the node's tree view. When it is false, a selected node
                 // keeps the colors it was last given.
                 if (this.ThemedStyle == null)
                 {
@@ -1168,7 +1168,7 @@ namespace Autodesk.ProcessPower.DataGrid
                     e.Node.BackColor = System.Drawing.SystemColors.Highlight;
                     e.Node.ForeColor = System.Drawing.SystemColors.HighlightText;
                 }
-                else if (this.Focused)
+                else if (e.Node.TreeView != null && e.Node.TreeView.Focused)
                 {
                     // for other themes, show selection only the tree view control has focus
                     e.Node.BackColor = this.ThemedStyle.SelectionBackColor;
