@@ -569,10 +569,13 @@ namespace Autodesk.ProcessPower.DataGrid
 		{
 			try
 			{
-				// During undo the lock and the changed flag are left alone here, but finally still
-				// clears both. The lock is then dropped without being disposed.
+				// During undo no operation is ended here, but the lock is still released, and
+				// finally clears both the lock and the changed flag.
 				if(DLManager.IsUndoing)
+				{
+					m_oDocLock?.Dispose();
 					return;
+				}
 
 				if (m_oDocLock != null)
 				{
