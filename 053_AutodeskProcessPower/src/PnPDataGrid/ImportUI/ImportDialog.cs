@@ -274,8 +274,8 @@ namespace PnPDataGrid.ImportUI
 
                         // conflicts is passed by reference and is not inspected afterwards.
                         docService.CheckOut(drawing, string.Empty, false, null, out conflicts);
-                        // Keyed by Guid. checkedoutList is later looked up with the drawing key to
-                        // decide on check-in.
+                        // Keyed by Guid. checkedoutList is later looked up with the drawing's Guid
+                        // to decide on check-in.
                         checkedoutList.Add(drawing.Guid);
 
                         //
@@ -345,7 +345,10 @@ namespace PnPDataGrid.ImportUI
                         continue;
                     }
                     if (Cancelled)
+                    {
+                        acquireLock.Dispose();
                         break;
+                    }
 
                     //
                     // Step 2 - Update engineering data
@@ -361,7 +364,16 @@ namespace PnPDataGrid.ImportUI
                     // local and is copied back.
                     int totalSkipped = SkippedCells;
 
-                    bool bOK = ParentControl.AcceptDocCells(keylist, HandleTags, Index, sw, ref totalSkipped);
+                    bool bOK;
+                    try
+                    {
+                        bOK = ParentControl.AcceptDocCells(keylist, HandleTags, Index, sw, ref totalSkipped);
+                    }
+                    catch
+                    {
+                        acquireLock.Dispose();
+                        throw;
+                    }
 
                     SkippedCells = totalSkipped;
                     // A failed update is treated as a user cancel. The lock is released first,
@@ -406,14 +418,18 @@ namespace PnPDataGrid.ImportUI
 
                             // Check-in is attempted only when auto check-in is on and this run did
                             // the checkout.
-                            if (AutoCheckin && checkedoutList.Contains(dwgName))
+                            if (AutoCheckin)
                             {
                                 drawing = currentProject.GetDwgFile(dwgName);
-                                if (drawing != null)
+                                if (drawing != null && checkedoutList.Contains(drawing.Guid))
                                 {
                                     // Associations read doc.Database, so they are gathered before
                                     // the document is closed and saved.
                                     fileToAssociations = drawing.OwnerProject.GetAssociations(drawing, doc.Database);
+                                }
+                                else
+                                {
+                                    drawing = null;
                                 }
                             }
 
