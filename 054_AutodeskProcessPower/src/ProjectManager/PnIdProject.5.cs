@@ -1025,9 +1025,9 @@ namespace Autodesk.ProcessPower.ProjectManager
                     ObjectId sourceStyleId;
                     if (sourceAnnoStyles.TryGetValue(name, out sourceStyleId) == false)
                     {
-                        // Target-only annotation styles are added to StyleConflicts with category
-                        // cgAnnotation, not to AnnoStyleConflicts.
-                        diffs.StyleConflicts.Add(name, new ObjectConflict
+                        // Target-only annotation styles are added to AnnoStyleConflicts with category
+                        // cgAnnotation.
+                        diffs.AnnoStyleConflicts.Add(name, new ObjectConflict
                         {
                             Name = name,
                             Type = ConflictType.cfMissingInSource,
