@@ -113,6 +113,24 @@ namespace PnIdProject.Tests
             Assert.Equal(4, Assert.Single(target.GetColorSettings("Color by Size")).PropertyColor.ColorIndex);
             Assert.Contains(diffs.Log, l => l.Contains("Painter styles"));
         }
+
+        [Fact]
+        public void ColourSettingsTheTargetStyleLacksAreOfferedAndMerged()
+        {
+            CreatePlant("Target").Close();
+            CreatePlant("Source").Close();
+            PnIdPart target = (PnIdPart)PlantProject.LoadProject(Path.Combine(m_folder, "Target", PlantProject.ProjectFileName), true).ProjectPart("PnId");
+            PnIdPart source = (PnIdPart)PlantProject.LoadProject(Path.Combine(m_folder, "Source", PlantProject.ProjectFileName), true).ProjectPart("PnId");
+            target.DeleteColorSettings("Color by Service");
+            target.CacheDatabase.AcceptChanges();
+
+            ProjectDiffs diffs = new ProjectDiffs { PartName = "PnId" };
+            target.Compare(source, diffs);
+
+            Assert.Equal(ConflictType.Updated, Assert.Single(diffs.ColorSettingConflicts).Type);
+            target.Merge(source, diffs, true);
+            Assert.Equal(new[] { "Steam", "Water" }, target.GetColorSettings("Color by Service").Select(c => c.PropertyValue).OrderBy(v => v).ToArray());
+        }
     
 
         [Fact]

@@ -341,6 +341,7 @@ namespace Autodesk.ProcessPower.ProjectManager
                         // replaced wholesale at merge time.
                         if (currentColorSettings == null || sourceColorBy != currentColorBy)
                         {
+                            update = false;
                             colorSettingsConflict.Type = ConflictType.Added;
                             colorSettingsConflict.TargetObject = currentColorSettings;
                         }
