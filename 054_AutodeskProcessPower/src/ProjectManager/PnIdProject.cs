@@ -199,7 +199,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 				// imperial ones, size columns that pick from PIPE_SIZES are repointed to
 				// PIPE_SIZES_IMPERIAL. Columns with any other picklist are left untouched. Any
 				// database error here is ignored.
-				if (settings.Owner.MixedMetric)
+				if (settings.Owner != null && settings.Owner.MixedMetric)
 				{
 					if (projData.PnidStandard != PnidStandard.ePIP_Imperial)
 					{
