@@ -174,6 +174,7 @@ namespace Autodesk.ProcessPower.PnIdDataManager
         /// </summary>
         protected override bool Update()
         {
+            m_dbText.Position = m_ptCurrent;
             m_dbText.AlignmentPoint = m_ptCurrent;
             // With left and base alignment, the alignment point is placed by AdjustAlignment,
             // which needs a database.
