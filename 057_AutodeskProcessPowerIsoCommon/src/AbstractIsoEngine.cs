@@ -262,6 +262,8 @@ namespace Autodesk.ProcessPower.Iso.Common
                     throw new TimeoutException(string.Format(Resources.IsoTimeout, PnPIsoHost.TimeOut / 60000));
                 }
 
+                await createTask;
+
                 var outputFileInfos = new List<OutputFileInfo>();
                 foreach (var file in _dwgOutput.GeneratedFiles)
                 {
