@@ -527,8 +527,8 @@ namespace Autodesk.ProcessPower.VaultService
                                 {
                                     DocFile docFile = m_docserver.GetDocFile(localFile);
                                     // Non-drawing files are downloaded only when CreateFiles is
-                                    // set and the document file is cloaked.
-                                    if (CreateFiles && docFile.IsCloaked)
+                                    // set and the document file is not cloaked.
+                                    if (CreateFiles && !docFile.IsCloaked)
                                     {
                                         PnPSyncConflicts downloadConflicts = null;
                                         m_docserver.DownloadDocVersion(localFile, docFile.Version, null, out downloadConflicts, true, true);
