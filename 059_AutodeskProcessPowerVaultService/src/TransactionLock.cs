@@ -182,8 +182,8 @@ namespace Autodesk.ProcessPower.VaultService
                         m_docsrv.WriteLog(string.Format("Acquiring lock for {0};", m_msg));
 
                     m_docsrv.NotifyDocOperationProgessLocking();
-                    // After a deadlock the same transaction is reused for the retry; a new one is
-                    // begun only the first time through.
+                    // A transaction ended by a deadlock is dropped in the handler below, so a new
+                    // one is begun whenever none is held.
                     if (m_trans == null)
                         m_trans = m_conn.BeginTransaction(IsolationLevel.Serializable);
                     using (SqlCommand cmd = m_conn.CreateCommand())
@@ -218,6 +218,11 @@ namespace Autodesk.ProcessPower.VaultService
                     {
                         if ((s_ReportLocksSwitch != null) && (s_ReportLocksSwitch.Enabled == true))
                             m_docsrv.WriteLog(string.Format("Acquired lock deadlock for {0};", m_msg));
+                        if (m_trans != null)
+                        {
+                            try { m_trans.Dispose(); } catch { }
+                            m_trans = null;
+                        }
                         Thread.Sleep(200);
                         totaltotaltimeout += 200;
                         if (totaltotaltimeout >= (timeout * 1000))
