@@ -309,7 +309,7 @@ public partial class VaultDocumentServer : Autodesk.ProcessPower.ProjectManager.
     {
         VaultDocVersion srvVer = GetLatestDocumentVersion(pfile) as VaultDocVersion;
 
-        return HaveHeadRevisionData(pfile, srvVer);
+        return srvVer != null && HaveHeadRevisionData(pfile, srvVer);
     }
 
     internal bool HaveHeadRevisionData(PnPProjectFile pfile, VaultDocVersion ver)
@@ -333,7 +333,7 @@ public partial class VaultDocumentServer : Autodesk.ProcessPower.ProjectManager.
                 string localSyncId = GetProjectItemProperty(pfile, this.GetProjectItemPartName(pfile), true, VaultDocumentServer.VaultSyncId) as string;
 
                 // Then also affirm if the syncid is the same, which means they are the same file, only version change
-                return SyncIdsEqual(localSyncId, localId);
+                return SyncIdsEqual(localSyncId, f.Id);
             }
         }
         return true;
