@@ -508,7 +508,7 @@ namespace Autodesk.ProcessPower.VaultService
             {
                 return Path.Combine(Path.GetDirectoryName(pfile.OwnerProject.ProjectXmlFile), pfile.RelativeFileName);
             }
-            else if (pfile.OwnerProject.ProjectXmlFile != null)
+            else if (pfile.OwnerProject != null)
             {
                 return pfile.ResolvedFilePath;
             }
@@ -527,7 +527,7 @@ namespace Autodesk.ProcessPower.VaultService
             {
                 return Path.Combine(Path.GetDirectoryName(pfolder.OwnerProject.ProjectXmlFile), pfolder.RelativeFolderPath);
             }
-            else if (pfolder.OwnerProject.ProjectXmlFile != null)
+            else if (pfolder.OwnerProject != null)
             {
                 return pfolder.ResolvedFolderPath;
             }
@@ -1026,19 +1026,18 @@ namespace Autodesk.ProcessPower.VaultService
                     return null;
 
                 // Lifecycle state ACLs are cached per state id and shared by all files in that
-                // state. A failed lookup is cached as null, which permission checks treat as
-                // unrestricted.
+                // state. A failed lookup is not cached and yields an ACL that grants nothing.
                 if (!m_stateACLCache.TryGetValue(stateId, out acl))
                 {
                     try
                     {
                         acl = ServiceManager.LifeCycleService.GetStateACLByLifeCycleStateId(stateId);
+                        m_stateACLCache[stateId] = acl;
                     }
                     catch (Exception)
                     {
+                        acl = new ACL { ACEArray = new ACE[] { new ACE() } };
                     }
-
-                    m_stateACLCache[stateId] = acl;
                 }
 
                 return acl;
