@@ -615,7 +615,7 @@ namespace Autodesk.ProcessPower.VaultService
 
             if (builder.TryGetValue(IntegratedSecurity, out tempval))
             {
-                integratedSecurity = Convert.ToBoolean(tempval);
+                integratedSecurity = string.Equals(Convert.ToString(tempval), "SSPI", StringComparison.OrdinalIgnoreCase) || Convert.ToBoolean(tempval);
             }
 
             // User and password are read only for SQL authentication and are added to the link
@@ -675,6 +675,7 @@ namespace Autodesk.ProcessPower.VaultService
                         PnPProjectFile otherdf = proj.ProjectParts[otherPartName].GetProjectItem(otherItemGuid) as PnPProjectFile;
                         VaultDocFile? vf = GetDocFile(otherdf) as VaultDocFile;
                         
+                        if (vf != null)
                         {
                             ProjectItemDependency dep = new ProjectItemDependency();
                             dep.DependencyType = assoc.AssocType;
