@@ -734,7 +734,7 @@ namespace Autodesk.ProcessPower.VaultService
 				VaultDocProject vprj = GetDocProject( prj ) as VaultDocProject;
 				// Checked out on another machine counts as AnotherMachine. On this machine, a
 				// different local anchor path means another user or workspace holds it.
-				if( !vprj.CheckedOut )
+				if( vprj == null || !vprj.CheckedOut )
 					return CheckOutByStatus.No;
 				else if( string.Compare( vprj.CheckOutMachine, Environment.MachineName, StringComparison.OrdinalIgnoreCase ) != 0 )
 					return CheckOutByStatus.AnotherMachine;
