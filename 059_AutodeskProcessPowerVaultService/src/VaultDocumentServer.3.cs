@@ -379,7 +379,7 @@ namespace Autodesk.ProcessPower.VaultService
                         foreach (FileFolder ff in ffs)
                         {
                             // find .pnp file
-                            if (ff.File == null || string.Compare(Path.GetFileName(ff.File.Name), MetadataAnchor, StringComparison.OrdinalIgnoreCase) == 0)
+                            if (ff.File != null && string.Compare(Path.GetFileName(ff.File.Name), MetadataAnchor, StringComparison.OrdinalIgnoreCase) == 0)
                             {
                                 // found an .pnp file, containing valid anchor
                                 Folder f = ff.Folder;
