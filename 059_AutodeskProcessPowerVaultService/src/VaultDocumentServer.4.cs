@@ -718,7 +718,7 @@ namespace Autodesk.ProcessPower.VaultService
 
                 // Refreshing the local database uses masterItem.Id, so this runs only on the same
                 // path that produced a master item.
-                if (bSyncMasterDb && !fileIsReadOnly && mustModifyLocalData)
+                if (bSyncMasterDb && !fileIsReadOnly && mustModifyLocalData && masterItem != null)
                 {
                     // Now update any local data to see if it needs referential updating
                     NotifyDocOperationProgessCustom(LocalResources.IDS_PROGRESS_REFRESHING_WORKSPACE);
