@@ -501,7 +501,7 @@ namespace Autodesk.ProcessPower.VaultService
                     // a file that is not checked out.
                     if (vaultDocFile.CheckedOut)
                     {
-                        CheckinFile(fileId, String.Empty, false, DateTime.Now, null, null, false,
+                        CheckinFile(masterid, String.Empty, false, DateTime.Now, null, null, false,
                                     vaultDocFile.Name, vaultDocFile.File.FileClass, vaultDocFile.File.Hidden, null, vaultDocFile.File.CkOutSpec);
                     }
                     isCheckedOut = true;
