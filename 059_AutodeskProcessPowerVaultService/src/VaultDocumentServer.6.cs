@@ -668,12 +668,11 @@ namespace Autodesk.ProcessPower.VaultService
 					}
 					catch
 					{
-						// Rollback here uses the checked-out state read before this checkout; the
-						// outer handler undoes the checkout made here through vdoc.
+						// A checkout held before this call, read from the state before this checkout,
+						// is kept; the outer handler undoes only a checkout made here through vdoc.
 						if (latestfile.CheckedOut == true)
 						{
-							ByteArray barray2 = null;
-							UndoCheckoutFile(latestfile.MasterId, false, out barray2, LocalResolvedFilePath(projectFile));
+							vdoc = null;
 						}
 						throw;
 					}
