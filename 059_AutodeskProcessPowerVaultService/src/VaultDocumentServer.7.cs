@@ -131,9 +131,9 @@ namespace Autodesk.ProcessPower.VaultService
           }
 
           ByteArray fileContent = null;
-          // A null content is passed when the local file matches, so only the metadata is checked
-          // in and no bytes are uploaded.
-          if (!IsLocalFileTheSame(dwg))
+          // A null content is passed when no merged copy was saved and the local file matches, so
+          // only the metadata is checked in and no bytes are uploaded.
+          if ((bUpdate && unlockMasterDrawing) || !IsLocalFileTheSame(dwg))
           {
             fileContent = new ByteArray();
             fileContent.Bytes = ReadAllBytes(sTmpFile);
@@ -724,9 +724,9 @@ namespace Autodesk.ProcessPower.VaultService
       {
         throw new DocumentServiceException(ErrorCode.IDS_INVALID_VAULT_FILE_TYPE);
       }
-      // Ownership is judged by the vault file's creating user, and the file must currently be
+      // Ownership is judged by the vault file's checkout user, and the file must currently be
       // checked out.
-      if (!(vaultDocFile.CheckedOut) || (vaultDocFile.File.CreateUserId != this.Uid))
+      if (!(vaultDocFile.CheckedOut) || (vaultDocFile.File.CkOutUserId != this.Uid))
       {
         throw new DocumentServiceException(ErrorCode.IDS_ERROR_NOT_FILE_OWNER);
       }
@@ -906,7 +906,7 @@ namespace Autodesk.ProcessPower.VaultService
       {
         return true;
       }
-      PnPRow[] foundFiles = this.GetMasterProjectPartDatabase(pfile.OwnerProject.PartName,false,false).Tables[PnPDrawings].Select(string.Format("{0}={1}", PnPDatabase.ToSQLLiteral("PnPRelativePath"), PnPDatabase.ToSQLLiteral(pfile.RelativeFileName)));
+      PnPRow[] foundFiles = this.GetMasterProjectPartDatabase(pfile.OwnerProject.PartName,false,false).Tables[PnPDrawings].Select(string.Format("{0}={1}", "PnPRelativePath", PnPDatabase.ToSQLLiteral(pfile.RelativeFileName)));
       if ((foundFiles != null) && (foundFiles.Length > 0))
       {
         return true;
@@ -940,7 +940,7 @@ namespace Autodesk.ProcessPower.VaultService
                                       true,
                                       VaultFileId,
                                       -1L);
-        return latestId == idOnLocal;
+        return latestVersion.Id == idOnLocal;
 
       }
       catch (System.Exception e)
