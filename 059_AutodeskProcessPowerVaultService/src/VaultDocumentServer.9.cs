@@ -340,6 +340,8 @@ namespace Autodesk.ProcessPower.VaultService
         public DocRevision[] SelectDocumentRevisions(DocFile docitem, bool bReleased)
         {
             DocVersion[] vers = SelectDocumentVersions(docitem);
+            if (vers == null)
+                return new DocRevision[0];
             return CollectRevisions(vers, bReleased);
         }
 
