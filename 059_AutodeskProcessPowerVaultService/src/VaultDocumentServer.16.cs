@@ -615,7 +615,10 @@ namespace Autodesk.ProcessPower.VaultService
 
             if (builder.TryGetValue(IntegratedSecurity, out tempval))
             {
-                integratedSecurity = string.Equals(Convert.ToString(tempval), "SSPI", StringComparison.OrdinalIgnoreCase) || Convert.ToBoolean(tempval);
+                string isec = Convert.ToString(tempval).Trim();
+                integratedSecurity = string.Equals(isec, "SSPI", StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(isec, "yes", StringComparison.OrdinalIgnoreCase)
+                    || (!string.Equals(isec, "no", StringComparison.OrdinalIgnoreCase) && Convert.ToBoolean(isec));
             }
 
             // User and password are read only for SQL authentication and are added to the link

@@ -790,7 +790,12 @@ namespace Autodesk.ProcessPower.VaultService
                 dbname = Convert.ToString(temp);
 
             if (csb.TryGetValue(IntegratedSecurity, out temp))
-                bIsIntegratedSecurity = Convert.ToBoolean(temp);
+            {
+                string isec = Convert.ToString(temp).Trim();
+                bIsIntegratedSecurity = string.Equals(isec, "SSPI", StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(isec, "yes", StringComparison.OrdinalIgnoreCase)
+                    || (!string.Equals(isec, "no", StringComparison.OrdinalIgnoreCase) && Convert.ToBoolean(isec));
+            }
             // User and password are read only when integrated security is off, so credentials
             // given next to integrated security are ignored.
             if (!bIsIntegratedSecurity)
