@@ -22,11 +22,11 @@ namespace Autodesk.ProcessPower.VaultService
     private long m_timeBuild;
     private string m_rootFolder;
     private bool m_bCacheBuild;
-    private Dictionary<long, Folder> m_foldersById;
-    private Dictionary<String, Folder> m_foldersByPath;
-    private Dictionary<long, Autodesk.Connectivity.WebServices.File> m_filesById;
-    private Dictionary<String, Autodesk.Connectivity.WebServices.File> m_filesByPath;
-    private Dictionary<long, Autodesk.Connectivity.WebServices.File> m_filesByMid;
+    private Dictionary<long, Folder> m_foldersById = new Dictionary<long, Folder>();
+    private Dictionary<String, Folder> m_foldersByPath = new Dictionary<String, Folder>(StringComparer.OrdinalIgnoreCase);
+    private Dictionary<long, Autodesk.Connectivity.WebServices.File> m_filesById = new Dictionary<long, Autodesk.Connectivity.WebServices.File>();
+    private Dictionary<String, Autodesk.Connectivity.WebServices.File> m_filesByPath = new Dictionary<String, Autodesk.Connectivity.WebServices.File>(StringComparer.OrdinalIgnoreCase);
+    private Dictionary<long, Autodesk.Connectivity.WebServices.File> m_filesByMid = new Dictionary<long, Autodesk.Connectivity.WebServices.File>();
 
     //
     //These are only used for background build
