@@ -110,6 +110,11 @@ namespace Autodesk.ProcessPower.PnP3dInteropUI
         //background color map
         private void InvertColor_Click(object sender, EventArgs e)
         {
+            if (m_Device == null || m_View == null)
+            {
+                return;
+            }
+
             // Toggles between dark and white; any color other than the dark one goes to dark.
             m_BackgroundColor = m_BackgroundColor == m_BlackBackground ? Color.White : m_BlackBackground;
 
