@@ -1549,6 +1549,7 @@ namespace Autodesk.ProcessPower.PnP3dInteropUI
 
             // If the Zoom is not checked, the auto highlight can be "tunrd on"
             m_LineListTreeControl.AutoHighlight = !m_chkZoom.Checked;
+            AutoHighlight = !m_chkZoom.Checked;
         }
 
         // If usert click some where, we need to reset the previous selection
