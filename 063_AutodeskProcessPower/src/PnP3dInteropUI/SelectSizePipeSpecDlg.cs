@@ -186,6 +186,10 @@ namespace Autodesk.ProcessPower.PnP3dInteropUI
         /// </summary>
         private void m_listBoxSize_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (m_listBoxSize.SelectedItem == null)
+            {
+                return;
+            }
             m_strPipeSize = m_listBoxSize.SelectedItem.ToString();
 
             // The substitute checkbox is shown only once a size is picked and a P&ID size exists.
