@@ -122,10 +122,10 @@ public class BeakyBorder : Border
     {
         //compensate for rounding corners
         var roundingCompensation = CornerRadius.BottomLeft * (1 - Math.Sin(Math.PI / 4));
-        // Child is measured unguarded, so an empty border throws here; only the bottom-left corner
+        // An empty border measures as zero-sized content; only the bottom-left corner
         // radius sizes the compensation.
-        Child.Measure(constraint);
-        var childSize = Child.DesiredSize;
+        Child?.Measure(constraint);
+        var childSize = Child?.DesiredSize ?? default(Size);
         var result = new Size(childSize.Width + 2 * roundingCompensation
                                                + Padding.Left + Padding.Right,
             childSize.Height + 2 * roundingCompensation
@@ -158,7 +158,7 @@ public class BeakyBorder : Border
         var childY = roundingCompensation + Padding.Top;
         // The child gets its desired size, not the final size, so extra space from the parent is
         // left empty.
-        Child.Arrange(new Rect(new Point(childX, childY), Child.DesiredSize));
+        Child?.Arrange(new Rect(new Point(childX, childY), Child.DesiredSize));
         return finalSize;
     }
     protected override void OnRender(DrawingContext drawingContext)
