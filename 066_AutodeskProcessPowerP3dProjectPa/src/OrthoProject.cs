@@ -600,7 +600,11 @@ namespace Autodesk.ProcessPower.P3dProjectParts
 		//Gets the project's Ortho Config of the named style
 		public string GetOrthoStyleConfigFile(string StyleName)
 		{
-			string styleFolder = Path.Combine(GetOrthoStylesPath(), StyleName);
+			string stylesPath = GetOrthoStylesPath();
+			if (string.IsNullOrEmpty(stylesPath))
+				return string.Empty;
+
+			string styleFolder = Path.Combine(stylesPath, StyleName);
 			if (Directory.Exists(styleFolder))
 			{
 				string path = Path.Combine(styleFolder, ORTHOCONFIGXML);
@@ -616,7 +620,11 @@ namespace Autodesk.ProcessPower.P3dProjectParts
 		//Gets the project's OrthoBOM Config of the named style
 		public string GetOrthoBOMConfigFile(string StyleName)
 		{
-			string styleFolder = Path.Combine(GetOrthoStylesPath(), StyleName);
+			string stylesPath = GetOrthoStylesPath();
+			if (string.IsNullOrEmpty(stylesPath))
+				return string.Empty;
+
+			string styleFolder = Path.Combine(stylesPath, StyleName);
 			if (Directory.Exists(styleFolder))
 			{
 				return Path.Combine(styleFolder, ORTHOBOMCONFIGXML);

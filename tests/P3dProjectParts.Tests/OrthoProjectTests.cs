@@ -99,6 +99,14 @@ namespace P3dProjectParts.Tests
         }
 
         [Fact]
+        public void StyleConfigFiles_AreEmptyForAPartWithoutAPlantProject()
+        {
+            OrthoProject ortho = new OrthoProject();
+            Assert.Equal(string.Empty, ortho.GetOrthoStyleConfigFile(OrthoProject.DefaultStyleName));
+            Assert.Equal(string.Empty, ortho.GetOrthoBOMConfigFile(OrthoProject.DefaultStyleName));
+        }
+
+        [Fact]
         public void SyncFile_HoldsTheViewConfigurationsBesideTheBaseTables()
         {
             OrthoProject ortho = new OrthoProject();
