@@ -79,6 +79,7 @@ namespace Autodesk.ProcessPower.PnPHIGControls
                         Checkable_ListBox.SelectionChanged += Checkable_ListBox_SelectionChanged;
                     }
                     m_handledByMouseClick = true;
+                    Dispatcher.BeginInvoke(new Action(() => m_handledByMouseClick = false));
                 }
             }
             else
