@@ -145,7 +145,7 @@ namespace Autodesk.ProcessPower.PnPHIGControls
         /// </summary>
         protected override Size MeasureOverride(Size availableSize)
         {
-            _header.Width= availableSize.Width;
+            _header.Width= double.IsInfinity(availableSize.Width) ? double.NaN : availableSize.Width;
             Size size = new Size(0, 0);
 
             foreach (UIElement child in Children)
