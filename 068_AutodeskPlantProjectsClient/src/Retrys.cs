@@ -54,7 +54,7 @@ public static class Retrys
                         },
                         onRetryAsync: (exp, timespan, count, context) =>
                         {
-                            if(count > RetryCount)
+                            if(count >= RetryCount)
                                 failAction?.Invoke();
                             
                             return Task.CompletedTask;
