@@ -39,6 +39,7 @@ namespace Search.Framework
 
             Fire_OnExpand(problem.InitialState);
 
+            m_open.Clear();
             Node<TState> current = null;
             // A null iterator from the factory means the initial state has no successors, so the
             // loop never runs and the result is null.

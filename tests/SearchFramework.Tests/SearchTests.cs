@@ -159,6 +159,15 @@ namespace SearchFramework.Tests
         }
 
         [Fact]
+        public void BestFirstRunAgainAfterAStopSearchesOnlyTheNewProblem()
+        {
+            var search = new BestFirstSearch<Number>();
+            search.Execute(Problem<Steps>(new ReachFive()), new StopAtOnce());
+            Assert.Null(search.Execute(Problem<Steps>(new Abandon())));
+            Assert.Equal(3u, search.Instrumentation.Visited);
+        }
+
+        [Fact]
         public void AStopperEndsTheSearchWithTheBestGoalSoFar()
         {
             // Every state below 5 is a Yes goal; the first one visited is kept.
