@@ -37,6 +37,7 @@ namespace Search.Framework
             ISuccessorsIterator<TState> iter;
             Node<TState> best_next = null;
 
+            m_open.Clear();
             iter = iter_fact.Create(problem.InitialState);
             if (iter != null)
             {
