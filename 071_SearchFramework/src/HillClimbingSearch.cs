@@ -57,6 +57,10 @@ namespace Search.Framework
                         return GetPath(current);
 
                     case GoalTestResult.Yes:
+                        if (best_from_iter == null || current.PathCost < best_from_iter.PathCost)
+                        {
+                            best_from_iter = current;
+                        }
                         // With UniformStepCost every step costs 1.0, so this never passes and the
                         // search stops after the first successor.
                         if (stepcost <= 0.0)

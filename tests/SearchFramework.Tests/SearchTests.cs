@@ -127,9 +127,9 @@ namespace SearchFramework.Tests
         [Fact]
         public void HillClimbingStopsAtAStepThatCosts()
         {
-            // Uniform cost: the first Yes successor costs 1, so the climb ends with no goal kept.
+            // Uniform cost: the first Yes successor costs 1, so the climb ends there and keeps it.
             var search = new HillClimbingSearch<Number>();
-            Assert.Null(search.Execute(Problem<ClosestSteps>(new ReachFive())));
+            Assert.Equal(new[] { 2 }, Deltas(search.Execute(Problem<ClosestSteps>(new ReachFive()))));
             Assert.Equal(1u, search.Instrumentation.Visited);
         }
 
