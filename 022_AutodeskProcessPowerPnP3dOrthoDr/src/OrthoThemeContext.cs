@@ -135,9 +135,10 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 
       
 
-      DimensionStyle = m_configDef.DefaultTheme.ThemeContext.DimensionStyle;
-      TextStyle = m_configDef.DefaultTheme.ThemeContext.TextStyle;
-      LeaderStyle = m_configDef.DefaultTheme.ThemeContext.MultileaderStyle;
+      OrthoThemeContextStyle ts = m_configDef.DefaultTheme.ThemeContext ?? new OrthoThemeContextStyle();
+      DimensionStyle = ts.DimensionStyle;
+      TextStyle = ts.TextStyle;
+      LeaderStyle = ts.MultileaderStyle;
     }
 
     //-------------------------------------------------------------------------
@@ -150,6 +151,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
       // Clearing first lets a repeated call rebuild the mapping from the config alone.
       layerMappingDic.Clear();
 
+      if (m_configDef.DefaultTheme.Symbols?.LayerSchemes != null)
       foreach (OrthoSymbolLayerScheme s in m_configDef.DefaultTheme.Symbols.LayerSchemes)
       {   
         // If several schemes share a name, the last one read wins.

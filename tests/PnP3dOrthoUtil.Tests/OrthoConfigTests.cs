@@ -38,15 +38,15 @@ namespace PnP3dOrthoUtil.Tests
 
         /// <summary>
         /// A plant project with its ortho part, opened as the current project, whose default ortho style holds the settings file
-        /// above (one layer scheme, an older release's), and the ortho template drawing open (a plain drawing: the host gives it
-        /// the Standard styles). Gives the settings file.
+        /// given (else the one above: one layer scheme, an older release's), and the ortho template drawing open (a plain drawing:
+        /// the host gives it the Standard styles). Gives the settings file.
         /// </summary>
-        private string OpenOrthoTemplate()
+        private string OpenOrthoTemplate(string settings = Config)
         {
             OrthoPlantProject.Open(m_folder);
             string config = Path.Combine(m_folder, "Plant", OrthoProject.OrthosFolderName, OrthoProject.OrthoSytlesFolderName, OrthoProject.DefaultStyleName, OrthoProject.ORTHOCONFIGXML);
             Directory.CreateDirectory(Path.GetDirectoryName(config));
-            File.WriteAllText(config, Config);
+            File.WriteAllText(config, settings);
             // The host's linetype file, which names the migrated Insulation layer's linetype.
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "acad.lin"), "*DASHED2,Dashed (.5x) _ _ _\nA,.25,-.125\n");
             string drawing = Path.Combine(m_folder, "orthoTemp.dwt");
@@ -91,6 +91,19 @@ namespace PnP3dOrthoUtil.Tests
             Assert.Equal(new[] { "Small Bore Piping", "Insulation", "Fasteners", "Single Line Piping" }, saved.DefaultTheme.Symbols.LayerSchemes.Select(s => s.Name));
             Assert.Equal("Standard", saved.DefaultTheme.ThemeContext.DimensionStyle);   // "Ortho" is not in the drawing: the first listed is taken
             Assert.Contains("<!-- kept comment -->", File.ReadAllText(config));
+        }
+
+        // A theme without a ThemeContext element (its styles unset): the dialog opens on it and OK writes the chosen styles.
+        [Fact]
+        public void SettingsDialogSavesTheStylesOfAThemeWithoutThem()
+        {
+            string config = OpenOrthoTemplate(Config.Replace("      <ThemeContext><DimensionStyle>Ortho</DimensionStyle></ThemeContext>\n", ""));
+
+            OrthoGenerationSettingsDlg dialog = OrthoGenerationSettingsDlg.GetInstance();
+            Autodesk.AutoCAD.ApplicationServices.Application.ShowModelessDialog(dialog);
+            Control<Button>(dialog, "btnOk").PerformClick();
+
+            Assert.Equal("Standard", Util.Deserialize<OrthoConfigDefinition>(config).DefaultTheme.ThemeContext.DimensionStyle);
         }
 
         [Fact]

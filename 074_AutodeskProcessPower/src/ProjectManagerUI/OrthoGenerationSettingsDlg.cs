@@ -162,7 +162,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 m_def.DefaultTheme.UseModelProperties = cmbModelProperties.SelectedIndex > 0 ? true : false;
                 // The per-component layers and small-bore sizes are written only when layers are
                 // not used as model. Otherwise the schemes keep their stored values.
-                if (!beUselayerAsModel)
+                if (!beUselayerAsModel && m_def.DefaultTheme.Symbols?.LayerSchemes != null)
                 {
                     foreach (OrthoSymbolLayerScheme scheme in m_def.DefaultTheme.Symbols.LayerSchemes)
                     {
@@ -189,6 +189,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
 
                 // Styles are taken from the combo box text, so the saved value is whatever is
                 // displayed at the moment OK is pressed.
+                if (m_def.DefaultTheme.ThemeContext == null)
+                    m_def.DefaultTheme.ThemeContext = new OrthoThemeContextStyle();
                 m_def.DefaultTheme.ThemeContext.DimensionStyle   = cmbDimensionStyles.Text;
                 m_def.DefaultTheme.ThemeContext.MultileaderStyle = cmbMultiLeaderStyles.Text;
                 m_def.DefaultTheme.ThemeContext.TextStyle        = cmbTxtStyles.Text;

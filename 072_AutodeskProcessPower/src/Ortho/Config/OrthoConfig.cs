@@ -567,7 +567,7 @@ namespace Autodesk.ProcessPower.Ortho.Config
             if (m_configDef == null)
                 return;
             
-            OrthoThemeContextStyle ts = m_configDef.DefaultTheme.ThemeContext;
+            OrthoThemeContextStyle ts = m_configDef.DefaultTheme.ThemeContext ?? new OrthoThemeContextStyle();
             DimensionStyle = ts.DimensionStyle;
             TextStyle = ts.TextStyle;
             LeaderStyle = ts.MultileaderStyle;
@@ -584,7 +584,9 @@ namespace Autodesk.ProcessPower.Ortho.Config
             layerSchemeMapping.Clear();
 
             // When several schemes share a Name, the last one wins in both maps.
-            foreach (OrthoSymbolLayerScheme lsch in m_configDef.DefaultTheme.Symbols.LayerSchemes)
+            OrthoSymbolConfig symbols = m_configDef.DefaultTheme.Symbols;
+            if (symbols != null && symbols.LayerSchemes != null)
+            foreach (OrthoSymbolLayerScheme lsch in symbols.LayerSchemes)
             {
                 if (layerMappingDic.Keys.Contains(lsch.Name))
                 {
