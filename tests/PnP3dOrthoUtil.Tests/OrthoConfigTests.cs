@@ -109,8 +109,8 @@ namespace PnP3dOrthoUtil.Tests
         [Fact]
         public void SizesShowInTheProjectUnits()
         {
-            Assert.Equal("1'-2 1/2\"", Util.ConvertSizeFromDoubleToUserUnits(14.5, ProjectUnitsType.Metric));
-            Assert.Equal("14.50", Util.ConvertSizeFromDoubleToUserUnits(14.5, ProjectUnitsType.Imperial));
+            Assert.Equal("14.50", Util.ConvertSizeFromDoubleToUserUnits(14.5, ProjectUnitsType.Metric));
+            Assert.Equal("1'-2 1/2\"", Util.ConvertSizeFromDoubleToUserUnits(14.5, ProjectUnitsType.Imperial));
             Assert.Equal(string.Empty, Util.ConvertSizeFromDoubleToUserUnits(double.NaN, ProjectUnitsType.Imperial));
         }
     }

@@ -29,10 +29,10 @@ namespace Autodesk.ProcessPower.Ortho
             try
             {
                 if (ProjectType == ProjectUnitsType.Metric)
-                    return Converter.DistanceToString(InputValue, DistanceUnitFormat.Architectural, -1);
+                    return Converter.DistanceToString(InputValue, DistanceUnitFormat.Decimal, 2);
 
-                // Used for every non-metric project: decimal format with two places.
-                return Converter.DistanceToString(InputValue, DistanceUnitFormat.Decimal, 2);
+                // Used for every non-metric project: architectural format.
+                return Converter.DistanceToString(InputValue, DistanceUnitFormat.Architectural, -1);
             }
             catch
             {
@@ -119,10 +119,12 @@ namespace Autodesk.ProcessPower.Ortho
                         // Skipping a run of adjacent comments anchors them all to the same
                         // element. They are visited in document order and each is inserted
                         // directly before that element, so the run keeps its original order.
-                        while (nextNonCommentNode.NodeType == XmlNodeType.Comment)
+                        while (nextNonCommentNode != null && nextNonCommentNode.NodeType == XmlNodeType.Comment)
                         {
                             nextNonCommentNode = nextNonCommentNode.NextSibling;
                         }
+                        if (nextNonCommentNode == null)
+                            continue;
 
                         // Find that node in the new document with XPath
                         string xpath = FindXPath(nextNonCommentNode);
