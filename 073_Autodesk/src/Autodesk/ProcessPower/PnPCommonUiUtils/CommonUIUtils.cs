@@ -291,9 +291,9 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
                             return TransformFailedStatus;
                         
                         Point3d ucsPt = ptIn;
-                        if (!TransformPoint(0, 2, ptIn, ref ptOut))
+                        if (!TransformPoint(0, 2, ptIn, ref ucsPt))
                             return TransformFailedStatus; // to display                        
-                        if (!TransformPoint(2, 3, ptIn, ref ptOut))
+                        if (!TransformPoint(2, 3, ucsPt, ref ptOut))
                             return TransformFailedStatus;
                         Matrix3d matInvPSUCS = new Matrix3d();
                         matInvPSUCS = GetPaperSpaceUCSMatrix();
