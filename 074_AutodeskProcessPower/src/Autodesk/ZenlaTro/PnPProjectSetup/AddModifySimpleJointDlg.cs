@@ -30,6 +30,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
     private int m_index;
     private int m_nEndCondition1, m_nEndCondition2;
     private List<P3dJointElement> m_jointElements; // For modify joint
+    private Dictionary<int, string> m_editedFilters = new Dictionary<int, string>();
     private PnPDatabase m_db;
 
     /// <summary>
@@ -437,6 +438,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
       foreach (int index in clstboxFasteners.CheckedIndices)
       {
         P3dJointElement newJointElement = m_jointElements[index];
+        if (m_editedFilters.ContainsKey(index))
+          newJointElement.Filter = m_editedFilters[index];
         ModifyJointElement(newJointElement, rangeMcPropNames);
         jointElements.Add(newJointElement);
       }
@@ -866,17 +869,18 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
     }
 
     /// <summary>
-    /// The filter is stored on the element in m_jointElements. It reaches the joint only if the
+    /// The filter is kept in m_editedFilters. It reaches the element and the joint only if the
     /// fastener is checked when OK is pressed.
     /// </summary>
     private void btnFastenerFilter_Click(object sender, EventArgs e)
     {
       int nIndex = clstboxFasteners.SelectedIndex;
       P3dJointElement newJointElement = m_jointElements[nIndex];
-      SetConnectionComponentDlg dlg = new SetConnectionComponentDlg(txtboxJointName.Text, newJointElement.PartType, newJointElement.Filter, JointUtils.GetCheckedEndConditionsString(clstboxEnd1), JointUtils.GetCheckedEndConditionsString(clstboxEnd2), true);
+      string strFilter = m_editedFilters.ContainsKey(nIndex) ? m_editedFilters[nIndex] : newJointElement.Filter;
+      SetConnectionComponentDlg dlg = new SetConnectionComponentDlg(txtboxJointName.Text, newJointElement.PartType, strFilter, JointUtils.GetCheckedEndConditionsString(clstboxEnd1), JointUtils.GetCheckedEndConditionsString(clstboxEnd2), true);
 
       if (DialogResult.OK == Application.ShowModalDialog(dlg))
-        newJointElement.Filter = dlg.Filter;
+        m_editedFilters[nIndex] = dlg.Filter;
     }
 
     private void dgProperty_SelectionChanged(object sender, EventArgs e)
