@@ -376,7 +376,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
         public void SaveGeneralIsoSettings()
         {
-            if (m_PipingProject == null)
+            if (m_PipingProject == null || m_bInit)
                 return;
 
             int index = m_listRefObjectType.SelectedIndex;
