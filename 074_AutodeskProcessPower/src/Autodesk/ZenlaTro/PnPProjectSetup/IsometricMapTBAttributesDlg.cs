@@ -633,12 +633,14 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
                         transaction.Commit();
                     }
-                    catch
+                    catch (Exception ex)
                     {
                         // Any exception aborts the whole transaction, so either every mapped
-                        // attribute definition is updated or none is. The dialog still closes,
-                        // because the OK button carries DialogResult.OK.
+                        // attribute definition is updated or none is. The error is shown and
+                        // the dialog stays open.
                         transaction.Abort();
+                        MessageBox.Show(this, ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        DialogResult = DialogResult.None;
                     }
                     //dispose of the enumerator
                     finally
