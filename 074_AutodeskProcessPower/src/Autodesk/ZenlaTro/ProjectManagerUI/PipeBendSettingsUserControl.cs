@@ -107,8 +107,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                     m_config.JointsConfiguration.ConnectPipeToBendWithWeld = radioButton_TreatAsFittings.Checked;
                     m_config.ToXmlFile(m_configXmlFullPath);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message, JointsConfigXmlFileName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
 
@@ -126,8 +127,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                     pipeBendConfig.Save();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         #endregion
