@@ -209,7 +209,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                             // INSERT; the hyphen runs it without its dialog so the name can be
                             // passed on the command line.
                             string insertTBCmd = "_.-Insert ";
-                            insertTBCmd += m_tbBlockRecordName;
+                            insertTBCmd += "\"" + m_tbBlockRecordName + "\"";
                             insertTBCmd += "\r";
                             doc.SendStringToExecute(insertTBCmd, true, false, false);
                         }
@@ -238,7 +238,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             // As with INSERT, the hyphenated BEDIT takes the block name from the command line; the
             // trailing carriage return ends the name.
             string pCmd = "_.-BEDIT ";
-            pCmd += m_tbBlockRecordName;
+            pCmd += "\"" + m_tbBlockRecordName + "\"";
             pCmd += "\r";
             doc.SendStringToExecute(pCmd, true, false, false);
             // The Idle handler is attached once per session and stays attached, so later runs only
@@ -1014,8 +1014,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 m_class3dPropertySettingsUserCtrl.BringToFront();
                 m_class3dPropertySettingsUserCtrl.Initialize(e.Node);
                 m_class3dPropertySettingsUserCtrl.Show();
-                // The edit handler is added on every selection of a class node without first being
-                // removed.
+                // The handler is removed before it is added so repeated selections leave a single
+                // subscription.
+                m_class3dPropertySettingsUserCtrl.EditBlockClick -= m_prjSetupDlg.m_class3dPropertySettingsUserCtrl_EditBlockClick;
                 m_class3dPropertySettingsUserCtrl.EditBlockClick += m_prjSetupDlg.m_class3dPropertySettingsUserCtrl_EditBlockClick;
             } 
             else if (String.Compare(e.Node.Text, LocalResources.IDS_PS_TREENODE_PLANT3D_SPECUPDATE_SETTINGS, StringComparison.OrdinalIgnoreCase) == 0)
