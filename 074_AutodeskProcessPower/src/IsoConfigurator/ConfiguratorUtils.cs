@@ -592,6 +592,7 @@ namespace Autodesk.ProcessPower.IsoConfigurator
             // Position is expected to hold at least two values; only X and Y are used and Z is
             // fixed at zero.
             naData.Position = new Point3d(dbPosition[0], dbPosition[1], 0);
+            Commands.NAData = naData;
 
             // LastDirection is kept in step with the north arrow direction just read.
             Commands.LastDirection = naData.Dirction;
