@@ -41,7 +41,16 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 if (joint.FittingElements.Count > 0)
                 {
                     // Only the first fitting element is treated as the connecting adapter.
-                    m_adapter = joint.FittingElements[0] as P3dJointElement;
+                    // The dialog edits a copy; btnOK_Click writes it back to the joint.
+                    P3dJointElement element = joint.FittingElements[0] as P3dJointElement;
+                    if (element != null)
+                    {
+                        m_adapter = new P3dJointElement();
+                        m_adapter.PartType = element.PartType;
+                        m_adapter.Filter = element.Filter;
+                        m_adapter.PortIn = element.PortIn;
+                        m_adapter.PortOut = element.PortOut;
+                    }
                     bNewAdapter = false;
                 }
             }
