@@ -102,6 +102,11 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         /// Set in Initialize. The link-label handlers dereference it, so Initialize must run first.
         /// </summary>
         private EditProjectSettingsDlg m_form = null;
+        /// <summary>
+        /// Stored break-attribute names in the order of the rows shown in
+        /// checkedListBox_PropertyNames, so entry i names row i.
+        /// </summary>
+        private List<string> m_listDisplayedBreakAttributes = new List<string>();
 
         public AdvanceDefaultsUserControl()
         {
@@ -197,6 +202,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
                         //then show in display list
                         checkedListBox_PropertyNames.Items.Add(strDisplayName);
+                        this.m_listDisplayedBreakAttributes.Add(strPropertyName);
                     }
                 }
             }
@@ -356,12 +362,12 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             // check marks change.
             if (this.checkBox_SplitIso.Checked)
             {
-                List<string> listBreakAttributes = GetBreakAttributes();
+                List<string> listBreakAttributes = this.m_listDisplayedBreakAttributes;
                 CheckedListBox.CheckedItemCollection itemCheckedCol = checkedListBox_PropertyNames.CheckedItems;
                 for (int index = 0; index < itemCheckedCol.Count; ++index)
                 {
-                    // Each checked row's position in the list is used as the index into the static
-                    // break-attribute list, so row i must stand for entry i. FindStringExact
+                    // Each checked row's position in the list is used as the index into the
+                    // displayed break-attribute list, where row i stands for entry i. FindStringExact
                     // returns the first row with that text, so two rows with the same display name
                     // both map to the first one.
                     int nItemIndex = checkedListBox_PropertyNames.FindStringExact(itemCheckedCol[index].ToString());
@@ -689,6 +695,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 }
             }
 
+
+            this.m_listDisplayedBreakAttributes = aryAllBreakAttributes;
 
             // Done here because the split box handler returns early while reading.
             if (this.checkBox_SplitIso.Checked)
@@ -1020,6 +1028,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             if (null != item)
             {
                 this.comboBox_Formatting.SelectedItem = item;
+                this.InitializePrecisionCombobox(item.FormatType);
             }
         }
 
