@@ -487,7 +487,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                             prj.OwnerPlantProject.GetStringTableReader().SetLocalizedString(AppStringTableReader.StringTableType.Property, m_table.Name, sName, cellValue);
                             break;
                         case (int)colType.ePropValue:
-                            m_table.SetColumnAttribute(sName, "value", cellValue);
+                            if (!IsAcquisitionProperty(prj, sName))
+                                m_table.SetColumnAttribute(sName, "value", cellValue);
 
                             // For acquisition properties the value cell shows Acquisition or
                             // InitializationOnly instead of a default. Text that matches neither
@@ -2097,7 +2098,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 else
                 {
                     // The display-name cell is read for the current row, and "(P3D)" is appended.
-                    sLocalizedName = m_dataGridView[(int)colType.ePropDisplayName, currentCell.RowIndex].Value.ToString() + "(P3D)";
+                    sLocalizedName = m_dataGridView[(int)colType.ePropDisplayName, currentCell.RowIndex].Value?.ToString() + "(P3D)";
                 }
 
                 BaseDefinitionClass definitionClass = PropertyDefinitionFactory.CreateDefinitionClass(propType);
