@@ -201,7 +201,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             // Tag format is "CopyOpt,<base style>" or "CreateOpt,1" / "CreateOpt,0". Cancel has
             // DialogResult.Cancel, so the caller reads the Tag after the dialog closes.
             string sDialogOptions = string.Empty; // <Option1>,<Option2>
-            if (m_IsoStyleType.Equals(NewIsoStyleType.Copy))
+            if (m_IsoStyleType.Equals(NewIsoStyleType.Copy) && comboBox_IsoType.SelectedIndex >= 0)
             {
                 string sIsoType = PnPIsoFilePathsManager.GetIsoTypes()[comboBox_IsoType.SelectedIndex];
                 sDialogOptions = "CopyOpt," + sIsoType;
@@ -273,6 +273,12 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 return false;
             }
 
+            if (comboBox_IsoType.SelectedIndex < 0 && m_IsoStyleType.Equals(NewIsoStyleType.Copy))
+            {
+                comboBox_IsoType.Focus();
+                return false;
+            }
+
             try
             {
                 // CreateDirectory does nothing for an existing folder, so a duplicate name still
@@ -289,14 +295,14 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 return false;
             }
             string[] aszIsoPath = PnPIsoFilePathsManager.GetIsoTypes();
-            string sIsoType = aszIsoPath[comboBox_IsoType.SelectedIndex];
+            string sIsoType = comboBox_IsoType.SelectedIndex >= 0 ? aszIsoPath[comboBox_IsoType.SelectedIndex] : null;
 
             DirectoryInfo opDir = new DirectoryInfo(isoPath + sIsoType);
             try
             {
                 // Building a FileInfo for each target path throws on a too-long or malformed path.
                 // This probes every file name of the source style without copying anything.
-                foreach (FileInfo opFile in opDir.GetFiles())
+                foreach (FileInfo opFile in sIsoType == null ? new FileInfo[0] : opDir.GetFiles())
                 {
                     string strOutputfile = Path.Combine(strOutputfolder, opFile.Name);
                     FileInfo fileOutput = new FileInfo(strOutputfile);
