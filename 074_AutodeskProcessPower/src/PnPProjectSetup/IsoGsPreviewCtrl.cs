@@ -189,7 +189,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 // The eye sits one unit from the center along the viewport's view direction, so it
                 // looks back at the center from the same side as the viewport.
                 Point3d vPosition = extcenter + lvViewDir;
-                this.m_View.SetView(vPosition, extcenter, vDir1, zoomHeight, zoomWidth);
+                this.m_View.SetView(vPosition, extcenter, vDir1, zoomWidth, zoomHeight);
 
                 this.m_View.Add(tiled, this.m_Model);
 
