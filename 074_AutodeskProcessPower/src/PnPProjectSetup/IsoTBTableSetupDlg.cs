@@ -3210,7 +3210,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
         /// <summary>
         /// Checking adds an Instruments entry at the end of m_BOMRowInfo. Unchecking removes the
-        /// last entry, so this relies on Instruments being the last row info.
+        /// Instruments entry wherever it sits and closes the gap in the display order.
         /// </summary>
         private void m_instrumentBomCheckbox_Click(object sender, EventArgs e)
         {
@@ -3224,7 +3224,18 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             if(cbox.Checked)
                 m_BOMRowInfo.Add(new RowInfo(){ DisplayIndex = m_BOMRowInfo.Count, GroupName = Instrument});
             else
-                m_BOMRowInfo.RemoveAt(m_BOMRowInfo.Count - 1);
+            {
+                RowInfo instrumentInfo = FindRowInfoFromName(Instrument);
+                if (instrumentInfo != null)
+                {
+                    foreach (RowInfo info in m_BOMRowInfo)
+                    {
+                        if (info.DisplayIndex > instrumentInfo.DisplayIndex)
+                            info.DisplayIndex -= 1;
+                    }
+                    m_BOMRowInfo.Remove(instrumentInfo);
+                }
+            }
         }
 
         #region Windows Form Designer generated code
