@@ -311,10 +311,11 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             //CR#69176,70244, 69177 Isometric setup stading path is hard coded make it variable
             string templateDwtFilePath = GetDWTFilePath();
             m_strIsometricTemplatePath = templateDwtFilePath;
-            // A missing template returns before the preview control or database is touched.
+            // A missing template clears any earlier preview and database, then returns.
             // m_strIsometricTemplatePath still holds the missing path, which EditBlock passes on.
             if (!File.Exists(m_strIsometricTemplatePath))
             {
+                ClearPreviewAndDb();
                 return;
             }
 
@@ -524,7 +525,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 return;
             }
 
-            if (bShow == false)
+            if (bShow == false || m_db == null)
             {
                 m_previewLabel.Visible = true;
                 m_previewCtrl.Visible = false;
