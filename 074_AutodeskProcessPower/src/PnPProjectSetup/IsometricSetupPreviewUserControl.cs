@@ -228,8 +228,11 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             if (m_worker != null)
             {
                 m_worker.CancelAsync();
-                if (m_workerInfoDict.ContainsKey(m_worker))
-                    m_workerInfoDict[m_worker].CancellationPending = true;
+                lock (m_workerInfoDict)
+                {
+                    if (m_workerInfoDict.ContainsKey(m_worker))
+                        m_workerInfoDict[m_worker].CancellationPending = true;
+                }
 
                 m_worker = null;
             }
@@ -401,7 +404,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                     // Arguments are the configuration file, the sample file, the output folder,
                     // the UI language and the registry root, each path quoted so spaces survive.
                     string args = String.Format("/config:\"{0}\" \"{1}\" \"{2}\" /language:{3} /regroot:{4}", m_configPath, m_pcf, m_outputFolder, languageId, regRoot);
-                    ExecuteCommandSync(command, args);
+                    ExecuteCommandSync(command, args, sender as BackgroundWorker);
                 }
             }
             catch (Exception ex)
@@ -488,8 +491,11 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             SortDwgList(m_dwgs);
             RestoreConfigFile();
             PreviewIso();
-            if (m_workerInfoDict.ContainsKey(worker))
-                m_workerInfoDict.Remove(worker);
+            lock (m_workerInfoDict)
+            {
+                if (m_workerInfoDict.ContainsKey(worker))
+                    m_workerInfoDict.Remove(worker);
+            }
         }
 
         private BackgroundWorker FindWorkerByProcessId(int processId)
@@ -504,6 +510,11 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
         public void ExecuteCommandSync(string command, string args)
         {
+            ExecuteCommandSync(command, args, m_worker);
+        }
+
+        private void ExecuteCommandSync(string command, string args, BackgroundWorker owner)
+        {
             try
             {
                 var procStartInfo = new ProcessStartInfo();
@@ -517,31 +528,37 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 proc.StartInfo = procStartInfo;
                 proc.Start();
 
-                if (m_workerInfoDict.ContainsKey(m_worker))
+                WorkerInfo workerInfo;
+                lock (m_workerInfoDict)
                 {
-                    m_workerInfoDict[m_worker].ProcessId = proc.Id;
-                    m_workerInfoDict[m_worker].OutputFolder = m_outputFolder;
-                    m_workerInfoDict[m_worker].CancellationPending = false;
+                    if (m_workerInfoDict.ContainsKey(owner))
+                    {
+                        m_workerInfoDict[owner].ProcessId = proc.Id;
+                        m_workerInfoDict[owner].OutputFolder = m_outputFolder;
+                        m_workerInfoDict[owner].CancellationPending = false;
+                    }
+                    else
+                    {
+                        m_workerInfoDict.Add(owner, new WorkerInfo(proc.Id, m_outputFolder, false));
+                    }
+                    // The entry is read once here, so the loop keeps polling this run's flag even
+                    // after m_worker is replaced or set to null by a cancel.
+                    workerInfo = m_workerInfoDict[owner];
                 }
-                else
-                {
-                    m_workerInfoDict.Add(m_worker, new WorkerInfo(proc.Id, m_outputFolder, false));
-                }
-                // The entry is read once here, so the loop keeps polling this run's flag even
-                // after m_worker is replaced or set to null by a cancel.
-                WorkerInfo workerInfo = m_workerInfoDict[m_worker];
                 if(workerInfo != null)
                 {
                     // While proc is running, check this loop
                     while (!proc.HasExited)
                     {
-                        if (workerInfo.CancellationPending)
+                        if (workerInfo.CancellationPending || owner.CancellationPending)
                         {
                             // After a cancel the process is killed and waited for before its
                             // output folder is deleted, so no half-written sheets stay behind and
                             // the folder is not still in use.
                             workerInfo.CancellationPending = false;
-                            BackgroundWorker worker = FindWorkerByProcessId(proc.Id);
+                            BackgroundWorker worker;
+                            lock (m_workerInfoDict)
+                                worker = FindWorkerByProcessId(proc.Id);
                             proc.Kill();
                             proc.WaitForExit();
                             if (Directory.Exists(workerInfo.OutputFolder))
@@ -553,15 +570,19 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                                 catch { }
                             }
                             if (worker != null)
-                                m_workerInfoDict.Remove(worker);
+                            {
+                                lock (m_workerInfoDict)
+                                    m_workerInfoDict.Remove(worker);
+                            }
 
                             // The preview text and the configuration are restored here only for a
                             // user cancel, since the completion handler ignores a worker that is
                             // no longer current.
                             if(m_isoStatus == IsoStatus.Cancelled)
                             {
-                                UpdateIsoPreviewText();
                                 RestoreConfigFile();
+                                if (IsHandleCreated)
+                                    BeginInvoke((MethodInvoker)UpdateIsoPreviewText);
                             }
                         }
                     }
@@ -721,6 +742,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 {
                     Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                     DocumentLock loc = null;
+                    bool pushed = false;
 
                     try
                     {
@@ -746,6 +768,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                         // and popped in the finally block, so previewing a sheet does not leave
                         // the document marked as changed.
                         doc.PushDbmod();
+                        pushed = true;
 
                         loc = doc.LockDocument();
 
@@ -762,7 +785,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                         // The document lock is released before the modification state is popped.
                         if (loc != null)
                             loc.Dispose();
-                        doc.PopDbmod();
+                        if (pushed)
+                            doc.PopDbmod();
                     }
                 }
                 else
