@@ -108,8 +108,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             // An unmapped ShowFallsAs value gives -1, which clears the selection.
             this.comboBox_ShowFallsAs.SelectedIndex = this.ConvertShowFallsUIToIndex(PnPIsoSettingsAccess.IsoSettingsInteractor.ShowFallsAs);
             // The designer range is 0.01 to 89.99 with two decimal places. A stored value outside
-            // it makes the Value setter throw.
-            this.numericUpDown_ShowAsFallUpTo.Value = (Decimal)PnPIsoSettingsAccess.IsoSettingsInteractor.ShowFallsUpto;
+            // it is shown clamped to that range.
+            this.numericUpDown_ShowAsFallUpTo.Value = Math.Max(this.numericUpDown_ShowAsFallUpTo.Minimum, Math.Min(this.numericUpDown_ShowAsFallUpTo.Maximum, (Decimal)PnPIsoSettingsAccess.IsoSettingsInteractor.ShowFallsUpto));
             // Flipping the value first makes CheckedChanged fire even when it already matches.
             // Because the flag is set, the handler here does not write it back.
             this.checkBox_DisplaySkewAngle.Checked = !PnPIsoSettingsAccess.IsoSettingsInteractor.DisplaySkewAngle;
