@@ -935,11 +935,11 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             double height = m_defaultTextHeight;
             try
             {
-                height = double.Parse(heightStr);
+                height = double.Parse(heightStr, System.Globalization.CultureInfo.InvariantCulture);
                 if (height == 0)
                 {
                     height = m_defaultTextHeight;
-                    m_formatGridView.Rows[2].Cells[1].Value = m_defaultTextHeight.ToString();
+                    m_formatGridView.Rows[2].Cells[1].Value = m_defaultTextHeight.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 }
                 IsometricConfigureTitleBlockUserControl.ConvertToHundredthMM(HostApplicationServices.WorkingDatabase, height);
             }
