@@ -924,8 +924,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         System.Windows.Forms.ListViewItem item = lv_schemes.SelectedItems[0];
         if (item.GetBounds(ItemBoundsPortion.Entire).Contains(e.Location))
         {
-          item.BeginEdit();
           m_bDoubleClickItem = true;
+          item.BeginEdit();
         }
       }
     }
@@ -1054,7 +1054,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
       int indexOfPrefix = prefix.IndexOfAny(m_charactersInvalidInLayerName);
       if (indexOfPrefix >= 0)
       {
-        m_PipeSupportsLayerPrefix.Text = filteredLayerName(prefix);
+        m_PipeSupportsLayerPrefix.Text = prefix = filteredLayerName(prefix);
       }
       // Suffix Processing
       string suffix = m_PipeSupportsLayerSuffix.Text;
@@ -1063,7 +1063,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
       int indexOfSuffix = suffix.IndexOfAny(m_charactersInvalidInLayerName);
       if (indexOfSuffix >= 0)
       {
-        m_PipeSupportsLayerSuffix.Text = filteredLayerName(suffix);
+        m_PipeSupportsLayerSuffix.Text = suffix = filteredLayerName(suffix);
       }
 
       bool bInvalidCharsFound = false;
@@ -1090,6 +1090,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
       }
       // Written on every call, including each time a text box loses focus, even when nothing
       // changed.
+      if (!Util.SetCurrentProjectExclusiveMode(true, false, m_form))
+        return;
       m_prj.UpdatePipeSupportsLayerTemplateProp(this.CurrentEditingScheme, templateString);
 
       // Show a warning that the invalid chars are removed.
