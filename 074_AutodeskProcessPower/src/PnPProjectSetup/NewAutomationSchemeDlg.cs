@@ -156,7 +156,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             }
 
             // Check for available scheme
-            if (m_prj.CheckSchemeExists(schemeName))
+            if (m_prj != null && m_prj.CheckSchemeExists(schemeName))
             {
                 TaskDialogs.ShowDuplicateAutomationSchemeNameAlertDialog(this);
                 // Validation failed if cancel is true.
