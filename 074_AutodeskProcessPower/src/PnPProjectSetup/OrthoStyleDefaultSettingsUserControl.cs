@@ -109,8 +109,9 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             m_OffsetWasChanged = false;
           }
         }
-        catch
+        catch (Exception ex)
         {
+          MessageBox.Show(this, ex.Message);
         }
       }
     }
@@ -154,6 +155,9 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
     private void InitializeOffset()
     {
+      if (m_OrthoProject == null)
+        return;
+
       PipingProject pipingProject = PlantApplication.ProjectPart("Piping") as PipingProject;
       this.m_ProjectUnitsType = pipingProject.ProjectUnitsType;
 
