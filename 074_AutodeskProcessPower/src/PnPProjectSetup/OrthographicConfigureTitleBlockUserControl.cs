@@ -249,7 +249,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                     // then doc.
                     if (null != docLock)
                         docLock.Dispose();
-                    doc.PopDbmod();
+                    if (null != doc)
+                        doc.PopDbmod();
                 }
             }
         }
@@ -280,7 +281,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             }
             finally
             {
-                doc.PopDbmod();
+                if (null != doc)
+                    doc.PopDbmod();
             }
             
         }
