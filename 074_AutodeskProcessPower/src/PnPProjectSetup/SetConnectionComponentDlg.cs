@@ -532,12 +532,13 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 		}
 
 		/// <summary>
-		/// Only checked rows are written. AddItem adds or overwrites entries but never removes
-		/// them.
+		/// Only checked rows are written. The class's earlier entries are cleared first, so an
+		/// unchecked row is not restored.
 		/// </summary>
 		private void SavePropertyMatches(String className)
 		{
 			DataGridViewCheckBoxColumn chkCol = dgviewProps.Columns[Required] as DataGridViewCheckBoxColumn;
+			m_dict.ClearClass(className);
 			for (int i = 0; i < dgviewProps.Rows.Count; i++)
 			{
 				if (dgviewProps.Rows[i].Cells[Required].Value == chkCol.TrueValue)
@@ -834,6 +835,12 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             public bool DoesClassDictExist(string className)
             {
                 return m_dict.ContainsKey(className);
+            }
+
+            public void ClearClass(string className)
+            {
+                if (m_dict.ContainsKey(className))
+                    m_dict[className] = new Dictionary<PnPNamePair, string>();
             }
 
             public bool GetMatchesTo(string className, string propName, ref string matchesTo)
