@@ -606,9 +606,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
 
             var dimensionType = Enum.GetName(typeof(ProjectSetup.DimensionUIType), data.Type);
             PnPIsoSettingsAccess.CurrentIsoTypeSettings.IsoStyleModified = true;
-            // Looks the theme up by currentThemeName, which is set only once a theme has been
-            // chosen in the picker.
-            var dimension = PnPIsoSettingsAccess.IsoSettingsInteractor.FetchTheme(currentThemeName, false).Dimensions.DimensionTypes.FirstOrDefault(c => string.Compare(c.Name, dimensionType, StringComparison.OrdinalIgnoreCase) == 0);
+            // Looks the theme up by the theme the data was built for.
+            var dimension = PnPIsoSettingsAccess.IsoSettingsInteractor.FetchTheme(data.SelectedTheme, false).Dimensions.DimensionTypes.FirstOrDefault(c => string.Compare(c.Name, dimensionType, StringComparison.OrdinalIgnoreCase) == 0);
             if (dimension == null)
             {
                 return;
@@ -665,6 +664,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                     dimension.AnchorPoints.RemoveAll(c => string.Compare(c.Name, removed.Name, StringComparison.OrdinalIgnoreCase) == 0);
                 }
             }
+            data.RemovedAnchors.Clear();
         }
 
         private void UpdateAnnotationUI()
