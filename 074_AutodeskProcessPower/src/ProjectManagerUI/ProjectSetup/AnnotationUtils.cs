@@ -122,7 +122,10 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                             {
                                 // The rendered bitmap is re-encoded as BMP in a memory stream so
                                 // that WPF can decode it.
-                                using (var bitmap = System.Drawing.Image.FromHbitmap(ImageUtils.GetBlockRenderedImage(oid, width, height, false)))
+                                var hBitmap = ImageUtils.GetBlockRenderedImage(oid, width, height, false);
+                                try
+                                {
+                                using (var bitmap = System.Drawing.Image.FromHbitmap(hBitmap))
                                 {
                                     image = new BitmapImage();
                                     using (MemoryStream ms = new MemoryStream())
@@ -137,6 +140,11 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                                         image.EndInit();
 
                                     }
+                                }
+                                }
+                                finally
+                                {
+                                    ImageUtils.DeleteObject(hBitmap);
                                 }
                             }
                         }
