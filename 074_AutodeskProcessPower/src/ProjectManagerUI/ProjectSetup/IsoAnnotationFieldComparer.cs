@@ -22,7 +22,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 
         public int GetHashCode(IsoAnnotationField field)
         {
-            return field.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(field.Tag ?? string.Empty) * 31
+                   ^ StringComparer.OrdinalIgnoreCase.GetHashCode(field.Format ?? string.Empty);
         }
     }
 
@@ -41,7 +42,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 
         public int GetHashCode(IsoAnnoFormat f)
         {
-            return f.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(f.Component ?? string.Empty) * 31
+                   ^ StringComparer.OrdinalIgnoreCase.GetHashCode(f.Format ?? string.Empty);
         }
     }
 }
