@@ -78,6 +78,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             this.IsLineBreak = item.IsLineBreak;
             this.IsWhitespace = item.IsWhitespace;
             this.IsKey = item.IsKey;
+            this.KeyName = item.KeyName;
             this.KeyType = item.KeyType;
             this.ShowSubItemsByDefault = item.ShowSubItemsByDefault;
             this.Tag = item.Tag;
