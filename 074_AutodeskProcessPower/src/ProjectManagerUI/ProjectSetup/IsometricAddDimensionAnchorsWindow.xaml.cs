@@ -129,7 +129,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                 }
             }
 
-            if (conditions.Count > 0)
+            if (conditions.Count > 0 && tab.Name == "EngineeringItems")
             {
                 GetResult(types, database.Tables["PipeRunComponent"], conditions, ref res);
                 GetResult(types, database.Tables["Fasteners"], conditions, ref res);
