@@ -230,7 +230,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             // property and ignore check states. The Symbols tab always goes by its check boxes.
             if (!isSymTab && !m_bHasCheckBox)
             {
-                items.Add( m_dataSource.SelectedProperty );
+                if (m_dataSource.SelectedProperty != null)
+                    items.Add( m_dataSource.SelectedProperty );
                 return items;
             }
 
