@@ -312,7 +312,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                 {
                     // Closes the other open arrows, so only one token's sub-items are shown at a
                     // time.
-                    m_checkedToggleBtns.ForEach(delegate (ToggleButton b) { b.IsChecked = false; });
+                    m_checkedToggleBtns.ToList().ForEach(delegate (ToggleButton b) { b.IsChecked = false; });
                 }
                 ShowSubItems(btn, item);
 
