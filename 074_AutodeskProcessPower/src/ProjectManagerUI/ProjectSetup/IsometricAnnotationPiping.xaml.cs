@@ -360,7 +360,14 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                 annotationListView.SelectedIndex = 0;
                 // The scroll is deferred through the dispatcher until the list has processed the
                 // removal.
-                Dispatcher.InvokeAsync(() => annotationListView.ScrollIntoView(AnnotationIDs.First()));
+                Dispatcher.InvokeAsync(() =>
+                {
+                    var first = AnnotationIDs.FirstOrDefault();
+                    if (first != null)
+                    {
+                        annotationListView.ScrollIntoView(first);
+                    }
+                });
             }
         }
 
@@ -812,7 +819,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             // Only key tokens become FieldMap entries, and each entry is tagged with the key's
             // name.
             var newFieldMap = new List<IsoAnnotationField>();
-            annoItem.Tokens?.Where(t => t.ControlType != TokenControlType.General)?.ToList()?.
+            annoItem.Tokens?.Where(t => t.IsKey)?.ToList()?.
             ForEach(mt =>
             {
                 var key = mt.Name;
