@@ -85,12 +85,12 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             if (uiitem != null)
             {
                 m_dataSource.AnnotationItems.Remove(uiitem);
-                // Selecting index 0 while the list is empty sets no item. First() below then
-                // throws inside the dispatched call if the last item was just removed.
+                // Selecting index 0 while the list is empty sets no item. The dispatched call
+                // then skips the scroll if the last item was just removed.
                 PropertyChangesItemsListView.SelectedIndex = 0;
                 // The scroll is deferred so it runs after the ListView has regenerated its
                 // containers for the changed collection.
-                Dispatcher.InvokeAsync(() => { PropertyChangesItemsListView.ScrollIntoView(m_dataSource.AnnotationItems.First()); });
+                Dispatcher.InvokeAsync(() => { if (m_dataSource.AnnotationItems.Any()) PropertyChangesItemsListView.ScrollIntoView(m_dataSource.AnnotationItems.First()); });
             }
         }
 
@@ -297,13 +297,13 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             if (!(annoConfig is IsoElevationAnnoScheme))
             {
                 //field
-                string field = tuple.Item2?.First();
+                string field = tuple.Item2?.FirstOrDefault();
                 string orignalfield = annoConfig.GetType().GetProperty("Field")?.GetValue(annoConfig)?.ToString();
                 string newField = field;
                 // A dotted field is a class.property reference. It is written to the attribute
                 // list and then replaced by its formatted key. If formatting returns nothing, the
                 // raw field is kept.
-                if(field.Contains("."))
+                if(field != null && field.Contains("."))
                 {
                     ATRUtils.WriteAttributes(new List<string>() { field });
                     var tup = AnnotationUtils.FormatFields(new Collection<string>() { field });
