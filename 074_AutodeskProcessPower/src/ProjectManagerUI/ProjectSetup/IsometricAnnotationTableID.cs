@@ -1059,6 +1059,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 						// formats run from Count 1 up to the component count, e.g. three
 						// components give formats for 1, 2 and 3.
 						var newScheme = new IsoGroupAnnoScheme();
+						newScheme.Name = mt.Name;
+						newScheme.Enabled = mt.IsEnabled;
+						newScheme.EnabledSpecified = true;
 						groupFormats?.ForEach(f => { newScheme.Formats.Add(f); });
 						groupFormats?.Select(f => f.Component)?.ToList()?.ForEach(c => { newScheme.Components.Add(c); });
 						if (newScheme.Components.Count > 0)
