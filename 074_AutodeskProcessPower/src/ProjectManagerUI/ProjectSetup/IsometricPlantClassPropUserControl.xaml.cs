@@ -218,7 +218,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             }
 
             ClassPropertyItem currentItem = lb.SelectedItem as ClassPropertyItem;
-            if (currentItem != null)
+            if (currentItem != null && AddDataInfo != null)
             {
                 // For class "Pipe" and property "Size" this gives Name "PipeSizeChange",
                 // FilterName "PipeSizeFilterChange", AdvancedFilterValue "Type = 'Pipe'", and
