@@ -802,7 +802,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             bool enableDim = CurrentThemeData.DimensionEnabled;
 
             IsoConfig origConfig = m_isoconfigs.FirstOrDefault(c => string.Compare(c.Name, CurrentThemeData.IsoConfigName, StringComparison.OrdinalIgnoreCase) == 0);
-            if (origConfig != null)
+            if (origConfig != null && origConfig.Dimensions != null)
             {
                 // The flag is written straight onto the loaded config objects, not through Save,
                 // and every dimension type follows it.
