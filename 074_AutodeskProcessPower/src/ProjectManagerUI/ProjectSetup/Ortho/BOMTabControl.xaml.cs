@@ -346,6 +346,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Ortho
       this.LayoutCombo.PropertyChanged += new PropertyChangedEventHandler(LayoutCombo_PropertyChanged);
 
       this.TableGrid = new TableControl(this.Table);
+      OnPropertyChanged("LayoutCombo");
+      OnPropertyChanged("TableGrid");
     }
 
     /// <summary>
