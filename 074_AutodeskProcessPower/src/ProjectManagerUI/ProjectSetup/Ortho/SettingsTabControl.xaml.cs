@@ -788,6 +788,12 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Ortho
         /// </summary>
         public void OnOK()
         {
+            // Without a piping database the lists were never filled, so the saved configuration
+            // is kept as it is.
+            if (Database == null)
+            {
+                return;
+            }
             // Make sure the Table property is up-to-date when OnOK is called.
             Iso.Config.IsoDataListConfig dataListConfig = Table.Tables;
             if (dataListConfig != null)
@@ -957,7 +963,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Ortho
                     string className = cpDlg.getSelectedClass();
                     // A property found on the base table is stored without its class. It then
                     // matches the unqualified default columns and is written as a plain name.
-                    if (BaseTable.AllColumns.Contains(colName))
+                    if (BaseTable != null && BaseTable.AllColumns.Contains(colName))
                     {
                         // Automatically selected by DataLinker if it exists in base table
                         className = string.Empty;
@@ -1033,7 +1039,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.Ortho
                     // Index 0 of the direction control means ascending, and anything else means
                     // descending.
                     bool asc = (dirCtrl.SelectedIndex == 0);
-                    if (BaseTable.AllColumns.Contains(colName))
+                    if (BaseTable != null && BaseTable.AllColumns.Contains(colName))
                     {
                         // Automatically selected by DataLinker if it exists in base table
                         className = string.Empty;
