@@ -75,7 +75,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             ComponentDictionary.Add("OLET", Local_Resources.Isometric_Anchors_Component_Olet);
             ComponentDictionary.Add("PIPE", Local_Resources.Isometric_Anchors_Component_Pipe);
             ComponentDictionary.Add("PIPE-FIXED", Local_Resources.Isometric_Anchors_Component_Fixed_Length_Pipe);
-            ComponentDictionary.Add("REDUCER-CONCENTRIC ", Local_Resources.Isometric_Anchors_Component_Reducer_CON_);
+            ComponentDictionary.Add("REDUCER-CONCENTRIC", Local_Resources.Isometric_Anchors_Component_Reducer_CON_);
             ComponentDictionary.Add("REDUCER-ECCENTRIC", Local_Resources.Isometric_Anchors_Component_Reducer_ECC_);
             ComponentDictionary.Add("REINFORCEMENT-PAD", Local_Resources.Isometric_Anchors_Component_Reinforcement_Pad);
             ComponentDictionary.Add("SUPPORT", Local_Resources.Isometric_Anchors_Component_Support);
