@@ -99,7 +99,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
         private Dictionary<TabStyle, string> m_filterNames = new Dictionary<TabStyle, string>
         {
             { TabStyle.Standard, string.Empty},
-            {TabStyle.Advanced,string.Empty }
+            {TabStyle.Advanced,string.Empty },
+            {TabStyle.None,string.Empty }
         };
 
         /// <summary>
@@ -224,8 +225,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             get
             {
                 // Name and FilterName are stored per tab, so switching DialogCurrentTab switches
-                // which value is read and written. FilterName holds no None entry, so reading or
-                // writing it on the None tab throws KeyNotFoundException.
+                // which value is read and written. Both hold an entry for the None tab as well.
                 return m_names[DialogCurrentTab];
             }
             set
@@ -426,10 +426,10 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
         {
             var selectedComponents = _components.Where(c => c.IsChecked)?.ToList();
             // When the user typed the name, only the filter name is derived, made unique against
-            // existing names rather than existing filters.
+            // existing filters.
             if (IsCustomerStandardFilterName)
             {
-                FilterName = NameCheck.GenerateUniqueName(Name, m_existingNames);
+                FilterName = NameCheck.GenerateUniqueName(Name, m_existingFilters);
             }
             else
             {
