@@ -364,10 +364,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             }
 
             bool bNoClass = string.IsNullOrEmpty(cp.ClassName);
-            // With no class name, any item whose category is also empty matches, regardless of the
-            // property name.
-            var existingItem = m_existingItems?.Find(e => string.Compare(e.CategoryName, cp.ClassName, StringComparison.OrdinalIgnoreCase) == 0 &&
-                    (bNoClass || string.Compare(e.PropertyName, cp.PropertyName, StringComparison.OrdinalIgnoreCase) == 0));
+            // The property name must match; the category is ignored when there is no class name.
+            var existingItem = m_existingItems?.Find(e => (bNoClass || string.Compare(e.CategoryName, cp.ClassName, StringComparison.OrdinalIgnoreCase) == 0) &&
+                    string.Compare(e.PropertyName, cp.PropertyName, StringComparison.OrdinalIgnoreCase) == 0);
             if (existingItem == null)
             {
                 newItem = GetItemFromAll(cp);
