@@ -108,7 +108,8 @@ internal static class PartConnectionHelper
 
                 // Component index for each dynamic-point component. Two such components in the
                 // same group give the same index, and that group is walked again.
-                var indices = weldcomponents.Select(c => componentsAlgorithm.Components[c]);
+                var indices = weldcomponents.Where(c => componentsAlgorithm.Components.ContainsKey(c))
+                                            .Select(c => componentsAlgorithm.Components[c]);
                 var lookups = componentsAlgorithm.Components.ToLookup(c => c.Value);
                 foreach (int index in indices)
                 {
