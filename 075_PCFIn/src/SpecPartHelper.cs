@@ -488,7 +488,7 @@ namespace PCFIn
                 ParameterList parameterList = ParameterList.FromDefinition(specPart.Definition);
                 foreach(ParameterInfo parameter in parameterList)
                 {
-                    if (parameter.Name == "A") { parameter.Value = degree.ToString(); }
+                    if (parameter.Name == "A") { parameter.Value = degree.ToString(System.Globalization.CultureInfo.InvariantCulture); }
                 }
                 specPart.Definition = parameterList.ToString();
             }
@@ -513,6 +513,10 @@ namespace PCFIn
                 elbowPart = new ElbowPart(specPart);
 
                 double elbowAngle = 0.0;
+                foreach (ParameterInfo parameter in ParameterList.FromDefinition(specPart.Definition))
+                {
+                    if (parameter.Name == "A") { Utils.TryParseInvariant(parameter.Value, out elbowAngle); }
+                }
                 if(elbowAngle > 90.0) { elbowAngle = 180.0 - elbowAngle; }
                 elbowAngle = (elbowAngle * Math.PI) / 180.0;
                 using var cutbackElbow = elbowPart.CreateCutbackElbow(elbowAngle);

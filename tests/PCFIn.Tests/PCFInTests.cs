@@ -179,6 +179,20 @@ namespace PCFIn.Tests
             Assert.Contains(log, output.ToString());
         }
 
+        // A 60 degree turn: the spec's 90 degree elbow (L1 = L2 = 150) is cut back to 60 degrees.
+        [Fact]
+        public void ElbowOfAnAngleTheSpecLacksIsTheSpecElbowCutBack()
+        {
+            File.WriteAllText(m_pcf, Pcf.Substring(0, Pcf.IndexOf("ELBOW", StringComparison.Ordinal)) +
+                "ELBOW\n    END-POINT 1000.0 0.0 0.0 100 BW\n    END-POINT 1225.0 129.9038 0.0 100 BW\n    CENTRE-POINT 1150.0 0.0 0.0\n    ANGLE 6000\n    SKEY ELBW\n    PIPING-SPEC CS150\n" +
+                "PIPE\n    END-POINT 1225.0 129.9038 0.0 100 BW\n    END-POINT 1475.0 562.9165 0.0 100 BW\n    PIPING-SPEC CS150\n");
+            var output = new StringWriter();
+            Assert.Equal(0, Run("-PLANTPCFTOPIPE", m_pcf + "\n", output));
+
+            List<Part> parts = Parts();
+            Assert.Equal("S1:Pipe.S2 S2:Pipe.S1", Neighbours(parts.Single(p => p.PartType == "Elbow"), parts));
+        }
+
         [Fact]
         public void MissingFileIsRefusedAndAskedForAgain()
         {
