@@ -631,15 +631,15 @@ namespace PCFIn
             StringCollection fieldNameStr = new StringCollection();
             StringCollection valueStr = new StringCollection();
 
-            // The loop stops at the first title the component lacks, so a later title in the list
-            // is not checked either. The "INSULATION-SPEC " key includes a trailing space.
+            // A title the component lacks is skipped, and the later titles in the list are still
+            // checked.
             foreach (var (PCFTitle, Attribute) in propers)
             {
 
                 //If the PCF file doesn't contain "TracingSpec"
                 if (!pcfComp.Model.Attributes.AllKeys.Contains(PCFTitle))
                 {
-                    break;
+                    continue;
                 }
                 var data = lineGroupRow[Attribute].ToString();
                 var propertyValue = pcfComp.Model.Attributes[PCFTitle];
@@ -672,7 +672,7 @@ namespace PCFIn
         private static List<(string PCFTitle, string Attribute)> propers = new List<(string PCFTitle, string Attribute)>()
         {
             ("TRACING-SPEC", "TracingSpec"),
-            ("INSULATION-SPEC ", "InsulationSpec"),
+            ("INSULATION-SPEC", "InsulationSpec"),
         };
     }
 }

@@ -296,7 +296,7 @@ namespace PCFIn
                 { "Number", tag },
                 { "Tag", tag },
                 { "TracingSpec", ValueOrNull(model.Attributes["TRACING-SPEC"]) },
-                { "InsulationSpec", ValueOrNull(model.Attributes["INSULATION-SPEC "]) },
+                { "InsulationSpec", ValueOrNull(model.Attributes["INSULATION-SPEC"]) },
             };
 
             // The result is ignored. The new row id is returned even if the update fails, and
