@@ -179,26 +179,7 @@ namespace VaultService.Tests
 
             using (PnPDatabase master = PnPDatabase.Open(Path.Combine(m_setup.Folder, "Server", "Piping.dcf")))
                 Assert.Equal(new[] { "L-9" }, master.Tables["Pipe"].Select().Select(r => (string)r["Tag"]).ToArray());
-        }
-
-        // Only the drawing's rows changed: the check-in merges them into the drawing, and the vault gets that drawing.
-        [Fact]
-        public void CheckInOfChangedRowsSendsTheMergedDrawingToTheVault()
-        {
-            PlantProject plant = m_setup.MakePlant();
-            var server = m_setup.SignIn();
-            server.EnableProject(plant, string.Empty, "$/Projects", null, null, CancellationToken.None);
-            plant.DocumentService = server;
-            PnPProjectDrawing dwg = m_setup.AddDrawing(plant, Path.Combine("Plant 3D Models", "Pipe1.dwg"), "L-1");
-            PnPSyncConflicts conflicts;
-            server.AddProjectItem(dwg, "added", false, null, null, out conflicts);
-            server.CheckOut(dwg, "edit", true, null, out conflicts);
-            PnPDatabase local = dwg.OwnerProject.CacheDatabase;
-            local.Tables["Pipe"].Select().Single()["Tag"] = "L-9";
-            local.AcceptChanges();
-
-            server.CheckIn(dwg, "pipe retagged", false, null, null, out conflicts);
-
+            // The check-in merged the rows into the drawing, and the vault gets that drawing.
             var other = m_setup.SignIn("ProjectFolder=$/Projects/Plant1;MasterDbConnect=false");
             Project copyPart = other.DownloadProject(other.GetDocProject(plant), Path.Combine(m_setup.Folder, "Copy")).ProjectPart("Piping");
             other.DownloadHeadRevision(copyPart, false, true, null, out conflicts);
