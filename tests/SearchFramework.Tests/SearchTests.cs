@@ -127,9 +127,9 @@ namespace SearchFramework.Tests
         [Fact]
         public void HillClimbingStopsAtAStepThatCosts()
         {
-            // Uniform cost: the first Yes successor costs 1, so the climb ends with no goal kept.
+            // Uniform cost: the first Yes successor costs 1, so the climb ends there and keeps it.
             var search = new HillClimbingSearch<Number>();
-            Assert.Null(search.Execute(Problem<ClosestSteps>(new ReachFive())));
+            Assert.Equal(new[] { 2 }, Deltas(search.Execute(Problem<ClosestSteps>(new ReachFive()))));
             Assert.Equal(1u, search.Instrumentation.Visited);
         }
 
@@ -156,6 +156,15 @@ namespace SearchFramework.Tests
             Assert.Null(best.Execute(Problem<Steps>(new Abandon())));
             Assert.Equal(3u, breadth.Instrumentation.Visited);
             Assert.Equal(3u, best.Instrumentation.Visited);
+        }
+
+        [Fact]
+        public void BestFirstRunAgainAfterAStopSearchesOnlyTheNewProblem()
+        {
+            var search = new BestFirstSearch<Number>();
+            search.Execute(Problem<Steps>(new ReachFive()), new StopAtOnce());
+            Assert.Null(search.Execute(Problem<Steps>(new Abandon())));
+            Assert.Equal(3u, search.Instrumentation.Visited);
         }
 
         [Fact]

@@ -179,6 +179,11 @@ namespace VaultService.Tests
 
             using (PnPDatabase master = PnPDatabase.Open(Path.Combine(m_setup.Folder, "Server", "Piping.dcf")))
                 Assert.Equal(new[] { "L-9" }, master.Tables["Pipe"].Select().Select(r => (string)r["Tag"]).ToArray());
+            // The check-in merged the rows into the drawing, and the vault gets that drawing.
+            var other = m_setup.SignIn("ProjectFolder=$/Projects/Plant1;MasterDbConnect=false");
+            Project copyPart = other.DownloadProject(other.GetDocProject(plant), Path.Combine(m_setup.Folder, "Copy")).ProjectPart("Piping");
+            other.DownloadHeadRevision(copyPart, false, true, null, out conflicts);
+            Assert.Equal(File.ReadAllText(dwg.AbsoluteFileName), File.ReadAllText(copyPart.GetPnPDrawingFiles().Single().AbsoluteFileName));
         }
     }
 }

@@ -32,7 +32,9 @@ namespace Autodesk.ProcessPower.CloudService.Web
     {
         private static int UploadPartSize = 5 * 1024 * 1024; //5Mb - default
 
-        private static ProjectsService s_service;
+        private static volatile ProjectsService s_service;
+
+        private static readonly object s_instanceLocker = new();
 
         private IConfigurationRoot m_config;
 
@@ -95,6 +97,7 @@ namespace Autodesk.ProcessPower.CloudService.Web
             
 
             var rr = JsonConvert.DeserializeObject<OSSDirectS3DownloadResource>(url);
+            long startPosition = outStream.CanSeek ? outStream.Position : 0;
             using (var client = new HttpClient())
             {
                 int nRetries = 0;
@@ -103,6 +106,11 @@ namespace Autodesk.ProcessPower.CloudService.Web
                 {
                     if (nRetries > 0)
                     {
+                        if (outStream.CanSeek)
+                        {
+                            outStream.Position = startPosition;
+                            outStream.SetLength(startPosition);
+                        }
                         url = await P360Service.RecreateDownloadStorageId(rr.bucket,  rr.objectKey,region,sessionId).ConfigureAwait(false);
                         rr = JsonConvert.DeserializeObject<OSSDirectS3DownloadResource>(url);
                     }
@@ -313,8 +321,15 @@ namespace Autodesk.ProcessPower.CloudService.Web
             {
                 if (s_service == null)
                 {
-                    s_service = new ProjectsService();
-                    s_service.Initialize();
+                    lock (s_instanceLocker)
+                    {
+                        if (s_service == null)
+                        {
+                            ProjectsService service = new ProjectsService();
+                            service.Initialize();
+                            s_service = service;
+                        }
+                    }
                 }
                 return s_service;
             }
