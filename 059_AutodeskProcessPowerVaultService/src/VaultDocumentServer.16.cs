@@ -615,10 +615,7 @@ namespace Autodesk.ProcessPower.VaultService
 
             if (builder.TryGetValue(IntegratedSecurity, out tempval))
             {
-                string isec = Convert.ToString(tempval).Trim();
-                integratedSecurity = string.Equals(isec, "SSPI", StringComparison.OrdinalIgnoreCase)
-                    || string.Equals(isec, "yes", StringComparison.OrdinalIgnoreCase)
-                    || (!string.Equals(isec, "no", StringComparison.OrdinalIgnoreCase) && Convert.ToBoolean(isec));
+                integratedSecurity = IsIntegratedSecurityOn(tempval);
             }
 
             // User and password are read only for SQL authentication and are added to the link

@@ -762,6 +762,18 @@ namespace Autodesk.ProcessPower.VaultService
         }
 
         /// <summary>
+        /// Reads an Integrated Security value as SQL Server does: true, yes and SSPI turn it on,
+        /// false and no turn it off, in any case.
+        /// </summary>
+        private static bool IsIntegratedSecurityOn(object value)
+        {
+            string isec = Convert.ToString(value).Trim();
+            return string.Equals(isec, "SSPI", StringComparison.OrdinalIgnoreCase)
+                || string.Equals(isec, "yes", StringComparison.OrdinalIgnoreCase)
+                || (!string.Equals(isec, "no", StringComparison.OrdinalIgnoreCase) && Convert.ToBoolean(isec));
+        }
+
+        /// <summary>
         /// Enable project for a new project with new master database
         /// </summary>
         private void EnableCreateMasterDb(PlantProject project, DocFolder prjfolder, string masterdb, StringCollection partDbs)
@@ -790,12 +802,7 @@ namespace Autodesk.ProcessPower.VaultService
                 dbname = Convert.ToString(temp);
 
             if (csb.TryGetValue(IntegratedSecurity, out temp))
-            {
-                string isec = Convert.ToString(temp).Trim();
-                bIsIntegratedSecurity = string.Equals(isec, "SSPI", StringComparison.OrdinalIgnoreCase)
-                    || string.Equals(isec, "yes", StringComparison.OrdinalIgnoreCase)
-                    || (!string.Equals(isec, "no", StringComparison.OrdinalIgnoreCase) && Convert.ToBoolean(isec));
-            }
+                bIsIntegratedSecurity = IsIntegratedSecurityOn(temp);
             // User and password are read only when integrated security is off, so credentials
             // given next to integrated security are ignored.
             if (!bIsIntegratedSecurity)
