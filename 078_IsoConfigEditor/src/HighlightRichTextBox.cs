@@ -80,7 +80,7 @@ namespace IsoConfigEditor
             foreach (Match regExMatch in regEx.Matches(textRun))
             {
               var rangeTextStarts = navigator.GetPositionAtOffset(regExMatch.Index);
-              var rangeTextEnds = rangeTextStarts.GetPositionAtOffset(searchedText.Length);
+              var rangeTextEnds = rangeTextStarts.GetPositionAtOffset(regExMatch.Length);
               var textRange = new TextRange(rangeTextStarts, rangeTextEnds);
               highlights.Add(textRange);              
             }
