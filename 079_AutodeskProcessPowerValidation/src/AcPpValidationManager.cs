@@ -383,6 +383,7 @@ namespace Autodesk.ProcessPower.Validation
                 }
                 catch (Exception ex)
 				{
+					throw;
 				}
 				finally
 				{

@@ -3,8 +3,7 @@ using System;
 namespace Autodesk.ProcessPower.Validation
 {
 	/// <summary>
-	/// Thrown to cancel a run; drawing validation rethrows it instead of swallowing it like other
-	/// errors.
+	/// Thrown to cancel a run; drawing validation rethrows it, so the whole run stops.
 	/// </summary>
 	public class PnIDProgressCancelException : Exception
 	{

@@ -35,6 +35,13 @@ namespace Validation.Tests
         public bool RequeriesLoadDatabase => true;
     }
 
+    internal sealed class FailingRule : AcPpValidationRule, IAcPpDrawingValidationRule
+    {
+        public void Evaluate(Database dwg) => throw new InvalidOperationException("rule failed");
+        public bool RequeriesOpenDrawing => false;
+        public bool RequeriesLoadDatabase => true;
+    }
+
     internal sealed class SheetAndEntityRule : AcPpValidationRule, IAcPpSheetValidationRule, IAcPpEntityValidationRule
     {
         public readonly List<string> Seen = new List<string>();
@@ -108,6 +115,18 @@ namespace Validation.Tests
             Assert.Empty(disabled.Evaluated);
             Assert.Equal(new[] { "A.dwg", "B.dwg" }, begun);
             Assert.Equal(new[] { 0, 1 }, drawings.Released);
+        }
+
+        [Fact]
+        public void ARuleFailingOnADrawingFailsTheRunAndReleasesTheDrawing()
+        {
+            AcPpValidationManager manager = new AcPpValidationManager();
+            manager.Rules.Add(new FailingRule { Guid = "failing" });
+            manager.Settings.EnabledRuleGuids.Add("failing");
+            TwoDrawings drawings = new TwoDrawings();
+
+            Assert.Throws<InvalidOperationException>(() => manager.ValidateDrawings(drawings));
+            Assert.Equal(new[] { 0 }, drawings.Released);
         }
     }
 }
