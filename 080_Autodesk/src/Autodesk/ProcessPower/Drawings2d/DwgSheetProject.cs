@@ -189,9 +189,9 @@ namespace Autodesk.ProcessPower.Drawings2d
     {
       bool bRes = false;
       // A view direction and up vector that point the same way give no usable view plane, so the
-      // orientation is rejected and nothing is stored. An opposite-pointing up vector is not
+      // orientation is rejected and nothing is stored. An opposite-pointing up vector is also
       // rejected by this test.
-      if (false == viewDirection.IsCodirectionalTo( upVector ))
+      if (false == viewDirection.IsParallelTo( upVector ))
       {
         Vector3d newUpVector = upVector;
         // When the up vector is not perpendicular to the view direction, it is projected onto the
