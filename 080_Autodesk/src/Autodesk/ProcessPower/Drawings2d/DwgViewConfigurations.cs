@@ -61,6 +61,8 @@ namespace Autodesk.ProcessPower.Drawings2d
 			if (Contains(name))
 			{
 				(this[name] as BusinessObject).Delete();
+				GC.KeepAlive((object)this);
+				return true;
 			}
 			// Keeps this object reachable until the database calls above have finished, so
 			// m_sheetDefs stays usable throughout.
@@ -73,6 +75,8 @@ namespace Autodesk.ProcessPower.Drawings2d
 			if (Contains(viewConf))
 			{
 				(viewConf as BusinessObject).Delete();
+				GC.KeepAlive((object)this);
+				return true;
 			}
 			GC.KeepAlive((object)this);
 			return false;
