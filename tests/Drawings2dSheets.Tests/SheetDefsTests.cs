@@ -68,6 +68,38 @@ namespace Drawings2dSheets.Tests
         }
 
         [Fact]
+        public void RemovingAViewOfAnotherSheetWithTheSameNameKeepsThatView()
+        {
+            using (PnPDatabase db = PnPDatabase.Create(Link()))
+            {
+                // The drawings table (kept by the project part's cache) holds the sheets.
+                PnPTable drawings = new PnPTable("PnPDrawings", db.Tables[PnPDatabase.PnPBase], false);
+                foreach (string name in new[] { "Dwg Name", "Path", "PnPDrawingGuid", "DwgTemplateName" })
+                    drawings.Columns.Add(new PnPColumn(name, typeof(string), 255));
+                drawings.Columns.Add(new PnPColumn("DwgVersion", typeof(int), 0));
+                db.Tables.Add(drawings);
+                IDwgSheetDefs sheetDefs = Dwg2dDef.CreateDatabaseSchema(new DataLinksManager(db));
+                Type sheetType = typeof(Dwg2dDef).Assembly.GetType("Autodesk.ProcessPower.Drawings2d.DwgSheetDef");
+                IDwgViewDef.ViewParams viewParams = new IDwgViewDef.ViewParams
+                {
+                    m_eyePoint = new Point3d(0, 0, 10), m_viewDirection = new Vector3d(0, 0, -1), m_upVector = Vector3d.YAxis,
+                    m_frontClip = 1, m_backClip = -1, m_width = 20, m_height = 10, m_centerPoint = Point3d.Origin,
+                };
+                IDwgSheetDef[] sheets = new IDwgSheetDef[2];
+                IDwgViewDef[] views = new IDwgViewDef[2];
+                for (int i = 0; i < 2; i++)
+                {
+                    sheets[i] = (IDwgSheetDef)Activator.CreateInstance(sheetType, sheetDefs, "Ortho" + i, "orthoTemp.dwt");
+                    views[i] = Dwg2dDef.NewViewDef(sheetDefs, "Front", ref viewParams);
+                    sheets[i].DwgViewDefs.Add(views[i]);
+                }
+
+                Assert.False(sheets[0].DwgViewDefs.Remove(views[1]));
+                Assert.Single(sheets[1].DwgViewDefs.AsArray());
+            }
+        }
+
+        [Fact]
         public void BoxQuerySelectsModelObjectsInsideTheBoxOnShownLayers()
         {
             string model = Path.Combine(m_folder, "Model.txt");

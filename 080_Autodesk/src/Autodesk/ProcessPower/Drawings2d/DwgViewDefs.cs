@@ -128,7 +128,10 @@ namespace Autodesk.ProcessPower.Drawings2d
                 bRslt = this.m_dwgSheetDef.DisconnectDwgViewDef(rowId);
 
                 // Call interface member
-                viewDef.Erase();
+                if (bRslt)
+                {
+                    viewDef.Erase();
+                }
             }
 
             GC.KeepAlive(this);
