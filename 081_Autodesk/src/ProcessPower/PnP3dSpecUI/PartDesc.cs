@@ -140,9 +140,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
 
         private string GetLongDesc()
         {
-            // The value is cast directly, so a DBNull in this column throws here and stops
-            // construction of the PartDesc.
-            return (String)m_part["PartFamilyLongDesc"];
+            // A DBNull in this column yields an empty description.
+            object longDesc = m_part["PartFamilyLongDesc"];
+            return longDesc == DBNull.Value ? string.Empty : (String)longDesc;
         }
 
         private string GetPartSizeLongDesc()
