@@ -184,12 +184,12 @@ private	System.ComponentModel.Container components;
 			// Only a left press inside the chevron hit box toggles; any other left press just
 			// repaints.
 			if(e.Button!=System.Windows.Forms.MouseButtons.Left)return;
-			// The hit box is x from Width-20 to Width-10 and y from 10 to 25, edges included. With
+			// The hit box is x from Width-20 to Width-10 and y from Height-20 to Height-5, edges included. With
 			// Width 200 that is x 180..190.
 			int lClosebtnLeftPock=Width-10;
 			int lClosebtnRightPock=Width-20;
-			int lClosebtnDownPock=25;
-			int lClosebtnTopPock=10;
+			int lClosebtnDownPock=Height-5;
+			int lClosebtnTopPock=Height-20;
 			if(e.X>lClosebtnLeftPock||e.X<lClosebtnRightPock)
 			{
 				Refresh();
@@ -221,8 +221,8 @@ private	System.ComponentModel.Container components;
 
 			int lClosebtnLeftPock=Width-10;
 			int lClosebtnRightPock=Width-20;
-			int lClosebtnDownPock=25;
-			int lClosebtnTopPock=10;
+			int lClosebtnDownPock=Height-5;
+			int lClosebtnTopPock=Height-20;
 
 			if(e.X <= lClosebtnLeftPock && e.X >= lClosebtnRightPock )
 			{
