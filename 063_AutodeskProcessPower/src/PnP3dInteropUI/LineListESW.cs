@@ -1473,10 +1473,11 @@ namespace Autodesk.ProcessPower.PnP3dInteropUI
                     // For an added 3D piping drawing, the tracked drawing id is updated. The
                     // palette reappears only if it was hidden by code while the document type
                     // could not be read.
-                    bool bDrawingCanAcceptParts = PnP3dInterop.DrawingCanAccept3dParts(Application.DocumentManager.MdiActiveDocument.Database);
+                    Document activeDoc = Application.DocumentManager.MdiActiveDocument;
+                    bool bDrawingCanAcceptParts = null != activeDoc && PnP3dInterop.DrawingCanAccept3dParts(activeDoc.Database);
                     if (bDrawingCanAcceptParts)
                     {
-                        m_iDrawingId = PnP3dInterop.Get3dLinksManager().GetDrawingId(Application.DocumentManager.MdiActiveDocument.Database);
+                        m_iDrawingId = PnP3dInterop.Get3dLinksManager().GetDrawingId(activeDoc.Database);
                         if (m_bCloseByCode && m_bGetDocumentTypeFailed)
                         {
                             // Decide the ESW visabilty status

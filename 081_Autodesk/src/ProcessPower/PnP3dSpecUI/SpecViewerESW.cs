@@ -33,6 +33,10 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
         /// The full path of the opened spec file. It is empty when no spec is open.
         /// </summary>
         string m_SpecFileName = string.Empty;
+        /// <summary>
+        /// The full path of the file behind m_PartSpecification. It is empty when no spec is open.
+        /// </summary>
+        string m_OpenSpecFileName = string.Empty;
         PaletteSet m_ParentSet = null;
         Autodesk.AutoCAD.Internal.Windows.NameDescriptionToolTip m_tip = null;
         /// <summary>
@@ -129,7 +133,12 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
 
 
             //Acquire the document manager
-            bool bCanAcceptParts = PnP3dSpecCheckUpdateUtilMgd.DrawingCanAccept3dParts(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database);
+            Autodesk.AutoCAD.ApplicationServices.Document activeDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            if (null == activeDoc)
+            {
+                return;
+            }
+            bool bCanAcceptParts = PnP3dSpecCheckUpdateUtilMgd.DrawingCanAccept3dParts(activeDoc.Database);
             // The palette is also hidden when the active drawing cannot accept 3D parts.
             if (!bCanAcceptParts)
             {
@@ -252,8 +261,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
             }
             // The same file, compared case-insensitively and still open, is reused instead of
             // being reopened.
-            if (0 == string.Compare(m_SpecFileName, specFileName, StringComparison.OrdinalIgnoreCase) && null != m_PartSpecification)
+            if (0 == string.Compare(m_OpenSpecFileName, specFileName, StringComparison.OrdinalIgnoreCase) && null != m_PartSpecification)
             {
+                m_SpecFileName = specFileName;
                 return m_PartSpecification;
             }
             // Only one specification is held at a time, so the old one is disposed before the new
@@ -284,6 +294,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
                 m_PartSpecification.SizeUnits = displayUnit;
                 m_PartSpecification.SpecSettings.SpecSheetUnits = displayUnit;
                 m_SpecFileName = specFileName;
+                m_OpenSpecFileName = specFileName;
             }
             catch (System.Exception)
             {
@@ -302,6 +313,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
                 m_PartSpecification = null;
             }
             m_SpecFileName = string.Empty;
+            m_OpenSpecFileName = string.Empty;
         }
 
         /// <summary>
