@@ -595,7 +595,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
         {
             get
             {
-                return m_specSizeComboBox.SelectedItem.ToString();
+                return m_specSizeComboBox.SelectedItem?.ToString();
             }
             set
             {
