@@ -185,7 +185,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
             checkboxCell.Value = false;
             checkboxCell.Style.BackColor = SystemColors.InactiveBorder;
             gridRow.ReadOnly = true;
-            gridRow.Visible = false;
+            gridRow.Visible = true;
 
         }
 

@@ -9,7 +9,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
     public class DimensionUpdateRow
     {
         /// <summary>
-        /// When false, the form shows the row read-only and hidden, with SpecDescription as the
+        /// When false, the form shows the row greyed and read-only, with SpecDescription as the
         /// checkbox tooltip.
         /// </summary>
         private bool m_bUpdatePartsEnable = true;
