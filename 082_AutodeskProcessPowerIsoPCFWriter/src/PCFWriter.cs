@@ -188,9 +188,9 @@ public class PCFWriter : IDisposable
                     string[] parts = text.Content.Split(new string[] { @"\P" }, StringSplitOptions.None);
                     // Takes the second line of the annotation when the content has a "\P"
                     // paragraph break, otherwise the first, and uses its second space-separated
-                    // word as the pipeline name. A line with no space throws
-                    // IndexOutOfRangeException here.
-                    string pipeline = (parts.Length > 1 ? parts[1] : parts[0]).Split(' ')[1];
+                    // word as the pipeline name. A line with no second word gives an empty
+                    // pipeline reference.
+                    string pipeline = (parts.Length > 1 ? parts[1] : parts[0]).Split(' ').ElementAtOrDefault(1);
                     WriteSublineKeyPair("PIPELINE-REFERENCE", pipeline ?? "");
                 }
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Autodesk.AutoCAD.Geometry;
 using Autodesk.ProcessPower.Iso.Core;
 using Autodesk.ProcessPower.Iso.Data;
 using Autodesk.ProcessPower.Iso.IO;
@@ -137,6 +138,25 @@ namespace IsoPCF.Tests
             {
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             }
+        }
+
+        [Fact]
+        public void AContinuationLabelOfOneWord_DoesNotStopThePCFExport()
+        {
+            var controller = new Controller { WorkingDirectory = m_folder };
+            var source = new QueueSource<IsoModel>(controller);
+            foreach (IsoModel model in ReadIsoModels(controller, Sample))
+            {
+                // Both drawings meet at a split point labelled with a single word.
+                var end = new IsoComponent(new EndConnection { SplitMark = true, CenterPoint = new Point3d(5000, 0, 0) });
+                model.Relate(RelationType.Connected, end, new IsoComponent(new AnnotationText("L-200")));
+                model.IsSplitModel = true;
+                source.Enqueue(model);
+            }
+            var writer = new PnPIsoPCFWriter(controller) { OutputPath = m_folder, Source = source };
+            writer.Write();
+
+            Assert.Contains("END-CONNECTION-PIPELINE", File.ReadAllText(Path.Combine(m_folder, "L-100.pcf")));
         }
     }
 }
