@@ -81,10 +81,12 @@ public class PnPIsoPCFWriter : IFileWriter<IsoModel>
         var fileName = Path.Combine(OutputPath, $"{name}.pcf");
         if (!m_controller.Config.Settings.Output.Overwrite && File.Exists(fileName))
         {
-            // Counts existing numbered copies and takes the next number: with "A (1).pcf" and "A
+            // Counts existing numbered copies and takes the next unused number: with "A (1).pcf" and "A
             // (2).pcf" present, the new name is "A (3).pcf".
             var cnt = Directory.GetFiles(OutputPath, $"{name} (*).pcf").Count();
-            fileName = Path.Combine(OutputPath, $"{name} ({++cnt}).pcf");
+            do
+                fileName = Path.Combine(OutputPath, $"{name} ({++cnt}).pcf");
+            while (File.Exists(fileName));
         }
 
         return fileName;

@@ -78,6 +78,25 @@ namespace IsoPCF.Tests
         }
 
         [Fact]
+        public void WithoutOverwrite_ThePCFTakesAnUnusedNumber_WhenAnEarlierCopyWasDeleted()
+        {
+            var controller = new Controller { WorkingDirectory = m_folder };
+            IsoModel model = ReadIsoModels(controller, Sample)[0];
+            model.IsSplitModel = true;
+            controller.Config.Settings.Output.Overwrite = false;
+            // "L-100 (1).pcf" was deleted, "L-100 (2).pcf" is kept.
+            File.WriteAllText(Path.Combine(m_folder, "L-100.pcf"), "first");
+            File.WriteAllText(Path.Combine(m_folder, "L-100 (2).pcf"), "second");
+            var source = new QueueSource<IsoModel>(controller);
+            source.Enqueue(model);
+            var writer = new PnPIsoPCFWriter(controller) { OutputPath = m_folder, Source = source };
+            writer.Write();
+
+            Assert.Equal(Path.Combine(m_folder, "L-100 (3).pcf"), Assert.Single(writer.GeneratedFiles));
+            Assert.Equal("second", File.ReadAllText(Path.Combine(m_folder, "L-100 (2).pcf")));
+        }
+
+        [Fact]
         public void Reader_RelatesComponentsMeetingAtAPoint_AndTheBranchAtTheTee()
         {
             List<IsoModel> models = ReadIsoModels(new Controller(), Sample);
