@@ -26,7 +26,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 
     /// <summary>
     /// Any entity sorts before a null one, and a null entity sorts first. Equal entities with
-    /// different transforms always return 1, so the order is not symmetric.
+    /// different transforms are ordered by comparing their transform elements in turn.
     /// </summary>
     public int CompareTo( Dwg2dEntity other )
     {
@@ -42,8 +42,13 @@ namespace Autodesk.ProcessPower.Drawings2d
       else
       {
         result = m_entity.CompareTo( other.m_entity );
-        if ( 0 == result )
-          result = other.m_xform.Equals(m_xform)? result : 1;
+        if ( 0 == result && !other.m_xform.Equals(m_xform) )
+        {
+          double[] mine = m_xform.ToArray();
+          double[] theirs = other.m_xform.ToArray();
+          for ( int i = 0; 0 == result && i < mine.Length; ++i )
+            result = mine[i].CompareTo( theirs[i] );
+        }
       }
       return result;
     }
