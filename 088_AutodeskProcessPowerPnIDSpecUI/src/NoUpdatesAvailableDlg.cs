@@ -2,6 +2,7 @@ namespace Autodesk.ProcessPower.PnIDSpecUI
 {
     using System.Windows.Forms;
     using System.Collections.Specialized;
+    using System.Linq;
 
     public partial class NoUpdatesAvailableDlg : Form
     {
@@ -11,7 +12,7 @@ namespace Autodesk.ProcessPower.PnIDSpecUI
         }
         public void SetLableSpecs(StringCollection specs)
         {
-            // Null and empty collections are treated the same; the spec names are not written into
+            // Null and empty collections are treated the same; otherwise the spec names are written into
             // the label.
             if (specs == null || specs.Count == 0)
             {
@@ -19,8 +20,7 @@ namespace Autodesk.ProcessPower.PnIDSpecUI
             }
             else
             {
-                this.label_MainText.Text = string.Format(
-                    LocalResources.IDS_SPECCHECK_SPECLISTRESULTS);
+                this.label_MainText.Text = LocalResources.IDS_SPECCHECK_SPECLISTRESULTS + " " + string.Join(", ", specs.Cast<string>());
             }
         }
      
