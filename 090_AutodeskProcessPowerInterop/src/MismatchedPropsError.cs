@@ -23,7 +23,7 @@ namespace Autodesk.ProcessPower.Interop
             set { pidRowId = value; }
         }
 
-        private int group3dId;
+        private int group3dId = -1;
 
         public int ModelGroupId
         {
