@@ -723,9 +723,9 @@ namespace Autodesk.ProcessPower.Interop
                     int pidNumNozzles = -1;
 
                     string typeName = "Owner";
-                    // The 3D query and the PID query use different role names for the same
-                    // ownership relationship, and each side's form is kept as is.
-                    PnPRowIdArray modelColl = linksManager3d.GetRelatedRowIds("AssetOwnership", typeName, modelRowId, typeName);
+                    // The 3D query and the PID query use the same role names for the
+                    // ownership relationship, with the equipment as owner.
+                    PnPRowIdArray modelColl = linksManager3d.GetRelatedRowIds("AssetOwnership", typeName, modelRowId, "Owned");
                     if (modelColl != null)
                         modelNumNozzles = modelColl.Count;
                     PnPRowIdArray pidColl = linksMgrPid.GetRelatedRowIds("AssetOwnership", "Owner", pidRowId, "Owned");
