@@ -127,7 +127,7 @@ namespace Autodesk.ProcessPower.Common
                 object[] csvcolinfo = new object[colcount];
                 for (int i = 0; i < csvcolinfo.Length; i++)
                 {
-                    csvcolinfo[i] = new object[] { i, 2 };
+                    csvcolinfo[i] = new object[] { i + 1, 2 };
                 }
 
                 // paired column id and it's appropriate data format
