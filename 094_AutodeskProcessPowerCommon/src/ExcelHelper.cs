@@ -28,6 +28,11 @@ namespace Autodesk.ProcessPower.Common
         /// </summary>
         public void ProtectSheet(bool bProtected)
         {
+            if (!bProtected)
+            {
+                InvokeMethod(m_worksheet, "Unprotect");
+                return;
+            }
             InvokeMethod(m_worksheet, "Protect", System.Reflection.Missing.Value, false, System.Reflection.Missing.Value,
                 System.Reflection.Missing.Value, System.Reflection.Missing.Value, bProtected, bProtected,
                 System.Reflection.Missing.Value, bProtected, System.Reflection.Missing.Value,
