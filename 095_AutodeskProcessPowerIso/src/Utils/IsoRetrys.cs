@@ -40,11 +40,11 @@ namespace Autodesk.ProcessPower.Iso.Utils
                 }
                 else
                 {
-                    // Waits grow as 3^attempt seconds plus jitter: attempt 1 waits about 3 s,
-                    // attempt 3 about 27 s, attempt 10 about 59049 s.
+                    // Waits grow as 3^attempt seconds plus jitter, capped at the async policy's longest
+                    // wait: attempt 1 waits about 3 s, attempt 3 about 27 s, attempt 10 about 60 s.
                     polly = Policy.Handle<TException>()
                         .WaitAndRetry(Constants.GenericRetryCount,
-                        t => JitteredTime(TimeSpan.FromSeconds(Math.Pow(TimeBase, t))), (exp, timespan, count, content) =>
+                        t => JitteredTime(TimeSpan.FromSeconds(Math.Min(Math.Pow(TimeBase, t), 10 + 5 * Constants.GenericRetryCount))), (exp, timespan, count, content) =>
                         {
                             // Only the last retry logs and runs fallAction; earlier failures pass
                             // silently.
