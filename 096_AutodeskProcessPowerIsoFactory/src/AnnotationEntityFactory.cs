@@ -582,10 +582,11 @@ namespace Autodesk.ProcessPower.Iso.Factory
 					sizes[attdef.Tag + "_height"] = att_h;
 				}
 
-				// When there is no resize and the block is not dynamic, the method returns before
-				// Commit. The appended attributes then belong to an uncommitted transaction.
+				// When there is no resize and the block is not dynamic, the appended attributes
+				// are committed and the method returns without touching dynamic properties.
 				if (!bref.IsDynamicBlock && annot.ResizeBlock == ResizeBlock.None)
 				{
+					trans.Commit();
 					return;
 				}
 

@@ -22,7 +22,7 @@ namespace IsoFactory.Tests
 
         public void Dispose() => Directory.Delete(m_folder, true);
 
-        /// <summary>A drawing template whose symbol library holds a VALVE block.</summary>
+        /// <summary>A drawing template whose symbol library holds a VALVE block and a TAG block with a NUM attribute.</summary>
         private string WriteTemplate()
         {
             var template = new Database(true, true);
@@ -35,6 +35,12 @@ namespace IsoFactory.Tests
                 var line = new Line(new Point3d(-1, -0.5, 0), new Point3d(1, 0.5, 0));
                 valve.AppendEntity(line);
                 tr.AddNewlyCreatedDBObject(line, true);
+                var tag = new BlockTableRecord { Name = "TAG" };
+                blocks.Add(tag);
+                tr.AddNewlyCreatedDBObject(tag, true);
+                var num = new AttributeDefinition(Point3d.Origin, "0", "NUM", "Number", ObjectId.Null);
+                tag.AppendEntity(num);
+                tr.AddNewlyCreatedDBObject(num, true);
                 tr.Commit();
             }
             string path = Path.Combine(m_folder, "template.dwg");
@@ -118,6 +124,24 @@ namespace IsoFactory.Tests
             // A right angle in the model's XY plane opens to 120 degrees in the iso view.
             var angular = (Point3AngularDimension)factory.AsEntities(angle).Single().Entity;
             Assert.Equal(120, angular.Measurement * 180 / Math.PI, 6);
+        }
+
+        [Fact]
+        public void AnnotationBlockKeepsItsFilledAttributes()
+        {
+            var (factory, db) = NewFactory(false, WriteTemplate());
+            var label = new AnnotationBlock(new System.Collections.Generic.Dictionary<string, string> { ["NUM"] = "7" }) { BlockName = "TAG", ResizeBlock = ResizeBlock.None };
+
+            var entities = factory.AsEntities(label).ToList();
+            Append(db, entities);
+            factory.ApplyEntitySettings(label, entities);
+
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var bref = (BlockReference)tr.GetObject(entities.Single(e => e.Entity is BlockReference).ObjectId, OpenMode.ForRead);
+                var attribute = (AttributeReference)tr.GetObject(bref.AttributeCollection.Cast<ObjectId>().Single(), OpenMode.ForRead);
+                Assert.Equal("7", attribute.TextString);
+            }
         }
 
         [Fact]
