@@ -302,10 +302,10 @@ namespace Autodesk.ProcessPower.Iso.Factory
 
                         var post = GetAttDefExtents(attdef, id);
 
-                        if (blkdef.BlockScaling == BlockScaling.Uniform)
+                        if (blkdef.BlockScaling != BlockScaling.Uniform)
                         {
-                            // Uniform blocks take X from the width ratio, floored at 1 so a
-                            // shorter value never shrinks the block, and Y from the height ratio
+                            // Blocks allowing any scaling take X from the width ratio, floored at
+                            // 1 so a shorter value never shrinks the block, and Y from the height ratio
                             // with no floor. Example: a tag 10 wide becoming 25 wide gives X 2.5,
                             // a value 4 wide gives X 1. A zero width or height in ext gives an
                             // infinite or NaN factor here.
@@ -315,7 +315,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
                         }
                         else
                         {
-                            // Non-uniform blocks must scale equally on all axes, so the factor is
+                            // Uniform blocks must scale equally on all axes, so the factor is
                             // the ratio of the text diagonals. Example: ext 3x4 (diagonal 5) and
                             // post 6x8 (diagonal 10) give 2 on every axis.
                             var s = Math.Sqrt((Math.Pow(post.First, 2) + Math.Pow(post.Second, 2)) / ((Math.Pow(ext.First, 2) + Math.Pow(ext.Second, 2))));
@@ -429,6 +429,10 @@ namespace Autodesk.ProcessPower.Iso.Factory
                 {
                     var mt = attref.MTextAttribute;
                     textheight = mt.ActualHeight;
+                }
+                else
+                {
+                    textheight = attref.Height;
                 }
             }
 
@@ -1277,7 +1281,9 @@ namespace Autodesk.ProcessPower.Iso.Factory
                 var txtStyleTblRec = (TextStyleTableRecord)trans.GetObject(dimStyleTblRec.Dimtxsty, OpenMode.ForRead);
 
                 // Dimension text uses the 30-degree limit instead of 85.
-                return GetObliqueTextStyle(txtStyleTblRec.Name, angle, dimstyle.Database, StandardIsoTxtObliqueAngle);
+                var txtStyleId = GetObliqueTextStyle(txtStyleTblRec.Name, angle, dimstyle.Database, StandardIsoTxtObliqueAngle);
+                trans.Commit();
+                return txtStyleId;
             }
         }
 

@@ -145,6 +145,23 @@ namespace IsoFactory.Tests
         }
 
         [Fact]
+        public void FlattenedDimensionTextTakesAnObliqueStyleKeptInTheDrawing()
+        {
+            var (factory, db) = NewFactory(true, null);
+            var start = new IsoPoint3d(new Point3d(0, 0, 0));
+            var end = new IsoPoint3d(new Point3d(1000, 0, 0));
+            var dimension = new IsoDimension(start, end, new RibbonPlane(start, end, Vector3d.XAxis, Vector3d.YAxis), 1000, "1000", "Standard");
+
+            var drawn = (RotatedDimension)factory.AsEntities(dimension).Single().Entity;
+
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var style = (TextStyleTableRecord)tr.GetObject(drawn.TextStyleId, OpenMode.ForRead);
+                Assert.NotEqual(0, style.ObliquingAngle);
+            }
+        }
+
+        [Fact]
         public void FittingWithoutItsSymbolDrawsNothing()
         {
             var (factory, _) = NewFactory(false, WriteTemplate());
