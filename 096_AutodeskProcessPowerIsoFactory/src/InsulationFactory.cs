@@ -239,11 +239,10 @@ namespace Autodesk.ProcessPower.Iso.Factory
         /// </summary>
         private static ModelEntity GetCurve(Point3d start, Point3d midPoint1, Point3d midPoint2, Point3d end, Insulation insulation, string layerName)
         {
-            var curve = new Spline();
-            curve.SetControlPointAt(0, start);
-            curve.SetControlPointAt(1, midPoint1);
-            curve.SetControlPointAt(2, midPoint2);
-            curve.SetControlPointAt(3, end);
+            var curve = new Spline(3, false, false, false,
+                new Point3dCollection(new[] { start, midPoint1, midPoint2, end }),
+                new DoubleCollection(new[] { 0.0, 0.0, 0.0, 0.0, 1.0, 1.0, 1.0, 1.0 }),
+                new DoubleCollection(), 0.0, 0.0);
             var entity = new ModelEntity(insulation, curve) { LayerName = layerName };
             return entity;
         }

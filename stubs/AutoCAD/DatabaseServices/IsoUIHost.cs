@@ -92,6 +92,8 @@ namespace Autodesk.AutoCAD.Geometry
 {
     public class DoubleCollection : List<double>
     {
+        public DoubleCollection() { }
+        public DoubleCollection(double[] values) : base(values) { }
     }
 }
 

@@ -95,6 +95,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>Drawn through its control points.</summary>
     public class Spline : PointListEntity
     {
+        public Spline() { }
+
+        /// <summary>A spline through the given control points; degree, knots and weights are not kept.</summary>
+        public Spline(int degree, bool rational, bool closed, bool periodic, Point3dCollection controlPoints,
+            DoubleCollection knots, DoubleCollection weights, double controlPointTolerance, double knotTolerance)
+        {
+            m_points = controlPoints.ToList();
+        }
+
         public int NumControlPoints => m_points.Count;
         public Point3d GetControlPointAt(int index) => m_points[index];
 
