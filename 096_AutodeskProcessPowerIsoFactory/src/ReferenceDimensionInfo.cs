@@ -799,7 +799,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
 				}
 				else if(this.Direction == ReferenceDimensionComponent.RFDirection.N)
 				{
-					distance = move;
+					distance = -move;
 				}
 			}
 			return distance;
