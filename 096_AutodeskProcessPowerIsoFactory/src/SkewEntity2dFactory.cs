@@ -65,7 +65,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
             if ((skew.Vertices == null || skew.Vertices.Count == 0) && !(skew.Is2d && skew.Fall))
                 return null;
             Collection<IsoPoint3d> SkewVertices = new Collection<IsoPoint3d>();
-            for (int i = 0; i < skew.Vertices.Count; i++)
+            for (int i = 0; skew.Vertices != null && i < skew.Vertices.Count; i++)
             {
                 Point3d pt = skew.Vertices[i].Point;
                 // Every vertex is flattened onto the drawing plane first. All later geometry,
@@ -406,14 +406,15 @@ namespace Autodesk.ProcessPower.Iso.Factory
                 }
                 // The offset triangle is reused for the top hatch, in the same apex-first order as
                 // above.
-                pHypotenuses = OffSetHatch(pHypotenuses);
+                Point3dCollection pOffsetTop = OffSetHatch(pHypotenuses);
                 bCreateTopHypotenuse = false;
-                if (pHypotenuses.Count == 3)
+                if (pOffsetTop.Count == 3)
                 {
-                    pAnnotatedHatch.Add(pHypotenuses[2]);
-                    pAnnotatedHatch.Add(pHypotenuses[0]);
-                    pAnnotatedHatch.Add(pHypotenuses[1]);
+                    pAnnotatedHatch.Add(pOffsetTop[2]);
+                    pAnnotatedHatch.Add(pOffsetTop[0]);
+                    pAnnotatedHatch.Add(pOffsetTop[1]);
                 }
+                pOffsetTop.Dispose();
                 // For a 3D Y skew only the top hatch is kept; no top outline or right-angle mark
                 // is drawn.
                 if (!skew.Fall && skew.Skew3d == Skew3D.Y)
