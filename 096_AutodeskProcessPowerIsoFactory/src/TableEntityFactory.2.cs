@@ -229,9 +229,9 @@ namespace Autodesk.ProcessPower.Iso.Factory
       {
         _headerLabels = new List<String>();
       }
-      else if ( _headerLabels.Count != 0 )
+      else
       {
-        return true;
+        _headerLabels.Clear();
       }
 
       IsoCompositeDataListConfig cdc = Util.OnTableTypeFindDataListConfig( config, type ) as IsoCompositeDataListConfig;
@@ -270,7 +270,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
       if ( String.IsNullOrEmpty( scheme.CombinationName ) )
         return scheme.MaxHeight;
 
-      IsoTableCombination comb = FindTableCombination( config, scheme.CombinationName );
+      IsoTableCombination comb = config != null && config.Combinations != null && !config.Combinations.Any( c => String.Compare( c.Name, scheme.CombinationName, true ) == 0 ) ? null : FindTableCombination( config, scheme.CombinationName );
       if ( comb != null )
         return comb.CombinedHeight;
 
@@ -294,7 +294,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
       // We don't find the combination, so we need to create a new one.
       IsoTableCombination combination = new IsoTableCombination {Name = combName};
       // An unknown name adds an empty combination to config, so this lookup also changes config.
-      // Callers such as GetTableMaxHeight then receive the new entry's CombinedHeight.
+      // Callers then receive the new entry's CombinedHeight.
       config.Combinations.Add( combination );
       return combination;
     }
