@@ -78,6 +78,8 @@ namespace Autodesk.ProcessPower.Iso.Factory
                     // retries with the same indices.
                     if (tableList.Count > 0 && tableList[0].Rows.Count > 0 && (totalHeight + tableList[0].Rows[0].MinimumHeight) > table.MaxHeight)
                     {
+                        if (dMaxHeight.FuzzyZero())
+                            return;
                         newOFS = true;
                         _ofsCount++;
                         _startPoint = newStartPoint;
@@ -435,6 +437,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
             Data.SubTable subTbl, int subTblStartRow, int subTblEndRow, int row)
         {
             int iCol = 0;
+            int firstRow = row;
             bool bCommonHeader = ShowCommonHeader(tableInfo, _needHeaders);
             bool bCommonHeaderAdded = false;
             if (subTbl.IsTitleRowShown(subTblStartRow, subTblEndRow))
@@ -497,9 +500,9 @@ namespace Autodesk.ProcessPower.Iso.Factory
             }
             else
             {
-                // With no data, the remaining rows are blanked up to the range length. This
-                // compares against row, which is the absolute table row.
-                int rowCount = subTblEndRow - subTblStartRow + 1;
+                // With no data, the remaining rows are blanked up to the range length. The range
+                // length is offset by the first table row of this sub-table.
+                int rowCount = firstRow + subTblEndRow - subTblStartRow + 1;
                 if (row != rowCount)
                 {
                     for (; row < rowCount; row++)
