@@ -489,6 +489,13 @@ namespace Autodesk.ProcessPower.Iso.Factory
                         // Reached when the row loop ends without running out of data, so the range
                         // covers the whole table.
                         tableIndices.End = rowCount - 1;
+
+                        if (acadTableIndex >= rowCount)
+                        {
+                            break;
+                        }
+
+                        acadTableIndex = rowCount;
                     }
 
                     // The next sub-table starts on the row after the last one filled, from its
