@@ -43,8 +43,8 @@ namespace Autodesk.ProcessPower.Iso.Factory
             int returnIndex = -1;
             // Each pass moves the row now at fromIndex. Moving forward, the next source slides
             // into fromIndex; moving backward, the source block also shifts on by one each time,
-            // so fromIndex stays in step. The next target is just after the previous copy, keeping
-            // the block in order.
+            // so fromIndex is advanced to stay in step. The next target is just after the previous
+            // copy, keeping the block in order.
             for (int i = 0; i < num; i++)
             {
                 newIndex = TableMove(table, row, toIndex, fromIndex);
@@ -58,6 +58,14 @@ namespace Autodesk.ProcessPower.Iso.Factory
                 if (i == 0)
                 {
                     returnIndex = newIndex;
+                }
+                else if (toIndex > fromIndex)
+                {
+                    returnIndex--;
+                }
+                if (toIndex < fromIndex)
+                {
+                    fromIndex++;
                 }
                 toIndex = newIndex + 1;
             }
@@ -469,7 +477,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
                                 title = text;
                                 return true;
                             }
-                            break;
+                            return true;
                         }
                     }
                 }
@@ -781,6 +789,11 @@ namespace Autodesk.ProcessPower.Iso.Factory
             ObjectId objId = ObjectId.Null;
             List<ObjectId> tempOrderedIdList = new List<ObjectId>();
 
+            if (!GetTablePositionAndHeight(db, orderedIdList[0], ref nextPos, ref tableHeight))
+            {
+                return false;
+            }
+
             // Always retain tables in non group group at the start
             for (int i = 0; i < orderedIdList.Count; i++)
             {
@@ -804,12 +817,12 @@ namespace Autodesk.ProcessPower.Iso.Factory
                 // Update all configured tables
                 foreach (IsoGeneralDataListConfig group in datalist.Groups)
                 {
-                    // A group with no table keeps the previous objId, so that table is moved again
-                    // and listed twice; only a null id fails.
-                    if (groupObjIdDict.ContainsKey(group))
+                    // A group with no table is skipped; only a null id fails.
+                    if (!groupObjIdDict.ContainsKey(group))
                     {
-                        objId = groupObjIdDict[group];
+                        continue;
                     }
+                    objId = groupObjIdDict[group];
 
                     if (objId.IsNull)
                     {
@@ -828,9 +841,9 @@ namespace Autodesk.ProcessPower.Iso.Factory
                         return false;
                     }
 
-                    // The spacing after the last group separates it from any tables stacked after
-                    // it.
-                    if (group == datalist.Groups.Last())
+                    // The spacing after the last group with a table separates it from any tables
+                    // stacked after it.
+                    if (group == datalist.Groups.Last(groupObjIdDict.ContainsKey))
                     {
                         tableHeight += tss.TableSpacing;
                     }

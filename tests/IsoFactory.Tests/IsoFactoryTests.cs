@@ -127,6 +127,42 @@ namespace IsoFactory.Tests
         }
 
         [Fact]
+        public void MovingARowBlockBackKeepsItsOrder()
+        {
+            var table = new Autodesk.AutoCAD.DatabaseServices.Table();
+            table.SetSize(6, 1);
+            for (int r = 0; r < 6; r++)
+                table.Cells[r, 0].TextString = "ABCDEF".Substring(r, 1);
+
+            Assert.Equal(1, TableEntityFactory.TableMoveRows(table, 1, 3, 2));
+            Assert.Equal("ADEBCF", string.Concat(Enumerable.Range(0, 6).Select(r => table.Cells[r, 0].TextString)));
+        }
+
+        [Fact]
+        public void MergedTableKeepsTheBlankRowsOfASubTableWithoutData()
+        {
+            var controller = new Controller();
+            controller.Init();
+            var factory = new TableEntityFactory(controller) { TableTemplate = true };
+            SubTable Group(string title, params string[] data)
+            {
+                var group = new SubTable { Title = title, TitleVisible = true, NumRows = 3 };
+                group.SetColumnHeaders(new[] { "NO", "ITEM" });
+                group.SetData(data.Length == 0 ? null : data);
+                return group;
+            }
+            var table = new Autodesk.ProcessPower.Iso.Data.Table(Vector3d.ZAxis) { Start = new IsoPoint3d(new Point3d(0, 0, 0)) };
+            table.AddSubTables(new[] { Group("PIPE", "1", "P100", "2", "P80"), Group("BOLTS"), Group("WELDS", "W1", "BW", "W2", "SW") });
+            table.AddTableInfo(new TableInfo { StyleName = "Standard", SingleTable = true, FirstSubTable = 0, LastSubTable = 2 });
+
+            var drawn = (Autodesk.AutoCAD.DatabaseServices.Table)factory.GenerateTableEntities(new Database(true, true), table).Single().Entity;
+
+            // Each group takes its three rows: the empty BOLTS group keeps its two blank rows.
+            Assert.Equal(new[] { "PIPE", "1", "2", "BOLTS", "", "", "WELDS", "W1", "W2" },
+                Enumerable.Range(0, drawn.Rows.Count).Select(r => drawn.Cells[r, 0].TextString));
+        }
+
+        [Fact]
         public void AnnotationBlockKeepsItsFilledAttributes()
         {
             var (factory, db) = NewFactory(false, WriteTemplate());
@@ -159,30 +195,6 @@ namespace IsoFactory.Tests
                 var style = (TextStyleTableRecord)tr.GetObject(drawn.TextStyleId, OpenMode.ForRead);
                 Assert.NotEqual(0, style.ObliquingAngle);
             }
-        }
-
-        [Fact]
-        public void MergedTableKeepsTheBlankRowsOfASubTableWithoutData()
-        {
-            var controller = new Controller();
-            controller.Init();
-            var factory = new TableEntityFactory(controller) { TableTemplate = true };
-            SubTable Group(string title, params string[] data)
-            {
-                var group = new SubTable { Title = title, TitleVisible = true, NumRows = 3 };
-                group.SetColumnHeaders(new[] { "NO", "ITEM" });
-                group.SetData(data.Length == 0 ? null : data);
-                return group;
-            }
-            var table = new Autodesk.ProcessPower.Iso.Data.Table(Vector3d.ZAxis) { Start = new IsoPoint3d(new Point3d(0, 0, 0)) };
-            table.AddSubTables(new[] { Group("PIPE", "1", "P100", "2", "P80"), Group("BOLTS"), Group("WELDS", "W1", "BW", "W2", "SW") });
-            table.AddTableInfo(new TableInfo { StyleName = "Standard", SingleTable = true, FirstSubTable = 0, LastSubTable = 2 });
-
-            var drawn = (Autodesk.AutoCAD.DatabaseServices.Table)factory.GenerateTableEntities(new Database(true, true), table).Single().Entity;
-
-            // Each group takes its three rows: the empty BOLTS group keeps its two blank rows.
-            Assert.Equal(new[] { "PIPE", "1", "2", "BOLTS", "", "", "WELDS", "W1", "W2" },
-                Enumerable.Range(0, drawn.Rows.Count).Select(r => drawn.Cells[r, 0].TextString));
         }
 
         [Fact]
