@@ -123,12 +123,14 @@ namespace Autodesk.ProcessPower.Iso.Factory
 								{
 									// The reference is opened read-only and only upgraded for
 									// writing when a flip is actually set.
-									blkRef.UpgradeOpen();
+									if (!blkRef.IsWriteEnabled)
+										blkRef.UpgradeOpen();
 									dp.Value = ((short)1);
 								}
 								if (component.FlipY && string.Compare("FlipY", propName, true) == 0)
 								{
-									blkRef.UpgradeOpen();
+									if (!blkRef.IsWriteEnabled)
+										blkRef.UpgradeOpen();
 									dp.Value = ((short)1);
 								}
 							}
