@@ -420,6 +420,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
                 DimensionAnnotationStopper stopper = new DimensionAnnotationStopper();
 
                 List<DimensionAnnotationState> newStates = new List<DimensionAnnotationState>();
+                _foundBestState = false;
 
                 // Prepare search tree to have higher branching factor.
                 PrepareSortedBranches(newStates, state, successorsIteratorFactory.Heuristic);
