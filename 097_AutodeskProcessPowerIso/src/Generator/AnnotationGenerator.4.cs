@@ -58,11 +58,10 @@ namespace Autodesk.ProcessPower.Iso.Generator
                             ret = lines[0];
                         }
                         else if ( d.End.Point.IsEqualTo( point ) &&
-                                  lines.Count() > 0 )
+                                  lines.Count() > 1 )
                         {
-                            // lines[1] pairs with the dimension's end point. Only Count() > 0 is
-                            // checked, so a dimension with a single extension line would fail here
-                            // on the index.
+                            // lines[1] pairs with the dimension's end point. Count() > 1 is
+                            // checked, so a dimension with a single extension line gives null.
                             ret = lines[1];
                         }
                     }
@@ -316,14 +315,18 @@ namespace Autodesk.ProcessPower.Iso.Generator
                         return false;
                     }
                 }
-                // Only the first candidate parent is used. It is cast to Branch without a type
-                // check.
+                // Only the first candidate parent is used. It must be a Branch.
                 IsoComponent icon = comps2.ElementAt( 0 );
 
 
                 // the prop breaker direction will be fixed along the branch
                 // orientation
                 Branch br = icon.Representation as Branch;
+                if ( br == null )
+                {
+                    _log.Message( LogLevel.INFO, "Prop breaker direction evaluate failed" );
+                    return false;
+                }
                 Vector3d xAxis = br.XAxis;
                 
                 Vector3d nvector = br.NormalVector;
