@@ -347,7 +347,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
                 {
                     if (!branch.IsOn(prc.Start.Point))
                     {
-                        Branch bn = crc.Representation as Branch;
+                        Branch bn = prcs.Skip(1).Select(c => c.Representation as Branch).FirstOrDefault(b => b.IsOn(prc.Start.Point)) ?? branch;
                         Vector3d bnx = bn.XAxis;
                         Vector3d bnrm = bn.NormalVector;
                         if (!bnx.IsZeroLength() && Util.IsSkewed(bnx) && align == Alignment.Parallel)
@@ -590,10 +590,9 @@ namespace Autodesk.ProcessPower.Iso.Generator
                         var style = annos.GetAnnotationStyle(format.AnnotationStyle);
                         AnnoStyle astyle = new AnnoStyle();
                         if (EvaluateStyle(annos, style, s.LeaderStyle, format.Tags.ToList(), out astyle) == false)
-                        {
-                            if (astyle.IsValid() == false)
-                                return false;
-                        }
+                            return false;
+                        if (astyle.IsValid() == false)
+                            return false;
                         styles.Add(astyle);
                     }
                     // The style count must match the group's components, plus one for an included
