@@ -348,7 +348,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
                         }
                     }
                 }
-                else
+                else if (locatingPointIndexes.Count == 1)
                 {
                     // A single locating point is dimensioned from one reference anchor only.
                     AnchorPointData curLoc = locatingPointIndexes.FirstOrDefault();
@@ -474,6 +474,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
                             item.Value.Insert(index, data);
                         else
                             item.Value.Add(data);
+                        break;
                     }
                     else
                     {
