@@ -276,9 +276,9 @@ namespace Autodesk.ProcessPower.Iso.Generator
             if (!Util.IsWeld(compRep))
                 return false;
 
-            // A weld already in this branch is found by the plain filter test, so this check is
-            // only for welds that belong to a neighbouring branch.
-            if (branchRep.Components.Contains(compRep))
+            // Only a weld that is part of this branch is checked against its neighbouring
+            // branch.
+            if (!branchRep.Components.Contains(compRep))
                 return false;
 
             IsoComponent icomp = Util.GetIsoComponent(_IsoModel,
