@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.ProcessPower.Iso;
+using Autodesk.ProcessPower.Iso.IO;
 using Autodesk.ProcessPower.Iso.Runtime;
 using Xunit;
 
@@ -113,6 +115,24 @@ namespace IsoFactory.Tests
                 Assert.Equal(new[] { "PIPE SMLS 100", "P100", "4" }, rows.Single(r => r[2] == "P100").Skip(1));
                 Assert.Equal(new[] { "TEE EQUAL 100", "T100", "1" }, rows.Single(r => r[2] == "T100").Skip(1));
             }
+        }
+
+        [Fact]
+        public void TableTypeNamingAnUnconfiguredSchemeLogsAnErrorAndTheDrawingIsStillWritten()
+        {
+            string outFolder = Path.Combine(m_folder, "out");
+            var controller = new DefaultController { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory };
+            controller.Config.ConfigFilePath = "IsoConfigMetric.xml";
+            controller.Input = new PCFReader(controller) { FilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TwoLines.pcf") };
+            controller.Output = new DWGWriter(controller) { OutputPath = outFolder };
+            controller.Init();
+            controller.Config.Settings.Table.TableTypes.Single().SchemeName = "NO SUCH SCHEME";
+
+            controller.ProcessInput();
+            controller.Terminate();
+
+            Assert.True(controller.ErrorsEncountered);
+            Assert.True(File.Exists(Path.Combine(outFolder, "L-100.dwg")));
         }
     }
 }

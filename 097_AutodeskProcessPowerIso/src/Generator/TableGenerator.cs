@@ -216,7 +216,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
             IsoTableConfig tableConfig = config.Table;
 
             IEnumerable<IsoTableType> tabletypesOrdered = GetOrderedTableTypes(tableConfig, tabletypes);
-            IDictionary<IsoTableType, int> schemeOrderDict = GetOrderDict(tabletypesOrdered, tableConfig.TableSchemes);
+            IDictionary<IsoTableType, int> schemeOrderDict = (null == tabletypesOrdered) ? null : GetOrderDict(tabletypesOrdered, tableConfig.TableSchemes);
             if (null == schemeOrderDict)
             {
                 this._log.Message(LogLevel.Error, Resources.TableSchemeNotConfiguredError);
@@ -387,7 +387,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
 
             if (null == scheme.TableStartPoint || scheme.TableStartPoint.Count() != 2)
             {
-                this._log.MessageFormat(LogLevel.Error, Resources.FormatError, (null == scheme.StartPoint) ? string.Empty : scheme.TableStartPoint.ToString());
+                this._log.MessageFormat(LogLevel.Error, Resources.FormatError, (null == scheme.TableStartPoint) ? string.Empty : scheme.TableStartPoint.ToString());
                 return false;
             }
 
