@@ -93,6 +93,7 @@ namespace Autodesk.ProcessPower.Iso.IO
         public DWGWriter(Aicore.Controller controller, IEntityFactoryService factory)
             : base(controller)
         {
+            Factory = factory;
             _generatedDrawings = new List<string>();
             _generatedGuids = new List<string>();
         }
@@ -176,6 +177,10 @@ namespace Autodesk.ProcessPower.Iso.IO
 
                                     // The direction is set before this line because a static block
                                     // no longer exposes dynamic properties.
+                                    if (!blkRef.IsWriteEnabled)
+                                    {
+                                        blkRef.UpgradeOpen();
+                                    }
                                     blkRef.ConvertToStaticBlock();
                                 }
                             }
