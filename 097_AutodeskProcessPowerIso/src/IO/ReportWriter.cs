@@ -34,7 +34,7 @@ namespace Autodesk.ProcessPower.Iso.IO
         
         public ReportWriter(Controller controller, IEntityFactoryService factory)
             : base(controller)
-        { _exportedFiles = new List<string>(); }
+        { _exportedFiles = new List<string>(); Factory = factory; }
 
         public override void Init()
         {
