@@ -119,7 +119,7 @@ namespace Autodesk.ProcessPower.Iso
                     // Remove the property and re-add the new ones
                     translate = translate.Remove(index, propLength);
                     // A null Value inserts nothing, which removes the key.
-                    translate = translate.Insert(index, prop.Value);
+                    translate = translate.Insert(index, prop.Value ?? string.Empty);
 
                     // Move on to the next one.
                     m = regex.Match(translate, index + (prop.Value ?? string.Empty).Length);

@@ -198,6 +198,20 @@ namespace IsoFactory.Tests
         }
 
         [Fact]
+        public void PropertyMapEntryWithoutValueRemovesItsKeyFromTheText()
+        {
+            string map = Path.Combine(m_folder, "map.xml");
+            File.WriteAllText(map, "<PropertyTranslationMap><Property Key=\"Spec\" /></PropertyTranslationMap>");
+            var controller = new Controller();
+            controller.Init();
+            controller.Config.Settings.Files.PropertyNameMap = map;
+            var translator = new Autodesk.ProcessPower.Iso.PropertyTranslator(controller);
+            translator.Init();
+
+            Assert.Equal("100 ", translator.Translate("100 Spec"));
+        }
+
+        [Fact]
         public void FittingWithoutItsSymbolDrawsNothing()
         {
             var (factory, _) = NewFactory(false, WriteTemplate());
