@@ -249,7 +249,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
         {
             bool reverse = false;
             // A null ClassName counts as no match here. The later check in
-            // IsOfflineInstrumentBranch calls ToLower with no null guard.
+            // IsOfflineInstrumentBranch treats a null ClassName the same way.
             var check = (first.ClassName?.StartsWith("INSTRUMENT-") ?? false);
             if (!check)
             {
@@ -267,7 +267,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
             return IsSpecialBranch(isomodel, theme, branch, (first, last) =>
             {
                 var instrumentEnd = "instrument";
-                var result = first.ClassName.ToLower().StartsWith(instrumentEnd) || last.ClassName.ToLower().StartsWith(instrumentEnd);
+                var result = (first.ClassName?.ToLower().StartsWith(instrumentEnd) ?? false) || (last.ClassName?.ToLower().StartsWith(instrumentEnd) ?? false);
                 return result;
             });
 
