@@ -77,6 +77,27 @@ namespace IsoFactory.Tests
         }
 
         [Fact]
+        public void PlantPCF2XML_KeepsTheComponentsOfALineTooLongForOneSheet()
+        {
+            // 201 pipes: more than a sheet's 200 components, so the split stage solves the model itself.
+            string pcf = Path.Combine(m_folder, "long.pcf");
+            File.WriteAllText(pcf, "UNITS-BORE MM\nUNITS-CO-ORDS MM\nPIPELINE-REFERENCE L-300\n" + string.Concat(Enumerable.Range(0, 201).Select(i =>
+                $"PIPE\n    END-POINT {i * 100} 0 0 100\n    END-POINT {i * 100 + 100} 0 0 100\n    ITEM-CODE P100\n")));
+            string outFolder = Path.Combine(m_folder, "out");
+            Directory.CreateDirectory(outFolder);
+
+            int exitCode = HostRunner.Program.Run(new[]
+            {
+                Path.Combine(m_folder, "iso.txt"), typeof(PnPIsoTestCommands).Assembly.Location, "PlantPCF2XML",
+            }, new StringReader(pcf + "\n" + outFolder + "\n"), new StringWriter());
+
+            Assert.Equal(0, exitCode);
+            var pipes = Directory.GetFiles(outFolder, "*.xml").SelectMany(x => XDocument.Load(x).Descendants("IsoComponent"))
+                .Where(c => (string)c.Element("Model").Attribute("ClassName") == "PIPE");
+            Assert.Equal(201, pipes.Count());
+        }
+
+        [Fact]
         public void PlantPCF2DWG_DrawsEachPipelineWithDimensionsAndItsBillOfMaterials()
         {
             string outFolder = Path.Combine(m_folder, "out");

@@ -89,7 +89,8 @@ namespace Autodesk.ProcessPower.Iso.Solver
                         // annotations and dimensions are then stripped so a later stage can
                         // regenerate them.
                         outputModel = SolveModelIntersection(modelState.Model);
-                        outputModel.Dispose();
+                        if (!ReferenceEquals(outputModel, modelState.Model))
+                            modelState.Model.Dispose();
                         RemoveAnnotationsAndDimensions(outputModel);
                     }
 
@@ -1463,7 +1464,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
             // Starts the shared time budget that CheckTime measures against TimeLimit across all
             // recursion levels.
             m_sw.Reset();
-            bool doCheckMinComps = true;
+            bool doCheckMinComps = false;
             var res = SplitModel(modelState, doCheckMinComps, 0);
             m_sw.Stop();
             
