@@ -109,7 +109,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
                     if (ids.Count() == 0)
                         continue;
                     string value = row[IndexName].ToString();
-                    var result = source.Where(isoc => ids.Contains(isoc.Id));
+                    var result = source.Where(isoc => ids.Contains(isoc.Id) && null != isoc.Model && null != isoc.Representation);
                     foreach (var isocasync in result)
                     {
                         // A weld with a duplicate number gathers every index that refers to it,
