@@ -522,8 +522,8 @@ namespace Autodesk.ProcessPower.Iso.Solver
                 return false;
             }
             Point3d connectPoint;
-            // The connection check is made with the branch itself as argument, not preBranch.
-            var isConnectTo = branch.IsConnectedTo(branch, out connectPoint);
+            // The connection check is made against preBranch.
+            var isConnectTo = branch.IsConnectedTo(preBranch, out connectPoint);
             if (!isConnectTo)
             {
                 return false;
