@@ -577,6 +577,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
 
             foreach (IsoComponent branch in branches)
             {
+                isOneSegmentIntersected = false;
                 Branch branchRep = branch.Representation as Branch;
                 Point2d state2D = Convert2dOnViewPlane(viewPlane, branchRep.Start);
                 Point2d end2D = Convert2dOnViewPlane(viewPlane, branchRep.End);
@@ -603,8 +604,8 @@ namespace Autodesk.ProcessPower.Iso.Solver
                         }
                     }
 
-                    // isOneSegmentIntersected is never reset inside the loop. After the first
-                    // crossing, later branches skip the inside-triangle test.
+                    // isOneSegmentIntersected is reset for each branch. A branch that crosses a
+                    // leg skips the inside-triangle test, so it counts only once.
                     if (!isOneSegmentIntersected)
                     {
                         if (IsPointInsideTriangle(state2D, ptStart2D, pt2D, ptEnd2D) || IsPointInsideTriangle(end2D, ptStart2D, pt2D, ptEnd2D))
@@ -873,7 +874,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
             double dbAngle2 = Math.Abs((pt2D1 - pt2D2).GetAngleTo((pt2D0 - pt2D2)));
 
             if ((Util.FuzzyEqual(dbAngle0, dbAngle2) && ((!Util.FuzzyEqual(pt2D0.Y, pt2D2.Y) && pt2D0.Y > pt2D2.Y) || (Util.FuzzyEqual(pt2D0.Y, pt2D2.Y) && pt2D0.X > pt2D2.X))) ||
-                dbAngle2 < dbAngle0)
+                dbAngle0 < dbAngle2)
             {
                 vertices.Clear();
                 vertices.Add(point3);
