@@ -90,7 +90,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
                 {
                     if (NeedModelSplit(isomodel))
                     {
-                        IEnumerable<IsoModel> subModels = OnModelSplit(isomodel);
+                        IEnumerable<IsoModel> subModels = OnModelSplit(isomodel) ?? new IsoModel[] { isomodel };
 
                         foreach (IsoModel model in subModels)
                         {
