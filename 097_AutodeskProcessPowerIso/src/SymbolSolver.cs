@@ -178,8 +178,10 @@ namespace Autodesk.ProcessPower.Iso
                     if (!relatedPointComps.Any(ic => !(ic.Model is Autodesk.ProcessPower.Iso.Data.Pipe)))  //If both are pipes
                     {
                         // Picks the pipe with neither end at the pad center; if both pipes have an
-                        // end there, this is null and the cross product below throws.
+                        // end there, this is null and the pad is left as it was.
                         var firstConn = relatedPointComps.FirstOrDefault(n => !n.Model.Start.Point.IsEqualTo(rpad.Model.CenterPoint) && !n.Model.End.Point.IsEqualTo(rpad.Model.CenterPoint));  //Get non weld component
+                        if (firstConn == null)
+                            continue;
 
                         //Now get the other component
                         var secondConn = relatedPointComps.FirstOrDefault() == firstConn ? relatedPointComps.LastOrDefault() : relatedPointComps.FirstOrDefault();
