@@ -435,6 +435,26 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
 			{
 				ResolveUpdatedServerMetadataItem(conflict);
 			}
+			foreach(Synchronization.PnPSyncConflict conflict in m_clientConflicts.updcolattrs)
+			{
+				ResolveUpdatedClientMetadataItem(conflict);
+			}
+			foreach(Synchronization.PnPSyncConflict conflict in m_serverConflicts.updtabs)
+			{
+				ResolveUpdatedServerMetadataItem(conflict);
+			}
+			foreach(Synchronization.PnPSyncConflict conflict in m_clientConflicts.updtabs)
+			{
+				ResolveUpdatedClientMetadataItem(conflict);
+			}
+			foreach(Synchronization.PnPSyncConflict conflict in m_serverConflicts.updcols)
+			{
+				ResolveUpdatedServerMetadataItem(conflict);
+			}
+			foreach(Synchronization.PnPSyncConflict conflict in m_clientConflicts.updcols)
+			{
+				ResolveUpdatedClientMetadataItem(conflict);
+			}
 			foreach(Synchronization.PnPSyncConflict conflict in m_clientConflicts.newtabattrs)
 			{
 				ResolveNewClientMetadataItem(conflict);
@@ -506,7 +526,7 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
 			}
 			else if(String.Compare("PnPProperties",ssid.TableName) == 0)
 			{
-				// Column updates land in updtabs, which ResolveMetadata never iterates.
+				// Column updates land in updtabs.
 				grp.updtabs.Add(c);
 			}
 			else if(String.Compare("PnPTableAttributes",ssid.TableName) == 0)
@@ -763,11 +783,11 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
 		{
             try
             {
-                // always by server key so it'll find it
-                Synchronization.IPnPSyncItem item = src.GetItem(c.ServerSyncId, false);
+                // by server key when there is one so it'll find it; a change on the client only has none
+                Synchronization.IPnPSyncItem item = src.GetItem(c.ServerSyncId ?? id, false);
                 if (item != null)
                 {
-                    Synchronization.IPnPSyncItem valid = tgt.GetItem(c.ServerSyncId, true);
+                    Synchronization.IPnPSyncItem valid = tgt.GetItem(c.ServerSyncId ?? id, true);
                     if (valid != null)
                     {
                         tgt.UpdateItem(item, valid);

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.DataObjects.Synchronization;
 using Autodesk.ProcessPower.PlantDatabaseReplication;
 using Autodesk.ProcessPower.PlantReplicationManager;
 using Xunit;
@@ -155,6 +157,34 @@ public class PlantReplicationTests : IDisposable
             Console.SetOut(stdout);
         }
         Assert.Contains("lock was not acquired", output.ToString());
+    }
+
+    [Fact]
+    public void AColumnAttributeChangedOnTheClientOnlyReachesTheMaster()
+    {
+        PnPDatabase[] dbs = new PnPDatabase[2];
+        for (int i = 0; i < 2; i++)
+        {
+            dbs[i] = PnPDatabase.Create(LocalLink(i == 0 ? "master.dcf" : "client.dcf"));
+            PnPTable pipe = new PnPTable("Pipe", dbs[i].Tables[PnPDatabase.PnPBase], false);
+            pipe.Columns.Add(new PnPColumn("Size", typeof(string), PnPDatabase.DefaultStringValueLength));
+            dbs[i].Tables.Add(pipe);
+            pipe.SetColumnAttribute("Size", "DisplayName", i == 0 ? "Size" : "Nominal size");
+        }
+        using (PnPDatabase master = dbs[0])
+        using (PnPDatabase client = dbs[1])
+        {
+            PnPSyncItemProviderCDC masterItems = new PnPSyncItemProviderCDC(new PnPSyncProviderCDC(master, null, null, DateTime.Now, DateTime.Now));
+            PnPSyncItemProviderCDC clientItems = new PnPSyncItemProviderCDC(new PnPSyncProviderCDC(client, null, null, DateTime.Now, DateTime.Now));
+            // As the agent pairs a change found on the client side only: no server id.
+            PnPSyncConflict changed = new PnPSyncConflict(PnPSyncConflictType.ConflictClientPkNoneServerPkUpdate,
+                new PnPMetadataSyncId("PnPColumnAttributes", new object[] { "Pipe", "Size", "DisplayName" }), null, clientItems, masterItems);
+
+            new PnPConflictResolverCDC(PnPSyncDirection.PNP_SYNC_DIR_MERGE, PnPSyncConflictResolution.ServerWins).ResolveMetadata(new List<PnPSyncConflict> { changed });
+
+            Assert.Equal("Nominal size", master.Tables["Pipe"].GetColumnAttribute("Size", "DisplayName"));
+            Assert.True(changed.Resolved);
+        }
     }
 
     [Fact]
