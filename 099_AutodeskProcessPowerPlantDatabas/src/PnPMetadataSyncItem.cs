@@ -45,10 +45,9 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
             PnPMetadataSyncId id = other as PnPMetadataSyncId;
             if (id == null)
                 return -1;
-            // Keys of different lengths never compare equal, and the result is -1 in both
-            // directions, so this order is not symmetric for them.
+            // Keys of different lengths never compare equal; the shorter key sorts first.
             if (id.Key.Length != Key.Length)
-                return -1;
+                return Key.Length.CompareTo(id.Key.Length);
             // The table name is compared first; key values are only looked at when the names
             // match, and the loop stops at the first key value that differs.
             int ret = this.TableName.CompareTo(id.TableName);
