@@ -26,6 +26,11 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
        /// PnPTagSyncId.CompareTo, so "P-101" and "p-101" share one entry.
        /// </summary>
        private Dictionary<string, PnPTagSyncId> m_tagCache = new Dictionary<string, PnPTagSyncId>(StringComparer.InvariantCultureIgnoreCase);
+       /// <summary>
+       /// The error SQL Server's CDC functions give for a window they hold no change in (no transaction captured since
+       /// the start time, or none before it yet): the window has no change, and the sync goes on.
+       /// </summary>
+       private const int EmptyWindowError = 313;
 
        public PnPSyncProviderCDC(PnPDatabase db, IPnPSyncXlateProvider xlate, IDbTransaction trans, DateTime from_time, DateTime to_time)
            : base(db, xlate)
@@ -47,7 +52,7 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
        /// </summary>
        internal bool MetadataChanged
        {
-           // Only reports whether any CDC row exists in the window; any query failure or a non-SQL
+           // Only reports whether any CDC row exists in the window; an empty window or a non-SQL
            // Server connection counts as "no change".
            get
            {
@@ -77,7 +82,12 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
                        }
                    }
                }
-               catch { }
+               catch (SqlException e) when (e.Number == EmptyWindowError) { }
+               catch (Exception e)
+               {
+                   PnPDbReplicator.LogException(e);
+                   throw;
+               }
 
                return false;
            }
@@ -99,8 +109,7 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
 
            // in case there is no changes at all
            string cmdtxt1 = MakeChangedDataSelectCommand(MTableName, PnPSyncObjectType.Table, CDCChanges.Net, key, true);
-           // Failures inside ProcessChangedMetadata are swallowed, so an error and an empty window
-           // both return an empty array.
+           // Failures inside ProcessChangedMetadata are logged and passed on to the caller.
            ProcessChangedMetadata(cmdtxt1, changelst, MTableName, key);
 
            retitems = changelst.ToArray();
@@ -332,6 +341,11 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
 
             List<PnPSyncData> items = new List<PnPSyncData>();
 
+            if (string.IsNullOrEmpty(cmdtxt))
+            {
+                return;
+            }
+
             try
             {
                 // Log the command
@@ -363,7 +377,12 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
                 // sort here by guid
                 lst.AddRange(items.OrderBy(f => f.SyncId));
              }
-             catch { }
+             catch (SqlException e) when (e.Number == EmptyWindowError) { }
+             catch (Exception e)
+             {
+                 PnPDbReplicator.LogException(e);
+                 throw;
+             }
         }
 
         // mostly for metadata changes
@@ -388,7 +407,7 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
                         // get the key of the metadata
                         List<object> colvals = new List<object>();
                         // Every key column must be present in the result row. A null key throws
-                        // here, and the catch below swallows it.
+                        // here, and the catch below logs it and passes it on.
                         foreach (string col in key)
                         {
                             colvals.Add(reader[col]);
@@ -407,7 +426,12 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
                     }
                 }
             }
-            catch { }
+            catch (SqlException e) when (e.Number == EmptyWindowError) { }
+            catch (Exception e)
+            {
+                PnPDbReplicator.LogException(e);
+                throw;
+            }
         }
 
         public void ProcessChangedTags(string cmdtxt, List<PnPSyncData> lst)
@@ -442,7 +466,12 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
                     }
                 }
             }
-            catch { }
+            catch (SqlException e) when (e.Number == EmptyWindowError) { }
+            catch (Exception e)
+            {
+                PnPDbReplicator.LogException(e);
+                throw;
+            }
         }
 
        #region utility
