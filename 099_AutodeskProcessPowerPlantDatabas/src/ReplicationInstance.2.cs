@@ -127,7 +127,12 @@ namespace Autodesk.ProcessPower.PlantDatabaseReplication
                 m_end_time = PnPDbReplicator.GetServerTime(m_db);
 
                 // Find highest Capture session time less than server time.
-                PnPDbReplicator.GetCDCSessionTime(m_db, m_end_time, 200);
+                // A session ending after the server time leaves the server time, up to which the capture is complete.
+                DateTime? et = PnPDbReplicator.GetCDCSessionTime(m_db, m_end_time, 200);
+                if (et != null && et < m_end_time)
+                {
+                    m_end_time = (DateTime)et;
+                }
 
                 // Find highest capture session time less than client time
                 if (m_bSync)
