@@ -22,7 +22,7 @@ namespace IsoFactory.Tests
 
         public void Dispose() => Directory.Delete(m_folder, true);
 
-        /// <summary>A drawing template whose symbol library holds a VALVE block.</summary>
+        /// <summary>A drawing template whose symbol library holds a VALVE block and a TAG block with a NUM attribute.</summary>
         private string WriteTemplate()
         {
             var template = new Database(true, true);
@@ -35,6 +35,12 @@ namespace IsoFactory.Tests
                 var line = new Line(new Point3d(-1, -0.5, 0), new Point3d(1, 0.5, 0));
                 valve.AppendEntity(line);
                 tr.AddNewlyCreatedDBObject(line, true);
+                var tag = new BlockTableRecord { Name = "TAG" };
+                blocks.Add(tag);
+                tr.AddNewlyCreatedDBObject(tag, true);
+                var num = new AttributeDefinition(Point3d.Origin, "0", "NUM", "Number", ObjectId.Null);
+                tag.AppendEntity(num);
+                tr.AddNewlyCreatedDBObject(num, true);
                 tr.Commit();
             }
             string path = Path.Combine(m_folder, "template.dwg");
@@ -118,6 +124,91 @@ namespace IsoFactory.Tests
             // A right angle in the model's XY plane opens to 120 degrees in the iso view.
             var angular = (Point3AngularDimension)factory.AsEntities(angle).Single().Entity;
             Assert.Equal(120, angular.Measurement * 180 / Math.PI, 6);
+        }
+
+        [Fact]
+        public void MovingARowBlockBackKeepsItsOrder()
+        {
+            var table = new Autodesk.AutoCAD.DatabaseServices.Table();
+            table.SetSize(6, 1);
+            for (int r = 0; r < 6; r++)
+                table.Cells[r, 0].TextString = "ABCDEF".Substring(r, 1);
+
+            Assert.Equal(1, TableEntityFactory.TableMoveRows(table, 1, 3, 2));
+            Assert.Equal("ADEBCF", string.Concat(Enumerable.Range(0, 6).Select(r => table.Cells[r, 0].TextString)));
+        }
+
+        [Fact]
+        public void MergedTableKeepsTheBlankRowsOfASubTableWithoutData()
+        {
+            var controller = new Controller();
+            controller.Init();
+            var factory = new TableEntityFactory(controller) { TableTemplate = true };
+            SubTable Group(string title, params string[] data)
+            {
+                var group = new SubTable { Title = title, TitleVisible = true, NumRows = 3 };
+                group.SetColumnHeaders(new[] { "NO", "ITEM" });
+                group.SetData(data.Length == 0 ? null : data);
+                return group;
+            }
+            var table = new Autodesk.ProcessPower.Iso.Data.Table(Vector3d.ZAxis) { Start = new IsoPoint3d(new Point3d(0, 0, 0)) };
+            table.AddSubTables(new[] { Group("PIPE", "1", "P100", "2", "P80"), Group("BOLTS"), Group("WELDS", "W1", "BW", "W2", "SW") });
+            table.AddTableInfo(new TableInfo { StyleName = "Standard", SingleTable = true, FirstSubTable = 0, LastSubTable = 2 });
+
+            var drawn = (Autodesk.AutoCAD.DatabaseServices.Table)factory.GenerateTableEntities(new Database(true, true), table).Single().Entity;
+
+            // Each group takes its three rows: the empty BOLTS group keeps its two blank rows.
+            Assert.Equal(new[] { "PIPE", "1", "2", "BOLTS", "", "", "WELDS", "W1", "W2" },
+                Enumerable.Range(0, drawn.Rows.Count).Select(r => drawn.Cells[r, 0].TextString));
+        }
+
+        [Fact]
+        public void AnnotationBlockKeepsItsFilledAttributes()
+        {
+            var (factory, db) = NewFactory(false, WriteTemplate());
+            var label = new AnnotationBlock(new System.Collections.Generic.Dictionary<string, string> { ["NUM"] = "7" }) { BlockName = "TAG", ResizeBlock = ResizeBlock.None };
+
+            var entities = factory.AsEntities(label).ToList();
+            Append(db, entities);
+            factory.ApplyEntitySettings(label, entities);
+
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var bref = (BlockReference)tr.GetObject(entities.Single(e => e.Entity is BlockReference).ObjectId, OpenMode.ForRead);
+                var attribute = (AttributeReference)tr.GetObject(bref.AttributeCollection.Cast<ObjectId>().Single(), OpenMode.ForRead);
+                Assert.Equal("7", attribute.TextString);
+            }
+        }
+
+        [Fact]
+        public void FlattenedDimensionTextTakesAnObliqueStyleKeptInTheDrawing()
+        {
+            var (factory, db) = NewFactory(true, null);
+            var start = new IsoPoint3d(new Point3d(0, 0, 0));
+            var end = new IsoPoint3d(new Point3d(1000, 0, 0));
+            var dimension = new IsoDimension(start, end, new RibbonPlane(start, end, Vector3d.XAxis, Vector3d.YAxis), 1000, "1000", "Standard");
+
+            var drawn = (RotatedDimension)factory.AsEntities(dimension).Single().Entity;
+
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                var style = (TextStyleTableRecord)tr.GetObject(drawn.TextStyleId, OpenMode.ForRead);
+                Assert.NotEqual(0, style.ObliquingAngle);
+            }
+        }
+
+        [Fact]
+        public void PropertyMapEntryWithoutValueRemovesItsKeyFromTheText()
+        {
+            string map = Path.Combine(m_folder, "map.xml");
+            File.WriteAllText(map, "<PropertyTranslationMap><Property Key=\"Spec\" /></PropertyTranslationMap>");
+            var controller = new Controller();
+            controller.Init();
+            controller.Config.Settings.Files.PropertyNameMap = map;
+            var translator = new Autodesk.ProcessPower.Iso.PropertyTranslator(controller);
+            translator.Init();
+
+            Assert.Equal("100 ", translator.Translate("100 Spec"));
         }
 
         [Fact]

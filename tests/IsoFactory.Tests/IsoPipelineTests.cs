@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.ProcessPower.Iso;
+using Autodesk.ProcessPower.Iso.IO;
 using Autodesk.ProcessPower.Iso.Runtime;
 using Xunit;
 
@@ -75,6 +77,27 @@ namespace IsoFactory.Tests
         }
 
         [Fact]
+        public void PlantPCF2XML_KeepsTheComponentsOfALineTooLongForOneSheet()
+        {
+            // 201 pipes: more than a sheet's 200 components, so the split stage solves the model itself.
+            string pcf = Path.Combine(m_folder, "long.pcf");
+            File.WriteAllText(pcf, "UNITS-BORE MM\nUNITS-CO-ORDS MM\nPIPELINE-REFERENCE L-300\n" + string.Concat(Enumerable.Range(0, 201).Select(i =>
+                $"PIPE\n    END-POINT {i * 100} 0 0 100\n    END-POINT {i * 100 + 100} 0 0 100\n    ITEM-CODE P100\n")));
+            string outFolder = Path.Combine(m_folder, "out");
+            Directory.CreateDirectory(outFolder);
+
+            int exitCode = HostRunner.Program.Run(new[]
+            {
+                Path.Combine(m_folder, "iso.txt"), typeof(PnPIsoTestCommands).Assembly.Location, "PlantPCF2XML",
+            }, new StringReader(pcf + "\n" + outFolder + "\n"), new StringWriter());
+
+            Assert.Equal(0, exitCode);
+            var pipes = Directory.GetFiles(outFolder, "*.xml").SelectMany(x => XDocument.Load(x).Descendants("IsoComponent"))
+                .Where(c => (string)c.Element("Model").Attribute("ClassName") == "PIPE");
+            Assert.Equal(201, pipes.Count());
+        }
+
+        [Fact]
         public void PlantPCF2DWG_DrawsEachPipelineWithDimensionsAndItsBillOfMaterials()
         {
             string outFolder = Path.Combine(m_folder, "out");
@@ -113,6 +136,24 @@ namespace IsoFactory.Tests
                 Assert.Equal(new[] { "PIPE SMLS 100", "P100", "4" }, rows.Single(r => r[2] == "P100").Skip(1));
                 Assert.Equal(new[] { "TEE EQUAL 100", "T100", "1" }, rows.Single(r => r[2] == "T100").Skip(1));
             }
+        }
+
+        [Fact]
+        public void TableTypeNamingAnUnconfiguredSchemeLogsAnErrorAndTheDrawingIsStillWritten()
+        {
+            string outFolder = Path.Combine(m_folder, "out");
+            var controller = new DefaultController { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory };
+            controller.Config.ConfigFilePath = "IsoConfigMetric.xml";
+            controller.Input = new PCFReader(controller) { FilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TwoLines.pcf") };
+            controller.Output = new DWGWriter(controller) { OutputPath = outFolder };
+            controller.Init();
+            controller.Config.Settings.Table.TableTypes.Single().SchemeName = "NO SUCH SCHEME";
+
+            controller.ProcessInput();
+            controller.Terminate();
+
+            Assert.True(controller.ErrorsEncountered);
+            Assert.True(File.Exists(Path.Combine(outFolder, "L-100.dwg")));
         }
     }
 }
