@@ -1287,11 +1287,11 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                 m_neededPanelWidth = (iMaxColumnNum - 1) * (m_largestLabelWidth + BLANKWIDTHBETTWOCTRL)
                             + m_largestLabelWidth;
 
-                int temp = INITDLGWIDTH - m_EditPanel.Width + m_neededPanelWidth;
+                int neededDlgWidth = INITDLGWIDTH - m_EditPanel.Width + m_neededPanelWidth;
 
-                if (temp < MAXDLGWIDTH)
+                if (neededDlgWidth < MAXDLGWIDTH)
                 {
-                    this.Width = temp;
+                    this.Width = neededDlgWidth;
                 }
                 else
                 {
@@ -1315,11 +1315,11 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             {
                 m_neededPanelHeight = iTemp;
 
-				int temp = this.Height - m_EditPanel.Height + m_neededPanelHeight;
+				int neededDlgHeight = this.Height - m_EditPanel.Height + m_neededPanelHeight;
                 
-                if (temp <= MAXDLGHEIGHT)
+                if (neededDlgHeight <= MAXDLGHEIGHT)
                 {
-                    this.Height = temp;
+                    this.Height = neededDlgHeight;
                 }
                 else
                 {

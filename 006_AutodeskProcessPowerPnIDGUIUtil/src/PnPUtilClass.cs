@@ -1569,11 +1569,11 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 
                             displayName = string.IsNullOrEmpty(strToTrim) ? oDerivedTable.Name : strToTrim;
 
-                            var n1 = treeView.Nodes.Add(displayName);
-                            n1.Name = displayName;
-                            n1.Tag = oDerivedTable.Name;
-                            n1.ToolTipText = displayName;
-                            AddDerivedTables(n1, oDerivedTable, database, prj, b2d, currdictPNPStyles, symdictPNPStyles);
+                            var tableNode = treeView.Nodes.Add(displayName);
+                            tableNode.Name = displayName;
+                            tableNode.Tag = oDerivedTable.Name;
+                            tableNode.ToolTipText = displayName;
+                            AddDerivedTables(tableNode, oDerivedTable, database, prj, b2d, currdictPNPStyles, symdictPNPStyles);
                         }
                     }
                 }
@@ -1807,17 +1807,17 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                     // each loop re-reads the sibling from node2Remove.
                     if (node2Remove != null && parentNode == null)
                     {
-                        var n1 = node2Remove.PrevNode;
-                        while (n1 != null)
+                        var sibling = node2Remove.PrevNode;
+                        while (sibling != null)
                         {
-                            n1.Remove();
-                            n1 = node2Remove.PrevNode;
+                            sibling.Remove();
+                            sibling = node2Remove.PrevNode;
                         }
-                        n1 = node2Remove.NextNode;
-                        while (n1 != null)
+                        sibling = node2Remove.NextNode;
+                        while (sibling != null)
                         {
-                            n1.Remove();
-                            n1 = node2Remove.NextNode;
+                            sibling.Remove();
+                            sibling = node2Remove.NextNode;
                         }
                     }
 
@@ -1835,10 +1835,10 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                             var child = origItem.Nodes[i];
                             if (child == null) continue;
 
-                            var n1 = (string)child.Tag;
-                            if (string.IsNullOrEmpty(n1)) continue;
+                            var childTableName = (string)child.Tag;
+                            if (string.IsNullOrEmpty(childTableName)) continue;
 
-                            var tbl = database.Tables[n1];
+                            var tbl = database.Tables[childTableName];
 
                             if (tbl == null)
                                 continue;

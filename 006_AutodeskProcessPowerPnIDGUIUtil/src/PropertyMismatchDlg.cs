@@ -12,7 +12,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
         private RadioButton m_rbKeepSeg2;
         private RadioButton m_rbKeepSeg1;
         private Button btnContinue;
-        private bool temp;
+        private bool m_bPropsInGivenOrder;
 
         public int SelectResult
         {
@@ -38,13 +38,13 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             {
                 m_rbKeepSeg1.Text = PipeProp1;
                 m_rbKeepSeg2.Text = PipeProp2;
-                temp = true;
+                m_bPropsInGivenOrder = true;
             }
             else
             {
                 m_rbKeepSeg1.Text = PipeProp2;
                 m_rbKeepSeg2.Text = PipeProp1;
-                temp = false;
+                m_bPropsInGivenOrder = false;
             }
         }
         
@@ -52,14 +52,14 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
         {
             if (m_rbKeepSeg1.Checked)
             {
-                if (temp)
+                if (m_bPropsInGivenOrder)
                     m_irestult = 1;
                 else
                     m_irestult = 2;
             }
             else if (m_rbKeepSeg2.Checked)
             {
-                if (temp)
+                if (m_bPropsInGivenOrder)
                     m_irestult = 2;
                 else
                     m_irestult = 1;
