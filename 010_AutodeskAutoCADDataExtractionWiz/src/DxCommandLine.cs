@@ -280,10 +280,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
             // The browser offers both settings files and templates, the same two kinds the typed
             // path accepts.
             Autodesk.AutoCAD.Windows.OpenFileDialog templateOpenFileDialog = new Autodesk.AutoCAD.Windows.OpenFileDialog(LocalResources.GetString("OpenDialog"), "", "dxe;blk", "AcDxBeginPanel", mOpenFileDialogFlag);
-            bool flag = true;
+            bool keepBrowsing = true;
             // A file that fails to load shows a message and reopens the dialog; only Cancel leaves
             // the loop, returning false.
-            while (flag == true)
+            while (keepBrowsing == true)
             {
                 if (templateOpenFileDialog.ShowDialog() == DialogResult.OK)
                 {
@@ -293,14 +293,14 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                         em.WizardData.Load(mIDxExtractionSettings);
                         DxExtractionSettings dxSetting = em.ExtractionSettings as DxExtractionSettings;
                         dxSetting.CopyFrom(mIDxExtractionSettings);
-                        flag = false;
+                        keepBrowsing = false;
                         return true;
                     }
                     else
                         MessageBox.Show(LocalResources.GetString("TemplateBad"), string.Format(LocalResources.GetString("MsgTitle"), HostApplicationServices.Current.Product.ToString()), MessageBoxButtons.OK);
                 }
                 else
-                    flag = false;
+                    keepBrowsing = false;
             }
             return false;
         }
