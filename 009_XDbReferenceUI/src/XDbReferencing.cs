@@ -392,14 +392,14 @@ namespace XDbReferenceUI
 
                     if (dt.Columns.Contains("TABLE_NAME") && !r.IsNull("TABLE_NAME"))
                     {
-                        string tmp = (string)r["TABLE_NAME"];
+                        string tableName = (string)r["TABLE_NAME"];
                         if (name == null)
                         {
-                            name = tmp;
+                            name = tableName;
                         }
                         else
                         {
-                            name = name + "." + tmp;
+                            name = name + "." + tableName;
                         }
                     }
                     // Rows whose TABLE_TYPE is anything other than TABLE, in any case, are
