@@ -49,8 +49,8 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                 m_bA360 = true;
                 // Everything after the mirror root is kept, so a root "C:\M" and path
                 // "C:\M\Content" give tail "\Content", shown as prefix + "\Content".
-                string tmp2 = this.newContentPath.Substring(this.m_A360Path.Length);
-                this.edSharedContentFolder.Text = this.m_A360Prefix + tmp2;
+                string tail = this.newContentPath.Substring(this.m_A360Path.Length);
+                this.edSharedContentFolder.Text = this.m_A360Prefix + tail;
             }
 
             this.lbCopyAllContent.ToolTip = this.oldContentPath;
@@ -85,8 +85,8 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                     {
                         // The +1 skips the separator after the prefix, so "Prefix\Sub" becomes
                         // Path.Combine(root, "Sub").
-                        string tmp = newContentPath.Substring(m_A360Prefix.Length + 1);
-                        this.newContentPath = Path.Combine(m_A360Path, tmp);
+                        string subPath = newContentPath.Substring(m_A360Prefix.Length + 1);
+                        this.newContentPath = Path.Combine(m_A360Path, subPath);
                     }
                 }
                 else
@@ -140,9 +140,9 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                 {
                     // The browser returns a path under the mirror root; it is turned back into
                     // display form so TextChanged maps it again consistently.
-                    string tmp = dlg.SelectedPath.Substring(this.m_A360Path.Length);
+                    string tail = dlg.SelectedPath.Substring(this.m_A360Path.Length);
 
-                    this.edSharedContentFolder.Text = this.m_A360Prefix + tmp;
+                    this.edSharedContentFolder.Text = this.m_A360Prefix + tail;
                 }
             }
             else
