@@ -1276,7 +1276,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 
             // Width per control if all share the panel, with 3 pixels between them, e.g. 400 wide
             // and 5 columns gives (400 - 12) / 5 = 77.
-            int avgCtlWidth = (m_EditPanel.Width - (iMaxColumnNum - 1) * 3) / iMaxColumnNum;
+            int avgCtlWidth = (m_EditPanel.Width - (iMaxColumnNum - 1) * BLANKWIDTHBETTWOCTRL) / iMaxColumnNum;
             m_neededPanelWidth = m_EditPanel.Width;
             m_neededPanelHeight = m_EditPanel.Height;
 

@@ -323,7 +323,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 		private void displayToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			// Column 3 is the display name column.
-			dataGridView.CurrentCell = dataGridView[3, rowIndexWhenMouseDown];
+			dataGridView.CurrentCell = dataGridView[displayId, rowIndexWhenMouseDown];
 			dataGridView.BeginEdit(true);
 		}
 		#endregion
@@ -339,7 +339,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 		/// <param name="RowIndex">Row index of this event</param>
 		private void CheckBoxCellContentChanged(int ColumnIndex, int RowIndex)
 		{
-			DataGridViewCheckBoxColumn checkBoxColumn = dataGridView.Columns[0] as DataGridViewCheckBoxColumn;
+			DataGridViewCheckBoxColumn checkBoxColumn = dataGridView.Columns[checkboxId] as DataGridViewCheckBoxColumn;
 
 			if (ColumnIndex != checkBoxColumn.Index)
 				return;
@@ -420,7 +420,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 
 		private void dataGridView_CellValidating(object sender, DataGridViewCellValidatingEventArgs e)
 		{
-			if (e.ColumnIndex != 3)
+			if (e.ColumnIndex != displayId)
 				return;
 
 			string newValue = e.FormattedValue.ToString();
@@ -453,7 +453,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 			{
 				// Names are compared case-sensitively, so "Name" and "name" can coexist. The
 				// edited row itself is skipped.
-				if (row.Index != e.RowIndex && String.Compare(row.Cells[3].Value as string, newValue, false) == 0)
+				if (row.Index != e.RowIndex && String.Compare(row.Cells[displayId].Value as string, newValue, false) == 0)
 				{
 					AcadTaskDialogs.ShowDuplicateNameErrorTD(LocalResources.GetString("InvalidDisplayTDName"),
                                           newValue,
@@ -478,10 +478,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 				// save data
 				foreach (DataGridViewRow row in dataGridView.Rows)
 				{
-					if ((bool)row.Cells[0].Value)
+					if ((bool)row.Cells[checkboxId].Value)
 					{
 						// add item to selectedProperties
-						_propertyData.SelectedProperties.Add(row.Cells[1].Value as string);
+						_propertyData.SelectedProperties.Add(row.Cells[globalnameId].Value as string);
 					}
 				}
 				// unselected categories is used instread of selected categories, because we want to support new properties
@@ -525,10 +525,10 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 		{
 			// Column 4 is the category column. Its width under AllCells becomes its minimum before
 			// it is switched back to Fill.
-			dataGridView.Columns[4].AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
-			dataGridView.Columns[4].MinimumWidth = dataGridView.Columns[4].Width;
-			dataGridView.Columns[4].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-			dataGridView.Columns[4].Resizable = DataGridViewTriState.True; ;
+			dataGridView.Columns[categoryId].AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+			dataGridView.Columns[categoryId].MinimumWidth = dataGridView.Columns[categoryId].Width;
+			dataGridView.Columns[categoryId].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+			dataGridView.Columns[categoryId].Resizable = DataGridViewTriState.True; ;
 		}
 		#endregion
 
@@ -542,7 +542,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
 			{
 				// dataGridView.Rows holds only the rows that pass the category filter, so checked
 				// rows that are hidden do not enable Next.
-				if ((bool)row.Cells[0].Value)
+				if ((bool)row.Cells[checkboxId].Value)
 				{
 					wizardManager.WizardBase.NavigateNext.Enabled = true;
 					return;
