@@ -217,7 +217,7 @@ namespace Autodesk.Storage.Client
             var reportTimes = (int)Math.Ceiling(1.0 * length / currentPartSize.Value);
             // Each part gets its own wrapper around the same opened file stream, numbered from 1
             // and given the full file length as the progress total.
-            var progresses = Enumerable.Range(0, reportTimes).Select(x => WrapProgressStream(progress, firstStream, (int)x + 1, length)).ToList();
+            var progresses = Enumerable.Range(0, reportTimes).Select(x => WrapProgressStream(progress, firstStream, x + 1, length)).ToList();
 
             return await _uploader.UploadResumableAsync(
                 _subStreamFactory.GetSubStreams(commonRequest.ObjectCreationData.ObjectKey,

@@ -235,7 +235,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                 {
                     // Only this path gives a real matching row id. checkUniqueness uses it to
                     // offer a merge.
-                    matchingRowId = (int)(row.RowId);
+                    matchingRowId = row.RowId;
                     uniquenessStatus = UniqueStatus.NotUnique;
                     return false;
                 }

@@ -86,7 +86,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                                 currentCellStyle = (string)tableStyle.CellStyles[0];
                             }
                             ObjectId textStyleId = tableStyle.TextStyle(currentCellStyle);
-                            Point2d extents = Utils.GetTextExtents(textStyleId, currentCellText, (double)((CellRange)table.Cells[row, col]).TextHeight.Value);
+                            Point2d extents = Utils.GetTextExtents(textStyleId, currentCellText, ((CellRange)table.Cells[row, col]).TextHeight.Value);
                             // The measured text width is padded by five horizontal cell margins.
                             double width = extents.X + tableStyle.HorizontalCellMargin * 5;
                             if (widths[col] < width) widths[col] = width;
@@ -110,7 +110,7 @@ namespace Autodesk.AutoCAD.DataExtractionWizard
                         currentCellStyle = (string)tableStyle.CellStyles[0];
                     }
                     ObjectId textStyleId = tableStyle.TextStyle(currentCellStyle);
-                    Point2d extents = Utils.GetTextExtents(textStyleId, currentCellText, (double)((CellRange)table.Cells[row, 0]).TextHeight.Value);
+                    Point2d extents = Utils.GetTextExtents(textStyleId, currentCellText, ((CellRange)table.Cells[row, 0]).TextHeight.Value);
                     double mergedWidth = extents.X + tableStyle.HorizontalCellMargin * 5;
 
                     double currentWidth = 0.0;
