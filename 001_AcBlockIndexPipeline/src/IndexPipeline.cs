@@ -428,8 +428,7 @@ namespace AcBlockIndexPipeline
 
         private static string GetResultJsonFile(string dwgMetaDataFolder)
         {
-            var resultJson = Path.Combine(dwgMetaDataFolder, "result.json");
-            return resultJson;
+            return Path.Combine(dwgMetaDataFolder, "result.json");
         }
 
         static IDictionary<string, object> Deserialize(string data)

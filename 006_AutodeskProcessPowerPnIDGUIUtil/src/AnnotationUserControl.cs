@@ -71,8 +71,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             // Example: 13 at scale 1.5 gives 19.5, which Convert.ToInt32 rounds to even, giving
             // 20. 19 gives 28.5, which rounds to 28.
             double scaleY = HiPPI.HiPPiUtils.GetMonitorDpiYScale(System.IntPtr.Zero);
-            int nHeight = Convert.ToInt32(height * scaleY);
-            return nHeight;
+            return Convert.ToInt32(height * scaleY);
         }
         #endregion
 

@@ -139,8 +139,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
             if (id.IsNull || dlMgr == null) return null;
             try
             {
-                string strClassName = dlMgr.GetObjectClassname(id);
-                return strClassName;
+                return dlMgr.GetObjectClassname(id);
             }
             catch { }
             return null;

@@ -132,8 +132,7 @@ namespace Autodesk.Plant.Notification.Client
 					// The cast assumes every FluentRestException reaching this filter is an
 					// HttpResponseException; any other subtype would throw here instead of being
 					// classified.
-					var policy = factory.CreatePolicy<FluentRestException>(breakerConfig, ex => CircuitBreakerPolicyFactory.DefaultBreakCodes.Contains(((HttpResponseException)ex).Response.StatusCode));
-					return policy;
+					return factory.CreatePolicy<FluentRestException>(breakerConfig, ex => CircuitBreakerPolicyFactory.DefaultBreakCodes.Contains(((HttpResponseException)ex).Response.StatusCode));
 				};
 			}
 

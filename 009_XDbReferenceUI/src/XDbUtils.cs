@@ -182,8 +182,7 @@ namespace XDbReferenceUI
             PlantProject plantPrj = PlantInstance.PlantApplication.CurrentProject;
             if (plantPrj == null) return null;
             if (!plantPrj.ProjectParts.Contains(sPartName)) return null;
-            Project prj = plantPrj.ProjectParts[sPartName];
-            return prj;
+            return plantPrj.ProjectParts[sPartName];
         }
 
         public static string GetPrjPartDisplayName(Project prj)

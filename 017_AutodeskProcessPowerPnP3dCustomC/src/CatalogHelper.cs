@@ -365,8 +365,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
 
             PnPTableQuerySpecification querySource = new PnPTableQuerySpecification(type, null);
 
-            PnPQueryDefinition queryDef = new PnPQueryDefinition(allSelectProps, querySource, derivedList, sFilter, groupList, sortList);
-            return queryDef;
+            return new PnPQueryDefinition(allSelectProps, querySource, derivedList, sFilter, groupList, sortList);
         }
         /// <summary>
         /// Adds the size range columns needed beside Quantity. They are added only when none of the

@@ -268,8 +268,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
             var cols = ws.Column(colNumber).ColumnLetter();
             // Range runs from the start row to the sheet's last used row, e.g. column 4, start 3,
             // last row 20 gives "D3:D20".
-            var range = ws.Range($"{cols}{startRowNumber}:{cols}{ws.LastRowUsed().RowNumber()}");
-            return range;
+            return ws.Range($"{cols}{startRowNumber}:{cols}{ws.LastRowUsed().RowNumber()}");
         }
         #endregion
     }

@@ -71,8 +71,7 @@ namespace Autodesk.Storage.Client.Internals
                 // finalUploadTask
                 async (finalUploadPartTask) =>
                 {
-                    var result = await finalUploadPartTask().ConfigureAwait(false);
-                    return result;
+                    return await finalUploadPartTask().ConfigureAwait(false);
                 }
                 , ct).ConfigureAwait(false);
             return publicUploadResult;
@@ -135,8 +134,7 @@ namespace Autodesk.Storage.Client.Internals
                                 }
                             }
 
-                            var result = await finalUploadPartTask().ConfigureAwait(false);
-                            return result;
+                            return await finalUploadPartTask().ConfigureAwait(false);
                         }
                         , mergedCancel.Token).ConfigureAwait(false);
                     return publicUploadResult;

@@ -55,8 +55,7 @@ namespace Autodesk.Storage.Client.Progress
                 // This first report gives the receiver the starting position before any bytes are
                 // read, e.g. 0 for a fresh part.
                 passiveReporter.Report(input.Position);
-                var outputStream = new ProgressReadingStream(input, passiveReporter);
-                return outputStream;
+                return new ProgressReadingStream(input, passiveReporter);
             }
             return input;
         }
