@@ -1385,7 +1385,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 						ctl.ResizeWidth(iCtlWidth);
 					}
 
-					ctl.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left);
+					ctl.Anchor = AnchorStyles.Top | AnchorStyles.Left;
 
 					if (m_bContainTag && j == 0)
 					{

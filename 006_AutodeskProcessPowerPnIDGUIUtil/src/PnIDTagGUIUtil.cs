@@ -266,21 +266,21 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 
             for (int i = 0; i < m_TagDlg.PropertyNameColl.Count; i++)
             {
-                if (!(((string)m_TagDlg.PropertyNameColl[i]).Equals("Tag")) &&
-                    !(((string)m_TagDlg.PropertyNameColl[i]).Equals("TagFormatName")))
+                if (!(m_TagDlg.PropertyNameColl[i].Equals("Tag")) &&
+                    !(m_TagDlg.PropertyNameColl[i].Equals("TagFormatName")))
                 {
                     //The format for the tag will be the translated tag so just add it to the string
-                    if (((string)m_TagDlg.PropertyNameColl[i]).Equals("Type"))
+                    if (m_TagDlg.PropertyNameColl[i].Equals("Type"))
                     {
                         strCurrentTagValue += strTagValue;
                     }
                     else
                     {
-                        strCurrentTagValue += (string)m_TagDlg.PropertyNewValueColl[i];
+                        strCurrentTagValue += m_TagDlg.PropertyNewValueColl[i];
                     }
                     if (i < m_TagDlg.DelimiterCollection.Count)
                     {
-                        strCurrentTagValue += (string)m_TagDlg.DelimiterCollection[i];
+                        strCurrentTagValue += m_TagDlg.DelimiterCollection[i];
                     }
                 }
             }

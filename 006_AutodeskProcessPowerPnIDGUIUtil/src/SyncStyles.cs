@@ -658,7 +658,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
 
             using (Transaction oTransaction = oDatabase.TransactionManager.StartTransaction())
             { 
-                BlockTable oTable = (BlockTable)oTransaction.GetObject(oDatabase.BlockTableId, OpenMode.ForRead) as BlockTable;
+                BlockTable oTable = (BlockTable)oTransaction.GetObject(oDatabase.BlockTableId, OpenMode.ForRead);
                 if (oTable == null)
                 {
                     // The commit on early exit is harmless, because nothing has been changed yet.

@@ -259,7 +259,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                         tr.Abort();
                         return;
                     }
-                    BlockTableRecord modelSpace = (BlockTableRecord)tr.GetObject(bt[strSpaceName], OpenMode.ForRead) as BlockTableRecord;
+                    BlockTableRecord modelSpace = (BlockTableRecord)tr.GetObject(bt[strSpaceName], OpenMode.ForRead);
                     if (modelSpace == null)
                     {
                         tr.Abort();
@@ -621,7 +621,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                     {
                         using (Transaction tr = db.TransactionManager.StartTransaction())
                         {
-                            Asset asset = tr.GetObject((ObjectId)idObj, OpenMode.ForWrite) as Asset;
+                            Asset asset = tr.GetObject(idObj, OpenMode.ForWrite) as Asset;
                             if (null == asset)
                                 continue;
                             
@@ -1011,7 +1011,7 @@ namespace Autodesk.ProcessPower.PnIDGUIUtil
                         tr.Abort();
                         return;
                     }
-                    BlockTableRecord modelSpace = (BlockTableRecord)tr.GetObject(bt[strSpaceName], OpenMode.ForRead) as BlockTableRecord;
+                    BlockTableRecord modelSpace = (BlockTableRecord)tr.GetObject(bt[strSpaceName], OpenMode.ForRead);
                     if (modelSpace == null)
                     {
                         tr.Abort();

@@ -92,7 +92,7 @@ namespace XDbReferenceUI
 
             set
             {
-                ExtensionSelectionItem item = (ExtensionSelectionItem)value;
+                ExtensionSelectionItem item = value;
 
                 if (item.Type == ExtensionSelectionItem.ItemType.SourceExtensionHeader)
                 {

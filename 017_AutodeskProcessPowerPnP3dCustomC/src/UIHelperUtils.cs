@@ -30,7 +30,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
 
             // The window handle is zero until the window has been created, so this has to run
             // after the window is shown or initialized.
-            IntPtr hwnd = new WindowInteropHelper(win as Window).Handle;
+            IntPtr hwnd = new WindowInteropHelper(win).Handle;
             int style = GetWindowLong(hwnd, GWL_STYLE);
             style &= ~WS_MINIMIZEBOX;
             style &= ~WS_MAXIMIZEBOX;

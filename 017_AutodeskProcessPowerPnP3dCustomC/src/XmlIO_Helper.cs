@@ -88,7 +88,7 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                 // again after this returns.
                 sr.Close();
             }
-            return (ExcelImportAndExportSettings)settings;
+            return settings;
         }
 
         static public ExcelImportAndExportSettings FromXmlStreamReader(StreamReader reader)

@@ -125,7 +125,7 @@ namespace PerfMonAgent.Command
 
             // EtlParser.duration is taken to be milliseconds; for example 45230 gives 45.23
             // seconds.
-            var totalSeconds = (double)EtlParser.duration / 1000.0;
+            var totalSeconds = EtlParser.duration / 1000.0;
 
             var settings = new XmlWriterSettings();
             settings.Indent = false;
