@@ -5,7 +5,7 @@ using Autodesk.ProcessPower.ProjectManager;
 namespace Autodesk.ProcessPower.ProjectManagerUI
 {
     /// <summary>
-    /// What the project manager's document handlers (PrjMgrBaseUsrCtrl.2) hand on to the plug-in: the drawings' commands
+    /// What the project manager's document handlers (PrjMgrBaseUsrCtrl.DocumentEvents) hand on to the plug-in: the drawings' commands
     /// and activations drive the server sync checks (on their timers), and the project setup command's outcome.
     /// </summary>
     public partial class Commands
