@@ -1,4 +1,0 @@
-// Namespaces of the project manager UI that 015's files name only in using lines (no class of theirs is called).
-namespace Autodesk.ProcessPower.ProjectManagerUI.ExcelReportGenerator { internal static class NamespaceMarkerF { } }
-namespace Autodesk.ProcessPower.ProjectManagerUI.PartsList { internal static class NamespaceMarkerF { } }
-namespace Autodesk.ProcessPower.ProjectManagerUI.PlantProjectSetup { internal static class NamespaceMarkerF { } }
