@@ -254,14 +254,14 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                             // Xref files are always queued.
                             if (bDownloadCurrentHead)
                             {
-                                foreach (string str2 in lstAssocFoundationFilesNeedDownload)
+                                foreach (string sFoundationGuid in lstAssocFoundationFilesNeedDownload)
                                 {
-									lstRealFilesForDownload.Add(str2);
+									lstRealFilesForDownload.Add(sFoundationGuid);
                                 }
                             }
-                            foreach (string str3 in lstAssocXrefFilesNeedDownload)
+                            foreach (string sXrefGuid in lstAssocXrefFilesNeedDownload)
                             {
-								lstRealFilesForDownload.Add(str3);
+								lstRealFilesForDownload.Add(sXrefGuid);
                             }
                             // The drawing's own Guid is added only when related files are queued,
                             // so it downloads in the same batch as its references.
