@@ -259,9 +259,9 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.ExternalDatabase
             {
                 lis.ToList()?.ForEach(n =>
                 {
-                    string num = n.Remove(0, name.Length);
+                    string suffix = n.Remove(0, name.Length);
                     int i = 0;
-                    if (int.TryParse(num, out i))
+                    if (int.TryParse(suffix, out i))
                     {
                         numbers.Add(i);
                     }
@@ -270,19 +270,19 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup.ExternalDatabase
 
             // Picks the smallest positive number not in use. The loop ends because the list is
             // finite.
-            int num1 = 1;
+            int nextNumber = 1;
             if (numbers.Count > 0)
             {
                 while (true)
                 {
-                    if (!numbers.Contains(num1))
+                    if (!numbers.Contains(nextNumber))
                     {
                         break;
                     }
-                    num1++;
+                    nextNumber++;
                 }
             }
-            return name + num1.ToString();
+            return name + nextNumber.ToString();
         }
 
         /// <summary>
