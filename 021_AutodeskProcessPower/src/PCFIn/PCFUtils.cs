@@ -727,7 +727,7 @@ namespace Autodesk.ProcessPower.PCFIn
                 sub.SetComponents(new BidirectionalGraph<PCFComponent, Relation<PCFComponent>>());
                 sub.IsSplit = true;
 
-                foreach (var c in algo.Components.Where(c => c.Value == (int)i))
+                foreach (var c in algo.Components.Where(c => c.Value == i))
                 {
                     // Add each components associated with our created component
                     sub.Add(c.Key);
