@@ -1858,8 +1858,7 @@ namespace PnP3dDataManager
 
         private bool HideClassicModesIn3d(PnPDataManager.PnPDataManager dataManager)
         {
-            bool bChanged = this.RemoveDefaultModes(dataManager);
-            return bChanged;
+            return this.RemoveDefaultModes(dataManager);
         }
 
         private void AddClassicModesIn3d(PnPDataManager.PnPDataManager dataManager, Autodesk.ProcessPower.ProjectManager.Project prj)

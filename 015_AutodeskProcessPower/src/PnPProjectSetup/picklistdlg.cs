@@ -910,8 +910,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         private PnPExcelSheetExportSource ConvertPickListToSheet(PnPPicklist pl, string sheetName, List<string> props)
         {
             DataTable dataTable = FillData(pl, sheetName, props);
-            PnPExcelSheetExportSource src = new PnPExcelSheetExportSource(sheetName, props, dataTable);
-            return src;
+            return new PnPExcelSheetExportSource(sheetName, props, dataTable);
         }
         /// <summary>
         /// Only the continue button, 1001, proceeds. Cancel or closing the dialog returns false.

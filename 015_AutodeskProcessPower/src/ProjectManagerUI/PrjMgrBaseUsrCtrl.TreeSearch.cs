@@ -192,8 +192,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             // Every "#" in the built pattern becomes "d". Because Escape turns "#" into "\#", a
             // typed "#" ends up as "\d" and matches one digit. Matching ignores case.
             Regex regexSearch = new Regex((searchPattern.ToString()).Replace("#", "d"), RegexOptions.IgnoreCase);
-            Match m = regexSearch.Match(nodeText);
-            return m;
+            return regexSearch.Match(nodeText);
         }
 
         private void m_btnSearch_Click(object sender, EventArgs e)
