@@ -1595,8 +1595,8 @@ namespace PnP3dDataManager
                     {
                         // The locked timestamp is stored as a tick count, so it becomes a DateTime
                         // before conversion to local time and the general "G" pattern.
-                        var t = Convert.ToInt64(val);
-                        DateTime dt = new DateTime(t);
+                        var ticks = Convert.ToInt64(val);
+                        DateTime dt = new DateTime(ticks);
                         fval = dt.ToLocalTime().ToString("G");
                         return true;
                     }
