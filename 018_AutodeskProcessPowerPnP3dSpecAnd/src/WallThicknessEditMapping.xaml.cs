@@ -138,20 +138,20 @@ public class WallThicknessEditMapping : Window, IComponentConnector, IStyleConne
   private void PopulateCatalogCombo()
   {
     if (m_CatalogFileobjects == null) return;
-    ComboBoxItem comboBoxItem = null;
+    ComboBoxItem activeCatalogItem = null;
     foreach (var catalogFileObject in m_CatalogFileobjects.Values)
     {
-      var comboBoxItem1 = new ComboBoxItem
+      var catalogItem = new ComboBoxItem
       {
         Content = catalogFileObject.PartsRepository.Name,
         ToolTip = catalogFileObject.FileName
       };
-      CatalogsComboBox.Items.Add(comboBoxItem1);
-      if (catalogFileObject.FileName == m_activedCatalogName) comboBoxItem = comboBoxItem1;
+      CatalogsComboBox.Items.Add(catalogItem);
+      if (catalogFileObject.FileName == m_activedCatalogName) activeCatalogItem = catalogItem;
     }
-    if (comboBoxItem != null)
+    if (activeCatalogItem != null)
     {
-      CatalogsComboBox.SelectedItem = comboBoxItem;
+      CatalogsComboBox.SelectedItem = activeCatalogItem;
     }
     else
     {
@@ -163,11 +163,11 @@ public class WallThicknessEditMapping : Window, IComponentConnector, IStyleConne
   {
     if (!(CatalogsComboBox.SelectedItem is ComboBoxItem comboBoxItem)) return null;
     if (comboBoxItem.ToolTip == null) return null;
-    var text = comboBoxItem.ToolTip.ToString();
-    if (string.IsNullOrEmpty(text)) return null;
+    var catalogFileName = comboBoxItem.ToolTip.ToString();
+    if (string.IsNullOrEmpty(catalogFileName)) return null;
     if (m_CatalogFileobjects == null) return null;
     CatalogFileObject value = null;
-    m_CatalogFileobjects.TryGetValue(text, out value);
+    m_CatalogFileobjects.TryGetValue(catalogFileName, out value);
     return value;
   }
 
@@ -181,13 +181,13 @@ public class WallThicknessEditMapping : Window, IComponentConnector, IStyleConne
       var columnHeaderComboBox = DataGridHelper.getColumnHeaderComboBox(dataGridColumn);
       if (columnHeaderComboBox != null)
       {
-        var text = columnHeaderComboBox.Tag.ToString();
-        if (!string.IsNullOrEmpty(text))
+        var propertyName = columnHeaderComboBox.Tag.ToString();
+        if (!string.IsNullOrEmpty(propertyName))
         {
           var selectedItem = columnHeaderComboBox.SelectedItem;
           if (selectedItem != null && !string.IsNullOrEmpty(selectedItem.ToString()) &&
               !selectedItem.Equals(Properties.Resources.IDS_ALL))
-            dictionary.Add(text, selectedItem);
+            dictionary.Add(propertyName, selectedItem);
         }
       }
     }
@@ -202,8 +202,8 @@ public class WallThicknessEditMapping : Window, IComponentConnector, IStyleConne
     if (wallThicknessMappingTable == null) return;
     var propertyNames = wallThicknessMappingTable.PropertyNames;
     var stringCollection = new StringCollection();
-    foreach (var text in propertyNames)
-      stringCollection.Add(Helper.GetPropertyDisplayName(catalogFileObject.PartsRepository, text));
+    foreach (var propertyName in propertyNames)
+      stringCollection.Add(Helper.GetPropertyDisplayName(catalogFileObject.PartsRepository, propertyName));
     ClearColumns();
     AddColumns(propertyNames, stringCollection);
     LoadData(wallThicknessMappingTable);
@@ -236,17 +236,17 @@ public class WallThicknessEditMapping : Window, IComponentConnector, IStyleConne
       Mode = BindingMode.TwoWay,
       UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
     };
-    var frameworkElementFactory1 = new FrameworkElementFactory(typeof(TextBox));
-    frameworkElementFactory1.SetBinding(TextBox.TextProperty, binding);
+    var textBoxFactory = new FrameworkElementFactory(typeof(TextBox));
+    textBoxFactory.SetBinding(TextBox.TextProperty, binding);
     var style = (Style)FindResource("DataGridCell_Text");
-    frameworkElementFactory1.SetValue(StyleProperty, style);
-    var frameworkElementFactory2 = new FrameworkElementFactory(typeof(Grid));
-    frameworkElementFactory2.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Stretch);
-    frameworkElementFactory2.SetValue(TagProperty, tagData);
-    frameworkElementFactory2.AppendChild(frameworkElementFactory1);
+    textBoxFactory.SetValue(StyleProperty, style);
+    var gridFactory = new FrameworkElementFactory(typeof(Grid));
+    gridFactory.SetValue(HorizontalAlignmentProperty, HorizontalAlignment.Stretch);
+    gridFactory.SetValue(TagProperty, tagData);
+    gridFactory.AppendChild(textBoxFactory);
     var dataTemplate = new DataTemplate
     {
-      VisualTree = frameworkElementFactory2
+      VisualTree = gridFactory
     };
     dataGridTemplateColumn.CellTemplate = dataTemplate;
     dataGridTemplateColumn.CellStyle = (Style)FindResource("ValueCellStyle");
@@ -383,12 +383,12 @@ public class WallThicknessEditMapping : Window, IComponentConnector, IStyleConne
       if (columnHeaderComboBox != null && columnHeaderComboBox.Tag != null)
       {
         columnHeaderComboBox.Items.Add(Properties.Resources.IDS_ALL);
-        var text = columnHeaderComboBox.Tag.ToString();
-        foreach (var itemString in m_MappingDataContext)
+        var propertyName = columnHeaderComboBox.Tag.ToString();
+        foreach (var mapRow in m_MappingDataContext)
         {
-          var obj = itemString.WTME[text];
-          if (obj != null && !string.IsNullOrEmpty(obj.ToString()) && !columnHeaderComboBox.Items.Contains(obj))
-            columnHeaderComboBox.Items.Add(obj);
+          var value = mapRow.WTME[propertyName];
+          if (value != null && !string.IsNullOrEmpty(value.ToString()) && !columnHeaderComboBox.Items.Contains(value))
+            columnHeaderComboBox.Items.Add(value);
         }
         columnHeaderComboBox.SelectedIndex = 0;
       }
@@ -416,32 +416,32 @@ public class WallThicknessEditMapping : Window, IComponentConnector, IStyleConne
           progressDialog.ProgressStep();
           if (wallThicknessMapRow != null)
           {
-            var flag = true;
+            var matches = true;
             foreach (var keyValuePair in FilterDict)
             {
               var key = keyValuePair.Key;
-              var obj1 = keyValuePair.Value;
-              if (obj1 != null)
+              var filterValue = keyValuePair.Value;
+              if (filterValue != null)
               {
                 if (key == HelperUtils.NominalDiameter)
                 {
                   var nominalDiameter = NominalDiameter.FromDisplayString(
                     NominalDiameterMap.DefaultMap,
-                    obj1.ToString());
+                    filterValue.ToString());
                   if (nominalDiameter.IsNull || nominalDiameter.Equals(wallThicknessMapRow.WTME[key])) continue;
-                  flag = false;
+                  matches = false;
                   break;
                 }
 
-                var obj2 = wallThicknessMapRow.WTME[key];
-                if (!obj1.Equals(obj2))
+                var rowValue = wallThicknessMapRow.WTME[key];
+                if (!filterValue.Equals(rowValue))
                 {
-                  flag = false;
+                  matches = false;
                   break;
                 }
               }
             }
-            if (flag) arrayList.Add(wallThicknessMapRow);
+            if (matches) arrayList.Add(wallThicknessMapRow);
           }
         }
         WallMapping_GridView.DataContext = arrayList;
