@@ -847,11 +847,11 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
 		/// <param name="portName"></param>
 		/// <returns></returns>
 		public bool Contains(string portName) {
-			bool flag = false;
-			flag = Contains(m_element1, portName);
+			bool found = false;
+			found = Contains(m_element1, portName);
 
-			if (flag) {
-				return flag;
+			if (found) {
+				return found;
 			}
 
 			return Contains(m_element2, portName);
@@ -864,11 +864,11 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
 		/// <param name="portIndex"></param>
 		/// <returns></returns>
 		public bool Contains(int portIndex) {
-			bool flag = false;
-			flag = Contains(m_element1, portIndex);
+			bool found = false;
+			found = Contains(m_element1, portIndex);
 
-			if (flag) {
-				return flag;
+			if (found) {
+				return found;
 			}
 
 			return Contains(m_element2, portIndex);
@@ -881,17 +881,17 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
 		/// <param name="portName2"></param>
 		/// <returns></returns>
 		public bool Contains(string portName1, string portName2) {
-			bool flag = false;
+			bool found = false;
 
 			//examine whether the two arguments are equal this' two elements just in their order
 			if (String.Compare(m_element1.PortName, portName1, StringComparison.OrdinalIgnoreCase) == 0 && String.Compare(m_element2.PortName, portName2, StringComparison.OrdinalIgnoreCase) == 0) {
-				flag = true;
+				found = true;
 			}//examine whether the two arguments are equal this' two elements just in their order disparity
 			else if (String.Compare(m_element2.PortName, portName1, StringComparison.OrdinalIgnoreCase) == 0 && String.Compare(m_element1.PortName, portName2, StringComparison.OrdinalIgnoreCase) == 0) {
-				flag = true;
+				found = true;
 			}
 
-			return flag;
+			return found;
 		}
 
 		/// <summary>
@@ -901,17 +901,17 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
 		/// <param name="portIndex2"></param>
 		/// <returns></returns>
 		public bool Contains(int portIndex1, int portIndex2) {
-			bool flag = false;
+			bool found = false;
 
 			//examine whether the two arguments are equal this' two elements just in their order
 			if (m_element1.PortIndex == portIndex1 && m_element2.PortIndex == portIndex2) {
-				flag = true;
+				found = true;
 			}//examine whether the two arguments are equal this' two elements just in their order disparity
 			else if (m_element2.PortIndex == portIndex1 && m_element1.PortIndex == portIndex2) {
-				flag = true;
+				found = true;
 			}
 
-			return flag;
+			return found;
 		}
 
 		/// <summary>
@@ -1101,16 +1101,16 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
 		/// <param name="portName"></param>
 		/// <returns></returns>
 		public bool Contains(string portName) {
-			bool flag = false;
+			bool found = false;
 
 			foreach (PortLinkPair pair in m_collection) {
-				flag = pair.Contains(portName);
-				if (flag) {
+				found = pair.Contains(portName);
+				if (found) {
 					break;
 				}
 			}
 
-			return flag;
+			return found;
 		}
 
 		/// <summary>
@@ -1119,16 +1119,16 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
 		/// <param name="portIndex"></param>
 		/// <returns></returns>
 		public bool Contains(int portIndex) {
-			bool flag = false;
+			bool found = false;
 
 			foreach (PortLinkPair pair in m_collection) {
-				flag = pair.Contains(portIndex);
-				if (flag) {
+				found = pair.Contains(portIndex);
+				if (found) {
 					break;
 				}
 			}
 
-			return flag;
+			return found;
 		}
 
 		/// <summary>
@@ -1139,16 +1139,16 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
 		/// <param name="portName2"></param>
 		/// <returns></returns>
 		public bool Contains(string portName1, string portName2) {
-			bool flag = false;
+			bool found = false;
 
 			foreach (PortLinkPair pair in m_collection) {
-				flag = pair.Contains(portName1, portName2);
-				if (flag) {
+				found = pair.Contains(portName1, portName2);
+				if (found) {
 					break;
 				}
 			}
 
-			return flag;
+			return found;
 		}
 
 		/// <summary>
@@ -1158,16 +1158,16 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
 		/// <param name="portIndex2"></param>
 		/// <returns></returns>
 		public bool Contains(int portIndex1, int portIndex2) {
-			bool flag = false;
+			bool found = false;
 
 			foreach (PortLinkPair pair in m_collection) {
-				flag = pair.Contains(portIndex1, portIndex2);
-				if (flag) {
+				found = pair.Contains(portIndex1, portIndex2);
+				if (found) {
 					break;
 				}
 			}
 
-			return flag;
+			return found;
 		}
 
 		/// <summary>

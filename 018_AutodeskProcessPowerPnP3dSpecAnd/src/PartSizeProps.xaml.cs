@@ -282,8 +282,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             // NewBlockInfo, when set, takes precedence over the block's own name.
             string blockName = blockInfo.NewBlockInfo == null ? blockInfo.BlockName : blockInfo.NewBlockInfo.BlockName;
             // True only when more than one part family is loaded.
-            bool flag = m_CurrentPartFamilyWrapperDic != null && m_CurrentPartFamilyWrapperDic.Count > 1;
-            PartPortProperty blockNameProperty = new PartPortProperty(HelperUtils.BlockName, typeof(string), false, false, flag, Properties.Resources.IDS_CP_BLOCK_NAME, string.Empty, blockName);
+            bool isHidden = m_CurrentPartFamilyWrapperDic != null && m_CurrentPartFamilyWrapperDic.Count > 1;
+            PartPortProperty blockNameProperty = new PartPortProperty(HelperUtils.BlockName, typeof(string), false, false, isHidden, Properties.Resources.IDS_CP_BLOCK_NAME, string.Empty, blockName);
             return blockNameProperty;
         }
 

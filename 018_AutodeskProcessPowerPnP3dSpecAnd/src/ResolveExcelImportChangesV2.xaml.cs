@@ -406,8 +406,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 						rowsDic.Add(columnName, cell);
 					}
 				}
-				GVRow row0 = new GVRow() { Row = rowsDic, DataRow = row };
-				m_dataContext.Add(row0);
+				GVRow gvRow = new GVRow() { Row = rowsDic, DataRow = row };
+				m_dataContext.Add(gvRow);
 			}
 		}
 

@@ -965,13 +965,13 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     string familyType = selectedRow.ClassName;
                     // The class's filter cache is cleared before PartFamily loads its parts.
                     m_PartsRepository?.ClearFilterCache(familyType);
-                    PartFamily p1 = new PartFamily(spo, familyType, PartClass);
-                    var partFamilyWrapper = new PartFamilyWrapper(p1);
+                    PartFamily partFamily = new PartFamily(spo, familyType, PartClass);
+                    var partFamilyWrapper = new PartFamilyWrapper(partFamily);
                     partFamilyWrapper.PrepareProperties();
                     Helper.SetPFWUnit(ref partFamilyWrapper);
                     // Keyed by PartFamilyId, one wrapper per family.
                     m_CurrentPartFamilyWrapperDic[PartClass] = partFamilyWrapper;
-                    parts.AddRange(p1.Parts);
+                    parts.AddRange(partFamily.Parts);
                 }
             }            
             // One non-"BLK" geometry makes the whole selection parametric. For example, one BLK

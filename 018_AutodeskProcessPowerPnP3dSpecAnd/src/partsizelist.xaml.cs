@@ -845,19 +845,19 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
             // need 537 px, so in a 400 px list the column narrows by the scrollbar width.
             double column1Width = 100;
 
-            string str = string.Empty;
+            string longestSize = string.Empty;
             double lineHeight = 17.9;
             if (PartSizeListView.ActualHeight < lineHeight * PartSizeListView.Items.Count) {
                 column1Width -= SystemParameters.VerticalScrollBarWidth;
             }
             // The longest string by character count is measured, not the widest rendered one.
             foreach (ISizeItem item in PartSizeListView.Items) {
-                if (item.DisplaySize.Length > str.Length) {
-                    str = item.DisplaySize;
+                if (item.DisplaySize.Length > longestSize.Length) {
+                    longestSize = item.DisplaySize;
                 }
             }
 
-            FormattedText ft = new FormattedText(str, System.Globalization.CultureInfo.CurrentCulture, System.Windows.FlowDirection.LeftToRight, new Typeface(PartSizeListView.FontFamily, FontStyles.Normal, FontWeights.Normal, FontStretches.Normal), PartSizeListView.FontSize, Brushes.Black, VisualTreeHelper.GetDpi(PartSizeListView).PixelsPerDip);
+            FormattedText ft = new FormattedText(longestSize, System.Globalization.CultureInfo.CurrentCulture, System.Windows.FlowDirection.LeftToRight, new Typeface(PartSizeListView.FontFamily, FontStyles.Normal, FontWeights.Normal, FontStretches.Normal), PartSizeListView.FontSize, Brushes.Black, VisualTreeHelper.GetDpi(PartSizeListView).PixelsPerDip);
 
 
             // Widened to the measured text plus 5 px only when the text does not fit.
@@ -1529,14 +1529,14 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
                         sourceDB.WblockCloneObjects(objectIdCollection, familyDB.BlockTableId,
                             iMap, DuplicateRecordCloning.Ignore, false);
                         familyDB.DisableUndoRecording(false);
-                        ObjectId id2 = ObjectId.Null;
+                        ObjectId clonedId = ObjectId.Null;
                         if (iMap.Contains(id)) {
-                            id2 = iMap.Lookup(id).Value;
+                            clonedId = iMap.Lookup(id).Value;
                         }
                         iMap.Dispose();
                         objectIdCollection.Dispose();
 
-                        if (!id2.IsNull && id2.IsValid && !string.IsNullOrEmpty(blockInfo.PartGuid)) {
+                        if (!clonedId.IsNull && clonedId.IsValid && !string.IsNullOrEmpty(blockInfo.PartGuid)) {
                             var btDest = tr.GetObject(familyDB.BlockTableId, OpenMode.ForRead) as BlockTable;
                             ObjectId oldId = ObjectId.Null;
                             if (btDest.Has(blockInfo.PartGuid)) {
@@ -1545,7 +1545,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
                                     (tr.GetObject(oldId, OpenMode.ForWrite) as BlockTableRecord).Erase();
                                 }
                             }
-                            var btr = (tr.GetObject(id2, OpenMode.ForWrite) as BlockTableRecord);
+                            var btr = (tr.GetObject(clonedId, OpenMode.ForWrite) as BlockTableRecord);
                             btr.Name = blockInfo.PartGuid;
 
                             string name2 = string.Empty;

@@ -420,21 +420,21 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 // Other items in the list are skipped.
                 if (item.IsEnabled == true)
                 {
-                    SpecComboBoxItem item1 = item as SpecComboBoxItem;
+                    SpecComboBoxItem specItem = item as SpecComboBoxItem;
 
-                    if (item1 != null)
+                    if (specItem != null)
                     {
-                        if (item1.ToolTip != null)
+                        if (specItem.ToolTip != null)
                         {
-                            if (item1.ToolTip.ToString() != string.Empty)
+                            if (specItem.ToolTip.ToString() != string.Empty)
                             {
-                                if (!string.IsNullOrEmpty(item1.FilePath))
+                                if (!string.IsNullOrEmpty(specItem.FilePath))
                                 {
-                                    if (string.Compare(item1.FilePath.ToString(), SpecObject.FileName, StringComparison.OrdinalIgnoreCase) == 0)
+                                    if (string.Compare(specItem.FilePath.ToString(), SpecObject.FileName, StringComparison.OrdinalIgnoreCase) == 0)
                                     {
-                                        if (SpecSelectCombobox.SelectedItem != item1)
+                                        if (SpecSelectCombobox.SelectedItem != specItem)
                                         {
-                                            SpecSelectCombobox.SelectedItem = item1;
+                                            SpecSelectCombobox.SelectedItem = specItem;
                                             return;
                                         }
                                         found = true;
