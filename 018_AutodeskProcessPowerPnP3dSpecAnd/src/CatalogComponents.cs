@@ -683,8 +683,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             ArrayList SelectpartRows = GetSelectedList();
             bool bFamily = this.CatalogTabType == CatalogTabType.eFamily;
-            List<PartFamilyIdDesc> familyIds = Helper.GetSelectedPartFamilyIds(m_CurCatalogFileObject, SelectpartRows, bFamily);
-            return familyIds;
+            return Helper.GetSelectedPartFamilyIds(m_CurCatalogFileObject, SelectpartRows, bFamily);
         }
 
         public ArrayList GetAllListItems()
@@ -1497,8 +1496,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 Helper.GetExpandCatalogPartsListProperties(FilterDict, ref partPropertyNames, ref portPropertyNames, CFO);
             }
 
-            var catTitles = CatalogHelper.FetchRowArray(CFO.PartsRepository, CFO.FileName, engItemsString, pnpClassName, filterString, portFilterString, partPropertyNames, portPropertyNames, bGroup);
-            return catTitles;
+            return CatalogHelper.FetchRowArray(CFO.PartsRepository, CFO.FileName, engItemsString, pnpClassName, filterString, portFilterString, partPropertyNames, portPropertyNames, bGroup);
         }
 
         public void ClearSearchBoxFilters()

@@ -283,8 +283,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             string blockName = blockInfo.NewBlockInfo == null ? blockInfo.BlockName : blockInfo.NewBlockInfo.BlockName;
             // True only when more than one part family is loaded.
             bool isHidden = m_CurrentPartFamilyWrapperDic != null && m_CurrentPartFamilyWrapperDic.Count > 1;
-            PartPortProperty blockNameProperty = new PartPortProperty(HelperUtils.BlockName, typeof(string), false, false, isHidden, Properties.Resources.IDS_CP_BLOCK_NAME, string.Empty, blockName);
-            return blockNameProperty;
+            return new PartPortProperty(HelperUtils.BlockName, typeof(string), false, false, isHidden, Properties.Resources.IDS_CP_BLOCK_NAME, string.Empty, blockName);
         }
 
         /// <summary>

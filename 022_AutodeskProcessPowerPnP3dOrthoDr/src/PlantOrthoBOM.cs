@@ -426,8 +426,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
         /// </summary>
         public static List<ObjectId> CreateTemplate(ObjectId btrId, IsoConfigDefinition config, TableType tableType, Extents3d extents)
         {
-            List<ObjectId> lstIds = Dwg2dDbx.CreateBOMTemplate(btrId, extents,(int)tableType, config);
-            return lstIds;
+            return Dwg2dDbx.CreateBOMTemplate(btrId, extents,(int)tableType, config);
         }
 
         /// <summary>

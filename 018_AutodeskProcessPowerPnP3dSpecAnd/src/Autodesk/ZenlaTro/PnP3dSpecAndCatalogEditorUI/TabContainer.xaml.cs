@@ -1304,14 +1304,12 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         #endregion
         public ArrayList GetSpecSheetPrintElement(double Width, double Height)
         {
-            var eArray = m_SpecSheetEditor.GetPrintElement(Width, Height);
-            return eArray;
+            return m_SpecSheetEditor.GetPrintElement(Width, Height);
         }
 
         public PnP3dSpecSheetExportSource GetSpecSheetExportElement()
         {
-            var eArray = m_SpecSheetEditor.GetSpecSheetExportElement();
-            return eArray;
+            return m_SpecSheetEditor.GetSpecSheetExportElement();
         }
 
         public PnP3dSpecDataExportSource GetSpecDataExportElement()
@@ -1321,8 +1319,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 
         public ArrayList GetBranchPrintElement(double Width, double Height)
         {
-            var eArray = m_BranchTableEdior.GetPrintElement(Width, Height);
-            return eArray;
+            return m_BranchTableEdior.GetPrintElement(Width, Height);
         }
 
         public PnP3dBrachTableExportSource GetBranchTableExportElement()
@@ -1337,8 +1334,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 
         public ArrayList GetCatalogPrintElement(double Width, double Height)
         {
-            var eArray = m_CatalogComponents.GetPrintElement(Width, Height);
-            return eArray;
+            return m_CatalogComponents.GetPrintElement(Width, Height);
         }
 
         /// <summary>
