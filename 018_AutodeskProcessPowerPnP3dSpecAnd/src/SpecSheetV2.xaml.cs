@@ -1326,7 +1326,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             ArrayList arrayList = GetAllRows();
             if (arrayList != null)
             {
-                arrayList.Insert(0, (object)new SpecSheetEditorRow(SpecialRowType.eClassSeparator, string.Empty, string.Empty, string.Empty));
+                arrayList.Insert(0, new SpecSheetEditorRow(SpecialRowType.eClassSeparator, string.Empty, string.Empty, string.Empty));
             }
             return new PnP3dSpecSheetExportSource(arrayList);
         }

@@ -133,7 +133,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
                 }
 
                 Autodesk.ProcessPower.ProjectManager.PlantProject plantProject = Autodesk.ProcessPower.PlantInstance.PlantApplication.CurrentProject;
-                if (!((object)plantProject.ProjectParts["Ortho"] is Autodesk.ProcessPower.P3dProjectParts.OrthoProject))
+                if (!(plantProject.ProjectParts["Ortho"] is Autodesk.ProcessPower.P3dProjectParts.OrthoProject))
                     return;
 
                 // The viewport pick and the table placement work in paper space; model space is

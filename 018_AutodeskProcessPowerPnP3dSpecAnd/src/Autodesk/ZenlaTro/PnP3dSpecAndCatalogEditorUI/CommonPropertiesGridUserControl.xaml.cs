@@ -96,7 +96,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             get 
             {
-                return (Object)base.GetValue(DescriptionProperty); 
+                return base.GetValue(DescriptionProperty); 
             }
             set 
             {
