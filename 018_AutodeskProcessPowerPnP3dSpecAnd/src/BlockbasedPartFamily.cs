@@ -140,9 +140,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             }
             else
             {
-                string m_folderPath = Path.GetDirectoryName(m_path);
-                if (!Directory.Exists(m_folderPath))
-                    Directory.CreateDirectory(m_folderPath);
+                string folderPath = Path.GetDirectoryName(m_path);
+                if (!Directory.Exists(folderPath))
+                    Directory.CreateDirectory(folderPath);
 
                 m_dwg.SaveAs(m_path, DwgVersion.Current);
             }

@@ -114,9 +114,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         {
             // The dialog is owned by this window and shown modeless, so it stays visible while the
             // sync below runs on this thread.
-            ProgressDialog g_ProgressDialog = new ProgressDialog(ref m_SnCManager) { Owner = this };
-            g_ProgressDialog.SetMainOperationText(Properties.Resources.IDS_SYNC_PROGRESS);
-            g_ProgressDialog.Show();
+            ProgressDialog progressDialog = new ProgressDialog(ref m_SnCManager) { Owner = this };
+            progressDialog.SetMainOperationText(Properties.Resources.IDS_SYNC_PROGRESS);
+            progressDialog.Show();
             try
             {
                 SpecFileObject actSpec = GetCurrentSpecFileObject();
@@ -129,7 +129,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                 bool? status;
                 try
                 {
-                    status = SynchorizeSpecWithCatalogs(actSpec, true, g_ProgressDialog);
+                    status = SynchorizeSpecWithCatalogs(actSpec, true, progressDialog);
                 }
                 finally
                 {
@@ -147,7 +147,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 
             }
             // This is also reached when the sync throws, because the exception is swallowed above.
-            g_ProgressDialog.ProgressStepComplete();
+            progressDialog.ProgressStepComplete();
         }
 
         #endregion

@@ -1380,13 +1380,13 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
                             var blockId = btDest.Add(btr);
                             tr.AddNewlyCreatedDBObject(btr, true);
 
-                            var m_map = new IdMapping();
-                            m_map.DestinationDatabase = familyDB;
+                            var idMap = new IdMapping();
+                            idMap.DestinationDatabase = familyDB;
                             ObjectIdCollection ids = new ObjectIdCollection();
                             foreach (var id in preBtr) {
                                 ids.Add(id);
                             }
-                            familyDB.DeepCloneObjects(ids, blockId, m_map, false);
+                            familyDB.DeepCloneObjects(ids, blockId, idMap, false);
                             CopyXdata(preBtr, btr);
 
                             // A fresh GUID name keeps the backup apart from the blocks named by
@@ -1462,13 +1462,13 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI {
                             var blockId = btDest.Add(btr);
                             tr.AddNewlyCreatedDBObject(btr, true);
 
-                            var m_map = new IdMapping();
-                            m_map.DestinationDatabase = familyDB;
+                            var idMap = new IdMapping();
+                            idMap.DestinationDatabase = familyDB;
                             ObjectIdCollection ids = new ObjectIdCollection();
                             foreach (var id in preBtr) {
                                 ids.Add(id);
                             }
-                            familyDB.DeepCloneObjects(ids, blockId, m_map, false);
+                            familyDB.DeepCloneObjects(ids, blockId, idMap, false);
                             btr.Name = blockInfo.PartGuid;
                             string name = string.Empty;
                             // The display block name is stored only when both a preview path and a

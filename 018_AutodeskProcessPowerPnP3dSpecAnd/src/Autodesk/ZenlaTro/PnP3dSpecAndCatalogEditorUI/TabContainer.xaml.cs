@@ -1242,8 +1242,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     //secondrly check and handle changed modifying
                     if (m_CatalogProps.NeedSavingChanges())
                     {
-                        var result1 = m_CatalogProps.ShowSavingDlg();
-                        if (result1 == false)
+                        var saveResult = m_CatalogProps.ShowSavingDlg();
+                        if (saveResult == false)
                             return;
                     }
 
