@@ -507,26 +507,26 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         /// <param name="ReferencedCatalog">Name of catalog.</param>
         private string OpenReferencedCatalog(string ReferencedCatalog)
         {
-            var tmp1 = new System.Windows.Forms.OpenFileDialog();
-            tmp1.Filter = Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties.Resources.IDS_CATALOG_FILE_FILTER;
-            tmp1.FilterIndex = 1;
-            tmp1.RestoreDirectory = true;
+            var openFileDialog = new System.Windows.Forms.OpenFileDialog();
+            openFileDialog.Filter = Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties.Resources.IDS_CATALOG_FILE_FILTER;
+            openFileDialog.FilterIndex = 1;
+            openFileDialog.RestoreDirectory = true;
 
-            tmp1.CheckFileExists = true;
-            tmp1.Multiselect = false;
-            tmp1.FileName = ReferencedCatalog;
-            tmp1.InitialDirectory = Helper.GetDefaultCatalogPath();
+            openFileDialog.CheckFileExists = true;
+            openFileDialog.Multiselect = false;
+            openFileDialog.FileName = ReferencedCatalog;
+            openFileDialog.InitialDirectory = Helper.GetDefaultCatalogPath();
             var bIsReadOnlyCatalog = false;
             var retry = OpenReadOnlyFile.OpenReadOnlyFileReturnStatus.eContinue;
             do
             {
-                if (tmp1.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                if (openFileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return string.Empty;
                 }
                 // Holds whether the chosen file is a catalog file; any other file ends the picker
                 // with an empty result.
-                bIsReadOnlyCatalog = Helper.IsCatalogFile(tmp1.FileName);
+                bIsReadOnlyCatalog = Helper.IsCatalogFile(openFileDialog.FileName);
                 if (!bIsReadOnlyCatalog)
                 {
                     MessageBox.Show(Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI.Properties.Resources.IDS_ERR_INVALID_FILE_TYPE,
@@ -534,7 +534,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     return string.Empty;
                 }
                 // eRetry shows the file dialog again, and eBreak gives up with an empty result.
-                retry = PromptToChangeReadOnlyStatus(tmp1.FileName);
+                retry = PromptToChangeReadOnlyStatus(openFileDialog.FileName);
                 if (retry == OpenReadOnlyFile.OpenReadOnlyFileReturnStatus.eBreak)
                 {
                     return string.Empty;
@@ -547,7 +547,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             {
                 if (bIsReadOnlyCatalog)
                 {
-                    var PPCCheck = OpenCatalogCheckStatus(tmp1.FileName);
+                    var PPCCheck = OpenCatalogCheckStatus(openFileDialog.FileName);
                     if (PPCCheck == null)
                     {
                         return string.Empty;
@@ -559,7 +559,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                         return string.Empty;
                     }
                     // This overload records the write time and switches to the catalog view.
-                    AddCatalog(tmp1.FileName);
+                    AddCatalog(openFileDialog.FileName);
                 }
             }
             catch (Exception ex)
@@ -569,7 +569,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
 
             // The chosen name is returned even if opening the catalog above threw, because that
             // error is only printed.
-            return tmp1.FileName;
+            return openFileDialog.FileName;
         }
         #endregion
 
