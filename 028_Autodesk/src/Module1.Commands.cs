@@ -9,7 +9,7 @@ using Autodesk.ProcessPower.PnP3dSpecUI;
 /// The piping module's native side for its equipment work: the commands it registers (by the names 043's command check
 /// lists, and the nozzle commands 063's line list waits for), each handing on to Module1's function once 043's command
 /// check allows it in the current drawing (a drawing outside the current project is refused), and the placeholder
-/// check Module1.2 calls.
+/// check Module1.Equipment calls.
 /// </summary>
 internal static partial class Module1
 {
