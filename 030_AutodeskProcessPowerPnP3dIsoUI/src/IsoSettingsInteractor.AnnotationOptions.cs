@@ -342,11 +342,11 @@ public partial class IsoSettingsInteractor
 				}
 				// The getter reads only the first instrument TAG scheme, while the setter writes
 				// all of them. If the schemes differ, only the first one is reported.
-				if (!((IsoAnnoScheme)list[0]).Enabled)
+				if (!list[0].Enabled)
 				{
 					return EnclosurePlusLeaderTypeUI.NoAnnotation;
 				}
-				return ConvertAnnotationStyleToEnclosurePlusLeaderType(((IsoAnnoScheme)list[0]).AnnotationStyle, ((IsoAnnoScheme)list[0]).LeaderStyle);
+				return ConvertAnnotationStyleToEnclosurePlusLeaderType(list[0].AnnotationStyle, list[0].LeaderStyle);
 			}
 			catch
 			{
@@ -379,15 +379,15 @@ public partial class IsoSettingsInteractor
 				// and its old styles are kept.
 				if (string.IsNullOrEmpty(annotationStyle) && string.IsNullOrEmpty(leaderStyle))
 				{
-					((IsoAnnoScheme)item).Enabled = false;
+					item.Enabled = false;
 				}
 				else
 				{
-					((IsoAnnoScheme)item).Enabled = true;
-					((IsoAnnoScheme)item).AnnotationStyle = annotationStyle;
-					((IsoAnnoScheme)item).LeaderStyle = leaderStyle;
+					item.Enabled = true;
+					item.AnnotationStyle = annotationStyle;
+					item.LeaderStyle = leaderStyle;
 				}
-				((IsoAnnoScheme)item).EnabledSpecified = true;
+				item.EnabledSpecified = true;
 			}
 		}
 	}
@@ -408,11 +408,11 @@ public partial class IsoSettingsInteractor
 				{
 					return result;
 				}
-				if (!((IsoAnnoScheme)list[0]).Enabled)
+				if (!list[0].Enabled)
 				{
 					return EnclosurePlusLeaderTypeUI.NoAnnotation;
 				}
-				return ConvertAnnotationStyleToEnclosurePlusLeaderType(((IsoAnnoScheme)list[0]).AnnotationStyle, ((IsoAnnoScheme)list[0]).LeaderStyle);
+				return ConvertAnnotationStyleToEnclosurePlusLeaderType(list[0].AnnotationStyle, list[0].LeaderStyle);
 			}
 			catch
 			{
@@ -441,15 +441,15 @@ public partial class IsoSettingsInteractor
 				ConvertEnclosurePlusLeaderTypeToAnnotationStyle(value, ref annotationStyle, ref leaderStyle);
 				if (string.IsNullOrEmpty(annotationStyle) && string.IsNullOrEmpty(leaderStyle))
 				{
-					((IsoAnnoScheme)item).Enabled = false;
+					item.Enabled = false;
 				}
 				else
 				{
-					((IsoAnnoScheme)item).Enabled = true;
-					((IsoAnnoScheme)item).AnnotationStyle = annotationStyle;
-					((IsoAnnoScheme)item).LeaderStyle = leaderStyle;
+					item.Enabled = true;
+					item.AnnotationStyle = annotationStyle;
+					item.LeaderStyle = leaderStyle;
 				}
-				((IsoAnnoScheme)item).EnabledSpecified = true;
+				item.EnabledSpecified = true;
 			}
 		}
 	}
@@ -506,7 +506,7 @@ public partial class IsoSettingsInteractor
 			list = ((!string.IsNullOrEmpty(Filter)) ? FetchComponentSchemes(IsoConfigDef.DefaultTheme, FieldName, Filter) : FetchComponentSchemes(IsoConfigDef.DefaultTheme, FieldName));
 			if (list != null && list.Count > 0)
 			{
-				result = ConvertAnnotationStyleToEnclosureType(((IsoAnnoScheme)list[0]).AnnotationStyle, ((IsoAnnoScheme)list[0]).Format);
+				result = ConvertAnnotationStyleToEnclosureType(list[0].AnnotationStyle, list[0].Format);
 			}
 			else
 			{
@@ -514,7 +514,7 @@ public partial class IsoSettingsInteractor
 				list2 = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
 				if (list2 != null && list2.Count != 0)
 				{
-					result = ConvertAnnotationStyleToEnclosureType(((IsoAnnoScheme)list2[0]).AnnotationStyle, ((IsoAnnoScheme)list2[0]).Format);
+					result = ConvertAnnotationStyleToEnclosureType(list2[0].AnnotationStyle, list2[0].Format);
 				}
 			}
 			return result;
@@ -546,7 +546,7 @@ public partial class IsoSettingsInteractor
 			list = ((!string.IsNullOrEmpty(Filter)) ? FetchComponentSchemes(IsoConfigDef.DefaultTheme, FieldName, Filter) : FetchComponentSchemes(IsoConfigDef.DefaultTheme, FieldName));
 			if (list != null && list.Count > 0)
 			{
-				return ((IsoAnnoScheme)list[0]).Enabled;
+				return list[0].Enabled;
 			}
 			List<IsoPropChangeAnnoScheme> list2 = null;
 			list2 = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
@@ -554,7 +554,7 @@ public partial class IsoSettingsInteractor
 			{
 				return false;
 			}
-			return ((IsoAnnoScheme)list2[0]).Enabled;
+			return list2[0].Enabled;
 		}
 		catch
 		{
@@ -586,8 +586,8 @@ public partial class IsoSettingsInteractor
 			{
 				foreach (IsoCompAnnoScheme item in list)
 				{
-					((IsoAnnoScheme)item).Enabled = bEnable;
-					((IsoAnnoScheme)item).EnabledSpecified = true;
+					item.Enabled = bEnable;
+					item.EnabledSpecified = true;
 				}
 				return;
 			}
@@ -599,8 +599,8 @@ public partial class IsoSettingsInteractor
 			}
 			foreach (IsoPropChangeAnnoScheme item2 in list2)
 			{
-				((IsoAnnoScheme)item2).Enabled = bEnable;
-				((IsoAnnoScheme)item2).EnabledSpecified = true;
+				item2.Enabled = bEnable;
+				item2.EnabledSpecified = true;
 			}
 		}
 		catch
@@ -627,8 +627,8 @@ public partial class IsoSettingsInteractor
 			{
 				return;
 			}
-			((IsoAnnoScheme)flangeGroup).Enabled = bEnable;
-			((IsoAnnoScheme)flangeGroupMulti).Enabled = false;
+			flangeGroup.Enabled = bEnable;
+			flangeGroupMulti.Enabled = false;
 		}
 		catch
 		{
@@ -660,11 +660,11 @@ public partial class IsoSettingsInteractor
 			{
 				foreach (IsoCompAnnoScheme item in list)
 				{
-					((IsoAnnoScheme)item).AnnotationStyle = annotationStyle;
+					item.AnnotationStyle = annotationStyle;
 					// The new format is derived from each scheme's existing format, so schemes
 					// with different formats can still end up different.
-					format = FormatEnclosureType(((IsoAnnoScheme)item).Format, EnclosureType);
-					((IsoAnnoScheme)item).Format = format;
+					format = FormatEnclosureType(item.Format, EnclosureType);
+					item.Format = format;
 				}
 				return;
 			}
@@ -676,9 +676,9 @@ public partial class IsoSettingsInteractor
 			}
 			foreach (IsoPropChangeAnnoScheme item2 in list2)
 			{
-				((IsoAnnoScheme)item2).AnnotationStyle = annotationStyle;
-				string format2 = FormatEnclosureType(((IsoAnnoScheme)item2).Format, EnclosureType);
-				((IsoAnnoScheme)item2).Format = format2;
+				item2.AnnotationStyle = annotationStyle;
+				string format2 = FormatEnclosureType(item2.Format, EnclosureType);
+				item2.Format = format2;
 			}
 		}
 		catch
@@ -728,15 +728,15 @@ public partial class IsoSettingsInteractor
 					// component scheme gets 0.
 					if (bShowOnIsoPlane)
 					{
-						((IsoAnnoScheme)item).Alignment = (Alignment)2;
+						item.Alignment = (Alignment)2;
 					}
-					else if (((IsoAnnoScheme)item).Name == "CutPieceNumber" || ((IsoAnnoScheme)item).Name == "PartNumberAligned")
+					else if (item.Name == "CutPieceNumber" || item.Name == "PartNumberAligned")
 					{
-						((IsoAnnoScheme)item).Alignment = (Alignment)1;
+						item.Alignment = (Alignment)1;
 					}
 					else
 					{
-						((IsoAnnoScheme)item).Alignment = (Alignment)0;
+						item.Alignment = (Alignment)0;
 					}
 				}
 				return;
@@ -749,7 +749,7 @@ public partial class IsoSettingsInteractor
 			}
 			foreach (IsoPropChangeAnnoScheme item2 in list2)
 			{
-				((IsoAnnoScheme)item2).Alignment = (Alignment)(bShowOnIsoPlane ? 2 : 0);
+				item2.Alignment = (Alignment)(bShowOnIsoPlane ? 2 : 0);
 			}
 		}
 		catch
@@ -771,7 +771,7 @@ public partial class IsoSettingsInteractor
 			{
 				// Only the first scheme decides the result, and any alignment other than 2 counts
 				// as off the plane.
-				if (((IsoAnnoScheme)list[0]).Alignment == (Alignment)2)
+				if (list[0].Alignment == (Alignment)2)
 				{
 					return true;
 				}
@@ -784,7 +784,7 @@ public partial class IsoSettingsInteractor
 				{
 					return false;
 				}
-				if (((IsoAnnoScheme)list2[0]).Alignment == (Alignment)2)
+				if (list2[0].Alignment == (Alignment)2)
 				{
 					return true;
 				}
@@ -819,15 +819,15 @@ public partial class IsoSettingsInteractor
 			// to the single group scheme. Exactly one of the two schemes ends up enabled.
 			if ((int)EnclosureType == 0 || EnclosureType == EnclosureTypeUI.Oval)
 			{
-				((IsoAnnoScheme)flangeGroup).Enabled = false;
-				((IsoAnnoScheme)flangeGroupMulti).Enabled = true;
+				flangeGroup.Enabled = false;
+				flangeGroupMulti.Enabled = true;
 				string annotationStyle = ConvertEnclosureTypeToAnnotationStyle(EnclosureType);
-				((IsoAnnoScheme)flangeGroupMulti).AnnotationStyle = annotationStyle;
+				flangeGroupMulti.AnnotationStyle = annotationStyle;
 			}
 			else
 			{
-				((IsoAnnoScheme)flangeGroup).Enabled = true;
-				((IsoAnnoScheme)flangeGroupMulti).Enabled = false;
+				flangeGroup.Enabled = true;
+				flangeGroupMulti.Enabled = false;
 				string text = ConvertEnclosureTypeToAnnotationStyle(EnclosureType);
 				// In the single group scheme, the style "Rectangle" is stored as "SRectangle". The
 				// multi group scheme keeps the converted name unchanged.
@@ -835,7 +835,7 @@ public partial class IsoSettingsInteractor
 				{
 					text = "SRectangle";
 				}
-				((IsoAnnoScheme)flangeGroup).AnnotationStyle = text;
+				flangeGroup.AnnotationStyle = text;
 			}
 		}
 		catch
