@@ -510,11 +510,11 @@ public partial class IsoSettingsInteractor
 			}
 			else
 			{
-				List<IsoPropChangeAnnoScheme> list2 = null;
-				list2 = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
-				if (list2 != null && list2.Count != 0)
+				List<IsoPropChangeAnnoScheme> propChangeSchemes = null;
+				propChangeSchemes = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
+				if (propChangeSchemes != null && propChangeSchemes.Count != 0)
 				{
-					result = ConvertAnnotationStyleToEnclosureType(list2[0].AnnotationStyle, list2[0].Format);
+					result = ConvertAnnotationStyleToEnclosureType(propChangeSchemes[0].AnnotationStyle, propChangeSchemes[0].Format);
 				}
 			}
 			return result;
@@ -548,13 +548,13 @@ public partial class IsoSettingsInteractor
 			{
 				return list[0].Enabled;
 			}
-			List<IsoPropChangeAnnoScheme> list2 = null;
-			list2 = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
-			if (list2 == null || list2.Count == 0)
+			List<IsoPropChangeAnnoScheme> propChangeSchemes = null;
+			propChangeSchemes = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
+			if (propChangeSchemes == null || propChangeSchemes.Count == 0)
 			{
 				return false;
 			}
-			return list2[0].Enabled;
+			return propChangeSchemes[0].Enabled;
 		}
 		catch
 		{
@@ -591,16 +591,16 @@ public partial class IsoSettingsInteractor
 				}
 				return;
 			}
-			List<IsoPropChangeAnnoScheme> list2 = null;
-			list2 = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
-			if (list2 == null || list2.Count == 0)
+			List<IsoPropChangeAnnoScheme> propChangeSchemes = null;
+			propChangeSchemes = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
+			if (propChangeSchemes == null || propChangeSchemes.Count == 0)
 			{
 				return;
 			}
-			foreach (IsoPropChangeAnnoScheme item2 in list2)
+			foreach (IsoPropChangeAnnoScheme propChangeScheme in propChangeSchemes)
 			{
-				item2.Enabled = bEnable;
-				item2.EnabledSpecified = true;
+				propChangeScheme.Enabled = bEnable;
+				propChangeScheme.EnabledSpecified = true;
 			}
 		}
 		catch
@@ -668,17 +668,17 @@ public partial class IsoSettingsInteractor
 				}
 				return;
 			}
-			List<IsoPropChangeAnnoScheme> list2 = null;
-			list2 = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
-			if (list2 == null || list2.Count == 0)
+			List<IsoPropChangeAnnoScheme> propChangeSchemes = null;
+			propChangeSchemes = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
+			if (propChangeSchemes == null || propChangeSchemes.Count == 0)
 			{
 				return;
 			}
-			foreach (IsoPropChangeAnnoScheme item2 in list2)
+			foreach (IsoPropChangeAnnoScheme propChangeScheme in propChangeSchemes)
 			{
-				item2.AnnotationStyle = annotationStyle;
-				string format2 = FormatEnclosureType(item2.Format, EnclosureType);
-				item2.Format = format2;
+				propChangeScheme.AnnotationStyle = annotationStyle;
+				string propChangeFormat = FormatEnclosureType(propChangeScheme.Format, EnclosureType);
+				propChangeScheme.Format = propChangeFormat;
 			}
 		}
 		catch
@@ -741,15 +741,15 @@ public partial class IsoSettingsInteractor
 				}
 				return;
 			}
-			List<IsoPropChangeAnnoScheme> list2 = null;
-			list2 = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
-			if (list2 == null || list2.Count == 0)
+			List<IsoPropChangeAnnoScheme> propChangeSchemes = null;
+			propChangeSchemes = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
+			if (propChangeSchemes == null || propChangeSchemes.Count == 0)
 			{
 				return;
 			}
-			foreach (IsoPropChangeAnnoScheme item2 in list2)
+			foreach (IsoPropChangeAnnoScheme propChangeScheme in propChangeSchemes)
 			{
-				item2.Alignment = (Alignment)(bShowOnIsoPlane ? 2 : 0);
+				propChangeScheme.Alignment = (Alignment)(bShowOnIsoPlane ? 2 : 0);
 			}
 		}
 		catch
@@ -778,13 +778,13 @@ public partial class IsoSettingsInteractor
 			}
 			else
 			{
-				List<IsoPropChangeAnnoScheme> list2 = null;
-				list2 = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
-				if (list2 == null || list2.Count == 0)
+				List<IsoPropChangeAnnoScheme> propChangeSchemes = null;
+				propChangeSchemes = FetchPropChangeAnnoSchemes(IsoConfigDef.DefaultTheme, FieldName);
+				if (propChangeSchemes == null || propChangeSchemes.Count == 0)
 				{
 					return false;
 				}
-				if (list2[0].Alignment == (Alignment)2)
+				if (propChangeSchemes[0].Alignment == (Alignment)2)
 				{
 					return true;
 				}
@@ -828,14 +828,14 @@ public partial class IsoSettingsInteractor
 			{
 				flangeGroup.Enabled = true;
 				flangeGroupMulti.Enabled = false;
-				string text = ConvertEnclosureTypeToAnnotationStyle(EnclosureType);
+				string annotationStyle = ConvertEnclosureTypeToAnnotationStyle(EnclosureType);
 				// In the single group scheme, the style "Rectangle" is stored as "SRectangle". The
 				// multi group scheme keeps the converted name unchanged.
-				if (text == "Rectangle")
+				if (annotationStyle == "Rectangle")
 				{
-					text = "SRectangle";
+					annotationStyle = "SRectangle";
 				}
-				flangeGroup.AnnotationStyle = text;
+				flangeGroup.AnnotationStyle = annotationStyle;
 			}
 		}
 		catch
