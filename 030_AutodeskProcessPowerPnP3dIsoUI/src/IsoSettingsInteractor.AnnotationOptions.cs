@@ -815,9 +815,9 @@ public partial class IsoSettingsInteractor
 			{
 				return;
 			}
-			// Enclosure value 0 and Oval go to the multi group scheme, and every other value goes
+			// Circle and Oval go to the multi group scheme, and every other value goes
 			// to the single group scheme. Exactly one of the two schemes ends up enabled.
-			if ((int)EnclosureType == 0 || EnclosureType == EnclosureTypeUI.Oval)
+			if (EnclosureType == EnclosureTypeUI.Circle || EnclosureType == EnclosureTypeUI.Oval)
 			{
 				flangeGroup.Enabled = false;
 				flangeGroupMulti.Enabled = true;
