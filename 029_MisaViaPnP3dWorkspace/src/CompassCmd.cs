@@ -52,8 +52,8 @@ namespace MisaVia.PnP3dWorkspace
             // ComboItems must not be empty here, because index 0 is read right after.
             ctl.ComboItems = ctl.CreateDefaultVaules(CompassCombo.sArray1);
             ctl.Current = Converter.AngleToString(
-                Converter.StringToAngle(ctl.ComboItems[0], (AngularUnitFormat)(-1)),
-                (AngularUnitFormat)(-1), (short)(-1));
+                Converter.StringToAngle(ctl.ComboItems[0], AngularUnitFormat.Current),
+                AngularUnitFormat.Current, (short)(-1));
         }
     }
 
@@ -76,8 +76,8 @@ namespace MisaVia.PnP3dWorkspace
             }
             ctl.ComboItems = ctl.CreateDefaultVaules(CompassCombo.sArray1);
             ctl.Current = Converter.AngleToString(
-                Converter.StringToAngle(ctl.ComboItems[0], (AngularUnitFormat)(-1)),
-                (AngularUnitFormat)(-1), (short)(-1));
+                Converter.StringToAngle(ctl.ComboItems[0], AngularUnitFormat.Current),
+                AngularUnitFormat.Current, (short)(-1));
         }
     }
 
@@ -100,8 +100,8 @@ namespace MisaVia.PnP3dWorkspace
             }
             ctl.ComboItems = ctl.CreateDefaultVaules(CompassCombo.sArray2);
             ctl.Current = Converter.AngleToString(
-                Converter.StringToAngle(ctl.ComboItems[0], (AngularUnitFormat)(-1)),
-                (AngularUnitFormat)(-1), (short)(-1));
+                Converter.StringToAngle(ctl.ComboItems[0], AngularUnitFormat.Current),
+                AngularUnitFormat.Current, (short)(-1));
         }
     }
 }

@@ -34,8 +34,8 @@ namespace MisaVia.PnP3dWorkspace
                         // Parsing and formatting go through the same format arguments, so the text
                         // round-trips in one unit system.
                         string val = Converter.AngleToString(
-                            Converter.StringToAngle(sItem, (AngularUnitFormat)(-1)),
-                            (AngularUnitFormat)(-1), (short)(-1)) + "°";
+                            Converter.StringToAngle(sItem, AngularUnitFormat.Current),
+                            AngularUnitFormat.Current, (short)(-1)) + "°";
                         if (!newAry.Contains(val))
                         {
                             newAry.Add(val);
@@ -67,8 +67,8 @@ namespace MisaVia.PnP3dWorkspace
                     return null;
                 }
                 return Converter.AngleToString(
-                    Converter.StringToAngle(val, (AngularUnitFormat)(-1)),
-                    (AngularUnitFormat)(-1), (short)(-1)) + "°";
+                    Converter.StringToAngle(val, AngularUnitFormat.Current),
+                    AngularUnitFormat.Current, (short)(-1)) + "°";
             }
         }
         /// <summary>

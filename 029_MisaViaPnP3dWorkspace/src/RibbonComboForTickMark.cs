@@ -44,10 +44,10 @@ namespace MisaVia.PnP3dWorkspace
                     string val = ctl.GetCurrentItem(settings.CompassTickmarkIncrement, ctl.ComboItems);
                     if (string.IsNullOrEmpty(val))
                     {
-                        val = Autodesk.AutoCAD.Runtime.Converter.AngleToString(settings.CompassTickmarkIncrement, (Autodesk.AutoCAD.Runtime.AngularUnitFormat)(-1), -1);
+                        val = Autodesk.AutoCAD.Runtime.Converter.AngleToString(settings.CompassTickmarkIncrement, Autodesk.AutoCAD.Runtime.AngularUnitFormat.Current, -1);
                     }
                     this.EditableText = Autodesk.AutoCAD.Runtime.Converter.AngleToString(
-                        Autodesk.AutoCAD.Runtime.Converter.StringToAngle(val, (Autodesk.AutoCAD.Runtime.AngularUnitFormat)(-1)), (Autodesk.AutoCAD.Runtime.AngularUnitFormat)(-1), -1) + "°";
+                        Autodesk.AutoCAD.Runtime.Converter.StringToAngle(val, Autodesk.AutoCAD.Runtime.AngularUnitFormat.Current), Autodesk.AutoCAD.Runtime.AngularUnitFormat.Current, -1) + "°";
                 }
             }
             catch { }
