@@ -328,7 +328,7 @@ public partial class ISOUIUtils
 
 				if(area.XData == null)
 				{
-					area.XData = new ResultBuffer(new TypedValue(1001, TableTemplateRegAppName),
+					area.XData = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataRegAppName, TableTemplateRegAppName),
 												  new TypedValue((int)DxfCode.ExtendedDataAsciiString, tt.ToString()));
 				}
 				else
@@ -381,7 +381,7 @@ public partial class ISOUIUtils
 				ResultBuffer? rb = hatch.XData;
 				// REset the XData of the table area
 
-				rb = new ResultBuffer(new TypedValue(1001, TableTemplateRegAppName));
+				rb = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataRegAppName, TableTemplateRegAppName));
 
 				foreach(TableType type in types)
 				{
