@@ -42,9 +42,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
         /// Both branches release the native part, so explicit disposal and finalization free it the
         /// same way.
         /// </summary>
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 ReleaseNativePart();
             }
