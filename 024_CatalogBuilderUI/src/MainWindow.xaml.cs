@@ -3172,12 +3172,12 @@ namespace CatalogBuilderUI
 	    public bool PromptToRemoveFamily()
 	    {
 		    string title = Properties.Resources.IDS_REMOVE_FAMILY_CAPTION;
-		    MessageBoxResult flag = MessageBox.Show( 
+		    MessageBoxResult result = MessageBox.Show( 
 			    string.Format(Properties.Resources.IDS_REMOVE_FAMILY_CONFIRM), 
 			    title, 
 			    MessageBoxButton.YesNo,
 			    MessageBoxImage.Warning );
-		    if ( flag == MessageBoxResult.Yes )
+		    if ( result == MessageBoxResult.Yes )
 		    {
                 return true;
 		    }
