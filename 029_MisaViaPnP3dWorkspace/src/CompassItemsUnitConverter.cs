@@ -77,16 +77,16 @@ namespace MisaVia.PnP3dWorkspace
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            string str1 = value as string;
-            if (string.IsNullOrEmpty(str1))
+            string text = value as string;
+            if (string.IsNullOrEmpty(text))
             {
                 return null;
             }
-            if (str1.EndsWith("°", StringComparison.Ordinal))
+            if (text.EndsWith("°", StringComparison.Ordinal))
             {
-                return str1.Substring(0, str1.Length - 1).Trim();
+                return text.Substring(0, text.Length - 1).Trim();
             }
-            return str1;
+            return text;
         }
     }
 }

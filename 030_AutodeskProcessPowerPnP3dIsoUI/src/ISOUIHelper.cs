@@ -483,8 +483,8 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 {
                     if (!IsDuplicate(properties[name], value))
                     {
-                        string str1 = properties[name] + "," + value;
-                        properties[name] = str1;
+                        string joined = properties[name] + "," + value;
+                        properties[name] = joined;
                     }
                 }
                 else
