@@ -259,7 +259,7 @@ namespace CatalogBuilderUI
         {
             // The bound value is ignored. The count is read only when the binding updates, so
             // adding or removing families alone does not refresh it.
-            return (int)CurrentCatalogTemplate.Template.FamilyTemplates.Count;
+            return CurrentCatalogTemplate.Template.FamilyTemplates.Count;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

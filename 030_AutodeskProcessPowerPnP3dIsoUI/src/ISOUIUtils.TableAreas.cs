@@ -479,7 +479,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                                         double height = 0.0;
                                         datas.ForEach(td =>
                                             {
-                                                height += (double)td.Height;
+                                                height += td.Height;
                                             });
 
                                         double newHeight = 0.0;
@@ -487,7 +487,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                                         {
                                             newTableDatas.ForEach(ntd =>
                                             {
-                                                newHeight += (double)ntd.Height;
+                                                newHeight += ntd.Height;
                                             });
                                         }
 

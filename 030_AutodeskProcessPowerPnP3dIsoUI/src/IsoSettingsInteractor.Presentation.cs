@@ -466,7 +466,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 try
                 {
                     // A missing Skew throws. The exception is swallowed and zero is returned.
-                    return (double)IsoConfigDef.Skew.MaxSlopeAngle;
+                    return IsoConfigDef.Skew.MaxSlopeAngle;
                 }
                 catch
                 {

@@ -58,8 +58,8 @@ namespace Autodesk.ProcessPower.HiPPI
 				return null;
 			}
 			int newHeight;
-			int newWidth = (int)((double)sourceImage.Width * scaleX);
-			newHeight = (int)((double)sourceImage.Height * scaleY);
+			int newWidth = (int)(sourceImage.Width * scaleX);
+			newHeight = (int)(sourceImage.Height * scaleY);
 			return StretchBitmap(sourceImage, newWidth, newHeight);
 		}
 
@@ -162,7 +162,7 @@ namespace Autodesk.ProcessPower.HiPPI
 			{
 				Color toBeChangedClr = Color.White;
 				System.Windows.Media.Color dkClr = them.TextInputActiveBackgroundTopColor;
-				Color newClr = Color.FromArgb((int)dkClr.A, dkClr.R, dkClr.G, dkClr.B);
+				Color newClr = Color.FromArgb(dkClr.A, dkClr.R, dkClr.G, dkClr.B);
 				ChangeBackgroundColor(toBeChangedClr, newClr, image);
 			}
 		}
@@ -208,7 +208,7 @@ namespace Autodesk.ProcessPower.HiPPI
 				if (null != thm && thm.IsDark)
 				{
 					System.Windows.Media.Color dkClrMedia = thm.TextInputActiveBackgroundTopColor;
-					Color dkClr = Color.FromArgb((int)dkClrMedia.A, dkClrMedia.R, dkClrMedia.G, dkClrMedia.B);
+					Color dkClr = Color.FromArgb(dkClrMedia.A, dkClrMedia.R, dkClrMedia.G, dkClrMedia.B);
 					int width = image.Width;
 					int height = image.Height;
 					Color pixelClr = Color.White;
