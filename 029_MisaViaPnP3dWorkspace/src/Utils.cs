@@ -304,8 +304,7 @@ namespace MisaVia.PnP3dWorkspace
             // LUPREC is read on every call. Math.Round rounds halves to even, so with LUPREC 0,
             // 2.5 gives 2; with LUPREC 4, 1.23456 gives 1.2346.
             Int16 iPrecision = (Int16)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("LUPREC");
-            double dReturn = System.Math.Round(dValue, iPrecision);
-            return dReturn;
+            return System.Math.Round(dValue, iPrecision);
         }
 
         public static bool IsDoubleEqual (double dValue1, double dValue2)
@@ -323,8 +322,7 @@ namespace MisaVia.PnP3dWorkspace
         {
             // A new UISettings is created on every call.
             P3dUI.UISettings uisettings = new P3dUI.UISettings();
-            P3dUI.UISettings.ProjectUnit sUnitType = uisettings.GetProjectUnit();
-            return sUnitType;
+            return uisettings.GetProjectUnit();
         }
 
         /// <summary>
