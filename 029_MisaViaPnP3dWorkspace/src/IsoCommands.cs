@@ -485,10 +485,10 @@ namespace MisaVia.PnP3dWorkspace
                 }
                 else
                 {
-                    ObjectIdCollection ids = ISOUIUtils.GetNodrawAreaIds();
-                    if (ids != null && ids.Count > 0)
+                    ObjectIdCollection noDrawAreaIds = ISOUIUtils.GetNodrawAreaIds();
+                    if (noDrawAreaIds != null && noDrawAreaIds.Count > 0)
                     {
-                        if (ids.Contains(ObjectId) && !mIsTooltipShowed)
+                        if (noDrawAreaIds.Contains(ObjectId) && !mIsTooltipShowed)
                         {
                             window = new TooltipWindow(global::MisaVia.PnP3dWorkspace.Properties.Resources.IDS_ISO_NO_DRAW_AREA_TOOLTIP);
                             Autodesk.ProcessPower.PnP3dIsoUI.AreaData data = Autodesk.ProcessPower.PnP3dIsoUI.ISOUIUtils.GetNoDrawAreaFromId(ObjectId);
@@ -500,10 +500,10 @@ namespace MisaVia.PnP3dWorkspace
                             timer.Start();
                         }
                     }
-                    ObjectIdCollection ids2 = ISOUIUtils.GetAllTableAreaIds();
-                    if (ids2 != null && ids2.Count > 0)
+                    ObjectIdCollection tableAreaIds = ISOUIUtils.GetAllTableAreaIds();
+                    if (tableAreaIds != null && tableAreaIds.Count > 0)
                     {
-                        if (ids2.Contains(ObjectId) && !mIsTooltipShowed)
+                        if (tableAreaIds.Contains(ObjectId) && !mIsTooltipShowed)
                         {
                             window = new TooltipWindow(global::MisaVia.PnP3dWorkspace.Properties.Resources.IDS_ISO_TABLE_AREA_TOOLTIP);
                             Autodesk.ProcessPower.PnP3dIsoUI.TableArea tableArea = Autodesk.ProcessPower.PnP3dIsoUI.ISOUIUtils.GetTableAreaFromId(ObjectId);

@@ -480,20 +480,20 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                                     // was drawn, since they lie within it.
                                     if ( ( null != noDrawAreaList) && ( 0 < noDrawAreaList.Count ) )
                                     {
-                                        foreach (AreaData tmp in noDrawAreaList)
+                                        foreach (AreaData noDrawArea in noDrawAreaList)
                                         {
-                                            AreaData tmp2 = new AreaData();
-                                            tmp2.m_AreaRec = tmp.m_AreaRec;
-                                            pt3dCollection = SetVetextPts( tmp.m_AreaRec );//Recompute
+                                            AreaData redrawnArea = new AreaData();
+                                            redrawnArea.m_AreaRec = noDrawArea.m_AreaRec;
+                                            pt3dCollection = SetVetextPts( noDrawArea.m_AreaRec );//Recompute
                                             oid = AppendAreaToDB( db, pt3dCollection, AreaType.NoDrawArea );
                                             if( ObjectId.Null != oid )
                                             {
-                                                tmp2.m_AreaId = oid;
-                                                tmp2.Name = tmp.Name;
+                                                redrawnArea.m_AreaId = oid;
+                                                redrawnArea.Name = noDrawArea.Name;
                                                 // Only areas whose polyline was appended are kept,
                                                 // so a failed append drops that area from
                                                 // Commands.NoDrawAreas.
-                                                noDrawingAreasTmp.Add( tmp2);
+                                                noDrawingAreasTmp.Add( redrawnArea);
                                             }
                                         }
                                     }
