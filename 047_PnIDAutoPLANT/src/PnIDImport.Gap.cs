@@ -7,7 +7,7 @@ using Autodesk.ProcessPower.PnIDObjects;
 namespace PnID_AutoPLANT
 {
     /// <summary>
-    /// The log depths PnIDImport.9 passes to WriteLog: Info starts a step (depth 1, as the other steps' headers),
+    /// The log depths PnIDImport.Instruments passes to WriteLog: Info starts a step (depth 1, as the other steps' headers),
     /// Error takes the default depth (one below the step), as the other steps' item errors.
     /// </summary>
     public static class LogLevel
