@@ -133,8 +133,8 @@ return result;
         /// Disposing releases managed state first, and the finally block still runs base disposal
         /// if that throws; finalization skips managed state entirely.
         /// </summary>
-        protected  override void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0) {
-          if (A_0) {
+        protected  override void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+          if (disposing) {
             try {
               DisposeManagedObjects();
             }

@@ -29,8 +29,8 @@ namespace Autodesk.ProcessPower.PnIDObjects {
         /// Same disposal order as Asset: managed state first, then base disposal, which is still
         /// reached if managed cleanup throws.
         /// </summary>
-        protected  override void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0) {
-          if (A_0) {
+        protected  override void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+          if (disposing) {
             try {
               DisposeManagedObjects();
             }

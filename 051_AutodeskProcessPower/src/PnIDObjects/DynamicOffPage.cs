@@ -32,8 +32,8 @@ namespace Autodesk.ProcessPower.PnIDObjects {
         /// <summary>
         /// The finally block guarantees base.Dispose(true) runs even when managed cleanup throws.
         /// </summary>
-        protected  override void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0) {
-          if (A_0) {
+        protected  override void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+          if (disposing) {
             try {
               DisposeManagedObjects();
             }

@@ -27,8 +27,8 @@ namespace Autodesk.ProcessPower.Styles {
     private void DisposeManagedObjects() {
     }
 
-        protected  override void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0) {
-          if (A_0) {
+        protected  override void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing) {
+          if (disposing) {
             try {
               DisposeManagedObjects();
             }
