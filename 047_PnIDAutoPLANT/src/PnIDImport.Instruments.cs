@@ -535,7 +535,7 @@ namespace PnID_AutoPLANT
             // A reducer joins at most two runs; the connection table holds its run ids keyed by
             // KEYTAG.
             string[] runIds = new string[2];
-            int num = 0;
+            int count = 0;
             if (m_RunConnXml != null && !string.IsNullOrEmpty(ent.KeyTag))
             {
                 try
@@ -549,8 +549,8 @@ namespace PnID_AutoPLANT
                         {
                             // The loop stops after two rows, so extra rows never overrun the
                             // two-element array.
-                            runIds[num++] = row["RUN_ID"].ToString();
-                            if (num > 1)
+                            runIds[count++] = row["RUN_ID"].ToString();
+                            if (count > 1)
                                 break;
                         }
                     }
@@ -559,8 +559,8 @@ namespace PnID_AutoPLANT
                 { }
             }
 
-            // num is reused here to count successful matches; the search ends after two.
-            num = 0;
+            // count is reused here to count successful matches; the search ends after two.
+            count = 0;
             foreach (AutoPlantEntity pipe in lineList)
             {
                 for (int i = 0; i < 2; i++)
@@ -595,10 +595,10 @@ namespace PnID_AutoPLANT
                         ++errCount;
                     }
 
-                    ++num;
+                    ++count;
                     // This break only leaves the inner loop; lines later in the list are still
                     // compared.
-                    if (num > 1)
+                    if (count > 1)
                         break;
                 }
             }

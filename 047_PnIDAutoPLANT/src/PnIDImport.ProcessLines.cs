@@ -31,64 +31,64 @@ namespace PnID_AutoPLANT
     {
       // Holds the id of the new block record whatever its name; it stays Null if any step before
       // the Add fails, and the bubble pass below is skipped in that case.
-      ObjectId anonymousBlockName = ObjectId.Null;
+      ObjectId newBlockId = ObjectId.Null;
       Transaction tr = (Transaction) null;
       Transaction transaction = (Transaction) null;
       try
       {
-        Database database1 = insertId.Database;
-        tr = database1.TransactionManager.StartOpenCloseTransaction();
-        BlockTable blockTable1 = tr.GetObject(database1.BlockTableId, OpenMode.ForWrite) as BlockTable;
+        Database database = insertId.Database;
+        tr = database.TransactionManager.StartOpenCloseTransaction();
+        BlockTable blockTable = tr.GetObject(database.BlockTableId, OpenMode.ForWrite) as BlockTable;
         Database psspnIdDatabase = this.PSSDatabase;
-        BlockTable blockTable2 = (BlockTable) null;
+        BlockTable pssBlockTable = (BlockTable) null;
         if (psspnIdDatabase != null)
         {
           transaction = psspnIdDatabase.TransactionManager.StartOpenCloseTransaction();
-          blockTable2 = transaction.GetObject(psspnIdDatabase.BlockTableId, OpenMode.ForRead) as BlockTable;
+          pssBlockTable = transaction.GetObject(psspnIdDatabase.BlockTableId, OpenMode.ForRead) as BlockTable;
         }
         string name = newBlockName;
         // Anonymous names are left as given so the database can assign one; named blocks must be
         // unique across both the drawing and the project symbol style database.
         if (!bAnonymous)
-          name = this.MakeUniqueBlockName(name, blockTable1, blockTable2);
+          name = this.MakeUniqueBlockName(name, blockTable, pssBlockTable);
         BlockReference blockReference = tr.GetObject(insertId, OpenMode.ForRead) as BlockReference;
-        BlockTableRecord blockTableRecord1 = tr.GetObject(blockReference.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
+        BlockTableRecord sourceRecord = tr.GetObject(blockReference.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
         BlockTableRecord btr = new BlockTableRecord();
         btr.Name = name;
-        btr.Origin = blockTableRecord1.Origin;
-        anonymousBlockName = blockTable1.Add((SymbolTableRecord) btr);
+        btr.Origin = sourceRecord.Origin;
+        newBlockId = blockTable.Add((SymbolTableRecord) btr);
         tr.AddNewlyCreatedDBObject((DBObject) btr, true);
-        bool flag = true;
-        using (BlockTableRecordEnumerator enumerator = blockTableRecord1.GetEnumerator())
+        bool inStep = true;
+        using (BlockTableRecordEnumerator entityEnumerator = sourceRecord.GetEnumerator())
         {
           // Attribute references are walked in step with the definitions on the assumption they
           // share order; the lockstep pointer is advanced only for non-constant definitions, since
           // constant ones have no reference.
-          IEnumerator enumerator2 = blockReference.AttributeCollection.GetEnumerator();
-          while (enumerator.MoveNext())
+          IEnumerator attributeEnumerator = blockReference.AttributeCollection.GetEnumerator();
+          while (entityEnumerator.MoveNext())
           {
             try
             {
-              Entity newObject = (tr.GetObject(enumerator.Current, OpenMode.ForRead) as Entity).Clone() as Entity;
+              Entity newObject = (tr.GetObject(entityEnumerator.Current, OpenMode.ForRead) as Entity).Clone() as Entity;
               btr.AppendEntity(newObject);
               tr.AddNewlyCreatedDBObject((DBObject) newObject, true);
-              if (newObject is AttributeDefinition attributeDefinition1 && !attributeDefinition1.Constant)
+              if (newObject is AttributeDefinition attributeDefinition && !attributeDefinition.Constant)
               {
-                string tag = attributeDefinition1.Tag;
+                string tag = attributeDefinition.Tag;
                 AttributeReference attributeReference = (AttributeReference) null;
-                // Once the lockstep walk fails or the references run out, flag stays false and
+                // Once the lockstep walk fails or the references run out, inStep stays false and
                 // every later tag falls back to a full search of the reference collection.
-                if (flag)
-                  flag = enumerator2.MoveNext();
-                if (flag)
+                if (inStep)
+                  inStep = attributeEnumerator.MoveNext();
+                if (inStep)
                 {
                   try
                   {
-                    AttributeReference attributeReference2 = tr.GetObject((ObjectId) enumerator2.Current, OpenMode.ForRead) as AttributeReference;
-                    if (string.Compare(attributeReference2.Tag, tag, StringComparison.OrdinalIgnoreCase) == 0)
-                      attributeReference = attributeReference2;
+                    AttributeReference candidate = tr.GetObject((ObjectId) attributeEnumerator.Current, OpenMode.ForRead) as AttributeReference;
+                    if (string.Compare(candidate.Tag, tag, StringComparison.OrdinalIgnoreCase) == 0)
+                      attributeReference = candidate;
                     else
-                      flag = false;
+                      inStep = false;
                   }
                   catch
                   {
@@ -96,16 +96,16 @@ namespace PnID_AutoPLANT
                 }
                 // The fallback search matches by tag ignoring case and takes the first hit, so
                 // duplicate tags on one insert resolve to the earliest reference.
-                if (!flag)
+                if (!inStep)
                 {
                   foreach (ObjectId attribute in blockReference.AttributeCollection)
                   {
                     try
                     {
-                      AttributeReference attributeReference2 = tr.GetObject(attribute, OpenMode.ForRead) as AttributeReference;
-                      if (string.Compare(attributeReference2.Tag, tag, StringComparison.OrdinalIgnoreCase) == 0)
+                      AttributeReference candidate = tr.GetObject(attribute, OpenMode.ForRead) as AttributeReference;
+                      if (string.Compare(candidate.Tag, tag, StringComparison.OrdinalIgnoreCase) == 0)
                       {
-                        attributeReference = attributeReference2;
+                        attributeReference = candidate;
                         break;
                       }
                     }
@@ -115,15 +115,15 @@ namespace PnID_AutoPLANT
                   }
                 }
                 if (attributeReference != null)
-                  attributeDefinition1.Invisible = attributeReference.Invisible;
+                  attributeDefinition.Invisible = attributeReference.Invisible;
                 // A translated tag renames the definition; an untranslated one is kept but hidden
                 // when the insert showed no text for it, so unmapped empty fields do not appear in
                 // the new block.
                 string tagNew = this.TranslateTag(tag, dsc, sec);
                 if (!string.IsNullOrEmpty(tagNew))
-                  attributeDefinition1.Tag = tagNew;
-                else if (!attributeDefinition1.Invisible && (attributeReference == null || string.IsNullOrEmpty(attributeReference.TextString)))
-                  attributeDefinition1.Invisible = true;
+                  attributeDefinition.Tag = tagNew;
+                else if (!attributeDefinition.Invisible && (attributeReference == null || string.IsNullOrEmpty(attributeReference.TextString)))
+                  attributeDefinition.Invisible = true;
               }
             }
             catch
@@ -152,9 +152,9 @@ namespace PnID_AutoPLANT
                   entity.Explode(explodeObjects);
                   foreach (Entity dbObject in explodeObjects)
                   {
-                    if (wipeoutCircle == null && dbObject is Arc arc1)
+                    if (wipeoutCircle == null && dbObject is Arc arc)
                     {
-                      wipeoutCircle = new Circle(arc1.Center, arc1.Normal, arc1.Radius);
+                      wipeoutCircle = new Circle(arc.Center, arc.Normal, arc.Radius);
                       ((Entity) wipeoutCircle).SetPropertiesFrom(entity);
                       ((Entity) wipeoutCircle).TransformBy(blockReference.BlockTransform.Inverse());
                       btr.AppendEntity((Entity) wipeoutCircle);
@@ -202,17 +202,17 @@ namespace PnID_AutoPLANT
       }
       // Parametric wipeouts are added only after the commit, when the new block record is written
       // and closed.
-      if (bCreateBubble && !anonymousBlockName.IsNull)
+      if (bCreateBubble && !newBlockId.IsNull)
       {
         try
         {
-          Utils.AddParametricWipeoutsToAttributes(anonymousBlockName);
+          Utils.AddParametricWipeoutsToAttributes(newBlockId);
         }
         catch
         {
         }
       }
-      return anonymousBlockName;
+      return newBlockId;
     }
     public ObjectId CreateAnnoStyle(
       Section.AnnoDsc annoDsc,
@@ -325,25 +325,25 @@ namespace PnID_AutoPLANT
           IEnumerator enumerator = dest.AttributeCollection.GetEnumerator();
           // Index of the last matched source attribute; each search starts after it, so sources
           // are consumed in order and one source cannot feed two destinations.
-          int num = -1;
+          int lastMatched = -1;
           while (enumerator.MoveNext())
           {
             try
             {
-              if (transaction.GetObject((ObjectId) enumerator.Current, OpenMode.ForWrite) is AttributeReference attributeReference1)
+              if (transaction.GetObject((ObjectId) enumerator.Current, OpenMode.ForWrite) is AttributeReference destAttribute)
               {
-                AttributeReference attributeReference2 = (AttributeReference) null;
+                AttributeReference srcAttribute = (AttributeReference) null;
                 // When the source collection is empty the array stays null and this loop never
                 // runs, so every destination attribute is hidden.
-                for (int index1 = num + 1; index1 < src.AttributeCollection.Count; ++index1)
+                for (int index = lastMatched + 1; index < src.AttributeCollection.Count; ++index)
                 {
                   try
                   {
-                    attributeReference2 = transaction.GetObject(objectIdArray[index1], OpenMode.ForRead) as AttributeReference;
-                    string str = this.TranslateTag(attributeReference2.Tag, dsc, sec);
-                    if (string.Compare(attributeReference1.Tag, str, StringComparison.OrdinalIgnoreCase) == 0)
+                    srcAttribute = transaction.GetObject(objectIdArray[index], OpenMode.ForRead) as AttributeReference;
+                    string str = this.TranslateTag(srcAttribute.Tag, dsc, sec);
+                    if (string.Compare(destAttribute.Tag, str, StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                      num = index1;
+                      lastMatched = index;
                       break;
                     }
                   }
@@ -352,19 +352,19 @@ namespace PnID_AutoPLANT
                   }
                   // Cleared after each non-matching candidate so that a null here after the loop
                   // means no source matched.
-                  attributeReference2 = (AttributeReference) null;
+                  srcAttribute = (AttributeReference) null;
                 }
-                if (attributeReference2 != null)
+                if (srcAttribute != null)
                 {
-                  this.CopyTextProperties(attributeReference2, attributeReference1);
-                  attributeReference1.Invisible = attributeReference2.Invisible;
+                  this.CopyTextProperties(srcAttribute, destAttribute);
+                  destAttribute.Invisible = srcAttribute.Invisible;
                   // A matched source with empty text hides the destination even if the source was
                   // visible.
-                  if (string.IsNullOrEmpty(attributeReference2.TextString))
-                    attributeReference1.Invisible = true;
+                  if (string.IsNullOrEmpty(srcAttribute.TextString))
+                    destAttribute.Invisible = true;
                 }
                 else
-                  attributeReference1.Invisible = true;
+                  destAttribute.Invisible = true;
               }
             }
             catch
@@ -379,9 +379,9 @@ namespace PnID_AutoPLANT
     {
       // Annotation blocks are read first and the entity's own blocks second, so on a tag present
       // in both the value from the entity blocks wins.
-      for (int index1 = 0; index1 < 2; ++index1)
+      for (int pass = 0; pass < 2; ++pass)
       {
-        foreach (ObjectId annotationId in index1 == 0 ? ent.AnnotationIds : ent.EntityIds)
+        foreach (ObjectId annotationId in pass == 0 ? ent.AnnotationIds : ent.EntityIds)
         {
           if (annotationId.ObjectClass.IsDerivedFrom(RXObject.GetClass(typeof (BlockReference))))
           {
@@ -426,16 +426,16 @@ namespace PnID_AutoPLANT
       ObjectIdCollection blkrefIds,
       Dictionary<ObjectId, FlowArrowInfo> dictFlowArrows)
     {
-      int num1 = 0;
-      int num2 = 0;
-      int num3 = 0;
-      Section sec1;
-      // A missing PipeLineGroups section is logged but not fatal; sec1 stays null, and group
+      int converted = 0;
+      int failed = 0;
+      int errors = 0;
+      Section groupSection;
+      // A missing PipeLineGroups section is logged but not fatal; groupSection stays null, and group
       // properties are then skipped.
-      if (!this.Mapping.Sections.TryGetValue("PipeLineGroups", out sec1))
+      if (!this.Mapping.Sections.TryGetValue("PipeLineGroups", out groupSection))
         this.WriteLog("Error: PipeLineGroups section is missing in the mapping.", 1);
-      Section sec2;
-      if (!this.Mapping.Sections.TryGetValue("PipeLines", out sec2))
+      Section lineSection;
+      if (!this.Mapping.Sections.TryGetValue("PipeLines", out lineSection))
       {
         this.WriteLog("Error: PipeLines section is missing in the mapping. Can't convert equipments.", 1);
         // Returns 1 as the error count when the PipeLines section is missing.
@@ -461,11 +461,11 @@ namespace PnID_AutoPLANT
         else
         {
           string groupTag;
-          List<int> inList = this.ConvertPipeRun(procEnt, pidEntList, convertedEnts, sec2, dictFlowArrows, ref num3, blkrefIds, out groupTag);
-          // A failed pipe run counts as one error in num3, which also collects property errors
+          List<int> inList = this.ConvertPipeRun(procEnt, pidEntList, convertedEnts, lineSection, dictFlowArrows, ref errors, blkrefIds, out groupTag);
+          // A failed pipe run counts as one error in errors, the count that also collects property errors
           // from ConvertPipeRun by reference.
           if (inList == null)
-            ++num3;
+            ++errors;
           if (inList != null)
           {
             if (!procEnt.ObjectId.IsNull)
@@ -485,62 +485,62 @@ namespace PnID_AutoPLANT
         {
           this.WriteLog(string.Format("ProcessLine {0}: Attempting to convert...", (object) procEnt.AtLinkId), 2);
           List<int> groupSlns = new List<int>();
-          string str = (string) null;
+          string tag = (string) null;
           foreach (ObjectId entityId in procEnt.EntityIds)
           {
             List<int> intList = (List<int>) null;
             if (dictPipRun.TryGetValue(entityId, out intList) && intList != null)
             {
-              foreach (int num4 in intList)
-                groupSlns.Add(num4);
+              foreach (int slineId in intList)
+                groupSlns.Add(slineId);
             }
             // The group tag is taken from the first pipe run that supplied one.
-            if (string.IsNullOrEmpty(str))
-              pipRunInfo.TryGetValue(entityId, out str);
+            if (string.IsNullOrEmpty(tag))
+              pipRunInfo.TryGetValue(entityId, out tag);
           }
           if (groupSlns.Count == 0)
           {
-            ++num2;
+            ++failed;
             this.WriteLog(string.Format("Error: ProcessLine {0}: Does not have any piperuns listed.", (object) procEnt.AtLinkId), 2);
           }
           else
           {
-            Section.ClassDsc dsc = this.FindClassInMap(procEnt, sec1, true);
-            string str1 = this.FindAutoPlantPropertyName("Tag", dsc, sec1);
+            Section.ClassDsc dsc = this.FindClassInMap(procEnt, groupSection, true);
+            string tagPropertyName = this.FindAutoPlantPropertyName("Tag", dsc, groupSection);
             // Without a mapped Tag property no tag is used for matching; otherwise a pipe-run tag
             // overrides the process line's own value, and the line's value is used only when no
             // run gave one.
-            if (string.IsNullOrEmpty(str1))
-              str = (string) null;
-            else if (string.IsNullOrEmpty(str))
-              procEnt.Properties.TryGetValue(str1, out str);
+            if (string.IsNullOrEmpty(tagPropertyName))
+              tag = (string) null;
+            else if (string.IsNullOrEmpty(tag))
+              procEnt.Properties.TryGetValue(tagPropertyName, out tag);
             else
-              procEnt.Properties[str1] = str;
+              procEnt.Properties[tagPropertyName] = tag;
             // -1 means no existing group was found, so a new one is created by GroupSlines.
-            int num5 = this.FindExistingPart(dsc == null ? "PipeLineGroup" : dsc.Name, procEnt, str);
-            bool existing = num5 != -1;
-            int id = this.GroupSlines(groupSlns, num5);
+            int existingGroupId = this.FindExistingPart(dsc == null ? "PipeLineGroup" : dsc.Name, procEnt, tag);
+            bool existing = existingGroupId != -1;
+            int id = this.GroupSlines(groupSlns, existingGroupId);
             if (id != -1)
             {
-              ++num1;
-              if (sec1 != null)
-                num3 += this.SetProperties(id, procEnt, sec1.Properties, dsc == null ? (Section.PropertiesMapping) null : dsc.ExtraProperties, existing);
+              ++converted;
+              if (groupSection != null)
+                errors += this.SetProperties(id, procEnt, groupSection.Properties, dsc == null ? (Section.PropertiesMapping) null : dsc.ExtraProperties, existing);
               this.WriteLog(string.Format("ProcessLine {0}: Conversion SUCCESS.", (object) procEnt.AtLinkId), 2);
               this.UpdateLineTags(groupSlns);
             }
             else
             {
-              ++num2;
+              ++failed;
               this.WriteLog(string.Format("Error: ProcessLine {0}: Conversion FAILURE.", (object) procEnt.AtLinkId), 2);
             }
           }
         }
       }
-      this.WriteLog(string.Format("Converted {0} process lines.", (object) num1), 1);
-      if (num2 > 0)
-        this.WriteLog(string.Format("Error: failed to convert {0} process lines.", (object) num2), 1);
+      this.WriteLog(string.Format("Converted {0} process lines.", (object) converted), 1);
+      if (failed > 0)
+        this.WriteLog(string.Format("Error: failed to convert {0} process lines.", (object) failed), 1);
       // The returned total counts failed process lines plus pipe-run and property errors.
-      return num2 + num3;
+      return failed + errors;
     }
     public List<int> ConvertPipeRun(
       AutoPlantEntity apePipeRun,
@@ -591,15 +591,15 @@ namespace PnID_AutoPLANT
         intList = this.ConvertToSline(graphicalStyle, name, objPolys, apePipeRun, apeRunTermStart, apeRunTermEnd, dictFlowArrows, convertedEnts);
         if (intList != null)
         {
-          bool flag = true;
+          bool isFirstLine = true;
           foreach (int id in intList)
           {
             errors += this.SetProperties(id, apePipeRun, pipSection.Properties, dsc.ExtraProperties);
             // The tag is read and annotations are created from the first line only, so one run
             // yields one set of annotations however many lines it produces.
-            if (flag)
+            if (isFirstLine)
             {
-              flag = false;
+              isFirstLine = false;
               groupTag = this.ReadLineAnnotationTag(id, apePipeRun, dsc, pipSection);
               ObjectId arAcId = ObjectId.Null;
               PpObjectIdArray objectIds = dlinkMgr.FindAcPpObjectIds(id);
