@@ -32,15 +32,15 @@ namespace PnID_AutoPLANT
       // Holds the id of the new block record whatever its name; it stays Null if any step before
       // the Add fails, and the bubble pass below is skipped in that case.
       ObjectId newBlockId = ObjectId.Null;
-      Transaction tr = (Transaction) null;
-      Transaction transaction = (Transaction) null;
+      Transaction tr = null;
+      Transaction transaction = null;
       try
       {
         Database database = insertId.Database;
         tr = database.TransactionManager.StartOpenCloseTransaction();
         BlockTable blockTable = tr.GetObject(database.BlockTableId, OpenMode.ForWrite) as BlockTable;
         Database psspnIdDatabase = this.PSSDatabase;
-        BlockTable pssBlockTable = (BlockTable) null;
+        BlockTable pssBlockTable = null;
         if (psspnIdDatabase != null)
         {
           transaction = psspnIdDatabase.TransactionManager.StartOpenCloseTransaction();
@@ -56,8 +56,8 @@ namespace PnID_AutoPLANT
         BlockTableRecord btr = new BlockTableRecord();
         btr.Name = name;
         btr.Origin = sourceRecord.Origin;
-        newBlockId = blockTable.Add((SymbolTableRecord) btr);
-        tr.AddNewlyCreatedDBObject((DBObject) btr, true);
+        newBlockId = blockTable.Add(btr);
+        tr.AddNewlyCreatedDBObject(btr, true);
         bool inStep = true;
         using (BlockTableRecordEnumerator entityEnumerator = sourceRecord.GetEnumerator())
         {
@@ -71,11 +71,11 @@ namespace PnID_AutoPLANT
             {
               Entity newObject = (tr.GetObject(entityEnumerator.Current, OpenMode.ForRead) as Entity).Clone() as Entity;
               btr.AppendEntity(newObject);
-              tr.AddNewlyCreatedDBObject((DBObject) newObject, true);
+              tr.AddNewlyCreatedDBObject(newObject, true);
               if (newObject is AttributeDefinition attributeDefinition && !attributeDefinition.Constant)
               {
                 string tag = attributeDefinition.Tag;
-                AttributeReference attributeReference = (AttributeReference) null;
+                AttributeReference attributeReference = null;
                 // Once the lockstep walk fails or the references run out, inStep stays false and
                 // every later tag falls back to a full search of the reference collection.
                 if (inStep)
@@ -137,7 +137,7 @@ namespace PnID_AutoPLANT
           {
             // Only the first arc found across all additional entities becomes the bubble circle;
             // later arcs are ignored.
-            Circle wipeoutCircle = (Circle) null;
+            Circle wipeoutCircle = null;
             foreach (ObjectId additionalEnt in additionalEnts)
             {
               if (wipeoutCircle != null)
@@ -155,10 +155,10 @@ namespace PnID_AutoPLANT
                     if (wipeoutCircle == null && dbObject is Arc arc)
                     {
                       wipeoutCircle = new Circle(arc.Center, arc.Normal, arc.Radius);
-                      ((Entity) wipeoutCircle).SetPropertiesFrom(entity);
-                      ((Entity) wipeoutCircle).TransformBy(blockReference.BlockTransform.Inverse());
-                      btr.AppendEntity((Entity) wipeoutCircle);
-                      tr.AddNewlyCreatedDBObject((DBObject) wipeoutCircle, true);
+                      wipeoutCircle.SetPropertiesFrom(entity);
+                      wipeoutCircle.TransformBy(blockReference.BlockTransform.Inverse());
+                      btr.AppendEntity(wipeoutCircle);
+                      tr.AddNewlyCreatedDBObject(wipeoutCircle, true);
                     }
                     dbObject.Dispose();
                   }
@@ -179,7 +179,7 @@ namespace PnID_AutoPLANT
               {
                 newObject.TransformBy(blockReference.BlockTransform.Inverse());
                 btr.AppendEntity(newObject);
-                tr.AddNewlyCreatedDBObject((DBObject) newObject, true);
+                tr.AddNewlyCreatedDBObject(newObject, true);
               }
             }
             catch
@@ -268,8 +268,8 @@ namespace PnID_AutoPLANT
           // The style is registered under the mapping name before it is added to the transaction;
           // the id is then looked up again by that name, so a Null id means registration did not
           // take.
-          PnIDStyleUtils.AddStyle((Style) style, name, db);
-          transaction.AddNewlyCreatedDBObject((DBObject) style, true);
+          PnIDStyleUtils.AddStyle(style, name, db);
+          transaction.AddNewlyCreatedDBObject(style, true);
           transaction.Commit();
         }
         ObjectId styleIdFromName = PnIDStyleUtils.GetStyleIdFromName(name, true);
@@ -290,7 +290,7 @@ namespace PnID_AutoPLANT
           catch (System.Exception ex)
           {
           }
-          this.WriteLog(string.Format("Created new annotation style {0} for class {1}", (object) name, (object) className), -1);
+          this.WriteLog(string.Format("Created new annotation style {0} for class {1}", name, className), -1);
         }
         // Returns Null when the style was not found by name, without logging an error in that
         // case.
@@ -298,7 +298,7 @@ namespace PnID_AutoPLANT
       }
       catch (System.Exception ex)
       {
-        this.WriteLog(string.Format("Error: failed to create annotation style {0} for class {1}", (object) name, (object) className), -1);
+        this.WriteLog(string.Format("Error: failed to create annotation style {0} for class {1}", name, className), -1);
         return ObjectId.Null;
       }
     }
@@ -308,13 +308,13 @@ namespace PnID_AutoPLANT
       Section.ClassDsc dsc,
       Section sec)
     {
-      dest.SetPropertiesFrom((Entity) src);
+      dest.SetPropertiesFrom(src);
       dest.Rotation = src.Rotation;
       if (src.AttributeCollection != null && dest.AttributeCollection != null)
       {
         using (Transaction transaction = dest.Database.TransactionManager.StartOpenCloseTransaction())
         {
-          ObjectId[] objectIdArray = (ObjectId[]) null;
+          ObjectId[] objectIdArray = null;
           if (src.AttributeCollection.Count > 0)
           {
             // The array has one spare slot past the attribute count; the loop below reads only up
@@ -332,7 +332,7 @@ namespace PnID_AutoPLANT
             {
               if (transaction.GetObject((ObjectId) enumerator.Current, OpenMode.ForWrite) is AttributeReference destAttribute)
               {
-                AttributeReference srcAttribute = (AttributeReference) null;
+                AttributeReference srcAttribute = null;
                 // When the source collection is empty the array stays null and this loop never
                 // runs, so every destination attribute is hidden.
                 for (int index = lastMatched + 1; index < src.AttributeCollection.Count; ++index)
@@ -352,7 +352,7 @@ namespace PnID_AutoPLANT
                   }
                   // Cleared after each non-matching candidate so that a null here after the loop
                   // means no source matched.
-                  srcAttribute = (AttributeReference) null;
+                  srcAttribute = null;
                 }
                 if (srcAttribute != null)
                 {
@@ -444,7 +444,7 @@ namespace PnID_AutoPLANT
       this.WriteLog("Converting process lines...", 1);
       Dictionary<ObjectId, List<int>> dictPipRun = new Dictionary<ObjectId, List<int>>();
       Dictionary<ObjectId, string> pipRunInfo = new Dictionary<ObjectId, string>();
-      foreach (AutoPlantEntity procEnt in (IEnumerable<AutoPlantEntity>) procEntList)
+      foreach (AutoPlantEntity procEnt in procEntList)
       {
         string tagType = procEnt.TagType;
         // An empty tag type is treated like a process line here, so its block references are
@@ -478,17 +478,17 @@ namespace PnID_AutoPLANT
           }
         }
       }
-      foreach (AutoPlantEntity procEnt in (IEnumerable<AutoPlantEntity>) procEntList)
+      foreach (AutoPlantEntity procEnt in procEntList)
       {
         string tagType = procEnt.TagType;
         if (!string.IsNullOrEmpty(tagType) && string.Compare(tagType, Helper.AT_PROCESS, StringComparison.OrdinalIgnoreCase) == 0)
         {
-          this.WriteLog(string.Format("ProcessLine {0}: Attempting to convert...", (object) procEnt.AtLinkId), 2);
+          this.WriteLog(string.Format("ProcessLine {0}: Attempting to convert...", procEnt.AtLinkId), 2);
           List<int> groupSlns = new List<int>();
-          string tag = (string) null;
+          string tag = null;
           foreach (ObjectId entityId in procEnt.EntityIds)
           {
-            List<int> intList = (List<int>) null;
+            List<int> intList = null;
             if (dictPipRun.TryGetValue(entityId, out intList) && intList != null)
             {
               foreach (int slineId in intList)
@@ -501,7 +501,7 @@ namespace PnID_AutoPLANT
           if (groupSlns.Count == 0)
           {
             ++failed;
-            this.WriteLog(string.Format("Error: ProcessLine {0}: Does not have any piperuns listed.", (object) procEnt.AtLinkId), 2);
+            this.WriteLog(string.Format("Error: ProcessLine {0}: Does not have any piperuns listed.", procEnt.AtLinkId), 2);
           }
           else
           {
@@ -511,7 +511,7 @@ namespace PnID_AutoPLANT
             // overrides the process line's own value, and the line's value is used only when no
             // run gave one.
             if (string.IsNullOrEmpty(tagPropertyName))
-              tag = (string) null;
+              tag = null;
             else if (string.IsNullOrEmpty(tag))
               procEnt.Properties.TryGetValue(tagPropertyName, out tag);
             else
@@ -525,20 +525,20 @@ namespace PnID_AutoPLANT
               ++converted;
               if (groupSection != null)
                 errors += this.SetProperties(id, procEnt, groupSection.Properties, dsc == null ? (Section.PropertiesMapping) null : dsc.ExtraProperties, existing);
-              this.WriteLog(string.Format("ProcessLine {0}: Conversion SUCCESS.", (object) procEnt.AtLinkId), 2);
+              this.WriteLog(string.Format("ProcessLine {0}: Conversion SUCCESS.", procEnt.AtLinkId), 2);
               this.UpdateLineTags(groupSlns);
             }
             else
             {
               ++failed;
-              this.WriteLog(string.Format("Error: ProcessLine {0}: Conversion FAILURE.", (object) procEnt.AtLinkId), 2);
+              this.WriteLog(string.Format("Error: ProcessLine {0}: Conversion FAILURE.", procEnt.AtLinkId), 2);
             }
           }
         }
       }
-      this.WriteLog(string.Format("Converted {0} process lines.", (object) converted), 1);
+      this.WriteLog(string.Format("Converted {0} process lines.", converted), 1);
       if (failed > 0)
-        this.WriteLog(string.Format("Error: failed to convert {0} process lines.", (object) failed), 1);
+        this.WriteLog(string.Format("Error: failed to convert {0} process lines.", failed), 1);
       // The returned total counts failed process lines plus pipe-run and property errors.
       return failed + errors;
     }
@@ -552,17 +552,17 @@ namespace PnID_AutoPLANT
       ObjectIdCollection blkrefIds,
       out string groupTag)
     {
-      groupTag = (string) null;
+      groupTag = null;
       DataLinksManager dlinkMgr = this.PlantPnIDProject.DataLinksManager;
-      List<int> intList = (List<int>) null;
+      List<int> intList = null;
       try
       {
-        this.WriteLog(string.Format("PipeRun {0}: Attempting to convert...", (object) apePipeRun.AtLinkId), 2);
+        this.WriteLog(string.Format("PipeRun {0}: Attempting to convert...", apePipeRun.AtLinkId), 2);
         // Returns null here and on the other early exits; the caller counts each null as one
         // error.
         if (apePipeRun.EntityIds == null || apePipeRun.EntityIds.Count == 0)
         {
-          this.WriteLog(string.Format(" Error: PipeRun {0}: Missing graphical entities", (object) apePipeRun.AtLinkId), 3);
+          this.WriteLog(string.Format(" Error: PipeRun {0}: Missing graphical entities", apePipeRun.AtLinkId), 3);
           return intList;
         }
         ObjectIdCollection objPolys = new ObjectIdCollection();
@@ -577,11 +577,11 @@ namespace PnID_AutoPLANT
         }
         if (objPolys == null || objPolys.Count == 0)
         {
-          this.WriteLog(string.Format("Error: PipeRun {0}: Does not have any polylines listed.", (object) apePipeRun.AtLinkId), 3);
+          this.WriteLog(string.Format("Error: PipeRun {0}: Does not have any polylines listed.", apePipeRun.AtLinkId), 3);
           return intList;
         }
-        AutoPlantEntity apeRunTermStart = (AutoPlantEntity) null;
-        AutoPlantEntity apeRunTermEnd = (AutoPlantEntity) null;
+        AutoPlantEntity apeRunTermStart = null;
+        AutoPlantEntity apeRunTermEnd = null;
         this.FetchTeminators(apePipeRun, pidEntList, ref apeRunTermStart, ref apeRunTermEnd);
         Section.ClassDsc dsc = this.FindClassInMap(apePipeRun, pipSection, true);
         if (dsc == null)
@@ -610,10 +610,10 @@ namespace PnID_AutoPLANT
               errors += this.CreateAnnotations(dsc, pipSection, apePipeRun, PnIDImport.PartType.Line, arAcId, convertedEnts);
             }
           }
-          this.WriteLog(string.Format("PipeRun {0}: Conversion SUCCESS.", (object) apePipeRun.AtLinkId), 2);
+          this.WriteLog(string.Format("PipeRun {0}: Conversion SUCCESS.", apePipeRun.AtLinkId), 2);
         }
         else
-          this.WriteLog(string.Format("Error: PipeRun {0}: Conversion FAILURE.", (object) apePipeRun.AtLinkId), 2);
+          this.WriteLog(string.Format("Error: PipeRun {0}: Conversion FAILURE.", apePipeRun.AtLinkId), 2);
       }
       catch
       {
@@ -628,11 +628,11 @@ namespace PnID_AutoPLANT
     {
       // Terminators are cleared first so no caller value survives; with several matches for one
       // direction, the last one in the list wins.
-      apeRunTermStart = (AutoPlantEntity) null;
-      apeRunTermEnd = (AutoPlantEntity) null;
+      apeRunTermStart = null;
+      apeRunTermEnd = null;
       if (pidEntList == null)
         return;
-      foreach (AutoPlantEntity pidEnt in (IEnumerable<AutoPlantEntity>) pidEntList)
+      foreach (AutoPlantEntity pidEnt in pidEntList)
       {
         string tagType = pidEnt.TagType;
         // A terminator belongs to a run when its NLINE equals the run's KEYTAG; that comparison is
@@ -655,12 +655,12 @@ namespace PnID_AutoPLANT
       Section.ClassDsc dsc,
       Section sec)
     {
-      string str = (string) null;
+      string str = null;
       // Section properties are searched before class extra properties; the first match stops the
       // search, and null is returned when neither maps the name.
       for (int index = 0; index < 2 && str == null; ++index)
       {
-        Section.PropertiesMapping propertiesMapping = (Section.PropertiesMapping) null;
+        Section.PropertiesMapping propertiesMapping = null;
         if (index == 0)
         {
           if (sec != null)
