@@ -67,12 +67,12 @@ namespace Autodesk.ProcessPower.PnP3dPipeRoutingUI
 			if (partType.Length > 16)
 			{
 				Random random = new Random(new Random(15).Next());
-				int num = random.Next(15);
-				int num2 = random.Next(15);
-				char[] array = partType.ToCharArray();
-				array[num] = ConvertToHex(num).ToCharArray()[0];
-				array[num2] = ConvertToHex(num2).ToCharArray()[0];
-				partType = new string(array, 0, 16);
+				int first = random.Next(15);
+				int second = random.Next(15);
+				char[] chars = partType.ToCharArray();
+				chars[first] = ConvertToHex(first).ToCharArray()[0];
+				chars[second] = ConvertToHex(second).ToCharArray()[0];
+				partType = new string(chars, 0, 16);
 			}
 			// Both paths leave exactly 16 characters, each written as two hex digits, giving the
 			// 32 digits a Guid needs. For example, "Valve" takes 11 prefix characters
@@ -104,10 +104,10 @@ namespace Autodesk.ProcessPower.PnP3dPipeRoutingUI
 			BlockInfoCollection result = null;
 			try
 			{
-				string text = dwgPath + ".xml";
-				if (File.Exists(text))
+				string xmlPath = dwgPath + ".xml";
+				if (File.Exists(xmlPath))
 				{
-					result = BlockInfoCollection.FromXml(text);
+					result = BlockInfoCollection.FromXml(xmlPath);
 				}
 				else
 				{
@@ -128,15 +128,15 @@ namespace Autodesk.ProcessPower.PnP3dPipeRoutingUI
 			{
 				return dictionary;
 			}
-			string[] array = definition.Split(',');
-			foreach (string text in array)
+			string[] parts = definition.Split(',');
+			foreach (string part in parts)
 			{
-				string[] array2 = text.Trim().Split('=');
+				string[] keyValue = part.Trim().Split('=');
 				// Parts without exactly one '=' are skipped. A repeated key throws from
 				// Dictionary.Add.
-				if (2 == array2.Length)
+				if (2 == keyValue.Length)
 				{
-					dictionary.Add(array2[0].Trim(), array2[1].Trim());
+					dictionary.Add(keyValue[0].Trim(), keyValue[1].Trim());
 				}
 			}
 			return dictionary;
