@@ -414,13 +414,13 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
             // Items are rebuilt per error; only actions whose bit is set in ActionFlags are
             // offered.
             m_actionItemComboBox.Items.Clear();
-            int flag = error.ActionFlags;
+            int actionFlags = error.ActionFlags;
             int errorCount = 0;
             // i takes 1, 2, 4, 8 and 16, so only the five lowest flag bits are read, and each set
             // bit is cast to an action code.
             for (int i = 1; i <= 16; i = i * 2)
             {
-                if ((flag & i) == i)
+                if ((actionFlags & i) == i)
                 {
                     errorCount++;
                     ValidationAction action = new ValidationAction((ValidationAction.ActionCode)i, error.GetValidationError().FixedActionDisplayString);
@@ -785,11 +785,11 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
             // The flags come from the first selected error, so names are valid only for the
             // actions that error offers; Classify and Fix are not excluded here.
             BaseValidationError error = m_validationMgr.Errors[m_validationErrorGuid] as BaseValidationError;
-            int flag = error.ActionFlags;
+            int actionFlags = error.ActionFlags;
             int errorCount = 0;
             for (int i = 1; i <= 16; i = i * 2)
             {
-                if ((flag & i) == i)
+                if ((actionFlags & i) == i)
                 {
                     errorCount++;
                     ValidationAction action = new ValidationAction((ValidationAction.ActionCode)i, error.GetValidationError().FixedActionDisplayString);

@@ -1478,12 +1478,12 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                             try
                             {
                                 int DATAREADFLAG = 32;
-                                int flag = 0;
-                                Int32.TryParse(Application.GetSystemVariable("dbmod").ToString(), out flag);
+                                int dbmod = 0;
+                                Int32.TryParse(Application.GetSystemVariable("dbmod").ToString(), out dbmod);
                                 // Any DBMOD bit other than DATAREADFLAG means unsaved changes. For
                                 // example, 32 gives 32|32 = 32, so unchanged, while 1 gives 33, so
                                 // changed.
-                                bool isFile_Changed = (flag | DATAREADFLAG) != DATAREADFLAG;
+                                bool isFile_Changed = (dbmod | DATAREADFLAG) != DATAREADFLAG;
 
                                 if (isFile_Changed)
                                 {
