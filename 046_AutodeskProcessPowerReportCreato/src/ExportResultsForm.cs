@@ -27,14 +27,14 @@ namespace Autodesk.ProcessPower.ReportCreator
             // Edits in the dialog go to this copy, so the caller's options stay unchanged unless
             // the user confirms with OK.
             ExportOptionsBase clone = (ExportOptionsBase)ExportOptionsHelper.CloneOptions(options);
-            List<BaseLineController> list = new List<BaseLineController>();
-            List<ExportOptionKind> list2 = new List<ExportOptionKind>();
-            CollectLineControllers(clone, list2, list);
-            ExportOptionsControllerBase.AddSeparatorToList(list);
+            List<BaseLineController> controllers = new List<BaseLineController>();
+            List<ExportOptionKind> optionKinds = new List<ExportOptionKind>();
+            CollectLineControllers(clone, optionKinds, controllers);
+            ExportOptionsControllerBase.AddSeparatorToList(controllers);
             // GetLines returns ILine items, but LinesForm takes BaseLine items. Each cast throws
             // InvalidCastException if a line is not a BaseLine. The window title comes from this
             // controller's CaptionStringId.
-            DialogResult dialogResult = DialogRunner.ShowDialog(new LinesForm(Array.ConvertAll<ILine, BaseLine>(BaseLineController.GetLines(list.ToArray(), (LineFactoryBase)new LineFactory()), (ILine line) => (BaseLine)line), null, PreviewLocalizer.GetString(base.CaptionStringId)));
+            DialogResult dialogResult = DialogRunner.ShowDialog(new LinesForm(Array.ConvertAll<ILine, BaseLine>(BaseLineController.GetLines(controllers.ToArray(), (LineFactoryBase)new LineFactory()), (ILine line) => (BaseLine)line), null, PreviewLocalizer.GetString(base.CaptionStringId)));
             // Any other result, such as Cancel or closing the window, discards the copy. The
             // result is returned so the caller can decide whether to go on with the export.
             if (dialogResult == DialogResult.OK)
@@ -59,11 +59,11 @@ namespace Autodesk.ProcessPower.ReportCreator
             // Same pattern as the text dialog: edits go to a copy, and the copy is assigned back
             // only on OK.
             ExportOptionsBase clone = (ExportOptionsBase)ExportOptionsHelper.CloneOptions(options);
-            List<BaseLineController> list = new List<BaseLineController>();
-            List<ExportOptionKind> list2 = new List<ExportOptionKind>();
-            CollectLineControllers(clone, list2, list);
-            ExportOptionsControllerBase.AddSeparatorToList(list);
-            DialogResult dialogResult = DialogRunner.ShowDialog(new LinesForm(Array.ConvertAll<ILine, BaseLine>(BaseLineController.GetLines(list.ToArray(), (LineFactoryBase)new LineFactory()), (ILine line) => (BaseLine)line), null, PreviewLocalizer.GetString(base.CaptionStringId)));
+            List<BaseLineController> controllers = new List<BaseLineController>();
+            List<ExportOptionKind> optionKinds = new List<ExportOptionKind>();
+            CollectLineControllers(clone, optionKinds, controllers);
+            ExportOptionsControllerBase.AddSeparatorToList(controllers);
+            DialogResult dialogResult = DialogRunner.ShowDialog(new LinesForm(Array.ConvertAll<ILine, BaseLine>(BaseLineController.GetLines(controllers.ToArray(), (LineFactoryBase)new LineFactory()), (ILine line) => (BaseLine)line), null, PreviewLocalizer.GetString(base.CaptionStringId)));
             if (dialogResult == DialogResult.OK)
             {
                 options.Assign(clone);
@@ -86,11 +86,11 @@ namespace Autodesk.ProcessPower.ReportCreator
             // Same pattern as the text dialog: edits go to a copy, and the copy is assigned back
             // only on OK.
             ExportOptionsBase clone = (ExportOptionsBase)ExportOptionsHelper.CloneOptions(options);
-            List<BaseLineController> list = new List<BaseLineController>();
-            List<ExportOptionKind> list2 = new List<ExportOptionKind>();
-            CollectLineControllers(clone, list2, list);
-            ExportOptionsControllerBase.AddSeparatorToList(list);
-            DialogResult dialogResult = DialogRunner.ShowDialog(new LinesForm(Array.ConvertAll<ILine, BaseLine>(BaseLineController.GetLines(list.ToArray(), (LineFactoryBase)new LineFactory()), (ILine line) => (BaseLine)line), null, PreviewLocalizer.GetString(base.CaptionStringId)));
+            List<BaseLineController> controllers = new List<BaseLineController>();
+            List<ExportOptionKind> optionKinds = new List<ExportOptionKind>();
+            CollectLineControllers(clone, optionKinds, controllers);
+            ExportOptionsControllerBase.AddSeparatorToList(controllers);
+            DialogResult dialogResult = DialogRunner.ShowDialog(new LinesForm(Array.ConvertAll<ILine, BaseLine>(BaseLineController.GetLines(controllers.ToArray(), (LineFactoryBase)new LineFactory()), (ILine line) => (BaseLine)line), null, PreviewLocalizer.GetString(base.CaptionStringId)));
             if (dialogResult == DialogResult.OK)
             {
                 options.Assign(clone);
@@ -113,11 +113,11 @@ namespace Autodesk.ProcessPower.ReportCreator
             // Same pattern as the text dialog: edits go to a copy, and the copy is assigned back
             // only on OK.
             ExportOptionsBase clone = (ExportOptionsBase)ExportOptionsHelper.CloneOptions(options);
-            List<BaseLineController> list = new List<BaseLineController>();
-            List<ExportOptionKind> list2 = new List<ExportOptionKind>();
-            CollectLineControllers(clone, list2, list);
-            ExportOptionsControllerBase.AddSeparatorToList(list);
-            DialogResult dialogResult = DialogRunner.ShowDialog(new LinesForm(Array.ConvertAll<ILine, BaseLine>(BaseLineController.GetLines(list.ToArray(), (LineFactoryBase)new LineFactory()), (ILine line) => (BaseLine)line), null, PreviewLocalizer.GetString(base.CaptionStringId)));
+            List<BaseLineController> controllers = new List<BaseLineController>();
+            List<ExportOptionKind> optionKinds = new List<ExportOptionKind>();
+            CollectLineControllers(clone, optionKinds, controllers);
+            ExportOptionsControllerBase.AddSeparatorToList(controllers);
+            DialogResult dialogResult = DialogRunner.ShowDialog(new LinesForm(Array.ConvertAll<ILine, BaseLine>(BaseLineController.GetLines(controllers.ToArray(), (LineFactoryBase)new LineFactory()), (ILine line) => (BaseLine)line), null, PreviewLocalizer.GetString(base.CaptionStringId)));
             if (dialogResult == DialogResult.OK)
             {
                 options.Assign(clone);
@@ -140,11 +140,11 @@ namespace Autodesk.ProcessPower.ReportCreator
             // Same pattern as the text dialog: edits go to a copy, and the copy is assigned back
             // only on OK.
             ExportOptionsBase clone = (ExportOptionsBase)ExportOptionsHelper.CloneOptions(options);
-            List<BaseLineController> list = new List<BaseLineController>();
-            List<ExportOptionKind> list2 = new List<ExportOptionKind>();
-            CollectLineControllers(clone, list2, list);
-            ExportOptionsControllerBase.AddSeparatorToList(list);
-            DialogResult dialogResult = DialogRunner.ShowDialog(new LinesForm(Array.ConvertAll<ILine, BaseLine>(BaseLineController.GetLines(list.ToArray(), (LineFactoryBase)new LineFactory()), (ILine line) => (BaseLine)line), null, PreviewLocalizer.GetString(base.CaptionStringId)));
+            List<BaseLineController> controllers = new List<BaseLineController>();
+            List<ExportOptionKind> optionKinds = new List<ExportOptionKind>();
+            CollectLineControllers(clone, optionKinds, controllers);
+            ExportOptionsControllerBase.AddSeparatorToList(controllers);
+            DialogResult dialogResult = DialogRunner.ShowDialog(new LinesForm(Array.ConvertAll<ILine, BaseLine>(BaseLineController.GetLines(controllers.ToArray(), (LineFactoryBase)new LineFactory()), (ILine line) => (BaseLine)line), null, PreviewLocalizer.GetString(base.CaptionStringId)));
             if (dialogResult == DialogResult.OK)
             {
                 options.Assign(clone);
