@@ -85,8 +85,7 @@ namespace  Autodesk.ProcessPower.PnIDDwgValidation
 			// / 2 + 1 = 1.25, so 20 becomes 25.
 			double comFactor = HiPPiUtils.GetMonitorDpiYScale(IntPtr.Zero);
 			comFactor = ((comFactor - (double)1) / (double)2) + (double)1;
-			int ipsec3 = Convert.ToInt32(height * comFactor);
-			return ipsec3;
+			return Convert.ToInt32(height * comFactor);
 		}
 
 		/// <summary>
@@ -99,8 +98,7 @@ namespace  Autodesk.ProcessPower.PnIDDwgValidation
 		{
 			// Widths use the full scale: at 1.5, the 14-pixel arrow zone becomes 21.
 			double comFactor = HiPPiUtils.GetMonitorDpiXScale(IntPtr.Zero);
-			int ipsec3 = Convert.ToInt32(width * comFactor);
-			return ipsec3;
+			return Convert.ToInt32(width * comFactor);
 		}
 
         public string Title

@@ -626,8 +626,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
         private static string GetPnPErrorsFileName(PnPProjectDrawing ppdwg)
         {
             string strErrorFileName = Path.GetFileNameWithoutExtension(ppdwg.ResolvedFilePath) + ".pnperrors";
-            string strErrorPath = Path.Combine(Path.GetDirectoryName(ppdwg.OwnerProject.ProjectXmlFile), strErrorFileName);
-            return strErrorPath;
+            return Path.Combine(Path.GetDirectoryName(ppdwg.OwnerProject.ProjectXmlFile), strErrorFileName);
         }
     }
 

@@ -334,8 +334,7 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
         {
             get
             {
-                string val =  getComboBoxItemText(m_cbType.Text);
-                return val;
+                return getComboBoxItemText(m_cbType.Text);
             }
         }
 

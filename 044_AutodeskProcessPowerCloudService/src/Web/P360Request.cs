@@ -200,8 +200,7 @@ namespace Autodesk.ProcessPower.CloudService.Web
         /// </summary>
         public static T GetObjectFromString<T>(string str)
         {
-            T ret = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(str, json_setting);
-            return ret;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(str, json_setting);
         }
 
         public static List<T> GetODataListFromString<T>(string str, out string nextPage)

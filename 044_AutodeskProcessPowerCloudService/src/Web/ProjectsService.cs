@@ -485,8 +485,7 @@ namespace Autodesk.ProcessPower.CloudService.Web
             serviceCollection.AddForgeDmClientThreeLegged();
             var serviceProvider = serviceCollection.BuildServiceProvider();
 
-            var fdmClient = serviceProvider.GetService<IForgeDmClient>();
-            return fdmClient;
+            return serviceProvider.GetService<IForgeDmClient>();
         }
 
 

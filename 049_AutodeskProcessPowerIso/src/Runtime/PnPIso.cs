@@ -328,8 +328,7 @@ namespace Autodesk.ProcessPower.Iso.Runtime
         /// </summary>
         private static string GetCurrentProcessName()
         {
-            string name = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
-            return name;
+            return System.Diagnostics.Process.GetCurrentProcess().ProcessName;
         }
 
         /// <summary>

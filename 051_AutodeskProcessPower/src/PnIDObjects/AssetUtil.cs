@@ -16,8 +16,7 @@ namespace Autodesk.ProcessPower.PnIDObjects
             {
                 AcRxClass* pClass = Assetmgd_unManaged.getAssetClass();
                 // True for the asset class and any class derived from it.
-                bool isAsset = assetId->isKindOf(pClass);
-                return isAsset;
+                return assetId->isKindOf(pClass);
             }
         }
     }

@@ -15,8 +15,7 @@ namespace Autodesk.ProcessPower.PnIDObjects
             {
                 AcRxClass* pClass = Linemgd_unManaged.getLineClass();
                 // True for the line class and any class derived from it.
-                bool isLineSegment = lineId->isKindOf(pClass);
-                return isLineSegment;
+                return lineId->isKindOf(pClass);
             }
         }
     }

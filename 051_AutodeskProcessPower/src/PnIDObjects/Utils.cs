@@ -49,8 +49,7 @@ namespace Autodesk.ProcessPower.PnIDObjects
                             throw new PnIDInvalidDataLinksManagerException();
                         }
 
-                        bool ret = Utils_unManaged.isKindOfClass(pDLManager, className_marshalled, kindOfClass_marshalled);
-                        return ret;
+                        return Utils_unManaged.isKindOfClass(pDLManager, className_marshalled, kindOfClass_marshalled);
                     }
                 }
             }
