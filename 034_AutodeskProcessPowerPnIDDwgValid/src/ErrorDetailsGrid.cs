@@ -311,7 +311,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
             row.Cells.Add(cell);
             // The row tag holds the helper text that SelectionChanged sends out when this row is
             // selected.
-            row.Tag = (object)LocalResources.IDS_NUMBER_OF_ERRORS_HELPER;
+            row.Tag = LocalResources.IDS_NUMBER_OF_ERRORS_HELPER;
             m_errorDetailsGridView.Rows.Add(row);
 
             row = new DataGridViewRow();
@@ -323,7 +323,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
             cell = new DataGridViewTextBoxCell();
             cell.Value = erasedNumber;
             row.Cells.Add(cell);
-            row.Tag = (object)LocalResources.IDS_NUMBER_ERASED_HELPER;
+            row.Tag = LocalResources.IDS_NUMBER_ERASED_HELPER;
             // The erased row stays in the grid but is hidden, so the description box layout skips
             // it.
             row.Visible = false;
@@ -338,7 +338,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
             cell = new DataGridViewTextBoxCell();
             cell.Value = ignoredNumber;
             row.Cells.Add(cell);
-            row.Tag = (object)LocalResources.IDS_NUMBER_IGNORED_HELPER;
+            row.Tag = LocalResources.IDS_NUMBER_IGNORED_HELPER;
             m_errorDetailsGridView.Rows.Add(row);
         }
 
@@ -441,13 +441,13 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
 
                         comboBoxCell = new DataGridViewTextBoxCell();
                         comboBoxCell.Value = action.DisplayName;
-                        comboBoxCell.Tag = (object)m_actionItemComboBox;
+                        comboBoxCell.Tag = m_actionItemComboBox;
                         m_actionItemComboBox.AssociatedCell = comboBoxCell;
                         actionRow.Cells.Add(comboBoxCell);
 
                         //store the validation error in row.Tag. This error will be used by the action
                         //combo box to invoke the specified action
-                        ((DataGridViewRow)actionRow).Tag = ((object)error);
+                        actionRow.Tag = error;
                         this.m_errorDetailsGridView.Rows.Add(actionRow);
                         // The last item is the one just added, which is the action matching the
                         // status. This raises SelectedIndexChanged, so callers showing a selection
@@ -744,7 +744,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                                 (actionCode == ValidationAction.ActionCode.kErase ? ErrorsRemovedArgs.ErrorRemoveOperation.Erase : ErrorsRemovedArgs.ErrorRemoveOperation.Ignore));
                         if (ErrorsRemovedEvent != null)
                         {
-                            ErrorsRemovedEvent((object)this, errorsRemovedEvent);
+                            ErrorsRemovedEvent(this, errorsRemovedEvent);
                         }
                     }
                     else if (actionCode == ValidationAction.ActionCode.kIgnore && m_parentControl.HideIgnored == false)
@@ -752,7 +752,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                         ErrorsIgnoredArgs errorsIgnoredEvent = new ErrorsIgnoredArgs(this, eraseFromParent);
                         if (ErrorsIgnoredEvent != null)
                         {
-                            ErrorsIgnoredEvent((object)this, errorsIgnoredEvent);
+                            ErrorsIgnoredEvent(this, errorsIgnoredEvent);
                         }
                     }
                     // Erase and ignore were handled above; every other code, including
@@ -765,7 +765,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                         default:
                             if (RefreshIgnoredEvent != null)
                             {
-                                RefreshIgnoredEvent((object)this, new EventArgs());
+                                RefreshIgnoredEvent(this, new EventArgs());
                             }
                             break;
                     }
@@ -847,16 +847,16 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                     if (rowTag != null && rowTag is BaseValidationError)
                     {
                         BaseValidationError valError = rowTag as BaseValidationError;
-                        DetailItemSelectionChangedEvent((object)this, new DetailItemSelectionChangedArgs(this, valError.GetValidationError().ActionHelperString));
+                        DetailItemSelectionChangedEvent(this, new DetailItemSelectionChangedArgs(this, valError.GetValidationError().ActionHelperString));
                     }
                     else if (rowTag.GetType() == typeof(ValidationDetail))
                     {
                         ValidationDetail detail = rowTag as ValidationDetail;
-                        DetailItemSelectionChangedEvent((object)this, new DetailItemSelectionChangedArgs(this, detail.HelperString));
+                        DetailItemSelectionChangedEvent(this, new DetailItemSelectionChangedArgs(this, detail.HelperString));
                     }
                     else if (rowTag.GetType() == typeof(string))
                     {
-                        DetailItemSelectionChangedEvent((object)this, new DetailItemSelectionChangedArgs(this, (string)rowTag));
+                        DetailItemSelectionChangedEvent(this, new DetailItemSelectionChangedArgs(this, (string)rowTag));
                     }
                 }
             }
@@ -865,7 +865,7 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
                 if (DetailItemSelectionChangedEvent != null)
                 {
                     // With nothing selected, listeners get an empty description.
-                    DetailItemSelectionChangedEvent((object)this, new DetailItemSelectionChangedArgs(this, string.Empty));
+                    DetailItemSelectionChangedEvent(this, new DetailItemSelectionChangedArgs(this, string.Empty));
                 }
             }
         }
