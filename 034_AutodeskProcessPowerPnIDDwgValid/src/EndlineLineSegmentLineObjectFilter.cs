@@ -8,13 +8,13 @@ class EndlineLineSegmentLineObjectFilter : LineObjectFilter
 {
     public override bool filter(LineObject lineObject)
     {
-        bool b = false;
+        bool accepted = false;
         EndlineObject endline = lineObject as EndlineObject;
         if (endline != null)
         {
             if (endline.IsLineSegment)
-                b = true;
+                accepted = true;
         }
-        return b;
+        return accepted;
     }
 }

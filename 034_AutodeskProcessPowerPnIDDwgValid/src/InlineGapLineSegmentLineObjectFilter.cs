@@ -8,13 +8,13 @@ class InlineGapLineSegmentLineObjectFilter : LineObjectFilter
 {
     public override bool filter(LineObject lineObject)
     {
-        bool b = false;
+        bool accepted = false;
         InlineGap inlinegap = lineObject as InlineGap;
         if (inlinegap != null)
         {
             if (inlinegap.CreateGapSymbols)
-                b = true;
+                accepted = true;
         }
-        return b;
+        return accepted;
     }
 }
