@@ -340,8 +340,8 @@ namespace PnID_AutoPLANT
                   try
                   {
                     srcAttribute = transaction.GetObject(objectIdArray[index], OpenMode.ForRead) as AttributeReference;
-                    string str = this.TranslateTag(srcAttribute.Tag, dsc, sec);
-                    if (string.Compare(destAttribute.Tag, str, StringComparison.OrdinalIgnoreCase) == 0)
+                    string translatedTag = this.TranslateTag(srcAttribute.Tag, dsc, sec);
+                    if (string.Compare(destAttribute.Tag, translatedTag, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                       lastMatched = index;
                       break;
@@ -655,10 +655,10 @@ namespace PnID_AutoPLANT
       Section.ClassDsc dsc,
       Section sec)
     {
-      string str = null;
+      string key = null;
       // Section properties are searched before class extra properties; the first match stops the
       // search, and null is returned when neither maps the name.
-      for (int index = 0; index < 2 && str == null; ++index)
+      for (int index = 0; index < 2 && key == null; ++index)
       {
         Section.PropertiesMapping propertiesMapping = null;
         if (index == 0)
@@ -674,13 +674,13 @@ namespace PnID_AutoPLANT
           {
             if (string.Compare(keyValuePair.Value, name, StringComparison.OrdinalIgnoreCase) == 0)
             {
-              str = keyValuePair.Key;
+              key = keyValuePair.Key;
               break;
             }
           }
         }
       }
-      return str;
+      return key;
     }
   }
 }
