@@ -1179,9 +1179,9 @@ namespace Autodesk.ProcessPower.ReportCreator
 
                     foreach (PelberaDataRow dr in dt.Rows)
                     {
-                        string obj = dr[PlantDatabase.PnPID].ToString();
+                        string objectPid = dr[PlantDatabase.PnPID].ToString();
 
-                        if (!processedIds.ContainsKey(obj))
+                        if (!processedIds.ContainsKey(objectPid))
                         {
                             DataRowView[] drv = dv.FindRows(dr[PlantDatabase.PnPID]);
 
@@ -1195,13 +1195,13 @@ namespace Autodesk.ProcessPower.ReportCreator
                                 }
 
                                 vars = CreateGeneralVariables();
-                                vars.SetVariable(Variables.ObjectPID, obj);
+                                vars.SetVariable(Variables.ObjectPID, objectPid);
 
                                 reportData = new ReportData(dt1, vars);
 
                                 result.Add(reportData);
 
-                                processedIds.Add(obj,null);
+                                processedIds.Add(objectPid,null);
                             }
                         }
                     }
