@@ -84,7 +84,7 @@ namespace  Autodesk.ProcessPower.PnIDDwgValidation
 			// Only half of the DPI increase is applied to heights: a scale of 1.5 gives (1.5 - 1)
 			// / 2 + 1 = 1.25, so 20 becomes 25.
 			double comFactor = HiPPiUtils.GetMonitorDpiYScale(IntPtr.Zero);
-			comFactor = ((comFactor - (double)1) / (double)2) + (double)1;
+			comFactor = ((comFactor - 1) / 2) + 1;
 			return Convert.ToInt32(height * comFactor);
 		}
 
