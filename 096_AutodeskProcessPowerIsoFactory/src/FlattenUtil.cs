@@ -1409,8 +1409,8 @@ namespace Autodesk.ProcessPower.Iso.Factory
 
                 // The oblique is written as whole degrees inside an MText oblique block, which the
                 // read above can parse again.
-                int num = Convert.ToInt32(odblique / Math.PI * 180);
-                string suffix = MText.BlockBegin + MText.ObliqueChange + num.ToString() + ";" + t1.Text + MText.BlockEnd;
+                int obliqueDegrees = Convert.ToInt32(odblique / Math.PI * 180);
+                string suffix = MText.BlockBegin + MText.ObliqueChange + obliqueDegrees.ToString() + ";" + t1.Text + MText.BlockEnd;
                 t1.Contents = prefix + suffix;
                 Point3d p = GetXY3D((text as MText).Location);
                 t1.Location = p;

@@ -287,8 +287,8 @@ namespace Autodesk.ProcessPower.Iso.Generator
 
             // When an end is a tee or an elbow, the anchor there is its Middle point rather than
             // its Start or End.
-            bool flag = startComp is ThreePortFitting || startComp is Elbow;
-            bool flag2 = endComp is ThreePortFitting || endComp is Elbow;
+            bool startAtMiddle = startComp is ThreePortFitting || startComp is Elbow;
+            bool endAtMiddle = endComp is ThreePortFitting || endComp is Elbow;
 
             List<AnchorPointData> anchpts = FindAllInlineBranches(branch);
 
@@ -297,8 +297,8 @@ namespace Autodesk.ProcessPower.Iso.Generator
             // branch has inline fittings. The ends are added around them.
             if (dimType.UseBranchAsRefPoint && anchpts.Count > 0)
             {
-                anchpts.Insert(0, new AnchorPointData(flag ? EndPointType.Middle : EndPointType.Start, startIndex));
-                anchpts.Add(new AnchorPointData(flag2 ? EndPointType.Middle : EndPointType.End, endIndex));
+                anchpts.Insert(0, new AnchorPointData(startAtMiddle ? EndPointType.Middle : EndPointType.Start, startIndex));
+                anchpts.Add(new AnchorPointData(endAtMiddle ? EndPointType.Middle : EndPointType.End, endIndex));
 
                 if (locatingPointIndexes.Count > 1)
                 {
@@ -307,7 +307,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
                     // from the lower anchor, walking from the start. When the end is a fitting,
                     // the walk runs from the end downwards instead, so each chain hangs off the
                     // fitting side.
-                    if (!flag2)
+                    if (!endAtMiddle)
                     {
                         for (int i = 1; i < anchpts.Count; i++)
                         {
@@ -376,7 +376,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
                     // When exactly one end is a fitting, the locating point is tied to the side
                     // that has no inline fitting. If both sides or neither have one, it is tied to
                     // the fitting end.
-                    if (flag ^ flag2)
+                    if (startAtMiddle ^ endAtMiddle)
                     {
                         int myinline = anchpts.Count((AnchorPointData s) =>
                         { return s.Index < curLoc.Index && s.EndPointType == EndPointType.Middle; });
@@ -391,7 +391,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
                             loc = refAnch1;
                         }
                         else
-                            loc = flag ? refAnch1 : refAnch2;
+                            loc = startAtMiddle ? refAnch1 : refAnch2;
                     }
                     else
                     {
@@ -426,10 +426,10 @@ namespace Autodesk.ProcessPower.Iso.Generator
                     }
                 }
             }
-            else if (!flag2)
+            else if (!endAtMiddle)
             {
                 AddToSections(locSections,
-                    new AnchorPointData(flag ? EndPointType.Middle : EndPointType.Start, startIndex),
+                    new AnchorPointData(startAtMiddle ? EndPointType.Middle : EndPointType.Start, startIndex),
                     locatingPointIndexes);
             }
             else
@@ -437,11 +437,11 @@ namespace Autodesk.ProcessPower.Iso.Generator
                 // Reversed so that the chain runs outward from the end anchor.
                 locatingPointIndexes.Reverse();
                 AddToSections(locSections,
-                    new AnchorPointData(flag2 ? EndPointType.Middle : EndPointType.End, endIndex),
+                    new AnchorPointData(endAtMiddle ? EndPointType.Middle : EndPointType.End, endIndex),
                     locatingPointIndexes);
             }
 
-            secondRef = new AnchorPointData(flag ? EndPointType.Middle : EndPointType.Start, startIndex);
+            secondRef = new AnchorPointData(startAtMiddle ? EndPointType.Middle : EndPointType.Start, startIndex);
 
             foreach (AnchorPointData data in lstRefDims)
             {

@@ -1043,17 +1043,17 @@ namespace Autodesk.ProcessPower.Iso.Solver
                 models.Count() != 2)
                 return false;
 
-            int num1 = models.ElementAt(0).Components.Count(
+            int firstCount = models.ElementAt(0).Components.Count(
                 a => (a.Representation is Fitting || a.Representation is Pipe) &&
                       !Util.IsEndConnection(a.Representation));
-            int num2 = models.ElementAt(1).Components.Count(
+            int secondCount = models.ElementAt(1).Components.Count(
                 a => (a.Representation is Fitting || a.Representation is Pipe) && 
                      !Util.IsEndConnection(a.Representation));
-            if (num1 < minComponents || num2 < minComponents)
+            if (firstCount < minComponents || secondCount < minComponents)
             {
                 // One half may fall below minComponents only when the two halves together are
-                // small. Example: minComponents 10 rejects the split when num1 + num2 > 22.
-                if (num1 + num2 > 2 * minComponents * 1.1)
+                // small. Example: minComponents 10 rejects the split when firstCount + secondCount > 22.
+                if (firstCount + secondCount > 2 * minComponents * 1.1)
                     return false;
             }
 
