@@ -56,8 +56,8 @@ public partial class IsoClientCallback : IIsoServiceCallback
     public static bool CheckDwgFileExtension(string file)
     {
         string extension = Path.GetExtension(file);
-        string text = ".dwg";
-        return string.Compare(extension, text, ignoreCase: true) == 0;
+        string dwgExtension = ".dwg";
+        return string.Compare(extension, dwgExtension, ignoreCase: true) == 0;
     }
 
     /// <summary>
@@ -66,16 +66,16 @@ public partial class IsoClientCallback : IIsoServiceCallback
     [return: MarshalAs(UnmanagedType.U1)]
     public bool IsAnyDwgGenerated(JobItem item)
     {
-        bool flag = false;
+        bool generated = false;
         string[] array = null;
         if (item != null && item.GeneratedFiles != null)
         {
             Predicate<string> match = CheckDwgFileExtension;
             array = Array.FindAll(item.GeneratedFiles, match);
-            flag = ((array != null && array.Length > 0) ? true : false);
+            generated = ((array != null && array.Length > 0) ? true : false);
         }
         GC.KeepAlive(this);
-        return flag;
+        return generated;
     }
 
     public virtual void UpdatePCFUploadStatus(int status, int successCount)

@@ -97,28 +97,28 @@ internal partial class Module1
 
 	internal static string GetSplitPointCachingFilePath(string pipelineReference, [MarshalAs(UnmanagedType.I1)] bool bIsStartPoint)
 	{
-		string p;
-		string s = Autodesk.ProcessPower.PnP3dIsoUI.ISOUIUtils.GetSplitPointCacheFileFolder();
-		if (Directory.Exists(s))
+		string path;
+		string folder = Autodesk.ProcessPower.PnP3dIsoUI.ISOUIUtils.GetSplitPointCacheFileFolder();
+		if (Directory.Exists(folder))
 		{
-			string @as;
+			string format;
 			if (bIsStartPoint)
 			{
-				@as = "{0}\\{1}-StartPoint.xml";
+				format = "{0}\\{1}-StartPoint.xml";
 			}
 			else
 			{
-				@as = "{0}\\{1}-SplitPoints.xml";
+				format = "{0}\\{1}-SplitPoints.xml";
 			}
 			// The pipeline reference is stripped of invalid file name characters before it is used
 			// as part of the cache file name.
-			string t = Autodesk.ProcessPower.PnP3dIsoUI.ISOUIUtils.RemoveInvalidFileNameChars(pipelineReference);
-			p = string.Format(@as, s, t);
+			string fileName = Autodesk.ProcessPower.PnP3dIsoUI.ISOUIUtils.RemoveInvalidFileNameChars(pipelineReference);
+			path = string.Format(format, folder, fileName);
 			// Returns null when the folder or the file is missing, so callers never get a path to
 			// a file that does not exist.
-			if (File.Exists(p))
+			if (File.Exists(path))
 			{
-				return p;
+				return path;
 			}
 		}
 		return null;
@@ -134,27 +134,27 @@ internal partial class Module1
 		{
 			return null;
 		}
-		List<Autodesk.ProcessPower.PnP3dIsoUI.SplitPointInfo> p;
-		bool s;
-		Autodesk.ProcessPower.PnP3dIsoUI.SplitPointInfo t = null;
-		s = false;
+		List<Autodesk.ProcessPower.PnP3dIsoUI.SplitPointInfo> points;
+		bool found;
+		Autodesk.ProcessPower.PnP3dIsoUI.SplitPointInfo firstPoint = null;
+		found = false;
 		// Returns the first entry of the first non-empty list in dictionary order. Null or empty
 		// lists are skipped, and null is returned if none has entries.
 		foreach (KeyValuePair<string, List<Autodesk.ProcessPower.PnP3dIsoUI.SplitPointInfo>> item in startPointDic)
 		{
-			p = item.Value;
-			if (null != p && p.Count > 0)
+			points = item.Value;
+			if (null != points && points.Count > 0)
 			{
-				s = true;
-				t = p[0];
+				found = true;
+				firstPoint = points[0];
 				break;
 			}
 		}
-		if (!s)
+		if (!found)
 		{
 			return null;
 		}
-		return t;
+		return firstPoint;
 	}
 
 	internal static List<string> getDwgCandidatesForStartPoint(Autodesk.ProcessPower.PnP3dIsoUI.SplitPointInfo startPoint, Dictionary<string, List<Autodesk.ProcessPower.PnP3dIsoUI.SplitPointInfo>> startPointDic)
@@ -203,21 +203,21 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.I1)]
 	internal static bool IsAcadAssemblyLoadable()
 	{
-		bool p = false;
-		string s = Autodesk.ProcessPower.Common.RegUtils.GetAcadVerticalPath("PnP3dIsoUI.dll");
+		bool loadable = false;
+		string assemblyPath = Autodesk.ProcessPower.Common.RegUtils.GetAcadVerticalPath("PnP3dIsoUI.dll");
 		try
 		{
 			// Any load failure, including a null or bad path, makes this return false instead of
 			// throwing.
-			if (Assembly.LoadFrom(s) != null)
+			if (Assembly.LoadFrom(assemblyPath) != null)
 			{
-				p = true;
+				loadable = true;
 			}
 		}
 		catch (Exception)
 		{
 		}
-		return p;
+		return loadable;
 	}
 
 	internal static void SetupIsoTypes()
