@@ -507,12 +507,12 @@ internal partial class Module1 {
     }
 
     /// <summary>
-    /// Deleting destructor. Bit 1 of A_0 decides whether the 24-byte block is freed after
+    /// Deleting destructor. Bit 1 of flags decides whether the 24-byte block is freed after
     /// destruction; without it only the destructor runs. The pointer is returned either way.
     /// </summary>
-    internal static unsafe void* StringArrayScalarDelete(AcPpStringArray* a, uint A_0) {
+    internal static unsafe void* StringArrayScalarDelete(AcPpStringArray* a, uint flags) {
         StringArrayDestruct(a);
-        if ((A_0 & 1) != 0) {
+        if ((flags & 1) != 0) {
             delete(a, 24);
         }
         return a;
@@ -540,10 +540,10 @@ internal partial class Module1 {
     /// Deleting destructor. With bit 1 set, bit 4 chooses how the block is freed: clear frees it
     /// through acHeapFree, set frees it with the 48-byte sized delete.
     /// </summary>
-    internal static unsafe void* AcStringScalarDelete(AcString* a, uint A_0) {
+    internal static unsafe void* AcStringScalarDelete(AcString* a, uint flags) {
         md(a);
-        if ((A_0 & 1) != 0) {
-            if ((A_0 & 4) == 0) {
+        if ((flags & 1) != 0) {
+            if ((flags & 4) == 0) {
                 if (a != null) {
                     acHeapFree(null, a);
                 }
@@ -809,7 +809,7 @@ internal partial class Module1 {
     }
 
     [PrePrepareMethod, ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success), SecurityCritical]
-    internal static void DomainUnload(object A_0, EventArgs A_1) {
+    internal static void DomainUnload(object source, EventArgs arguments) {
         // Only the first unload notification after a successful initialization does any work.
         // Interlocked.Exchange flips the flag atomically, so concurrent or repeated unload events
         // cannot run the exit callbacks twice.
