@@ -137,8 +137,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
         {
             var p1 = new Point3d(v3d.X, v3d.Y, v3d.Z);
             var p2 = p1 + v3d;
-            var v = GetXY2D(p2) - GetXY2D(p1);
-            return v;
+            return GetXY2D(p2) - GetXY2D(p1);
         }
 
         /// <summary>

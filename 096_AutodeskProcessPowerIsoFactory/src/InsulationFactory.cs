@@ -71,8 +71,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
             var polyline = new Polyline();
             polyline.AddVertexAt(polyline.NumberOfVertices, start, 0, 0, 0);
             polyline.AddVertexAt(polyline.NumberOfVertices, end, 0, 0, 0);
-            var entity = new ModelEntity(insulation, polyline) { LayerName = layerName };
-            return entity;
+            return new ModelEntity(insulation, polyline) { LayerName = layerName };
         }
 
         private bool IsInsulationForRoundElbow(Insulation insulation)
@@ -243,8 +242,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
                 new Point3dCollection(new[] { start, midPoint1, midPoint2, end }),
                 new DoubleCollection(new[] { 0.0, 0.0, 0.0, 0.0, 1.0, 1.0, 1.0, 1.0 }),
                 new DoubleCollection(), 0.0, 0.0);
-            var entity = new ModelEntity(insulation, curve) { LayerName = layerName };
-            return entity;
+            return new ModelEntity(insulation, curve) { LayerName = layerName };
         }
 
         /// <summary>

@@ -41,8 +41,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
 			if (ret == null)
 				return null;
 
-			var list = ret.ToList();
-			return list;
+			return ret.ToList();
 		}
 
 		private IEnumerable<DrawingEntity> HandleCheckValveArrowDirection(Component component, IEnumerable<DrawingEntity> entities)

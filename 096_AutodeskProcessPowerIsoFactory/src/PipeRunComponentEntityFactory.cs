@@ -469,8 +469,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
                 var y = Convert.ToDouble(tokens[1]);
                 var z = Convert.ToDouble(tokens[2].Substring(0, tokens[2].Length - 1));
 
-                var pt = new Point3d(x, y, z);
-                return pt;
+                return new Point3d(x, y, z);
             }
 
             return new Point3d();

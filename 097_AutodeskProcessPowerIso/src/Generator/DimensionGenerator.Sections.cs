@@ -364,9 +364,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
                 return null;
             }
 
-            var ribbon = new RibbonPlane(branch.Start, branch.End, branch.XAxis, offset);
-
-            return ribbon;
+            return new RibbonPlane(branch.Start, branch.End, branch.XAxis, offset);
         }
 
         /// <summary>

@@ -458,8 +458,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
                 return null;
             }
 
-            IsoTableTemplate template = templates.First();
-            return template;
+            return templates.First();
         }
 
         /// <summary>

@@ -267,8 +267,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
             return IsSpecialBranch(isomodel, theme, branch, (first, last) =>
             {
                 var instrumentEnd = "instrument";
-                var result = (first.ClassName?.ToLower().StartsWith(instrumentEnd) ?? false) || (last.ClassName?.ToLower().StartsWith(instrumentEnd) ?? false);
-                return result;
+                return (first.ClassName?.ToLower().StartsWith(instrumentEnd) ?? false) || (last.ClassName?.ToLower().StartsWith(instrumentEnd) ?? false);
             });
 
         }

@@ -398,8 +398,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
         public double Compute(SplitModelSearchState searchState)
         {
 
-            double q = searchState.Fitness;
-            return q;
+            return searchState.Fitness;
         }
 
         #endregion
@@ -845,8 +844,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
         public override ISuccessorsIterator<SplitModelSearchState> Create(SplitModelSearchState state)
         {
             SplitModelIterator iterator = new SplitModelIterator(m_problem);
-            ISuccessorsIterator<SplitModelSearchState> x = iterator.Initialize(state, Heuristic);
-            return x;
+            return iterator.Initialize(state, Heuristic);
         }
 
         #endregion

@@ -140,8 +140,6 @@ public static class MaskInfo
 
         var maskStr = new string('*', maskCount);
         // Replace changes every place the middle text appears, not just the one at pos.
-        var result = input.Replace(input.Substring(pos, maskCount), maskStr);
-
-        return result;
+        return input.Replace(input.Substring(pos, maskCount), maskStr);
     }
 }
