@@ -979,7 +979,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
                     var hatch = GetProjectedHatch(obj as Hatch, db);
                     if (hatch != null)
                     {
-                        projectedEnties.Add(hatch as Entity);
+                        projectedEnties.Add(hatch);
                     }
 
                     obj.Dispose();
@@ -1224,7 +1224,7 @@ namespace Autodesk.ProcessPower.Iso.Factory
                     || Util.FuzzyEqual(angle, Radians270)
                     || Util.FuzzyEqual(angle, 2 * Math.PI))
                 {
-                    return txtStyleTbl.Has(txtStyleName) ? (ObjectId)txtStyleTbl[txtStyleName] : ObjectId.Null;
+                    return txtStyleTbl.Has(txtStyleName) ? txtStyleTbl[txtStyleName] : ObjectId.Null;
                 }
 
                 // The angle is clamped to plus or minus the threshold, 85 degrees by default,

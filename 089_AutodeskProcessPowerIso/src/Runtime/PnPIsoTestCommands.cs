@@ -310,7 +310,7 @@ namespace Autodesk.ProcessPower.Iso.Runtime
                     if (hatch == null)
                         return;
 
-                    ent = hatch as Hatch;
+                    ent = hatch;
                     // The table area is the hatch's bounding box, so the corners are the extents
                     // minimum and maximum, not the picked points.
                     Extents3d bounds = ent.GeometricExtents;

@@ -316,7 +316,7 @@ namespace Autodesk.ProcessPower.Iso.Generator
                             // If any dimension generated in every single group,
                             // the generation procedure mark will be true.
                             bool oneIsGenerated = false;
-                            IEnumerable<HashSet<PipeRunComponent>> splittedGroups = SplitDiscontinuousComponentSet(curBranch as Data.Branch, comps);
+                            IEnumerable<HashSet<PipeRunComponent>> splittedGroups = SplitDiscontinuousComponentSet(curBranch, comps);
                             foreach (HashSet<PipeRunComponent> comp in splittedGroups)
                             {
                                 if (IsLocatingDimension(curType))

@@ -397,7 +397,7 @@ namespace Autodesk.ProcessPower.Iso.Solver
             AdvancedAnnotationDimensionGenerator dims = (AdvancedAnnotationDimensionGenerator)generator.Generators.Find(g => g is AdvancedAnnotationDimensionGenerator);
             if (dims == null)
                 return;
-            DimensionGenerator d = (DimensionGenerator)dims.DimensionGenerator;
+            DimensionGenerator d = dims.DimensionGenerator;
 
             if (d != null)
             {
