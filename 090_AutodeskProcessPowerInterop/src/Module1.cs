@@ -970,23 +970,23 @@ internal partial class Module1 {
     [SecurityCritical, DebuggerStepThrough]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool TryEnterLock() {
-        bool obj = false;
+        bool entered = false;
         if (IsLockHandleSet()) {
             EnterLock();
-            obj = true;
+            entered = true;
         }
-        return obj;
+        return entered;
     }
 
     [SecurityCritical, DebuggerStepThrough]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool TryExitLock() {
-        bool obj = false;
+        bool exited = false;
         if (IsLockHandleSet()) {
             ExitLock();
-            obj = true;
+            exited = true;
         }
-        return obj;
+        return exited;
     }
 
     [SecurityCritical, DebuggerStepThrough]
@@ -1004,7 +1004,7 @@ internal partial class Module1 {
     [SecurityCritical, DebuggerStepThrough]
     internal static unsafe int _initatexit_m() {
         bool flag = true;
-        int obj = 0;
+        int initialized = 0;
         if (AcquireLockRef() == flag) {
             // 256 bytes holds 32 eight-byte function pointers, matching the capacity of 32 set
             // below. The list start is kept only in encoded form, so it must be decoded before
@@ -1013,9 +1013,9 @@ internal partial class Module1 {
             ig = (delegate*<void>*)(void*)EncodePointer((void*)intPtr);
             ik = ig;
             ih = 32;
-            obj = 1;
+            initialized = 1;
         }
-        return obj;
+        return initialized;
     }
 
     [SecurityCritical, DebuggerStepThrough]
