@@ -404,7 +404,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 		/// Deletes every linked row along with its link; rows already gone are skipped. Returns
 		/// true whenever a relationship array was returned, even an empty one.
 		/// </summary>
-		protected bool DeleteAllConnected ( string relTypeName, string roleName1, string roleName2 )
+		protected bool DeleteAllConnected ( string relTypeName, string originRoleName, string destRoleName )
 		{
 			PnPRelationship[] dbRelationships;
 			PnPRelationship dbRelationship;
@@ -416,7 +416,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 
 			if ( IsValid )
 			{
-				dbRelationships = GetRelationships(relTypeName, roleName1);
+				dbRelationships = GetRelationships(relTypeName, originRoleName);
 				if ( dbRelationships != null )
 				{
 					numRelationships = dbRelationships.Length;
@@ -425,7 +425,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 					for ( arrayIndex = 0; arrayIndex < numRelationships; arrayIndex++ )
 					{
 						dbRelationship = dbRelationships[arrayIndex];
-						rowId = (int) dbRelationship[roleName2];
+						rowId = (int) dbRelationship[destRoleName];
 						PnPRow row = m_projectDb.GetRow(rowId);
 						dbRelationship.Delete();
 						if ( row != null )
@@ -1146,7 +1146,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 		}
 
 
-		protected virtual void Dispose ( bool flag )
+		protected virtual void Dispose ( bool disposing )
 		{
 			return;
 		}

@@ -35,25 +35,25 @@ namespace Autodesk.ProcessPower.Drawings2d
 
 		public virtual IDwgViewConfiguration[] AsArray()
 		{
-			int num;
+			int index;
 			// Every row of the view configuration table becomes one wrapper; an empty table gives
 			// an empty array, not null.
-			PnPRow[] array = ProjectDatabase.Tables[DwgViewConfiguration.s_DwgViewConfTBLNAME].Select();
-			int num2 = array.Length;
-			IDwgViewConfiguration[] array2 = new IDwgViewConfiguration[num2];
-			num = 0;
+			PnPRow[] rows = ProjectDatabase.Tables[DwgViewConfiguration.s_DwgViewConfTBLNAME].Select();
+			int rowCount = rows.Length;
+			IDwgViewConfiguration[] configurations = new IDwgViewConfiguration[rowCount];
+			index = 0;
 
-			if (0 < num2)
+			if (0 < rowCount)
 			{
 				do
 				{
-					DwgViewConfiguration dwgViewConfiguration = new DwgViewConfiguration(m_sheetDefs, array[num]);
-					array2[num] = dwgViewConfiguration;
-					num++;
+					DwgViewConfiguration dwgViewConfiguration = new DwgViewConfiguration(m_sheetDefs, rows[index]);
+					configurations[index] = dwgViewConfiguration;
+					index++;
 				}
-				while (num < array.Length);
+				while (index < rows.Length);
 			}
-			return array2;
+			return configurations;
 		}
 
 		public virtual bool Remove(string name)
