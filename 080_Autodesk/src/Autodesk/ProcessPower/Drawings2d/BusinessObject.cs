@@ -383,7 +383,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 					{
 						// The destination id is read before the relationship is deleted, since it
 						// cannot be read afterwards.
-						destRowId = (int) dbRelationship[destRoleName];
+						destRowId = dbRelationship[destRoleName];
 						foundRow = m_projectDb.GetRow(destRowId);
 						dbRelationship.Delete();
 						foundRow.Delete();
@@ -425,7 +425,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 					for ( arrayIndex = 0; arrayIndex < numRelationships; arrayIndex++ )
 					{
 						dbRelationship = dbRelationships[arrayIndex];
-						rowId = (int) dbRelationship[destRoleName];
+						rowId = dbRelationship[destRoleName];
 						PnPRow row = m_projectDb.GetRow(rowId);
 						dbRelationship.Delete();
 						if ( row != null )
@@ -557,7 +557,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 			if ( (row != null) && (!string.IsNullOrEmpty(stringName)) )
 			{
 				// A null string is stored as "" so the column never holds null.
-				row[stringName] = ((string) null == value) ? ("") : ((string) value.Clone());
+				row[stringName] = (null == value) ? ("") : ((string) value.Clone());
 				return;
 			}
 			else
@@ -1015,7 +1015,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 
 		protected static void CreateInt32Schema ( PnPTable table, string int32Name )
 		{
-			PnPColumn column = new PnPColumn(int32Name, typeof(int), (int) 0);
+			PnPColumn column = new PnPColumn(int32Name, typeof(int), 0);
 			table.Columns.Add(column);
 			return;
 		}
@@ -1023,7 +1023,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 
 		protected static void CreateInt64Schema ( PnPTable table, string int64Name )
 		{
-			PnPColumn column = new PnPColumn(int64Name, typeof(long), (int) 0);
+			PnPColumn column = new PnPColumn(int64Name, typeof(long), 0);
 			table.Columns.Add(column);
 			return;
 		}
@@ -1031,7 +1031,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 
 		protected static void CreateDoubleSchema ( PnPTable table, string doubleName )
 		{
-			PnPColumn column = new PnPColumn(doubleName, typeof(double), (int) 0);
+			PnPColumn column = new PnPColumn(doubleName, typeof(double), 0);
 			table.Columns.Add(column);
 			return;
 		}
@@ -1039,7 +1039,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 
 		protected static void CreateBooleanSchema ( PnPTable table, string booleanName )
 		{
-			PnPColumn column = new PnPColumn(booleanName, typeof(bool), (int) 0);
+			PnPColumn column = new PnPColumn(booleanName, typeof(bool), 0);
 			table.Columns.Add(column);
 			return;
 		}
@@ -1066,7 +1066,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 			for ( uint index = 0; index < 3; index++ )
 			{
 				string columnName = GetPoint3dCoordColName(pointName, index);
-				PnPColumn column = new PnPColumn(columnName, typeof(double), (int) 0);
+				PnPColumn column = new PnPColumn(columnName, typeof(double), 0);
 				table.Columns.Add(column);
 			}
 			return;
@@ -1080,7 +1080,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 				for ( uint colIdx = 0; colIdx < 4; ++colIdx )
 				{
 					string columnName = GetMatrix3dElementColName(matrixName, rowIdx, colIdx);
-					PnPColumn column = new PnPColumn(columnName, typeof(double), (int) 0);
+					PnPColumn column = new PnPColumn(columnName, typeof(double), 0);
 					table.Columns.Add(column);
 				}
 			}

@@ -363,7 +363,7 @@ internal partial class ModelQueryByBox : ModelQuery
   private void ReleaseQueryBox()
   {
     Autodesk.AutoCAD.DatabaseServices.Solid3d? queryBox = this.m_queryBox;
-    if (((object)queryBox) is not null)
+    if (queryBox is not null)
       queryBox.Dispose();
     System.GC.KeepAlive(this);
   }

@@ -61,12 +61,12 @@ namespace Autodesk.ProcessPower.Drawings2d
 			if (Contains(name))
 			{
 				(this[name] as BusinessObject).Delete();
-				GC.KeepAlive((object)this);
+				GC.KeepAlive(this);
 				return true;
 			}
 			// Keeps this object reachable until the database calls above have finished, so
 			// m_sheetDefs stays usable throughout.
-			GC.KeepAlive((object)this);
+			GC.KeepAlive(this);
 			return false;
 		}
 
@@ -75,10 +75,10 @@ namespace Autodesk.ProcessPower.Drawings2d
 			if (Contains(viewConf))
 			{
 				(viewConf as BusinessObject).Delete();
-				GC.KeepAlive((object)this);
+				GC.KeepAlive(this);
 				return true;
 			}
-			GC.KeepAlive((object)this);
+			GC.KeepAlive(this);
 			return false;
 		}
 
@@ -90,14 +90,14 @@ namespace Autodesk.ProcessPower.Drawings2d
 			{
 				// The name is turned into a SQL literal before it goes into the filter, so quotes
 				// in the name do not break the query.
-				PnPRow[] array = ProjectDatabase.Tables[DwgViewConfiguration.s_DwgViewConfTBLNAME].Select(string.Format("{0}={1}", (object)DwgViewConfiguration.s_ViewConfNameCOLNAME
-													, (object)PnPDatabase.ToSQLLiteral((object)name)));
+				PnPRow[] array = ProjectDatabase.Tables[DwgViewConfiguration.s_DwgViewConfTBLNAME].Select(string.Format("{0}={1}", DwgViewConfiguration.s_ViewConfNameCOLNAME
+													, PnPDatabase.ToSQLLiteral(name)));
 				if (array != null)
 				{
 					result = ((array.Length > 0) ? true : false);
 				}
 			}
-			GC.KeepAlive((object)this);
+			GC.KeepAlive(this);
 			return result;
 		}
 
@@ -106,10 +106,10 @@ namespace Autodesk.ProcessPower.Drawings2d
 			if (viewConf != null)
 			{
 				bool result = Contains(viewConf.ViewConfigurationName);
-				GC.KeepAlive((object)this);
+				GC.KeepAlive(this);
 				return result;
 			}
-			GC.KeepAlive((object)this);
+			GC.KeepAlive(this);
 			return false;
 		}
 
@@ -121,11 +121,11 @@ namespace Autodesk.ProcessPower.Drawings2d
 		{
 			get
 			{
-				PnPRow[] array = ProjectDatabase.Tables[DwgViewConfiguration.s_DwgViewConfTBLNAME].Select(string.Format("{0}={1}", (object)DwgViewConfiguration.s_ViewConfNameCOLNAME
-													, (object)PnPDatabase.ToSQLLiteral((object)name)));
+				PnPRow[] array = ProjectDatabase.Tables[DwgViewConfiguration.s_DwgViewConfTBLNAME].Select(string.Format("{0}={1}", DwgViewConfiguration.s_ViewConfNameCOLNAME
+													, PnPDatabase.ToSQLLiteral(name)));
 				if (array != null && array.Length != 0)
 					return new DwgViewConfiguration(m_sheetDefs, array[0]);
-				GC.KeepAlive((object)this);
+				GC.KeepAlive(this);
 				return null;
 			}
 		}
@@ -135,7 +135,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 			get
 			{
 				PnPDatabase result = m_sheetDefs.ProjectDatabase;
-				GC.KeepAlive((object)this);
+				GC.KeepAlive(this);
 				return result;
 			}
 		}
