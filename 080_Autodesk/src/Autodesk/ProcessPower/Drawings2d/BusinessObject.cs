@@ -83,8 +83,7 @@ namespace Autodesk.ProcessPower.Drawings2d
 
 		public int GetRowId()
 		{
-			int rowId = m_rowId;
-			return rowId;
+			return m_rowId;
 		}
 
 

@@ -112,8 +112,7 @@ namespace Autodesk.ProcessPower.Drawings2d
       }
       get
       {
-        string val = GetStringProperty(m_ValueCOLNAME);
-        return val;
+        return GetStringProperty(m_ValueCOLNAME);
       }
     }
     #endregion
