@@ -1491,25 +1491,25 @@ public partial class IsometricPaths : UserControl
             Collection<IsoConfig.IsoTitleBlockAttribute> userProperties = PnPIsoSettingsAccess.IsoSettingsInteractor.GetExistingAttributes();
             if (userProperties != null && userProperties.Count > 0)
             {
-                foreach (IsoConfig.IsoTitleBlockAttribute item3 in userProperties)
+                foreach (IsoConfig.IsoTitleBlockAttribute attribute in userProperties)
                 {
                     // User attribute keys starting with "Attribute" (ordinal, case-sensitive) are
                     // skipped.
-                    if (item3.Key.StartsWith("Attribute", StringComparison.Ordinal))
+                    if (attribute.Key.StartsWith("Attribute", StringComparison.Ordinal))
                     {
                         continue;
                     }
 
-                    item = GetModelItemInAllItems(item3.Tag);
+                    item = GetModelItemInAllItems(attribute.Tag);
                     if (item == null)
                     {
                         item = new ModelPropertyItem();
-                        item.DisplayName = item3.Tag;
-                        item.PropertyName = item3.Tag;
+                        item.DisplayName = attribute.Tag;
+                        item.PropertyName = attribute.Tag;
                         item.CategoryName = null;
                     }
 
-                    item.GlobalName = item3.Key;
+                    item.GlobalName = attribute.Key;
 
                     if (!DoesItemExist(item))
                     {

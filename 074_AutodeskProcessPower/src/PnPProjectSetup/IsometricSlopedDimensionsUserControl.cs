@@ -209,32 +209,32 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
           IsoSettingsInteractor.ShowFallsUI ShowFallsAs)
         {
             // This stays -1 for a value not listed, which RefreshForm uses to show no selection.
-            int num = -1;
+            int index = -1;
             switch (ShowFallsAs)
             {
                 case IsoSettingsInteractor.ShowFallsUI.NoViewport:
-                    num = 0;
+                    index = 0;
                     break;
                 case IsoSettingsInteractor.ShowFallsUI.MinViewport:
-                    num = 1;
+                    index = 1;
                     break;
                 case IsoSettingsInteractor.ShowFallsUI.TopViewport:
-                    num = 2;
+                    index = 2;
                     break;
                 case IsoSettingsInteractor.ShowFallsUI.SideViewport:
-                    num = 3;
+                    index = 3;
                     break;
                 case IsoSettingsInteractor.ShowFallsUI.ViewportThree:
-                    num = 4;
+                    index = 4;
                     break;
                 case IsoSettingsInteractor.ShowFallsUI.ViewportFour:
-                    num = 5;
+                    index = 5;
                     break;
                 case IsoSettingsInteractor.ShowFallsUI.MaxViewport:
-                    num = 6;
+                    index = 6;
                     break;
             }
-            return num;
+            return index;
         }
 
         private void comboBox_IsoStyle_SelectedIndexChanged(

@@ -124,7 +124,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 m_objectDefinitionTreeView.Nodes.AddRange(FittingNodes);
                 m_objectDefinitionTreeView.EndUpdate();
             }
-            catch (Exception ex2) { Autodesk.ProcessPower.ProjectManager.Error.ReportException(ex2); }
+            catch (Exception ex) { Autodesk.ProcessPower.ProjectManager.Error.ReportException(ex); }
         }
 
         /// <summary>

@@ -168,11 +168,11 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                     }
                     else
                     {
-                        double num;
+                        double parsedNumber;
                         bool bParseError = false;
                         try
                         {
-                            num = double.Parse(sMatchesTo);
+                            parsedNumber = double.Parse(sMatchesTo);
                         }
                         catch
                         {

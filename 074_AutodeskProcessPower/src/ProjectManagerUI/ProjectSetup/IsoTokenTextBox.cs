@@ -198,14 +198,14 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                     // under the pointer, so tokens can be reordered within a line but not moved
                     // between lines. The first inline's paragraph stands for the whole list.
                     System.Collections.Generic.List<System.Windows.Documents.Inline> data = e.Data?.GetData(IsoTokenTextBox.FormatInDragDrop) as System.Collections.Generic.List<System.Windows.Documents.Inline>;
-                    bool flag = false;
+                    bool sameParagraph = false;
                     if (data != null && data.Count > 0)
                     {
                         System.Windows.Documents.Paragraph parent = data[0].Parent as System.Windows.Documents.Paragraph;
                         if (parent != null && parent == paragraph)
-                            flag = true;
+                            sameParagraph = true;
                     }
-                    if (flag)
+                    if (sameParagraph)
                     {
                         this.CaretPosition = positionFromPoint;
                     }
@@ -343,14 +343,14 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                         // in place as a new run, and only the part from the offset onward is
                         // collected. For "ABCDE" with the selection starting at offset 2, "AB"
                         // stays and "CDE" is returned as a selected inline.
-                        string text1 = parent2.Text.Remove(offsetToPosition);
-                        string text2 = parent2.Text.Substring(offsetToPosition);
+                        string textBefore = parent2.Text.Remove(offsetToPosition);
+                        string textAfter = parent2.Text.Substring(offsetToPosition);
                         // Both halves are inserted before the original run is removed, so
                         // positions taken from the original run are still valid while the halves
                         // are created.
-                        System.Windows.Documents.Run run1 = new System.Windows.Documents.Run(text1, parent2.ContentStart);
+                        System.Windows.Documents.Run run1 = new System.Windows.Documents.Run(textBefore, parent2.ContentStart);
                         run1.Foreground = parent2.Foreground;
-                        System.Windows.Documents.Run run2 = new System.Windows.Documents.Run(text2, run1.ContentEnd);
+                        System.Windows.Documents.Run run2 = new System.Windows.Documents.Run(textAfter, run1.ContentEnd);
                         run2.Foreground = parent2.Foreground;
                         TokenItem tokenItem;
                         if (parent2.Tag != null)
@@ -578,10 +578,10 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
         {
             if (dpObj == null)
                 return false;
-            bool flag = false;
+            bool blockRemove = false;
             if (dpObj is System.Windows.Documents.Paragraph || dpObj is System.Windows.Documents.Figure)
             {
-                flag = true;
+                blockRemove = true;
             }
             else
             {
@@ -595,7 +595,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                         {
                             if (!tag.Removable)
                             {
-                                flag = true;
+                                blockRemove = true;
                                 handled = true;
                             }
                             else if (tag.IsKey && inlineUiContainer.Child is System.Windows.Controls.StackPanel group && group.Children != null && group.Children.Count > 0)
@@ -613,7 +613,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                         (inlineUiContainer.Child as System.Windows.Controls.StackPanel)?.Children?.Clear();
                 }
             }
-            return flag;
+            return blockRemove;
         }
 
         public void InitializeTokenTextBox(System.Collections.Generic.List<TokenItem> tokenItems)

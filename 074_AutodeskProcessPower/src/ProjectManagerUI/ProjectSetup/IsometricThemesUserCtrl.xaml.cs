@@ -362,13 +362,13 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                 new DisplaySetting() { DisplayName = Local_Resources.Isometric_Theme_SymbolScale, Value = themeData.SymbolScale, UpdateAction = action },
                 new DisplaySetting() { DisplayName = Local_Resources.Isometric_Theme_Smallbore_Sizes, Value =strSize, Source= sizes,UpdateAction = (newValue) =>
                 {
-                        string text1= newValue.ToString();
+                        string sizeText= newValue.ToString();
 
-                        NominalDiameter noD=NominalDiameter.FromDisplayString(NominalDiameterMap.DefaultMap, text1);
+                        NominalDiameter noD=NominalDiameter.FromDisplayString(NominalDiameterMap.DefaultMap, sizeText);
                         // "G29" writes the size without trailing zeros, e.g. 2.0 becomes "2" and
                         // 1.5 stays "1.5".
                         PnPIsoSettingsAccess.IsoSettingsInteractor.SetSmallBoreSize(noD.Value.ToString("G29"));
-                        themeData.ConnectionSize = text1;
+                        themeData.ConnectionSize = sizeText;
                         // The criteria are redrawn so the ConnectionSize line shows the newly
                         // picked size.
                         UpdateFilterAttributes();

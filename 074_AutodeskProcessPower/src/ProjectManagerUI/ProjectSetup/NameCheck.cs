@@ -18,10 +18,10 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
 
             // Takes the largest numeric suffix, counting non-numeric pieces as 0; with "Pipe" and
             // "Pipe-2" taken, the result is "Pipe-3".
-            int num = matches.Select(c => Regex.Split(c, $"^{patternName}[-|_]?")).SelectMany(c => c)
+            int maxSuffix = matches.Select(c => Regex.Split(c, $"^{patternName}[-|_]?")).SelectMany(c => c)
                 .Select(s => int.TryParse(s, out int n) ? n : 0).DefaultIfEmpty(0).Max();
 
-            return $"{name}-{++num}";
+            return $"{name}-{++maxSuffix}";
         }
     }
 }
