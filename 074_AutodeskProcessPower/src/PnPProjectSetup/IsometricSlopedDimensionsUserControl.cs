@@ -93,7 +93,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             if (isoStyles == null)
                 return;
             foreach (AvailableIsoType isoStyle in isoStyles)
-                this.comboBox_IsoStyle.Items.Add((object)isoStyle);
+                this.comboBox_IsoStyle.Items.Add(isoStyle);
             // If switchIndex is out of range, nothing is selected and no style is loaded.
             if (this.comboBox_IsoStyle.Items.Count <= switchIndex || switchIndex < 0)
                 return;

@@ -103,7 +103,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             if (ISOUIUtils.ConvertSizeFromUserUnitsToDouble(textBox_distanceZ.Text, ref OffsetZ, m_ProjectUnitsType, false))
               orthoConfig.OffsetZ = OffsetZ;
 
-            Util.Serialize(OrthoConfigFile, (object)m_OrthoConfigDefinition, true);
+            Util.Serialize(OrthoConfigFile, m_OrthoConfigDefinition, true);
             // Cleared only after a successful write; if reading or writing throws, the flag stays
             // set and the next save tries again.
             m_OffsetWasChanged = false;
@@ -189,7 +189,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
     {
       string str = Util.ConvertSizeFromDoubleToUserUnits(InputValue, ProjectType);
       // Imperial values get no suffix; any other unit type gets " mm" appended.
-      if (!ProjectType.Equals((object) ProjectUnitsType.Imperial))
+      if (!ProjectType.Equals(ProjectUnitsType.Imperial))
         str += " mm";
       return str;
     }

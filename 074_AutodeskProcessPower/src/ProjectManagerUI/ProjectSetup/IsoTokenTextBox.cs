@@ -95,7 +95,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                 if (tag != null && tag.IsWhitespace)
                 {
                     parent.Text = string.Empty;
-                    parent.Tag = (object)new TokenItem()
+                    parent.Tag = new TokenItem()
                     {
                         Name = parent.Text,
                         DisplayName = parent.Text
@@ -122,12 +122,12 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             IsoTokenTextBox isoTokenTextBox = sender as IsoTokenTextBox;
             if (isoTokenTextBox == null)
                 return;
-            System.Collections.Generic.List<System.Windows.Documents.Inline> selectedInlines = this.GetSelectedInlines((System.Windows.Controls.RichTextBox)this, false);
+            System.Collections.Generic.List<System.Windows.Documents.Inline> selectedInlines = this.GetSelectedInlines(this, false);
             if (selectedInlines == null || selectedInlines.Count <= 0)
                 return;
             // Copying stores the live inline objects under the custom format. OnDrop reads this
             // format and copies the tags into new token items.
-            e.DataObject.SetData(IsoTokenTextBox.FormatInDragDrop, (object)selectedInlines);
+            e.DataObject.SetData(IsoTokenTextBox.FormatInDragDrop, selectedInlines);
         }
 
         private void MoveToTheEndOfFigure()
@@ -333,8 +333,8 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                     int offsetToPosition = parent2.ContentStart.GetOffsetToPosition(start);
                     if (offsetToPosition == 0)
                     {
-                        if (!selectedInlines.Contains((System.Windows.Documents.Inline)parent2))
-                            selectedInlines.Add((System.Windows.Documents.Inline)parent2);
+                        if (!selectedInlines.Contains(parent2))
+                            selectedInlines.Add(parent2);
                         start = parent2.ElementEnd;
                     }
                     else if (offsetToPosition > 0 && offsetToPosition < parent2.Text.Length)
@@ -387,7 +387,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                 tokenItem.Name = r.Text;
                 tokenItem.DisplayName = r.Text;
             }
-            r.Tag = (object)tokenItem;
+            r.Tag = tokenItem;
         }
 
         public void HandleUnremovableTokensOnPreviewKeyDown(
@@ -451,7 +451,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
             System.Windows.Documents.TextSelection selection = tb.Selection;
             if (selection == null || selection.IsEmpty)
                 return false;
-            System.Collections.Generic.List<System.Windows.Documents.Inline> generalInlines = tb.GetSelectedInlines((System.Windows.Controls.RichTextBox)tb, true);
+            System.Collections.Generic.List<System.Windows.Documents.Inline> generalInlines = tb.GetSelectedInlines(tb, true);
             if (generalInlines == null || generalInlines.Count <= 0)
                 return false;
             // When the selection covers an unremovable token or a figure, the selection is cut
@@ -509,7 +509,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                 // start of the next line. If the next line cannot be found, the exception is
                 // swallowed and the caret stays where it was.
                 System.Windows.Documents.LineBreak lineBreak = new System.Windows.Documents.LineBreak(inst.CaretPosition.GetInsertionPosition(System.Windows.Documents.LogicalDirection.Forward));
-                lineBreak.Tag = (object)new TokenItem()
+                lineBreak.Tag = new TokenItem()
                 {
                     IsLineBreak = true,
                     HasRemoveButton = false
@@ -670,7 +670,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                         {
                             System.Windows.Documents.LineBreak lineBreak = new System.Windows.Documents.LineBreak();
                             para.Inlines.Add((System.Windows.Documents.Inline)lineBreak);
-                            lineBreak.Tag = (object)t;
+                            lineBreak.Tag = t;
                         }
                         else if (t.ControlType != ControlType.Label)
                         {
@@ -683,19 +683,19 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                             if (TokenUtils.CheckWhitespaces(para, t))
                             {
                                 System.Windows.Documents.Run run = new System.Windows.Documents.Run("  ");
-                                run.Tag = (object)new TokenItem()
+                                run.Tag = new TokenItem()
                                 {
                                     IsWhitespace = true,
                                     HasRemoveButton = false
                                 };
                                 para.Inlines.Add((System.Windows.Documents.Inline)run);
                             }
-                            System.Windows.Style style = TokenUtils.Resources[(object)"TokenRun"] as System.Windows.Style;
+                            System.Windows.Style style = TokenUtils.Resources["TokenRun"] as System.Windows.Style;
                             System.Windows.Documents.Run run1 = new System.Windows.Documents.Run(t.DisplayName);
                             if (style != null)
                                 run1.Style = style;
                             run1.BaselineAlignment = System.Windows.BaselineAlignment.Center;
-                            run1.Tag = (object)t;
+                            run1.Tag = t;
                             para.Inlines.Add((System.Windows.Documents.Inline)run1);
                         }
                     }));
@@ -710,7 +710,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                 // The caret is placed after the new break so the following tokens go onto the new
                 // line.
                 System.Windows.Documents.LineBreak lineBreak = new System.Windows.Documents.LineBreak(this.CaretPosition);
-                lineBreak.Tag = (object)t;
+                lineBreak.Tag = t;
                 this.CaretPosition = lineBreak.ContentEnd;
             }
             else
@@ -725,7 +725,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                     if (tuple.Item1)
                     {
                         System.Windows.Documents.Run run1 = new System.Windows.Documents.Run("  ", this.CaretPosition);
-                        run1.Tag = (object)new TokenItem()
+                        run1.Tag = new TokenItem()
                         {
                             IsWhitespace = true,
                             HasRemoveButton = false
@@ -733,16 +733,16 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
                         this.CaretPosition = run1.ContentEnd;
                     }
                     System.Windows.Documents.Run run = new System.Windows.Documents.Run(t.DisplayName, this.CaretPosition);
-                    System.Windows.Style style = TokenUtils.Resources[(object)"TokenRun"] as System.Windows.Style;
+                    System.Windows.Style style = TokenUtils.Resources["TokenRun"] as System.Windows.Style;
                     if (style != null)
                         run.Style = style;
                     run.BaselineAlignment = System.Windows.BaselineAlignment.Center;
-                    run.Tag = (object)t;
+                    run.Tag = t;
                     this.CaretPosition = run.ContentEnd;
                     if (!tuple.Item2)
                         return;
                     System.Windows.Documents.Run run2 = new System.Windows.Documents.Run("  ", this.CaretPosition);
-                    run2.Tag = (object)new TokenItem()
+                    run2.Tag = new TokenItem()
                     {
                         IsWhitespace = true,
                         HasRemoveButton = false

@@ -475,7 +475,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         {
             // The category is matched by its displayed resource text, so these strings must stay
             // the ones PopulateCategoryList adds.
-            string currentCat = (string)m_listRefObjectType.SelectedItem.ToString();
+            string currentCat = m_listRefObjectType.SelectedItem.ToString();
             if (string.Compare(currentCat, LocalResources.IDS_REFCATEGORY_EQUIPMENTITEM, StringComparison.Ordinal) == 0)
             {
                 m_selectedClass = "Equipment";
