@@ -329,7 +329,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             bool bCustomEnclosureType = true;
             if((enclosure == PnPIsoMessageEnclosure.Triangular) 
                 || (enclosure == PnPIsoMessageEnclosure.DiamondShaped)
-                || (enclosure == (PnPIsoMessageEnclosure)9)
+                || (enclosure == PnPIsoMessageEnclosure.BIPIdentifier)
                 )
                 bCustomEnclosureType = true;
             else
