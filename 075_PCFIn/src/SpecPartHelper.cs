@@ -254,8 +254,7 @@ namespace PCFIn
             Dictionary<SpecPart, int> specParts = TryFetchSpecParts(specName, partName, nameValues);
             if (specParts.Count == 0) { return null; }
 
-            SpecPart result = specParts.First().Key;
-            return result;
+            return specParts.First().Key;
         }
 
         public static bool IsPlaceHolderSpecPart(string spec)

@@ -56,8 +56,7 @@ namespace PCFIn
             if (editor.UseCommandLineInterface)
             {
                 string file = GetFileForOpen(editor, message, filter);
-                string[] files = new string[1] { file };
-                return files;
+                return new string[1] { file };
             }
             else
             {
@@ -67,8 +66,7 @@ namespace PCFIn
                 {
                     return null;
                 }
-                string[] files = openFileDialog.GetFilenames();
-                return files;
+                return openFileDialog.GetFilenames();
             }
         }
 

@@ -70,8 +70,7 @@ namespace IsoConfigEditor
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            object[] values = (value as String).Split(' ');
-            return values;
+            return (value as String).Split(' ');
         }
     }
 

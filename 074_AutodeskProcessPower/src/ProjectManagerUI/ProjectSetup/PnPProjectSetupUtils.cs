@@ -114,8 +114,7 @@ namespace Autodesk.ProcessPower.ProjectManagerUI.ProjectSetup
         //GetNewIsoStyleButtonImage
         public static Bitmap GetNewIsoStyleButtonImage()
         {
-            Bitmap bmp = HiPPiUtils.GetBitmap("RCDATA_ICO_LIGHT_ISO_NEW_STYLE");
-            return bmp;
+            return HiPPiUtils.GetBitmap("RCDATA_ICO_LIGHT_ISO_NEW_STYLE");
         }
         //GetCurrentSpec
         public static string GetCurrentSpec()

@@ -386,8 +386,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 conditions = string.Format("({0}=E1.{0} OR {0}=E2.{0})", propName);
               }
               // Create a new node with the new conditions
-              PnPQryNode newNode = parser.ParseCondition(conditions);
-              return newNode;
+              return parser.ParseCondition(conditions);
             }
           }
           else
