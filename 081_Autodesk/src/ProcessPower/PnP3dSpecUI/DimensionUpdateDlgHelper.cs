@@ -89,7 +89,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
             // Cell i is built for enum value i, so the enum's numeric order 0..3 decides the cell
             // order. AssignValueForGridRow indexes cells by (int)DimensionUpdateColumnIndex, so
             // the two must stay in step.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < (int)DimensionUpdateColumnIndex.MaxNum_DimensionUpdateColumn; i++)
             {
                 DataGridViewCell gridCell = MakeDataGridViewCell((DimensionUpdateColumnIndex)i);
                 gridRow.Cells.Add(gridCell);

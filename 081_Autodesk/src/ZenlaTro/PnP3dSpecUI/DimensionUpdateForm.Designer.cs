@@ -106,13 +106,13 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
             if (newRow == null)
                 return;
 
-            newRow.Cells[1].ReadOnly = true;
-            newRow.Cells[3].ReadOnly = true;
+            newRow.Cells[(int)DimensionUpdateColumnIndex.ePartLongDesc].ReadOnly = true;
+            newRow.Cells[(int)DimensionUpdateColumnIndex.eSpecName].ReadOnly = true;
         }
 
         private void gridView_CellContentClick(Object sender, DataGridViewCellEventArgs e)
         {
-            if (e.ColumnIndex == 2)
+            if (e.ColumnIndex == (int)DimensionUpdateColumnIndex.eShowParts)
             {
                 PnP3dSpecUIHelper.ShowParts(m_gridView.Rows[e.RowIndex].Tag as DimensionUpdateRow);
             }
@@ -134,7 +134,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
                     List<DataGridViewRow> updatedRowList = new List<DataGridViewRow>();
                     foreach (DataGridViewRow row in m_gridView.Rows)
                     {
-                        if (row.Cells[0].Value.ToString() == Boolean.TrueString)
+                        if (row.Cells[(int)DimensionUpdateColumnIndex.eUpdateParts].Value.ToString() == Boolean.TrueString)
                         {
                             updatedRowList.Add(row);
                             DimensionUpdateRow dimensionUpdateRow = row.Tag as DimensionUpdateRow;
@@ -173,7 +173,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
 
         private void MarkUpdatedRowReadonly(DataGridViewRow gridRow)
         {
-            DataGridViewCheckBoxCell checkboxCell = gridRow.Cells[0] as DataGridViewCheckBoxCell;
+            DataGridViewCheckBoxCell checkboxCell = gridRow.Cells[(int)DimensionUpdateColumnIndex.eUpdateParts] as DataGridViewCheckBoxCell;
             if (checkboxCell == null)
                 return;
 
@@ -193,9 +193,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
         {
             foreach (DataGridViewRow gridRow in m_gridView.Rows)
             {
-                if (!(gridRow.Cells[0].ReadOnly))
+                if (!(gridRow.Cells[(int)DimensionUpdateColumnIndex.eUpdateParts].ReadOnly))
                 {
-                    gridRow.Cells[0].Value = true;
+                    gridRow.Cells[(int)DimensionUpdateColumnIndex.eUpdateParts].Value = true;
                 }
             }
         }
