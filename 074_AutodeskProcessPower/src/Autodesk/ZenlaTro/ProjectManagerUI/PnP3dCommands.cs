@@ -354,17 +354,17 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
             }
             using (doc.LockDocument())
             {
-                using (PlantOrthoSyncStyles m_syncStyles = new PlantOrthoSyncStyles(doc.Database))
+                using (PlantOrthoSyncStyles syncStyles = new PlantOrthoSyncStyles(doc.Database))
                 {
                     // An out-of-date database gets a full style sync; otherwise only its
                     // annotations are refreshed.
-                    if (((SyncStyles)m_syncStyles).IsDatabaseOutOfDate())
+                    if (((SyncStyles)syncStyles).IsDatabaseOutOfDate())
                     {
-                        ((SyncStyles)m_syncStyles).ExecuteSyncStyles();
+                        ((SyncStyles)syncStyles).ExecuteSyncStyles();
                     }
                     else
                     {
-                        ((SyncStyles)m_syncStyles).RefreshAnnotations();
+                        ((SyncStyles)syncStyles).RefreshAnnotations();
                     }
                 }
             }
