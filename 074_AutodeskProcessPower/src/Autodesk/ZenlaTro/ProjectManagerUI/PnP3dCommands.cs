@@ -358,13 +358,13 @@ namespace Autodesk.ProcessPower.ProjectManagerUI
                 {
                     // An out-of-date database gets a full style sync; otherwise only its
                     // annotations are refreshed.
-                    if (((SyncStyles)syncStyles).IsDatabaseOutOfDate())
+                    if (syncStyles.IsDatabaseOutOfDate())
                     {
-                        ((SyncStyles)syncStyles).ExecuteSyncStyles();
+                        syncStyles.ExecuteSyncStyles();
                     }
                     else
                     {
-                        ((SyncStyles)syncStyles).RefreshAnnotations();
+                        syncStyles.RefreshAnnotations();
                     }
                 }
             }
