@@ -57,54 +57,53 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
 			float y = rect.Y;
 			float width = rect.Width;
 			float height = rect.Height;
-			// xMargin holds the inset and yMargin holds the corner radius.
-			float xMargin = checked(margin);
-			float yMargin = checked(cornerradius);
+			float inset = checked(margin);
+			float radius = checked(cornerradius);
 			// Within one figure, GraphicsPath joins each new segment to the end of the one before
 			// it.
 			graphicsPath.StartFigure();
 			if ((roundedcorners & Corner.TopLeft) == Corner.TopLeft)
 			{
-				graphicsPath.AddArc(new RectangleF(x + xMargin, y + xMargin, 2f * yMargin, 2f * yMargin), 180f, 90f);
+				graphicsPath.AddArc(new RectangleF(x + inset, y + inset, 2f * radius, 2f * radius), 180f, 90f);
 			}
 			else
 			{
 				// A square corner is drawn as two lines, each one radius long. The straight edges
 				// therefore start and end at the same points as they would with an arc.
-				graphicsPath.AddLine(new PointF(x + xMargin, y + xMargin + yMargin), new PointF(x + xMargin, y + xMargin));
-				graphicsPath.AddLine(new PointF(x + xMargin, y + xMargin), new PointF(x + xMargin + yMargin, y + xMargin));
+				graphicsPath.AddLine(new PointF(x + inset, y + inset + radius), new PointF(x + inset, y + inset));
+				graphicsPath.AddLine(new PointF(x + inset, y + inset), new PointF(x + inset + radius, y + inset));
 			}
-			graphicsPath.AddLine(new PointF(x + xMargin + yMargin, y + xMargin), new PointF(x + width - xMargin - yMargin, y + xMargin));
+			graphicsPath.AddLine(new PointF(x + inset + radius, y + inset), new PointF(x + width - inset - radius, y + inset));
 			if ((roundedcorners & Corner.TopRight) == Corner.TopRight)
 			{
-				graphicsPath.AddArc(new RectangleF(x + width - xMargin - 2f * yMargin, y + xMargin, 2f * yMargin, 2f * yMargin), 270f, 90f);
+				graphicsPath.AddArc(new RectangleF(x + width - inset - 2f * radius, y + inset, 2f * radius, 2f * radius), 270f, 90f);
 			}
 			else
 			{
-				graphicsPath.AddLine(new PointF(x + width - xMargin - yMargin, y + xMargin), new PointF(x + width - xMargin, y + xMargin));
-				graphicsPath.AddLine(new PointF(x + width - xMargin, y + xMargin), new PointF(x + width - xMargin, y + xMargin + yMargin));
+				graphicsPath.AddLine(new PointF(x + width - inset - radius, y + inset), new PointF(x + width - inset, y + inset));
+				graphicsPath.AddLine(new PointF(x + width - inset, y + inset), new PointF(x + width - inset, y + inset + radius));
 			}
-			graphicsPath.AddLine(new PointF(x + width - xMargin, y + xMargin + yMargin), new PointF(x + width - xMargin, y + height - xMargin - yMargin));
+			graphicsPath.AddLine(new PointF(x + width - inset, y + inset + radius), new PointF(x + width - inset, y + height - inset - radius));
 			if ((roundedcorners & Corner.BottomRight) == Corner.BottomRight)
 			{
-				graphicsPath.AddArc(new RectangleF(x + width - xMargin - 2f * yMargin, y + height - xMargin - 2f * yMargin, 2f * yMargin, 2f * yMargin), 0f, 90f);
+				graphicsPath.AddArc(new RectangleF(x + width - inset - 2f * radius, y + height - inset - 2f * radius, 2f * radius, 2f * radius), 0f, 90f);
 			}
 			else
 			{
-				graphicsPath.AddLine(new PointF(x + width - xMargin, y + height - xMargin - yMargin), new PointF(x + width - xMargin, y + height - xMargin));
-				graphicsPath.AddLine(new PointF(x + width - xMargin, y + height - xMargin), new PointF(x + width - xMargin - yMargin, y + height - xMargin));
+				graphicsPath.AddLine(new PointF(x + width - inset, y + height - inset - radius), new PointF(x + width - inset, y + height - inset));
+				graphicsPath.AddLine(new PointF(x + width - inset, y + height - inset), new PointF(x + width - inset - radius, y + height - inset));
 			}
-			graphicsPath.AddLine(new PointF(x + width - xMargin - yMargin, y + height - xMargin), new PointF(x + xMargin + yMargin, y + height - xMargin));
+			graphicsPath.AddLine(new PointF(x + width - inset - radius, y + height - inset), new PointF(x + inset + radius, y + height - inset));
 			if ((roundedcorners & Corner.BottomLeft) == Corner.BottomLeft)
 			{
-				graphicsPath.AddArc(new RectangleF(x + xMargin, y + height - xMargin - 2f * yMargin, 2f * yMargin, 2f * yMargin), 90f, 90f);
+				graphicsPath.AddArc(new RectangleF(x + inset, y + height - inset - 2f * radius, 2f * radius, 2f * radius), 90f, 90f);
 			}
 			else
 			{
-				graphicsPath.AddLine(new PointF(x + xMargin + yMargin, y + height - xMargin), new PointF(x + xMargin, y + height - xMargin));
-				graphicsPath.AddLine(new PointF(x + xMargin, y + height - xMargin), new PointF(x + xMargin, y + height - xMargin - yMargin));
+				graphicsPath.AddLine(new PointF(x + inset + radius, y + height - inset), new PointF(x + inset, y + height - inset));
+				graphicsPath.AddLine(new PointF(x + inset, y + height - inset), new PointF(x + inset, y + height - inset - radius));
 			}
-			graphicsPath.AddLine(new PointF(x + xMargin, y + height - xMargin - yMargin), new PointF(x + xMargin, y + xMargin + yMargin));
+			graphicsPath.AddLine(new PointF(x + inset, y + height - inset - radius), new PointF(x + inset, y + inset + radius));
 			graphicsPath.CloseFigure();
 			return graphicsPath;
 		}
