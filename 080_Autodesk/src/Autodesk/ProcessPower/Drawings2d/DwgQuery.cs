@@ -634,9 +634,8 @@ namespace Autodesk.ProcessPower.Drawings2d
     {
       get
       {
-        double value = GetDoubleProperty(
+        return GetDoubleProperty(
           m_ZLengthCOLNAME);
-        return value;
       }
       set
       {
@@ -651,9 +650,8 @@ namespace Autodesk.ProcessPower.Drawings2d
     {
       get
       {
-        uint value = (uint)GetInt32Property(
+        return (uint)GetInt32Property(
           m_SelectionMaskCOLNAME);
-        return value;
       }
       set
       {
