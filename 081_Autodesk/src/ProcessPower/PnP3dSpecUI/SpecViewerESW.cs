@@ -783,8 +783,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecUI
                     // m_PartData itself stays unfiltered.
                     if (m_SpecViewerTitleBar.CurrentSecSize != LocalResources.IDS_ENDTYPE_ALL)
                     {
-                        var m_PartData_Size = m_PartData.ToArray().OfType<PartRow>().Where(c => CheckSize(c.Size, m_SpecViewerTitleBar.CurrentSecSize)).ToArray();
-                        m_PartSizesListView.SetDataContext(new System.Collections.ArrayList(m_PartData_Size));
+                        var partDataOfSize = m_PartData.ToArray().OfType<PartRow>().Where(c => CheckSize(c.Size, m_SpecViewerTitleBar.CurrentSecSize)).ToArray();
+                        m_PartSizesListView.SetDataContext(new System.Collections.ArrayList(partDataOfSize));
                     }
                     else
                     {
