@@ -83,8 +83,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         lv_schemes.Columns[0].Width = lv_schemes.Width;
       }
 
-      ((DataGridViewColumn)m_dataGridView.Columns[0]).ReadOnly = true;
-      ((DataGridViewColumn)m_dataGridView.Columns[1]).ReadOnly = true;
+      ((DataGridViewColumn)m_dataGridView.Columns[LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE]).ReadOnly = true;
+      ((DataGridViewColumn)m_dataGridView.Columns[LayerAndColorSettingsGridColumn.COLUMN_COLOR]).ReadOnly = true;
 
       m_prj = (PlantInstance.PlantApplication.ProjectPart("Piping") as PipingProject);
       if (m_prj == null)
@@ -152,7 +152,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         if (string.Equals(sColorbyPropName, listItem.m_internalName))
         {
           this.m_cb_color.SelectedItem = obj;
-          m_dataGridView.Columns[0].HeaderText = listItem.m_displayName;
+          m_dataGridView.Columns[LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE].HeaderText = listItem.m_displayName;
           break;
         }
       }
@@ -241,8 +241,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             var colorValue = dictEntry.Key.ToString();
             // A stored value that is no longer in the picklist still gets a row, built from the
             // raw value. The reconciliation step below then removes such rows.
-            m_dataGridView.Rows[row].Cells[0].Value = CreateSchemeColorItem(pickList, colorValue);
-            m_dataGridView.Rows[row].Cells[1].Tag = color;
+            m_dataGridView.Rows[row].Cells[LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE].Value = CreateSchemeColorItem(pickList, colorValue);
+            m_dataGridView.Rows[row].Cells[LayerAndColorSettingsGridColumn.COLUMN_COLOR].Tag = color;
           }
         }
 
@@ -253,7 +253,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
         // Records in grid view are sorted to ascending order based on the color by property 
         //name(using CompareTo method), once the data records are populated into Grid view.
-        m_dataGridView.Sort(m_dataGridView.Columns[0], System.ComponentModel.ListSortDirection.Ascending);
+        m_dataGridView.Sort(m_dataGridView.Columns[LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE], System.ComponentModel.ListSortDirection.Ascending);
       }
     }
     /// <summary>
@@ -273,7 +273,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
       var colorRowsToBeRemoved = new List<DataGridViewRow>();
       foreach (DataGridViewRow row in colorRows)
       {
-        PnP3dAutomationSchemeColorItem colorItem = row.Cells[0].Value as PnP3dAutomationSchemeColorItem;
+        PnP3dAutomationSchemeColorItem colorItem = row.Cells[LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE].Value as PnP3dAutomationSchemeColorItem;
         if ((pickList == null) || (colorItem != null && pickList.Contains(colorItem.Value) == false))
         {
           colorRowsToBeRemoved.Add(row);
@@ -307,7 +307,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
       foreach (var row in colorRowsToBeRemoved)
       {
         m_dataGridView.Rows.Remove(row);
-        PnP3dAutomationSchemeColorItem colorItem = row.Cells[0].Value as PnP3dAutomationSchemeColorItem;
+        PnP3dAutomationSchemeColorItem colorItem = row.Cells[LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE].Value as PnP3dAutomationSchemeColorItem;
         if (colorItem != null)
         {
           m_prj.RemoveColorSetting(CurrentEditingScheme, colorItem.Value);
@@ -334,8 +334,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
           // again, i = 10 gives 3.
           var color = Color.FromColorIndex(ColorMethod.ByAci, (short)((i % maxColorIndex) + 1));
           var row = m_dataGridView.Rows.Add();
-          m_dataGridView.Rows[row].Cells[0].Value = CreateSchemeColorItem(pickList, strValue);
-          m_dataGridView.Rows[row].Cells[1].Tag = color;
+          m_dataGridView.Rows[row].Cells[LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE].Value = CreateSchemeColorItem(pickList, strValue);
+          m_dataGridView.Rows[row].Cells[LayerAndColorSettingsGridColumn.COLUMN_COLOR].Tag = color;
           m_prj.AddColorSetting(CurrentEditingScheme, strValue, color);
           bChanged = true;
         }
@@ -516,7 +516,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
       //Clear the color settings
       this.m_prj.ClearColorSettings(this.CurrentEditingScheme);
 
-      m_dataGridView.Columns[0].HeaderText = selectItem.m_displayName;
+      m_dataGridView.Columns[LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE].HeaderText = selectItem.m_displayName;
 
       this.PopulateColorSettingsDataGrid(selectItem.m_internalName, true);
     }
@@ -537,7 +537,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
     private void m_dataGridView_CellPainting(object sender, DataGridViewCellPaintingEventArgs e)
     {
-      if (e.ColumnIndex == 0)
+      if (e.ColumnIndex == LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE)
       {
         //Only handle the second column.
         return;
@@ -595,7 +595,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
       m_dataGridView.Enabled = true;
 
       cell.Tag = colorDialog.Color;
-      PnP3dAutomationSchemeColorItem valueItem = m_dataGridView.Rows[e.RowIndex].Cells[0].Value as PnP3dAutomationSchemeColorItem;
+      PnP3dAutomationSchemeColorItem valueItem = m_dataGridView.Rows[e.RowIndex].Cells[LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE].Value as PnP3dAutomationSchemeColorItem;
       if (valueItem == null)
       {
         return;
