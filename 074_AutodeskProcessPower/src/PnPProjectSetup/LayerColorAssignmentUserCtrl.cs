@@ -83,8 +83,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
         lv_schemes.Columns[0].Width = lv_schemes.Width;
       }
 
-      ((DataGridViewColumn)m_dataGridView.Columns[LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE]).ReadOnly = true;
-      ((DataGridViewColumn)m_dataGridView.Columns[LayerAndColorSettingsGridColumn.COLUMN_COLOR]).ReadOnly = true;
+      m_dataGridView.Columns[LayerAndColorSettingsGridColumn.COLUMN_PIPESIZE].ReadOnly = true;
+      m_dataGridView.Columns[LayerAndColorSettingsGridColumn.COLUMN_COLOR].ReadOnly = true;
 
       m_prj = (PlantInstance.PlantApplication.ProjectPart("Piping") as PipingProject);
       if (m_prj == null)
