@@ -904,8 +904,8 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             Dictionary<string, string> value = new Dictionary<string, string>();
             foreach (DataGridViewRow rowValue in dg.Rows)
             {
-                string key = rowValue.Cells[0].Value.ToString();
-                string text = rowValue.Cells[1].Value.ToString();
+                string key = rowValue.Cells[(int)LayerSetupColumn.IsoComponent].Value.ToString();
+                string text = rowValue.Cells[(int)LayerSetupColumn.Layer].Value.ToString();
 
                 value.Add(key, text);
             }
@@ -950,7 +950,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
                 // stays visible. Example: a 120-pixel cell fills 119 pixels in column 0 and 102 in
                 // column 1; cells of 18 pixels or less are filled fully.
                 int dgComboBoxCellWidth = e.CellBounds.Width - 1;
-                if ((e.ColumnIndex == 1) && (dgComboBoxCellWidth > 17))
+                if ((e.ColumnIndex == (int)LayerSetupColumn.Layer) && (dgComboBoxCellWidth > 17))
                 {
                     dgComboBoxCellWidth = dgComboBoxCellWidth - 17;
                 }
@@ -1368,7 +1368,7 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
 
         /// <summary>
         /// Column positions shared by both layer grids: component name at 0 and layer at 1,
-        /// matching Cells[0], Cells[1] and ColumnIndex 1 in the painter.
+        /// as the layer mapping and the painter read them.
         /// </summary>
         private enum LayerSetupColumn : int
         {
