@@ -523,9 +523,9 @@ namespace Autodesk.ProcessPower.DataGrid
             string propertyName = pnPAcquisiteCell.PropertyName;
             // The project call is wrapped in the modeless-operation start and end calls.
             StartModelessOperation();
-            bool flag = projectPart.SetAcquisitionStatus(rId, propertyName, status);
+            bool statusSet = projectPart.SetAcquisitionStatus(rId, propertyName, status);
             EndModelessOperation();
-            if (flag.Equals(false))
+            if (statusSet.Equals(false))
             {
                 return false;
             }
@@ -584,7 +584,7 @@ namespace Autodesk.ProcessPower.DataGrid
                 {
                     return;
                 }
-                int num = Convert.ToInt32(dataGridViewRow.Cells[pnPID].Value);
+                int rowId = Convert.ToInt32(dataGridViewRow.Cells[pnPID].Value);
                 foreach (DataGridViewCell cell in dataGridViewRow.Cells)
                 {
                     if (!cell.Visible || !(cell is IPnPAcquisiteCell pnPAcquisiteCell))
@@ -607,7 +607,7 @@ namespace Autodesk.ProcessPower.DataGrid
                             if (acqDefFromClassName != null && acqDefFromClassName.TargetProperty != null && pnPAcquisiteCell.IsAquisite)
                             {
                                 IPnPAcquisiteCell pnPAcquisiteCell2 = pnPAcquisiteCell;
-                                AcquisitionStatus? acquisitionStatus = projectPart.GetAcquisitionStatus(num, pnPAcquisiteCell.PropertyName);
+                                AcquisitionStatus? acquisitionStatus = projectPart.GetAcquisitionStatus(rowId, pnPAcquisiteCell.PropertyName);
                                 // Acquisition status is a flag set. The cell is in acquired mode
                                 // when the Acquired bit is set, and it is read-only only in that
                                 // case.

@@ -58,7 +58,7 @@ namespace Autodesk.ProcessPower.DataGrid
 			{
 				return;
 			}
-			string text = string.Empty;
+			string className = string.Empty;
 			// In report view the class name is not a column, so it is looked up through the data
 			// links from the row's PnPID. Any failure in that lookup leaves the class name empty.
 			if (ParentControl.ModeId == "ReportView")
@@ -68,41 +68,41 @@ namespace Autodesk.ProcessPower.DataGrid
 				{
 					try
 					{
-						int num = Convert.ToInt32(dataGridViewCell.Value);
-						Autodesk.ProcessPower.DataLinks.PpObjectIdArray linkedPpObjIdArray = DLManager.FindAcPpObjectIds(num, bFindAcPpObjectIds: false);
-						text = DLManager.GetObjectClassname(linkedPpObjIdArray.First.Value);
+						int pnpId = Convert.ToInt32(dataGridViewCell.Value);
+						Autodesk.ProcessPower.DataLinks.PpObjectIdArray linkedPpObjIdArray = DLManager.FindAcPpObjectIds(pnpId, bFindAcPpObjectIds: false);
+						className = DLManager.GetObjectClassname(linkedPpObjIdArray.First.Value);
 					}
 					catch (Exception)
 					{
-						text = string.Empty;
+						className = string.Empty;
 					}
 				}
 			}
 			else if (m_pnIDDataGridView.Columns.Contains("PnPClassName") && cell.OwningRow.Cells["PnPClassName"] != null)
 			{
-				text = cell.OwningRow.Cells["PnPClassName"].Value.ToString();
+				className = cell.OwningRow.Cells["PnPClassName"].Value.ToString();
 			}
 			try
 			{
-				string text2 = string.Empty;
+				string documentName = string.Empty;
 				if (Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument != null)
 				{
-					text2 = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Name;
+					documentName = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Name;
 				}
-				string text3 = string.Empty;
+				string cellValueText = string.Empty;
 				if (bAccept)
 				{
 					// An empty old value is written as the word "Empty" so the log line still
 					// shows that a change was made.
-					string text4 = (string.IsNullOrEmpty(cellMapValue.cellOldValue) ? "Empty" : cellMapValue.cellOldValue);
-					text3 = cellMapValue.cellNewValue + "(Old value:" + text4 + ")";
+					string oldValueText = (string.IsNullOrEmpty(cellMapValue.cellOldValue) ? "Empty" : cellMapValue.cellOldValue);
+					cellValueText = cellMapValue.cellNewValue + "(Old value:" + oldValueText + ")";
 				}
 				else
 				{
-					text3 = cellMapValue.cellNewValue;
+					cellValueText = cellMapValue.cellNewValue;
 				}
-				sw.Write("{0}.{1} = {2}\t", text, cell.OwningColumn.Name, text3);
-				sw.Write("{0}\t", text2);
+				sw.Write("{0}.{1} = {2}\t", className, cell.OwningColumn.Name, cellValueText);
+				sw.Write("{0}\t", documentName);
 				sw.Write("{0}\t", cellMapValue.excelFileName);
 				// Each entry ends with "\n" only, not Environment.NewLine.
 				sw.Write("{0}\n", DateTime.Now.ToString());
@@ -170,15 +170,15 @@ namespace Autodesk.ProcessPower.DataGrid
 			string filterCondition = null;
 			// Non-numeric values also treat an empty string as null, since in that case either the
 			// value is null or it is an empty string.
-			bool flag = !IsNumericOrBooleanValue(m_currentClickedCell);
-			bool flag2 = false;
-			if (flag)
+			bool isText = !IsNumericOrBooleanValue(m_currentClickedCell);
+			bool isEmptyText = false;
+			if (isText)
 			{
-				flag2 = string.IsNullOrEmpty(m_currentClickedCell.Value as string);
+				isEmptyText = string.IsNullOrEmpty(m_currentClickedCell.Value as string);
 			}
-			if (IsCellValueNull(m_currentClickedCell) || (flag && flag2))
+			if (IsCellValueNull(m_currentClickedCell) || (isText && isEmptyText))
 			{
-				if (flag)
+				if (isText)
 				{
 					filterCondition = $"{colName} IS NOT NULL AND {colName} <> {Autodesk.ProcessPower.DataObjects.PnPDatabase.ToSQLLiteral(string.Empty)}";
 				}
@@ -209,15 +209,15 @@ namespace Autodesk.ProcessPower.DataGrid
 			}
 			string colName = MakeColumnNameForFilter(m_pnIDDataGridView.Columns[m_currentClickedCell.ColumnIndex]);
 			string filterCondition = null;
-			bool flag = !IsNumericOrBooleanValue(m_currentClickedCell);
-			bool flag2 = false;
-			if (flag)
+			bool isText = !IsNumericOrBooleanValue(m_currentClickedCell);
+			bool isEmptyText = false;
+			if (isText)
 			{
-				flag2 = string.IsNullOrEmpty(m_currentClickedCell.Value as string);
+				isEmptyText = string.IsNullOrEmpty(m_currentClickedCell.Value as string);
 			}
-			if (IsCellValueNull(m_currentClickedCell) || (flag && flag2))
+			if (IsCellValueNull(m_currentClickedCell) || (isText && isEmptyText))
 			{
-				if (flag)
+				if (isText)
 				{
 					// Mirrors the exclude case: selecting a null or empty text cell matches both
 					// NULL and the empty literal.
@@ -656,8 +656,8 @@ namespace Autodesk.ProcessPower.DataGrid
 					return;
 				}
 				Autodesk.ProcessPower.DataObjects.PnPDataView pnPDataView = m_pnIDDataGridView.DataSource as Autodesk.ProcessPower.DataObjects.PnPDataView;
-				int num = m_currentIdval;
-				int num2 = -1;
+				int currentId = m_currentIdval;
+				int currentRowIndex = -1;
 				// SelectionChanged is detached so the per-row selections below do not each raise
 				// it. It is raised once afterward, and the finally re-attaches the handler even if
 				// an exception occurs.
@@ -670,14 +670,14 @@ namespace Autodesk.ProcessPower.DataGrid
 						// replaced) when it must be selected.
 						DataGridViewRow dataGridViewRow = m_pnIDDataGridView.Rows.SharedRow(i);
 						object obj = (pnPDataView[i] as Autodesk.ProcessPower.DataObjects.PnPRowView)[Autodesk.ProcessPower.DataObjects.PnPDatabase.PnPID];
-						int num3 = -1;
+						int rowId = -1;
 						if (obj != DBNull.Value)
 						{
-							num3 = Convert.ToInt32(obj);
+							rowId = Convert.ToInt32(obj);
 						}
-						if (num == num3)
+						if (currentId == rowId)
 						{
-							num2 = i;
+							currentRowIndex = i;
 							if (m_selectedItemsList == null || m_selectedItemsList.Count == 0)
 							{
 								// With no multi-selection to restore, finding the current row is
@@ -686,7 +686,7 @@ namespace Autodesk.ProcessPower.DataGrid
 							}
 						}
 						// A null m_selectedItemsList is treated as empty.
-						if (m_selectedItemsList != null && m_selectedItemsList.ContainsKey(num3))
+						if (m_selectedItemsList != null && m_selectedItemsList.ContainsKey(rowId))
 						{
 							if (dataGridViewRow.Index == -1)
 							{
@@ -708,11 +708,11 @@ namespace Autodesk.ProcessPower.DataGrid
 					m_pnIDDataGridView.SelectionChanged += m_pnIDDataGridView_SelectionChanged;
 				}
 				m_pnIDDataGridView_SelectionChanged(this, new EventArgs());
-				if (num2 >= 0 && m_currentColumnIndex >= 0)
+				if (currentRowIndex >= 0 && m_currentColumnIndex >= 0)
 				{
 					try
 					{
-						DataGridViewRow dataGridViewRow2 = m_pnIDDataGridView.Rows[num2];
+						DataGridViewRow dataGridViewRow2 = m_pnIDDataGridView.Rows[currentRowIndex];
 						SetCurrentCellValue(dataGridViewRow2.Cells[m_currentColumnIndex]);
 					}
 					catch
@@ -765,7 +765,7 @@ namespace Autodesk.ProcessPower.DataGrid
 				}
 				if (e.KeyCode == Keys.Delete)
 				{
-					bool flag = false;
+					bool operationStarted = false;
 					DataGridViewSelectedCellCollection selectedCells = m_pnIDDataGridView.SelectedCells;
 					foreach (DataGridViewCell item in selectedCells)
 					{
@@ -775,30 +775,30 @@ namespace Autodesk.ProcessPower.DataGrid
 						{
 							continue;
 						}
-						if (!flag)
+						if (!operationStarted)
 						{
 							// One modeless operation wraps all the cleared cells, and it is only
 							// started if at least one cell is actually cleared.
 							StartModelessOperation();
-							flag = true;
+							operationStarted = true;
 						}
 						SetCellValue(item, DBNull.Value, true);
 						try
 						{
-							string text = "LinearWeight";
-							string text2 = "Weight";
+							string linearWeightColumn = "LinearWeight";
+							string weightColumn = "Weight";
 							// Clearing LinearWeight also clears Weight when the table has that
 							// column.
-							if (item.OwningColumn.DataPropertyName.Equals(text) && m_currentTable.AllColumns.Contains(text2))
+							if (item.OwningColumn.DataPropertyName.Equals(linearWeightColumn) && m_currentTable.AllColumns.Contains(weightColumn))
 							{
-								SetCellValue(item.OwningRow.Cells[text2], DBNull.Value, true);
+								SetCellValue(item.OwningRow.Cells[weightColumn], DBNull.Value, true);
 							}
 						}
 						catch (Exception)
 						{
 						}
 					}
-					if (flag)
+					if (operationStarted)
 					{
 						EndModelessOperation();
 					}
@@ -876,14 +876,14 @@ namespace Autodesk.ProcessPower.DataGrid
 				if (clipboardContent != null)
 				{
 					Clipboard.SetDataObject(clipboardContent);
-					bool flag = false;
+					bool operationStarted = false;
 					Autodesk.AutoCAD.ApplicationServices.Document mdiActiveDocument = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
 					for (int i = 0; i < m_pnIDDataGridView.SelectedCells.Count; i++)
 					{
-						if (!flag)
+						if (!operationStarted)
 						{
 							StartModelessOperation();
-							flag = true;
+							operationStarted = true;
 						}
 						DataGridViewCell dataGridViewCell = m_pnIDDataGridView.SelectedCells[i];
 						int rowIndex = dataGridViewCell.RowIndex;
@@ -906,7 +906,7 @@ namespace Autodesk.ProcessPower.DataGrid
 							DataManager.DMDataView.FireEndCellEdit(this, e);
 						}
 					}
-					if (flag)
+					if (operationStarted)
 					{
 						EndModelessOperation();
 					}

@@ -5,10 +5,10 @@ namespace Autodesk.ProcessPower.DataGrid
     private System.Windows.Forms.DataGridViewCell MakePicklistCell(Autodesk.ProcessPower.ProjectManager.Project prj, Autodesk.ProcessPower.DataObjects.PnPTable pnptab, string colname)
     {
       System.Windows.Forms.DataGridViewCell picklistCell = (System.Windows.Forms.DataGridViewCell) null;
-      string str1 = pnptab.GetColumnAttribute(colname, "pickListName");
+      string strPicklistName = pnptab.GetColumnAttribute(colname, "pickListName");
       // A column without a picklist name but with a picklist type gets an editable combo holding
       // only an empty item; with neither, null is returned.
-      if (string.IsNullOrEmpty(str1))
+      if (string.IsNullOrEmpty(strPicklistName))
       {
         if (!string.IsNullOrEmpty(pnptab.GetColumnAttribute(colname, "pickListType")))
         {
@@ -20,9 +20,9 @@ namespace Autodesk.ProcessPower.DataGrid
         }
         return picklistCell;
       }
-      if (!prj.Picklists.Contains(str1))
+      if (!prj.Picklists.Contains(strPicklistName))
         return picklistCell;
-      Autodesk.ProcessPower.ProjectManager.PnPPicklist pnPpicklist = prj.Picklists[str1];
+      Autodesk.ProcessPower.ProjectManager.PnPPicklist pnPpicklist = prj.Picklists[strPicklistName];
       if (pnPpicklist == null)
         return picklistCell;
       PnPDataGridViewPropertyComboBoxCell boxCell = new PnPDataGridViewPropertyComboBoxCell();
@@ -480,16 +480,16 @@ namespace Autodesk.ProcessPower.DataGrid
       for (int index = 0; index < strPartDescriptions.Count; ++index)
       {
         string strPartGuid = strPartGuids[index];
-        string str1 = strPartDescriptions[index];
+        string strPartDescription = strPartDescriptions[index];
         System.Data.DataRow row = dataSource.NewRow();
         row["PartGuid"] = (object) strPartGuid;
-        row["PartDesc"] = (object) str1;
+        row["PartDesc"] = (object) strPartDescription;
         dataSource.Rows.Add(row);
       }
       // The current value is read before any change; if it is already one of the listed
       // descriptions, or no preferred part is listed, the user's choice is left as it is.
-      string str2 = ((System.Windows.Forms.DataGridViewCell) cell).Value.ToString();
-      if (bOnlyDropdownItems || strPartDescriptions.Contains(str2) || (strCurSpecPart == null || !strPartDescriptions.Contains(strCurSpecPart)))
+      string strCurValue = ((System.Windows.Forms.DataGridViewCell) cell).Value.ToString();
+      if (bOnlyDropdownItems || strPartDescriptions.Contains(strCurValue) || (strCurSpecPart == null || !strPartDescriptions.Contains(strCurSpecPart)))
         return;
       // The data-link handler is switched off while the cell value and part id are written here,
       // so this write does not feed back into the grid as an outside change; it is switched back
@@ -593,14 +593,14 @@ namespace Autodesk.ProcessPower.DataGrid
       {
         foreach (string staticSize in this.m_staticSizeList ?? new System.Collections.Specialized.StringCollection())
         {
-          bool flag = false;
+          bool isOffSpec = false;
           // A static size counts as in-spec only when its mapped spec size is found in
           // m_allSizesInSpec; a size that maps to nothing or an empty string is off-spec. For
           // example, if "2" maps to "2\"" and that is in the spec, "2" goes to the in-spec list.
           string mappedSpecSize = this.GetMappedSpecSize(staticSize);
           if (string.IsNullOrEmpty(mappedSpecSize) || !this.m_allSizesInSpec.Contains(mappedSpecSize))
-            flag = true;
-          if (flag)
+            isOffSpec = true;
+          if (isOffSpec)
             offSpecSizes.Add(staticSize);
           else
             strInSpecSizes.Add(staticSize);
