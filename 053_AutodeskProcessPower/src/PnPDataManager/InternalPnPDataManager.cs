@@ -102,7 +102,7 @@ namespace Autodesk.ProcessPower.PnPDataManager
 		/// <summary>
 		/// The flag is ignored; the frame is always refreshed with false.
 		/// </summary>
-		public override void RefreshFrame(bool flag)
+		public override void RefreshFrame(bool ignoreSavedState)
 		{
 			MainFrame.RefreshFrame( false );
 		}

@@ -40,10 +40,10 @@ namespace Autodesk.ProcessPower.PnPDataManager
 
 		}
 
-		public void SetKeepFocus(bool flag)
+		public void SetKeepFocus(bool keepFocus)
 		{
 			// Passes the flag straight to the grid; this class keeps no state of its own for it.
-			AcPpDataGrid.SetPsKeepFocus(flag);
+			AcPpDataGrid.SetPsKeepFocus(keepFocus);
 		}
 
 

@@ -775,9 +775,9 @@ namespace Autodesk.ProcessPower.PnP3dInteropUI
 
       private MenuCommand PlaceCommand { get; set; }
 
-      internal void MakeNodePlaceable(bool flag)
+      internal void MakeNodePlaceable(bool placeable)
       {
-        IsPlaceable = flag;
+        IsPlaceable = placeable;
         if (PlaceCommand != null)
           PlaceCommand.RaiseCanExecuteChanged();
       }
