@@ -15,7 +15,7 @@ namespace Autodesk.ProcessPower.DataGrid
           PnPDataGridViewComboBoxCell cell = new PnPDataGridViewComboBoxCell();
           cell.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
           cell.DisplayStyle = System.Windows.Forms.DataGridViewComboBoxDisplayStyle.Nothing;
-          cell.Items.Add((object) string.Empty);
+          cell.Items.Add(string.Empty);
           picklistCell = (System.Windows.Forms.DataGridViewCell) cell;
         }
         return picklistCell;
@@ -31,7 +31,7 @@ namespace Autodesk.ProcessPower.DataGrid
       else
         boxCell.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
       // The first item is always empty, so a value can be cleared even in a DropDownList cell.
-      boxCell.Items.Add((object) new PnPDataGridViewDescriptionComboBoxItem(string.Empty, string.Empty));
+      boxCell.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(string.Empty, string.Empty));
       foreach (Autodesk.ProcessPower.ProjectManager.PnPPicklistItem pnPpicklistItem in pnPpicklist)
       {
         string text = pnPpicklistItem.Value;
@@ -39,7 +39,7 @@ namespace Autodesk.ProcessPower.DataGrid
         // Picklist items with an empty value are skipped, so the leading empty item stays the only
         // blank entry.
         if (!string.IsNullOrEmpty(text))
-          boxCell.Items.Add((object) new PnPDataGridViewDescriptionComboBoxItem(text, description));
+          boxCell.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(text, description));
       }
       picklistCell = (System.Windows.Forms.DataGridViewCell) boxCell;
       return picklistCell;
@@ -64,7 +64,7 @@ namespace Autodesk.ProcessPower.DataGrid
             customItemDescription = customItemValue;
             customItemValue = string.Empty;
           }
-          propBoxCell.Items.Add((object) new PnPDataGridViewDescriptionComboBoxItem(customItemValue, customItemDescription, true));
+          propBoxCell.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(customItemValue, customItemDescription, true));
         }
       }
     }
@@ -87,7 +87,7 @@ namespace Autodesk.ProcessPower.DataGrid
       // must match exactly or the call throws.
       return (bool) specUtilsClassType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, (System.Reflection.Binder) null, (object) null, new object[1]
       {
-        (object) strClassName
+        strClassName
       });
     }
 
@@ -99,7 +99,7 @@ namespace Autodesk.ProcessPower.DataGrid
       string name = "IsSpecValid";
       return (bool) specUtilsClassType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, (System.Reflection.Binder) null, (object) null, new object[1]
       {
-        (object) strSpecName
+        strSpecName
       });
     }
 
@@ -111,9 +111,9 @@ namespace Autodesk.ProcessPower.DataGrid
       string name = "IsPartSizeValid";
       return (bool) specUtilsClassType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, (System.Reflection.Binder) null, (object) null, new object[3]
       {
-        (object) strSpecName,
-        (object) strClassName,
-        (object) strSize
+        strSpecName,
+        strClassName,
+        strSize
       });
     }
 
@@ -299,8 +299,8 @@ namespace Autodesk.ProcessPower.DataGrid
       string name = "GetPartSizesInSpec";
       return (System.Collections.Specialized.StringCollection) specUtilsClassType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, (System.Reflection.Binder) null, (object) null, new object[2]
       {
-        (object) strCurSpec,
-        (object) strClassName
+        strCurSpec,
+        strClassName
       });
     }
 
@@ -321,7 +321,7 @@ namespace Autodesk.ProcessPower.DataGrid
       string name = "GetMappedSpecSize";
       return (string) specUtilsClassType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, (System.Reflection.Binder) null, (object) null, new object[1]
       {
-        (object) strSize
+        strSize
       });
     }
 
@@ -389,7 +389,7 @@ namespace Autodesk.ProcessPower.DataGrid
       string name = "UpdateAssetSpecPartValues";
       specUtilsClassType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, (System.Reflection.Binder) null, (object) null, new object[1]
       {
-        (object) objectId
+        objectId
       });
     }
 
@@ -406,11 +406,11 @@ namespace Autodesk.ProcessPower.DataGrid
       string name = "GetSpecParts";
       return (bool) specUtilsClassType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, (System.Reflection.Binder) null, (object) null, new object[5]
       {
-        (object) strSpecName,
-        (object) strClassName,
-        (object) strSize,
-        (object) strPartGuids,
-        (object) strPartDescriptions
+        strSpecName,
+        strClassName,
+        strSize,
+        strPartGuids,
+        strPartDescriptions
       });
     }
 
@@ -426,10 +426,10 @@ namespace Autodesk.ProcessPower.DataGrid
       string name = "GetPreferredSpecPart";
       return (string) specUtilsClassType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, (System.Reflection.Binder) null, (object) null, new object[4]
       {
-        (object) strSpecName,
-        (object) strClassName,
-        (object) strSize,
-        (object) strPartDescriptions
+        strSpecName,
+        strClassName,
+        strSize,
+        strPartDescriptions
       });
     }
 
@@ -482,8 +482,8 @@ namespace Autodesk.ProcessPower.DataGrid
         string strPartGuid = strPartGuids[index];
         string strPartDescription = strPartDescriptions[index];
         System.Data.DataRow row = dataSource.NewRow();
-        row["PartGuid"] = (object) strPartGuid;
-        row["PartDesc"] = (object) strPartDescription;
+        row["PartGuid"] = strPartGuid;
+        row["PartDesc"] = strPartDescription;
         dataSource.Rows.Add(row);
       }
       // The current value is read before any change; if it is already one of the listed
@@ -495,7 +495,7 @@ namespace Autodesk.ProcessPower.DataGrid
       // so this write does not feed back into the grid as an outside change; it is switched back
       // on at the end.
       this.m_bDataLinkHanlderEnabled = false;
-      ((System.Windows.Forms.DataGridViewCell) cell).Value = (object) strCurSpecPart;
+      ((System.Windows.Forms.DataGridViewCell) cell).Value = strCurSpecPart;
       // Guids and descriptions are parallel lists checked above to be the same length, so the
       // description's index picks its matching part id.
       string strPartGuid1 = strPartGuids[strPartDescriptions.IndexOf(strCurSpecPart)];
@@ -658,7 +658,7 @@ namespace Autodesk.ProcessPower.DataGrid
       this.m_bDocumentReport = false;
       if (!System.IO.File.Exists(strReportFileName))
       {
-        int num = (int) System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportFileNotFound_Text, (object) strReportFileName), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+        System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportFileNotFound_Text, strReportFileName), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
         return (Autodesk.ProcessPower.DataObjects.PnPDataView) null;
       }
       Autodesk.ProcessPower.DataLinks.DataLinksManager datalinksManager = prj.DataLinksManager;
@@ -728,7 +728,7 @@ namespace Autodesk.ProcessPower.DataGrid
             str = ex1.Parameters[Autodesk.ProcessPower.DataObjects.PnPException.PARAM_COLUMNNAME];
           if (!string.IsNullOrEmpty(str))
           {
-            int num = (int) System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportColumnRemoved_ErrorText, (object) str), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+            System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportColumnRemoved_ErrorText, str), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
           }
         }
         else if (ex1.ErrorCode == Autodesk.ProcessPower.DataObjects.PnPCompletionStatus.TableNotFound)
@@ -738,7 +738,7 @@ namespace Autodesk.ProcessPower.DataGrid
             str = ex1.Parameters[Autodesk.ProcessPower.DataObjects.PnPException.PARAM_TABLENAME];
           if (!string.IsNullOrEmpty(str))
           {
-            int num = (int) System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportTableRemoved_ErrorText, (object) str), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+            System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportTableRemoved_ErrorText, str), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
           }
         }
         this.Reset();
@@ -746,7 +746,7 @@ namespace Autodesk.ProcessPower.DataGrid
       }
       catch (System.Exception ex)
       {
-        int num = (int) System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportInitialError_Text, (object) ex.Message), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+        System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportInitialError_Text, ex.Message), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
         this.Reset();
         return (Autodesk.ProcessPower.DataObjects.PnPDataView) null;
       }
@@ -778,7 +778,7 @@ namespace Autodesk.ProcessPower.DataGrid
       }
       catch (System.Exception ex)
       {
-        int num = (int) System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_DataManagerInitialError_Text, (object) ex.Message), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+        System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_DataManagerInitialError_Text, ex.Message), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
         this.Reset();
       }
       finally
