@@ -1535,8 +1535,8 @@ namespace Autodesk.ProcessPower.DataGrid
 
             // The stored value is inverted: 1 means the user ticked "don't show again", so the
             // show flag becomes false.
-            m_bShowImportInfoDlg = (((int)e.ConfigurationSection.ReadProperty("ShowImportInfo", (int)0)) == 0);
-            m_bShowResetColumnOrderDlg = (((int)e.ConfigurationSection.ReadProperty("ShowResetColumnOrderInfo", (int)0)) == 0);
+            m_bShowImportInfoDlg = (((int)e.ConfigurationSection.ReadProperty("ShowImportInfo", 0)) == 0);
+            m_bShowResetColumnOrderDlg = (((int)e.ConfigurationSection.ReadProperty("ShowResetColumnOrderInfo", 0)) == 0);
             SetHook();
         }
 

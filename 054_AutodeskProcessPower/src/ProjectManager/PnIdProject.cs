@@ -384,7 +384,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 						{
 							bRet=false;
 						}
-						m_nbGapLoop=(bool)bRet;
+						m_nbGapLoop=bRet;
 					}
 				}            
 
@@ -433,7 +433,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 					{
 						// An unparsable value parses to 0, and that 0 is cached.
 						double.TryParse(node.Value, out dRet);
-						m_ndblGapWidth=(double)dRet;
+						m_ndblGapWidth=dRet;
 					}
 				}    
 			
@@ -521,7 +521,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 					if (node != null)
 					{
 						double.TryParse(node.Value, out dRet);
-						m_ndblStandOffDistance=(double)dRet;
+						m_ndblStandOffDistance=dRet;
 					}
 				}    
 			
@@ -529,7 +529,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 			}
 			set
 			{
-				m_ndblStandOffDistance=(double)value;
+				m_ndblStandOffDistance=value;
 				if(!Isloaded()) return ;
 
                 XmlElement docElement = DocumentElement;
@@ -577,7 +577,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 						{
 							bRet=false;
 						}
-						m_nbMaintainInline=(bool)bRet;
+						m_nbMaintainInline=bRet;
 					}
 				}    
 			
@@ -585,7 +585,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 			}
 			set
 			{
-				m_nbMaintainInline=( bool)value;
+				m_nbMaintainInline=value;
 				if(!Isloaded()) return   ;
 
                 XmlElement docElement = DocumentElement;
@@ -653,7 +653,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 				// XML.
 				if(value>=0&&value<=2)
 				{
-					m_nVGripsIndex=(int)value;
+					m_nVGripsIndex=value;
 				}   
 				else
 				{
@@ -674,7 +674,7 @@ namespace Autodesk.ProcessPower.ProjectManager
 				}
 
 				if(eleXML!=null) 
-					(eleXML as XmlElement).SetAttribute(sGeneralSettingVGripsIndex,((int)value).ToString());			
+					(eleXML as XmlElement).SetAttribute(sGeneralSettingVGripsIndex,value.ToString());			
 			
 			}
 		}
