@@ -95,8 +95,7 @@ namespace Autodesk.ProcessPower.VaultService
                 }
             }
 
-            VaultDocFile newfile = new VaultDocFile(vfile, stateAcl, checkedOutUserName, checkedInUserName, checkedInDate);
-            return newfile;
+            return new VaultDocFile(vfile, stateAcl, checkedOutUserName, checkedInUserName, checkedInDate);
         }
 
         /// <summary>
@@ -105,8 +104,7 @@ namespace Autodesk.ProcessPower.VaultService
         internal VaultDocVersion MakeVaultDocVersion(Autodesk.Connectivity.WebServices.File vfile)
         {
             ACL stateAcl = GetStateACLById(vfile.FileLfCyc.LfCycStateId);
-            VaultDocVersion newver = new VaultDocVersion(vfile, stateAcl);
-            return newver;
+            return new VaultDocVersion(vfile, stateAcl);
         }
 
         /// <summary>

@@ -14,8 +14,7 @@ namespace Autodesk.ProcessPower.DataGrid
             try
             {
                 // comparer for datagridview rows
-                int retValue = ((DataGridViewRow)x).Index - ((DataGridViewRow)y).Index;
-                return retValue;
+                return ((DataGridViewRow)x).Index - ((DataGridViewRow)y).Index;
             }
             catch (Exception) { }
             return 0;

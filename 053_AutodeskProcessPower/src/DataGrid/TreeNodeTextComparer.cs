@@ -15,8 +15,7 @@ namespace Autodesk.ProcessPower.DataGrid
             // Case-insensitive comparison under the product UI language culture. Both arguments
             // must be TreeNode, because the 'as' cast gives null for anything else and reading
             // Text then throws.
-            int nResult = System.String.Compare((x as TreeNode).Text, (y as TreeNode).Text, true, CultureInfo.GetCultureInfo(RegUtils.ProductUILanguage));
-            return nResult;
+            return System.String.Compare((x as TreeNode).Text, (y as TreeNode).Text, true, CultureInfo.GetCultureInfo(RegUtils.ProductUILanguage));
         }
         #endregion
 

@@ -108,8 +108,7 @@ namespace Autodesk.ProcessPower.PnPDataManager
 			ToolStripSeparator separator = new ToolStripSeparator();
 			this.m_contextMenuStrip.Items.Add(separator);
 			// create menu item adapter
-			InternalPnPDataManagerContextMenuItem item = new InternalPnPDataManagerContextMenuItem(DataManager, separator);			
-			return item;
+			return new InternalPnPDataManagerContextMenuItem(DataManager, separator);
 		}
 
 		public override void RemoveContextMenuItem(string itemKey)

@@ -65,8 +65,7 @@ namespace Autodesk.ProcessPower.PnPDataManager
 				// The item goes into the combo box before the mode object is made, so handlers of
 				// the added event already see it there.
 				m_comboBox.Items.Add(comboItem);
-				PnPDataManagerMode mode = AddMode(comboItem);
-				return mode;
+				return AddMode(comboItem);
 			}
 			return null;
 		}

@@ -720,8 +720,7 @@ namespace Autodesk.ProcessPower.ProjectManager
             {
                 // Registry.GetValue returns null when the key itself does not exist, so callers
                 // can receive null as well as an empty string.
-                string name = (string)Microsoft.Win32.Registry.GetValue(sRegUserFixedProfile, strRegName, strDefaultClass);
-                return name;
+                return (string)Microsoft.Win32.Registry.GetValue(sRegUserFixedProfile, strRegName, strDefaultClass);
             }
             catch
             {
