@@ -270,10 +270,10 @@ namespace Autodesk.ProcessPower.DataGrid
             }
             // The list is built in a scratch cell, then copied into both the cell and any active
             // editing combo, so the two stay in sync.
-            PnPDataGridViewPropertyComboBoxCell pnPDataGridViewPropertyComboBoxCell2 = new PnPDataGridViewPropertyComboBoxCell();
-            pnPDataGridViewPropertyComboBoxCell2.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(string.Empty, string.Empty));
-            DataGridViewCell dataGridViewCell2 = pnPDataGridViewPropertyComboBoxCell.OwningRow.Cells[dataGridViewColumn.Index];
-            if (dataGridViewCell2 == null)
+            PnPDataGridViewPropertyComboBoxCell scratchCell = new PnPDataGridViewPropertyComboBoxCell();
+            scratchCell.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(string.Empty, string.Empty));
+            DataGridViewCell specCell = pnPDataGridViewPropertyComboBoxCell.OwningRow.Cells[dataGridViewColumn.Index];
+            if (specCell == null)
             {
                 return;
             }
@@ -283,17 +283,17 @@ namespace Autodesk.ProcessPower.DataGrid
                 return;
             }
             // The size choices depend on the spec currently in the same row.
-            string curval = dataGridViewCell2.Value.ToString();
+            string curval = specCell.Value.ToString();
             StringCollection stringCollection = UpdateSizeComboItems(curval, currentClassName);
-            AddCustomComboItems(ref pnPDataGridViewPropertyComboBoxCell2, stringCollection);
+            AddCustomComboItems(ref scratchCell, stringCollection);
             pnPDataGridViewPropertyComboBoxCell.Items.Clear();
-            pnPDataGridViewPropertyComboBoxCell.Items.AddRange(pnPDataGridViewPropertyComboBoxCell2.Items.ToArray());
+            pnPDataGridViewPropertyComboBoxCell.Items.AddRange(scratchCell.Items.ToArray());
             if (!(m_pnIDDataGridView.EditingControl is PnPDataGridViewPropertyComboBox pnPDataGridViewPropertyComboBox))
             {
                 return;
             }
             pnPDataGridViewPropertyComboBox.Items.Clear();
-            pnPDataGridViewPropertyComboBox.Items.AddRange(pnPDataGridViewPropertyComboBoxCell2.Items.ToArray());
+            pnPDataGridViewPropertyComboBox.Items.AddRange(scratchCell.Items.ToArray());
             string text = (dataGridViewCell.FormattedValue ?? string.Empty).ToString();
             // If the current value is not in the new list, it is appended so the editing combo can
             // still show it.
@@ -375,17 +375,17 @@ namespace Autodesk.ProcessPower.DataGrid
                 return;
             }
             StringCollection stringCollection = UpdateSpecComboItems(currentClassName);
-            PnPDataGridViewPropertyComboBoxCell pnPDataGridViewPropertyComboBoxCell2 = new PnPDataGridViewPropertyComboBoxCell();
-            pnPDataGridViewPropertyComboBoxCell2.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(string.Empty, string.Empty));
-            AddCustomComboItems(ref pnPDataGridViewPropertyComboBoxCell2, stringCollection);
+            PnPDataGridViewPropertyComboBoxCell scratchCell = new PnPDataGridViewPropertyComboBoxCell();
+            scratchCell.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(string.Empty, string.Empty));
+            AddCustomComboItems(ref scratchCell, stringCollection);
             pnPDataGridViewPropertyComboBoxCell.Items.Clear();
-            pnPDataGridViewPropertyComboBoxCell.Items.AddRange(pnPDataGridViewPropertyComboBoxCell2.Items.ToArray());
+            pnPDataGridViewPropertyComboBoxCell.Items.AddRange(scratchCell.Items.ToArray());
             if (!(m_pnIDDataGridView.EditingControl is PnPDataGridViewPropertyComboBox pnPDataGridViewPropertyComboBox))
             {
                 return;
             }
             pnPDataGridViewPropertyComboBox.Items.Clear();
-            pnPDataGridViewPropertyComboBox.Items.AddRange(pnPDataGridViewPropertyComboBoxCell2.Items.ToArray());
+            pnPDataGridViewPropertyComboBox.Items.AddRange(scratchCell.Items.ToArray());
             string text = (dataGridViewCell.FormattedValue ?? string.Empty).ToString();
             if (!pnPDataGridViewPropertyComboBoxCell.ContainsItem(text.Trim()))
             {
@@ -431,8 +431,8 @@ namespace Autodesk.ProcessPower.DataGrid
                     PnPTable key = keyValuePair.Key;
                     foreach (DataGridViewColumn dataGridViewColumn in m_pnIDDataGridView.Columns)
                     {
-                        KeyValuePair<PnPTable, PnPColumn> keyValuePair2 = (KeyValuePair<PnPTable, PnPColumn>)dataGridViewColumn.Tag;
-                        if (PnPDatabase.CompareIdentifiers(keyValuePair2.Key.Name, key.Name) == 0 && PnPDatabase.CompareIdentifiers(keyValuePair2.Value.Name, value.Name) == 0)
+                        KeyValuePair<PnPTable, PnPColumn> columnTag = (KeyValuePair<PnPTable, PnPColumn>)dataGridViewColumn.Tag;
+                        if (PnPDatabase.CompareIdentifiers(columnTag.Key.Name, key.Name) == 0 && PnPDatabase.CompareIdentifiers(columnTag.Value.Name, value.Name) == 0)
                         {
                             result = dataGridViewColumn;
                             break;

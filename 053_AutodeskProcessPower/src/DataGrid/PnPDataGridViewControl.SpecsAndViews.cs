@@ -338,14 +338,14 @@ namespace Autodesk.ProcessPower.DataGrid
       if (rowId == -1)
         return;
       string className = this.GetClassName(rowId);
-      string property1 = this.GetProperty(rowId, PnPDataGridViewControl.PNPCOLNAME_SPEC);
-      string property2 = this.GetProperty(rowId, PnPDataGridViewControl.PNPCOLNAME_SIZE);
-      System.Collections.Generic.List<string> strPartGuids1 = new System.Collections.Generic.List<string>();
-      System.Collections.Generic.List<string> strPartDescriptions1 = new System.Collections.Generic.List<string>();
-      if (!this.GetSpecParts(property1, className, property2, strPartGuids1, strPartDescriptions1))
+      string strSpecName = this.GetProperty(rowId, PnPDataGridViewControl.PNPCOLNAME_SPEC);
+      string strSize = this.GetProperty(rowId, PnPDataGridViewControl.PNPCOLNAME_SIZE);
+      System.Collections.Generic.List<string> partGuids = new System.Collections.Generic.List<string>();
+      System.Collections.Generic.List<string> partDescriptions = new System.Collections.Generic.List<string>();
+      if (!this.GetSpecParts(strSpecName, className, strSize, partGuids, partDescriptions))
         return;
-      strPartGuids = strPartGuids1;
-      strPartDescriptions = strPartDescriptions1;
+      strPartGuids = partGuids;
+      strPartDescriptions = partDescriptions;
     }
 
     private void GetSpecParts(
@@ -367,13 +367,13 @@ namespace Autodesk.ProcessPower.DataGrid
       // overload reads the stored properties.
       string strSpecName = row.Cells[PnPDataGridViewControl.PNPCOLNAME_SPEC].Value.ToString();
       string strSize = row.Cells[PnPDataGridViewControl.PNPCOLNAME_SIZE].Value.ToString();
-      System.Collections.Generic.List<string> strPartGuids1 = new System.Collections.Generic.List<string>();
-      System.Collections.Generic.List<string> strPartDescriptions1 = new System.Collections.Generic.List<string>();
-      if (!this.GetSpecParts(strSpecName, className, strSize, strPartGuids1, strPartDescriptions1))
+      System.Collections.Generic.List<string> partGuids = new System.Collections.Generic.List<string>();
+      System.Collections.Generic.List<string> partDescriptions = new System.Collections.Generic.List<string>();
+      if (!this.GetSpecParts(strSpecName, className, strSize, partGuids, partDescriptions))
         return;
-      strPartGuids = strPartGuids1;
-      strPartDescriptions = strPartDescriptions1;
-      strCurSpecPart = this.GetPreferredSpecPart(strSpecName, className, strSize, strPartDescriptions1);
+      strPartGuids = partGuids;
+      strPartDescriptions = partDescriptions;
+      strCurSpecPart = this.GetPreferredSpecPart(strSpecName, className, strSize, partDescriptions);
     }
 
     private void UpdateAssetSpecPartValues(int rowId)
@@ -498,9 +498,9 @@ namespace Autodesk.ProcessPower.DataGrid
       ((System.Windows.Forms.DataGridViewCell) cell).Value = strCurSpecPart;
       // Guids and descriptions are parallel lists checked above to be the same length, so the
       // description's index picks its matching part id.
-      string strPartGuid1 = strPartGuids[strPartDescriptions.IndexOf(strCurSpecPart)];
+      string strCurSpecPartGuid = strPartGuids[strPartDescriptions.IndexOf(strCurSpecPart)];
       int rowId = this.GetRowId(((System.Windows.Forms.DataGridViewCell) cell).OwningRow);
-      this.SetSpecPartGuid(rowId, strPartGuid1);
+      this.SetSpecPartGuid(rowId, strCurSpecPartGuid);
       this.m_bDataLinkHanlderEnabled = true;
     }
 
@@ -686,16 +686,16 @@ namespace Autodesk.ProcessPower.DataGrid
           Autodesk.ProcessPower.DataObjects.PnPRow[] pnProwArray = table.Select();
           if (pnProwArray == null || pnProwArray.Length == 0)
             return (Autodesk.ProcessPower.DataObjects.PnPDataView) null;
-          Autodesk.ProcessPower.DataObjects.PnPRowIdArray pnProwIdArray1 = new Autodesk.ProcessPower.DataObjects.PnPRowIdArray();
+          Autodesk.ProcessPower.DataObjects.PnPRowIdArray lineGroupRowIds = new Autodesk.ProcessPower.DataObjects.PnPRowIdArray();
           foreach (Autodesk.ProcessPower.DataObjects.PnPRow pnProw in pnProwArray)
           {
             // The row id array becomes the view's row set, so an empty array gives a view with no
             // rows.
             if (((System.Collections.Generic.LinkedList<int>) Utils.GetLineIds(pnProw.RowId, datalinksManager)).Count > 0)
-              ((System.Collections.Generic.LinkedList<int>) pnProwIdArray1).AddLast(pnProw.RowId);
+              ((System.Collections.Generic.LinkedList<int>) lineGroupRowIds).AddLast(pnProw.RowId);
           }
           Autodesk.ProcessPower.DataObjects.PnPQuery query = new Autodesk.ProcessPower.DataObjects.PnPQuery(this.pnpDatabase, definition);
-          pnPdataView = new Autodesk.ProcessPower.DataObjects.PnPDataView(query, (string) null, pnProwIdArray1);
+          pnPdataView = new Autodesk.ProcessPower.DataObjects.PnPDataView(query, (string) null, lineGroupRowIds);
           this.SetDataGridViewSource(nodeName, query, pnPdataView, bPreview);
         }
         else
@@ -717,25 +717,25 @@ namespace Autodesk.ProcessPower.DataGrid
         this.ResetDataGridControls();
         return pnPdataView;
       }
-      catch (Autodesk.ProcessPower.DataObjects.PnPException ex1)
+      catch (Autodesk.ProcessPower.DataObjects.PnPException pnpException)
       {
         // Only missing columns and tables get their own message, and only when the exception names
         // them; every PnPException still resets the grid.
-        if (ex1.ErrorCode == Autodesk.ProcessPower.DataObjects.PnPCompletionStatus.ColumnNotFound)
+        if (pnpException.ErrorCode == Autodesk.ProcessPower.DataObjects.PnPCompletionStatus.ColumnNotFound)
         {
           string str = string.Empty;
-          if (ex1.Parameters != null && ex1.Parameters.ContainsKey(Autodesk.ProcessPower.DataObjects.PnPException.PARAM_COLUMNNAME))
-            str = ex1.Parameters[Autodesk.ProcessPower.DataObjects.PnPException.PARAM_COLUMNNAME];
+          if (pnpException.Parameters != null && pnpException.Parameters.ContainsKey(Autodesk.ProcessPower.DataObjects.PnPException.PARAM_COLUMNNAME))
+            str = pnpException.Parameters[Autodesk.ProcessPower.DataObjects.PnPException.PARAM_COLUMNNAME];
           if (!string.IsNullOrEmpty(str))
           {
             System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportColumnRemoved_ErrorText, str), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
           }
         }
-        else if (ex1.ErrorCode == Autodesk.ProcessPower.DataObjects.PnPCompletionStatus.TableNotFound)
+        else if (pnpException.ErrorCode == Autodesk.ProcessPower.DataObjects.PnPCompletionStatus.TableNotFound)
         {
           string str = string.Empty;
-          if (ex1.Parameters != null && ex1.Parameters.ContainsKey(Autodesk.ProcessPower.DataObjects.PnPException.PARAM_TABLENAME))
-            str = ex1.Parameters[Autodesk.ProcessPower.DataObjects.PnPException.PARAM_TABLENAME];
+          if (pnpException.Parameters != null && pnpException.Parameters.ContainsKey(Autodesk.ProcessPower.DataObjects.PnPException.PARAM_TABLENAME))
+            str = pnpException.Parameters[Autodesk.ProcessPower.DataObjects.PnPException.PARAM_TABLENAME];
           if (!string.IsNullOrEmpty(str))
           {
             System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportTableRemoved_ErrorText, str), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);

@@ -589,9 +589,9 @@ namespace Autodesk.ProcessPower.ProjectManager
             PnPDatabase db = this.DataLinksManager.GetPnPDatabase();
             List<int> rowIds2 = new List<int>();
             List<int> rowIds3 = new List<int>();
-            PnPRowIdArray changedRowIds1 = new PnPRowIdArray();//PipeLine
-            PnPRowIdArray changedRowIds5 = new PnPRowIdArray();//SignalLine
-            PnPRowIdArray changedRowIds4 = new PnPRowIdArray();//OPC style
+            PnPRowIdArray changedPipeLineIds = new PnPRowIdArray();//PipeLine
+            PnPRowIdArray changedSignalLineIds = new PnPRowIdArray();//SignalLine
+            PnPRowIdArray changedConnectorIds = new PnPRowIdArray();//OPC style
 
             foreach (KeyValuePair<int, int> kvp in e.RowIdsSet)
             {
@@ -618,11 +618,11 @@ namespace Autodesk.ProcessPower.ProjectManager
                 {
                     if (tbl.IsKindOf(PipeLines))
                     {
-                        changedRowIds1.AddLast(rowId);
+                        changedPipeLineIds.AddLast(rowId);
                     }
                     else if (tbl.IsKindOf(SignalLines))
                     {
-                        changedRowIds5.AddLast(rowId);
+                        changedSignalLineIds.AddLast(rowId);
                     }
                 }
 
@@ -670,14 +670,14 @@ namespace Autodesk.ProcessPower.ProjectManager
                 {
                     if (tbl.IsKindOf(OffPageLikeConnector))
                     {
-                        changedRowIds4.AddLast(rowId);
+                        changedConnectorIds.AddLast(rowId);
                     }
                 }
             }
             //involved groups - PipeLine
-            if (changedRowIds1.Count > 0)
+            if (changedPipeLineIds.Count > 0)
             {
-                int[] rids = db.RelationshipTypes[PipeLineGroupRelationShip].FindRelatedRows(PipeLine, changedRowIds1, PipeLineGroup);
+                int[] rids = db.RelationshipTypes[PipeLineGroupRelationShip].FindRelatedRows(PipeLine, changedPipeLineIds, PipeLineGroup);
                 foreach (int rid in rids)
                 {
                     // While a value is still changing, a group with lines in more than one drawing
@@ -693,9 +693,9 @@ namespace Autodesk.ProcessPower.ProjectManager
                 }
             }
             //involved groups - SignalLine
-            if (changedRowIds5.Count > 0)
+            if (changedSignalLineIds.Count > 0)
             {
-                int[] rids = db.RelationshipTypes[SignalLineGroupRelationShip].FindRelatedRows(SignalLine, changedRowIds5, SignalLineGroup);
+                int[] rids = db.RelationshipTypes[SignalLineGroupRelationShip].FindRelatedRows(SignalLine, changedSignalLineIds, SignalLineGroup);
                 foreach (int rid in rids)
                 {
                     if (e.Type == DrawingEventType.PnPValueChanging && this.DoesGroupContainLinesInOtherDrawing(rid))
@@ -709,13 +709,13 @@ namespace Autodesk.ProcessPower.ProjectManager
                 }
             }
             //involved groups - OPC style
-            if (changedRowIds4.Count > 0)
+            if (changedConnectorIds.Count > 0)
             {
                 List<int> rids4 = new List<int>();
                 PnPRelationshipType rel = db.RelationshipTypes[PnIdProject.ConnectorsRelationship];
-                int[] rids40 = rel.FindRelatedRows(PnIdProject.Connector1, changedRowIds4, PnIdProject.Connector2);
+                int[] rids40 = rel.FindRelatedRows(PnIdProject.Connector1, changedConnectorIds, PnIdProject.Connector2);
                 rids4.AddRange(rids40);
-                rids40 = rel.FindRelatedRows(PnIdProject.Connector2, changedRowIds4, PnIdProject.Connector1);
+                rids40 = rel.FindRelatedRows(PnIdProject.Connector2, changedConnectorIds, PnIdProject.Connector1);
                 rids4.AddRange(rids40);
                 foreach (int rid in rids4)
                 {
