@@ -11,12 +11,12 @@ internal static class Module1
     /// <summary>
     /// Thickness of a plate.
     /// </summary>
-    internal static unsafe double rg(AcPpDb3dStructurePlate* plate)
+    internal static unsafe double GetPlateThickness(AcPpDb3dStructurePlate* plate)
     {
         return plate->Thickness;
     }
 
-    internal static unsafe void rf(AcPpDb3dStructurePlate* plate, double thickness)
+    internal static unsafe void SetPlateThickness(AcPpDb3dStructurePlate* plate, double thickness)
     {
         plate->Thickness = thickness;
     }
@@ -26,7 +26,7 @@ internal static class Module1
     /// halves the angle between them, each set back by half the gap. Aligned: only the first member is cut, by the
     /// plane through the second member's axis, set back by the whole gap. Parallel members are left unchanged.
     /// </summary>
-    internal static unsafe void pl(AcPpDb3dStructureElement* first, AcPpDb3dStructureElement* second, int type, double gap)
+    internal static unsafe void MiterMembers(AcPpDb3dStructureElement* first, AcPpDb3dStructureElement* second, int type, double gap)
     {
         bool firstAtEnd, secondAtEnd;
         FindJoint(first, second, out firstAtEnd, out secondAtEnd);

@@ -45,7 +45,7 @@ namespace Autodesk.ProcessPower.PnP3dStructureObjects
         /// </summary>
         public unsafe void Miter(StructureMember second, StructureMember.MiterType type, double gap)
         {
-            Module1.pl((AcPpDb3dStructureElement*)GetImpObj(), (AcPpDb3dStructureElement*)second.GetImpObj(), (int)type, gap);
+            Module1.MiterMembers((AcPpDb3dStructureElement*)GetImpObj(), (AcPpDb3dStructureElement*)second.GetImpObj(), (int)type, gap);
             // This keeps the wrapper alive until the native call returns. The pointer from second
             // is not protected the same way.
             GC.KeepAlive(this);

@@ -35,7 +35,7 @@ namespace Autodesk.ProcessPower.PnP3dStructureObjects
             {
                 try
                 {
-                    return Module1.rg(GetImpObj());
+                    return Module1.GetPlateThickness(GetImpObj());
                 }
                 finally { GC.KeepAlive(this); }
             }
@@ -44,7 +44,7 @@ namespace Autodesk.ProcessPower.PnP3dStructureObjects
                 // Values at or below 0.001, including zero, negatives and NaN, are silently
                 // ignored. For example, 0.0005 leaves the stored thickness unchanged.
                 if (value > 0.001)
-                    Module1.rf(GetImpObj(), value);
+                    Module1.SetPlateThickness(GetImpObj(), value);
                 // This keeps the wrapper alive through the native write, since the pointer came
                 // from this object.
                 GC.KeepAlive(this);

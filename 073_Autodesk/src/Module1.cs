@@ -46,13 +46,13 @@ internal static unsafe class Module1
     }
 
     /// <summary>Whether the palette set is rolled up (non-zero).</summary>
-    internal static int vw(CAdUiPaletteSet* paletteSet)
+    internal static int GetPaletteSetRolledUp(CAdUiPaletteSet* paletteSet)
     {
         return paletteSet->RolledUp;
     }
 
     /// <summary>Sets the flags the document's title shows.</summary>
-    internal static void vi(AcApDocument* document, int titleFlags)
+    internal static void SetDocumentTitleFlags(AcApDocument* document, int titleFlags)
     {
         document->TitleFlags = titleFlags;
     }

@@ -64,7 +64,7 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
 
             // Any nonzero result from the native query counts as rolled up, and zero as not rolled
             // up.
-            createdRes = ((Module1.vw(pPaletteSet) != 0) ? 1 != 0 : false);
+            createdRes = ((Module1.GetPaletteSetRolledUp(pPaletteSet) != 0) ? 1 != 0 : false);
             return createdRes;
         }
 
@@ -135,7 +135,7 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
             // check above.
             if (pAcDoc == null)
                 throw new System.NullReferenceException();
-            Module1.vi(pAcDoc, 0);
+            Module1.SetDocumentTitleFlags(pAcDoc, 0);
         }
 
 
