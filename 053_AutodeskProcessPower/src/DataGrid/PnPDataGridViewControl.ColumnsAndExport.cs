@@ -603,7 +603,7 @@ namespace Autodesk.ProcessPower.DataGrid
                     excel.UserHiddenColumns = UserHiddenColumns(ParentControl.ModeId);
                     excel.PersistView = this.ColumnPersist[ParentControl.ModeId];
 
-                    ((object)m_parentControl as PnPDataGridMainFrame).ExportCurrentTreeNode(excel, dlg.ExportChildNodes, CurrentFilter);
+                    (m_parentControl as PnPDataGridMainFrame).ExportCurrentTreeNode(excel, dlg.ExportChildNodes, CurrentFilter);
                 }
             }
             catch (System.Exception ex)
@@ -737,7 +737,7 @@ namespace Autodesk.ProcessPower.DataGrid
 
                 if (ParentControl.ModeId == "ReportView")
                 {
-                    PnPDataGridMainFrame mainFrame = (object)ParentControl as PnPDataGridMainFrame;
+                    PnPDataGridMainFrame mainFrame = ParentControl as PnPDataGridMainFrame;
                     if ((object)mainFrame != null)
                     {
                         mainFrame.ScrollToReportNode(excel.ImportSheetName);

@@ -16,7 +16,7 @@ namespace Autodesk.ProcessPower.DataGrid
           cell.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
           cell.DisplayStyle = System.Windows.Forms.DataGridViewComboBoxDisplayStyle.Nothing;
           cell.Items.Add(string.Empty);
-          picklistCell = (System.Windows.Forms.DataGridViewCell) cell;
+          picklistCell = cell;
         }
         return picklistCell;
       }
@@ -41,7 +41,7 @@ namespace Autodesk.ProcessPower.DataGrid
         if (!string.IsNullOrEmpty(text))
           boxCell.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(text, description));
       }
-      picklistCell = (System.Windows.Forms.DataGridViewCell) boxCell;
+      picklistCell = boxCell;
       return picklistCell;
     }
 
