@@ -606,12 +606,11 @@ namespace Autodesk.ProcessPower.DataGrid
                             PnPAcquisitionDefinition? acqDefFromClassName = AcPpDataGrid.GetAcqDefFromClassName(projectPart, pnPAcquisiteCell.ClassName, pnPAcquisiteCell.PropertyName);
                             if (acqDefFromClassName != null && acqDefFromClassName.TargetProperty != null && pnPAcquisiteCell.IsAquisite)
                             {
-                                IPnPAcquisiteCell pnPAcquisiteCell2 = pnPAcquisiteCell;
                                 AcquisitionStatus? acquisitionStatus = projectPart.GetAcquisitionStatus(rowId, pnPAcquisiteCell.PropertyName);
                                 // Acquisition status is a flag set. The cell is in acquired mode
                                 // when the Acquired bit is set, and it is read-only only in that
                                 // case.
-                                pnPAcquisiteCell2.IsAquisiteMode = acquisitionStatus.HasValue && (acquisitionStatus.GetValueOrDefault() & AcquisitionStatus.Acquired) > 0;
+                                pnPAcquisiteCell.IsAquisiteMode = acquisitionStatus.HasValue && (acquisitionStatus.GetValueOrDefault() & AcquisitionStatus.Acquired) > 0;
                                 cell.ReadOnly = pnPAcquisiteCell.IsAquisiteMode;
                             }
                         }
@@ -684,9 +683,7 @@ namespace Autodesk.ProcessPower.DataGrid
                 {
                     return false;
                 }
-                AcquisitionStatus? acquisitionStatus2 = acquisitionStatus;
-                AcquisitionStatus acquisitionStatus3 = AcquisitionStatus.LockedBySet;
-                return (acquisitionStatus2.GetValueOrDefault() & acquisitionStatus3) > 0 && acquisitionStatus2.HasValue;
+                return (acquisitionStatus.GetValueOrDefault() & AcquisitionStatus.LockedBySet) > 0 && acquisitionStatus.HasValue;
             }
             return false;
         }
@@ -719,9 +716,7 @@ namespace Autodesk.ProcessPower.DataGrid
                 {
                     return false;
                 }
-                AcquisitionStatus? acquisitionStatus2 = acquisitionStatus;
-                AcquisitionStatus acquisitionStatus3 = AcquisitionStatus.Acquired;
-                return (acquisitionStatus2.GetValueOrDefault() & acquisitionStatus3) > 0 && acquisitionStatus2.HasValue;
+                return (acquisitionStatus.GetValueOrDefault() & AcquisitionStatus.Acquired) > 0 && acquisitionStatus.HasValue;
             }
             return false;
         }
