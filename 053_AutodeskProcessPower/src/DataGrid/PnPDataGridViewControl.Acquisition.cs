@@ -294,12 +294,12 @@ namespace Autodesk.ProcessPower.DataGrid
             }
             pnPDataGridViewPropertyComboBox.Items.Clear();
             pnPDataGridViewPropertyComboBox.Items.AddRange(scratchCell.Items.ToArray());
-            string text = (dataGridViewCell.FormattedValue ?? string.Empty).ToString();
+            string currentValue = (dataGridViewCell.FormattedValue ?? string.Empty).ToString();
             // If the current value is not in the new list, it is appended so the editing combo can
             // still show it.
-            if (!pnPDataGridViewPropertyComboBoxCell.ContainsItem(text.Trim()))
+            if (!pnPDataGridViewPropertyComboBoxCell.ContainsItem(currentValue.Trim()))
             {
-                PnPDataGridViewDescriptionComboBoxItem pnPDataGridViewDescriptionComboBoxItem = new PnPDataGridViewDescriptionComboBoxItem(text, "");
+                PnPDataGridViewDescriptionComboBoxItem pnPDataGridViewDescriptionComboBoxItem = new PnPDataGridViewDescriptionComboBoxItem(currentValue, "");
                 pnPDataGridViewPropertyComboBoxCell.Items.Add(pnPDataGridViewDescriptionComboBoxItem);
                 pnPDataGridViewPropertyComboBox.Items.Add(pnPDataGridViewDescriptionComboBoxItem);
             }
@@ -386,10 +386,10 @@ namespace Autodesk.ProcessPower.DataGrid
             }
             pnPDataGridViewPropertyComboBox.Items.Clear();
             pnPDataGridViewPropertyComboBox.Items.AddRange(scratchCell.Items.ToArray());
-            string text = (dataGridViewCell.FormattedValue ?? string.Empty).ToString();
-            if (!pnPDataGridViewPropertyComboBoxCell.ContainsItem(text.Trim()))
+            string currentValue = (dataGridViewCell.FormattedValue ?? string.Empty).ToString();
+            if (!pnPDataGridViewPropertyComboBoxCell.ContainsItem(currentValue.Trim()))
             {
-                PnPDataGridViewDescriptionComboBoxItem pnPDataGridViewDescriptionComboBoxItem = new PnPDataGridViewDescriptionComboBoxItem(text, "");
+                PnPDataGridViewDescriptionComboBoxItem pnPDataGridViewDescriptionComboBoxItem = new PnPDataGridViewDescriptionComboBoxItem(currentValue, "");
                 pnPDataGridViewPropertyComboBoxCell.Items.Add(pnPDataGridViewDescriptionComboBoxItem);
                 pnPDataGridViewPropertyComboBox.Items.Add(pnPDataGridViewDescriptionComboBoxItem);
             }

@@ -140,18 +140,18 @@ namespace Autodesk.ProcessPower.DataGrid
 			{
 				return;
 			}
-			string text = null;
+			string colName = null;
 			if (m_currentClickedCell != null)
 			{
-				text = MakeColumnNameForFilter(m_pnIDDataGridView.Columns[m_currentClickedCell.ColumnIndex]);
+				colName = MakeColumnNameForFilter(m_pnIDDataGridView.Columns[m_currentClickedCell.ColumnIndex]);
 			}
 			else if (m_lastRightClickedColumnIndex != -1)
 			{
-				text = MakeColumnNameForFilter(m_pnIDDataGridView.Columns[m_lastRightClickedColumnIndex]);
+				colName = MakeColumnNameForFilter(m_pnIDDataGridView.Columns[m_lastRightClickedColumnIndex]);
 			}
-			if (text != null)
+			if (colName != null)
 			{
-				string filterCondition = text + " " + commandString;
+				string filterCondition = colName + " " + commandString;
 				DoFilter(filterCondition);
 				if (ParentControl != null)
 				{
@@ -254,12 +254,12 @@ namespace Autodesk.ProcessPower.DataGrid
 			{
 				IBindingListView bindingListView = null;
 				bindingListView = m_pnIDDataGridView.DataSource as IBindingListView;
-				string text = string.Empty;
+				string filter = string.Empty;
 				if (bindingListView != null)
 				{
-					text = bindingListView.Filter;
+					filter = bindingListView.Filter;
 				}
-				return text;
+				return filter;
 			}
 		}
 

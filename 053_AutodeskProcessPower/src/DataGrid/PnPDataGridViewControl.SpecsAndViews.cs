@@ -34,12 +34,12 @@ namespace Autodesk.ProcessPower.DataGrid
       boxCell.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(string.Empty, string.Empty));
       foreach (Autodesk.ProcessPower.ProjectManager.PnPPicklistItem pnPpicklistItem in pnPpicklist)
       {
-        string text = pnPpicklistItem.Value;
+        string itemValue = pnPpicklistItem.Value;
         string description = pnPpicklist.DisplayDescription ? pnPpicklistItem.Description : string.Empty;
         // Picklist items with an empty value are skipped, so the leading empty item stays the only
         // blank entry.
-        if (!string.IsNullOrEmpty(text))
-          boxCell.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(text, description));
+        if (!string.IsNullOrEmpty(itemValue))
+          boxCell.Items.Add(new PnPDataGridViewDescriptionComboBoxItem(itemValue, description));
       }
       picklistCell = boxCell;
       return picklistCell;
@@ -723,22 +723,22 @@ namespace Autodesk.ProcessPower.DataGrid
         // them; every PnPException still resets the grid.
         if (pnpException.ErrorCode == Autodesk.ProcessPower.DataObjects.PnPCompletionStatus.ColumnNotFound)
         {
-          string str = string.Empty;
+          string columnName = string.Empty;
           if (pnpException.Parameters != null && pnpException.Parameters.ContainsKey(Autodesk.ProcessPower.DataObjects.PnPException.PARAM_COLUMNNAME))
-            str = pnpException.Parameters[Autodesk.ProcessPower.DataObjects.PnPException.PARAM_COLUMNNAME];
-          if (!string.IsNullOrEmpty(str))
+            columnName = pnpException.Parameters[Autodesk.ProcessPower.DataObjects.PnPException.PARAM_COLUMNNAME];
+          if (!string.IsNullOrEmpty(columnName))
           {
-            System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportColumnRemoved_ErrorText, str), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+            System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportColumnRemoved_ErrorText, columnName), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
           }
         }
         else if (pnpException.ErrorCode == Autodesk.ProcessPower.DataObjects.PnPCompletionStatus.TableNotFound)
         {
-          string str = string.Empty;
+          string tableName = string.Empty;
           if (pnpException.Parameters != null && pnpException.Parameters.ContainsKey(Autodesk.ProcessPower.DataObjects.PnPException.PARAM_TABLENAME))
-            str = pnpException.Parameters[Autodesk.ProcessPower.DataObjects.PnPException.PARAM_TABLENAME];
-          if (!string.IsNullOrEmpty(str))
+            tableName = pnpException.Parameters[Autodesk.ProcessPower.DataObjects.PnPException.PARAM_TABLENAME];
+          if (!string.IsNullOrEmpty(tableName))
           {
-            System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportTableRemoved_ErrorText, str), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+            System.Windows.Forms.MessageBox.Show(string.Format(PnPDataGrid.Properties.Resources.IDS_ReportTableRemoved_ErrorText, tableName), PnPDataGrid.Properties.Resources.IDS_TITLE_ERROR, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
           }
         }
         this.Reset();
