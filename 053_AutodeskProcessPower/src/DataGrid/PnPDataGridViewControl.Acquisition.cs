@@ -617,9 +617,9 @@ namespace Autodesk.ProcessPower.DataGrid
                     }
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                AcPpDataGrid.HandleException(ex2);
+                AcPpDataGrid.HandleException(ex);
             }
         }
 
@@ -816,9 +816,9 @@ namespace Autodesk.ProcessPower.DataGrid
                     }
                 }
             }
-            catch (SystemException ex2)
+            catch (SystemException ex)
             {
-                AcPpDataGrid.HandleException(ex2);
+                AcPpDataGrid.HandleException(ex);
             }
             return result;
         }
@@ -858,9 +858,9 @@ namespace Autodesk.ProcessPower.DataGrid
                 if (DialogResult.OK == printDialog.ShowDialog())
                 { m_printDocument.Print(); }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                AcPpDataGrid.HandleException(ex2);
+                AcPpDataGrid.HandleException(ex);
             }
             finally
             {

@@ -558,12 +558,12 @@ namespace Autodesk.ProcessPower.DataGrid
 					{
 						DataObject data = new DataObject(pendingDropData);
 						Point point = m_pnIDDataGridView.PointToScreen(new Point(e.X, e.Y));
-						DragEventArgs e2 = new DragEventArgs(data, 0, point.X, point.Y, DragDropEffects.Scroll | DragDropEffects.Move | DragDropEffects.Copy, DragDropEffects.Scroll | DragDropEffects.Move | DragDropEffects.Copy);
-						pendingDropTarget.OnDrop(e2);
+						DragEventArgs dropArgs = new DragEventArgs(data, 0, point.X, point.Y, DragDropEffects.Scroll | DragDropEffects.Move | DragDropEffects.Copy, DragDropEffects.Scroll | DragDropEffects.Move | DragDropEffects.Copy);
+						pendingDropTarget.OnDrop(dropArgs);
 					}
-					catch (Exception e3)
+					catch (Exception ex)
 					{
-						AcPpDataGrid.HandleException(e3);
+						AcPpDataGrid.HandleException(ex);
 					}
 				}
 			}
@@ -721,9 +721,9 @@ namespace Autodesk.ProcessPower.DataGrid
 				}
 				ReSetDataGridHScrollBar(false);
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				AcPpDataGrid.HandleException(e2);
+				AcPpDataGrid.HandleException(ex);
 			}
 		}
 
@@ -826,9 +826,9 @@ namespace Autodesk.ProcessPower.DataGrid
 					e.Handled = true;
 				}
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				AcPpDataGrid.HandleException(e2);
+				AcPpDataGrid.HandleException(ex);
 			}
 		}
 
