@@ -712,8 +712,8 @@ namespace Autodesk.ProcessPower.DataGrid
 				{
 					try
 					{
-						DataGridViewRow dataGridViewRow2 = m_pnIDDataGridView.Rows[currentRowIndex];
-						SetCurrentCellValue(dataGridViewRow2.Cells[m_currentColumnIndex]);
+						DataGridViewRow currentRow = m_pnIDDataGridView.Rows[currentRowIndex];
+						SetCurrentCellValue(currentRow.Cells[m_currentColumnIndex]);
 					}
 					catch
 					{
@@ -912,13 +912,13 @@ namespace Autodesk.ProcessPower.DataGrid
 					}
 				}
 			}
-			catch (ExternalException e2)
+			catch (ExternalException ex)
 			{
-				AcPpDataGrid.HandleException(e2);
+				AcPpDataGrid.HandleException(ex);
 			}
-			catch (Exception e3)
+			catch (Exception ex)
 			{
-				AcPpDataGrid.HandleException(e3);
+				AcPpDataGrid.HandleException(ex);
 			}
 		}
 
@@ -952,13 +952,13 @@ namespace Autodesk.ProcessPower.DataGrid
 					Clipboard.SetDataObject(clipboardContent);
 				}
 			}
-			catch (ExternalException e)
+			catch (ExternalException ex)
 			{
-				AcPpDataGrid.HandleException(e);
+				AcPpDataGrid.HandleException(ex);
 			}
-			catch (Exception e2)
+			catch (Exception ex)
 			{
-				AcPpDataGrid.HandleException(e2);
+				AcPpDataGrid.HandleException(ex);
 			}
 		}
 
