@@ -454,8 +454,7 @@ namespace Autodesk.ProcessPower.DataGrid
         {
             try
             {
-                AcquisitionStatus acquisitionStatus = AcquisitionStatus.Acquired;
-                SetAcquisitionStatus(acquisitionStatus, aquisiteClick: true);
+                SetAcquisitionStatus(AcquisitionStatus.Acquired, aquisiteClick: true);
                 return;
             }
             catch (Exception ex)
@@ -469,8 +468,7 @@ namespace Autodesk.ProcessPower.DataGrid
         {
             try
             {
-                AcquisitionStatus status = AcquisitionStatus.ForcedOverride;
-                SetAcquisitionStatus(status, aquisiteClick: false);
+                SetAcquisitionStatus(AcquisitionStatus.ForcedOverride, aquisiteClick: false);
                 return;
             }
             catch (Exception ex)
