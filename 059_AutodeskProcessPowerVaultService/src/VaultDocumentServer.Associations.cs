@@ -793,8 +793,7 @@ namespace Autodesk.ProcessPower.VaultService
             Uri uriprofold = new Uri(projectFolderPath);
             Uri uriassfile = new Uri(assocFileDocPath);
             // The result is unescaped so names with spaces come back as written, not as "%20".
-            string refpath = Uri.UnescapeDataString(uriprofold.MakeRelativeUri(uriassfile).OriginalString);
-            return refpath;
+            return Uri.UnescapeDataString(uriprofold.MakeRelativeUri(uriassfile).OriginalString);
         }
 
 

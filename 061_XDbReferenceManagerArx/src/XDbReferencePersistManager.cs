@@ -387,8 +387,7 @@ namespace XDbReferenceManagerArx
             string prjPartName = GetPrjPartName(prj);
             // The file sits in the project directory and is named after the part, e.g. part
             // "Piping" gives "Piping.edf".
-            string strFullName = Path.Combine( prj.ProjectDirectory, Path.ChangeExtension(prjPartName, ".edf") );
-            return strFullName;
+            return Path.Combine( prj.ProjectDirectory, Path.ChangeExtension(prjPartName, ".edf") );
         }
 
         /// <summary>
@@ -436,8 +435,7 @@ namespace XDbReferenceManagerArx
 
             // For part "Piping" the file becomes "XDbMappingUseStatusPiping.xml" inside that
             // folder.
-            string strFullPath = Path.Combine(supportDir, string.Format("XDbMappingUseStatus{0}.xml", prjPartName) );
-            return strFullPath;
+            return Path.Combine(supportDir, string.Format("XDbMappingUseStatus{0}.xml", prjPartName) );
         }
 
 

@@ -162,8 +162,7 @@ namespace Autodesk.ProcessPower.PnPHIGControls
             var items = base.DataContext as ObservableCollection<CheckableItem>;
             if (items != null)
             {
-                List<CheckableItem> checkedItem = items.Where(item => item.IsChecked).ToList();
-                return checkedItem;
+                return items.Where(item => item.IsChecked).ToList();
 
             }
             return null;

@@ -567,8 +567,7 @@ namespace Autodesk.ProcessPower.DataGrid
             bool bIsHandlingEvents = IsHandlingEvent;
             try
             {
-                DocumentLock dlock = ParentControl.LockRowDocument(fguid, null, true, true, out bExist);
-                return dlock;
+                return ParentControl.LockRowDocument(fguid, null, true, true, out bExist);
             }
             catch
             {

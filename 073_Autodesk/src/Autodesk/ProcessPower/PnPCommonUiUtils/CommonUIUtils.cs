@@ -373,8 +373,7 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
             // Maps world X/Y/Z onto the paper-space UCS origin and axes. Pucsydir fills the second
             // target axis and world Z is kept as the third. For an origin of (5,0,0) with default
             // axes, the matrix is a pure shift by 5 along X.
-            Matrix3d tempMx = Matrix3d.AlignCoordinateSystem(ptOrg, vXDir, vYdir, vZdir, pucsOrg, pucsXDir, pucsZDir, normalVector);
-            return tempMx;
+            return Matrix3d.AlignCoordinateSystem(ptOrg, vXDir, vYdir, vZdir, pucsOrg, pucsXDir, pucsZDir, normalVector);
         }
     }
 
