@@ -115,8 +115,7 @@ namespace Autodesk.ProcessPower.VaultService
             // A folder with no lifecycle gets a null ACL. HasLifeCycleStatePermissionTo treats a
             // null ACL as granting everything.
             ACL stateAcl = (vfolder.LfCyc != null ? GetStateACLById(vfolder.LfCyc.LfCycStateId) : null);
-            VaultDocFolder newfolder = new VaultDocFolder(vfolder, stateAcl);
-            return newfolder;
+            return new VaultDocFolder(vfolder, stateAcl);
         }
 
         /// <summary>
@@ -403,8 +402,7 @@ namespace Autodesk.ProcessPower.VaultService
                         if (handler != null)
                             masterProj.AuditEvents += handler;
 
-                        Project.CompressAuditError compres = masterProj.Audit(false, false);
-                        return compres;
+                        return masterProj.Audit(false, false);
                     }
                 }
             }
@@ -1214,8 +1212,7 @@ namespace Autodesk.ProcessPower.VaultService
 
         public static VaultDocumentServer FromXmlStreamReader(StreamReader reader)
         {
-            VaultDocumentServer server = (VaultDocumentServer)s_serializer.Deserialize(reader);            
-            return server;
+            return (VaultDocumentServer)s_serializer.Deserialize(reader);
         }
 
         #endregion

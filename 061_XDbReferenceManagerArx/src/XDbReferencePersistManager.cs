@@ -368,8 +368,7 @@ namespace XDbReferenceManagerArx
 
         public static string GetPrjPartDisplayName(Project prj)
         {
-            string name = GetPrjPartName(prj);
-            return name;
+            return GetPrjPartName(prj);
         }
 
         /// <summary>

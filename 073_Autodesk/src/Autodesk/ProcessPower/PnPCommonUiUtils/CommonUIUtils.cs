@@ -35,8 +35,7 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
         {
             // The native call yields a pointer to a null-terminated UTF-16 string. new String
             // copies characters up to the terminator into a managed string.
-            var createdRes = new String((char*)Module1.AcPpGetActivePaletteGroup());
-            return createdRes;
+            return new String((char*)Module1.AcPpGetActivePaletteGroup());
         }
 
         /// <summary>
@@ -45,8 +44,7 @@ namespace Autodesk.ProcessPower.PnPCommonUiUtils
         /// <returns></returns>
         public static unsafe string getActivePalette()
         {
-            var createdRes = new String((char*)Module1.AcPpGetActivePalette());
-            return createdRes;
+            return new String((char*)Module1.AcPpGetActivePalette());
         }
 
         /// <summary>
