@@ -157,7 +157,7 @@ namespace Autodesk.ProcessPower.DataGrid
         {
           // ArrayList.Adapter sorts the StringCollection in place, so m_projectSpecList itself is
           // left sorted.
-          System.Collections.ArrayList.Adapter((System.Collections.IList) this.m_projectSpecList).Sort();
+          System.Collections.ArrayList.Adapter(this.m_projectSpecList).Sort();
           foreach (string current in this.m_projectSpecList)
           {
             if (!string.IsNullOrEmpty(current))
@@ -226,7 +226,7 @@ namespace Autodesk.ProcessPower.DataGrid
       // Sorting runs only when there are two or more entries; the unassigned entry is inserted
       // after sorting, so it always stays first.
       if (offSpecList != null && offSpecList.Count > 1)
-        System.Collections.ArrayList.Adapter((System.Collections.IList) offSpecList).Sort();
+        System.Collections.ArrayList.Adapter(offSpecList).Sort();
       offSpecList.Insert(0, PnPDataGrid.Properties.Resources.IDS_SPECSIZE_UNASSIGNED);
       return offSpecList;
     }
@@ -382,10 +382,10 @@ namespace Autodesk.ProcessPower.DataGrid
       if ((System.Type) null == specUtilsClassType)
         return;
       Autodesk.ProcessPower.DataLinks.PpObjectIdArray acPpObjectIds = this.DLManager.FindAcPpObjectIds(rowId);
-      if (acPpObjectIds == null || ((System.Collections.Generic.LinkedList<Autodesk.ProcessPower.DataLinks.PpObjectId>) acPpObjectIds).Count <= 0)
+      if (acPpObjectIds == null || acPpObjectIds.Count <= 0)
         return;
       // Only the last linked drawing object is passed to the helper.
-      Autodesk.AutoCAD.DatabaseServices.ObjectId objectId = this.DLManager.MakeAcDbObjectId(((System.Collections.Generic.LinkedList<Autodesk.ProcessPower.DataLinks.PpObjectId>) acPpObjectIds).Last.Value);
+      Autodesk.AutoCAD.DatabaseServices.ObjectId objectId = this.DLManager.MakeAcDbObjectId(acPpObjectIds.Last.Value);
       string name = "UpdateAssetSpecPartValues";
       specUtilsClassType.InvokeMember(name, System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static, (System.Reflection.Binder) null, (object) null, new object[1]
       {
@@ -691,8 +691,8 @@ namespace Autodesk.ProcessPower.DataGrid
           {
             // The row id array becomes the view's row set, so an empty array gives a view with no
             // rows.
-            if (((System.Collections.Generic.LinkedList<int>) Utils.GetLineIds(pnProw.RowId, datalinksManager)).Count > 0)
-              ((System.Collections.Generic.LinkedList<int>) lineGroupRowIds).AddLast(pnProw.RowId);
+            if (Utils.GetLineIds(pnProw.RowId, datalinksManager).Count > 0)
+              lineGroupRowIds.AddLast(pnProw.RowId);
           }
           Autodesk.ProcessPower.DataObjects.PnPQuery query = new Autodesk.ProcessPower.DataObjects.PnPQuery(this.pnpDatabase, definition);
           pnPdataView = new Autodesk.ProcessPower.DataObjects.PnPDataView(query, (string) null, lineGroupRowIds);
