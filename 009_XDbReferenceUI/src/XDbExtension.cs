@@ -593,6 +593,7 @@ namespace XDbReferenceUI
                         // everything necessary are reselected before creating a new extension.
                         m_colmap = CreateColumnMapTable(null);
                         SetColumnMapGridView();
+                        m_xref.ColumnMap.Clear();
                     }
                     break;
                 default:

@@ -94,8 +94,9 @@ namespace XDbReferenceUI
         //---------Value Changed Event-----------
         protected void FireValueChangedEvent(string v, ValueType type)
         {
-            // With no subscribers, nothing is raised.
-            if (m_vevents != null)
+            // With no subscribers, or while the controls are filled from the reference, nothing is
+            // raised: the host hears only the user's changes.
+            if (m_vevents != null && !m_bInitalizing)
                 m_vevents(this,
                             new CurrentValueChangedEventArgs(v, type));
         }
@@ -131,8 +132,9 @@ namespace XDbReferenceUI
         internal void Initialize( )
         {
             // Setting combo texts below can raise SelectedIndexChanged; this flag stops the table
-            // handler from replacing keys with those of a stored reference. The finally block
-            // resets it even on the early return.
+            // handler from replacing keys with those of a stored reference, and the host from
+            // clearing the reference's column map. The finally block resets it even on the early
+            // return.
             m_bInitalizing = true;
             try
             {

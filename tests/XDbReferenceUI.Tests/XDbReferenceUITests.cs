@@ -115,6 +115,45 @@ namespace XDbReferenceUI.Tests
         }
 
         [Fact]
+        public void ClassMappingEditor_DropsTheColumnMapWhenTheOutsideTableChanges()
+        {
+            m_db.XDbReferenceManager.Datasources.Add(new PnPXDbDatasource("Vendors") { ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1;Connect Timeout=1" });
+            m_db.XDbReferenceManager.Datasources.Add(new PnPXDbDatasource("Catalog") { ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1;Connect Timeout=1" });
+            using (XDbReferenceDialog form = new XDbReferenceDialog(m_db, false))
+            {
+                XDbReferenceManagerControl manager = Field<XDbReferenceManagerControl>(form, "m_xDbReferenceManagerControl");
+                form.Show();
+                Application.DoEvents();
+                Field<TabControl>(manager, "m_tabCtrlSelection").SelectedTab = Field<TabPage>(manager, "m_tabClasses");
+                XDbClassView classView = Field<XDbClassView>(manager, "m_xDbClassView");
+                Field<ToolStripButton>(classView, "m_tsBtnToggleShowWithExtension").PerformClick();
+                classView.SelectedItem = "PnPDrawings";
+                XDbExtension extension = Field<XDbExtension>(manager, "m_exteditor");
+                Field<Button>(extension, "m_btnCreateVirtual").PerformClick();
+                XDbReferencing referencing = Field<XDbReferencing>(extension, "m_xDbReferencing");
+                Field<ComboBox>(referencing, "m_comboBoxDataSource").SelectedItem = "Vendors";
+                Field<ComboBox>(referencing, "m_comboBoxReferencedTable").Text = "Pumps";
+                Field<DataTable>(referencing, "m_dtab").Rows.Add("Dwg Name", "Drawing");
+                Field<DataTable>(extension, "m_colmap").Rows.Add("Vendor", "VendorName");
+                Button apply = Field<Button>(extension, "m_btnApply");
+                apply.PerformClick();
+                Application.DoEvents();
+                Assert.Single(Field<DataTable>(extension, "m_colmap").Rows);   // the stored reference is shown again
+
+                // the reference now reads another outside table: its old column map goes with the old table
+                Field<ComboBox>(referencing, "m_comboBoxDataSource").SelectedItem = "Catalog";
+                Field<ComboBox>(referencing, "m_comboBoxReferencedTable").Text = "Motors";
+                Field<DataTable>(referencing, "m_dtab").Rows.Add("Dwg Name", "Drawing");
+                Assert.False(apply.Enabled);   // no column of Motors mapped yet
+                apply.PerformClick();
+                Application.DoEvents();
+            }
+            PnPXDbReference stored = m_db.XDbReferenceManager.References["PnPDrawings_Virtual_1"];
+            Assert.Equal("Pumps", stored.Referenced.TableName);
+            Assert.Equal("VendorName", stored.ColumnMap[0].ExternalColumn);
+        }
+
+        [Fact]
         public void SourceMapping_IsFilledByTheDataManagersRefreshAndReload()
         {
             // the outside data: an SQLite file reached through the OLE DB provider for ODBC drivers
