@@ -24,10 +24,6 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
         {
             SetEnabledToPnIDPart(Guid, value);
         }
-        /// <summary>
-        /// Unlike the flipped-reducer rule, this one does not check the rule set for the drawing
-        /// before running.
-        /// </summary>
         public override void SubEvaluate(Database dwg)
         {
             string dwgId = dwg.FingerprintGuid;
@@ -35,6 +31,11 @@ namespace Autodesk.ProcessPower.PnIDDwgValidation
 
             //Don't run this validation rule if no drawings are added to project
             if (currentProject == null || currentProject.GetDwgFile(dwgId) == null)
+                return;
+
+            // Skips drawings for which this rule is not in the active rule set, so a rule disabled
+            // for this drawing never reports errors.
+            if (!ValidationSingleton.RuleSet.Contains(dwgId, Guid))
                 return;
 
             //Here's where real work starts
