@@ -50,9 +50,9 @@ namespace Autodesk.ProcessPower.PnP3dCustomControlLibrary
                     c[i] = (char)12288;
                     continue;
                 }
-                // This range also includes control characters below 32, which are shifted into the
-                // full-width block as well.
-                if (c[i] < 127)
+                // Printable characters 33 to 126 are shifted up into the full-width block; control
+                // characters below 32, such as line breaks and tabs, stay as they are.
+                if (c[i] > 32 && c[i] < 127)
                     c[i] = (char)(c[i] + 65248);
             }
             return new String(c);

@@ -40,6 +40,14 @@ public class ComparerTests
     }
 
     [Fact]
+    public void FullWidthTextKeepsItsLineBreaksAndTabs()
+    {
+        string full = CaseConvert.ConvertDBC2SBC("A 1\tB\r\nC");
+        Assert.Equal("\uFF21\u3000\uFF11\t\uFF22\r\n\uFF23", full);
+        Assert.Equal("A 1\tB\r\nC", CaseConvert.ConvertSBC2DBC(full));
+    }
+
+    [Fact]
     public void UnreadableBlockInfoGivesNone()
     {
         string file = Path.GetTempFileName();
