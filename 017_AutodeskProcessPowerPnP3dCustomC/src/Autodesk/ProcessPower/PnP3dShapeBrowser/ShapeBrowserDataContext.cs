@@ -39,9 +39,10 @@ namespace Autodesk.ProcessPower.PnP3dShapeBrowser
             }
             set
             {
-                // Shapes builds its group clause from this list, so a change here is announced as
-                // a change to Shapes.
+                // Shapes builds its group clause from this list, so the clause built from the old
+                // list is dropped and a change here is announced as a change to Shapes.
                 m_groups = value;
+                m_groupFilter = null;
                 NotifyPropertyChanged("Shapes");
             }
         }
@@ -152,10 +153,10 @@ namespace Autodesk.ProcessPower.PnP3dShapeBrowser
                         break;
                 }
                 // A clause is built from Groups only while GroupFilter is blank, and it is stored
-                // in m_groupFilter. Later changes to Groups are not applied until GroupFilter is
-                // set blank again. Reading Groups here creates the list, so m_groups is non-null
-                // below. Example: ["A","B"] gives "(Group LIKE '*A*' OR Group LIKE '*B*')", and
-                // ["A"] gives "(Group LIKE '*A*')".
+                // in m_groupFilter. Assigning Groups clears it; changes made inside the same list
+                // are not applied until GroupFilter is set blank again. Reading Groups here creates
+                // the list, so m_groups is non-null below. Example: ["A","B"] gives
+                // "(Group LIKE '*A*' OR Group LIKE '*B*')", and ["A"] gives "(Group LIKE '*A*')".
                 if (Groups.Count > 0 && string.IsNullOrWhiteSpace(m_groupFilter))
                 {
                     string group = m_groups.Count == 1 ? m_groups[0] : string.Join("*' OR Group LIKE '*", m_groups);
