@@ -51,7 +51,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         #region "Button Handlers"
         void CutCommandHandler(object sender, ExecutedRoutedEventArgs e)
         {
-            m_TabContainer.Redo(m_ControlType);
+            m_TabContainer.PerformCut(m_ControlType);
         }
         private void CanCutHandler(object sender, CanExecuteRoutedEventArgs e)
         {
