@@ -1198,14 +1198,17 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                             {
                                 FilterDict = new Dictionary<FilterType, string>();
                             }
+                            else
+                            {
+                                // A copy, so the caller's dictionary (the shared size filter) is
+                                // left without the family ids.
+                                FilterDict = new Dictionary<FilterType, string>(FilterDict);
+                            }
 
                             foreach (var familyId in familyIds)
                             {
-                                // Dictionary.Add throws on a duplicate key, so a second family id,
-                                // or a FilterDict that already holds PartfamilyGUIDList, ends in
-                                // the catch below. In practice only one id per call gets through.
-                                // The caller's dictionary is also changed in place.
-                                FilterDict.Add(FilterType.PartfamilyGUIDList, familyId.ToString());
+                                // Each id is added to the list, comma separated.
+                                FilterDict[FilterType.PartfamilyGUIDList] = FilterDict.TryGetValue(FilterType.PartfamilyGUIDList, out string guids) ? guids + "," + familyId : familyId.ToString();
                             }
 
                             var data = GetAllRows(CFO, FilterDict, bGroup);
