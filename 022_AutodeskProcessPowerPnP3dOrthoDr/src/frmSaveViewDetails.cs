@@ -73,9 +73,10 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
         }
  
         /// <summary>
-        /// Runs in this order: scheduled removals, then the new view from the current box, then
-        /// list renames. The rename pass pairs each list row with m_existingViewConfigs at the same
-        /// index, so both must keep the order set by PopulateViewListBox.
+        /// Runs in this order: the new view from the current box, then list renames, then scheduled
+        /// removals, so a rename still reads its old config. The rename pass pairs each list row
+        /// with m_existingViewConfigs at the same index, so both must keep the order set by
+        /// PopulateViewListBox.
         /// </summary>
         private void CreateOrUpdateViewConfigs()
         {
@@ -83,26 +84,6 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
             {  
                 string dwgDir = string.Empty;
                 dwgDir = UIUtils.OrthoProjectPart.GetOrthoCubeLibraryPath();
-
-                foreach (var oldViewConfigName in m_viewConfigNeedToBeRemoved)
-                {
-                    if (m_sheetDefs.ViewConfigurations.Contains(oldViewConfigName))
-                    {
-                        m_sheetDefs.ViewConfigurations.Remove(oldViewConfigName);
-
-                        try
-                        {
-                            if (File.Exists(oldViewConfigName))
-                            {
-                                File.Delete(oldViewConfigName);
-                            }
-                        }
-                        catch
-                        {
-                            ;
-                        }
-                    }
-                }
 
                 string strViewName = this.m_viewNameTxtBox.Text.Trim();
 
@@ -116,7 +97,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
                     IDwgViewConfiguration viewconfig = null;
                     PlantOrthoView currentOrthoView = Commands.OrthoView;
                     // With no current ortho view or cube the method returns here, and the rename
-                    // pass below is skipped as well.
+                    // pass and the removals below are skipped as well.
                     if (currentOrthoView == null)
                     {
                         return;
@@ -203,7 +184,7 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
 
                                 string qryFileName = MakeQryFileName(dwgDir, strViewName2);
                                 string oldQryFileName = MakeQryFileName(dwgDir, strExistingViewName);
-                                if (qryFileName != null)
+                                if (viewconfig2 != null && qryFileName != null)
                                 {
                                     // Delete the new qry file name if it already exists (which it shouldn't).
                                     try
@@ -239,6 +220,26 @@ namespace Autodesk.ProcessPower.PnP3dOrthoDrawingsUI
                             }
                         }
                     }
+
+                foreach (var oldViewConfigName in m_viewConfigNeedToBeRemoved)
+                {
+                    if (m_sheetDefs.ViewConfigurations.Contains(oldViewConfigName))
+                    {
+                        m_sheetDefs.ViewConfigurations.Remove(oldViewConfigName);
+
+                        try
+                        {
+                            if (File.Exists(oldViewConfigName))
+                            {
+                                File.Delete(oldViewConfigName);
+                            }
+                        }
+                        catch
+                        {
+                            ;
+                        }
+                    }
+                }
                 }
             catch (System.SystemException)
             {
