@@ -356,7 +356,6 @@ namespace MisaVia.PnP3dWorkspace
 
         private void UpdateItem()
         {
-            UpdateImage();
             if (settings.SlopeFlag)
             {
                 this.IsChecked = true;
@@ -365,6 +364,7 @@ namespace MisaVia.PnP3dWorkspace
             {
                 this.IsChecked = false;
             }
+            UpdateImage();
         }
         private void OnSettingChanged(object sender, UISettings.SettingType type)
         {

@@ -180,6 +180,26 @@ namespace MisaViaPnP3dWorkspace.Tests
         }
 
         [Fact]
+        public void SlopeButton_MadeWhileSlopeIsOn_ShowsTheOnIcon()
+        {
+            bool isChecked = false;
+            string image = null;
+            _ = System.IO.Packaging.PackUriHelper.UriSchemePack;   // the pack: scheme of the icons, as the host's WPF registers it
+            WorkspaceTestCommands.Body = ed =>
+            {
+                new UISettings().SlopeFlag = true;
+                var slope = new SlopeToggleButton();
+                isChecked = slope.IsChecked;
+                image = ((Autodesk.Windows.Media.AdaptiveBitmap)slope.Image).UriSource.ToString();
+            };
+
+            RunWorkspace("", "TESTRULES");
+
+            Assert.True(isChecked);
+            Assert.EndsWith("/slope_settings_on_16x16.tif", image);
+        }
+
+        [Fact]
         public void BoundaryGeometryBox_IsThePickedCornerLessTheLowerCorner()
         {
             double[] sizes = null;
