@@ -129,6 +129,8 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
 
             CreateDWF = another.CreateDWF;
 
+            IsoInOneDWG = another.IsoInOneDWG;
+
             OverwriteExisting = another.OverwriteExisting;
 
             IssueDWGs = another.IssueDWGs;
@@ -316,8 +318,8 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
 
             CreateDWF = advancedDefaultSettings.CreateDWF;
 
-            // Only this loader sets IsoInOneDWG; Clone and the reset methods leave it at its
-            // current value.
+            // This loader and AssignSetting (so Clone) set IsoInOneDWG; the reset methods leave it
+            // at its current value.
             IsoInOneDWG = advancedDefaultSettings.IsoInOneDWG;
             OverwriteExisting = advancedDefaultSettings.OverwriteExisting;
 

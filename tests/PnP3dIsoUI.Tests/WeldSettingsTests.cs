@@ -116,6 +116,23 @@ namespace PnP3dIsoUI.Tests
         }
 
         [Fact]
+        public void OneDrawingPerLineOfTheStyle_IsKeptByACopyOfTheUserSettings()
+        {
+            var style = new PnPIsoTypeSettings("Quick")
+            {
+                IsoConfigSettings = Autodesk.ProcessPower.Iso.Util.Deserialize<IsoConfigDefinition>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IsoConfigMetric.xml"))
+            };
+            new IsoSettingsInteractor(style).IsoInOneDWG = true;
+            var settings = new ContextDependentIsoUserSettings();
+            settings.UserSettingsFromConfigDefinition(style.IsoConfigSettings);
+
+            var copy = (ContextDependentIsoUserSettings)settings.Clone();
+
+            Assert.True(settings.IsoInOneDWG);
+            Assert.True(copy.IsoInOneDWG);
+        }
+
+        [Fact]
         public void DroppingUnsavedTitleBlockAttributes_LeavesTheFilesEntriesOnce()
         {
             string atr = Path.Combine(Directory.CreateDirectory(Path.ChangeExtension(m_pcf, null)).FullName, "Iso.atr");
