@@ -92,8 +92,8 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         }
 
         /// <summary>
-        /// Takes the caller's list by reference, so later changes the caller makes to it show up on
-        /// the next filter.
+        /// Copies the caller's names into the control's own list, so the caller's list is left as
+        /// it is.
         /// </summary>
         public void setFullLines(List<String> list)
         {
@@ -101,10 +101,9 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             {
                 m_FullLineNames = new List<string>();
             }
-            // Clears the old list object before the field is rebound; if a caller passes the same
-            // list again, this empties it.
+            // Clears the names of the previous call before the new ones are copied in.
             m_FullLineNames?.Clear();
-            m_FullLineNames = list;
+            m_FullLineNames.AddRange(list);
             RefreshListButKeepCheckedItems();
         }
 
