@@ -60,8 +60,9 @@ namespace Search.Framework
         #endregion
 
         /// <summary>
-        /// Returns null when no goal was kept, and an empty path is never produced. Actions run
-        /// from first step to last.
+        /// Returns null when no goal was kept. Actions run from first step to last; the walk stops
+        /// at a node without an action (the annealing search's node of the initial state), so a
+        /// path of that node alone is empty.
         /// </summary>
         internal List<IAction<TState>> GetPath(Node<TState> node)
         {
@@ -72,7 +73,7 @@ namespace Search.Framework
 
             Node<TState> itr = node;
             List<IAction<TState>> path = new List<IAction<TState>>();
-            while (itr != null)
+            while (itr != null && itr.Action != null)
             {
                 // Inserting at index 0 reverses the walk up from the goal; cost grows with the
                 // square of depth.

@@ -135,8 +135,8 @@ namespace Search.Framework
 
             } // while
 
-            // Returns an empty path only if the first step failed; if nothing was accepted, the
-            // initial node has a null action and the path is a single null.
+            // If the first step failed or nothing was accepted, current is the initial node, which
+            // has no action, and the path is empty.
             return GetPath(current);
         }
 

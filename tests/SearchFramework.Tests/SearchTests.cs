@@ -141,9 +141,8 @@ namespace SearchFramework.Tests
             int rejected = 0;
             search.OnReject += (sender, e) => rejected++;
             var path = search.Execute(Problem<RandomStep>(new ReachFive(), new Improvement()));
-            // The first node is the initial state, with no action.
-            Assert.Null(path[0]);
-            Assert.Equal(5, Deltas(path.Skip(1).ToList()).Sum());
+            // The initial state's node has no action and gives no step, so every entry replays.
+            Assert.Equal(5, Deltas(path).Sum());
             Assert.True(rejected > 0);
         }
 
