@@ -811,15 +811,15 @@ namespace Autodesk.ProcessPower.PnPCommonUIMgdCs
                 // the shown grid or in the cached rows of the other standard.
                 if (IsInvalidSizeMapping())
                 {                    
-                    // Any choice but eClose reverts the cache and keeps the dialog open. eClose
-                    // closes it without saving or reverting.
+                    // Any choice but eClose keeps the dialog open with its edits in the cache. eClose
+                    // closes it without saving and reverts the cache.
                     if (PnPCommonTaskDialogs.ShowInvalidSizeMappingDialog(this) != PnPCommonTaskDialogs.DialogReturnValue.eClose)
                     {
-                        RevertSizeMappingCache();                        
                         e.Cancel = true;
                     }
                     else
                     {
+                        RevertSizeMappingCache();                        
                         e.Cancel = false;
                     }
                 }

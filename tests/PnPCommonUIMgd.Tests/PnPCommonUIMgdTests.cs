@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Specialized;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.ProcessPower.DataObjects;
+using Autodesk.ProcessPower.Interop;
+using Autodesk.ProcessPower.P3dProjectParts;
 using Autodesk.ProcessPower.PnPCommonUIMgdCs;
+using Autodesk.ProcessPower.ProjectManager;
 using Xunit;
 
 namespace PnPCommonUIMgd.Tests
@@ -100,6 +105,60 @@ namespace PnPCommonUIMgd.Tests
                 }
                 using (Autodesk.ProcessPower.Common.FileLock again = PnPCommonUtilClass.TryGetProjectLockWithRetry(new IntPtr(1), plant.Plant))
                     Assert.True(again.Locked);
+            }
+        }
+
+        [Fact]
+        public void SizeMappingKeptOpenAtAnUnassignedRowKeepsTheMappingItShows()
+        {
+            using (PnIdPlant plant = new PnIdPlant())
+            {
+                // the piping part, which keeps the size map, with 2" mapped
+                new P3dProjectPartsApplication().Initialize();
+                string template = Path.Combine(plant.Folder, "PipingTemplate");
+                Directory.CreateDirectory(template);
+                File.WriteAllText(Path.Combine(template, "Piping.xml"), "<Project />");
+                PipingProject pipingTemplate = new PipingProject();
+                pipingTemplate.InitializeNewContent(Path.Combine(template, "Piping.xml"));
+                string plantFolder = Path.Combine(plant.Folder, "Plant");
+                plant.Plant.CreateProjectPart("Piping", new PipingPartFactory(), new CreateProjectSettings
+                {
+                    Name = "P3D",
+                    ProjectFolder = Path.Combine(plantFolder, "Piping"),
+                    DrawingFolder = Path.Combine(plantFolder, "Piping", "Models"),
+                    Template = pipingTemplate
+                });
+                PnPInterop.MapPIDSizeTo3dSize("2\"", "2\"", true);
+
+                using (SizeMappingDlg dlg = new SizeMappingDlg())
+                {
+                    dlg.Show();
+                    DataGridView grid = dlg.Controls.Find("DataGridView_SizeMapping", true).OfType<DataGridView>().Single();
+                    Assert.Equal("2\"", grid.Rows[0].Cells[1].Value);
+                    dlg.Controls.Find("Btn_AddRow", true).OfType<Button>().Single().PerformClick();
+
+                    // closing with the new unassigned row: the invalid-size dialog comes up; its OK keeps editing
+                    Timer ok = new Timer { Interval = 200 };
+                    ok.Tick += (s, e) =>
+                    {
+                        Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f != dlg);
+                        if (dialog == null)
+                            return;
+                        ok.Stop();
+                        dialog.Controls.OfType<FlowLayoutPanel>().SelectMany(p => p.Controls.OfType<Button>()).Single(b => b.Text == "Ok").PerformClick();
+                    };
+                    ok.Start();
+                    dlg.Close();
+
+                    Assert.True(dlg.Visible);
+                    Assert.Equal(2, grid.RowCount);
+                    StringCollection pidSizes = new StringCollection();
+                    StringCollection sizes3d = new StringCollection();
+                    PnPInterop.GetAllMappedPIDSizes(false, pidSizes, sizes3d);
+                    Assert.Equal(new[] { "2\"" }, sizes3d.Cast<string>());
+
+                    dlg.Controls.Find("Btn_Cancel", true).OfType<Button>().Single().PerformClick();
+                }
             }
         }
     
