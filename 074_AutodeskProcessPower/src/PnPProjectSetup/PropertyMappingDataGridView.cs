@@ -285,9 +285,9 @@ namespace Autodesk.ProcessPower.PnPProjectSetup
             //the class name
             int iCount = propNames.Count;
             // Rows are added in list order so that row i matches propNames[i].
+            m_datagridviewPropertyMapping.Rows.Clear();
             if (iCount > 0)
             {
-                m_datagridviewPropertyMapping.Rows.Clear();
                 m_datagridviewPropertyMapping.Rows.Add(iCount);
 
                 for (int i = 0; i < iCount; i++)
