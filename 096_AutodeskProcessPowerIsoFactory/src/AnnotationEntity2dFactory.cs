@@ -163,11 +163,11 @@ namespace Autodesk.ProcessPower.Iso.Factory
                              }
                              else
                              {
-                                 // Undo the in-place attempt in reverse order (position, then
-                                 // inverse view transform) so the fallback starts from the block
+                                 // Undo the in-place attempt (inverse view transform, then the
+                                 // original position) so the fallback starts from the block
                                  // as it was placed by the annotation transform.
-                                 blk.Position = ptPosition;
                                  blk.TransformBy(_flatten.ViewTransform.Inverse());
+                                 blk.Position = ptPosition;
                              }
                          }
                      }

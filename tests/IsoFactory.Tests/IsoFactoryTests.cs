@@ -22,7 +22,8 @@ namespace IsoFactory.Tests
 
         public void Dispose() => Directory.Delete(m_folder, true);
 
-        /// <summary>A drawing template whose symbol library holds a VALVE block and a TAG block with a NUM attribute.</summary>
+        /// <summary>A drawing template whose symbol library holds a VALVE block and TAG, FLAG and RISER blocks with a NUM
+        /// attribute (FLAG with a line in its plane, RISER with a line along its Z axis).</summary>
         private string WriteTemplate()
         {
             var template = new Database(true, true);
@@ -41,6 +42,18 @@ namespace IsoFactory.Tests
                 var num = new AttributeDefinition(Point3d.Origin, "0", "NUM", "Number", ObjectId.Null);
                 tag.AppendEntity(num);
                 tr.AddNewlyCreatedDBObject(num, true);
+                foreach (var (name, end) in new[] { ("FLAG", new Point3d(1, 0, 0)), ("RISER", new Point3d(0, 0, 1)) })
+                {
+                    var label = new BlockTableRecord { Name = name };
+                    blocks.Add(label);
+                    tr.AddNewlyCreatedDBObject(label, true);
+                    var stem = new Line(Point3d.Origin, end);
+                    label.AppendEntity(stem);
+                    tr.AddNewlyCreatedDBObject(stem, true);
+                    var labelNum = new AttributeDefinition(Point3d.Origin, "0", "NUM", "Number", ObjectId.Null);
+                    label.AppendEntity(labelNum);
+                    tr.AddNewlyCreatedDBObject(labelNum, true);
+                }
                 tr.Commit();
             }
             string path = Path.Combine(m_folder, "template.dwg");
@@ -178,6 +191,25 @@ namespace IsoFactory.Tests
                 var attribute = (AttributeReference)tr.GetObject(bref.AttributeCollection.Cast<ObjectId>().Single(), OpenMode.ForRead);
                 Assert.Equal("7", attribute.TextString);
             }
+        }
+
+        [Fact]
+        public void FlattenedAnnotationBlockThatDoesNotLieFlatIsDrawnWhereAFlatOneIs()
+        {
+            var (factory, _) = NewFactory(true, WriteTemplate());
+            Point3d Drawn(string block)
+            {
+                // Facing the viewer: the block's Z axis runs along the view direction, so it is flattened in place.
+                var label = new AnnotationBlock(new System.Collections.Generic.Dictionary<string, string> { ["NUM"] = "7" })
+                {
+                    BlockName = block, ResizeBlock = ResizeBlock.None,
+                    Position = new IsoPoint3d(new Point3d(1000, 200, 0)), NormalVector = new Vector3d(1, 1, 1), DirectionVector = new Vector3d(1, -1, 0),
+                };
+                return ((BlockReference)factory.AsEntities(label).Single(e => e.Entity is BlockReference).Entity).Position;
+            }
+
+            // RISER keeps depth after the in-place flatten and is drawn from a projected definition instead.
+            Assert.True(Drawn("RISER").IsEqualTo(Drawn("FLAG"), new Tolerance(1e-6, 1e-6)));
         }
 
         [Fact]
