@@ -167,10 +167,10 @@ namespace Autodesk.ProcessPower.Iso.Factory
                     else
                     {
                         //if projection failed, set postion and flag to its original values.
-                        brGasetHachMark.Position = oldPos;
                         // Undo the view transform and restore the position so the fallback below
                         // starts from the unflattened mark.
                         brGasetHachMark.TransformBy(_flatten.ViewTransform.Inverse());
+                        brGasetHachMark.Position = oldPos;
                     }
                 }
 

@@ -173,11 +173,10 @@ namespace Autodesk.ProcessPower.Iso.Factory
 					}
 					else
 					{
-						// Not flat, so position is restored before the inverse transform, undoing
-						// the two steps in reverse order and returning the block to model space
-						// for projection.
-						blkRef.Position = pos;
+						// Not flat, so the view transform is undone first and the position
+						// restored after it, returning the block to model space for projection.
 						blkRef.TransformBy(_flatten.ViewTransform.Inverse());
+						blkRef.Position = pos;
 					}
 				}
 
