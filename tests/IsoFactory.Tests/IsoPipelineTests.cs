@@ -155,5 +155,14 @@ namespace IsoFactory.Tests
             Assert.True(controller.ErrorsEncountered);
             Assert.True(File.Exists(Path.Combine(outFolder, "L-100.dwg")));
         }
+
+        [Fact]
+        public void PipeLengthLimitsWithoutNeighbourOverridesAreTheConfiguredOnes()
+        {
+            var info = new Autodesk.ProcessPower.Iso.Solver.PipeLengthInfo { MaxLength = 500, MinLength = 50 };
+
+            Assert.Equal(500, info.MaxPipeLength);
+            Assert.Equal(50, info.MinPipeLength);
+        }
     }
 }

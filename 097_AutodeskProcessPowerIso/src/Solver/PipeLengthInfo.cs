@@ -46,10 +46,10 @@ namespace Autodesk.ProcessPower.Iso.Solver
             MinLength = 0;
             LongerPipeLength = 0;
             ShorterPipeLength = 0;
-            // Both flags start true, so until a caller clears them MaxPipeLength and MinPipeLength
-            // return the override lengths (0) and ignore MaxLength and MinLength.
-            HasShorterLength = true;
-            HasLongerLength = true;
+            // Both flags start false, so until a caller sets them MaxPipeLength and MinPipeLength
+            // return MaxLength and MinLength.
+            HasShorterLength = false;
+            HasLongerLength = false;
         }
     }
 
