@@ -642,9 +642,9 @@ namespace CatalogBuilderUI
             }
             catch (Exception ex)
             {
-                // Failures are swallowed. The caller cannot tell a failed build from a successful
-                // one.
-                return;
+                // The failure goes on to the caller once the progress dialog and workbook are
+                // released below.
+                throw;
             }
             finally
             {
