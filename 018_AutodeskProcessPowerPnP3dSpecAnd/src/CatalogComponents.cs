@@ -119,9 +119,9 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     m_cataloglistvews.Remove(key);
                 }
 
-                // A null filter rebuilds without the size range, and retainFilter carries the
-                // column filters and sorter over from the view being replaced.
-                RefreshCatalogListView(m_CurCatalogFileObject, null, bGroup, null, false, true);
+                // The rebuild keeps the active size range, and retainFilter carries the column
+                // filters and sorter over from the view being replaced.
+                RefreshCatalogListView(m_CurCatalogFileObject, m_currentSizeRangeFilter, bGroup, null, false, true);
                 RunFilter();
 
                 // Restore selection from cache
