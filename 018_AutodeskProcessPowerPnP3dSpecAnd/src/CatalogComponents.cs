@@ -109,13 +109,15 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
                     }
                 }
 
-                // Clear cached views only for affected catalog (all filter combinations for Family/Size)
+                // Clear cached views only for affected catalog (all filter combinations for Family/Size),
+                // detaching each from the grid so the rebuilt one does not sit beside it
                 var entriesToRemove = m_cataloglistvews
                     .Where(c => c.Key.Contains(m_CatalogListView.CatalogName))
                     .Select(c => c.Key)
                     .ToList();
                 foreach (var key in entriesToRemove)
                 {
+                    CatalogListGrid.Children.Remove(m_cataloglistvews[key]);
                     m_cataloglistvews.Remove(key);
                 }
 
@@ -511,8 +513,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         }
 
         /// <summary>
-        /// Drops both the Family and the Size cached view for the current catalog. The view objects
-        /// stay in CatalogListGrid's children until something removes them.
+        /// Drops both the Family and the Size cached view for the current catalog, and detaches
+        /// them from CatalogListGrid.
         /// </summary>
         public void ClearViewCache()
         {
@@ -525,6 +527,7 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             var activeViewKey = $"{m_CurCatalogFileObject.FileName}_{isFamilyView}";
             if (m_cataloglistvews?.ContainsKey(activeViewKey) == true)
             {
+                CatalogListGrid.Children.Remove(m_cataloglistvews[activeViewKey]);
                 m_cataloglistvews.Remove(activeViewKey);
             }
 
@@ -532,13 +535,14 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
             activeViewKey = $"{m_CurCatalogFileObject.FileName}_{!isFamilyView}";
             if (m_cataloglistvews?.ContainsKey(activeViewKey) == true)
             {
+                CatalogListGrid.Children.Remove(m_cataloglistvews[activeViewKey]);
                 m_cataloglistvews.Remove(activeViewKey);
             }
         }
 
         /// <summary>
-        /// Unlike ClearViewCache, this also detaches the inactive view from the grid, so a rebuilt
-        /// view for the same key does not sit beside it.
+        /// Unlike ClearViewCache, this drops only the inactive view. It is detached from the grid
+        /// too, so a rebuilt view for the same key does not sit beside it.
         /// </summary>
         private void InvalidateInactiveTabViewCache()
         {
