@@ -41,6 +41,8 @@ namespace Autodesk.ProcessPower.PnP3dSpecAndCatalogEditorUI
         public CatalogComponents(TabContainer tabContainer, ref SnCManager sncManager)
         {
             m_parent = tabContainer;
+            // Each panel gets its own menu list; the property's default list would be shared by all.
+            CatalogNames = new List<MenuItemModel>();
             InitializeComponent();
             ExtraInitializeComponent(ref sncManager);
         }
