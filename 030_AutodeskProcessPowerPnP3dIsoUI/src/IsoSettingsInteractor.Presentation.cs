@@ -746,9 +746,8 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 {
                     switch (IsoConfigDef.Skew.Skew3D)
                     {
-                        // Skew3D.SkewBox is reported as SkewBox, while the setter takes SkewBox3D
-                        // for the same stored value.
-                        case Skew3D.SkewBox: { return ShowSkewsUI.SkewBox; }
+                        // Skew3D.SkewBox is reported as SkewBox3D, the value the setter takes for it.
+                        case Skew3D.SkewBox: { return ShowSkewsUI.SkewBox3D; }
                         case Skew3D.TwoSkewTriangles: { return ShowSkewsUI.TwoSkewTriangles; }
                     }
                 }

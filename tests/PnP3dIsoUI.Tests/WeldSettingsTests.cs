@@ -116,6 +116,23 @@ namespace PnP3dIsoUI.Tests
         }
 
         [Fact]
+        public void ThreeDSkewBoxReadBackAfterTriangles_IsRestored()
+        {
+            var style = new PnPIsoTypeSettings("Quick")
+            {
+                IsoConfigSettings = Autodesk.ProcessPower.Iso.Util.Deserialize<IsoConfigDefinition>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IsoConfigMetric.xml"))
+            };
+            var settings = new IsoSettingsInteractor(style);
+            settings.Show3DSkewsAs = IsoSettingsInteractor.ShowSkewsUI.SkewBox3D;
+            IsoSettingsInteractor.ShowSkewsUI box = settings.Show3DSkewsAs;
+
+            settings.Show3DSkewsAs = IsoSettingsInteractor.ShowSkewsUI.TwoSkewTriangles;
+            settings.Show3DSkewsAs = box;
+
+            Assert.Equal(Skew3D.SkewBox, style.IsoConfigSettings.Skew.Skew3D);
+        }
+
+        [Fact]
         public void OneDrawingPerLineOfTheStyle_IsKeptByACopyOfTheUserSettings()
         {
             var style = new PnPIsoTypeSettings("Quick")
