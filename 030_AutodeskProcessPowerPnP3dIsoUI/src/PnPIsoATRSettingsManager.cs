@@ -138,8 +138,8 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
 
             // check if we can write to the file
             FileAttributes attributes = File.GetAttributes(m_ATRFilePath);
-            // A read-only file is made writable first. If that fails, nothing is saved and no
-            // error is reported.
+            // A read-only file is made writable first. If that fails, nothing is saved and the
+            // error goes to the caller.
             if ((attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
             {
                 // if not then set normal attribute
@@ -149,14 +149,13 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
                 }
                 catch
                 {
-                    return;
+                    throw;
                 }
             }
             
             try
             {
-                // Write errors are swallowed, so the caller cannot tell whether the save
-                // succeeded.
+                // Write errors go to the caller, so it can tell that the save failed.
                 using (var atrFileWriter = new StreamWriter(m_ATRFilePath, false, Encoding.UTF8))
                 {
                     atrFileWriter.Write(strBuilder.ToString());
@@ -165,6 +164,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             }
             catch
             {
+                throw;
             }
         }
     }

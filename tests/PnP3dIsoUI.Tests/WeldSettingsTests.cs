@@ -162,5 +162,17 @@ namespace PnP3dIsoUI.Tests
             Assert.Equal(new[] { "Attribute1 LINENUMBER" }, manager.ATRTable.Cast<ATRData>().Select(a => a.Attribute + " " + a.Property));
             Assert.Equal(new[] { "DESCRIPTION" }, manager.BomAttributesTable.Cast<string>());
         }
+
+        [Fact]
+        public void SavingTitleBlockAttributesToALockedFile_Throws()
+        {
+            string atr = Path.Combine(Directory.CreateDirectory(Path.ChangeExtension(m_pcf, null)).FullName, "Iso.atr");
+            File.WriteAllText(atr, "ATTRIBUTES\r\nAttribute1 LINENUMBER\r\n\r\nBOM-ATTRIBUTES\r\nDESCRIPTION\r\n");
+            var manager = new PnPIsoATRSettingsManager(atr, "Quick");
+            manager.ATRTable.Add(new ATRData(2) { Property = "SPEC" });
+
+            using (new FileStream(atr, FileMode.Open, FileAccess.Read, FileShare.None))
+                Assert.ThrowsAny<IOException>(() => manager.SaveAllChanges());
+        }
     }
 }
