@@ -56,7 +56,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         /// <summary>
         /// This is async void, so callers cannot await it or see its exceptions. An Unavailable
         /// failure is swallowed because RecieveResponse has already closed the service. Any other
-        /// failure is also swallowed here after the process is closed.
+        /// failure closes the process and ends the job as one with errors.
         /// </summary>
         public static async void Start(string jobdata)
         {
@@ -71,6 +71,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             catch
             {
                 CloseIsoServiceProcess();
+                Commands.arx_results2GUI(0, false, true, false);
             }
         }
 

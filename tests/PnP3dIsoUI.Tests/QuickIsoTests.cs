@@ -143,5 +143,28 @@ namespace PnP3dIsoUI.Tests
             Assert.False(File.Exists(Path.Combine(output, "L-300.dwg")));
             Assert.False(Commands.unLockIso());
         }
+
+        [Fact]
+        public void AJobTheIsoServiceClientCannotRead_FinishesWithErrors()
+        {
+            OpenModel(PipingDrawing);
+            var finished = new ManualResetEventSlim();
+            bool errors = false;
+            IsoResultToGUIEventHandler done = (s, e) => { errors = e.bRunWithErr; finished.Set(); };
+            Commands.IsoJobFinished += done;
+            try
+            {
+                Assert.True(Commands.LockIso());
+                PnPIsoService.Start("{");
+                Assert.True(finished.Wait(TimeSpan.FromSeconds(30)), "the iso job did not finish");
+            }
+            finally
+            {
+                Commands.IsoJobFinished -= done;
+            }
+
+            Assert.True(errors);
+            Assert.False(Commands.unLockIso());
+        }
     }
 }
