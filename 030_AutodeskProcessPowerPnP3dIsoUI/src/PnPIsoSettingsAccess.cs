@@ -31,7 +31,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             {
                 m_interactors[isoStyleName] = (
                     IsoSettings: new IsoSettingsInteractor(m_currentSettings),
-                    ClientSettings: new ClientIsoSettingsInteractor(m_currentSettings.IsoClientSettings)
+                    ClientSettings: new ClientIsoSettingsInteractor(m_currentSettings?.IsoClientSettings)
                     );
             }
 
@@ -45,7 +45,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             // Always replaces the pair so the interactors wrap the refreshed settings.
             m_interactors[isoStyleName] = (
                 IsoSettings: new IsoSettingsInteractor(m_currentSettings),
-                ClientSettings: new ClientIsoSettingsInteractor(m_currentSettings.IsoClientSettings)
+                ClientSettings: new ClientIsoSettingsInteractor(m_currentSettings?.IsoClientSettings)
                 );
 
             ISOUIUtils.ResetATRSettingsMananger();

@@ -41,8 +41,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
         }
 
         /// <summary>
-        /// Any exception is swallowed, so a style whose file fails to load is left with null config
-        /// and client settings.
+        /// A style file that fails to load throws, so the caller does not take the style as loaded.
         /// </summary>
         public void LoadIsoStyle()
         {
@@ -122,7 +121,7 @@ namespace Autodesk.ProcessPower.PnP3dIsoUI
             }
             catch
             {
-
+                throw;
             }
         }
 

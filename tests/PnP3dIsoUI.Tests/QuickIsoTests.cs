@@ -166,5 +166,14 @@ namespace PnP3dIsoUI.Tests
             Assert.True(errors);
             Assert.False(Commands.unLockIso());
         }
+
+        [Fact]
+        public void AStyleWhoseConfigDoesNotLoad_IsNotGivenAsLoaded()
+        {
+            OpenModel(PipingDrawing);
+            File.WriteAllText(Path.Combine(m_folder, "Plant", "Isometric", "Quick", "IsoConfig.xml"), "<IsoConfigDefinition>");
+
+            Assert.Null(new PnPIsoSettingsManager().LoadIsoSettings("Quick"));
+        }
     }
 }
