@@ -52,11 +52,11 @@ namespace Autodesk.ProcessPower.Iso
         }
 
         /// <summary>
-        /// Writes the value as XML to the file; append adds to an existing file.
+        /// Writes the value as XML to the file, replacing what the file held.
         /// </summary>
-        public static void Serialize<T>(string path, T value, bool append)
+        public static void Serialize<T>(string path, T value, bool preserveComments)
         {
-            using (var stream = new FileStream(path, append ? FileMode.Append : FileMode.Create))
+            using (var stream = new FileStream(path, FileMode.Create))
                 Serialize(stream, value);
         }
 

@@ -175,5 +175,17 @@ namespace PnP3dIsoUI.Tests
 
             Assert.Null(new PnPIsoSettingsManager().LoadIsoSettings("Quick"));
         }
+
+        [Fact]
+        public void ASavedStyle_LoadsAgainWithTheChange()
+        {
+            OpenModel(PipingDrawing);
+            PnPIsoTypeSettings style = new PnPIsoSettingsManager().LoadIsoSettings("Quick");
+            new IsoSettingsInteractor(style).IsoInOneDWG = true;
+
+            style.SaveIsoStyle();
+
+            Assert.True(new IsoSettingsInteractor(new PnPIsoSettingsManager().LoadIsoSettings("Quick")).IsoInOneDWG);
+        }
     }
 }
