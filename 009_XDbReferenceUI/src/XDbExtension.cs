@@ -371,9 +371,9 @@ namespace XDbReferenceUI
             m_xref.ColumnMap.Clear();
             foreach (DataRow row in m_colmap.Rows)
             {
-                // A cell left empty holds DBNull, and the cast throws. The row handlers catch this
-                // and leave m_bModified unchanged. ColumnMap was already cleared, so it then holds
-                // only the rows before the incomplete one.
+                // A cell left empty holds DBNull, and the cast throws. The row handlers catch this,
+                // leave m_bModified unchanged and empty ColumnMap, so Apply stays off until every
+                // row is complete.
                 var newEntry = new PnPXDbColumnMapEntry((string)row[ClassProperty], (string)row[TableColumn]);
                 m_xref.ColumnMap.Add(newEntry);
             }
@@ -405,6 +405,8 @@ namespace XDbReferenceUI
             catch (Exception)
             {
                 // In case when the use editing empty rows.
+                m_xref?.ColumnMap.Clear();
+                UpdateApplyDeleteButtonState();
                 return;
             }
 
@@ -421,6 +423,8 @@ namespace XDbReferenceUI
             catch (Exception)
             {
                 // In case when the use editing empty rows.
+                m_xref?.ColumnMap.Clear();
+                UpdateApplyDeleteButtonState();
                 return;
             }
 

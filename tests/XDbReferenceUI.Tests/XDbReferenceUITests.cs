@@ -154,6 +154,49 @@ namespace XDbReferenceUI.Tests
         }
 
         [Fact]
+        public void ClassMappingEditor_KeepsApplyOffWhileAMappedRowIsIncomplete()
+        {
+            m_db.XDbReferenceManager.Datasources.Add(new PnPXDbDatasource("Vendors") { ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1;Connect Timeout=1" });
+            using (XDbReferenceDialog form = new XDbReferenceDialog(m_db, false))
+            {
+                XDbReferenceManagerControl manager = Field<XDbReferenceManagerControl>(form, "m_xDbReferenceManagerControl");
+                form.Show();
+                Application.DoEvents();
+                Field<TabControl>(manager, "m_tabCtrlSelection").SelectedTab = Field<TabPage>(manager, "m_tabClasses");
+                XDbClassView classView = Field<XDbClassView>(manager, "m_xDbClassView");
+                Field<ToolStripButton>(classView, "m_tsBtnToggleShowWithExtension").PerformClick();
+                classView.SelectedItem = "PnPDrawings";
+                XDbExtension extension = Field<XDbExtension>(manager, "m_exteditor");
+                Field<Button>(extension, "m_btnCreateVirtual").PerformClick();
+                XDbReferencing referencing = Field<XDbReferencing>(extension, "m_xDbReferencing");
+                Field<ComboBox>(referencing, "m_comboBoxDataSource").SelectedItem = "Vendors";
+                Field<ComboBox>(referencing, "m_comboBoxReferencedTable").Text = "Pumps";
+                Field<DataTable>(referencing, "m_dtab").Rows.Add("Dwg Name", "Drawing");
+                DataTable columns = Field<DataTable>(extension, "m_colmap");
+                columns.Rows.Add("Vendor", "VendorName");
+                columns.Rows.Add("Maker", "MakerName");
+                columns.Rows.Add("Size", "SizeName");
+                Button apply = Field<Button>(extension, "m_btnApply");
+                Assert.True(apply.Enabled);
+
+                // the second row's outside column is emptied: nothing can be applied until it is filled again
+                columns.Rows[1][1] = DBNull.Value;
+                Assert.False(apply.Enabled);
+                Field<CheckBox>(extension, "m_chkUse").Checked = true;   // a later change leaves it off too
+                Assert.False(apply.Enabled);
+                apply.PerformClick();
+                Application.DoEvents();
+                Assert.False(m_db.XDbReferenceManager.References.Contains("PnPDrawings_Virtual_1"));
+
+                columns.Rows[1][1] = "MakerName";
+                apply.PerformClick();
+                Application.DoEvents();
+            }
+            PnPXDbReference stored = m_db.XDbReferenceManager.References["PnPDrawings_Virtual_1"];
+            Assert.Equal(new[] { "VendorName", "MakerName", "SizeName" }, stored.ColumnMap.Select(entry => entry.ExternalColumn));
+        }
+
+        [Fact]
         public void SourceMapping_IsFilledByTheDataManagersRefreshAndReload()
         {
             // the outside data: an SQLite file reached through the OLE DB provider for ODBC drivers
