@@ -121,13 +121,14 @@ namespace XDbReferenceUI
                 return false;
 
             // save project references of each project part
+            bool saved = true;
             foreach (Project prjPart in projParts)
             {
                 // Get the file path
                 String filePath = XDbUtils.GetXDbRefDefFilePath(prjPart);
 
-                // Failures are swallowed per part, so true only means there were project parts,
-                // not that any file was written.
+                // A failure for one part still lets the remaining parts save, and false is
+                // returned when any part's file was not written.
                 try
                 {
                     PnPDatabase db = prjPart.DataLinksManager.GetPnPDatabase();
@@ -135,10 +136,11 @@ namespace XDbReferenceUI
                 }
                 catch (Exception)
                 {
+                    saved = false;
                 }
             }
 
-            return true;
+            return saved;
         }
 
         public bool LoadXDbUseStatusFiles()
@@ -185,6 +187,7 @@ namespace XDbReferenceUI
         /// </summary>
         public bool UpdateXDbUseStatusFiles()
         {
+            bool saved = true;
             foreach (XDbRefUseStatusPersist persist in m_useStatusPersists)
             {
                 // get the corresponding part
@@ -209,12 +212,13 @@ namespace XDbReferenceUI
                         }
                         catch (Exception)
                         {
+                            saved = false;
                         }
                     }
                 }
             }
 
-            return true;
+            return saved;
         }
 
         public void AddUsedRef(Project prj, string refName)

@@ -54,6 +54,24 @@ namespace XDbReferenceManagerArx.Tests
         }
 
         [Fact]
+        public void FilesThatCannotBeWrittenAreReportedAsNotSaved()
+        {
+            XDbReferencePersistManager manager = XDbReferencePersistManager.PersistManager;
+            OpenPiping(m_projectXml);
+            manager.AddUsedRef(PlantApplication.ProjectPart("Piping"), "Vendor");
+            Assert.True(manager.UpdateXDbUseStatusFiles());
+            string useStatusFile = Path.Combine(m_folder, "Roaming", @"Support\PnPProjects", "Plant1", "XDbMappingUseStatusPiping.xml");
+
+            // both files are held open by another program
+            using (new FileStream(Path.Combine(m_folder, "Piping", "Piping.edf"), FileMode.Open, FileAccess.Read, FileShare.None))
+            using (new FileStream(useStatusFile, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                Assert.False(manager.UpdateXDbRefConfigFiles());
+                Assert.False(manager.UpdateXDbUseStatusFiles());
+            }
+        }
+
+        [Fact]
         public void UsedExtensionsAreRememberedPerUserAndAttachedAgainNextSession()
         {
             string useStatusFile = Path.Combine(m_folder, "Roaming", @"Support\PnPProjects", "Plant1", "XDbMappingUseStatusPiping.xml");
