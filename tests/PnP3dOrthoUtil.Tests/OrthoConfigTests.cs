@@ -107,6 +107,19 @@ namespace PnP3dOrthoUtil.Tests
         }
 
         [Fact]
+        public void SettingsThatCannotBeWrittenAreReportedToTheCaller()
+        {
+            Directory.CreateDirectory(m_folder);
+            string config = Path.Combine(m_folder, OrthoProject.ORTHOCONFIGXML);
+            File.WriteAllText(config, Config);
+
+            // the settings file is held open by another program
+            using (new FileStream(config, FileMode.Open, FileAccess.Read, FileShare.None))
+                Assert.ThrowsAny<IOException>(() => Util.Serialize(config, Util.Deserialize<OrthoConfigDefinition>(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Config))), true));
+            Assert.Equal(Config, File.ReadAllText(config));
+        }
+
+        [Fact]
         public void SizesShowInTheProjectUnits()
         {
             Assert.Equal("14.50", Util.ConvertSizeFromDoubleToUserUnits(14.5, ProjectUnitsType.Metric));

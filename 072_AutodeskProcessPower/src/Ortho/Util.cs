@@ -79,7 +79,8 @@ namespace Autodesk.ProcessPower.Ortho
         /// </summary>
         public static void Serialize(string path, object obj, bool preserveComments)
         {
-            // Unlike the rest of this method, bad arguments throw instead of being swallowed.
+            // Bad arguments throw here; a failure to read or write the file is thrown on to the
+            // caller below.
             if (string.IsNullOrEmpty(path) || obj == null) throw new ArgumentNullException();
 
             try
@@ -145,6 +146,7 @@ namespace Autodesk.ProcessPower.Ortho
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
