@@ -322,10 +322,13 @@ namespace Autodesk.ProcessPower.PnP3dCWtoCSVConverter
             }
             
             double[,] newarray = new double[MaxPartNum, MaxPropNum];
-            // BlockCopy copies the flat memory row by row. Rows line up only while the column
-            // count stays the same, so widening the columns moves values from earlier parts into
-            // the wrong columns.
-            Buffer.BlockCopy(m_propertyValues, 0, newarray, 0, m_propertyValues.Length * sizeof(double));
+            // Each part's row is copied to the start of its new, possibly wider row, so every
+            // value keeps its part and column.
+            int oldPropNum = m_propertyValues.GetLength(1);
+            for (int part = 0; part < m_propertyValues.GetLength(0); part++)
+            {
+                Buffer.BlockCopy(m_propertyValues, part * oldPropNum * sizeof(double), newarray, part * MaxPropNum * sizeof(double), oldPropNum * sizeof(double));
+            }
             m_propertyValues = newarray;
         }
 
