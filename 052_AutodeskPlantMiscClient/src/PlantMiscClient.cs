@@ -237,15 +237,20 @@ namespace Autodesk.Plant.MiscClient
                     {
                         using (HttpClient httpClient = new HttpClient())
                         using (HttpResponseMessage downloadResponse = await httpClient.GetAsync(response.Body.Url))
-                        using (var file = File.Create(filename))
                         {
                             if (!downloadResponse.IsSuccessStatusCode)
                             {
-                                ulLogger.Error = new FluentRestException((HttpStatusCode)downloadResponse.StatusCode, downloadResponse.ReasonPhrase);
+                                var ex = new FluentRestException((HttpStatusCode)downloadResponse.StatusCode, downloadResponse.ReasonPhrase);
+                                ulLogger.Error = ex;
+                                throw ex;
                             }
 
-                            await downloadResponse.Content.CopyToAsync(file).ConfigureAwait(false);
-                            return;
+                            // The file is created only after a 2xx status.
+                            using (var file = File.Create(filename))
+                            {
+                                await downloadResponse.Content.CopyToAsync(file).ConfigureAwait(false);
+                                return;
+                            }
                         }
                     }
                 }

@@ -104,6 +104,22 @@ namespace MiscClient.Tests
         }
 
         [Fact]
+        public async Task DownloadFileAsync_throws_when_the_download_is_refused_and_writes_no_file()
+        {
+            // A storage whose lookup hands back a download URL that has expired (403).
+            _server.Map("GET", "/expired/oss/v2/buckets/{bucketKey}/objects/{objectKey}/signeds3download",
+                request => CloudServer.CloudResponse.Json(200, new { url = new Uri(_server.BaseAddress, "oss/v2/signeds3/download/expired").ToString() }));
+            var storage = new StorageClient(Microsoft.Extensions.Logging.Abstractions.NullLogger<StorageClient>.Instance,
+                new FluentRestClientFactory().Create(null, new RestClientOptions { BaseAddress = new Uri(_server.BaseAddress, "expired/") }));
+            var copy = Path.Combine(_folder, "expired-copy.txt");
+
+            var refused = await Assert.ThrowsAsync<FluentRestException>(() => new PlantMiscClient(null, storage, null, null).DownloadFileAsync(_bucket, "notes.txt", copy));
+
+            Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
+            Assert.False(File.Exists(copy));
+        }
+
+        [Fact]
         public async Task Signed_resource_is_written_then_read_through_its_url()
         {
             var file = MakeFile("signed.dat", 5000);
