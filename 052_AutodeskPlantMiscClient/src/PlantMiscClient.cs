@@ -227,8 +227,7 @@ namespace Autodesk.Plant.MiscClient
                 }
             }
 
-            // A failed lookup or missing URL returns without throwing and without creating the
-            // file; callers cannot tell this from success.
+            // A failed lookup or missing URL throws below without creating the file.
             if (response.IsSuccessStatusCode)
             {
                 if (response?.Body?.Url != null)
@@ -255,6 +254,8 @@ namespace Autodesk.Plant.MiscClient
                     }
                 }
             }
+
+            throw new FluentRestException(response.StatusCode, response.IsSuccessStatusCode ? "No download URL" : response.ReasonPhrase);
         }
 
         /// <summary>

@@ -104,6 +104,17 @@ namespace MiscClient.Tests
         }
 
         [Fact]
+        public async Task DownloadFileAsync_throws_when_no_download_url_is_given()
+        {
+            var copy = Path.Combine(_folder, "missing-copy.txt");
+
+            var missing = await Assert.ThrowsAsync<FluentRestException>(() => _client.DownloadFileAsync(_bucket, "missing.txt", copy));
+
+            Assert.Equal(HttpStatusCode.NotFound, missing.StatusCode);
+            Assert.False(File.Exists(copy));
+        }
+
+        [Fact]
         public async Task DownloadFileAsync_throws_when_the_download_is_refused_and_writes_no_file()
         {
             // A storage whose lookup hands back a download URL that has expired (403).
