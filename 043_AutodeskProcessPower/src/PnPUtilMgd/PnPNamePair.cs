@@ -117,9 +117,9 @@ namespace Autodesk.ProcessPower.PnPUtilMgd
                 return 1;
             }
 
-            // Case-sensitive ordinal comparison of the argument's Name against this Name, so "a"
+            // Case-sensitive ordinal comparison of this Name against the argument's Name, so "a"
             // and "A" are not 0 here though Equals holds.
-            return String.Compare(pnp.Name, name, StringComparison.Ordinal);
+            return String.Compare(name, pnp.Name, StringComparison.Ordinal);
         }
     }
 
