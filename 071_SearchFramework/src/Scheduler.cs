@@ -23,6 +23,14 @@ namespace Search.Framework
             m_current = 0;
         }
 
+        /// <summary>
+        /// Back to the initial temperature, for a new run.
+        /// </summary>
+        public virtual void Reset()
+        {
+            m_current = 0;
+        }
+
         public virtual bool CoolStep()
         {
             // CoolStep stops once the temperature reaches 0.0001. Example: at 10 and 0.99 that is

@@ -52,8 +52,9 @@ namespace Search.Framework
 
             Node<TState> current = new Node<TState>(null, problem.InitialState, null, 0.0);
 
-            // Each round lowers the temperature before the test, so the loop ends once the
-            // scheduler is cold.
+            // Each run starts warm; each round lowers the temperature before the test, so the
+            // loop ends once the scheduler is cold.
+            m_scheduler.Reset();
             while (m_scheduler.CoolStep() == true)
             {
                 // Notify those listening that we are expanding the state

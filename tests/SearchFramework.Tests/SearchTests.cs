@@ -147,6 +147,17 @@ namespace SearchFramework.Tests
         }
 
         [Fact]
+        public void SimulatedAnnealingRunAgainSearchesFromAWarmScheduler()
+        {
+            RandomStep.Random = new Random(7);
+            var search = new SimulatedAnnealingSearch<Number>(new Scheduler(1, 0.9), new Random(11));
+            // No goal: the first run walks until the scheduler is cold.
+            search.Execute(Problem<RandomStep>(new Abandon(), new Improvement()));
+            var path = search.Execute(Problem<RandomStep>(new ReachFive(), new Improvement()));
+            Assert.Equal(5, Deltas(path).Sum());
+        }
+
+        [Fact]
         public void AbandonedStatesAreTestedButNeverExpanded()
         {
             var breadth = new BreadthFirstSearch<Number>();
