@@ -861,8 +861,8 @@ namespace PCFIn
                 return (double)propValue * scale;
             }
 
-            // Without a FlangeThickness property the nominal diameter is returned in its place.
-            return port.NominalDiameter.Value * scale;
+            // Without a FlangeThickness property no thickness is known.
+            return 0.0;
         }
 
         private static double GetEngagementLengthFromPort(SpecPort port, Units projectUnit)

@@ -193,6 +193,28 @@ namespace PCFIn.Tests
             Assert.Equal("S1:Pipe.S2 S2:Pipe.S1", Neighbours(parts.Single(p => p.PartType == "Elbow"), parts));
         }
 
+        // An 80 mm socket-weld flange: CS150 lacks it, so the custom parts spec's flange (L=100, B=20, no FlangeThickness) is cut to 80.
+        [Fact]
+        public void CustomFlangeWithoutFlangeThicknessKeepsItsThickness()
+        {
+            var piping = (PipingProject)PlantApplication.CurrentProject.ProjectParts["Piping"];
+            string custom = piping.GetSpecFileName("CustomParts Metric");
+            MakeSpec(custom);
+            using (PipePartSpecification spec = PipePartSpecification.OpenSpecification(custom))
+            {
+                Add(spec, "Flange", "Flange, socket weld", "L=100,B=20", "FL", "SW");
+                spec.AcceptChanges();
+            }
+            File.WriteAllText(m_pcf, Pcf.Replace("END-POINT 1150.0 2000.0 0.0 100 BW\n    END-POINT 1150.0 2100.0 0.0 100 FL\n    SKEY FLWN",
+                "END-POINT 1150.0 2000.0 0.0 100 SW\n    END-POINT 1150.0 2080.0 0.0 100 FL\n    SKEY FLSO").Replace("END-POINT 1150.0 2100.0 0.0 100 FL\n    END-POINT", "END-POINT 1150.0 2080.0 0.0 100 FL\n    END-POINT"));
+            var output = new StringWriter();
+            Assert.Equal(0, Run("-PLANTPCFTOPIPE", m_pcf + "\n", output));
+
+            Part flange = Parts().Single(p => p.PartType == "Flange");
+            Assert.Equal("CustomParts Metric", flange.PartSizeProperties.Spec);
+            Assert.Equal("L=80,B=20", flange.PartSizeProperties.Definition);
+        }
+
         [Fact]
         public void MissingFileIsRefusedAndAskedForAgain()
         {

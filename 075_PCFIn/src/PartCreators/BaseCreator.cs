@@ -347,7 +347,7 @@ namespace PCFIn.PartCreators
                     {
                         parameterInfo.Value = D2.ToString();
                     }
-                    else if (parameterInfo.Name == "B" && isFlange)
+                    else if (parameterInfo.Name == "B" && isFlange && B > 1e-06)
                     {
                         parameterInfo.Value = B.ToString();
                     }
