@@ -114,6 +114,25 @@ namespace XDbReferenceUI.Tests
             Assert.Equal("Drawing", read.Referenced.PrimaryKey[0]);
         }
 
+        // Opens the dialog's class mapping on PnPDrawings and starts a virtual reference keyed on Vendors' Pumps table.
+        private static XDbExtension NewVirtualReferenceToPumps(XDbReferenceDialog form, out XDbReferencing referencing)
+        {
+            XDbReferenceManagerControl manager = Field<XDbReferenceManagerControl>(form, "m_xDbReferenceManagerControl");
+            form.Show();
+            Application.DoEvents();
+            Field<TabControl>(manager, "m_tabCtrlSelection").SelectedTab = Field<TabPage>(manager, "m_tabClasses");
+            XDbClassView classView = Field<XDbClassView>(manager, "m_xDbClassView");
+            Field<ToolStripButton>(classView, "m_tsBtnToggleShowWithExtension").PerformClick();
+            classView.SelectedItem = "PnPDrawings";
+            XDbExtension extension = Field<XDbExtension>(manager, "m_exteditor");
+            Field<Button>(extension, "m_btnCreateVirtual").PerformClick();
+            referencing = Field<XDbReferencing>(extension, "m_xDbReferencing");
+            Field<ComboBox>(referencing, "m_comboBoxDataSource").SelectedItem = "Vendors";
+            Field<ComboBox>(referencing, "m_comboBoxReferencedTable").Text = "Pumps";
+            Field<DataTable>(referencing, "m_dtab").Rows.Add("Dwg Name", "Drawing");
+            return extension;
+        }
+
         [Fact]
         public void ClassMappingEditor_DropsTheColumnMapWhenTheOutsideTableChanges()
         {
@@ -121,19 +140,7 @@ namespace XDbReferenceUI.Tests
             m_db.XDbReferenceManager.Datasources.Add(new PnPXDbDatasource("Catalog") { ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1;Connect Timeout=1" });
             using (XDbReferenceDialog form = new XDbReferenceDialog(m_db, false))
             {
-                XDbReferenceManagerControl manager = Field<XDbReferenceManagerControl>(form, "m_xDbReferenceManagerControl");
-                form.Show();
-                Application.DoEvents();
-                Field<TabControl>(manager, "m_tabCtrlSelection").SelectedTab = Field<TabPage>(manager, "m_tabClasses");
-                XDbClassView classView = Field<XDbClassView>(manager, "m_xDbClassView");
-                Field<ToolStripButton>(classView, "m_tsBtnToggleShowWithExtension").PerformClick();
-                classView.SelectedItem = "PnPDrawings";
-                XDbExtension extension = Field<XDbExtension>(manager, "m_exteditor");
-                Field<Button>(extension, "m_btnCreateVirtual").PerformClick();
-                XDbReferencing referencing = Field<XDbReferencing>(extension, "m_xDbReferencing");
-                Field<ComboBox>(referencing, "m_comboBoxDataSource").SelectedItem = "Vendors";
-                Field<ComboBox>(referencing, "m_comboBoxReferencedTable").Text = "Pumps";
-                Field<DataTable>(referencing, "m_dtab").Rows.Add("Dwg Name", "Drawing");
+                XDbExtension extension = NewVirtualReferenceToPumps(form, out XDbReferencing referencing);
                 Field<DataTable>(extension, "m_colmap").Rows.Add("Vendor", "VendorName");
                 Button apply = Field<Button>(extension, "m_btnApply");
                 apply.PerformClick();
@@ -159,19 +166,7 @@ namespace XDbReferenceUI.Tests
             m_db.XDbReferenceManager.Datasources.Add(new PnPXDbDatasource("Vendors") { ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1;Connect Timeout=1" });
             using (XDbReferenceDialog form = new XDbReferenceDialog(m_db, false))
             {
-                XDbReferenceManagerControl manager = Field<XDbReferenceManagerControl>(form, "m_xDbReferenceManagerControl");
-                form.Show();
-                Application.DoEvents();
-                Field<TabControl>(manager, "m_tabCtrlSelection").SelectedTab = Field<TabPage>(manager, "m_tabClasses");
-                XDbClassView classView = Field<XDbClassView>(manager, "m_xDbClassView");
-                Field<ToolStripButton>(classView, "m_tsBtnToggleShowWithExtension").PerformClick();
-                classView.SelectedItem = "PnPDrawings";
-                XDbExtension extension = Field<XDbExtension>(manager, "m_exteditor");
-                Field<Button>(extension, "m_btnCreateVirtual").PerformClick();
-                XDbReferencing referencing = Field<XDbReferencing>(extension, "m_xDbReferencing");
-                Field<ComboBox>(referencing, "m_comboBoxDataSource").SelectedItem = "Vendors";
-                Field<ComboBox>(referencing, "m_comboBoxReferencedTable").Text = "Pumps";
-                Field<DataTable>(referencing, "m_dtab").Rows.Add("Dwg Name", "Drawing");
+                XDbExtension extension = NewVirtualReferenceToPumps(form, out _);
                 DataTable columns = Field<DataTable>(extension, "m_colmap");
                 columns.Rows.Add("Vendor", "VendorName");
                 columns.Rows.Add("Maker", "MakerName");
