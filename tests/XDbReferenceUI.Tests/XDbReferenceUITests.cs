@@ -114,8 +114,8 @@ namespace XDbReferenceUI.Tests
             Assert.Equal("Drawing", read.Referenced.PrimaryKey[0]);
         }
 
-        // Opens the dialog's class mapping on PnPDrawings and starts a virtual reference keyed on Vendors' Pumps table.
-        private static XDbExtension NewVirtualReferenceToPumps(XDbReferenceDialog form, out XDbReferencing referencing)
+        // Opens the dialog's class mapping on PnPDrawings and starts a reference (the given button) keyed on a table of Vendors.
+        private static XDbExtension NewReferenceToVendors(XDbReferenceDialog form, string button, string table, out XDbReferencing referencing)
         {
             XDbReferenceManagerControl manager = Field<XDbReferenceManagerControl>(form, "m_xDbReferenceManagerControl");
             form.Show();
@@ -125,10 +125,10 @@ namespace XDbReferenceUI.Tests
             Field<ToolStripButton>(classView, "m_tsBtnToggleShowWithExtension").PerformClick();
             classView.SelectedItem = "PnPDrawings";
             XDbExtension extension = Field<XDbExtension>(manager, "m_exteditor");
-            Field<Button>(extension, "m_btnCreateVirtual").PerformClick();
+            Field<Button>(extension, button).PerformClick();
             referencing = Field<XDbReferencing>(extension, "m_xDbReferencing");
             Field<ComboBox>(referencing, "m_comboBoxDataSource").SelectedItem = "Vendors";
-            Field<ComboBox>(referencing, "m_comboBoxReferencedTable").Text = "Pumps";
+            Field<ComboBox>(referencing, "m_comboBoxReferencedTable").Text = table;
             Field<DataTable>(referencing, "m_dtab").Rows.Add("Dwg Name", "Drawing");
             return extension;
         }
@@ -140,7 +140,7 @@ namespace XDbReferenceUI.Tests
             m_db.XDbReferenceManager.Datasources.Add(new PnPXDbDatasource("Catalog") { ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1;Connect Timeout=1" });
             using (XDbReferenceDialog form = new XDbReferenceDialog(m_db, false))
             {
-                XDbExtension extension = NewVirtualReferenceToPumps(form, out XDbReferencing referencing);
+                XDbExtension extension = NewReferenceToVendors(form, "m_btnCreateVirtual", "Pumps", out XDbReferencing referencing);
                 Field<DataTable>(extension, "m_colmap").Rows.Add("Vendor", "VendorName");
                 Button apply = Field<Button>(extension, "m_btnApply");
                 apply.PerformClick();
@@ -166,7 +166,7 @@ namespace XDbReferenceUI.Tests
             m_db.XDbReferenceManager.Datasources.Add(new PnPXDbDatasource("Vendors") { ConnectionString = "Provider=SQLOLEDB;Data Source=127.0.0.1,1;Connect Timeout=1" });
             using (XDbReferenceDialog form = new XDbReferenceDialog(m_db, false))
             {
-                XDbExtension extension = NewVirtualReferenceToPumps(form, out _);
+                XDbExtension extension = NewReferenceToVendors(form, "m_btnCreateVirtual", "Pumps", out _);
                 DataTable columns = Field<DataTable>(extension, "m_colmap");
                 columns.Rows.Add("Vendor", "VendorName");
                 columns.Rows.Add("Maker", "MakerName");
@@ -218,19 +218,7 @@ namespace XDbReferenceUI.Tests
 
             using (XDbReferenceDialog form = new XDbReferenceDialog(m_db, false))
             {
-                XDbReferenceManagerControl manager = Field<XDbReferenceManagerControl>(form, "m_xDbReferenceManagerControl");
-                form.Show();
-                Application.DoEvents();
-                Field<TabControl>(manager, "m_tabCtrlSelection").SelectedTab = Field<TabPage>(manager, "m_tabClasses");
-                XDbClassView classView = Field<XDbClassView>(manager, "m_xDbClassView");
-                Field<ToolStripButton>(classView, "m_tsBtnToggleShowWithExtension").PerformClick();
-                classView.SelectedItem = "PnPDrawings";
-                XDbExtension extension = Field<XDbExtension>(manager, "m_exteditor");
-                Field<Button>(extension, "m_btnCreateSource").PerformClick();   // map onto existing properties
-                XDbReferencing referencing = Field<XDbReferencing>(extension, "m_xDbReferencing");
-                Field<ComboBox>(referencing, "m_comboBoxDataSource").SelectedItem = "Vendors";
-                Field<ComboBox>(referencing, "m_comboBoxReferencedTable").Text = "Drawings";
-                Field<DataTable>(referencing, "m_dtab").Rows.Add("Dwg Name", "Drawing");
+                XDbExtension extension = NewReferenceToVendors(form, "m_btnCreateSource", "Drawings", out _);   // map onto existing properties
                 Field<DataTable>(extension, "m_colmap").Rows.Add("Title", "Title");
                 Field<Button>(extension, "m_btnApply").PerformClick();
                 Application.DoEvents();
